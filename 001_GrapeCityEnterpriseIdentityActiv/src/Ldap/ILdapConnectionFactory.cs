@@ -1,0 +1,7 @@
+namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider.Ldap
+{
+    internal interface ILdapConnectionFactory
+    {
+        ILdapConnection Create(bool useSSL);
+    }
+}

@@ -1,0 +1,9 @@
+namespace SharedMessages.Actors.SerializationData;
+
+/// <summary>
+/// Installs the named module on the agent.
+/// </summary>
+public sealed class Install : BaseMessage
+{
+    public DownloadableModuleName Module;
+}

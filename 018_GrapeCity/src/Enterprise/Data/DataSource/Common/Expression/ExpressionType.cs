@@ -1,0 +1,20 @@
+namespace GrapeCity.Enterprise.Data.DataSource.Common.Expression
+{
+    /// <summary>
+    /// Tells consumers which concrete expression shape to cast to; values follow declaration order.
+    /// </summary>
+    public enum ExpressionType
+    {
+        LiteralValue,
+        Column,
+        Operation,
+        Assign,
+        Function,
+        Keyword,
+        Between,
+        List,
+        SubQuery,
+        Param,
+        CaseWhen,
+    }
+}

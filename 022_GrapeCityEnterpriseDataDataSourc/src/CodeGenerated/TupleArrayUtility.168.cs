@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+
+namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated;
+
+public static partial class TupleArrayUtility
+{
+	public static Func<Tin, object[]> GenerateDataValuesGetter<Tin>(List<Func<Tin, object>> valuesGetter)
+	{
+		return (Tin r) => new object[685]
+		{
+			valuesGetter[0](r), valuesGetter[1](r), valuesGetter[2](r), valuesGetter[3](r), valuesGetter[4](r), valuesGetter[5](r), valuesGetter[6](r), valuesGetter[7](r), valuesGetter[8](r), valuesGetter[9](r),
+			valuesGetter[10](r), valuesGetter[11](r), valuesGetter[12](r), valuesGetter[13](r), valuesGetter[14](r), valuesGetter[15](r), valuesGetter[16](r), valuesGetter[17](r), valuesGetter[18](r), valuesGetter[19](r),
+			valuesGetter[20](r), valuesGetter[21](r), valuesGetter[22](r), valuesGetter[23](r), valuesGetter[24](r), valuesGetter[25](r), valuesGetter[26](r), valuesGetter[27](r), valuesGetter[28](r), valuesGetter[29](r),
+			valuesGetter[30](r), valuesGetter[31](r), valuesGetter[32](r), valuesGetter[33](r), valuesGetter[34](r), valuesGetter[35](r), valuesGetter[36](r), valuesGetter[37](r), valuesGetter[38](r), valuesGetter[39](r),
+			valuesGetter[40](r), valuesGetter[41](r), valuesGetter[42](r), valuesGetter[43](r), valuesGetter[44](r), valuesGetter[45](r), valuesGetter[46](r), valuesGetter[47](r), valuesGetter[48](r), valuesGetter[49](r),
+			valuesGetter[50](r), valuesGetter[51](r), valuesGetter[52](r), valuesGetter[53](r), valuesGetter[54](r), valuesGetter[55](r), valuesGetter[56](r), valuesGetter[57](r), valuesGetter[58](r), valuesGetter[59](r),
+			valuesGetter[60](r), valuesGetter[61](r), valuesGetter[62](r), valuesGetter[63](r), valuesGetter[64](r), valuesGetter[65](r), valuesGetter[66](r), valuesGetter[67](r), valuesGetter[68](r), valuesGetter[69](r),
+			valuesGetter[70](r), valuesGetter[71](r), valuesGetter[72](r), valuesGetter[73](r), valuesGetter[74](r), valuesGetter[75](r), valuesGetter[76](r), valuesGetter[77](r), valuesGetter[78](r), valuesGetter[79](r),
+			valuesGetter[80](r), valuesGetter[81](r), valuesGetter[82](r), valuesGetter[83](r), valuesGetter[84](r), valuesGetter[85](r), valuesGetter[86](r), valuesGetter[87](r), valuesGetter[88](r), valuesGetter[89](r),
+			valuesGetter[90](r), valuesGetter[91](r), valuesGetter[92](r), valuesGetter[93](r), valuesGetter[94](r), valuesGetter[95](r), valuesGetter[96](r), valuesGetter[97](r), valuesGetter[98](r), valuesGetter[99](r),
+			valuesGetter[100](r), valuesGetter[101](r), valuesGetter[102](r), valuesGetter[103](r), valuesGetter[104](r), valuesGetter[105](r), valuesGetter[106](r), valuesGetter[107](r), valuesGetter[108](r), valuesGetter[109](r),
+			valuesGetter[110](r), valuesGetter[111](r), valuesGetter[112](r), valuesGetter[113](r), valuesGetter[114](r), valuesGetter[115](r), valuesGetter[116](r), valuesGetter[117](r), valuesGetter[118](r), valuesGetter[119](r),
+			valuesGetter[120](r), valuesGetter[121](r), valuesGetter[122](r), valuesGetter[123](r), valuesGetter[124](r), valuesGetter[125](r), valuesGetter[126](r), valuesGetter[127](r), valuesGetter[128](r), valuesGetter[129](r),
+			valuesGetter[130](r), valuesGetter[131](r), valuesGetter[132](r), valuesGetter[133](r), valuesGetter[134](r), valuesGetter[135](r), valuesGetter[136](r), valuesGetter[137](r), valuesGetter[138](r), valuesGetter[139](r),
+			valuesGetter[140](r), valuesGetter[141](r), valuesGetter[142](r), valuesGetter[143](r), valuesGetter[144](r), valuesGetter[145](r), valuesGetter[146](r), valuesGetter[147](r), valuesGetter[148](r), valuesGetter[149](r),
+			valuesGetter[150](r), valuesGetter[151](r), valuesGetter[152](r), valuesGetter[153](r), valuesGetter[154](r), valuesGetter[155](r), valuesGetter[156](r), valuesGetter[157](r), valuesGetter[158](r), valuesGetter[159](r),
+			valuesGetter[160](r), valuesGetter[161](r), valuesGetter[162](r), valuesGetter[163](r), valuesGetter[164](r), valuesGetter[165](r), valuesGetter[166](r), valuesGetter[167](r), valuesGetter[168](r), valuesGetter[169](r),
+			valuesGetter[170](r), valuesGetter[171](r), valuesGetter[172](r), valuesGetter[173](r), valuesGetter[174](r), valuesGetter[175](r), valuesGetter[176](r), valuesGetter[177](r), valuesGetter[178](r), valuesGetter[179](r),
+			valuesGetter[180](r), valuesGetter[181](r), valuesGetter[182](r), valuesGetter[183](r), valuesGetter[184](r), valuesGetter[185](r), valuesGetter[186](r), valuesGetter[187](r), valuesGetter[188](r), valuesGetter[189](r),
+			valuesGetter[190](r), valuesGetter[191](r), valuesGetter[192](r), valuesGetter[193](r), valuesGetter[194](r), valuesGetter[195](r), valuesGetter[196](r), valuesGetter[197](r), valuesGetter[198](r), valuesGetter[199](r),
+			valuesGetter[200](r), valuesGetter[201](r), valuesGetter[202](r), valuesGetter[203](r), valuesGetter[204](r), valuesGetter[205](r), valuesGetter[206](r), valuesGetter[207](r), valuesGetter[208](r), valuesGetter[209](r),
+			valuesGetter[210](r), valuesGetter[211](r), valuesGetter[212](r), valuesGetter[213](r), valuesGetter[214](r), valuesGetter[215](r), valuesGetter[216](r), valuesGetter[217](r), valuesGetter[218](r), valuesGetter[219](r),
+			valuesGetter[220](r), valuesGetter[221](r), valuesGetter[222](r), valuesGetter[223](r), valuesGetter[224](r), valuesGetter[225](r), valuesGetter[226](r), valuesGetter[227](r), valuesGetter[228](r), valuesGetter[229](r),
+			valuesGetter[230](r), valuesGetter[231](r), valuesGetter[232](r), valuesGetter[233](r), valuesGetter[234](r), valuesGetter[235](r), valuesGetter[236](r), valuesGetter[237](r), valuesGetter[238](r), valuesGetter[239](r),
+			valuesGetter[240](r), valuesGetter[241](r), valuesGetter[242](r), valuesGetter[243](r), valuesGetter[244](r), valuesGetter[245](r), valuesGetter[246](r), valuesGetter[247](r), valuesGetter[248](r), valuesGetter[249](r),
+			valuesGetter[250](r), valuesGetter[251](r), valuesGetter[252](r), valuesGetter[253](r), valuesGetter[254](r), valuesGetter[255](r), valuesGetter[256](r), valuesGetter[257](r), valuesGetter[258](r), valuesGetter[259](r),
+			valuesGetter[260](r), valuesGetter[261](r), valuesGetter[262](r), valuesGetter[263](r), valuesGetter[264](r), valuesGetter[265](r), valuesGetter[266](r), valuesGetter[267](r), valuesGetter[268](r), valuesGetter[269](r),
+			valuesGetter[270](r), valuesGetter[271](r), valuesGetter[272](r), valuesGetter[273](r), valuesGetter[274](r), valuesGetter[275](r), valuesGetter[276](r), valuesGetter[277](r), valuesGetter[278](r), valuesGetter[279](r),
+			valuesGetter[280](r), valuesGetter[281](r), valuesGetter[282](r), valuesGetter[283](r), valuesGetter[284](r), valuesGetter[285](r), valuesGetter[286](r), valuesGetter[287](r), valuesGetter[288](r), valuesGetter[289](r),
+			valuesGetter[290](r), valuesGetter[291](r), valuesGetter[292](r), valuesGetter[293](r), valuesGetter[294](r), valuesGetter[295](r), valuesGetter[296](r), valuesGetter[297](r), valuesGetter[298](r), valuesGetter[299](r),
+			valuesGetter[300](r), valuesGetter[301](r), valuesGetter[302](r), valuesGetter[303](r), valuesGetter[304](r), valuesGetter[305](r), valuesGetter[306](r), valuesGetter[307](r), valuesGetter[308](r), valuesGetter[309](r),
+			valuesGetter[310](r), valuesGetter[311](r), valuesGetter[312](r), valuesGetter[313](r), valuesGetter[314](r), valuesGetter[315](r), valuesGetter[316](r), valuesGetter[317](r), valuesGetter[318](r), valuesGetter[319](r),
+			valuesGetter[320](r), valuesGetter[321](r), valuesGetter[322](r), valuesGetter[323](r), valuesGetter[324](r), valuesGetter[325](r), valuesGetter[326](r), valuesGetter[327](r), valuesGetter[328](r), valuesGetter[329](r),
+			valuesGetter[330](r), valuesGetter[331](r), valuesGetter[332](r), valuesGetter[333](r), valuesGetter[334](r), valuesGetter[335](r), valuesGetter[336](r), valuesGetter[337](r), valuesGetter[338](r), valuesGetter[339](r),
+			valuesGetter[340](r), valuesGetter[341](r), valuesGetter[342](r), valuesGetter[343](r), valuesGetter[344](r), valuesGetter[345](r), valuesGetter[346](r), valuesGetter[347](r), valuesGetter[348](r), valuesGetter[349](r),
+			valuesGetter[350](r), valuesGetter[351](r), valuesGetter[352](r), valuesGetter[353](r), valuesGetter[354](r), valuesGetter[355](r), valuesGetter[356](r), valuesGetter[357](r), valuesGetter[358](r), valuesGetter[359](r),
+			valuesGetter[360](r), valuesGetter[361](r), valuesGetter[362](r), valuesGetter[363](r), valuesGetter[364](r), valuesGetter[365](r), valuesGetter[366](r), valuesGetter[367](r), valuesGetter[368](r), valuesGetter[369](r),
+			valuesGetter[370](r), valuesGetter[371](r), valuesGetter[372](r), valuesGetter[373](r), valuesGetter[374](r), valuesGetter[375](r), valuesGetter[376](r), valuesGetter[377](r), valuesGetter[378](r), valuesGetter[379](r),
+			valuesGetter[380](r), valuesGetter[381](r), valuesGetter[382](r), valuesGetter[383](r), valuesGetter[384](r), valuesGetter[385](r), valuesGetter[386](r), valuesGetter[387](r), valuesGetter[388](r), valuesGetter[389](r),
+			valuesGetter[390](r), valuesGetter[391](r), valuesGetter[392](r), valuesGetter[393](r), valuesGetter[394](r), valuesGetter[395](r), valuesGetter[396](r), valuesGetter[397](r), valuesGetter[398](r), valuesGetter[399](r),
+			valuesGetter[400](r), valuesGetter[401](r), valuesGetter[402](r), valuesGetter[403](r), valuesGetter[404](r), valuesGetter[405](r), valuesGetter[406](r), valuesGetter[407](r), valuesGetter[408](r), valuesGetter[409](r),
+			valuesGetter[410](r), valuesGetter[411](r), valuesGetter[412](r), valuesGetter[413](r), valuesGetter[414](r), valuesGetter[415](r), valuesGetter[416](r), valuesGetter[417](r), valuesGetter[418](r), valuesGetter[419](r),
+			valuesGetter[420](r), valuesGetter[421](r), valuesGetter[422](r), valuesGetter[423](r), valuesGetter[424](r), valuesGetter[425](r), valuesGetter[426](r), valuesGetter[427](r), valuesGetter[428](r), valuesGetter[429](r),
+			valuesGetter[430](r), valuesGetter[431](r), valuesGetter[432](r), valuesGetter[433](r), valuesGetter[434](r), valuesGetter[435](r), valuesGetter[436](r), valuesGetter[437](r), valuesGetter[438](r), valuesGetter[439](r),
+			valuesGetter[440](r), valuesGetter[441](r), valuesGetter[442](r), valuesGetter[443](r), valuesGetter[444](r), valuesGetter[445](r), valuesGetter[446](r), valuesGetter[447](r), valuesGetter[448](r), valuesGetter[449](r),
+			valuesGetter[450](r), valuesGetter[451](r), valuesGetter[452](r), valuesGetter[453](r), valuesGetter[454](r), valuesGetter[455](r), valuesGetter[456](r), valuesGetter[457](r), valuesGetter[458](r), valuesGetter[459](r),
+			valuesGetter[460](r), valuesGetter[461](r), valuesGetter[462](r), valuesGetter[463](r), valuesGetter[464](r), valuesGetter[465](r), valuesGetter[466](r), valuesGetter[467](r), valuesGetter[468](r), valuesGetter[469](r),
+			valuesGetter[470](r), valuesGetter[471](r), valuesGetter[472](r), valuesGetter[473](r), valuesGetter[474](r), valuesGetter[475](r), valuesGetter[476](r), valuesGetter[477](r), valuesGetter[478](r), valuesGetter[479](r),
+			valuesGetter[480](r), valuesGetter[481](r), valuesGetter[482](r), valuesGetter[483](r), valuesGetter[484](r), valuesGetter[485](r), valuesGetter[486](r), valuesGetter[487](r), valuesGetter[488](r), valuesGetter[489](r),
+			valuesGetter[490](r), valuesGetter[491](r), valuesGetter[492](r), valuesGetter[493](r), valuesGetter[494](r), valuesGetter[495](r), valuesGetter[496](r), valuesGetter[497](r), valuesGetter[498](r), valuesGetter[499](r),
+			valuesGetter[500](r), valuesGetter[501](r), valuesGetter[502](r), valuesGetter[503](r), valuesGetter[504](r), valuesGetter[505](r), valuesGetter[506](r), valuesGetter[507](r), valuesGetter[508](r), valuesGetter[509](r),
+			valuesGetter[510](r), valuesGetter[511](r), valuesGetter[512](r), valuesGetter[513](r), valuesGetter[514](r), valuesGetter[515](r), valuesGetter[516](r), valuesGetter[517](r), valuesGetter[518](r), valuesGetter[519](r),
+			valuesGetter[520](r), valuesGetter[521](r), valuesGetter[522](r), valuesGetter[523](r), valuesGetter[524](r), valuesGetter[525](r), valuesGetter[526](r), valuesGetter[527](r), valuesGetter[528](r), valuesGetter[529](r),
+			valuesGetter[530](r), valuesGetter[531](r), valuesGetter[532](r), valuesGetter[533](r), valuesGetter[534](r), valuesGetter[535](r), valuesGetter[536](r), valuesGetter[537](r), valuesGetter[538](r), valuesGetter[539](r),
+			valuesGetter[540](r), valuesGetter[541](r), valuesGetter[542](r), valuesGetter[543](r), valuesGetter[544](r), valuesGetter[545](r), valuesGetter[546](r), valuesGetter[547](r), valuesGetter[548](r), valuesGetter[549](r),
+			valuesGetter[550](r), valuesGetter[551](r), valuesGetter[552](r), valuesGetter[553](r), valuesGetter[554](r), valuesGetter[555](r), valuesGetter[556](r), valuesGetter[557](r), valuesGetter[558](r), valuesGetter[559](r),
+			valuesGetter[560](r), valuesGetter[561](r), valuesGetter[562](r), valuesGetter[563](r), valuesGetter[564](r), valuesGetter[565](r), valuesGetter[566](r), valuesGetter[567](r), valuesGetter[568](r), valuesGetter[569](r),
+			valuesGetter[570](r), valuesGetter[571](r), valuesGetter[572](r), valuesGetter[573](r), valuesGetter[574](r), valuesGetter[575](r), valuesGetter[576](r), valuesGetter[577](r), valuesGetter[578](r), valuesGetter[579](r),
+			valuesGetter[580](r), valuesGetter[581](r), valuesGetter[582](r), valuesGetter[583](r), valuesGetter[584](r), valuesGetter[585](r), valuesGetter[586](r), valuesGetter[587](r), valuesGetter[588](r), valuesGetter[589](r),
+			valuesGetter[590](r), valuesGetter[591](r), valuesGetter[592](r), valuesGetter[593](r), valuesGetter[594](r), valuesGetter[595](r), valuesGetter[596](r), valuesGetter[597](r), valuesGetter[598](r), valuesGetter[599](r),
+			valuesGetter[600](r), valuesGetter[601](r), valuesGetter[602](r), valuesGetter[603](r), valuesGetter[604](r), valuesGetter[605](r), valuesGetter[606](r), valuesGetter[607](r), valuesGetter[608](r), valuesGetter[609](r),
+			valuesGetter[610](r), valuesGetter[611](r), valuesGetter[612](r), valuesGetter[613](r), valuesGetter[614](r), valuesGetter[615](r), valuesGetter[616](r), valuesGetter[617](r), valuesGetter[618](r), valuesGetter[619](r),
+			valuesGetter[620](r), valuesGetter[621](r), valuesGetter[622](r), valuesGetter[623](r), valuesGetter[624](r), valuesGetter[625](r), valuesGetter[626](r), valuesGetter[627](r), valuesGetter[628](r), valuesGetter[629](r),
+			valuesGetter[630](r), valuesGetter[631](r), valuesGetter[632](r), valuesGetter[633](r), valuesGetter[634](r), valuesGetter[635](r), valuesGetter[636](r), valuesGetter[637](r), valuesGetter[638](r), valuesGetter[639](r),
+			valuesGetter[640](r), valuesGetter[641](r), valuesGetter[642](r), valuesGetter[643](r), valuesGetter[644](r), valuesGetter[645](r), valuesGetter[646](r), valuesGetter[647](r), valuesGetter[648](r), valuesGetter[649](r),
+			valuesGetter[650](r), valuesGetter[651](r), valuesGetter[652](r), valuesGetter[653](r), valuesGetter[654](r), valuesGetter[655](r), valuesGetter[656](r), valuesGetter[657](r), valuesGetter[658](r), valuesGetter[659](r),
+			valuesGetter[660](r), valuesGetter[661](r), valuesGetter[662](r), valuesGetter[663](r), valuesGetter[664](r), valuesGetter[665](r), valuesGetter[666](r), valuesGetter[667](r), valuesGetter[668](r), valuesGetter[669](r),
+			valuesGetter[670](r), valuesGetter[671](r), valuesGetter[672](r), valuesGetter[673](r), valuesGetter[674](r), valuesGetter[675](r), valuesGetter[676](r), valuesGetter[677](r), valuesGetter[678](r), valuesGetter[679](r),
+			valuesGetter[680](r), valuesGetter[681](r), valuesGetter[682](r), valuesGetter[683](r), valuesGetter[684](r)
+		};
+	}
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated {
+
+    public static partial class TupleArrayUtility {
+        /// <summary>
+        /// Extension method that projects each source row into an object[] whose element i is
+        /// fList[i] applied to that row. The result has exactly one array per row, in the same
+        /// order as srcRows.
+        /// </summary>
+        public static IEnumerable<System.Object[]> AsArray<Tin>(this IEnumerable<Tin> srcRows,
+            System.Collections.Generic.List<System.Func<Tin, System.Object>> fList) {
+            // The lambda runs lazily: nothing is read and no reader is called until the result is
+            // enumerated, and each new enumeration calls every reader again for every row. An
+            // exception thrown by a reader, or by srcRows itself, therefore surfaces inside the
+            // caller's foreach or materializing call, not at the call to AsArray.
+            return srcRows.Select(r => new object[] {
+                fList[0](r),fList[1](r),fList[2](r),fList[3](r),fList[4](r),fList[5](r),fList[6](r),fList[7](r),fList[8](r),fList[9](r),
+                fList[10](r),fList[11](r),fList[12](r),fList[13](r),fList[14](r),fList[15](r),fList[16](r),fList[17](r),fList[18](r),fList[19](r),
+                fList[20](r),fList[21](r),fList[22](r),fList[23](r),fList[24](r),fList[25](r),fList[26](r),fList[27](r),fList[28](r),fList[29](r),
+                fList[30](r),fList[31](r),fList[32](r),fList[33](r),fList[34](r),fList[35](r),fList[36](r),fList[37](r),fList[38](r),fList[39](r),
+                fList[40](r),fList[41](r),fList[42](r),fList[43](r),fList[44](r),fList[45](r),fList[46](r),fList[47](r),fList[48](r),fList[49](r),
+                fList[50](r),fList[51](r),fList[52](r),fList[53](r),fList[54](r),fList[55](r),fList[56](r),fList[57](r),fList[58](r),fList[59](r),
+                fList[60](r),fList[61](r),fList[62](r),fList[63](r),fList[64](r),fList[65](r),fList[66](r),fList[67](r),fList[68](r),fList[69](r),
+                fList[70](r),fList[71](r),fList[72](r),fList[73](r),fList[74](r),fList[75](r),fList[76](r),fList[77](r),fList[78](r),fList[79](r),
+                fList[80](r),fList[81](r),fList[82](r),fList[83](r),fList[84](r),fList[85](r),fList[86](r),fList[87](r),fList[88](r),fList[89](r),
+                fList[90](r),fList[91](r),fList[92](r),fList[93](r),fList[94](r),fList[95](r),fList[96](r),fList[97](r),fList[98](r),fList[99](r),
+                fList[100](r),fList[101](r),fList[102](r),fList[103](r),fList[104](r),fList[105](r),fList[106](r),fList[107](r),fList[108](r),fList[109](r),
+                fList[110](r),fList[111](r),fList[112](r),fList[113](r),fList[114](r),fList[115](r),fList[116](r),fList[117](r),fList[118](r),fList[119](r),
+                fList[120](r),fList[121](r),fList[122](r),fList[123](r),fList[124](r),fList[125](r),fList[126](r),fList[127](r),fList[128](r),fList[129](r),
+                fList[130](r),fList[131](r),fList[132](r),fList[133](r),fList[134](r),fList[135](r),fList[136](r),fList[137](r),fList[138](r),fList[139](r),
+                fList[140](r),fList[141](r),fList[142](r),fList[143](r),fList[144](r),fList[145](r),fList[146](r),fList[147](r),fList[148](r),fList[149](r),
+                fList[150](r),fList[151](r),fList[152](r),fList[153](r),fList[154](r),fList[155](r),fList[156](r),fList[157](r),fList[158](r),fList[159](r),
+                fList[160](r),fList[161](r),fList[162](r),fList[163](r),fList[164](r),fList[165](r),fList[166](r),fList[167](r),fList[168](r),fList[169](r),
+                fList[170](r),fList[171](r),fList[172](r),fList[173](r),fList[174](r),fList[175](r),fList[176](r),fList[177](r),fList[178](r),fList[179](r),
+                fList[180](r),fList[181](r),fList[182](r),fList[183](r),fList[184](r),fList[185](r),fList[186](r),fList[187](r),fList[188](r),fList[189](r),
+                fList[190](r),fList[191](r),fList[192](r),fList[193](r),fList[194](r),fList[195](r),fList[196](r),fList[197](r),fList[198](r),fList[199](r),
+                fList[200](r),fList[201](r),fList[202](r),fList[203](r),fList[204](r),fList[205](r),fList[206](r),fList[207](r),fList[208](r),fList[209](r),
+                fList[210](r),fList[211](r),fList[212](r),fList[213](r),fList[214](r),fList[215](r),fList[216](r),fList[217](r),fList[218](r),fList[219](r),
+                fList[220](r),fList[221](r),fList[222](r),fList[223](r),fList[224](r),fList[225](r),fList[226](r),fList[227](r),fList[228](r),fList[229](r),
+                fList[230](r),fList[231](r),fList[232](r),fList[233](r),fList[234](r),fList[235](r),fList[236](r),fList[237](r),fList[238](r),fList[239](r),
+                fList[240](r),fList[241](r),fList[242](r),fList[243](r),fList[244](r),fList[245](r),fList[246](r),fList[247](r),fList[248](r),fList[249](r),
+                fList[250](r),fList[251](r),fList[252](r),fList[253](r),fList[254](r),fList[255](r),fList[256](r),fList[257](r),fList[258](r),fList[259](r),
+                fList[260](r),fList[261](r),fList[262](r),fList[263](r),fList[264](r),fList[265](r),fList[266](r),fList[267](r),fList[268](r),fList[269](r),
+                fList[270](r),fList[271](r),fList[272](r),fList[273](r),fList[274](r),fList[275](r),fList[276](r),fList[277](r),fList[278](r),fList[279](r),
+                fList[280](r),fList[281](r),fList[282](r),fList[283](r),fList[284](r),fList[285](r),fList[286](r),fList[287](r),fList[288](r),fList[289](r),
+                fList[290](r),fList[291](r),fList[292](r),fList[293](r),fList[294](r),fList[295](r),fList[296](r),fList[297](r),fList[298](r),fList[299](r),
+                fList[300](r),fList[301](r),fList[302](r),fList[303](r),fList[304](r),fList[305](r),fList[306](r),fList[307](r),fList[308](r),fList[309](r),
+                fList[310](r),fList[311](r),fList[312](r),fList[313](r),fList[314](r),fList[315](r),fList[316](r),fList[317](r),fList[318](r),fList[319](r),
+                fList[320](r),fList[321](r),fList[322](r),fList[323](r),fList[324](r),fList[325](r),fList[326](r),fList[327](r),fList[328](r),fList[329](r),
+                fList[330](r),fList[331](r),fList[332](r),fList[333](r),fList[334](r),fList[335](r),fList[336](r),fList[337](r),fList[338](r),fList[339](r),
+                fList[340](r),fList[341](r),fList[342](r),fList[343](r),fList[344](r),fList[345](r),fList[346](r),fList[347](r),fList[348](r),fList[349](r),
+                fList[350](r),fList[351](r),fList[352](r),fList[353](r),fList[354](r),fList[355](r),fList[356](r),fList[357](r),fList[358](r),fList[359](r),
+                fList[360](r),fList[361](r),fList[362](r),fList[363](r),fList[364](r),fList[365](r),fList[366](r),fList[367](r),fList[368](r),fList[369](r),
+                fList[370](r),fList[371](r),fList[372](r),fList[373](r),fList[374](r),fList[375](r),fList[376](r),fList[377](r),fList[378](r),fList[379](r),
+                fList[380](r),fList[381](r),fList[382](r),fList[383](r),fList[384](r),fList[385](r),fList[386](r),fList[387](r),fList[388](r),fList[389](r),
+                fList[390](r),fList[391](r),fList[392](r),fList[393](r),fList[394](r),fList[395](r),fList[396](r),fList[397](r),fList[398](r),fList[399](r),
+                fList[400](r),fList[401](r),fList[402](r),fList[403](r),fList[404](r),fList[405](r),fList[406](r),fList[407](r),fList[408](r),fList[409](r),
+                fList[410](r),fList[411](r),fList[412](r),fList[413](r),fList[414](r),fList[415](r),fList[416](r),fList[417](r),fList[418](r),fList[419](r),
+                fList[420](r),fList[421](r),fList[422](r),fList[423](r),fList[424](r),fList[425](r),fList[426](r),fList[427](r),fList[428](r),fList[429](r),
+                fList[430](r),fList[431](r),fList[432](r),fList[433](r),fList[434](r),fList[435](r),fList[436](r),fList[437](r),fList[438](r),fList[439](r),
+                fList[440](r),fList[441](r),fList[442](r),fList[443](r),fList[444](r),fList[445](r),fList[446](r),fList[447](r),fList[448](r),fList[449](r),
+                fList[450](r),fList[451](r),fList[452](r),fList[453](r),fList[454](r),fList[455](r),fList[456](r),fList[457](r),fList[458](r),fList[459](r),
+                fList[460](r),fList[461](r),fList[462](r),fList[463](r),fList[464](r),fList[465](r),fList[466](r),fList[467](r),fList[468](r),fList[469](r),
+                fList[470](r),fList[471](r),fList[472](r),fList[473](r),fList[474](r),fList[475](r),fList[476](r),fList[477](r),fList[478](r),fList[479](r),
+                fList[480](r),fList[481](r),fList[482](r),fList[483](r),fList[484](r),fList[485](r),fList[486](r),fList[487](r),fList[488](r),fList[489](r),
+                fList[490](r),fList[491](r),fList[492](r),fList[493](r),fList[494](r),fList[495](r),fList[496](r),fList[497](r),fList[498](r),fList[499](r),
+                fList[500](r),fList[501](r),fList[502](r),fList[503](r),fList[504](r),fList[505](r),fList[506](r),fList[507](r),fList[508](r),fList[509](r),
+                fList[510](r),fList[511](r),fList[512](r),fList[513](r),fList[514](r),fList[515](r),fList[516](r),fList[517](r),fList[518](r),fList[519](r),
+                fList[520](r),fList[521](r),fList[522](r),fList[523](r),fList[524](r),fList[525](r),fList[526](r),fList[527](r),fList[528](r),fList[529](r),
+                fList[530](r),fList[531](r),fList[532](r),fList[533](r),fList[534](r),fList[535](r),fList[536](r),fList[537](r),fList[538](r),fList[539](r),
+                fList[540](r),fList[541](r),fList[542](r),fList[543](r),fList[544](r),fList[545](r),fList[546](r),fList[547](r),fList[548](r),fList[549](r),
+                fList[550](r),fList[551](r),fList[552](r),fList[553](r),fList[554](r),fList[555](r),fList[556](r),fList[557](r),fList[558](r),fList[559](r),
+                fList[560](r),fList[561](r),fList[562](r),fList[563](r),fList[564](r),fList[565](r),fList[566](r),fList[567](r),fList[568](r),fList[569](r),
+                fList[570](r),fList[571](r),fList[572](r),fList[573](r),fList[574](r),fList[575](r),fList[576](r),fList[577](r),fList[578](r),fList[579](r),
+                fList[580](r),fList[581](r),fList[582](r),fList[583](r),fList[584](r),fList[585](r),fList[586](r),fList[587](r),fList[588](r),fList[589](r),
+                fList[590](r),fList[591](r),fList[592](r),fList[593](r),fList[594](r),fList[595](r),fList[596](r),fList[597](r),fList[598](r),fList[599](r),
+                fList[600](r),fList[601](r),fList[602](r),fList[603](r),fList[604](r),fList[605](r),fList[606](r),fList[607](r),fList[608](r),fList[609](r),
+                fList[610](r),fList[611](r),fList[612](r),fList[613](r),fList[614](r),fList[615](r),fList[616](r),fList[617](r),fList[618](r),fList[619](r),
+                fList[620](r),fList[621](r),fList[622](r),fList[623](r),fList[624](r),fList[625](r),fList[626](r),fList[627](r),fList[628](r),fList[629](r),
+                fList[630](r),fList[631](r),fList[632](r),fList[633](r),fList[634](r),fList[635](r),fList[636](r),fList[637](r),fList[638](r),fList[639](r),
+                fList[640](r),fList[641](r),fList[642](r),fList[643](r),fList[644](r),fList[645](r),fList[646](r),fList[647](r),fList[648](r),fList[649](r),
+                fList[650](r),fList[651](r),fList[652](r),fList[653](r),fList[654](r),fList[655](r),fList[656](r),fList[657](r),fList[658](r),fList[659](r),
+                fList[660](r),fList[661](r),fList[662](r),fList[663](r),fList[664](r),fList[665](r),fList[666](r),fList[667](r),fList[668](r),fList[669](r),
+                fList[670](r),fList[671](r),fList[672](r),fList[673](r),fList[674](r),fList[675](r),fList[676](r),fList[677](r),fList[678](r),fList[679](r),
+                fList[680](r),fList[681](r),fList[682](r),fList[683](r),fList[684](r),fList[685](r),fList[686](r),fList[687](r),fList[688](r),fList[689](r),
+                fList[690](r),fList[691](r),fList[692](r),fList[693](r),fList[694](r),fList[695](r),fList[696](r),fList[697](r),fList[698](r),fList[699](r),
+                fList[700](r),fList[701](r),fList[702](r),fList[703](r),fList[704](r),fList[705](r),fList[706](r),fList[707](r),fList[708](r),fList[709](r),
+                fList[710](r),fList[711](r),fList[712](r),fList[713](r),fList[714](r),fList[715](r),fList[716](r),fList[717](r),fList[718](r),fList[719](r),
+                fList[720](r),fList[721](r),fList[722](r),fList[723](r),fList[724](r),fList[725](r),fList[726](r),fList[727](r),fList[728](r),fList[729](r),
+                fList[730](r),fList[731](r),fList[732](r),fList[733](r),fList[734](r),fList[735](r),fList[736](r),fList[737](r),fList[738](r),fList[739](r),
+                fList[740](r),fList[741](r),fList[742](r),fList[743](r),fList[744](r),fList[745](r),fList[746](r),fList[747](r),fList[748](r),fList[749](r),
+                fList[750](r),fList[751](r),fList[752](r),fList[753](r),fList[754](r),fList[755](r),fList[756](r),fList[757](r),fList[758](r),fList[759](r),
+                fList[760](r),fList[761](r),fList[762](r),fList[763](r),fList[764](r),fList[765](r),fList[766](r),fList[767](r),fList[768](r),fList[769](r),
+                fList[770](r),fList[771](r),fList[772](r),fList[773](r),fList[774](r),fList[775](r),fList[776](r),fList[777](r),fList[778](r),fList[779](r),
+                fList[780](r),fList[781](r),fList[782](r),fList[783](r),fList[784](r),fList[785](r),fList[786](r),fList[787](r),fList[788](r),fList[789](r),
+                fList[790](r),fList[791](r),fList[792](r),fList[793](r),fList[794](r),fList[795](r),fList[796](r),fList[797](r),fList[798](r),fList[799](r),
+                fList[800](r),fList[801](r),fList[802](r),fList[803](r),fList[804](r),fList[805](r),fList[806](r),fList[807](r),fList[808](r),fList[809](r),
+                fList[810](r),fList[811](r),fList[812](r),fList[813](r),fList[814](r),fList[815](r),fList[816](r),fList[817](r),fList[818](r),fList[819](r),
+                fList[820](r),fList[821](r),fList[822](r),fList[823](r),fList[824](r),fList[825](r),fList[826](r),fList[827](r),fList[828](r),fList[829](r),
+                fList[830](r),fList[831](r),fList[832](r),fList[833](r),fList[834](r),fList[835](r),fList[836](r),fList[837](r),fList[838](r),fList[839](r),
+                fList[840](r),fList[841](r),fList[842](r),fList[843](r),fList[844](r),fList[845](r),fList[846](r),fList[847](r),fList[848](r),fList[849](r),
+                fList[850](r),fList[851](r),fList[852](r),fList[853](r),fList[854](r),fList[855](r),fList[856](r),fList[857](r),fList[858](r),fList[859](r),
+                fList[860](r),fList[861](r),fList[862](r),fList[863](r),fList[864](r),fList[865](r),fList[866](r),fList[867](r),fList[868](r),fList[869](r),
+                fList[870](r),fList[871](r),fList[872](r),fList[873](r),fList[874](r),fList[875](r),fList[876](r),fList[877](r),fList[878](r),fList[879](r),
+                fList[880](r),fList[881](r),fList[882](r),fList[883](r),fList[884](r),fList[885](r),fList[886](r),fList[887](r),fList[888](r),fList[889](r),
+                fList[890](r),fList[891](r),fList[892](r),fList[893](r),fList[894](r),fList[895](r),fList[896](r),fList[897](r),fList[898](r),fList[899](r),
+                fList[900](r),fList[901](r),fList[902](r),fList[903](r),fList[904](r),fList[905](r),fList[906](r),fList[907](r),fList[908](r),fList[909](r),
+                fList[910](r),fList[911](r),fList[912](r),fList[913](r),fList[914](r),fList[915](r),fList[916](r),fList[917](r),fList[918](r),fList[919](r),
+                fList[920](r),fList[921](r),fList[922](r),fList[923](r),fList[924](r),fList[925](r),fList[926](r),fList[927](r),fList[928](r),fList[929](r),
+                fList[930](r),fList[931](r),fList[932](r),fList[933](r),fList[934](r),fList[935](r),fList[936](r),fList[937](r),fList[938](r),fList[939](r),
+                fList[940](r),fList[941](r),fList[942](r),fList[943](r),fList[944](r),fList[945](r),fList[946](r),fList[947](r),fList[948](r),fList[949](r)});
+        }
+    }
+}

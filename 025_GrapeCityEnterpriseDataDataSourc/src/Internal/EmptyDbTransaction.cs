@@ -1,0 +1,5 @@
+using System.Data.Common;
+
+namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
+{
+}

@@ -1,0 +1,25 @@
+namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.SalesforceServiceReference {
+    using System.Xml.Serialization;
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("dotnet-svcutil", "0.5.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=true, WrapperName="describeThemeResponse", WrapperNamespace="urn:enterprise.soap.sforce.com")]
+    public class describeThemeResponse {
+        
+        [System.ServiceModel.MessageHeaderAttribute(Namespace="urn:enterprise.soap.sforce.com")]
+        [System.Xml.Serialization.XmlArrayItemAttribute("limitInfo", IsNullable=false)]
+        public LimitInfo[] LimitInfoHeader;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="urn:enterprise.soap.sforce.com", Order=0)]
+        [System.Xml.Serialization.XmlArrayItemAttribute("themeItems", IsNullable=false)]
+        public DescribeThemeItem[] result;
+        
+        public describeThemeResponse() {
+        }
+        
+        public describeThemeResponse(LimitInfo[] LimitInfoHeader, DescribeThemeItem[] result) {
+            this.LimitInfoHeader = LimitInfoHeader;
+            this.result = result;
+        }
+    }
+}

@@ -1,0 +1,95 @@
+using GrapeCity.Data.DataSource.Common.Abstraction;
+using GrapeCity.Data.DataSource.Common.Abstraction.Wrappers;
+using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
+using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
+using GrapeCity.Enterprise.Data.DataSource.SQLite.Internal;
+using System;
+using System.Linq;
+using System.Data.SQLite;
+using System.Data.Common;
+
+namespace GrapeCity.Enterprise.Data.DataSource.SQLite
+{
+    /// <summary>
+    /// Wraps a SQLite command so the shared data layer can run it, rewriting array parameters and
+    /// converting reader values to each column's reported type.
+    /// </summary>
+    public class GcSqliteCommand : DbCommandWrap<SQLiteConnection, SQLiteCommand, SQLiteParameter>
+    {
+        #region Constructor
+
+        public GcSqliteCommand() : base()
+        {
+        }
+
+        internal GcSqliteCommand(GcSqliteConnection connection) : base(connection)
+        {
+        }
+
+        #endregion
+
+        #region ParameterConverter
+
+        //SQLite does not support array parameter, so convert array parameter to various single parameters.
+        protected override bool NeedArrayParameterConversion => true;
+
+        #endregion
+
+        #region ProviderInfo
+
+        protected override ProviderInfoBase ProviderInfo => new SqliteProviderInfo();
+
+        #endregion
+
+        #region CreateCommand
+
+        protected override SQLiteCommand CreateInnerCommand(SQLiteConnection connection) => connection.CreateCommand();
+
+        #endregion
+
+        #region Parameter
+
+        protected override SQLiteParameter CreateInnerParameter(GCDbParameter genericParameter)
+        {
+            var innerParameter = UnderlyingCommand.CreateParameter();
+            // The leading '@' is stripped before quoting so a name that already carries one is not
+            // prefixed twice.
+            innerParameter.ParameterName = ProviderInfo.FuncQuoteParameter(genericParameter.ParameterName.TrimStart('@')).Item2;
+            innerParameter.Value = genericParameter.Value;
+            return innerParameter;
+        }
+
+        #endregion
+
+        #region Reader
+
+        /// <summary>
+        /// Each column's type is read once up front; a column reporting DBNull as its type gets no
+        /// target type, and its values pass through unconverted.
+        /// </summary>
+        protected override DbDataReader ConvertDbDataReader(DbDataReader innercommandDataReader)
+        {
+            var colCount = innercommandDataReader.FieldCount;
+            var clrTypes = Enumerable.Range(0, colCount).Select(i =>
+            {
+                var t = innercommandDataReader.GetFieldType(i);
+                return t == typeof(DBNull) ? null : t;
+            }).ToArray();
+            var accessors = clrTypes.Select(t => new DataAccessor<SQLiteDataReader>((innerReader, ordinal) =>
+            {
+                var value = (innerReader as DbDataReader).GetValue(ordinal);
+                // Nulls are normalised to DBNull before conversion, since Convert.ChangeType
+                // cannot turn DBNull into a value type.
+                if (value == null || value == DBNull.Value)
+                    return DBNull.Value;
+                // A stored value whose type differs from the column's reported type is coerced to
+                // it; a value that cannot convert throws here.
+                return clrTypes[ordinal] == null ? value : Convert.ChangeType(value, clrTypes[ordinal]);
+            })).ToArray();
+            return new DbDataReaderConverter.ReaderWrap<SQLiteDataReader>(innercommandDataReader as SQLiteDataReader, accessors, clrTypes);
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Data.Common;
+using GrapeCity.DataModel.SemanticModeling.Data;
+using GrapeCity.DataModel.SemanticModeling.RelationalModel;
+using Microsoft.Data.SqlClient;
+
+namespace GrapeCity.DataModel.DataProviders.MSSQL
+{
+  /// <summary>
+  /// Entry point for the SQLCLIENT provider; every object it creates is backed by SqlClientFactory.
+  /// </summary>
+  public sealed class MsSqlDataProviderFactory : DataProviderFactory
+  {
+    public override string Name
+    {
+      get
+      {
+        return "SQLCLIENT";
+      }
+    }
+
+    public override SyntaxProvider CreateSyntaxProvider()
+    {
+      return (SyntaxProvider) new MsSqlSyntaxProvider();
+    }
+
+    public override StatisticsProvider CreateStatisticsProvider()
+    {
+      // The statistics provider receives a fresh syntax provider rather than a shared one.
+      return (StatisticsProvider) new MsSqlStatisticsProvider(this.CreateSyntaxProvider());
+    }
+
+    public override SchemaProvider CreateSchemaProvider()
+    {
+      return (SchemaProvider) new MsSqlSchemaProvider();
+    }
+
+    public override DbProviderFactory CreateDbProviderFactory()
+    {
+      return (DbProviderFactory) SqlClientFactory.Instance;
+    }
+
+    public override IDbConnection CreateConnection(string connectionString)
+    {
+      DbConnection connection = this.CreateDbProviderFactory().CreateConnection();
+      // DbProviderFactory.CreateConnection may return null, so this fails early instead of
+      // wrapping null.
+      if (connection == null)
+        throw new InvalidOperationException();
+      connection.ConnectionString = connectionString;
+      return (IDbConnection) new MsSqlConnection(connection, (DataProviderFactory) this);
+    }
+
+    public override IRelationalDataParameter CreateParameter()
+    {
+      return (IRelationalDataParameter) new MsSqlDataParameter(this.CreateDbProviderFactory().CreateParameter());
+    }
+  }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Globalization;
+using GrapeCity.DataModel.SemanticModeling.Extensibility;
+
+namespace GrapeCity.DataModel.DataProviders.MSSQL
+{
+  public sealed class MsSqlLiteralFormatter : LiteralFormatter
+  {
+    protected override string FormatDateTime(DateTime value)
+    {
+      // Rounds to datetime precision so literals compare the same way as values passed through
+      // MsSqlDataParameter.
+      value = value.MsSqlRound();
+      return base.FormatDateTime(value);
+    }
+
+    protected override string FormatInteger(object value)
+    {
+      decimal num = Convert.ToDecimal(value, (IFormatProvider) CultureInfo.InvariantCulture);
+      string str = Convert.ToString(value, (IFormatProvider) CultureInfo.InvariantCulture);
+      // A value at or beyond the int limits, or one with a decimal point, gets an explicit INT
+      // cast. For example, 3000000000 becomes CAST(3000000000 AS INT) instead of a bare literal.
+      // The limits themselves also take this path.
+      if (num >= new Decimal(int.MaxValue) || num <= new Decimal(int.MinValue) || str.IndexOf(".", StringComparison.Ordinal) >= 0)
+        return string.Format("CAST({0} AS INT)", (object) str);
+      return base.FormatInteger(value);
+    }
+  }
+}

@@ -1,0 +1,10 @@
+namespace SemanticModelDataProvider.ModelDataProvider
+{
+    /// <summary>
+    /// Holds the connection context that callers set and read.
+    /// </summary>
+    public interface IDataSourceConnectionProvider
+    {
+        IDataSourceConnectionContext DataSourceConnectionContext { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace GrapeCity.Enterprise.Storage.Configuration
+{
+    public interface IStorageDataPluginConfigurator
+    {
+        IStorageDataPluginConfigurator AddPlugin(StorageDataPluginConfigItem plugin);
+        void SetModelValidationPolicy(DataModelValidationPolicy policy);
+    }
+}

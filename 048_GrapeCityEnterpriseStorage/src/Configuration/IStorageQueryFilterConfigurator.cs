@@ -1,0 +1,9 @@
+using System;
+
+namespace GrapeCity.Enterprise.Storage.Configuration
+{
+    public interface IStorageQueryFilterConfigurator
+    {
+        IStorageQueryFilterConfigurator AddFilter(Action<IQueryFilterRegister> filter);
+    }
+}

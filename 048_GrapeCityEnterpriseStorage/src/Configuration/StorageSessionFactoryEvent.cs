@@ -1,0 +1,8 @@
+namespace GrapeCity.Enterprise.Storage.Configuration
+{
+    public enum StorageSessionFactoryEvent
+    {
+        Initializing,
+        Initialized,
+    }
+}

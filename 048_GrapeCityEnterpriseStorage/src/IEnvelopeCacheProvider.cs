@@ -1,0 +1,7 @@
+namespace GrapeCity.Enterprise.Storage
+{
+    public interface IEnvelopeCacheProvider
+    {
+        IEnvelopeCache CreateCache(IEnvelopeCacheScope scope);
+    }
+}

@@ -1,0 +1,17 @@
+using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
+
+namespace GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping
+{
+    /// <summary>
+    /// This interface provides method to build data analysis model with 
+    ///  given DataSource.
+    /// </summary>
+    public interface IAutoModelBuilder
+    {
+        /// <summary>
+        /// Builds data analysis model with given DataSource.
+        /// </summary>
+        public IDataAnalysisModel MapToModel(IDataSource datasource);
+
+    }
+}

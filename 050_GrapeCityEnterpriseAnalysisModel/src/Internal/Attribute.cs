@@ -1,0 +1,150 @@
+namespace GrapeCity.Enterprise.Analysis.Modeling.Internal
+{
+    using System;
+    using System.Collections.Generic;
+    using Abstractions;
+
+    /// <summary>
+    /// This is a mutable implementation used while a model is assembled. Consumers see it only
+    /// through IAttribute.
+    /// </summary>
+    internal sealed class Attribute : IAttribute
+    {
+        public string Binding { get; set; }
+
+        public AttributeBindingType BindingType { get; set; }
+
+        public AttributeLogicalDataType DataType { get; set; }
+
+        /// <summary>
+        /// The interface exposes the owner as IEntity, while the serializer sets the concrete
+        /// Entity so it can build the back-link.
+        /// </summary>
+        IEntity IAttribute.OwnerEntity => OwnerEntity;
+        public Entity OwnerEntity { get; set; }
+
+        public string Id { get; set; }
+
+        public string Name { get; set; }
+
+        public bool IsNullable { get; set; } = true;
+
+        public bool IsUnique { get; set; } = false;
+
+        public string CLRDataTypeName { get; set; }
+
+        public bool IsHidden { get; set; }
+    }
+
+    /// <summary>
+    /// The concrete Model is kept settable so the serializer can assemble it. IDataAnalysisModel
+    /// exposes it read-only.
+    /// </summary>
+    internal sealed class DataAnalysisModel : IDataAnalysisModel
+    {
+        public Model Model { get; set; }
+
+        IModel IDataAnalysisModel.Model => Model;
+   
+        /// <summary>
+        /// This holds either a ReferencedDataSource or an EmbeddedDataSource after loading. It is
+        /// null when the JSON had no data source.
+        /// </summary>
+        public IDataSource DataSource { get; set; }
+    }
+
+    internal sealed class EmbeddedDataSource : IEmbeddedDataSource
+    {
+        public string Provider { get; set; }
+
+        public string DatabaseVersion { get; set; }
+
+        public string ConnectionString { get; set; }
+    }
+
+    internal sealed class Entity : IEntity
+    {
+        /// <summary>
+        /// Callers of IEntity get a read-only view. The underlying List stays writable for the
+        /// serializer, which adds attributes after the entity is created.
+        /// </summary>
+        IReadOnlyList<IAttribute> IEntity.Attributes => Attributes;
+        public List<IAttribute> Attributes { get; set; } = new List<IAttribute>();
+
+        IModel IEntity.OwnerModel => OwnerModel;
+        public Model OwnerModel { get; set; }
+
+        public string Id { get; set; }
+
+        public string Name { get; set; }
+
+        public bool IsHidden { get; set; }
+
+        public string Binding { get; set; }
+
+        public EntityBindingType BindingType { get; set; }
+    }
+
+    internal sealed class Model : IModel
+    {
+        /// <summary>
+        /// The three collections start empty, so a new Model never exposes null lists through
+        /// IModel.
+        /// </summary>
+        IReadOnlyList<IEntity> IModel.Entities => Entities;
+        public List<IEntity> Entities { get; set; } = new List<IEntity>();
+
+        IReadOnlyList<IRelation> IModel.Relations => Relations;
+        public List<IRelation> Relations { get; set; } = new List<IRelation>();
+
+        IReadOnlyList<ISecurityFilter> IModel.SecurityFilters => SecurityFilters;
+        public List<ISecurityFilter> SecurityFilters { get; set; } = new List<ISecurityFilter>();
+    }
+
+    internal sealed class SecurityFilter : ISecurityFilter
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public IAttribute SourceAttribute { get; set; }
+        public SecurityFilterOperator Operator { get; set; }
+        public string ContextPropertyName { get; set; }
+        public SecurityFilterContextType ContextType { get; set; }
+    }
+
+    internal sealed class ReferencedDataSource : IReferencedDatasource
+    {
+        public string DocumentId { get; set; }
+
+        /// <summary>
+        /// Null means no version was stored.
+        /// </summary>
+        public int? DocumentVersion { get; set; }
+    }
+
+    internal sealed class Relation : IRelation
+    {
+        /// <summary>
+        /// Sources and Targets are filled in the order the ids appear in the JSON. That order is
+        /// preserved on each save and load.
+        /// </summary>
+        IReadOnlyList<IAttribute> IRelation.Sources => Sources;
+        public List<IAttribute> Sources { get; set; } = new List<IAttribute>();
+
+        IReadOnlyList<IAttribute> IRelation.Targets => Targets;
+        public List<IAttribute> Targets { get; set; } = new List<IAttribute>();
+
+        IModel IRelation.OwnerModel => OwnerModel;
+        public Model OwnerModel { get; set; }
+
+        public bool BidirectionCrossFiltering { get; set; }
+
+        public string Id { get; set; }
+
+        public string Name { get; set; }
+
+
+        public RelationType Type { get; set; }
+
+        public bool IsInactive { get; set; }
+    }
+}

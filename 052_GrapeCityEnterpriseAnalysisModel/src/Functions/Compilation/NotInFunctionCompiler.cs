@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.Definition;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.QueryModel;
+
+namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
+{
+    /// <summary>
+    /// Compiles not in with the same count and type rules as InFunctionCompiler. A change to one
+    /// usually belongs in both.
+    /// </summary>
+    internal class NotInFunctionCompiler : FunctionCompiler
+    {
+        internal NotInFunctionCompiler(FunctionCompilerManager functionCompilerManager,
+            FunctionDescriptor functionDescriptor)
+            : base(functionCompilerManager, functionDescriptor)
+        {
+        }
+
+        protected override void CheckFunctionNode(FunctionNode functionNode, 
+            ICollection<ExpressionError> compilationErrorList)
+        {
+            // A name mismatch means the node reached the wrong compiler, so this throws instead of
+            // reporting a user error.
+            if (functionNode.FunctionName != FunctionName)
+            {
+                throw new InvalidOperationException(
+                    $"Function '{FunctionName}' expected, but '{functionNode.FunctionName}' was given.");
+            }
+
+            // A short argument list is only added as an error. The check does not stop
+            // compilation.
+            if (functionNode.Arguments.Count < 2)
+            {
+                compilationErrorList.Add(new ExpressionError(
+                    ErrorLevel.Error,
+                    functionNode.ParentExpr,
+                    ErrorMessages.ArgumentNumberIsTooSmall,
+                    FunctionName,
+                    "2 or more",
+                    functionNode.Arguments.Count));
+            }
+        }
+
+        protected override void CheckArguments(ArgumentCollection arguments,
+            ExpressionCompilationResult[] agrumentCompilationResults, IList<ExpressionError> compilationErrorList)
+        {
+            CheckArgument(arguments[0], compilationErrorList, agrumentCompilationResults[0],
+                ArgumentDescriptors[0], false);
+            // Each candidate is compared with the first argument's type, and each mismatch is
+            // reported on its own argument.
+            var firstArgumentDataType = agrumentCompilationResults[0].DataType;
+            for (var i = 1; i < agrumentCompilationResults.Length; i++)
+            {
+                var argumentResult = agrumentCompilationResults[i];
+                var argumentDataType = argumentResult.DataType;
+                // Numeric first argument: a candidate only has to pass IsNumericOrNull. Otherwise
+                // a candidate must equal the first argument's type or be Null. A String first
+                // argument accepts "a" and Null but not a number.
+                if (IsNumericOrNull(firstArgumentDataType))
+                {
+                    if (!IsNumericOrNull(argumentDataType))
+                    {
+                        compilationErrorList.Add(new ExpressionError(
+                            ErrorLevel.Error,
+                            arguments[i],
+                            ErrorMessages.ArgumentTypesDiffers));
+                    }
+                }
+                else if (argumentDataType != DataType.Null && argumentDataType != firstArgumentDataType)
+                {
+                    compilationErrorList.Add(new ExpressionError(
+                            ErrorLevel.Error,
+                            arguments[i],
+                            ErrorMessages.ArgumentTypesDiffers));
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.Definition;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.QueryModel;
+
+namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
+{
+    /// <summary>
+    /// 引数のcompilerの結果がnullだったらエラー
+    /// </summary>
+    internal class NotNullFirstArgumentFunctionCompiler : FunctionCompiler
+    {
+        public NotNullFirstArgumentFunctionCompiler(FunctionCompilerManager functionCompilerManager, FunctionDescriptor functionDescriptor)
+            : base(functionCompilerManager, functionDescriptor)
+        {
+        }
+
+        /// <summary>
+        /// The base checks run first, so their errors come before this one in the list.
+        /// </summary>
+        protected override void CheckArguments(
+            ArgumentCollection arguments,
+            ExpressionCompilationResult[] agrumentCompilationResults,
+            IList<ExpressionError> compilationErrorList)
+        {
+            base.CheckArguments(arguments, agrumentCompilationResults, compilationErrorList);
+            // The first argument's type must equal the descriptor's type exactly. A Null literal
+            // or a different numeric type is reported on the first argument.
+            if (agrumentCompilationResults[0].DataType != ArgumentDescriptors[0].DataType)
+            {
+                compilationErrorList.Add(new ExpressionError(
+                    ErrorLevel.Error, arguments[0], ErrorMessages.ArgumentTypesDiffers));
+            }
+        }
+    }
+}

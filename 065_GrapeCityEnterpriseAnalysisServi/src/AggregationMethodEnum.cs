@@ -1,0 +1,29 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using System.Runtime.Serialization;
+
+namespace GrapeCity.Enterprise.AnalysisService.Facade
+{
+    /// <summary>
+    /// Aggregation methods used in JSON. Only this enum has "fst", which ComputationalMethodEnum
+    /// lacks.
+    /// </summary>
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum AggregationMethodEnum
+    {
+        [EnumMember(Value = "sum")]
+        Sum,
+            [EnumMember(Value = "cnt")]
+        Cnt,
+            [EnumMember(Value = "max")]
+        Max,
+            [EnumMember(Value = "min")]
+        Min,
+            [EnumMember(Value = "avg")]
+        Avg,
+            [EnumMember(Value = "dst")]
+        Dst,
+        [EnumMember(Value = "fst")]
+        Fst
+    }
+}

@@ -1,0 +1,27 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using System.Runtime.Serialization;
+
+namespace GrapeCity.Enterprise.AnalysisService.Facade
+{
+    /// <summary>
+    /// The JSON names must match the "type" strings handled by CalcValueConverter and
+    /// CalcFilterConverter.
+    /// </summary>
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum CalculationTypeEnum
+    {
+        [EnumMember(Value = "accumulation")]
+        Accumulation,
+        [EnumMember(Value = "aggregation")]
+        Aggregation,
+        [EnumMember(Value = "percentage")]
+        Percentage,
+        [EnumMember(Value = "rank")]
+        Rank,
+        [EnumMember(Value = "dateTimeOffset")]
+        DateTimeOffset,
+        [EnumMember(Value = "identity")]
+        Identity
+    }
+}

@@ -1,0 +1,26 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using System.Runtime.Serialization;
+
+namespace GrapeCity.Enterprise.AnalysisService.Facade
+{
+    /// <summary>
+    /// Methods for computing a value. It matches AggregationMethodEnum but has no "fst".
+    /// </summary>
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum ComputationalMethodEnum
+    {
+        [EnumMember(Value = "sum")]
+        Sum,
+             [EnumMember(Value = "cnt")]
+        Cnt,
+             [EnumMember(Value = "max")]
+        Max,
+             [EnumMember(Value = "min")]
+        Min,
+             [EnumMember(Value = "avg")]
+        Avg,
+             [EnumMember(Value = "dst")]
+        Dst
+    }
+}

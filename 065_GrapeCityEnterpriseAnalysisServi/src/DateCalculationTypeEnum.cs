@@ -1,0 +1,25 @@
+using System.Runtime.Serialization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace GrapeCity.Enterprise.AnalysisService.Facade
+{
+    /// <summary>
+    /// How an offset value is shown against the current value.
+    /// </summary>
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum DateCalculationTypeEnum
+    {
+        [EnumMember(Value = "value")]
+        Value,
+
+        [EnumMember(Value = "ratio")]
+        Ratio,
+
+        [EnumMember(Value = "difference")]
+        Difference,
+
+        [EnumMember(Value = "percentDifference")]
+        PercentDifference
+    }
+}

@@ -1,0 +1,18 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using System.Runtime.Serialization;
+
+namespace GrapeCity.Enterprise.AnalysisService.Facade
+{
+    /// <summary>
+    /// Whether DivideBy partitions or groups.
+    /// </summary>
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum DivideTypeEnum
+    {
+        [EnumMember(Value = "partition")]
+        Partition,
+        [EnumMember(Value = "group")]
+        Group
+    }
+}

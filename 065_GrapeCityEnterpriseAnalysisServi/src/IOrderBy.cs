@@ -1,0 +1,41 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace GrapeCity.Enterprise.AnalysisService.Facade
+{
+    /// <summary>
+    /// A sorting rule for a dimension. The concrete type is picked by OrderByConverter.
+    /// </summary>
+    public interface IOrderBy
+    {
+        OrderByTypeEnum Type { get; set; }
+    }
+
+    public class OrderByAuto : IOrderBy
+    {
+        public OrderByTypeEnum Type { get; set; }
+        public OrderEnum Order { get; set; }
+        public ExtraInformation ExtraInformation { get; set; }
+    }
+
+    public class OrderByManual : IOrderBy
+    {
+        public OrderByTypeEnum Type { get; set; }
+        /// <summary>
+        /// An explicit order of the member values as given by the client.
+        /// </summary>
+        public object[] Manual { get; set; }
+        public ExtraInformation ExtraInformation { get; set; }
+    }
+
+    /// <summary>
+    /// Sorts dimension members by an aggregated value.
+    /// </summary>
+    public class OrderByValue : IOrderBy
+    {
+        public OrderByTypeEnum Type { get; set; }
+        public OrderEnum Order { get; set; }
+        public Value Value { get; set; }
+        public ExtraInformation ExtraInformation { get; set; }
+    }
+}

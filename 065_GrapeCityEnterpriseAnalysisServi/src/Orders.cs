@@ -1,0 +1,60 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace GrapeCity.Enterprise.AnalysisService.Facade
+{
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum SpecialMethodEnum
+    {
+        [System.Runtime.Serialization.EnumMember(Value = "fst")]
+        Fst,
+    }
+
+    /// <summary>
+    /// Flag values, one bit each, so date parts can be combined with bitwise OR; Year | Month gives
+    /// 1 | 4 = 5.
+    /// </summary>
+    public enum SubColumnTypeEnum
+    {
+        None = 0,
+        Year = 1,
+        Quarter = 1 << 1,
+        Month = 1 << 2,
+        Week = 1 << 3,
+        Day = 1 << 4,
+        Hour = 1 << 5,
+        Minute = 1 << 6,
+        Second = 1 << 7,
+        Millisecond = 1 << 8,
+        /// <summary>
+        /// Union of every part from Year to Millisecond, 511, and excludes None; test a value
+        /// against it with a bitwise AND.
+        /// </summary>
+        DatetimePart = Year | Quarter | Month | Week | Day | Hour | Minute | Second | Millisecond,
+    }
+
+    /// <summary>
+    /// Serialized by member name; ranks with a tie at 1 give Competition 1, 1, 3 and Dense 1, 1, 2.
+    /// </summary>
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum TreatDuplicateAsEnum
+    {
+        /// <summary>
+        /// 若有两项并列同为1，则下一项的值为 3；若当前值小于 n，并列项数之和加上低于当前值的项数之和等于 n；相同值赋予相同的序数，并按序递进一位排序
+        /// </summary>
+        Competition = 1,
+        /// <summary>
+        /// 若有两项并列同为1，则它们的值均为 2，下一项的值为 3；若当前值小于 n，并列项数之和加上低于当前值的项数之和等于 n；相同值赋予更大的值（将数值大的放最前面）
+        /// </summary>
+        ModifiedCompetition = 2,
+        /// <summary>
+        /// 密集排序，若有两项并列同为1，则下一项的值为 2；若当前值小于 n，低于当前值的项数之和等于 n；相同值赋予相同的序数
+        /// </summary>
+        Dense = 3,
+        /// <summary>
+        /// 非重复排序，若有两项并列同为1，则一项的值为 1，另一项的值依照原始输入的关系按顺序序号赋值
+        /// </summary>
+        Unique = 4,
+    }
+
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace GrapeCity.Enterprise.CotManager.Abstractions
+{
+    /// <summary>
+    /// Logical type of a column, independent of the storage type the database uses.
+    /// </summary>
+    public enum CotColumnLogicalDataType
+    {
+        Number,
+        Text,
+        DateTime,
+        Date,
+        Boolean,
+        GUID,
+        Binary,
+    }
+}

@@ -1,0 +1,10 @@
+namespace GrapeCity.Enterprise.Data.DatasetManager
+{
+    /// <summary>
+    /// Kinds of data block the serializer writes.
+    /// </summary>
+    internal enum DataBlockType
+    {
+        TableContext,
+    }
+}

@@ -1,0 +1,15 @@
+using System.IO;
+using System.Threading.Tasks;
+
+namespace GrapeCity.Enterprise.Data.DatasetManager
+{
+    public interface IDataSourceDataPackService
+    {
+        /// <summary>
+        /// Returns the data pack for one data source version as a stream.
+        /// </summary>
+        Task<Stream> ReadDataSourceDataPackAsync(string datasourceId, int version, string schemaDefinitionJson);
+
+        (string, int) ImportDataSourceDataPack(string base64DataPack);
+    }
+}

@@ -1,0 +1,22 @@
+using GrapeCity.Enterprise.Data.Abstraction;
+using Microsoft.Extensions.Logging;
+
+namespace GrapeCity.Enterprise.Data.DatasetManager;
+
+/// <summary>
+/// Modify by #debug-sc-4179
+/// </summary>
+internal class MySqlSqlGenerator : RDBMSSqlGenerator
+{
+    public MySqlSqlGenerator(ILoggerFactory loggerFactory) : base(loggerFactory)
+    {
+    }
+
+    /// <summary>
+    /// Uses the MySQL model generator and keeps the rest of RDBMS generation.
+    /// </summary>
+    protected override ModelGeneratorDefault GetModelGenerator()
+    {
+        return new MySqlModelGenerator(LoggerFactory);
+    }
+}

@@ -1,0 +1,23 @@
+namespace GrapeCity.Enterprise.Server.Semantic.Migration
+{
+    /// <summary>
+    /// Lists attribute tree types
+    /// </summary>
+    public enum AttributeTreeType
+    {
+        /// <summary>
+        /// All available attributes
+        /// </summary>
+        AllAttributes,
+
+        /// <summary>
+        /// Attributes that both available and supported by security filter
+        /// </summary>
+        SecurityFilterAvailableAttributes,
+
+        /// <summary>
+        /// Existing security filters
+        /// </summary>
+        ExistingSecurityFilters
+    }
+}

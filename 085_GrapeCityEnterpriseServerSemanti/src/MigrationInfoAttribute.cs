@@ -1,0 +1,28 @@
+using System;
+
+namespace GrapeCity.Enterprise.Server.Semantic
+{
+    /// <summary>
+    /// Applies to any kind of element, once per element, and is not seen on derived types through
+    /// inheritance.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All, Inherited = false, AllowMultiple = false)]
+    public sealed class MigrationInfoAttribute : Attribute
+    {
+        public MigrationInfoAttribute(string product, string solution, string project, string codeFile)
+        {
+            Product = product;
+            Solution = solution;
+            Project = project;
+            CodeFile = codeFile;
+        }
+
+        public string Product { get; }
+
+        public string Solution { get; }
+
+        public string Project { get; }
+
+        public string CodeFile { get; }
+    }
+}

@@ -1,0 +1,17 @@
+using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
+
+namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Models
+{
+    /// <summary>
+    /// One source query for an entity, with its provider, connection string and name/value
+    /// parameters.
+    /// </summary>
+    internal class SingleQuery
+    {
+        public IEntity Entity { get; set; }
+        public string Query { get; set; }
+        public string ProviderName { get; set; }
+        public string ConnectionString { get; set; }
+        public (string, object)[] Parameters { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Grapecity.Enterprise.Reporting.Plugin.GraphQL
+{
+    internal enum ReportLayoutType
+    {
+        CPL,
+        FPL
+    }
+}

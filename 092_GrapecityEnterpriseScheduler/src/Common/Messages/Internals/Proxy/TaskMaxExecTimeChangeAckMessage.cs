@@ -1,0 +1,9 @@
+namespace Grapecity.Enterprise.Scheduler.Common.Messages.Internals.Proxy;
+
+/// <summary>
+/// ID must equal the ID of the request being acknowledged.
+/// </summary>
+internal class TaskMaxExecTimeChangeAckMessage
+{
+    public string ID { get; set; }
+}

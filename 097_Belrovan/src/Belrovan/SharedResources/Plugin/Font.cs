@@ -1,0 +1,6 @@
+namespace Belrovan.SharedResources.Plugin
+{
+    public class Font
+    {
+    }
+}

@@ -1,0 +1,43 @@
+using GrapeCity.DataModel.SemanticModeling.Extensibility;
+using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
+
+namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.Conversion {
+  /// <summary>
+  /// Converts to Float, typed Double; a chained first argument is converted per item.
+  /// </summary>
+  internal class FloatFunctionBuilder : FunctionBuilder
+  {
+    private readonly SqlFunction _formatter;
+
+    private const SqlDataType _returnType = SqlDataType.Double;
+
+    internal FloatFunctionBuilder(SqlFunction formatter) : base(SqlDataType.Double)
+    {
+      _formatter = formatter;
+    }
+
+    public override string FunctionName => "Float";
+
+    protected string OnFormatValueImpl(SqlExpressionDescriptor[] arguments)
+    {
+      return _formatter.FormatFloat(arguments[0].SqlExpression);
+    }
+
+    protected override string OnFormatValue(SqlExpressionDescriptor[] arguments)
+    {
+      // Each linked descriptor gets its own conversion; results are joined with commas in chain
+      // order.
+      if (arguments[0].NextDescriptor != null)
+      {
+        var result = new System.Collections.Generic.List<string>();
+        for (var sqlNodeDescriptor = arguments[0]; sqlNodeDescriptor != null; sqlNodeDescriptor = sqlNodeDescriptor.NextDescriptor)
+          result.Add(OnFormatValueImpl(new SqlExpressionDescriptor[]
+          {
+            sqlNodeDescriptor
+          }));
+        return string.Join(",", result);
+      }
+      return OnFormatValueImpl(arguments);
+    }
+  }
+}

@@ -1,0 +1,12 @@
+namespace GrapeCity.DataModel.SemanticModeling.Definition;
+
+/// <summary>
+/// One is value zero, so an unset field reads as One.
+/// </summary>
+public enum Cardinality
+{
+	One,
+	Many,
+	OptionalOne,
+	OptionalMany
+}

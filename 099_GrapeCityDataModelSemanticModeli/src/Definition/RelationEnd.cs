@@ -1,0 +1,10 @@
+namespace GrapeCity.DataModel.SemanticModeling.Definition;
+
+/// <summary>
+/// Selects the end passed to IBindingFactory.CreateRelationBinding; Source is zero.
+/// </summary>
+public enum RelationEnd
+{
+	Source,
+	Target
+}

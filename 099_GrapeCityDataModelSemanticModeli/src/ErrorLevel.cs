@@ -1,0 +1,10 @@
+namespace GrapeCity.DataModel.SemanticModeling;
+
+/// <summary>
+/// Error is value zero, so an unset field reads as Error.
+/// </summary>
+public enum ErrorLevel
+{
+	Error,
+	Warning
+}

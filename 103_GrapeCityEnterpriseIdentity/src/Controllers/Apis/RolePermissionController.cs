@@ -1,0 +1,3 @@
+namespace GrapeCity.Enterprise.Identity.Controllers.Apis
+{
+}

@@ -1,0 +1,1597 @@
+using System;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace GrapeCity.Enterprise.Identity.Migrations.MySql
+{
+    /// <summary>
+    /// Binds this migration to the MySQL context, so EF Core applies it only to databases managed
+    /// through MySqlISDbContext. Migrations for other providers sit in their own folders and need
+    /// their own matching step.
+    /// </summary>
+    [DbContext(typeof(GrapeCity.Enterprise.Identity.Database.MySqlISDbContext))]
+    [Migration("20200210075426_AddUserAvatarModel")]
+    public class AddUserAvatarModel : Migration
+    {
+        /// <summary>
+        /// Adds the avatar table. The users table must already exist, because the foreign key
+        /// created here points at users.id.
+        /// </summary>
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // One optional avatar row per user. A user with no picture simply has no row here.
+            migrationBuilder.CreateTable(
+                name: "user_avatar",
+                columns: table => new
+                {
+                    user_id = table.Column<string>(nullable: false),
+                    image = table.Column<byte[]>(nullable: true)
+                },
+                constraints: table =>
+                {
+                    // The key is the user id itself, not a separate id. That keeps the table to at
+                    // most one avatar per user, so a second insert for the same user fails on the
+                    // key instead of adding a row.
+                    table.PrimaryKey("PK_user_avatar", x => x.user_id);
+                    // Deleting a user removes their avatar row in the database, with no extra
+                    // code. The constraint name must match the HasConstraintName in the model
+                    // snapshot below, or the next generated migration will try to rename it.
+                    table.ForeignKey(
+                        name: "FK_UA_user_uatr",
+                        column: x => x.user_id,
+                        principalTable: "users",
+                        principalColumn: "id",
+                        onDelete: ReferentialAction.Cascade);
+                });
+        }
+
+        /// <summary>
+        /// Reverses Up. Dropping the table deletes every stored avatar, and nothing copies the
+        /// images anywhere first.
+        /// </summary>
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // Nothing else references user_avatar, so it can be dropped without removing other
+            // constraints first.
+            migrationBuilder.DropTable(
+                name: "user_avatar");
+        }
+
+        /// <summary>
+        /// Snapshot of the full model as it stands after this migration. EF Core compares the next
+        /// migration against it, so it must keep matching the real entity configuration and should
+        /// not be edited by hand.
+        /// </summary>
+        protected override void BuildTargetModel(ModelBuilder modelBuilder)
+        {
+            // MySQL caps identifiers at 64 characters. That is why the key, index and constraint
+            // names in this model use short abbreviations, and new names must stay within that
+            // length.
+            modelBuilder
+                .HasAnnotation("ProductVersion", "2.2.6-servicing-10079")
+                .HasAnnotation("Relational:MaxIdentifierLength", 64);
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceClaimModel", b =>
+                {
+                    b.Property<string>("ApiResourceName")
+                        .HasColumnName("api_resource_name");
+
+                    b.Property<string>("Type")
+                        .HasColumnName("type");
+
+                    // The composite key already stops a resource from having the same claim type
+                    // twice. The unique index that follows covers the same columns.
+                    b.HasKey("ApiResourceName", "Type")
+                        .HasName("PK_ARC_arname_type");
+
+                    b.HasIndex("ApiResourceName")
+                        .HasName("IX_ARC_arname");
+
+                    b.HasIndex("ApiResourceName", "Type")
+                        .IsUnique()
+                        .HasName("IX_ARC_arname_type");
+
+                    b.ToTable("api_resource_claims");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceModel", b =>
+                {
+                    b.Property<string>("Name")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("name");
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<string>("DisplayName")
+                        .HasColumnName("display_name");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<bool>("Required")
+                        .HasColumnName("required");
+
+                    b.HasKey("Name");
+
+                    b.ToTable("api_resources");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceScopeModel", b =>
+                {
+                    b.Property<string>("ApiResourceName")
+                        .HasColumnName("api_resource_name");
+
+                    b.Property<string>("ApiScopeName")
+                        .HasColumnName("api_scope_name");
+
+                    b.HasKey("ApiResourceName", "ApiScopeName")
+                        .HasName("PK_ARS_arname_asname");
+
+                    b.HasIndex("ApiResourceName")
+                        .HasName("IX_ARS_arname");
+
+                    b.HasIndex("ApiScopeName")
+                        .HasName("IX_ARS_asname");
+
+                    b.HasIndex("ApiResourceName", "ApiScopeName")
+                        .IsUnique()
+                        .HasName("IX_ARS_arname_asname");
+
+                    b.ToTable("api_resource_scopes");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiScopeClaimModel", b =>
+                {
+                    b.Property<string>("ApiScopeName")
+                        .HasColumnName("api_scope_name");
+
+                    b.Property<string>("Type")
+                        .HasColumnName("type");
+
+                    b.HasKey("ApiScopeName", "Type")
+                        .HasName("PK_ASC_asname_type");
+
+                    b.HasIndex("ApiScopeName")
+                        .HasName("IX_ASC_asname");
+
+                    b.HasIndex("ApiScopeName", "Type")
+                        .IsUnique()
+                        .HasName("IX_ASC_asname_type");
+
+                    b.ToTable("api_scope_claims");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiScopeModel", b =>
+                {
+                    b.Property<string>("Name")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("name");
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<string>("DisplayName")
+                        .HasColumnName("display_name");
+
+                    b.Property<bool>("Emphasize")
+                        .HasColumnName("emphasize");
+
+                    b.Property<bool>("Required")
+                        .HasColumnName("required");
+
+                    b.Property<bool>("ShowInDiscoveryDocument")
+                        .HasColumnName("show_in_discovery_document");
+
+                    b.HasKey("Name");
+
+                    b.ToTable("api_scopes");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiSecretModel", b =>
+                {
+                    b.Property<string>("ApiResourceName")
+                        .HasColumnName("api_resource_name");
+
+                    b.Property<string>("Type")
+                        .HasColumnName("type");
+
+                    b.Property<DateTime>("Created")
+                        .HasColumnName("created");
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<DateTime?>("Expiration")
+                        .HasColumnName("expiration");
+
+                    b.Property<string>("Value")
+                        .HasColumnName("value");
+
+                    b.HasKey("ApiResourceName", "Type")
+                        .HasName("PK_AS_arname_type");
+
+                    b.HasIndex("ApiResourceName")
+                        .HasName("IX_AS_arname");
+
+                    b.HasIndex("ApiResourceName", "Type")
+                        .IsUnique()
+                        .HasName("IX_AS_arname_type");
+
+                    b.ToTable("api_secrets");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClaimMappingModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("id");
+
+                    b.Property<bool>("IsBuiltIn")
+                        .HasColumnName("is_built_in");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasColumnName("name");
+
+                    b.Property<string>("PropName")
+                        .IsRequired()
+                        .HasColumnName("prop_name");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("Name")
+                        .IsUnique()
+                        .HasName("IX_CM_name");
+
+                    b.HasIndex("PropName")
+                        .HasName("IX_CM_pname");
+
+                    b.ToTable("claim_mappings");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientClaimModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("Type")
+                        .HasColumnName("type");
+
+                    b.Property<string>("Value")
+                        .HasColumnName("value");
+
+                    b.HasKey("ClientId", "Type")
+                        .HasName("PK_CC_cid_type");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CC_cid");
+
+                    b.HasIndex("ClientId", "Type")
+                        .IsUnique()
+                        .HasName("IX_CC_cid_type");
+
+                    b.ToTable("client_claims");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientCorsOriginModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("Origin")
+                        .HasColumnName("origin");
+
+                    b.HasKey("ClientId", "Origin")
+                        .HasName("PK_CCO_cid_origin");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CCO_cid");
+
+                    b.HasIndex("ClientId", "Origin")
+                        .IsUnique()
+                        .HasName("IX_CCO_cid_origin");
+
+                    b.ToTable("client_cors_origins");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientGrantTypeModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("GrantType")
+                        .HasColumnName("grant_type");
+
+                    b.HasKey("ClientId", "GrantType")
+                        .HasName("PK_CGR_cid_gt");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CGT_cid");
+
+                    b.HasIndex("ClientId", "GrantType")
+                        .IsUnique()
+                        .HasName("IX_CGT_cid_gt");
+
+                    b.ToTable("client_grant_types");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientIdPRestrictionModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("Provider")
+                        .HasColumnName("provider");
+
+                    b.HasKey("ClientId", "Provider")
+                        .HasName("PK_CIR_cid_provd");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CIR_cid");
+
+                    b.HasIndex("ClientId", "Provider")
+                        .IsUnique()
+                        .HasName("IX_CIR_cid_provd");
+
+                    b.ToTable("client_idp_restrictions");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("client_id");
+
+                    b.Property<int>("AbsoluteRefreshTokenLifetime")
+                        .HasColumnName("abs_refresh_token_lifetime");
+
+                    b.Property<int>("AccessTokenLifetime")
+                        .HasColumnName("access_token_lifetime");
+
+                    b.Property<int>("AccessTokenType")
+                        .HasColumnName("access_token_type");
+
+                    b.Property<bool>("AllowAccessTokenViaBrowser")
+                        .HasColumnName("allow_access_token_via_browser");
+
+                    b.Property<bool>("AllowOfflineAccess")
+                        .HasColumnName("allow_offline_access");
+
+                    b.Property<bool>("AllowPlainTextPkce")
+                        .HasColumnName("allow_plain_text_pkce");
+
+                    b.Property<bool>("AllowRememberConsent")
+                        .HasColumnName("allow_remember_consent");
+
+                    b.Property<bool>("AlwaysIncludeUserClaimsInIdToken")
+                        .HasColumnName("always_include_user_claims");
+
+                    b.Property<bool>("AlwaysSendClientClaims")
+                        .HasColumnName("always_send_client_claims");
+
+                    b.Property<int>("AuthCodeLifetime")
+                        .HasColumnName("auth_code_lifetime");
+
+                    b.Property<string>("ClientName")
+                        .IsRequired()
+                        .HasColumnName("client_name");
+
+                    b.Property<string>("ClientSecret")
+                        .IsRequired()
+                        .HasColumnName("client_secret");
+
+                    b.Property<string>("ClientUri")
+                        .HasColumnName("client_uri");
+
+                    b.Property<DateTime>("CreationTime")
+                        .HasColumnName("creation_time");
+
+                    b.Property<string>("CreatorId")
+                        .HasColumnName("creator_id");
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<bool>("EnableLocalLogin")
+                        .HasColumnName("enable_local_login");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<int>("IdentityTokenLifetime")
+                        .HasColumnName("identity_token_lifetime");
+
+                    b.Property<bool>("IncludeJwtId")
+                        .HasColumnName("include_jwt_id");
+
+                    b.Property<string>("LogoUri")
+                        .HasColumnName("logo_uri");
+
+                    b.Property<bool>("LogoutSessionRequired")
+                        .HasColumnName("logout_session_required");
+
+                    b.Property<string>("LogoutUri")
+                        .HasColumnName("logout_uri");
+
+                    b.Property<bool>("PrefixClientClaims")
+                        .HasColumnName("prefix_client_claims");
+
+                    b.Property<string>("ProtocolType")
+                        .HasColumnName("protocol_type");
+
+                    b.Property<int>("RefreshTokenExpirationType")
+                        .HasColumnName("refresh_token_expiration_type");
+
+                    b.Property<int>("RefreshTokenUsage")
+                        .HasColumnName("refresh_token_usage");
+
+                    b.Property<bool>("RequireClientSecret")
+                        .HasColumnName("require_client_secret");
+
+                    b.Property<bool>("RequireConsent")
+                        .HasColumnName("require_consent");
+
+                    b.Property<bool>("RequirePkce")
+                        .HasColumnName("require_pkce");
+
+                    b.Property<int>("SlidingRefreshTokenLifetime")
+                        .HasColumnName("sliding_refresh_token_lifetime");
+
+                    b.Property<bool>("UpdateAccessTokenClaimsOnRefresh")
+                        .HasColumnName("update_token_claims_on_refresh");
+
+                    b.HasKey("ClientId");
+
+                    b.ToTable("clients");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientPostLogoutRedirectUriModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("PostLogoutRedirectUri")
+                        .HasColumnName("post_logout_redirect_uri");
+
+                    b.HasKey("ClientId", "PostLogoutRedirectUri")
+                        .HasName("PK_CPRU_cid_plruri");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CPLRU_cid");
+
+                    b.HasIndex("ClientId", "PostLogoutRedirectUri")
+                        .IsUnique()
+                        .HasName("IX_CPLRU_cid_plruri");
+
+                    b.ToTable("client_logout_redirect_uris");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientRedirectUriModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("RedirectUri")
+                        .HasColumnName("redirect_uri");
+
+                    b.HasKey("ClientId", "RedirectUri")
+                        .HasName("PK_CRU_cid_reuri");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CRU_cid");
+
+                    b.HasIndex("ClientId", "RedirectUri")
+                        .IsUnique()
+                        .HasName("IX_CRU_cid_ruri");
+
+                    b.ToTable("client_redirect_uris");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientScopeModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("Scope")
+                        .HasColumnName("scope");
+
+                    b.HasKey("ClientId", "Scope")
+                        .HasName("PK_CS_cid_scope");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CS_cid");
+
+                    b.HasIndex("ClientId", "Scope")
+                        .IsUnique()
+                        .HasName("IX_CS_cid_scope");
+
+                    b.ToTable("client_scopes");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.CustomizePropertyAvailableValueModel", b =>
+                {
+                    b.Property<string>("CustomizePropertyId")
+                        .HasColumnName("customize_property_id");
+
+                    b.Property<string>("Value")
+                        .HasColumnName("value");
+
+                    b.HasKey("CustomizePropertyId", "Value")
+                        .HasName("PK_CPAV_cpid_value");
+
+                    b.HasIndex("CustomizePropertyId")
+                        .HasName("IX_CPAV_cpid");
+
+                    b.HasIndex("CustomizePropertyId", "Value")
+                        .IsUnique()
+                        .HasName("IX_CPAV_cpid_value");
+
+                    b.ToTable("custom_property_values");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.CustomizePropertyModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("id");
+
+                    b.Property<bool>("AllowUserEdit")
+                        .HasColumnName("allow_user_edit");
+
+                    b.Property<bool>("Multivalued")
+                        .HasColumnName("multivalued");
+
+                    b.Property<string>("Name")
+                        .HasColumnName("name");
+
+                    b.Property<bool>("ShowInList")
+                        .HasColumnName("show_in_list");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("Name")
+                        .IsUnique()
+                        .HasName("IX_CP_name");
+
+                    b.ToTable("customize_properties");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.EmailSettingModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("id");
+
+                    b.Property<bool>("EnableSSL")
+                        .HasColumnName("enable_ssl");
+
+                    b.Property<string>("Password")
+                        .HasColumnName("password");
+
+                    b.Property<string>("SenderEmail")
+                        .HasColumnName("sender_email");
+
+                    b.Property<string>("SenderName")
+                        .HasColumnName("sender_name");
+
+                    b.Property<string>("ServerAddress")
+                        .HasColumnName("server_address");
+
+                    b.Property<int>("ServerPort")
+                        .HasColumnName("server_port");
+
+                    b.Property<string>("UserName")
+                        .HasColumnName("user_name");
+
+                    b.HasKey("Id");
+
+                    b.ToTable("email_settings");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ExternalLoginProviderModel", b =>
+                {
+                    b.Property<string>("ProviderName")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("provider_name");
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<string>("SettingsText")
+                        .HasColumnName("settings_text");
+
+                    b.HasKey("ProviderName");
+
+                    b.ToTable("external_login_providers");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ExternalUserAttributeModel", b =>
+                {
+                    b.Property<string>("ExternalUserId")
+                        .HasColumnName("external_user_id");
+
+                    b.Property<string>("Name")
+                        .HasColumnName("name");
+
+                    b.Property<string>("Value")
+                        .HasColumnName("value");
+
+                    b.HasKey("ExternalUserId", "Name")
+                        .HasName("PK_EUA_euid_name");
+
+                    b.HasIndex("ExternalUserId")
+                        .HasName("IX_EUA_euid");
+
+                    b.HasIndex("ExternalUserId", "Name")
+                        .IsUnique()
+                        .HasName("IX_EUA_euid_name");
+
+                    b.ToTable("external_user_attributes");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ExternalUserModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("id");
+
+                    b.Property<string>("ExternalProvider")
+                        .IsRequired()
+                        .HasColumnName("external_provider");
+
+                    b.Property<string>("ExternalUserEmail")
+                        .HasColumnName("external_user_email");
+
+                    b.Property<string>("ExternalUserId")
+                        .IsRequired()
+                        .HasColumnName("external_user_id");
+
+                    b.Property<string>("ExternalUserMobile")
+                        .HasColumnName("external_user_mobile");
+
+                    b.Property<string>("ExternalUserName")
+                        .IsRequired()
+                        .HasColumnName("external_user_name");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ExternalUserId")
+                        .HasName("IX_EU_euid");
+
+                    b.HasIndex("ExternalUserName")
+                        .HasName("IX_EU_euname");
+
+                    b.ToTable("external_users");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.GrantModel", b =>
+                {
+                    b.Property<string>("Key")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("key");
+
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<DateTime>("CreationTime")
+                        .HasColumnName("creation_time");
+
+                    // Grant data is limited to 8000 characters, so serialized grants longer than
+                    // that cannot be stored.
+                    b.Property<string>("Data")
+                        .HasColumnName("data")
+                        .HasMaxLength(8000);
+
+                    b.Property<DateTime?>("Expiration")
+                        .HasColumnName("expiration");
+
+                    b.Property<string>("SubjectId")
+                        .HasColumnName("subject_id");
+
+                    b.Property<string>("Type")
+                        .HasColumnName("type");
+
+                    b.HasKey("Key");
+
+                    b.ToTable("grants");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.GroupModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("id");
+
+                    b.Property<DateTime>("CreationTime")
+                        .HasColumnName("creation_time");
+
+                    b.Property<string>("CreatorId")
+                        .HasColumnName("creator_id");
+
+                    b.Property<string>("Name")
+                        .HasColumnName("name");
+
+                    b.Property<string>("ParentGroupId")
+                        .HasColumnName("parent_group_id");
+
+                    b.Property<string>("Path")
+                        .HasColumnName("path");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("Name")
+                        .HasName("IX_G_name");
+
+                    b.HasIndex("ParentGroupId")
+                        .HasName("IX_G_pgid");
+
+                    // Path is unique across all groups, while Name is only indexed. Two groups may
+                    // share a name as long as their paths differ.
+                    b.HasIndex("Path")
+                        .IsUnique()
+                        .HasName("IX_G_path");
+
+                    b.ToTable("groups");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.IdentityResourceClaimModel", b =>
+                {
+                    b.Property<string>("IdentityResourceName")
+                        .HasColumnName("identity_resource_name");
+
+                    b.Property<string>("Type")
+                        .HasColumnName("type");
+
+                    b.HasKey("IdentityResourceName", "Type")
+                        .HasName("PK_IRC_irname_type");
+
+                    b.HasIndex("IdentityResourceName")
+                        .HasName("IX_IRC_irname");
+
+                    b.HasIndex("IdentityResourceName", "Type")
+                        .IsUnique()
+                        .HasName("IX_IRC_irname_type");
+
+                    b.ToTable("identity_resource_claims");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.IdentityResourceModel", b =>
+                {
+                    b.Property<string>("Name")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("name");
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<string>("DisplayName")
+                        .HasColumnName("display_name");
+
+                    b.Property<bool>("Emphasize")
+                        .HasColumnName("emphasize");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<bool>("Required")
+                        .HasColumnName("required");
+
+                    b.Property<bool>("ShowInDiscoveryDocument")
+                        .HasColumnName("show_in_discovery_document");
+
+                    b.HasKey("Name");
+
+                    b.ToTable("identity_resources");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.LicenseStorageModel", b =>
+                {
+                    b.Property<string>("Key")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("ffz");
+
+                    b.Property<string>("Content")
+                        .HasColumnName("$$cas245");
+
+                    b.Property<string>("CreationDateStr")
+                        .HasColumnName("vew3x");
+
+                    b.HasKey("Key");
+
+                    b.ToTable("$$zz_z");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.LoginLogModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("id");
+
+                    b.Property<int>("ErrorCount")
+                        .HasColumnName("error_count");
+
+                    b.Property<DateTime>("LastTryTimeUTC")
+                        .HasColumnName("last_try_time_utc");
+
+                    b.Property<string>("ProviderId")
+                        .HasColumnName("provider_id");
+
+                    b.Property<string>("Username")
+                        .HasColumnName("username");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("Username")
+                        .HasName("IX_LL_name");
+
+                    b.ToTable("login_logs");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.PermissionModel", b =>
+                {
+                    b.Property<string>("Name")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("name");
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<int>("Order")
+                        .HasColumnName("order");
+
+                    b.HasKey("Name");
+
+                    b.ToTable("permissions");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ResetPasswordModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("id");
+
+                    b.Property<string>("Code")
+                        .IsRequired()
+                        .HasColumnName("code");
+
+                    b.Property<DateTime?>("ConfirmTime")
+                        .HasColumnName("confirm_time");
+
+                    b.Property<DateTime>("CreationTime")
+                        .HasColumnName("creation_time");
+
+                    b.Property<string>("Email")
+                        .IsRequired()
+                        .HasColumnName("email");
+
+                    b.Property<DateTime>("ExpireTime")
+                        .HasColumnName("expire_time");
+
+                    b.Property<string>("UserId")
+                        .HasColumnName("user_id");
+
+                    b.HasKey("Id");
+
+                    b.ToTable("reset_password_histories");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.RoleMappingModel", b =>
+                {
+                    b.Property<string>("InnerRoleId")
+                        .HasColumnName("inner_role_id");
+
+                    b.Property<string>("ExternalRole")
+                        .HasColumnName("external_role");
+
+                    b.HasKey("InnerRoleId", "ExternalRole")
+                        .HasName("PK_RM_irid_er");
+
+                    b.HasIndex("ExternalRole")
+                        .HasName("IX_RM_er");
+
+                    // A role mapping is keyed by inner role and external role together, so one
+                    // external role can map to several inner roles.
+                    b.HasIndex("ExternalRole", "InnerRoleId")
+                        .IsUnique()
+                        .HasName("IX_RM_er_ir");
+
+                    b.ToTable("role_mappings");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.RoleModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("id");
+
+                    b.Property<bool>("AllowEditPermissions")
+                        .HasColumnName("allow_edit_permissions");
+
+                    b.Property<DateTime>("CreateTime")
+                        .HasColumnName("create_time");
+
+                    b.Property<string>("CreatorId")
+                        .HasColumnName("creator_id");
+
+                    b.Property<bool>("IsBuiltin")
+                        .HasColumnName("is_builtin");
+
+                    b.Property<string>("Name")
+                        .HasColumnName("name");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("Name")
+                        .IsUnique()
+                        .HasName("IX_R_name");
+
+                    b.ToTable("roles");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.RolePermissionModel", b =>
+                {
+                    b.Property<string>("RoleId")
+                        .HasColumnName("role_id");
+
+                    b.Property<string>("PermissionName")
+                        .HasColumnName("permission_name");
+
+                    b.HasKey("RoleId", "PermissionName")
+                        .HasName("PK_RP_rid_pname");
+
+                    b.HasIndex("RoleId")
+                        .HasName("IX_RP_rid");
+
+                    b.HasIndex("RoleId", "PermissionName")
+                        .IsUnique()
+                        .HasName("IX_RP_rid_pname");
+
+                    b.ToTable("role_permissions");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.SecurityProviderModel", b =>
+                {
+                    b.Property<string>("ProviderName")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("provider_name");
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<int>("Ordinal")
+                        .HasColumnName("ordinal");
+
+                    b.Property<string>("SettingsText")
+                        .HasColumnName("settings_text");
+
+                    b.HasKey("ProviderName");
+
+                    b.ToTable("security_providers");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.SystemConfigModel", b =>
+                {
+                    // The system configuration is keyed by company name, so each company name has
+                    // at most one configuration row.
+                    b.Property<string>("CompanyName")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("company_name");
+
+                    b.Property<bool>("AllowUserResetPassword")
+                        .HasColumnName("allow_user_reset_password");
+
+                    b.Property<byte[]>("BgImage")
+                        .HasColumnName("bg_image");
+
+                    b.Property<byte[]>("Css")
+                        .HasColumnName("css");
+
+                    b.Property<byte[]>("Html")
+                        .HasColumnName("html");
+
+                    b.Property<int>("LockedTime")
+                        .HasColumnName("locked_time");
+
+                    b.Property<string>("LoginPageTip")
+                        .HasColumnName("login_page_tip");
+
+                    b.Property<byte[]>("Logo")
+                        .HasColumnName("logo");
+
+                    b.Property<int>("PasswordPolicy")
+                        .HasColumnName("password_policy");
+
+                    b.Property<byte[]>("SysIcon")
+                        .HasColumnName("sys_icon");
+
+                    b.HasKey("CompanyName");
+
+                    b.ToTable("system_configs");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.TenantModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("id");
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<string>("FromEmail")
+                        .HasColumnName("from_email");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasColumnName("name");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("Name")
+                        .IsUnique()
+                        .HasName("IX_T_name");
+
+                    b.ToTable("tenants");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.TenantPropModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("id");
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<bool>("Multivalued")
+                        .HasColumnName("multivalued");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasColumnName("name");
+
+                    b.Property<bool>("Required")
+                        .HasColumnName("required");
+
+                    b.Property<int>("ValueType")
+                        .HasColumnName("value_type");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("Name")
+                        .IsUnique()
+                        .HasName("IX_TP_name");
+
+                    b.ToTable("tenant_props");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.TenantPropValueModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("id");
+
+                    b.Property<string>("TenantId")
+                        .IsRequired()
+                        .HasColumnName("tenant_id");
+
+                    b.Property<string>("TenantPropId")
+                        .IsRequired()
+                        .HasColumnName("tenant_prop_id");
+
+                    b.Property<string>("Value")
+                        .HasColumnName("value");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("TenantId")
+                        .HasName("IX_TPV_tid");
+
+                    b.HasIndex("TenantPropId")
+                        .HasName("IX_TPV_tpid");
+
+                    // This composite index is not unique. One tenant can hold several values for
+                    // the same property, which fits properties marked Multivalued.
+                    b.HasIndex("TenantId", "TenantPropId")
+                        .HasName("IX_TPV_tid_tpid");
+
+                    b.ToTable("tenant_prop_values");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserAvatarModel", b =>
+                {
+                    // UserId is both the primary key and the foreign key to users.id. It has no
+                    // ValueGeneratedOnAdd, so the caller must set it to an existing user's id.
+                    b.Property<string>("UserId")
+                        .HasColumnName("user_id");
+
+                    // Image has no IsRequired, so a row may exist with a null image.
+                    b.Property<byte[]>("Image")
+                        .HasColumnName("image");
+
+                    // No HasName is given here, so the key keeps the default name PK_user_avatar,
+                    // which matches the name used in Up.
+                    b.HasKey("UserId");
+
+                    b.ToTable("user_avatar");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserClaimModel", b =>
+                {
+                    b.Property<string>("UserId")
+                        .HasColumnName("user_id");
+
+                    b.Property<string>("Name")
+                        .HasColumnName("name");
+
+                    b.Property<string>("Value")
+                        .HasColumnName("value");
+
+                    b.HasKey("UserId", "Name")
+                        .HasName("PK_UC_uid_cname");
+
+                    b.HasIndex("UserId")
+                        .HasName("IX_UC_uid");
+
+                    b.HasIndex("UserId", "Name")
+                        .IsUnique()
+                        .HasName("IX_UC_uid_name");
+
+                    b.ToTable("user_claims");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserGroupModel", b =>
+                {
+                    b.Property<string>("GroupId")
+                        .HasColumnName("group_id");
+
+                    b.Property<string>("UserId")
+                        .HasColumnName("user_id");
+
+                    b.HasKey("GroupId", "UserId")
+                        .HasName("PK_UG_gid_uid");
+
+                    b.HasIndex("GroupId")
+                        .HasName("IX_UG_gid");
+
+                    b.HasIndex("UserId")
+                        .HasName("IX_UG_uid");
+
+                    b.HasIndex("UserId", "GroupId")
+                        .IsUnique()
+                        .HasName("IX_UG_uid_gid");
+
+                    b.ToTable("user_groups");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserMappingModel", b =>
+                {
+                    b.Property<string>("ExternalUserId")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("external_user_id");
+
+                    b.Property<string>("InnerUserId")
+                        .HasColumnName("inner_user_id");
+
+                    b.HasKey("ExternalUserId");
+
+                    b.HasIndex("ExternalUserId")
+                        .HasName("IX_UM_euid");
+
+                    b.HasIndex("InnerUserId")
+                        .HasName("IX_UM_iuid");
+
+                    // ExternalUserId alone is the key, so each external user maps to at most one
+                    // inner user. The pair index adds no further limit.
+                    b.HasIndex("InnerUserId", "ExternalUserId")
+                        .IsUnique()
+                        .HasName("IX_UM_iuid_euid");
+
+                    b.ToTable("user_mappings");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("id");
+
+                    // The users table still has its own string avatar column alongside the
+                    // user_avatar table, and this migration leaves that column unchanged.
+                    b.Property<string>("Avatar")
+                        .HasColumnName("avatar");
+
+                    b.Property<DateTime>("CreationTime")
+                        .HasColumnName("creation_time");
+
+                    b.Property<string>("Email")
+                        .HasColumnName("email");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<string>("FirstName")
+                        .HasColumnName("first_name");
+
+                    b.Property<string>("FullName")
+                        .HasColumnName("full_name");
+
+                    b.Property<string>("LastName")
+                        .HasColumnName("last_name");
+
+                    b.Property<string>("Mobile")
+                        .HasColumnName("mobile");
+
+                    b.Property<string>("PasswordHash")
+                        .HasColumnName("password_hash");
+
+                    b.Property<string>("ProviderId")
+                        .HasColumnName("provider_id");
+
+                    b.Property<string>("Username")
+                        .HasColumnName("username");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("Email")
+                        .HasName("IX_U_email");
+
+                    b.HasIndex("Username")
+                        .HasName("IX_U_name");
+
+                    // The same email may appear once per provider. Two users can share an email
+                    // only if their ProviderId values differ.
+                    b.HasIndex("Email", "ProviderId")
+                        .IsUnique()
+                        .HasName("IX_U_email_pid");
+
+                    // Usernames are likewise unique only per provider, so a local account and an
+                    // external one can share a username.
+                    b.HasIndex("Username", "ProviderId")
+                        .IsUnique()
+                        .HasName("IX_U_name_pid");
+
+                    b.ToTable("users");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserPropertyModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .ValueGeneratedOnAdd()
+                        .HasColumnName("id");
+
+                    b.Property<string>("PropertyId")
+                        .IsRequired()
+                        .HasColumnName("property_id");
+
+                    b.Property<string>("PropertyValue")
+                        .HasColumnName("property_value");
+
+                    b.Property<string>("UserId")
+                        .IsRequired()
+                        .HasColumnName("user_id");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("PropertyId")
+                        .HasName("IX_UP_pid");
+
+                    b.HasIndex("UserId")
+                        .HasName("IX_UP_uid");
+
+                    // This index is also not unique, so a user can have more than one value for a
+                    // single custom property.
+                    b.HasIndex("UserId", "PropertyId")
+                        .HasName("IX_UP_uid_pid");
+
+                    b.ToTable("user_properties");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserRoleModel", b =>
+                {
+                    b.Property<string>("UserId")
+                        .HasColumnName("user_id");
+
+                    b.Property<string>("RoleId")
+                        .HasColumnName("role_id");
+
+                    b.HasKey("UserId", "RoleId")
+                        .HasName("PK_UR_uid_rid");
+
+                    b.HasIndex("RoleId")
+                        .HasName("IX_UR_rid");
+
+                    b.HasIndex("UserId")
+                        .HasName("IX_UR_uid");
+
+                    b.HasIndex("UserId", "RoleId")
+                        .IsUnique()
+                        .HasName("IX_UR_uid_rid");
+
+                    b.ToTable("user_roles");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserTenantModel", b =>
+                {
+                    b.Property<string>("UserId")
+                        .HasColumnName("user_id");
+
+                    b.Property<string>("TenantId")
+                        .IsRequired()
+                        .HasColumnName("tenant_id");
+
+                    // UserId alone is the key, so a user belongs to at most one tenant. TenantId
+                    // is required, so every row names a tenant.
+                    b.HasKey("UserId");
+
+                    b.HasIndex("TenantId")
+                        .HasName("IX_UT_tid");
+
+                    b.ToTable("user_tenants");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceClaimModel", b =>
+                {
+                    // Deleting an API resource removes its claims, scopes links and secrets
+                    // through the cascades in this section.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceModel", "ApiResource")
+                        .WithMany("UserClaims")
+                        .HasForeignKey("ApiResourceName")
+                        .HasConstraintName("FK_ARC_ar_uc")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceScopeModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceModel", "ApiResource")
+                        .WithMany("ApiResourceScopes")
+                        .HasForeignKey("ApiResourceName")
+                        .HasConstraintName("FK_ARS_ar_ars")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // An API scope link is removed when either its resource or its scope is
+                    // deleted.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ApiScopeModel", "ApiScope")
+                        .WithMany("ApiResources")
+                        .HasForeignKey("ApiScopeName")
+                        .HasConstraintName("FK_ARS_as_ar")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiScopeClaimModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ApiScopeModel", "ApiScope")
+                        .WithMany("UserClaims")
+                        .HasForeignKey("ApiScopeName")
+                        .HasConstraintName("FK_ASC_as_uc")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiSecretModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceModel", "ApiResource")
+                        .WithMany("ApiSecrets")
+                        .HasForeignKey("ApiResourceName")
+                        .HasConstraintName("FK_AS_ar_as")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientClaimModel", b =>
+                {
+                    // Every client child table cascades from clients, so deleting a client clears
+                    // its claims, origins, grant types, redirect URIs and scopes.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("Claims")
+                        .HasForeignKey("ClientId")
+                        .HasConstraintName("FK_CC_clt_clm")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientCorsOriginModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("AllowedCorsOrigins")
+                        .HasForeignKey("ClientId")
+                        .HasConstraintName("FK_CCO_clt_aco")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientGrantTypeModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("AllowedGrantTypes")
+                        .HasForeignKey("ClientId")
+                        .HasConstraintName("FK_CGT_clt_agt")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientIdPRestrictionModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("IdentityProviderRestrictions")
+                        .HasForeignKey("ClientId")
+                        .HasConstraintName("FK_CIR_clt_ipr")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientPostLogoutRedirectUriModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("PostLogoutRedirectUris")
+                        .HasForeignKey("ClientId")
+                        .HasConstraintName("FK_CPLRU_clt_plruri")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientRedirectUriModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("RedirectUris")
+                        .HasForeignKey("ClientId")
+                        .HasConstraintName("FK_CRU_clt_ruri")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientScopeModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("AllowedScopes")
+                        .HasForeignKey("ClientId")
+                        .HasConstraintName("FK_CS_clt_as")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.CustomizePropertyAvailableValueModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.CustomizePropertyModel", "CustomizeProperty")
+                        .WithMany("AvailableValues")
+                        .HasForeignKey("CustomizePropertyId")
+                        .HasConstraintName("FK_CPAV_cp_av")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ExternalUserAttributeModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ExternalUserModel", "ExternalUser")
+                        .WithMany("ExternalAttrs")
+                        .HasForeignKey("ExternalUserId")
+                        .HasConstraintName("FK_EUA_eu_ea")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.IdentityResourceClaimModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.IdentityResourceModel", "IdentityResource")
+                        .WithMany("UserClaims")
+                        .HasForeignKey("IdentityResourceName")
+                        .HasConstraintName("FK_IRC_ir_uc")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.RolePermissionModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.RoleModel", "Role")
+                        .WithMany("Permissions")
+                        .HasForeignKey("RoleId")
+                        .HasConstraintName("FK_RP_role_perm")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.TenantPropValueModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.TenantModel", "Tenant")
+                        .WithMany("TenantPropValues")
+                        .HasForeignKey("TenantId")
+                        .HasConstraintName("FK_TPV_tnt_tpv")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // Deleting a tenant property definition removes its values for all tenants.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.TenantPropModel", "TenantProp")
+                        .WithMany("TenantPropValues")
+                        .HasForeignKey("TenantPropId")
+                        .HasConstraintName("FK_TPV_tp_tpv")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            // Relationships are declared after all entities, because each end must already be
+            // defined. This one is one-to-one: each UserModel has at most one UserAvatar.
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserAvatarModel", b =>
+                {
+                    // The dependent type is named explicitly because in a one-to-one relationship
+                    // EF Core cannot infer which side holds the foreign key. Here UserAvatarModel
+                    // holds it, through UserId.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.UserModel", "User")
+                        .WithOne("UserAvatar")
+                        .HasForeignKey("GrapeCity.Enterprise.Identity.Database.Models.UserAvatarModel", "UserId")
+                        .HasConstraintName("FK_UA_user_uatr")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserClaimModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.UserModel", "User")
+                        .WithMany("ExtraClaims")
+                        .HasForeignKey("UserId")
+                        .HasConstraintName("FK_UC_user_uclm")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserGroupModel", b =>
+                {
+                    // User-group links go away when either the user or the group is deleted.
+                    // Deleting a group does not delete its users.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.GroupModel", "Group")
+                        .WithMany("UserGroups")
+                        .HasForeignKey("GroupId")
+                        .HasConstraintName("FK_UG_grp_ugrp")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.UserModel", "User")
+                        .WithMany("UserGroups")
+                        .HasForeignKey("UserId")
+                        .HasConstraintName("FK_UG_user_ugrp")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserPropertyModel", b =>
+                {
+                    // Deleting a custom property definition removes every user's value for it.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.CustomizePropertyModel", "Property")
+                        .WithMany("UserProperties")
+                        .HasForeignKey("PropertyId")
+                        .HasConstraintName("FK_UP_prop_uprop")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.UserModel", "User")
+                        .WithMany("UserProperties")
+                        .HasForeignKey("UserId")
+                        .HasConstraintName("FK_UP_user_uprop")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserRoleModel", b =>
+                {
+                    // Deleting a role removes its assignments to users, not the users themselves.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.RoleModel", "Role")
+                        .WithMany("UserRoles")
+                        .HasForeignKey("RoleId")
+                        .HasConstraintName("FK_UR_role_urole")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.UserModel", "User")
+                        .WithMany("UserRoles")
+                        .HasForeignKey("UserId")
+                        .HasConstraintName("FK_UR_user_urole")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserTenantModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.TenantModel", "Tenant")
+                        .WithMany("UserTenants")
+                        .HasForeignKey("TenantId")
+                        .HasConstraintName("FK_UT_tnt_utnt")
+                        .OnDelete(DeleteBehavior.Cascade);
+
+                    // This is the same one-to-one, cascade-on-delete pattern as the avatar.
+                    // Deleting either the user or the tenant removes the user_tenants row.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.UserModel", "User")
+                        .WithOne("UserTenant")
+                        .HasForeignKey("GrapeCity.Enterprise.Identity.Database.Models.UserTenantModel", "UserId")
+                        .HasConstraintName("FK_UT_user_utnt")
+                        .OnDelete(DeleteBehavior.Cascade);
+                });
+        }
+    }
+}

@@ -1,0 +1,1675 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore;
+using System;
+using GrapeCity.Enterprise.Identity.Database;
+
+namespace GrapeCity.Enterprise.Identity.Migrations.Oracle
+{
+    /// <summary>
+    /// Ties this migration to OracleISDbContext, so only migrations run against that context apply
+    /// it. The timestamp prefix of the id fixes its place in the sequence.
+    /// </summary>
+    [DbContext(typeof(OracleISDbContext))]
+    [Migration("20200319082047_AddGoogleMailApi")]
+    public class AddGoogleMailApi : Migration
+    {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            // An Oracle table that already has rows cannot take a new NOT NULL column without a
+            // default. The default of 0 lets this run on a populated email_settings, and every
+            // existing row gets sender type 0.
+            migrationBuilder.AddColumn<int>(
+                name: "email_sender_type",
+                table: "email_settings",
+                nullable: false,
+                defaultValue: 0);
+
+            // Nullable, so existing settings rows need no value here. Both Google columns stay
+            // null until someone stores credentials.
+            migrationBuilder.AddColumn<string>(
+                name: "google_client_id",
+                table: "email_settings",
+                nullable: true);
+
+            migrationBuilder.AddColumn<string>(
+                name: "google_client_secret",
+                table: "email_settings",
+                nullable: true);
+
+            // No other table references google_data and it has no foreign keys of its own. Its
+            // rows can be added or removed without touching the rest of the schema.
+            migrationBuilder.CreateTable(
+                name: "google_data",
+                columns: table => new
+                {
+                    key = table.Column<string>(nullable: false),
+                    data = table.Column<string>(maxLength: 8000, nullable: true)
+                },
+                constraints: table =>
+                {
+                    // The key is named explicitly. Dropping the table in Down removes the
+                    // constraint along with it.
+                    table.PrimaryKey("PK_google_data", x => x.key);
+                });
+        }
+
+        /// <summary>
+        /// This reverses Up. It is not lossless: the Google client id, client secret, sender type
+        /// and all google_data rows are discarded. Running Up again restores only empty columns,
+        /// with sender type back at 0.
+        /// </summary>
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            // google_data has no foreign keys to or from email_settings, so the table can be
+            // dropped before or after the column drops.
+            migrationBuilder.DropTable("google_data");
+
+            migrationBuilder.DropColumn("email_sender_type", "email_settings");
+            
+            migrationBuilder.DropColumn(
+                name: "google_client_id",
+                table: "email_settings");
+
+            migrationBuilder.DropColumn(
+                name: "google_client_secret",
+                table: "email_settings");
+        }
+
+        /// <summary>
+        /// Snapshot of the whole model as it stood once Up of this migration had run. The
+        /// migrations tooling reads this instead of the live model when it works with this
+        /// migration. Leave it frozen when entity classes change later, and put those changes in a
+        /// new migration.
+        /// </summary>
+        protected override void BuildTargetModel(ModelBuilder modelBuilder)
+        {
+            // IdentityColumn is the default only for generated numeric properties, and every key
+            // in this model is a string. Oracle's identifier length limit is recorded as 128: EF
+            // shortens any name it builds that is longer than this. Keys, indexes and foreign keys
+            // given a HasName use that name as it stands.
+            modelBuilder
+                .HasAnnotation("Oracle:ValueGenerationStrategy", global::Oracle.EntityFrameworkCore.Metadata.OracleValueGenerationStrategy.IdentityColumn)
+                .HasAnnotation("ProductVersion", "2.2.6-servicing-10079")
+                .HasAnnotation("Relational:MaxIdentifierLength", 128);
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceClaimModel", b =>
+                {
+                    b.Property<string>("ApiResourceName")
+                        .HasColumnName("api_resource_name");
+
+                    b.Property<string>("Type")
+                        .HasColumnName("type");
+
+                    // Each resource and claim type pair can appear once.
+                    b.HasKey("ApiResourceName", "Type")
+                        .HasName("PK_ARC_arname_type");
+
+                    b.HasIndex("ApiResourceName")
+                        .HasName("IX_ARC_arname");
+
+                    b.HasIndex("ApiResourceName", "Type")
+                        .IsUnique()
+                        .HasName("IX_ARC_arname_type");
+
+                    b.ToTable("api_resource_claims");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceModel", b =>
+                {
+                    b.Property<string>("Name")
+                        .HasColumnName("name")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<string>("DisplayName")
+                        .HasColumnName("display_name");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<bool>("Required")
+                        .HasColumnName("required");
+
+                    b.HasKey("Name");
+
+                    b.ToTable("api_resources");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceScopeModel", b =>
+                {
+                    b.Property<string>("ApiResourceName")
+                        .HasColumnName("api_resource_name");
+
+                    b.Property<string>("ApiScopeName")
+                        .HasColumnName("api_scope_name");
+
+                    // A resource may list a scope only once.
+                    b.HasKey("ApiResourceName", "ApiScopeName")
+                        .HasName("PK_ARS_arname_asname");
+
+                    b.HasIndex("ApiResourceName")
+                        .HasName("IX_ARS_arname");
+
+                    b.HasIndex("ApiScopeName")
+                        .HasName("IX_ARS_asname");
+
+                    b.HasIndex("ApiResourceName", "ApiScopeName")
+                        .IsUnique()
+                        .HasName("IX_ARS_arname_asname");
+
+                    b.ToTable("api_resource_scopes");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiScopeClaimModel", b =>
+                {
+                    b.Property<string>("ApiScopeName")
+                        .HasColumnName("api_scope_name");
+
+                    b.Property<string>("Type")
+                        .HasColumnName("type");
+
+                    b.HasKey("ApiScopeName", "Type")
+                        .HasName("PK_ASC_asname_type");
+
+                    b.HasIndex("ApiScopeName")
+                        .HasName("IX_ASC_asname");
+
+                    b.HasIndex("ApiScopeName", "Type")
+                        .IsUnique()
+                        .HasName("IX_ASC_asname_type");
+
+                    b.ToTable("api_scope_claims");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiScopeModel", b =>
+                {
+                    b.Property<string>("Name")
+                        .HasColumnName("name")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<string>("DisplayName")
+                        .HasColumnName("display_name");
+
+                    b.Property<bool>("Emphasize")
+                        .HasColumnName("emphasize");
+
+                    b.Property<bool>("Required")
+                        .HasColumnName("required");
+
+                    b.Property<bool>("ShowInDiscoveryDocument")
+                        .HasColumnName("show_in_discovery_document");
+
+                    b.HasKey("Name");
+
+                    b.ToTable("api_scopes");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiSecretModel", b =>
+                {
+                    b.Property<string>("ApiResourceName")
+                        .HasColumnName("api_resource_name");
+
+                    b.Property<string>("Type")
+                        .HasColumnName("type");
+
+                    b.Property<DateTime>("Created")
+                        .HasColumnName("created");
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<DateTime?>("Expiration")
+                        .HasColumnName("expiration");
+
+                    b.Property<string>("Value")
+                        .HasColumnName("value");
+
+                    // The key is resource plus type, so a resource holds one secret per type.
+                    b.HasKey("ApiResourceName", "Type")
+                        .HasName("PK_AS_arname_type");
+
+                    b.HasIndex("ApiResourceName")
+                        .HasName("IX_AS_arname");
+
+                    b.HasIndex("ApiResourceName", "Type")
+                        .IsUnique()
+                        .HasName("IX_AS_arname_type");
+
+                    b.ToTable("api_secrets");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClaimMappingModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnName("id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<bool>("IsBuiltIn")
+                        .HasColumnName("is_built_in");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasColumnName("name");
+
+                    b.Property<string>("PropName")
+                        .IsRequired()
+                        .HasColumnName("prop_name");
+
+                    b.HasKey("Id");
+
+                    // Name is unique. PropName is indexed but may repeat across mappings.
+                    b.HasIndex("Name")
+                        .IsUnique()
+                        .HasName("IX_CM_name");
+
+                    b.HasIndex("PropName")
+                        .HasName("IX_CM_pname");
+
+                    b.ToTable("claim_mappings");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientClaimModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("Type")
+                        .HasColumnName("type");
+
+                    b.Property<string>("Value")
+                        .HasColumnName("value");
+
+                    // A client holds one value per claim type.
+                    b.HasKey("ClientId", "Type")
+                        .HasName("PK_CC_cid_type");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CC_cid");
+
+                    b.HasIndex("ClientId", "Type")
+                        .IsUnique()
+                        .HasName("IX_CC_cid_type");
+
+                    b.ToTable("client_claims");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientCorsOriginModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("Origin")
+                        .HasColumnName("origin");
+
+                    b.HasKey("ClientId", "Origin")
+                        .HasName("PK_CCO_cid_origin");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CCO_cid");
+
+                    b.HasIndex("ClientId", "Origin")
+                        .IsUnique()
+                        .HasName("IX_CCO_cid_origin");
+
+                    b.ToTable("client_cors_origins");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientGrantTypeModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("GrantType")
+                        .HasColumnName("grant_type");
+
+                    b.HasKey("ClientId", "GrantType")
+                        .HasName("PK_CGR_cid_gt");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CGT_cid");
+
+                    b.HasIndex("ClientId", "GrantType")
+                        .IsUnique()
+                        .HasName("IX_CGT_cid_gt");
+
+                    b.ToTable("client_grant_types");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientIdPRestrictionModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("Provider")
+                        .HasColumnName("provider");
+
+                    b.HasKey("ClientId", "Provider")
+                        .HasName("PK_CIR_cid_provd");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CIR_cid");
+
+                    b.HasIndex("ClientId", "Provider")
+                        .IsUnique()
+                        .HasName("IX_CIR_cid_provd");
+
+                    b.ToTable("client_idp_restrictions");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<int>("AbsoluteRefreshTokenLifetime")
+                        .HasColumnName("abs_refresh_token_lifetime");
+
+                    b.Property<int>("AccessTokenLifetime")
+                        .HasColumnName("access_token_lifetime");
+
+                    b.Property<int>("AccessTokenType")
+                        .HasColumnName("access_token_type");
+
+                    b.Property<bool>("AllowAccessTokenViaBrowser")
+                        .HasColumnName("allow_access_token_via_browser");
+
+                    b.Property<bool>("AllowOfflineAccess")
+                        .HasColumnName("allow_offline_access");
+
+                    b.Property<bool>("AllowPlainTextPkce")
+                        .HasColumnName("allow_plain_text_pkce");
+
+                    b.Property<bool>("AllowRememberConsent")
+                        .HasColumnName("allow_remember_consent");
+
+                    b.Property<bool>("AlwaysIncludeUserClaimsInIdToken")
+                        .HasColumnName("always_include_user_claims");
+
+                    b.Property<bool>("AlwaysSendClientClaims")
+                        .HasColumnName("always_send_client_claims");
+
+                    b.Property<int>("AuthCodeLifetime")
+                        .HasColumnName("auth_code_lifetime");
+
+                    b.Property<string>("ClientName")
+                        .IsRequired()
+                        .HasColumnName("client_name");
+
+                    b.Property<string>("ClientSecret")
+                        .IsRequired()
+                        .HasColumnName("client_secret");
+
+                    b.Property<string>("ClientUri")
+                        .HasColumnName("client_uri");
+
+                    b.Property<DateTime>("CreationTime")
+                        .HasColumnName("creation_time");
+
+                    b.Property<string>("CreatorId")
+                        .HasColumnName("creator_id");
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<bool>("EnableLocalLogin")
+                        .HasColumnName("enable_local_login");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<int>("IdentityTokenLifetime")
+                        .HasColumnName("identity_token_lifetime");
+
+                    b.Property<bool>("IncludeJwtId")
+                        .HasColumnName("include_jwt_id");
+
+                    b.Property<string>("LogoUri")
+                        .HasColumnName("logo_uri");
+
+                    b.Property<bool>("LogoutSessionRequired")
+                        .HasColumnName("logout_session_required");
+
+                    b.Property<string>("LogoutUri")
+                        .HasColumnName("logout_uri");
+
+                    b.Property<bool>("PrefixClientClaims")
+                        .HasColumnName("prefix_client_claims");
+
+                    b.Property<string>("ProtocolType")
+                        .HasColumnName("protocol_type");
+
+                    b.Property<int>("RefreshTokenExpirationType")
+                        .HasColumnName("refresh_token_expiration_type");
+
+                    b.Property<int>("RefreshTokenUsage")
+                        .HasColumnName("refresh_token_usage");
+
+                    b.Property<bool>("RequireClientSecret")
+                        .HasColumnName("require_client_secret");
+
+                    b.Property<bool>("RequireConsent")
+                        .HasColumnName("require_consent");
+
+                    b.Property<bool>("RequirePkce")
+                        .HasColumnName("require_pkce");
+
+                    b.Property<int>("SlidingRefreshTokenLifetime")
+                        .HasColumnName("sliding_refresh_token_lifetime");
+
+                    b.Property<bool>("UpdateAccessTokenClaimsOnRefresh")
+                        .HasColumnName("update_token_claims_on_refresh");
+
+                    b.HasKey("ClientId");
+
+                    b.ToTable("clients");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientPostLogoutRedirectUriModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("PostLogoutRedirectUri")
+                        .HasColumnName("post_logout_redirect_uri");
+
+                    b.HasKey("ClientId", "PostLogoutRedirectUri")
+                        .HasName("PK_CPRU_cid_plruri");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CPLRU_cid");
+
+                    b.HasIndex("ClientId", "PostLogoutRedirectUri")
+                        .IsUnique()
+                        .HasName("IX_CPLRU_cid_plruri");
+
+                    b.ToTable("client_logout_redirect_uris");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientRedirectUriModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("RedirectUri")
+                        .HasColumnName("redirect_uri");
+
+                    b.HasKey("ClientId", "RedirectUri")
+                        .HasName("PK_CRU_cid_reuri");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CRU_cid");
+
+                    b.HasIndex("ClientId", "RedirectUri")
+                        .IsUnique()
+                        .HasName("IX_CRU_cid_ruri");
+
+                    b.ToTable("client_redirect_uris");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientScopeModel", b =>
+                {
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<string>("Scope")
+                        .HasColumnName("scope");
+
+                    b.HasKey("ClientId", "Scope")
+                        .HasName("PK_CS_cid_scope");
+
+                    b.HasIndex("ClientId")
+                        .HasName("IX_CS_cid");
+
+                    b.HasIndex("ClientId", "Scope")
+                        .IsUnique()
+                        .HasName("IX_CS_cid_scope");
+
+                    b.ToTable("client_scopes");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.CustomizePropertyAvailableValueModel", b =>
+                {
+                    b.Property<string>("CustomizePropertyId")
+                        .HasColumnName("customize_property_id");
+
+                    b.Property<string>("Value")
+                        .HasColumnName("value");
+
+                    b.HasKey("CustomizePropertyId", "Value")
+                        .HasName("PK_CPAV_cpid_value");
+
+                    b.HasIndex("CustomizePropertyId")
+                        .HasName("IX_CPAV_cpid");
+
+                    b.HasIndex("CustomizePropertyId", "Value")
+                        .IsUnique()
+                        .HasName("IX_CPAV_cpid_value");
+
+                    b.ToTable("custom_property_values");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.CustomizePropertyModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnName("id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<bool>("AllowUserEdit")
+                        .HasColumnName("allow_user_edit");
+
+                    b.Property<bool>("Multivalued")
+                        .HasColumnName("multivalued");
+
+                    b.Property<string>("Name")
+                        .HasColumnName("name");
+
+                    b.Property<bool>("ShowInList")
+                        .HasColumnName("show_in_list");
+
+                    b.HasKey("Id");
+
+                    // Name is unique, so two customize properties cannot share a name.
+                    b.HasIndex("Name")
+                        .IsUnique()
+                        .HasName("IX_CP_name");
+
+                    b.ToTable("customize_properties");
+                });
+
+            // EmailSenderType, GoogleClientId and GoogleClientSecret are the three columns added
+            // in Up. The property and column names here must stay in line with those AddColumn
+            // calls.
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.EmailSettingModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnName("id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<int>("EmailSenderType")
+                        .HasColumnName("email_sender_type");
+
+                    b.Property<bool>("EnableSSL")
+                        .HasColumnName("enable_ssl");
+
+                    b.Property<string>("GoogleClientId")
+                        .HasColumnName("google_client_id");
+
+                    b.Property<string>("GoogleClientSecret")
+                        .HasColumnName("google_client_secret");
+
+                    b.Property<string>("Password")
+                        .HasColumnName("password");
+
+                    b.Property<string>("SenderEmail")
+                        .HasColumnName("sender_email");
+
+                    b.Property<string>("SenderName")
+                        .HasColumnName("sender_name");
+
+                    b.Property<string>("ServerAddress")
+                        .HasColumnName("server_address");
+
+                    b.Property<int>("ServerPort")
+                        .HasColumnName("server_port");
+
+                    b.Property<string>("UserName")
+                        .HasColumnName("user_name");
+
+                    b.HasKey("Id");
+
+                    b.ToTable("email_settings");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ExternalLoginProviderModel", b =>
+                {
+                    b.Property<string>("ProviderName")
+                        .HasColumnName("provider_name")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<string>("SettingsText")
+                        .HasColumnName("settings_text");
+
+                    b.HasKey("ProviderName");
+
+                    b.ToTable("external_login_providers");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ExternalUserAttributeModel", b =>
+                {
+                    b.Property<string>("ExternalUserId")
+                        .HasColumnName("external_user_id");
+
+                    b.Property<string>("Name")
+                        .HasColumnName("name");
+
+                    b.Property<string>("Value")
+                        .HasColumnName("value");
+
+                    // An external user holds one value per attribute name.
+                    b.HasKey("ExternalUserId", "Name")
+                        .HasName("PK_EUA_euid_name");
+
+                    b.HasIndex("ExternalUserId")
+                        .HasName("IX_EUA_euid");
+
+                    b.HasIndex("ExternalUserId", "Name")
+                        .IsUnique()
+                        .HasName("IX_EUA_euid_name");
+
+                    b.ToTable("external_user_attributes");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ExternalUserModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnName("id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("ExternalProvider")
+                        .IsRequired()
+                        .HasColumnName("external_provider");
+
+                    b.Property<string>("ExternalUserEmail")
+                        .HasColumnName("external_user_email");
+
+                    b.Property<string>("ExternalUserId")
+                        .IsRequired()
+                        .HasColumnName("external_user_id");
+
+                    b.Property<string>("ExternalUserMobile")
+                        .HasColumnName("external_user_mobile");
+
+                    b.Property<string>("ExternalUserName")
+                        .IsRequired()
+                        .HasColumnName("external_user_name");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("ExternalUserId")
+                        .HasName("IX_EU_euid");
+
+                    b.HasIndex("ExternalUserName")
+                        .HasName("IX_EU_euname");
+
+                    b.ToTable("external_users");
+                });
+
+            // Must match the google_data table created in Up: a string key, and data capped at
+            // 8000.
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.GoogleDataModel", b =>
+                {
+                    b.Property<string>("Key")
+                        .HasColumnName("key")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Data")
+                        .HasColumnName("data")
+                        .HasMaxLength(8000);
+
+                    b.HasKey("Key");
+
+                    b.ToTable("google_data");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.GrantModel", b =>
+                {
+                    b.Property<string>("Key")
+                        .HasColumnName("key")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("ClientId")
+                        .HasColumnName("client_id");
+
+                    b.Property<DateTime>("CreationTime")
+                        .HasColumnName("creation_time");
+
+                    // Same 8000 cap as google_data.data.
+                    b.Property<string>("Data")
+                        .HasColumnName("data")
+                        .HasMaxLength(8000);
+
+                    b.Property<DateTime?>("Expiration")
+                        .HasColumnName("expiration");
+
+                    b.Property<string>("SubjectId")
+                        .HasColumnName("subject_id");
+
+                    b.Property<string>("Type")
+                        .HasColumnName("type");
+
+                    b.HasKey("Key");
+
+                    b.ToTable("grants");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.GroupModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnName("id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<DateTime>("CreationTime")
+                        .HasColumnName("creation_time");
+
+                    b.Property<string>("CreatorId")
+                        .HasColumnName("creator_id");
+
+                    b.Property<string>("Name")
+                        .HasColumnName("name");
+
+                    b.Property<string>("ParentGroupId")
+                        .HasColumnName("parent_group_id");
+
+                    b.Property<string>("Path")
+                        .HasColumnName("path");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("Name")
+                        .HasName("IX_G_name");
+
+                    b.HasIndex("ParentGroupId")
+                        .HasName("IX_G_pgid");
+
+                    // Path is unique across all groups. Name is indexed without uniqueness, so
+                    // sibling or unrelated groups may share a name.
+                    b.HasIndex("Path")
+                        .IsUnique()
+                        .HasName("IX_G_path");
+
+                    b.ToTable("groups");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.IdentityResourceClaimModel", b =>
+                {
+                    b.Property<string>("IdentityResourceName")
+                        .HasColumnName("identity_resource_name");
+
+                    b.Property<string>("Type")
+                        .HasColumnName("type");
+
+                    b.HasKey("IdentityResourceName", "Type")
+                        .HasName("PK_IRC_irname_type");
+
+                    b.HasIndex("IdentityResourceName")
+                        .HasName("IX_IRC_irname");
+
+                    b.HasIndex("IdentityResourceName", "Type")
+                        .IsUnique()
+                        .HasName("IX_IRC_irname_type");
+
+                    b.ToTable("identity_resource_claims");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.IdentityResourceModel", b =>
+                {
+                    b.Property<string>("Name")
+                        .HasColumnName("name")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<string>("DisplayName")
+                        .HasColumnName("display_name");
+
+                    b.Property<bool>("Emphasize")
+                        .HasColumnName("emphasize");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<bool>("Required")
+                        .HasColumnName("required");
+
+                    b.Property<bool>("ShowInDiscoveryDocument")
+                        .HasColumnName("show_in_discovery_document");
+
+                    b.HasKey("Name");
+
+                    b.ToTable("identity_resources");
+                });
+
+            // These table and column names are used exactly as written. Any change here would show
+            // up as a rename or rebuild in the next generated migration.
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.LicenseStorageModel", b =>
+                {
+                    b.Property<string>("Key")
+                        .HasColumnName("ffz")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Content")
+                        .HasColumnName("$$cas245");
+
+                    b.Property<string>("CreationDateStr")
+                        .HasColumnName("vew3x");
+
+                    b.HasKey("Key");
+
+                    b.ToTable("$$zz_z");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.LoginLogModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnName("id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<int>("ErrorCount")
+                        .HasColumnName("error_count");
+
+                    b.Property<DateTime>("LastTryTimeUTC")
+                        .HasColumnName("last_try_time_utc");
+
+                    b.Property<string>("ProviderId")
+                        .HasColumnName("provider_id");
+
+                    b.Property<string>("Username")
+                        .HasColumnName("username");
+
+                    b.HasKey("Id");
+
+                    // Not unique: one username may have several login log rows, for example one
+                    // per provider.
+                    b.HasIndex("Username")
+                        .HasName("IX_LL_name");
+
+                    b.ToTable("login_logs");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.PermissionModel", b =>
+                {
+                    b.Property<string>("Name")
+                        .HasColumnName("name")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<int>("Order")
+                        .HasColumnName("order");
+
+                    b.HasKey("Name");
+
+                    b.ToTable("permissions");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ResetPasswordModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnName("id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Code")
+                        .IsRequired()
+                        .HasColumnName("code");
+
+                    b.Property<DateTime?>("ConfirmTime")
+                        .HasColumnName("confirm_time");
+
+                    b.Property<DateTime>("CreationTime")
+                        .HasColumnName("creation_time");
+
+                    b.Property<string>("Email")
+                        .IsRequired()
+                        .HasColumnName("email");
+
+                    b.Property<DateTime>("ExpireTime")
+                        .HasColumnName("expire_time");
+
+                    b.Property<string>("UserId")
+                        .HasColumnName("user_id");
+
+                    b.HasKey("Id");
+
+                    b.ToTable("reset_password_histories");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.RoleMappingModel", b =>
+                {
+                    b.Property<string>("InnerRoleId")
+                        .HasColumnName("inner_role_id");
+
+                    b.Property<string>("ExternalRole")
+                        .HasColumnName("external_role");
+
+                    // Each inner role and external role pair can appear once. One external role
+                    // may map to several inner roles.
+                    b.HasKey("InnerRoleId", "ExternalRole")
+                        .HasName("PK_RM_irid_er");
+
+                    b.HasIndex("ExternalRole")
+                        .HasName("IX_RM_er");
+
+                    // Column order here is external role first, the reverse of the key order.
+                    b.HasIndex("ExternalRole", "InnerRoleId")
+                        .IsUnique()
+                        .HasName("IX_RM_er_ir");
+
+                    b.ToTable("role_mappings");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.RoleModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnName("id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<bool>("AllowEditPermissions")
+                        .HasColumnName("allow_edit_permissions");
+
+                    b.Property<DateTime>("CreateTime")
+                        .HasColumnName("create_time");
+
+                    b.Property<string>("CreatorId")
+                        .HasColumnName("creator_id");
+
+                    b.Property<bool>("IsBuiltin")
+                        .HasColumnName("is_builtin");
+
+                    b.Property<string>("Name")
+                        .HasColumnName("name");
+
+                    b.HasKey("Id");
+
+                    // Role names are unique.
+                    b.HasIndex("Name")
+                        .IsUnique()
+                        .HasName("IX_R_name");
+
+                    b.ToTable("roles");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.RolePermissionModel", b =>
+                {
+                    b.Property<string>("RoleId")
+                        .HasColumnName("role_id");
+
+                    b.Property<string>("PermissionName")
+                        .HasColumnName("permission_name");
+
+                    b.HasKey("RoleId", "PermissionName")
+                        .HasName("PK_RP_rid_pname");
+
+                    b.HasIndex("RoleId")
+                        .HasName("IX_RP_rid");
+
+                    b.HasIndex("RoleId", "PermissionName")
+                        .IsUnique()
+                        .HasName("IX_RP_rid_pname");
+
+                    b.ToTable("role_permissions");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.SecurityProviderModel", b =>
+                {
+                    b.Property<string>("ProviderName")
+                        .HasColumnName("provider_name")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<int>("Ordinal")
+                        .HasColumnName("ordinal");
+
+                    b.Property<string>("SettingsText")
+                        .HasColumnName("settings_text");
+
+                    b.HasKey("ProviderName");
+
+                    b.ToTable("security_providers");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.SystemConfigModel", b =>
+                {
+                    // CompanyName is the key of system_configs, so each company name has one
+                    // configuration row.
+                    b.Property<string>("CompanyName")
+                        .HasColumnName("company_name")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<bool>("AllowUserResetPassword")
+                        .HasColumnName("allow_user_reset_password");
+
+                    // Byte arrays are given BLOB explicitly, so these columns do not depend on the
+                    // provider's default binary mapping.
+                    b.Property<byte[]>("BgImage")
+                        .HasColumnName("bg_image")
+                        .HasColumnType("BLOB");
+
+                    b.Property<byte[]>("Css")
+                        .HasColumnName("css")
+                        .HasColumnType("BLOB");
+
+                    b.Property<byte[]>("Html")
+                        .HasColumnName("html")
+                        .HasColumnType("BLOB");
+
+                    b.Property<int>("LockedTime")
+                        .HasColumnName("locked_time");
+
+                    b.Property<string>("LoginPageTip")
+                        .HasColumnName("login_page_tip");
+
+                    b.Property<byte[]>("Logo")
+                        .HasColumnName("logo")
+                        .HasColumnType("BLOB");
+
+                    b.Property<int>("PasswordPolicy")
+                        .HasColumnName("password_policy");
+
+                    b.Property<byte[]>("SysIcon")
+                        .HasColumnName("sys_icon")
+                        .HasColumnType("BLOB");
+
+                    b.HasKey("CompanyName");
+
+                    b.ToTable("system_configs");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.TenantModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnName("id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<string>("FromEmail")
+                        .HasColumnName("from_email");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasColumnName("name");
+
+                    b.HasKey("Id");
+
+                    // Tenant names are unique and required.
+                    b.HasIndex("Name")
+                        .IsUnique()
+                        .HasName("IX_T_name");
+
+                    b.ToTable("tenants");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.TenantPropModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnName("id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Description")
+                        .HasColumnName("description");
+
+                    b.Property<bool>("Multivalued")
+                        .HasColumnName("multivalued");
+
+                    b.Property<string>("Name")
+                        .IsRequired()
+                        .HasColumnName("name");
+
+                    b.Property<bool>("Required")
+                        .HasColumnName("required");
+
+                    b.Property<int>("ValueType")
+                        .HasColumnName("value_type");
+
+                    b.HasKey("Id");
+
+                    // Property names are unique and required.
+                    b.HasIndex("Name")
+                        .IsUnique()
+                        .HasName("IX_TP_name");
+
+                    b.ToTable("tenant_props");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.TenantPropValueModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnName("id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("TenantId")
+                        .IsRequired()
+                        .HasColumnName("tenant_id");
+
+                    b.Property<string>("TenantPropId")
+                        .IsRequired()
+                        .HasColumnName("tenant_prop_id");
+
+                    b.Property<string>("Value")
+                        .HasColumnName("value");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("TenantId")
+                        .HasName("IX_TPV_tid");
+
+                    b.HasIndex("TenantPropId")
+                        .HasName("IX_TPV_tpid");
+
+                    // Not unique, so the same tenant and property pair may hold several value
+                    // rows.
+                    b.HasIndex("TenantId", "TenantPropId")
+                        .HasName("IX_TPV_tid_tpid");
+
+                    b.ToTable("tenant_prop_values");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserAvatarModel", b =>
+                {
+                    b.Property<string>("UserId")
+                        .HasColumnName("user_id");
+
+                    // Stored as BLOB, the same as the binary columns in system_configs.
+                    b.Property<byte[]>("Image")
+                        .HasColumnName("image")
+                        .HasColumnType("BLOB");
+
+                    b.Property<DateTime>("LastModified")
+                        .HasColumnName("last_modified");
+
+                    b.HasKey("UserId");
+
+                    b.ToTable("user_avatar");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserClaimModel", b =>
+                {
+                    b.Property<string>("UserId")
+                        .HasColumnName("user_id");
+
+                    b.Property<string>("Name")
+                        .HasColumnName("name");
+
+                    b.Property<string>("Value")
+                        .HasColumnName("value");
+
+                    // A user holds one value per claim name.
+                    b.HasKey("UserId", "Name")
+                        .HasName("PK_UC_uid_cname");
+
+                    b.HasIndex("UserId")
+                        .HasName("IX_UC_uid");
+
+                    b.HasIndex("UserId", "Name")
+                        .IsUnique()
+                        .HasName("IX_UC_uid_name");
+
+                    b.ToTable("user_claims");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserGroupModel", b =>
+                {
+                    b.Property<string>("GroupId")
+                        .HasColumnName("group_id");
+
+                    b.Property<string>("UserId")
+                        .HasColumnName("user_id");
+
+                    // A user joins a group once. The indexes cover lookups from either side.
+                    b.HasKey("GroupId", "UserId")
+                        .HasName("PK_UG_gid_uid");
+
+                    b.HasIndex("GroupId")
+                        .HasName("IX_UG_gid");
+
+                    b.HasIndex("UserId")
+                        .HasName("IX_UG_uid");
+
+                    b.HasIndex("UserId", "GroupId")
+                        .IsUnique()
+                        .HasName("IX_UG_uid_gid");
+
+                    b.ToTable("user_groups");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserMappingModel", b =>
+                {
+                    b.Property<string>("ExternalUserId")
+                        .HasColumnName("external_user_id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("InnerUserId")
+                        .HasColumnName("inner_user_id");
+
+                    // Keyed by ExternalUserId, so each external id maps to at most one inner user.
+                    // An inner user may have several external ids.
+                    b.HasKey("ExternalUserId");
+
+                    b.HasIndex("ExternalUserId")
+                        .HasName("IX_UM_euid");
+
+                    b.HasIndex("InnerUserId")
+                        .HasName("IX_UM_iuid");
+
+                    // Index column order here is inner first, then external, the reverse of the
+                    // key. Lookups that start from the inner user use it.
+                    b.HasIndex("InnerUserId", "ExternalUserId")
+                        .IsUnique()
+                        .HasName("IX_UM_iuid_euid");
+
+                    b.ToTable("user_mappings");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnName("id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("Avatar")
+                        .HasColumnName("avatar");
+
+                    b.Property<DateTime>("CreationTime")
+                        .HasColumnName("creation_time");
+
+                    b.Property<string>("Email")
+                        .HasColumnName("email");
+
+                    b.Property<bool>("Enabled")
+                        .HasColumnName("enabled");
+
+                    b.Property<string>("FirstName")
+                        .HasColumnName("first_name");
+
+                    b.Property<string>("FullName")
+                        .HasColumnName("full_name");
+
+                    b.Property<string>("LastName")
+                        .HasColumnName("last_name");
+
+                    b.Property<string>("Mobile")
+                        .HasColumnName("mobile");
+
+                    b.Property<string>("PasswordHash")
+                        .HasColumnName("password_hash");
+
+                    b.Property<string>("ProviderId")
+                        .HasColumnName("provider_id");
+
+                    b.Property<string>("Username")
+                        .HasColumnName("username");
+
+                    b.HasKey("Id");
+
+                    // The single-column email and username indexes are not unique. They serve
+                    // lookups across providers.
+                    b.HasIndex("Email")
+                        .HasName("IX_U_email");
+
+                    b.HasIndex("Username")
+                        .HasName("IX_U_name");
+
+                    // Email and username are unique only per ProviderId. The same email or
+                    // username can exist once under each provider.
+                    b.HasIndex("Email", "ProviderId")
+                        .IsUnique()
+                        .HasName("IX_U_email_pid");
+
+                    b.HasIndex("Username", "ProviderId")
+                        .IsUnique()
+                        .HasName("IX_U_name_pid");
+
+                    b.ToTable("users");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserPropertyModel", b =>
+                {
+                    b.Property<string>("Id")
+                        .HasColumnName("id")
+                        .ValueGeneratedOnAdd();
+
+                    b.Property<string>("PropertyId")
+                        .IsRequired()
+                        .HasColumnName("property_id");
+
+                    b.Property<string>("PropertyValue")
+                        .HasColumnName("property_value");
+
+                    b.Property<string>("UserId")
+                        .IsRequired()
+                        .HasColumnName("user_id");
+
+                    b.HasKey("Id");
+
+                    b.HasIndex("PropertyId")
+                        .HasName("IX_UP_pid");
+
+                    b.HasIndex("UserId")
+                        .HasName("IX_UP_uid");
+
+                    // Not unique, so one user may hold several values for the same property.
+                    b.HasIndex("UserId", "PropertyId")
+                        .HasName("IX_UP_uid_pid");
+
+                    b.ToTable("user_properties");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserRoleModel", b =>
+                {
+                    b.Property<string>("UserId")
+                        .HasColumnName("user_id");
+
+                    b.Property<string>("RoleId")
+                        .HasColumnName("role_id");
+
+                    // A user holds a given role once. The indexes cover lookups from either side.
+                    b.HasKey("UserId", "RoleId")
+                        .HasName("PK_UR_uid_rid");
+
+                    b.HasIndex("RoleId")
+                        .HasName("IX_UR_rid");
+
+                    b.HasIndex("UserId")
+                        .HasName("IX_UR_uid");
+
+                    b.HasIndex("UserId", "RoleId")
+                        .IsUnique()
+                        .HasName("IX_UR_uid_rid");
+
+                    b.ToTable("user_roles");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserTenantModel", b =>
+                {
+                    b.Property<string>("UserId")
+                        .HasColumnName("user_id");
+
+                    b.Property<string>("TenantId")
+                        .IsRequired()
+                        .HasColumnName("tenant_id");
+
+                    // The key is UserId alone, so a user has one tenant row at most. TenantId is
+                    // required, so that row cannot leave the tenant empty.
+                    b.HasKey("UserId");
+
+                    b.HasIndex("TenantId")
+                        .HasName("IX_UT_tid");
+
+                    b.ToTable("user_tenants");
+                });
+
+            // Relationships are registered in a second pass over entity types already declared
+            // above. Each foreign key below becomes a constraint with the given name on the
+            // dependent table.
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceClaimModel", b =>
+                {
+                    // Cascade: deleting an api resource removes its claim rows.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceModel", "ApiResource")
+                        .WithMany("UserClaims")
+                        .HasForeignKey("ApiResourceName")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_ARC_ar_uc");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceScopeModel", b =>
+                {
+                    // This table joins resources and scopes. Deleting either side removes the link
+                    // rows, not the other side.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceModel", "ApiResource")
+                        .WithMany("ApiResourceScopes")
+                        .HasForeignKey("ApiResourceName")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_ARS_ar_ars");
+
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ApiScopeModel", "ApiScope")
+                        .WithMany("ApiResources")
+                        .HasForeignKey("ApiScopeName")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_ARS_as_ar");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiScopeClaimModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ApiScopeModel", "ApiScope")
+                        .WithMany("UserClaims")
+                        .HasForeignKey("ApiScopeName")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_ASC_as_uc");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ApiSecretModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ApiResourceModel", "ApiResource")
+                        .WithMany("ApiSecrets")
+                        .HasForeignKey("ApiResourceName")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_AS_ar_as");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientClaimModel", b =>
+                {
+                    // Every client child table below cascades. Deleting a client removes its
+                    // claims, cors origins, grant types, idp restrictions, redirect and
+                    // post-logout uris, and scopes.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("Claims")
+                        .HasForeignKey("ClientId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_CC_clt_clm");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientCorsOriginModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("AllowedCorsOrigins")
+                        .HasForeignKey("ClientId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_CCO_clt_aco");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientGrantTypeModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("AllowedGrantTypes")
+                        .HasForeignKey("ClientId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_CGT_clt_agt");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientIdPRestrictionModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("IdentityProviderRestrictions")
+                        .HasForeignKey("ClientId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_CIR_clt_ipr");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientPostLogoutRedirectUriModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("PostLogoutRedirectUris")
+                        .HasForeignKey("ClientId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_CPLRU_clt_plruri");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientRedirectUriModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("RedirectUris")
+                        .HasForeignKey("ClientId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_CRU_clt_ruri");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ClientScopeModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ClientModel", "Client")
+                        .WithMany("AllowedScopes")
+                        .HasForeignKey("ClientId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_CS_clt_as");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.CustomizePropertyAvailableValueModel", b =>
+                {
+                    // Deleting a customize property removes its allowed values here and, through
+                    // FK_UP_prop_uprop below, every user's value for it.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.CustomizePropertyModel", "CustomizeProperty")
+                        .WithMany("AvailableValues")
+                        .HasForeignKey("CustomizePropertyId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_CPAV_cp_av");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.ExternalUserAttributeModel", b =>
+                {
+                    // The foreign key targets the primary key of ExternalUserModel, which is Id.
+                    // So external_user_attributes.external_user_id holds external_users.id, not
+                    // the ExternalUserId column of that table. Deleting an external user row
+                    // removes its attributes.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.ExternalUserModel", "ExternalUser")
+                        .WithMany("ExternalAttrs")
+                        .HasForeignKey("ExternalUserId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_EUA_eu_ea");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.IdentityResourceClaimModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.IdentityResourceModel", "IdentityResource")
+                        .WithMany("UserClaims")
+                        .HasForeignKey("IdentityResourceName")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_IRC_ir_uc");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.RolePermissionModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.RoleModel", "Role")
+                        .WithMany("Permissions")
+                        .HasForeignKey("RoleId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_RP_role_perm");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.TenantPropValueModel", b =>
+                {
+                    // Deleting a tenant or a tenant property removes the matching value rows.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.TenantModel", "Tenant")
+                        .WithMany("TenantPropValues")
+                        .HasForeignKey("TenantId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_TPV_tnt_tpv");
+
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.TenantPropModel", "TenantProp")
+                        .WithMany("TenantPropValues")
+                        .HasForeignKey("TenantPropId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_TPV_tp_tpv");
+                });
+
+            // One to one: user_avatar.user_id is both the key and the foreign key, so a user has
+            // at most one avatar row, and it is deleted with the user.
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserAvatarModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.UserModel", "User")
+                        .WithOne("UserAvatar")
+                        .HasForeignKey("GrapeCity.Enterprise.Identity.Database.Models.UserAvatarModel", "UserId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_UA_user_uatr");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserClaimModel", b =>
+                {
+                    // Deleting a user cascades to its extra claims, group links, property values,
+                    // role links, avatar and tenant link.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.UserModel", "User")
+                        .WithMany("ExtraClaims")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_UC_user_uclm");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserGroupModel", b =>
+                {
+                    // Deleting a group removes its membership rows but not the users.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.GroupModel", "Group")
+                        .WithMany("UserGroups")
+                        .HasForeignKey("GroupId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_UG_grp_ugrp");
+
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.UserModel", "User")
+                        .WithMany("UserGroups")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_UG_user_ugrp");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserPropertyModel", b =>
+                {
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.CustomizePropertyModel", "Property")
+                        .WithMany("UserProperties")
+                        .HasForeignKey("PropertyId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_UP_prop_uprop");
+
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.UserModel", "User")
+                        .WithMany("UserProperties")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_UP_user_uprop");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserRoleModel", b =>
+                {
+                    // Deleting a role removes the user-role links but not the users.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.RoleModel", "Role")
+                        .WithMany("UserRoles")
+                        .HasForeignKey("RoleId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_UR_role_urole");
+
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.UserModel", "User")
+                        .WithMany("UserRoles")
+                        .HasForeignKey("UserId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_UR_user_urole");
+                });
+
+            modelBuilder.Entity("GrapeCity.Enterprise.Identity.Database.Models.UserTenantModel", b =>
+                {
+                    // Deleting a tenant removes the user_tenants rows that point at it, not the
+                    // users themselves.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.TenantModel", "Tenant")
+                        .WithMany("UserTenants")
+                        .HasForeignKey("TenantId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_UT_tnt_utnt");
+
+                    // One to one keyed on user_id, so each user belongs to at most one tenant.
+                    b.HasOne("GrapeCity.Enterprise.Identity.Database.Models.UserModel", "User")
+                        .WithOne("UserTenant")
+                        .HasForeignKey("GrapeCity.Enterprise.Identity.Database.Models.UserTenantModel", "UserId")
+                        .OnDelete(DeleteBehavior.Cascade)
+                        .HasConstraintName("FK_UT_user_utnt");
+                });
+        }
+    }
+}

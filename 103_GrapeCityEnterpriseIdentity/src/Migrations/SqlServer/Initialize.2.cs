@@ -1,0 +1,9 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace GrapeCity.Enterprise.Identity.Migrations.SqlServer
+{
+    public partial class Initialize : Migration
+    {
+        
+    }
+}

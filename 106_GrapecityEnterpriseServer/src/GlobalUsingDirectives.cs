@@ -1,0 +1,3 @@
+#region frameworks
+global using Microsoft.CodeAnalysis;
+#endregion

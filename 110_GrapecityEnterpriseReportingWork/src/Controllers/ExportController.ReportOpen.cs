@@ -1,0 +1,6 @@
+namespace Grapecity.Enterprise.ReportingWorker.Controllers
+{
+    public partial class ExportController
+    {
+    }
+}
