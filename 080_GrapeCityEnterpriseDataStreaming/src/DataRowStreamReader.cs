@@ -555,7 +555,7 @@ namespace GrapeCity.Enterprise.Data.Streaming
         /// The dictionary is rebuilt on every Add, which is quadratic in the column count.
         /// ToDictionary throws on a duplicate name under the case-insensitive comparer.
         /// </summary>
-        private void UpdateDict() => _dict = _fields.ToDictionary(f => f.Name);
+        private void UpdateDict() => _dict = _fields.ToDictionary(f => f.Name, StringComparer.InvariantCultureIgnoreCase);
 
         public Field this[int index] { get => _fields[index]; }
 

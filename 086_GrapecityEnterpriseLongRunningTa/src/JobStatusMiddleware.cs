@@ -43,9 +43,7 @@ namespace Grapecity.Enterprise.LongRunningTask {
         public async Task InvokeAsync(HttpContext context, IJobStore jobStore) {
             JobStoreService concreteRegistry = jobStore as JobStoreService;
 
-            // Only the path is matched; the query string is not part of Request.Path, so groups 3
-            // and 4 never match here.
-            var regexMatch = _matchEndpointRegex.Match(context.Request.Path);
+            var regexMatch = _matchEndpointRegex.Match(context.Request.Path + context.Request.QueryString);
             if(!regexMatch.Success) {
                 await _next.Invoke(context);
                 return;
@@ -76,9 +74,7 @@ namespace Grapecity.Enterprise.LongRunningTask {
 
             switch(endpoint.Value) {
                 case RequestEndpoint.Status:
-                    // Group 3 holds the word "awaitMs" itself, so int.TryParse fails on it and
-                    // awaitPeriod stays null.
-                    TimeSpan? awaitPeriod = regexMatch.Groups[3].Success && int.TryParse(regexMatch.Groups[3].Value, out var i)
+                    TimeSpan? awaitPeriod = regexMatch.Groups[4].Success && int.TryParse(regexMatch.Groups[4].Value, out var i)
                         ? TimeSpan.FromMilliseconds(i) as TimeSpan? : null;
                     // Holds the response until the job finishes, the period elapses or the job
                     // reports an immediate progress update.

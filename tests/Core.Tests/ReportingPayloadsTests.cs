@@ -1,0 +1,21 @@
+using System;
+using System.Text.Json;
+using Grapecity.Enterprise.ReportingPayloads.Common.Payloads;
+using Xunit;
+
+public class ReportingPayloadsTests
+{
+    [Fact]
+    public void ParametersKeepDateClockTimeAndValueKinds()
+    {
+        var json = "{\"Parameters\":{\"from\":[\"2024-03-01T10:30:00+05:00\"],\"n\":[1,2.5,true,null,\"text\"],\"bad\":7},\"CacheRefreshIsRequired\":true}";
+
+        var payload = JsonSerializer.Deserialize<RenderPayload>(json);
+
+        Assert.Equal(new DateTime(2024, 3, 1, 10, 30, 0), payload.Parameters["from"][0]);
+        Assert.Equal(new object[] { 1L, 2.5, true, null, "text" }, payload.Parameters["n"]);
+        Assert.Empty(payload.Parameters["bad"]);
+        var back = JsonSerializer.Deserialize<RenderPayload>(JsonSerializer.Serialize(payload));
+        Assert.Equal(payload.Parameters["n"], back.Parameters["n"]);
+    }
+}
