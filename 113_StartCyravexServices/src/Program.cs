@@ -4,7 +4,7 @@ using CommandLine;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System.ServiceProcess;
-using Fennetix.Monitor.Common.Utils;
+using GrapeCity.Enterprise.Monitor.Common.Utils;
 using System.Runtime.CompilerServices;
 
 namespace StartCyravexServices
@@ -177,7 +177,7 @@ namespace StartCyravexServices
                 // MoveCyravexFile may return a different path, so the returned value must be used from
                 // here on.
                 cyravexPath = Util.MoveCyravexFile(cyravexPath, options.InstallPath);
-                Util.FillCyravexConf(cyravexPath, "", "", isBuidInDatabase: true, singleDatabaseMode: false, options.Encryption);
+                Util.FillCyravexConf(cyravexPath, "", "", restoreInitConfig: true, singleDatabaseMode: false, options.Encryption);
                 string programDataFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
 
                 var postgresPath = Path.Combine(programDataFolder, "Cyravex");
@@ -252,7 +252,7 @@ namespace StartCyravexServices
             // the services depends on ok.
             var cyravexPath = Path.Combine(options.InstallPath, @"Monitor\Cyravex.conf");
             cyravexPath = Util.MoveCyravexFile(cyravexPath, options.InstallPath);
-            Util.FillCyravexConf(cyravexPath, "", "", isBuidInDatabase: true, singleDatabaseMode: false, options.Encryption);
+            Util.FillCyravexConf(cyravexPath, "", "", restoreInitConfig: true, singleDatabaseMode: false, options.Encryption);
             if (ok)
             {
 
