@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.Data.Streaming.Logging;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Infrastructure;

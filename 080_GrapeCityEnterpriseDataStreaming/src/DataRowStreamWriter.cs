@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -77,6 +78,14 @@ namespace GrapeCity.Enterprise.Data.Streaming
             }
             _writer.Write((byte)10);
             await _writer.BaseStream.FlushAsync();
+        }
+
+        /// <summary>
+        /// Write rows whose columns are given as <c>[ColName, DataType]</c> pairs of the caller's own types.
+        /// </summary>
+        public Task WriteAsync<TName, TType>(IReadOnlyList<(TName, TType)> columns, IEnumerable<IEnumerable<object>> dataRows)
+        {
+            return WriteAsync(columns.Select(c => (Convert.ToString(c.Item1), (Type)(object)c.Item2)).ToList(), dataRows);
         }
 
         private void WriteValue(Type dataType, BinaryDataType binaryDataType, object cell)

@@ -35,7 +35,7 @@ namespace GrapeCity.Enterprise.Data.Streaming
                 }
                 writer.Flush();
             }
-            await WriteAsync(columns.Select(c => (Convert.ToString(c.Item1), (Type)(object)c.Item2)).ToList(), dataRows);
+            await WriteAsync<TName, TType>(columns.Select(c => (c.Item1, c.Item2)).ToList(), dataRows);
         }
     }
 }

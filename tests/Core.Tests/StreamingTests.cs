@@ -2,13 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.Data.DataEngine.Aggregates;
 using GrapeCity.Enterprise.Data.Streaming;
 using GrapeCity.Enterprise.Data.Streaming.Client;
+using GrapeCity.Enterprise.Data.Streaming.Host;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Abstractions;
+using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -77,48 +84,39 @@ public class StreamingTests
         Assert.Equal("/api/semantic/data", server.LastPath);
     }
 
-    /// <summary>A loopback HTTP server answering the streaming endpoints with rows written by the part's own writers.</summary>
+    /// <summary>A loopback web app answering the streaming endpoints through the host part's results (014).</summary>
     private sealed class RowServer : IDisposable
     {
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly WebApplication _app;
         public string Url { get; }
         public string LastPath { get; private set; }
 
         public RowServer()
         {
-            var tcp = new TcpListener(IPAddress.Loopback, 0);
-            tcp.Start();
-            var port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-            tcp.Stop();
-            Url = $"http://127.0.0.1:{port}/";
-            _listener.Prefixes.Add(Url);
-            _listener.Start();
-            _ = Task.Run(Serve);
-        }
-
-        private async Task Serve()
-        {
-            while (_listener.IsListening)
+            var builder = WebApplication.CreateBuilder();
+            builder.WebHost.UseUrls("http://127.0.0.1:0").ConfigureKestrel(o => o.AllowSynchronousIO = true); // as the server (096) sets it
+            _app = builder.Build();
+            _app.Run(async ctx =>
             {
-                HttpListenerContext ctx;
-                try { ctx = await _listener.GetContextAsync(); } catch { return; }
-                LastPath = ctx.Request.Url.AbsolutePath;
-                var body = JObject.Parse(new StreamReader(ctx.Request.InputStream).ReadToEnd());
+                LastPath = ctx.Request.Path;
+                var body = JObject.Parse(await new StreamReader(ctx.Request.Body).ReadToEndAsync());
                 var rows = new[] { new object[] { 3, "x" } };
+                IActionResult result;
                 if (LastPath == "/api/semantic/data")
                 {
-                    await new SemanticDataRowStreamWriter(ctx.Response.OutputStream, Encoding.UTF8).WriteAsync<string, Type, AggregateFunction>(
-                        new List<(string, Type, AggregateFunction)> { ("total", typeof(int), AggregateFunction.Sum), ("name", typeof(string), AggregateFunction.None) }, rows);
+                    result = new SemanticStreamDataResult(new List<(string, Type, AggregateFunction)> { ("total", typeof(int), AggregateFunction.Sum), ("name", typeof(string), AggregateFunction.None) }, rows, null);
                 }
                 else
                 {
                     var echo = $"{body["Sql"]}|{body["DatasourceId"]}|{body["Revision"]}|{string.Join(",", body["Parameters"].Select(x => $"{x["Name"]}={x["Value"]}"))}|{ctx.Request.Headers["Authorization"]}";
-                    await new DataRowStreamWriter(ctx.Response.OutputStream, Encoding.UTF8).WriteAsync(new List<(string, Type)> { ("echo", typeof(string)) }, new[] { new object[] { echo } });
+                    result = new StreamDataResult(new List<(string, Type)> { ("echo", typeof(string)) }, new[] { new object[] { echo } }, null);
                 }
-                ctx.Response.Close();
-            }
+                await result.ExecuteResultAsync(new ActionContext(ctx, new RouteData(), new ActionDescriptor()));
+            });
+            _app.StartAsync().GetAwaiter().GetResult();
+            Url = _app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
         }
 
-        public void Dispose() => _listener.Close();
+        public void Dispose() => _app.DisposeAsync().AsTask().GetAwaiter().GetResult();
     }
 }
