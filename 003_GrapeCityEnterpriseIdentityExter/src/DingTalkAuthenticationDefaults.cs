@@ -46,6 +46,8 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
         /// Addresses of the DingTalk open platform API; the response field names below match the
         /// JSON these calls return.
         /// </summary>
+        public const string ApiBaseAddress = "https://oapi.dingtalk.com";
+
         public const string AuthorizationEndpoint = "https://oapi.dingtalk.com/connect/qrconnect";
 
         public const string AppTokenEndpoint = "https://oapi.dingtalk.com/sns/gettoken";
@@ -157,6 +159,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
         public const string SettingItemEnableSendingMessage = "EnableSendingMessage";
         public const string SettingItemEnableAutomaticSync = "EnableAutomaticSynchronization";
         public const string SettingItemAutomaticSyncInterval = "AutomaticSynchronizationInterval";
+        public const string SettingItemApiBaseAddress = "ApiBaseAddress";
         #endregion
 
         #region error code

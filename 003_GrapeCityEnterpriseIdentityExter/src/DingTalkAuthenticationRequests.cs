@@ -79,7 +79,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             string code)
         {
             var endpoint = QueryHelpers.AddQueryString(
-                "https://oapi.dingtalk.com/user/getuserinfo",
+                DingTalkHttpClients.ApiBaseAddress + "/user/getuserinfo",
                 new Dictionary<string, string>
                 {
                     ["access_token"] = accessToken,
@@ -96,7 +96,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             string userId)
         {
             var endpoint = QueryHelpers.AddQueryString(
-                "https://oapi.dingtalk.com/user/get",
+                DingTalkHttpClients.ApiBaseAddress + "/user/get",
                 new Dictionary<string, string>
                 {
                     ["access_token"] = accessToken,
@@ -117,7 +117,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             int departmentId = 1)
         {
             var endpoint = QueryHelpers.AddQueryString(
-                "https://oapi.dingtalk.com/user/list",
+                DingTalkHttpClients.ApiBaseAddress + "/user/list",
                 new Dictionary<string, string>
                 {
                     ["access_token"] = accessToken,
@@ -142,7 +142,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             int maxConcurrentRequests)
         {
             var endpoint = QueryHelpers.AddQueryString(
-                "https://oapi.dingtalk.com/department/list",
+                DingTalkHttpClients.ApiBaseAddress + "/department/list",
                 new Dictionary<string, string>
                 {
                     ["access_token"] = accessToken
@@ -163,7 +163,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             long deptId)
         {
             var endpoint = QueryHelpers.AddQueryString(
-                "https://oapi.dingtalk.com/department/get",
+                DingTalkHttpClients.ApiBaseAddress + "/department/get",
                 new Dictionary<string, string>
                 {
                     ["access_token"] = accessToken,
@@ -207,7 +207,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             int deptId)
         {
             var endpoint = QueryHelpers.AddQueryString(
-                "https://oapi.dingtalk.com/user/getDeptMember",
+                DingTalkHttpClients.ApiBaseAddress + "/user/getDeptMember",
                 new Dictionary<string, string>
                 {
                     ["access_token"] = accessToken,
@@ -234,7 +234,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             int size = 100)
         {
             var endpoint = QueryHelpers.AddQueryString(
-                "https://oapi.dingtalk.com/user/listbypage",
+                DingTalkHttpClients.ApiBaseAddress + "/user/listbypage",
                 new Dictionary<string, string>
                 {
                     ["access_token"] = accessToken,
@@ -261,7 +261,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             string accessToken)
         {
             var endpoint = QueryHelpers.AddQueryString(
-                "https://oapi.dingtalk.com/auth/scopes",
+                DingTalkHttpClients.ApiBaseAddress + "/auth/scopes",
                 new Dictionary<string, string>
                 {
                     ["access_token"] = accessToken
@@ -285,7 +285,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             bool recursion = false)
         {
             var endpoint = QueryHelpers.AddQueryString(
-                "https://oapi.dingtalk.com/department/list_ids",
+                DingTalkHttpClients.ApiBaseAddress + "/department/list_ids",
                 new Dictionary<string, string>
                 {
                     ["access_token"] = accessToken,
@@ -321,7 +321,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             int offset = 0)
         {
             var endpoint = QueryHelpers.AddQueryString(
-                "https://oapi.dingtalk.com/topapi/role/list",
+                DingTalkHttpClients.ApiBaseAddress + "/topapi/role/list",
                 new Dictionary<string, string>
                 {
                     ["access_token"] = accessToken
@@ -367,7 +367,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             int offset = 0)
         {
             var endpoint = QueryHelpers.AddQueryString(
-                "https://oapi.dingtalk.com/topapi/role/simplelist",
+                DingTalkHttpClients.ApiBaseAddress + "/topapi/role/simplelist",
                 new Dictionary<string, string>
                 {
                     ["access_token"] = accessToken
@@ -402,7 +402,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             var timestamp = DingTalkSignature.GetTimeStamp().ToString();
             var signature = DingTalkSignature.Sign(timestamp, appSecret);
             var endpoint = QueryHelpers.AddQueryString(
-                "https://oapi.dingtalk.com/sns/getuserinfo_bycode",
+                DingTalkHttpClients.ApiBaseAddress + "/sns/getuserinfo_bycode",
                 new Dictionary<string, string>
                 {
                     ["accessKey"] = appId,
@@ -422,7 +422,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             string unionId)
         {
             var endpoint = QueryHelpers.AddQueryString(
-                 "https://oapi.dingtalk.com/user/getUseridByUnionid",
+                 DingTalkHttpClients.ApiBaseAddress + "/user/getUseridByUnionid",
                  new Dictionary<string, string>
                  {
                      ["access_token"] = accessToken,
@@ -441,7 +441,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             int agentId)
         {
             var endpoint = QueryHelpers.AddQueryString(
-                "https://oapi.dingtalk.com/microapp/visible_scopes",
+                DingTalkHttpClients.ApiBaseAddress + "/microapp/visible_scopes",
                 new Dictionary<string, string>
                 {
                     ["access_token"] = accessToken

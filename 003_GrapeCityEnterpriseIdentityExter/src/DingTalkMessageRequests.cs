@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk.JsonConverters;
 using Microsoft.AspNetCore.WebUtilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -77,7 +76,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
         /// </summary>
         public static async Task<DingTalkMessageResponse> SendMessageAsync(HttpClient httpClient, ExternalMessage msg, string accessToken, string agentId)
         {
-            var url = QueryHelpers.AddQueryString("https://oapi.dingtalk.com/topapi/message/corpconversation/asyncsend_v2",
+            var url = QueryHelpers.AddQueryString(DingTalkHttpClients.ApiBaseAddress + "/topapi/message/corpconversation/asyncsend_v2",
                 new Dictionary<string, string?>
                 {
                     ["access_token"] = accessToken

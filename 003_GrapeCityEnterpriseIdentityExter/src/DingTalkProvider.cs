@@ -57,6 +57,8 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
             // the cast.
             _autoSyncInterval = (int)_config.Number("AutomaticSynchronizationInterval", 0L);
             _maxConcurrentRequests = (int)_config.Number("MaxConcurrentRequests", 0L);
+            string apiBaseAddress = _config.Text(DingTalkAuthenticationDefaults.SettingItemApiBaseAddress, "");
+            DingTalkHttpClients.ApiBaseAddress = string.IsNullOrWhiteSpace(apiBaseAddress) ? DingTalkAuthenticationDefaults.ApiBaseAddress : apiBaseAddress.TrimEnd('/');
         }
 
         public string ProviderName => "DingTalk";

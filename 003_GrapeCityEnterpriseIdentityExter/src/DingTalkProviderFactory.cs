@@ -50,6 +50,11 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
                     Restriction = ConfigurationItemRestriction.IsOptional,
                     ValueType = ConfigurationItemValueType.Long,
                     Value = 48
+                },
+                new(DingTalkAuthenticationDefaults.SettingItemApiBaseAddress)
+                {
+                    Restriction = ConfigurationItemRestriction.IsOptional,
+                    Value = DingTalkAuthenticationDefaults.ApiBaseAddress
                 }
         };
 

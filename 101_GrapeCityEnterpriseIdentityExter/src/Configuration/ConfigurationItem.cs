@@ -5,7 +5,10 @@ namespace GrapeCity.Enterprise.Identity.ExternalIdentityProvider.Configuration
     public enum ConfigurationItemRestriction
     {
         Mandatory,
-        Optional
+        Optional,
+        // Names other plug-in versions use for the same values.
+        MayNotDelete = Mandatory,
+        IsOptional = Optional
     }
 
     public enum ConfigurationItemValueType
@@ -13,7 +16,12 @@ namespace GrapeCity.Enterprise.Identity.ExternalIdentityProvider.Configuration
         Text,
         Boolean,
         Number,
-        Password
+        Password,
+        // Names other plug-in versions use for the same values.
+        String = Text,
+        Bool = Boolean,
+        Int = Number,
+        Long = Number
     }
 
     /// <summary>

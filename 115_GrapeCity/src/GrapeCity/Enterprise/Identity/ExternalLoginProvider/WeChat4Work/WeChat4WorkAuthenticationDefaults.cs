@@ -22,6 +22,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
         public const string QRCallbackPath = "/wechat4work/qr-callback";
         public const string LogoUrl = "wechat4work/assets/logo";
 
+        public const string ApiBaseAddress = "https://qyapi.weixin.qq.com";
         public const string LoginScriptSrc = "https://rescdn.qqmail.com/node/ww/wwopenmng/js/sso/wwLogin-1.0.0.js";
         public const string AuthorizationEndpoint = "https://open.work.weixin.qq.com/wwopen/sso/qrConnect";
         public const string TokenEndpoint = "https://qyapi.weixin.qq.com/cgi-bin/gettoken";
@@ -84,6 +85,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
         public const string SettingItemEnableSendingMessage = "EnableSendingMessage";
         public const string SettingItemEnableAutoSync = "EnableAutomaticSynchronization";
         public const string SettingItemAutoSyncInterval = "AutomaticSynchronizationInterval";
+        public const string SettingItemApiBaseAddress = "ApiBaseAddress";
 
         /// <summary>
         /// Negative codes for local failures, kept apart from the codes the remote service returns.

@@ -62,7 +62,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
         /// <param name="corpSecret">某个应用的 Secret，公共参数</param>
         /// <returns>借口调用凭据 access token</returns>
         /// <exception cref="HttpRequestException">http 状态码非 200，errcode 非 0</exception>
-        public static async Task<(string accessToken, int expireIn)> GetAccessTokenAsync(
+        public static async Task<(string AccessToken, int ExpireSeconds)> GetAccessTokenAsync(
                                                 HttpClient httpClient,
                                                 string corpId,
                                                 string corpSecret)
@@ -72,7 +72,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
                 {"corpid", corpId },
                 {"corpsecret", corpSecret },
             };
-            const string BaseAddress = "https://qyapi.weixin.qq.com/cgi-bin/gettoken";
+            string BaseAddress = WeChat4WorkHttpClients.ApiBaseAddress + "/cgi-bin/gettoken";
             // AddQueryString URL-encodes each value, so a secret containing characters such as '&'
             // or '=' cannot split the query.
             var address = QueryHelpers.AddQueryString(BaseAddress, query);
@@ -103,7 +103,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
                 {"access_token", accessToken },
                 {"code", code },
             };
-            const string BaseAddress = "https://qyapi.weixin.qq.com/cgi-bin/user/getuserinfo";
+            string BaseAddress = WeChat4WorkHttpClients.ApiBaseAddress + "/cgi-bin/user/getuserinfo";
             var address = QueryHelpers.AddQueryString(BaseAddress, query);
             var jobj = await GetAsync(httpClient, address, $"Retrieving user information");
 
@@ -130,7 +130,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
                 {"access_token", accessToken },
                 {"userid", userId },
             };
-            const string BaseAddress = "https://qyapi.weixin.qq.com/cgi-bin/user/get";
+            string BaseAddress = WeChat4WorkHttpClients.ApiBaseAddress + "/cgi-bin/user/get";
             var address = QueryHelpers.AddQueryString(BaseAddress, query);
             var jobj = await GetAsync(httpClient, address, $"Retrieving user profile");
 
@@ -159,7 +159,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
                 {"department_id", departmentId.ToString() },
                 {"fetch_child", fetchChild ? "1" : "0" },
             };
-            const string BaseAddress = "https://qyapi.weixin.qq.com/cgi-bin/user/list";
+            string BaseAddress = WeChat4WorkHttpClients.ApiBaseAddress + "/cgi-bin/user/list";
             var address = QueryHelpers.AddQueryString(BaseAddress, query);
             var jobj = await GetAsync(httpClient, address, $"Get department users");
 
@@ -196,7 +196,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
                 {"department_id", departmentId.ToString() },
                 {"fetch_child", "0" }
             };
-            const string BaseAddress = "https://qyapi.weixin.qq.com/cgi-bin/user/list";
+            string BaseAddress = WeChat4WorkHttpClients.ApiBaseAddress + "/cgi-bin/user/list";
             var address = QueryHelpers.AddQueryString(BaseAddress, query);
             var jobj = await GetAsync(httpClient, address, $"Get department members");
 
@@ -258,7 +258,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
             {
                 {"access_token", accessToken },
             };
-            const string BaseAddress = "https://qyapi.weixin.qq.com/cgi-bin/department/list";
+            string BaseAddress = WeChat4WorkHttpClients.ApiBaseAddress + "/cgi-bin/department/list";
             var address = QueryHelpers.AddQueryString(BaseAddress, query);
             var jobj = await GetAsync(httpClient, address, $"Get department list");
             var departmentList = jobj.Value<JArray>("department");
@@ -313,7 +313,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
             {
                 {"access_token", accessToken },
             };
-            const string BaseAddress = "https://qyapi.weixin.qq.com/cgi-bin/department/list";
+            string BaseAddress = WeChat4WorkHttpClients.ApiBaseAddress + "/cgi-bin/department/list";
             var address = QueryHelpers.AddQueryString(BaseAddress, query);
             var jobj = await GetAsync(httpClient, address, $"Get department list");
             var departmentList = jobj.Value<JArray>("department");
@@ -378,7 +378,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
                 {"access_token", accessToken },
                 {"id", deptId.ToString() }
             };
-            const string BaseAddress = "https://qyapi.weixin.qq.com/cgi-bin/department/list";
+            string BaseAddress = WeChat4WorkHttpClients.ApiBaseAddress + "/cgi-bin/department/list";
             var address = QueryHelpers.AddQueryString(BaseAddress, query);
             var jobj = await GetAsync(httpClient, address, $"Get department information");
             // With an id supplied, the list endpoint returns that department together with its
@@ -421,7 +421,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
             {
                 {"access_token", accessToken },
             };
-            const string BaseAddress = "https://qyapi.weixin.qq.com/cgi-bin/department/list";
+            string BaseAddress = WeChat4WorkHttpClients.ApiBaseAddress + "/cgi-bin/department/list";
             var address = QueryHelpers.AddQueryString(BaseAddress, query);
             var jobj = await GetAsync(httpClient, address, $"Get department list");
             JArray departmentList = jobj.Value<JArray>("department");
@@ -480,7 +480,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
                 {"access_token", accessToken },
                 {"tagid", roleId.ToString() }
             };
-            const string BaseAddress = "https://qyapi.weixin.qq.com/cgi-bin/tag/get";
+            string BaseAddress = WeChat4WorkHttpClients.ApiBaseAddress + "/cgi-bin/tag/get";
             var address = QueryHelpers.AddQueryString(BaseAddress, query);
             var jobj = await GetAsync(httpClient, address, $"Get role users");
             string tagName = jobj.Value<string>("tagname");
@@ -508,7 +508,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
                 {"access_token", accessToken },
             };
 
-            const string BaseAddress = "https://qyapi.weixin.qq.com/cgi-bin/tag/list";
+            string BaseAddress = WeChat4WorkHttpClients.ApiBaseAddress + "/cgi-bin/tag/list";
             var address = QueryHelpers.AddQueryString(BaseAddress, query);
             var jobj = await GetAsync(httpClient, address, $"Get tags list");
 
@@ -558,7 +558,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
                 {"agentid", agentId.ToString() }
             };
 
-            var baseAddress = "https://qyapi.weixin.qq.com/cgi-bin/agent/get";
+            var baseAddress = WeChat4WorkHttpClients.ApiBaseAddress + "/cgi-bin/agent/get";
             var address = QueryHelpers.AddQueryString(baseAddress, query);
 
             var jobj = await GetAsync(httpClient, address, $"Get authorized object");

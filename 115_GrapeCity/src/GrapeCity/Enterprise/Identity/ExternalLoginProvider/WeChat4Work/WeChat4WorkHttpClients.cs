@@ -10,5 +10,11 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
         public const string IdentityServiceHttpClientName = "identity-service";
 
         public static readonly HttpClient DefaultHttpClient = new HttpClient();
+
+        /// <summary>
+        /// Address of the platform's server API; each provider sets it from its ApiBaseAddress
+        /// setting.
+        /// </summary>
+        public static string ApiBaseAddress { get; set; } = WeChat4WorkAuthenticationDefaults.ApiBaseAddress;
     }
 }

@@ -126,7 +126,7 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
         /// </summary>
         public static async Task<WeChat4WorkMessageResponse> SendMessageAsync(HttpClient httpClient, ExternalMessage msg, string accessToken, string agentId)
         {
-            var url = QueryHelpers.AddQueryString("https://qyapi.weixin.qq.com/cgi-bin/message/send", "access_token", accessToken);
+            var url = QueryHelpers.AddQueryString(WeChat4WorkHttpClients.ApiBaseAddress + "/cgi-bin/message/send", "access_token", accessToken);
 
             using var reqMsg = new HttpRequestMessage(HttpMethod.Post, url);
             var msgBody = BuildMessageBody(msg, agentId);

@@ -66,6 +66,8 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
             // Numbers are cast down to int, dropping any fractional part.
             _autoSyncInterval = (int)_config.Number("AutomaticSynchronizationInterval");
             _maxConcurrentRequests = (int)_config.Number("MaxConcurrentRequests");
+            string apiBaseAddress = _config.Text(WeChat4WorkAuthenticationDefaults.SettingItemApiBaseAddress);
+            WeChat4WorkHttpClients.ApiBaseAddress = string.IsNullOrWhiteSpace(apiBaseAddress) ? WeChat4WorkAuthenticationDefaults.ApiBaseAddress : apiBaseAddress.TrimEnd('/');
         }
 
         #region IExternalLoginProvider

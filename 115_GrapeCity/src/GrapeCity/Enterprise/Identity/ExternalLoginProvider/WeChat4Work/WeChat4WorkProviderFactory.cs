@@ -52,6 +52,11 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
                 ValueType = ConfigurationItemValueType.Int,
                 Value = 48
             },
+            new ConfigurationItem(WeChat4WorkAuthenticationDefaults.SettingItemApiBaseAddress)
+            {
+                Restriction = ConfigurationItemRestriction.Optional,
+                Value = WeChat4WorkAuthenticationDefaults.ApiBaseAddress
+            },
         };
 
         public string ProviderName => WeChat4WorkAuthenticationDefaults.Issuer;

@@ -1,0 +1,77 @@
+using GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider;
+using GrapeCity.Enterprise.Identity.ExternalIdentityProvider.Configuration;
+using GrapeCity.Enterprise.Identity.SecurityProvider;
+
+namespace IdentityPlugins.Tests;
+
+/// <summary>
+/// The OpenLDAP security provider against slapd started by .ci/slapd (ldap://127.0.0.1:3389,
+/// users and groups from ldap/users.ldif).
+/// </summary>
+public class LdapSecurityProviderTests
+{
+    private static List<ConfigurationItem> Settings(string adminPassword = "admin") => new()
+    {
+        new ConfigurationItem { Name = "Server URL", Value = "LDAP://127.0.0.1:3389/dc=example,dc=test" },
+        new ConfigurationItem { Name = "Admin User", Value = "cn=admin,dc=example,dc=test" },
+        new ConfigurationItem { Name = "Admin Password", ValueType = ConfigurationItemValueType.Password, Value = adminPassword },
+        new ConfigurationItem { Name = "Admin Groups", Value = "Administrators" },
+        new ConfigurationItem { Name = "User Name", Value = "cn" },
+        new ConfigurationItem { Name = "User Display Name", Value = "displayName" },
+        new ConfigurationItem { Name = "Use member chain rule group search", ValueType = ConfigurationItemValueType.Boolean, Value = false },
+        new ConfigurationItem { Name = "Use SSL/TLS", ValueType = ConfigurationItemValueType.Boolean, Value = false },
+        new ConfigurationItem { Name = "User Context", Value = "mail" },
+    };
+
+    private static Task<ISecurityProvider> CreateAsync(string adminPassword = "admin") =>
+        ((ISecurityProviderFactory)new OpenLdapSecurityProviderFactory()).CreateAsync(Settings(adminPassword), null);
+
+    [Fact]
+    public async Task Login_ReadsNestedGroupsAsRoles_MapsAdminGroup_AndReadsContext()
+    {
+        var provider = await CreateAsync();
+
+        var token = await provider.GenerateTokenAsync("alice", "alice-pw");
+
+        Assert.NotNull(token);
+        Assert.True(await provider.ValidateTokenAsync(token));
+        var roles = await provider.GetUserRolesAsync(token);
+        Assert.Equal(new[] { "Administrators", "Sales", "Staff", "administrator" }, roles.OrderBy(r => r, StringComparer.Ordinal));
+        Assert.Equal(new[] { "Administrators", "Sales", "Staff" }, await provider.GetUserOrganizationsAsync(token));
+        var descriptor = await provider.GetUserDescriptorAsync(token);
+        Assert.Equal("alice", descriptor.ExternalUserId);
+        Assert.Equal("Alice Smith", descriptor.ExternalUserName);
+        Assert.Equal("Open LDAP Security Provider", descriptor.ExternalProvider);
+        var context = await provider.GetUserContextAsync(token);
+        Assert.Equal("alice@example.test", await context.GetValueAsync("mail"));
+    }
+
+    [Fact]
+    public async Task LoginByUid_UserOutsideAdminGroups_GetsOnlyOwnGroup()
+    {
+        var provider = await CreateAsync();
+
+        var token = await provider.GenerateTokenAsync("bjones", "bob-pw");
+
+        Assert.Equal(new[] { "Support" }, await provider.GetUserRolesAsync(token));
+        // Without a display name the user name stands in for it.
+        var descriptor = await provider.GetUserDescriptorAsync(token);
+        Assert.Equal("bob", descriptor.ExternalUserName);
+    }
+
+    [Fact]
+    public async Task WrongPasswordOrUnknownUser_IsRefused()
+    {
+        var provider = await CreateAsync();
+
+        Assert.Null(await provider.GenerateTokenAsync("alice", "wrong"));
+        Assert.Null(await provider.GenerateTokenAsync("nobody", "alice-pw"));
+        Assert.False(await provider.ValidateTokenAsync("not a ticket"));
+    }
+
+    [Fact]
+    public async Task WrongAdminPassword_FailsWhenProviderIsCreated()
+    {
+        await Assert.ThrowsAsync<ProviderException>(() => CreateAsync("wrong"));
+    }
+}
