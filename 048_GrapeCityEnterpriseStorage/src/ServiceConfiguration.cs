@@ -83,6 +83,7 @@ namespace GrapeCity.Enterprise.Storage
                     .AddSingleton(typeof(ILogger<>), typeof(StorageLogger<>))
                     .AddSingleton<ILogger, StorageLogger>()
                     .AddSingleton<ITriggerProvider, TriggerProvider>()
+                    .AddSingleton<RoleAclCacheRuntimeConfig>()
                     .AddSingleton<IQueryFilterProvider, QueryFilterProvider>()
                     ;
 

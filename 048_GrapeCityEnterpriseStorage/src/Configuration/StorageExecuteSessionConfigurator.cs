@@ -28,10 +28,10 @@ namespace GrapeCity.Enterprise.Storage.Configuration
         {
             // The value must equal one of these six exactly, so a combination of several flags is
             // rejected even if each flag is allowed on its own.
-            if (this._config.UseAlternativeReadPermission != Operations.Select &&
+            if (this._config.UseAlternativeReadPermission != Operations.Execute &&
                 this._config.UseAlternativeReadPermission != Operations.Update &&
-                this._config.UseAlternativeReadPermission != Operations.UpdateAcl &&
-                this._config.UseAlternativeReadPermission != Operations.GrantAcl &&
+                this._config.UseAlternativeReadPermission != Operations.ChangePermission &&
+                this._config.UseAlternativeReadPermission != Operations.ChangePermission &&
                 this._config.UseAlternativeReadPermission != Operations.Read &&
                 this._config.UseAlternativeReadPermission != Operations.Delete)
             {

@@ -23,8 +23,8 @@ namespace GrapeCity.Enterprise.Storage.Databases
             // Oracle 数据库
             _collection[StorageEngineDatabaseType.Oracle] = new OracleDatabase();
 
-            // 达梦数据库
-            _collection[StorageEngineDatabaseType.DM] = new DMDatabase();
+            // 达梦数据库: no EF Core provider for DM is available to this build, so DM is left
+            // unregistered and GetDatabaseDescription refuses it as unsupported.
 
             // MySQL 数据库
             _collection[StorageEngineDatabaseType.MySql] = new MySQLDatabase();

@@ -1,7 +1,6 @@
 using GrapeCity.Enterprise.Storage.Configuration;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using GrapeCity.Enterprise.Storage.Models;
-using GrapeCity.Enterprise.Storage.Persistence.EntityFramework;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations.Internal;

@@ -2,7 +2,6 @@ using System.Linq.Expressions;
 using System.Text.Json.Serialization;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
-using GrapeCity.Enterprise.Storage.Internal;
 
 namespace GrapeCity.Enterprise.Storage.Servicing;
 

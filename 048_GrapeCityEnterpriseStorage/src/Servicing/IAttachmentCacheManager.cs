@@ -1,5 +1,4 @@
 using Microsoft.Extensions.Caching.Memory;
-using GrapeCity.Enterprise.Storage.Extra;
 using System.Diagnostics.CodeAnalysis;
 using GrapeCity.Enterprise.Storage.Facade;
 

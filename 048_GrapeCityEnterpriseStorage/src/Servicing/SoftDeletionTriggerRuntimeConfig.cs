@@ -32,7 +32,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                         action(new SoftDeletedEventAdapter<TEntity>(arg));
                     };
 
-                this._triggerConfig.AddEnvelopeTrigger(TriggerType.SoftDeleted, actionConfigured);
+                this._triggerConfig.AddEnvelopeTrigger<TEntity>(TriggerType.SoftDeleted, actionConfigured);
             }
             return this;
         }
@@ -49,7 +49,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
 
                 // The soft-deleting callback is registered under TriggerType.Deleting, so it fires
                 // wherever that trigger type fires.
-                this._triggerConfig.AddEnvelopeTrigger(TriggerType.Deleting, actionConfigured);
+                this._triggerConfig.AddEnvelopeTrigger<TEntity>(TriggerType.Deleting, actionConfigured);
             }
             return this;
         }

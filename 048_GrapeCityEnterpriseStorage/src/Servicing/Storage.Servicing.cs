@@ -5,10 +5,6 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 
 using GrapeCity.Enterprise.Storage.Extension;
-using GrapeCity.Enterprise.Storage.Extension.Entities.Traced;
-using GrapeCity.Enterprise.Storage.Extension.Entities.Traced.Revisions;
-using GrapeCity.Enterprise.Storage.Extension.Entities.Traced.Revisions.Variants;
-using GrapeCity.Enterprise.Storage.Extension.Utilities;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 
@@ -16,7 +12,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.Extensions.DependencyInjection;
 
-using Constants = GrapeCity.Enterprise.Storage.Extension.Utilities.Constants;
 
 
 namespace GrapeCity.Enterprise.Storage.Servicing

@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using System.Text.Json;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.Storage.Extension;
-using GrapeCity.Enterprise.Storage.Extension.Exceptions;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using GrapeCity.Enterprise.Storage.Models;
@@ -45,10 +44,10 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // the per-record result unchanged.
             var collectionOps = collectionAclEnabled
                 ? GetEffectiveCollectionOperations<TEntity>()
-                : Operations.EnforcePermission | Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute;
+                : Operations.Create | Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute;
 
             // The creator of a record skips the per-record grants and gets whatever the collection
-            // allows, with EnforcePermission masked off.
+            // allows, with Create masked off.
             if (!rowAclEnabled || createdBy == CurrentUser.Key)
                 return collectionOps & (Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute);
 
@@ -189,7 +188,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
 
             var collectionOps = collectionAclEnabled
                 ? GetEffectiveCollectionOperations<TEntity>()
-                : Operations.EnforcePermission | Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute;
+                : Operations.Create | Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute;
 
             if (!rowAclEnabled || createdBy == CurrentUser.Key)
                 return collectionOps & (Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute);
@@ -345,8 +344,8 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 //row exceptions will be ignored
                 var collectionOps = GetEffectiveCollectionOperations<TEntity>();
 
-                // EnforcePermission is stripped so table values hold only action rights.
-                return envelopes.Select(e => e.Id).ToList().ToDictionary(i => i, (i) => collectionOps & ~Operations.EnforcePermission);
+                // Create is stripped so table values hold only rights on existing records.
+                return envelopes.Select(e => e.Id).ToList().ToDictionary(i => i, (i) => collectionOps & ~Operations.Create);
             }
 
             if (collectionAclEnabled && rowAclEnabled)
@@ -362,6 +361,43 @@ namespace GrapeCity.Enterprise.Storage.Servicing
 
             // The four flag combinations above cover every case, so this is never reached.
             throw new StorageInternalException("Unreachable code");
+        }
+
+        /// <summary>
+        /// The user's rights per record from the row ACL alone: the OR of the entries of every
+        /// role the user holds; a record without entries gives full rights to its creator's role.
+        /// </summary>
+        private IReadOnlyDictionary<string, Operations> GetEffectiveOperationsTableWithoutCollectionAcl<TEntity>(IQueryable<Envelope<TEntity>> envelopes)
+        {
+            const Operations full = Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute;
+            var q = from env in envelopes
+                join acl in _dbContext.Set<RowAcl<TEntity>>() on env.Id equals acl.RefId into acls from tmp in acls.DefaultIfEmpty()
+                select new { Id = env.Id, CreatedBy = env.CreatedBy, acl = tmp };
+            var userRoles = CurrentUser.Roles.ToList();
+            return q.ToList().GroupBy(t => new { t.Id, t.CreatedBy }).ToDictionary(
+                g => g.Key.Id,
+                g =>
+                {
+                    var creatorRole = _MakeUserRole(g.Key.CreatedBy);
+                    var entries = g.Where(gg => gg.acl != null).Select(gg => gg.acl)
+                        .GroupBy(a => a.Role)
+                        .ToDictionary(g1 => g1.Key, g1 =>
+                        {
+                            Operations result = 0;
+                            if (g1.Any(a => a.Read == 1)) result |= Operations.Read;
+                            if (g1.Any(a => a.Update == 1)) result |= Operations.Update;
+                            if (g1.Any(a => a.Delete == 1)) result |= Operations.Delete;
+                            if (g1.Any(a => a.ChangePermission == 1)) result |= Operations.ChangePermission;
+                            if (g1.Any(a => a.Execute == 1)) result |= Operations.Execute;
+                            if (_shouldCheckAltReadPermission && result.HasFlag(_useAlternativeReadPermission))
+                                result |= Operations.Read;
+                            return result;
+                        });
+                    if (!entries.ContainsKey(creatorRole))
+                        entries[creatorRole] = full;
+                    return entries.Where(entry => userRoles.Contains(entry.Key))
+                        .Aggregate(Operations.None, (ops, entry) => ops | entry.Value);
+                });
         }
     }
 }

@@ -10,14 +10,11 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.Extensions.DependencyInjection;
 using GrapeCity.Enterprise.Storage.Models;
-using GrapeCity.Enterprise.Storage.Core;
 using GrapeCity.Enterprise.Storage.Annotations;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
-using GrapeCity.Enterprise.Storage.Magic;
 using GrapeCity.Enterprise.Storage.Extension;
 using System.Text.Json;
-using GrapeCity.Enterprise.Storage.Servicing.Providers;
 using NewLife.Serialization;
 
 namespace GrapeCity.Enterprise.Storage.Servicing
@@ -40,7 +37,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             if (CurrentUser.IsSuperUser())
                 return (await envelopes.Select(e => e.Id).ToListAsync()).ToDictionary(
                     i => i,
-                    i => Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute);
+                    i => Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute);
 
             // The four combinations below cover every case of the two flags, so the throw after
             // them is never reached.
@@ -52,7 +49,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             {
                 return (await envelopes.Select(e => e.Id).ToListAsync()).ToDictionary(
                     i => i,
-                    i => Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute);
+                    i => Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute);
             }
             
             // row ACL is enabled, collection ACL is disabled
@@ -67,7 +64,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 var collectionPermission = await GetEffectiveCollectionOperationsAsync<TEntity>();
                 return (await envelopes.Select(e => e.Id).ToListAsync()).ToDictionary(
                     i => i,
-                    i => collectionPermission & (Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute));
+                    i => collectionPermission & (Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute));
             }
 
             // both collection ACL and row ACL are enabled
@@ -90,14 +87,6 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 var q = from env in envelopes
                     join acl in raclEntities on env.Id equals acl.RefId into acls from tmp in acls.DefaultIfEmpty()
                     select new { Id = env.Id, CreatedBy = env.CreatedBy, acl = tmp };
-                // These masks are bit positions in the stored Op value. They are separate from the
-                // Operations enum values, which is why each bit is mapped to an enum flag one by
-                // one below.
-                const long readMask = 0x10;
-                const long writeMask = 0x8;
-                const long deleteMask = 0x2000;
-                const long changPermissionMask = 0x2;
-                const long executeMask = 0x1000;
                 // Grouping is by both Id and CreatedBy so the creator is available per envelope.
                 // An Id always has one CreatedBy, so the result still has one entry per Id.
                 var qr = (await q.ToListAsync()).GroupBy(t => new {t.Id, t.CreatedBy}).ToDictionary(
@@ -113,7 +102,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                         if (!aclEnumerable.Any())
                             return new Dictionary<string, Operations>
                             {
-                                {_MakeUserRole(g.Key.CreatedBy), Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute}
+                                {_MakeUserRole(g.Key.CreatedBy), Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute}
                             };
                         var entryDict = new Dictionary<string, Operations>();
                         entryDict = aclEnumerable.GroupBy(raclEntity => raclEntity.Role)
@@ -121,22 +110,20 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                              {
                                  var temp = g1.ToList();
 
-                                 // ReSharper disable once AccessToModifiedClosure
-                                 long temp1 = temp.Sum(raclEntity => (long) raclEntity.Op) & 0xFFFFFFFF;
                                  Operations result = 0;
-                                 if ((temp1 & readMask) == readMask)
+                                 if (temp.Any(raclEntity => raclEntity.Read == 1))
                                      result |= Operations.Read;
 
-                                 if ((temp1 & writeMask) == writeMask)
-                                     result |= Operations.Write;
+                                 if (temp.Any(raclEntity => raclEntity.Update == 1))
+                                     result |= Operations.Update;
 
-                                 if ((temp1 & deleteMask) == deleteMask)
+                                 if (temp.Any(raclEntity => raclEntity.Delete == 1))
                                      result |= Operations.Delete;
 
-                                 if ((temp1 & changPermissionMask) == changPermissionMask)
+                                 if (temp.Any(raclEntity => raclEntity.ChangePermission == 1))
                                      result |= Operations.ChangePermission;
 
-                                 if ((temp1 & executeMask) == executeMask)
+                                 if (temp.Any(raclEntity => raclEntity.Execute == 1))
                                      result |= Operations.Execute;
 
                                  // The alternative read rule adds Read only when the role holds
@@ -146,7 +133,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                                  if (_shouldCheckAltReadPermission)
                                      result |= _useAlternativeReadPermission switch
                                      {
-                                         Operations.Write when (result & Operations.Write) == Operations.Write => Operations.Read,
+                                         Operations.Update when (result & Operations.Update) == Operations.Update => Operations.Read,
                                          Operations.Delete when (result & Operations.Delete) == Operations.Delete => Operations.Read,
                                          Operations.Execute when (result & Operations.Execute) == Operations.Execute => Operations.Read,
                                          Operations.ChangePermission when (result & Operations.ChangePermission) == Operations.ChangePermission => Operations.Read,
@@ -158,7 +145,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                         // If no acl entry for envelope's creator, apply owner acl
                         foreach (var role in new[] {_MakeUserRole(g.Key.CreatedBy)})
                             if (!entryDict.ContainsKey(role))
-                                entryDict[role] = Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute;
+                                entryDict[role] = Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute;
                         return entryDict;
                     });
                 // The user's rights on a record are the OR of the entries for every role the user
@@ -188,8 +175,8 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 // rights. No ACL rows are read in that case.
                 return new Dictionary<string, Operations>
                 {
-                    {"Everyone", Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute},
-                    {_MakeUserRole(createdBy), Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute}
+                    {"Everyone", Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute},
+                    {_MakeUserRole(createdBy), Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute}
                 };
             }
             IReadOnlyList<IRowAcl> aclEntries;
@@ -215,7 +202,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                          result |= Operations.Read;
 
                      if (a.Update == 1)
-                         result |= Operations.Write;
+                         result |= Operations.Update;
 
                      if (a.Delete == 1)
                          result |= Operations.Delete;
@@ -229,7 +216,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                      if (_shouldCheckAltReadPermission)
                          result |= _useAlternativeReadPermission switch
                          {
-                             Operations.Write when (result & Operations.Write) == Operations.Write => Operations.Read,
+                             Operations.Update when (result & Operations.Update) == Operations.Update => Operations.Read,
                              Operations.Delete when (result & Operations.Delete) == Operations.Delete => Operations.Read,
                              Operations.Execute when (result & Operations.Execute) == Operations.Execute => Operations.Read,
                              Operations.ChangePermission when (result & Operations.ChangePermission) == Operations.ChangePermission => Operations.Read,
@@ -242,7 +229,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             foreach (var role in new[] { _MakeUserRole(createdBy)})
                 // ReSharper disable once PossibleNullReferenceException
                 if (!entryDict.ContainsKey(role))
-                    entryDict[role] = Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute;
+                    entryDict[role] = Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute;
 
             return entryDict;
         }
@@ -259,8 +246,8 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             {
                 return new Dictionary<string, Operations>
                 {
-                    {"Everyone", Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute},
-                    {_MakeUserRole(createdBy), Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute}
+                    {"Everyone", Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute},
+                    {_MakeUserRole(createdBy), Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute}
                 };
             }
 
@@ -283,7 +270,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                              result |= Operations.Read;
 
                          if (a.Update == 1)
-                             result |= Operations.Write;
+                             result |= Operations.Update;
 
                          if (a.Delete == 1)
                              result |= Operations.Delete;
@@ -297,7 +284,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                          if (_shouldCheckAltReadPermission)
                              result |= _useAlternativeReadPermission switch
                              {
-                                 Operations.Write when (result & Operations.Write) == Operations.Write => Operations.Read,
+                                 Operations.Update when (result & Operations.Update) == Operations.Update => Operations.Read,
                                  Operations.Delete when (result & Operations.Delete) == Operations.Delete => Operations.Read,
                                  Operations.Execute when (result & Operations.Execute) == Operations.Execute => Operations.Read,
                                  Operations.ChangePermission when (result & Operations.ChangePermission) == Operations.ChangePermission => Operations.Read,
@@ -311,7 +298,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             foreach (var role in new[] { _MakeUserRole(createdBy)})
                 // ReSharper disable once PossibleNullReferenceException
                 if (!entryDict.ContainsKey(role))
-                    entryDict[role] = Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute;
+                    entryDict[role] = Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute;
 
             return entryDict;
         }
@@ -344,8 +331,8 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                     tup => tup.Id,
                     tup => new Dictionary<string, Operations>
                     {
-                        {"Everyone", Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute},
-                        {_MakeUserRole(tup.CreatedBy), Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute}
+                        {"Everyone", Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute},
+                        {_MakeUserRole(tup.CreatedBy), Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute}
                     } as IReadOnlyDictionary<string, Operations>);
             }
 
@@ -362,7 +349,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                     if (!aclEnumerable.Any())
                         return (IReadOnlyDictionary<string, Operations>) new Dictionary<string, Operations>
                         {
-                            {_MakeUserRole(g.Key.CreatedBy), Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute}
+                            {_MakeUserRole(g.Key.CreatedBy), Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute}
                         };
                     // ACL rows are keyed by Role here without grouping, so duplicate roles on one
                     // record throw.
@@ -375,7 +362,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                                 result |= Operations.Read;
 
                             if (a.Update == 1)
-                                result |= Operations.Write;
+                                result |= Operations.Update;
 
                             if (a.Delete == 1)
                                 result |= Operations.Delete;
@@ -389,7 +376,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                             if (_shouldCheckAltReadPermission)
                                 result |= _useAlternativeReadPermission switch
                                 {
-                                    Operations.Write when (result & Operations.Write) == Operations.Write => Operations.Read,
+                                    Operations.Update when (result & Operations.Update) == Operations.Update => Operations.Read,
                                     Operations.Delete when (result & Operations.Delete) == Operations.Delete => Operations.Read,
                                     Operations.Execute when (result & Operations.Execute) == Operations.Execute => Operations.Read,
                                     Operations.ChangePermission when (result & Operations.ChangePermission) == Operations.ChangePermission => Operations.Read,
@@ -402,7 +389,81 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                     // if no acl entry for envelope's creator, apply owner acl
                     foreach (var role in new[] { _MakeUserRole(g.Key.CreatedBy)})
                         if (!entryDict.ContainsKey(role))
-                            entryDict[role] = Operations.Read | Operations.Write | Operations.Delete | Operations.ChangePermission | Operations.Execute;
+                            entryDict[role] = Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute;
+
+                    return entryDict;
+                });
+        }
+
+        // Async twin of GetAclEntriesTable, with the same rules.
+        public async Task<IReadOnlyDictionary<string, IReadOnlyDictionary<string, Operations>>> GetAclEntriesTableAsync<TEntity>(Expression<Func<Envelope<TEntity>, bool>> filter)
+        {
+            _EnsureEntityTypeIsValid<TEntity>();
+            var envelopes = _SkipSoftDeleted(_dbContext.Set<Envelope<TEntity>>().AsNoTracking());
+            if (filter != null)
+                envelopes = envelopes.Where(filter);
+
+            envelopes = _ApplyFilter(envelopes);
+            if (!_dataModelProvider.IsRowAclEnabled<TEntity>())
+            {
+                return (await envelopes.Select(env => new {Id = env.Id, CreatedBy = env.CreatedBy}).ToListAsync()).ToDictionary(
+                    tup => tup.Id,
+                    tup => new Dictionary<string, Operations>
+                    {
+                        {"Everyone", Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute},
+                        {_MakeUserRole(tup.CreatedBy), Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute}
+                    } as IReadOnlyDictionary<string, Operations>);
+            }
+
+            var q = from env in envelopes
+                join acl in _dbContext.Set<RowAcl<TEntity>>() on env.Id equals acl.RefId into acls
+                from acl in acls.DefaultIfEmpty()
+                select new { env.Id, env.CreatedBy, acl };
+            return (await q.ToListAsync()).GroupBy(t => new {t.Id, t.CreatedBy}).ToDictionary(g => g.Key.Id,
+                g =>
+                {
+                    var aclEnumerable = g.Where(g1 => g1.acl != null).Select(g1 => g1.acl).ToList();
+                    if (!aclEnumerable.Any())
+                        return (IReadOnlyDictionary<string, Operations>) new Dictionary<string, Operations>
+                        {
+                            {_MakeUserRole(g.Key.CreatedBy), Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute}
+                        };
+                    var entryDict = aclEnumerable.ToDictionary(
+                        a => a.Role,
+                        a =>
+                        {
+                            var result = Operations.None;
+                            if (a.Read == 1)
+                                result |= Operations.Read;
+
+                            if (a.Update == 1)
+                                result |= Operations.Update;
+
+                            if (a.Delete == 1)
+                                result |= Operations.Delete;
+
+                            if (a.ChangePermission == 1)
+                                result |= Operations.ChangePermission;
+
+                            if (a.Execute == 1)
+                                result |= Operations.Execute;
+
+                            if (_shouldCheckAltReadPermission)
+                                result |= _useAlternativeReadPermission switch
+                                {
+                                    Operations.Update when (result & Operations.Update) == Operations.Update => Operations.Read,
+                                    Operations.Delete when (result & Operations.Delete) == Operations.Delete => Operations.Read,
+                                    Operations.Execute when (result & Operations.Execute) == Operations.Execute => Operations.Read,
+                                    Operations.ChangePermission when (result & Operations.ChangePermission) == Operations.ChangePermission => Operations.Read,
+                                    _ => 0
+                                };
+
+                            return result;
+                        });
+
+                    foreach (var role in new[] { _MakeUserRole(g.Key.CreatedBy)})
+                        if (!entryDict.ContainsKey(role))
+                            entryDict[role] = Operations.Read | Operations.Update | Operations.Delete | Operations.ChangePermission | Operations.Execute;
 
                     return entryDict;
                 });

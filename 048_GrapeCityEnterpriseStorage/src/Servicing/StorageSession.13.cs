@@ -42,7 +42,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             {
                 // A null cache, or one that does not support this entity type, falls through to
                 // direct database queries.
-                if (_envelopeCache?.SupportCache<TEntity>() == true)
+                if (_envelopeCache?.SupportCache<TEntity>() == true && _roleAclCacheConfig.IsEnabled<TEntity>())
                 {
 
                     // Entries are cached per record id for all roles together, so one cached list

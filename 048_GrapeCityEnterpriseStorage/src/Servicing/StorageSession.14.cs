@@ -1,15 +1,6 @@
-using GrapeCity.Enterprise.Storage.Exceptions;
 using GrapeCity.Enterprise.Storage.Extension;
-using GrapeCity.Enterprise.Storage.Extension.Constants;
 using GrapeCity.Enterprise.Storage.Facade;
-using GrapeCity.Enterprise.Storage.Facade.Auth;
-using GrapeCity.Enterprise.Storage.Facade.Constants;
-using GrapeCity.Enterprise.Storage.Facade.Entities;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
-using GrapeCity.Enterprise.Storage.Facade.Interceptors;
-using GrapeCity.Enterprise.Storage.Facade.Utils;
-using GrapeCity.Enterprise.Storage.Servicing.Queryable;
-using GrapeCity.Enterprise.Storage.Utils;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -25,21 +16,11 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         #region Checking
 
         /// <summary>
-        /// Grants when at least one ACL row for this id both matches the caller through a role
-        /// assignment and has every requested operation bit set in Allow. For example, requesting 2
-        /// passes on Allow 3 (3 &amp; 2 == 2) but fails on Allow 1 (1 &amp; 2 == 0). The entity
-        /// itself is not looked up here, so callers must have already confirmed it exists and is
-        /// visible.
+        /// Async form of _HasRowPermissionWithoutExistenceChecking, with the same rules.
         /// </summary>
-        private async Task<bool> _HasRowPermissionWithoutExistenceCheckingAsync<TEntity>(string id, string createdBy, Operations operations)
+        private Task<bool> _HasRowPermissionWithoutExistenceCheckingAsync<TEntity>(string id, string createdBy, Operations operations)
         {
-            var roles = _MakeUserRole(createdBy);
-            return await (from relationship in _dbContext.Set<RowAcl<TEntity>>()
-                          where relationship.EntityId == id &&
-                             _dbContext.Set<RoleAssignment<TEntity>>().Any(relationship.Subject == "role" ?
-                             (assignment) => assignment.Role == relationship.SubjectId && roles.Contains(assignment.User) :
-                             (assignment) => assignment.Role == relationship.Subject && (roles == assignment.User || roles == assignment.Role))
-                          select relationship.Allow).AnyAsync((acl) => (acl & (int)operations) == (int)operations);
+            return Task.FromResult(_HasRowPermissionWithoutExistenceChecking<TEntity>(id, createdBy, operations));
         }
 
         /// <summary>

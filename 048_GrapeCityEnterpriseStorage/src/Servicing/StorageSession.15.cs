@@ -1,8 +1,6 @@
-using GrapeCity.Enterprise.Storage.Entity;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
-using GrapeCity.EntityFrameworkCore.GIST.Query.ExpressionVisitors.Reloop;
 using Microsoft.EntityFrameworkCore;
 
 using System;
@@ -132,6 +130,19 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             return query.Where<Envelope<TEntity>>(e => e.IsSoftDeleted == true);
         }
 
+        private IQueryable<Envelope<TEntity>> _QueryEnvelopes<TEntity>(QueryTarget target)
+        {
+            var query = _dbContext.Set<Envelope<TEntity>>().AsNoTracking();
+            query = target == QueryTarget.SoftDeleted ? _OnlySoftDeleted(query) : _SkipSoftDeleted(query);
+            return _ApplyFilter(query);
+        }
+
+        private enum QueryTarget
+        {
+            UnDeleted,
+            SoftDeleted,
+        }
+
         #region Basic Service
 
         #region Get Envelopes
@@ -143,12 +154,12 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureEntityIdIsNotEmpty(id);
             _EnsureRevisionIsEnabled<TEntity>();
-            _EnsureCollectionPermission<TEntity>(Operations.View);
+            _EnsureCollectionPermission<TEntity>(Operations.Read);
 
             // The creator is read first because the row ACL check needs it before any revision is
             // returned.
             string createdBy = _GetNoTrackingEntityCreatedBy<TEntity>(id);
-            _EnsureEntityRowAcl<TEntity>(id, createdBy, Operations.View);
+            _EnsureEntityRowAcl<TEntity>(id, createdBy, Operations.Read);
 
             return _dbContext.Set<Revision<TEntity>>().AsNoTracking()
                 .Where(r => r.RefId == id)
@@ -161,10 +172,10 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureEntityIdIsNotEmpty(id);
             _EnsureRevisionIsEnabled<TEntity>();
-            await _EnsureCollectionPermissionAsync<TEntity>(Operations.View);
+            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Read);
 
             string createdBy = await _GetNoTrackingEntityCreatedByAsync<TEntity>(id);
-            await _EnsureEntityRowAclAsync<TEntity>(id, createdBy, Operations.View);
+            await _EnsureEntityRowAclAsync<TEntity>(id, createdBy, Operations.Read);
 
             return await _dbContext.Set<Revision<TEntity>>().AsNoTracking()
                 .Where(r => r.RefId == id)
@@ -190,7 +201,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         {
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureRevisionIsEnabled<TEntity>();
-            _EnsureCollectionPermission<TEntity>(Operations.View);
+            _EnsureCollectionPermission<TEntity>(Operations.Read);
 
             var query = _QueryEnvelopes<TEntity>(QueryTarget.UnDeleted);
 
@@ -227,7 +238,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         {
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureRevisionIsEnabled<TEntity>();
-            await _EnsureCollectionPermissionAsync<TEntity>(Operations.View);
+            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Read);
 
             var query = _QueryEnvelopes<TEntity>(QueryTarget.UnDeleted);
 
@@ -306,7 +317,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 var policy = _versionUpdatePolicy.GetVersionUpdatePolicy<TEntity>(trackedEnvelope);
                 // An explicit keep-revision policy wins over the caller's increaseRevisionNo
                 // argument; the revision number is kept even when the caller asked to raise it.
-                if (policy == VersionUpdateOptions.ExplicitlyKeepRevision)
+                if (policy == VersionUpdateOptions.AlwaysKeepVersion)
                     return _UpdateImpl_KeepVersion<TEntity>(model, trackedEnvelope, updateComment, attachmentId, modelChanging, attachmentChanging);
 
                 if (increaseRevisionNo)
@@ -360,7 +371,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 var policy = _versionUpdatePolicy.GetVersionUpdatePolicy<TEntity>(trackedEnvelope);
                 // An explicit keep-revision policy wins over the caller's increaseRevisionNo
                 // argument; the revision number is kept even when the caller asked to raise it.
-                if (policy == VersionUpdateOptions.ExplicitlyKeepRevision)
+                if (policy == VersionUpdateOptions.AlwaysKeepVersion)
                     return await _UpdateImpl_KeepVersionAsync<TEntity>(model, trackedEnvelope, updateComment, attachmentId, modelChanging, attachmentChanging);
 
                 if (increaseRevisionNo)

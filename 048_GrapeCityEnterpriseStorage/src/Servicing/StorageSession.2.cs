@@ -1,7 +1,5 @@
 #nullable enable
 using GrapeCity.Enterprise.Storage.Extension;
-using GrapeCity.Enterprise.Storage.Extension.Services.Abstraction;
-using GrapeCity.Enterprise.Storage.Extension.Services.Hosting;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using GrapeCity.Enterprise.Storage.Models;
@@ -9,7 +7,6 @@ using Microsoft.EntityFrameworkCore;
 using NewLife.Log;
 using System.IO;
 using System.Reflection;
-using static GrapeCity.Enterprise.Storage.Servicing.AclHelpers;
 
 namespace GrapeCity.Enterprise.Storage.Servicing
 {
@@ -177,7 +174,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             _EnsureCollectionPermission<TEntity>(Operations.Delete);
 
             var attachmentType = _dataModelProvider.GetPluginAttachmentType<TEntity>();
-            var queryRoot = GetDbSet(attachmentType).AsNoTracking();
+            var queryRoot = (GetDbSet(attachmentType) as IQueryable<AttachmentStore>).AsNoTracking();
             // Ownership is read first, so an id that belongs to another collection fails with an
             // exception and nothing is removed.
             var ownerCollection = queryRoot.Where(a => a.Id == attachmentId)
@@ -188,7 +185,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             var attachmentConstructor = attachmentType.GetConstructors(BindingFlags.Instance | BindingFlags.NonPublic)[0];
             // The chunk ids are materialized first, then turned into stub entities that carry only
             // the key. Removing a stub deletes the row by id without loading its data.
-            var entities = GetChunkedAttachments(queryRoot, attachmentId)
+            var entities = GetChunkedAttachments(queryRoot, new[] { attachmentId })
                 .ToList()
                 .Select(aid => new AttachmentStore { Id = aid })
                 .Select(s => attachmentConstructor.Invoke(new object[] { s }))
@@ -214,7 +211,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             await _EnsureCollectionPermissionAsync<TEntity>(Operations.Delete);
 
             var attachmentType = _dataModelProvider.GetPluginAttachmentType<TEntity>();
-            var queryRoot = GetDbSet(attachmentType).AsNoTracking();
+            var queryRoot = (GetDbSet(attachmentType) as IQueryable<AttachmentStore>).AsNoTracking();
             var ownerCollection = await queryRoot.Where(a => a.Id == attachmentId)
                                                  .Select(a => a.OwnerCollection)
                                                  .FirstOrDefaultAsync();
@@ -225,7 +222,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // Each id is removed once only. Attaching two stubs with the same key to the context
             // would be a tracking conflict.
             HashSet<string> processed = new HashSet<string>();
-            await foreach (var aId in GetChunkedAttachmentsAsync(queryRoot, attachmentId))
+            await foreach (var aId in GetChunkedAttachmentsAsync(queryRoot, new[] { attachmentId }))
             {
                 if (!processed.Contains(aId))
                 {
@@ -418,7 +415,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             {
                 // allowNullResult is false, so a missing record fails here, and the non-null
                 // assertion below depends on that.
-                var envelope = _GetNoTrackingEnvelopeNoAclChecking<TEntity>(id, allowNullResult: false);
+                var envelope = _GetNoTrackingEnvelopeNoAclChecking<TEntity>(id);
                 _EnsureEntityRowAcl(envelope, Operations.Read);
                 return envelope.AttachmentId!;
             }
@@ -450,7 +447,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
 
             if (revision is null)
             {
-                var envelope = await _GetNoTrackingEnvelopeNoAclCheckingAsync<TEntity>(id, allowNullResult: false);
+                var envelope = await _GetNoTrackingEnvelopeNoAclCheckingAsync<TEntity>(id);
                 _EnsureEntityRowAcl<TEntity>(envelope, Operations.Read);
                 return envelope.AttachmentId!;
             }
@@ -541,7 +538,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             }
             // Chunks form a chain in which each chunk's PreviousId points to the one before it. If
             // no row points back to the first chunk, the content is a single chunk.
-            var secondAttachmentId = GetDbSet(attachmentType).Where(a => a.PreviousId == attachmentId).Select(a => a.Id).FirstOrDefault();
+            var secondAttachmentId = (GetDbSet(attachmentType) as IQueryable<AttachmentStore>).Where(a => a.PreviousId == attachmentId).Select(a => a.Id).FirstOrDefault();
             if (secondAttachmentId is null)
             {
                 var attachment = new MemoryStream(firstAttachmentStore.Data);
@@ -559,7 +556,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             {
                 var chunkId = context.PreviousContext as string;
                 var chunk = _dbContext.Find(attachmentType, chunkId) as AttachmentStore;
-                var nextChunkId = GetDbSet(attachmentType).Where(a => a.PreviousId == chunkId)
+                var nextChunkId = (GetDbSet(attachmentType) as IQueryable<AttachmentStore>).Where(a => a.PreviousId == chunkId)
                                                           .Select(a => a.Id)
                                                           .FirstOrDefault();
                 // The chain is taken to be consistent: an id from a PreviousId link must still
@@ -598,7 +595,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             {
                 return null;
             }
-            var secondAttachmentId = await GetDbSet(attachmentType).Where(a => a.PreviousId == attachmentId)
+            var secondAttachmentId = await (GetDbSet(attachmentType) as IQueryable<AttachmentStore>).Where(a => a.PreviousId == attachmentId)
                                                                    .Select(a => a.Id)
                                                                    .FirstOrDefaultAsync();
             if (secondAttachmentId is null)
@@ -613,7 +610,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             {
                 var chunkId = context.PreviousContext as string;
                 var chunk = await _dbContext.FindAsync(attachmentType, chunkId) as AttachmentStore;
-                var nextChunkId = await GetDbSet(attachmentType).Where(a => a.PreviousId == chunkId)
+                var nextChunkId = await (GetDbSet(attachmentType) as IQueryable<AttachmentStore>).Where(a => a.PreviousId == chunkId)
                                                                 .Select(a => a.Id)
                                                                 .FirstOrDefaultAsync();
                 return new ReadChunkResult { StreamOrData = chunk!.Data, OutputContext = nextChunkId };

@@ -2,11 +2,7 @@ using GrapeCity.Enterprise.Storage.Configuration;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
-using GrapeCity.Enterprise.Storage.Extension.ExceptionHandling;
 using GrapeCity.Enterprise.Storage.Models;
-using GrapeCity.Enterprise.Storage.QueryPaging;
-using GrapeCity.Enterprise.Storage.Serialization;
-using GrapeCity.Enterprise.Storage.Utility;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.EntityFrameworkCore.Infrastructure;
@@ -314,7 +310,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 // The envelope and its Value are detached even when the save fails. This stops a
                 // later SaveChanges on the same context from retrying the soft delete or carrying
                 // the stale state.
-                _dbContext.Entry(trackedEnv).Reference(e => e.Value).TargetEntry.State = EntityState.Detached;
+                _dbContext.Entry(trackedEnv).Reference(nameof(Envelope<TEntity>.Value)).TargetEntry.State = EntityState.Detached;
                 _dbContext.Entry(trackedEnv).State = EntityState.Detached;
 
                 _cacheScope?.LogEntityChanges(trackedEnv.Id);
@@ -370,7 +366,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             }
             finally
             {
-                _dbContext.Entry(trackedEnv).Reference(e => e.Value).TargetEntry.State = EntityState.Detached;
+                _dbContext.Entry(trackedEnv).Reference(nameof(Envelope<TEntity>.Value)).TargetEntry.State = EntityState.Detached;
                 _dbContext.Entry(trackedEnv).State = EntityState.Detached;
 
                 _cacheScope?.LogEntityChanges(trackedEnv.Id);

@@ -7,8 +7,6 @@ using System.Threading.Tasks;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
-using GrapeCity.Enterprise.Storage.Facade.Extension;
-using GrapeCity.Enterprise.Storage.Facade.Security;
 using Microsoft.EntityFrameworkCore;
 
 #endregion
@@ -83,7 +81,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // invalid type or empty id fails before any permission lookup.
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureEntityIdIsNotEmpty(id);
-            _EnsureCollectionPermission<TEntity>(Operations.Reading);
+            _EnsureCollectionPermission<TEntity>(Operations.Read);
             return _FetchImpl<TEntity>(id);
         }
 
@@ -91,14 +89,14 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         {
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureEntityIdIsNotEmpty(id);
-            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Reading);
+            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Read);
             return await _FetchImplAsync<TEntity>(id);
         }
 
         public IReadOnlyList<Envelope<TEntity>> Fetch<TEntity>(IEnumerable<string> idList)
         {
             _EnsureEntityTypeIsValid<TEntity>();
-            _EnsureCollectionPermission<TEntity>(Operations.Reading);
+            _EnsureCollectionPermission<TEntity>(Operations.Read);
             // The collection permission check above runs even for a null list, so a caller without
             // Reading rights gets an exception rather than an empty result.
             if (idList == null) return new List<Envelope<TEntity>>();
@@ -143,7 +141,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         public async Task<IReadOnlyList<Envelope<TEntity>>> FetchAsync<TEntity>(IEnumerable<string> idList)
         {
             _EnsureEntityTypeIsValid<TEntity>();
-            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Reading);
+            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Read);
             if (idList == null) return new List<Envelope<TEntity>>();
 
             var idArray = idList.Distinct().ToArray();
@@ -175,7 +173,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         public Envelope<TEntity> ReadCacheOrFetch<TEntity>(string cacheKeyName, string keyValue)
         {
             _EnsureEntityTypeIsValid<TEntity>();
-            _EnsureCollectionPermission<TEntity>(Operations.Reading);
+            _EnsureCollectionPermission<TEntity>(Operations.Read);
             // An empty cache key name returns null after the permission checks, whatever keyValue
             // is.
             if (string.IsNullOrEmpty(cacheKeyName))
@@ -205,7 +203,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         public async Task<Envelope<TEntity>> ReadCacheOrFetchAsync<TEntity>(string cacheKeyName, string keyValue)
         {
             _EnsureEntityTypeIsValid<TEntity>();
-            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Reading);
+            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Read);
             if (string.IsNullOrEmpty(cacheKeyName))
                 return null;
 
@@ -231,7 +229,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         public Envelope<TEntity> ReadCacheOrFetch<TEntity>(string cacheKeyName, params string[] keyValues)
         {
             _EnsureEntityTypeIsValid<TEntity>();
-            _EnsureCollectionPermission<TEntity>(Operations.Reading);
+            _EnsureCollectionPermission<TEntity>(Operations.Read);
             if (string.IsNullOrEmpty(cacheKeyName))
                 return null;
 
@@ -266,7 +264,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             params string[] keyValues)
         {
             _EnsureEntityTypeIsValid<TEntity>();
-            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Reading);
+            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Read);
             if (string.IsNullOrEmpty(cacheKeyName))
                 return null;
 
@@ -299,7 +297,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // Returns null both for a missing row and for a row the caller may not read, so
             // callers cannot tell the two apart.
             var e = _GetNoTrackingEnvelopeNoAclCheckingNoException<TEntity>(id, true);
-            if (e is null || !_CanPassEntityRowAcl<TEntity>(e, Operations.Reading))
+            if (e is null || !_CanPassEntityRowAcl<TEntity>(e, Operations.Read))
                 return null;
             return e;
         }
@@ -308,7 +306,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         private async Task<Envelope<TEntity>> _FetchImplAsync<TEntity>(string id)
         {
             var e = await _GetNoTrackingEnvelopeNoAclCheckingNoExceptionAsync<TEntity>(id, true);
-            if (e is null || !await _CanPassEntityRowAclAsync<TEntity>(e, Operations.Reading))
+            if (e is null || !await _CanPassEntityRowAclAsync<TEntity>(e, Operations.Read))
                 return null;
             return e;
         }
@@ -328,7 +326,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // written, and this throws before any permission check or load.
             if (!modelChanging && !attachmentChanging)
                 throw new UpdatingNothingException<TEntity>(id);
-            _EnsureCollectionPermission<TEntity>(Operations.Updating);
+            _EnsureCollectionPermission<TEntity>(Operations.Update);
 
             // An empty string still counts as changing the attachment, but it is validated as
             // null. So "" asks to clear the attachment, while null leaves it alone. For example,
@@ -339,7 +337,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // against its stored CreatedBy. Collection permission is already checked by this
             // point, so a caller without Updating rights never triggers the load.
             var e = _GetTrackedEnvelopeNoAclChecking<TEntity>(id, false);
-            _EnsureEntityRowAcl(e, Operations.Updating);
+            _EnsureEntityRowAcl(e, Operations.Update);
             // Every path from this method passes silentUpdate true to the implementation methods.
             const bool silentUpdate = true;
             if (_dataModelProvider.IsVersioned<TEntity>())
@@ -349,7 +347,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 {
                     // A policy of SilentUpdate keeps the current version whatever
                     // increaseRevisionNo says. The flag only matters for the other policies.
-                    case VersionUpdateOptions.SilentUpdate:
+                    case VersionUpdateOptions.AlwaysKeepVersion:
                         return _UpdateImpl_KeepVersion(model, e, updateComment, attachmentId,
                             modelChanging, attachmentChanging, silentUpdate);
                     // Any other policy increases the revision only when the caller allows it. With
@@ -381,13 +379,13 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // reloaded instead.
             const bool modelChanging = true; // same entity, nothing changed is still treated as changing so will create new revision.
             var attachmentChanging = attachmentId != null;
-            _EnsureCollectionPermission<TEntity>(Operations.Updating);
+            _EnsureCollectionPermission<TEntity>(Operations.Update);
             if (attachmentChanging)
                 Attachment_Valid<TEntity>(attachmentId == string.Empty ? null : attachmentId);
             // The lookup is by the caller's Id, so the caller's envelope must not be null and must
             // carry the Id of an existing row.
             var trackedEnvelope = _GetTrackedEnvelopeNoAclChecking<TEntity>(envelope.Id, false);
-            _EnsureEntityRowAcl(trackedEnvelope, Operations.Updating);
+            _EnsureEntityRowAcl(trackedEnvelope, Operations.Update);
             var model = envelope.Value;
             const bool silentUpdate = true;
             if (_dataModelProvider.IsVersioned<TEntity>())
@@ -395,7 +393,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 var policy = _versionUpdatePolicy.GetVersionUpdatePolicy(trackedEnvelope);
                 switch (policy)
                 {
-                    case VersionUpdateOptions.SilentUpdate:
+                    case VersionUpdateOptions.AlwaysKeepVersion:
                         return _UpdateImpl_KeepVersion(model, trackedEnvelope, updateComment, attachmentId,
                             modelChanging, attachmentChanging, silentUpdate);
                     default:
@@ -422,11 +420,11 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // throws UpdatingNothingException.
             const bool modelChanging = true; // same entity, nothing changed is still treated as changing so will create new revision.
             var attachmentChanging = attachmentId != null;
-            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Updating);
+            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Update);
             if (attachmentChanging)
                 await Attachment_ValidAsync<TEntity>(attachmentId == string.Empty ? null : attachmentId);
             var trackedEnvelope = await _GetTrackedEnvelopeNoAclCheckingAsync<TEntity>(envelope.Id, false);
-            await _EnsureEntityRowAclAsync(trackedEnvelope, Operations.Updating);
+            await _EnsureEntityRowAclAsync(trackedEnvelope, Operations.Update);
             var model = envelope.Value;
             const bool silentUpdate = true;
             if (_dataModelProvider.IsVersioned<TEntity>())
@@ -434,7 +432,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 var policy = _versionUpdatePolicy.GetVersionUpdatePolicy(trackedEnvelope);
                 switch (policy)
                 {
-                    case VersionUpdateOptions.SilentUpdate:
+                    case VersionUpdateOptions.AlwaysKeepVersion:
                         return await _UpdateImpl_KeepVersionAsync(model, trackedEnvelope, updateComment, attachmentId,
                             modelChanging, attachmentChanging, silentUpdate);
                     default:
@@ -466,18 +464,18 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             var attachmentChanging = attachmentId != null;
             if (!modelChanging && !attachmentChanging)
                 throw new UpdatingNothingException<TEntity>(id);
-            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Updating);
+            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Update);
             if (attachmentChanging)
                 await Attachment_ValidAsync<TEntity>(attachmentId == string.Empty ? null : attachmentId);
             var trackedEnvelope = await _GetTrackedEnvelopeNoAclCheckingAsync<TEntity>(id, false);
-            await _EnsureEntityRowAclAsync(trackedEnvelope, Operations.Updating);
+            await _EnsureEntityRowAclAsync(trackedEnvelope, Operations.Update);
             const bool silentUpdate = true;
             if (_dataModelProvider.IsVersioned<TEntity>())
             {
                 var policy = _versionUpdatePolicy.GetVersionUpdatePolicy(trackedEnvelope);
                 switch (policy)
                 {
-                    case VersionUpdateOptions.SilentUpdate:
+                    case VersionUpdateOptions.AlwaysKeepVersion:
                         return await _UpdateImpl_KeepVersionAsync(model, trackedEnvelope, updateComment, attachmentId,
                             modelChanging, attachmentChanging, silentUpdate);
                     default:
@@ -508,7 +506,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         {
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureEntityIdIsNotEmpty(id);
-            _EnsureCollectionPermission<TEntity>(Operations.HardDeleting);
+            _EnsureCollectionPermission<TEntity>(Operations.Delete);
             return _HardDelete<TEntity>(id);
         }
 
@@ -516,7 +514,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         {
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureEntityIdIsNotEmpty(id);
-            await _EnsureCollectionPermissionAsync<TEntity>(Operations.HardDeleting);
+            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Delete);
             return await _HardDeleteAsync<TEntity>(id);
         }
 
@@ -540,7 +538,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         public IQueryable<Envelope<TEntity>> QuerySoftDeleted<TEntity>()
         {
             _EnsureEntityTypeIsValid<TEntity>();
-            _EnsureCollectionPermission<TEntity>(Operations.Deleting);
+            _EnsureCollectionPermission<TEntity>(Operations.Delete);
             return _QueryEnvelopes<TEntity>(QueryTarget.SoftDeleted);
         }
         #endregion Delete/Undelete

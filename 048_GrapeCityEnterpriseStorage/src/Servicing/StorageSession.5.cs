@@ -6,16 +6,11 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using GrapeCity.Enterprise.Storage.Caching;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using GrapeCity.Enterprise.Storage.Models;
-using GrapeCity.Enterprise.Storage.Utilities;
 using GrapeCity.Enterprise.Storage.Configuration;
-using GrapeCity.Enterprise.Storage.Caching.Attachments;
-using static GrapeCity.Enterprise.Storage.Utilities.Utils;
-using static GrapeCity.Enterprise.Storage.DatabaseAccessUtility;
 
 namespace GrapeCity.Enterprise.Storage.Servicing
 {
@@ -26,9 +21,9 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureEntityIdIsNotEmpty(id);
 
-            _EnsureCollectionPermission<TEntity>(Operations.Write);
+            _EnsureCollectionPermission<TEntity>(Operations.Update);
 
-            var trackedEnv = _GetTrackedEnvelopeNoAclChecking<TEntity>(id, includeValue: true);
+            var trackedEnv = _GetTrackedEnvelopeNoAclChecking<TEntity>(id, searchSoftDeleted: true);
             // The envelope is loaded and tracked together with its Value before any row-level
             // check, because the row ACL check needs the loaded envelope.
             if (trackedEnv.IsSoftDeleted != true)
@@ -44,7 +39,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // The row ACL is only checked once the record is known to be soft-deleted. A record
             // that is not deleted comes back without this check; only the collection-level Write
             // check applies to it.
-            _EnsureEntityRowAcl(trackedEnv, Operations.Write);
+            _EnsureEntityRowAcl(trackedEnv, Operations.Update);
             trackedEnv.IsSoftDeleted = false;
             trackedEnv.DeletedAt = null;
             trackedEnv.DeletedBy = null;
@@ -71,7 +66,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                         if (!dbUpdateEx.Entries.Any())
                         {
                             _logger.LogWarning(
-                                $"EFCore issue met in {nameof(SaveChanges)} due to empty entries on {nameof(DbUpdateException)}.{nameof(DbUpdateException.Entries)}.");
+                                $"EFCore issue met in {nameof(_dbContext.SaveChanges)} due to empty entries on {nameof(DbUpdateException)}.{nameof(DbUpdateException.Entries)}.");
                             throw;
                         }
 
@@ -107,7 +102,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 // This catches everything raised inside the try: the transaction start, the
                 // rethrown DbUpdateException and any other failure. All of them are wrapped in
                 // DatabaseAccessException with the original as the inner exception.
-                _logger.LogError(ex, $"{nameof(SaveChanges)} failed after max retry count reached.");
+                _logger.LogError(ex, $"{nameof(_dbContext.SaveChanges)} failed after max retry count reached.");
                 throw new DatabaseAccessException(ex);
             }
             finally
@@ -129,12 +124,12 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         {
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureEntityIdIsNotEmpty(id);
-            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Write);
+            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Update);
 
 
             // As in the sync overload, the envelope is loaded and tracked without ACL checks. The
             // row ACL check follows only for soft-deleted records.
-            var trackedEnv = _GetTrackedEnvelopeNoAclChecking<TEntity>(id, includeValue: true);
+            var trackedEnv = _GetTrackedEnvelopeNoAclChecking<TEntity>(id, searchSoftDeleted: true);
             // Not soft-deleted: the entries are reset to Unchanged and the envelope is returned
             // without a row ACL check.
             if (trackedEnv.IsSoftDeleted != true)
@@ -144,14 +139,14 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 return trackedEnv;
             }
 
-            await _EnsureEntityRowAclAsync(trackedEnv, Operations.Write);
+            await _EnsureEntityRowAclAsync(trackedEnv, Operations.Update);
             trackedEnv.IsSoftDeleted = false;
             trackedEnv.DeletedAt = null;
             trackedEnv.DeletedBy = null;
             
             try
             {
-                await TryBeginTransactionAsync();
+                TryBeginTransaction();
                 // When doing the restoring action, the rest operations that may change the procotols' states should be declined.
 
                 var maxRetry = 1;
@@ -167,7 +162,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                         if (!dbUpdateEx.Entries.Any())
                         {
                             _logger.LogWarning(
-                                $"EFCore issue met in {nameof(SaveChangesAsync)} due to empty entries on {nameof(DbUpdateException)}.{nameof(DbUpdateException.Entries)}.");
+                                $"EFCore issue met in {nameof(_dbContext.SaveChangesAsync)} due to empty entries on {nameof(DbUpdateException)}.{nameof(DbUpdateException.Entries)}.");
                             throw;
                         }
 
@@ -194,7 +189,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             }
             catch (Exception ex)
             {
-                _logger.LogError(ex, $"{nameof(SaveChangesAsync)} failed after max retry count reached.");
+                _logger.LogError(ex, $"{nameof(_dbContext.SaveChangesAsync)} failed after max retry count reached.");
                 throw new DatabaseAccessException(ex);
             }
             finally
@@ -226,7 +221,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         {
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureEntityIdIsNotEmpty(entityId);
-            _EnsureCollectionPermission<TEntity>(Operations.Write);
+            _EnsureCollectionPermission<TEntity>(Operations.Update);
             _EnsureRevisionValueIsValid(version);
             // Revisions must be enabled for TEntity. A null version passes this check and means
             // "all but the latest".
@@ -235,7 +230,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // The creator is read without tracking. The row ACL for Delete is then evaluated
             // against that creator, while the collection check above asks for Write.
             var envCreator = _GetNoTrackingEntityCreatedBy<TEntity>(entityId);
-            _EnsureEntityRowAcl(entityId, envCreator, Operations.Delete);
+            _EnsureEntityRowAcl<TEntity>(entityId, envCreator, Operations.Delete);
 
             // A null version deletes every revision except the latest. A given version deletes
             // only that one, and it throws if that version is missing or is the latest.
@@ -248,12 +243,12 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         {
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureEntityIdIsNotEmpty(entityId);
-            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Write);
+            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Update);
             _EnsureRevisionValueIsValid(version);
             _EnsureRevisionIsEnabled<TEntity>();
 
             var envCreator = await _GetNoTrackingEntityCreatedByAsync<TEntity>(entityId);
-            await _EnsureEntityRowAclAsync(entityId, envCreator, Operations.Delete);
+            await _EnsureEntityRowAclAsync<TEntity>(entityId, envCreator, Operations.Delete);
 
             return version == null
                 ? await _DeleteAllRevisionsExceptLatestAsync<TEntity>(entityId)
@@ -265,7 +260,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         {
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureEntityIdIsNotEmpty(entityId);
-            _EnsureCollectionPermission<TEntity>(Operations.Write);
+            _EnsureCollectionPermission<TEntity>(Operations.Update);
             _EnsureRevisionIsEnabled<TEntity>();
             // Each version is validated before any row ACL check or deletion. One invalid value
             // fails the whole call.
@@ -276,7 +271,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             }
 
             var envCreator = _GetNoTrackingEntityCreatedBy<TEntity>(entityId);
-            _EnsureEntityRowAcl(entityId, envCreator, Operations.Delete);
+            _EnsureEntityRowAcl<TEntity>(entityId, envCreator, Operations.Delete);
             // The HashSet removes duplicate versions, so a version listed twice is handled once.
             return _DeleteMulitpleRevisions<TEntity>(entityId, new HashSet<int>(versions), ignoreWrongVersions);
         }
@@ -286,7 +281,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         {
             _EnsureEntityTypeIsValid<TEntity>();
             _EnsureEntityIdIsNotEmpty(entityId);
-            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Write);
+            await _EnsureCollectionPermissionAsync<TEntity>(Operations.Update);
             _EnsureRevisionIsEnabled<TEntity>();
             _EnsureArgumentNotNull(versions, nameof(versions));
             foreach (var item in versions)
@@ -295,7 +290,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             }
 
             var envCreator = await _GetNoTrackingEntityCreatedByAsync<TEntity>(entityId);
-            await _EnsureEntityRowAclAsync(entityId, envCreator, Operations.Delete);
+            await _EnsureEntityRowAclAsync<TEntity>(entityId, envCreator, Operations.Delete);
 
             return await _DeleteMulitpleRevisionsAsync<TEntity>(entityId, new HashSet<int>(versions), ignoreWrongVersions);
         }
@@ -366,7 +361,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             }
 
             // The revision and its attachment chunks are removed in a single save.
-            TrySaveChanges();
+            TrySaveChanges(null);
             return report;
         }
 
@@ -425,7 +420,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 }
             }
 
-            TrySaveChanges();
+            TrySaveChanges(null);
             return report;
         }
 

@@ -5,16 +5,13 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Text.Json;
-using GrapeCity.Enterprise.Storage.MQ;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.Storage.Extension;
-using GrapeCity.Enterprise.Storage.Extension.Plugins;
 using Microsoft.EntityFrameworkCore;
 
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using GrapeCity.Enterprise.Storage.Models;
-using GrapeCity.Enterprise.Storage.Properties;
 using NewLife.Log;
 
 namespace GrapeCity.Enterprise.Storage.Servicing
@@ -50,9 +47,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             var latestVersion = revInfo.Max(r => r.Version);
 
             // Each requested version is checked on its own so one bad version only refuses that
-            // entry. A version is refused when it does not exist, when it is the latest revision,
-            // or, unless ignoreWrongVersions is set, when it equals the version held in the cache
-            // scope.
+            // entry. A version is refused when it does not exist or when it is the latest revision.
             List<(int ver, dynamic rev, StorageException error)> verification = targetVersions.Select<int, (int, dynamic, StorageException)>(targetVersion =>
             {
                 var rev = revInfo.FirstOrDefault(r => r.Version == targetVersion);
@@ -66,13 +61,6 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                     return (targetVersion, null, new StorageInternalException($"Invalid target version '{targetVersion}'."));
                 }
 
-#pragma warning disable CS0618
-                // Check whether the target version is active reversion (if any)
-                if (!ignoreWrongVersions && EntityExtensions.GetVersion<TEntity>(_cacheScope, entityId) == targetVersion)
-                {
-                    return (targetVersion, null, new ReversionException<TEntity>(entityId, targetVersion));
-                }
-#pragma warning restore CS0618
 
                 return (targetVersion, rev, null);
             }).ToList();
@@ -173,13 +161,6 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                     return (targetVersion, null, new StorageInternalException($"Invalid target version '{targetVersion}'."));
                 }
 
-                // Check whether the target version is active reversion (if any)
-#pragma warning disable CS0618
-                if (!ignoreWrongVersion && EntityExtensions.GetVersion<TEntity>(_cacheScope, entityId) == targetVersion)
-                {
-                    return (targetVersion, null, new ReversionException<TEntity>(entityId, targetVersion));
-                }
-#pragma warning restore CS0618
                 return (targetVersion, rev, null);
             }).ToList();
 

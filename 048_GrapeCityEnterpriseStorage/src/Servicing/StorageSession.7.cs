@@ -46,9 +46,9 @@ internal partial class StorageSession : IStorageSession, IDisposable, IExtendedS
 				// After the save, the envelope, its Value and the revision are detached so later
 				// queries in this session reload them from the database instead of reusing these
 				// tracked instances.
-				_dbContext.Entry(env).Reference(nameof(Envelope.Value)).TargetEntry!.State = EntityState.Detached;
+				_dbContext.Entry(env).Reference(nameof(Envelope<TEntity>.Value)).TargetEntry!.State = EntityState.Detached;
 				_dbContext.Entry(env).State = EntityState.Detached;
-				_dbContext.Entry(lastRev).Reference(nameof(Revision.Value)).TargetEntry!.State = EntityState.Detached;
+				_dbContext.Entry(lastRev).Reference(nameof(Revision<TEntity>.Value)).TargetEntry!.State = EntityState.Detached;
 				_dbContext.Entry(lastRev).State = EntityState.Detached;
 				// The changed Id is logged to the cache scope so cached copies holding the old
 				// modification data can be dropped.
@@ -59,7 +59,7 @@ internal partial class StorageSession : IStorageSession, IDisposable, IExtendedS
 		{
 			await TrySaveChangesAsync(() =>
 			{
-				_dbContext.Entry(env).Reference(nameof(Envelope.Value)).TargetEntry!.State = EntityState.Detached;
+				_dbContext.Entry(env).Reference(nameof(Envelope<TEntity>.Value)).TargetEntry!.State = EntityState.Detached;
 				_dbContext.Entry(env).State = EntityState.Detached;
 				_cacheScope?.LogEntityChanges(env.Id);
 			});
@@ -96,9 +96,9 @@ internal partial class StorageSession : IStorageSession, IDisposable, IExtendedS
 			env.Modified = modified;
 
 			TrySaveChanges(() => {
-				_dbContext.Entry(rev).Reference(nameof(Revision.Value)).TargetEntry!.State = EntityState.Detached;
+				_dbContext.Entry(rev).Reference(nameof(Revision<TEntity>.Value)).TargetEntry!.State = EntityState.Detached;
 				_dbContext.Entry(rev).State = EntityState.Detached;
-				_dbContext.Entry(env).Reference(nameof(Revision.Value)).TargetEntry!.State = EntityState.Detached;
+				_dbContext.Entry(env).Reference(nameof(Revision<TEntity>.Value)).TargetEntry!.State = EntityState.Detached;
 				_dbContext.Entry(env).State = EntityState.Detached;
 				_cacheScope?.LogEntityChanges(env.Id);
 			});
@@ -109,7 +109,7 @@ internal partial class StorageSession : IStorageSession, IDisposable, IExtendedS
 			{
 				// The cache scope is not notified here because the current record is left
 				// unchanged.
-				_dbContext.Entry(rev).Reference(nameof(Revision.Value)).TargetEntry!.State = EntityState.Detached;
+				_dbContext.Entry(rev).Reference(nameof(Revision<TEntity>.Value)).TargetEntry!.State = EntityState.Detached;
 				_dbContext.Entry(rev).State = EntityState.Detached;
 			});
 		}
@@ -141,9 +141,9 @@ internal partial class StorageSession : IStorageSession, IDisposable, IExtendedS
 
 			await TrySaveChangesAsync(() =>
 			{
-				_dbContext.Entry(rev).Reference(nameof(Revision.Value)).TargetEntry!.State = EntityState.Detached;
+				_dbContext.Entry(rev).Reference(nameof(Revision<TEntity>.Value)).TargetEntry!.State = EntityState.Detached;
 				_dbContext.Entry(rev).State = EntityState.Detached;
-				_dbContext.Entry(env).Reference(nameof(Revision.Value)).TargetEntry!.State = EntityState.Detached;
+				_dbContext.Entry(env).Reference(nameof(Revision<TEntity>.Value)).TargetEntry!.State = EntityState.Detached;
 				_dbContext.Entry(env).State = EntityState.Detached;
 				_cacheScope?.LogEntityChanges(env.Id);
 			});
@@ -152,7 +152,7 @@ internal partial class StorageSession : IStorageSession, IDisposable, IExtendedS
 		{
 			await TrySaveChangesAsync(() =>
 			{
-				_dbContext.Entry(rev).Reference(nameof(Revision.Value)).TargetEntry!.State = EntityState.Detached;
+				_dbContext.Entry(rev).Reference(nameof(Revision<TEntity>.Value)).TargetEntry!.State = EntityState.Detached;
 				_dbContext.Entry(rev).State = EntityState.Detached;
 			});
 		}
@@ -200,4 +200,31 @@ internal partial class StorageSession : IStorageSession, IDisposable, IExtendedS
 	
 	public async Task<bool> HasPermissionsAsync<TEntity>(Envelope<TEntity> envelope, Operations operations)
 		=> await HasPermissionsAsync<TEntity>(envelope.Id, operations);
+
+	// True when the user holds the operations on every existing record the filter matches.
+	public bool HasPermissions<TEntity>(Expression<Func<Envelope<TEntity>, bool>> filter, Operations operations)
+	{
+		_EnsureEntityTypeIsValid<TEntity>();
+
+		if (operations.HasFlag(Operations.Create))
+			throw new InvalidCreateOperationException();
+
+		if (!HasCollectionPermissions<TEntity>(operations))
+			return false;
+
+		return GetEffectiveOperationsTable<TEntity>(filter).Values.All(ops => (ops & operations) == operations);
+	}
+
+	public async Task<bool> HasPermissionsAsync<TEntity>(Expression<Func<Envelope<TEntity>, bool>> filter, Operations operations)
+	{
+		_EnsureEntityTypeIsValid<TEntity>();
+
+		if (operations.HasFlag(Operations.Create))
+			throw new InvalidCreateOperationException();
+
+		if (!await HasCollectionPermissionsAsync<TEntity>(operations))
+			return false;
+
+		return (await GetEffectiveOperationsTableAsync<TEntity>(filter)).Values.All(ops => (ops & operations) == operations);
+	}
 }

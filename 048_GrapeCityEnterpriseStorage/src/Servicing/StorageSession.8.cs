@@ -6,8 +6,6 @@ using System.Linq.Expressions;
 using System.Security.Principal;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.Storage.Extension;
-using GrapeCity.Enterprise.Storage.Extension.DynamicCondition;
-using GrapeCity.Enterprise.Storage.Extension.WebApi;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Models;
 using Microsoft.EntityFrameworkCore;

@@ -15,7 +15,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing {
             // Super users and record kinds without access lists skip the database query entirely
             // and get every operation.
             if (CurrentUser.IsSuperUser() || !_dataModelProvider.IsCollectionAclEnabled<TEntity>()) {
-                return Operations.ManageAll;
+                return Operations.All;
             }
 
             var aclType = _dataModelProvider.GetPluginCollectionAclType<TEntity>();
@@ -81,7 +81,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing {
         public async Task<Operations> GetEffectiveCollectionOperationsAsync<TEntity>() {
             _EnsureEntityTypeIsValid<TEntity>();
             if (CurrentUser.IsSuperUser() || !_dataModelProvider.IsCollectionAclEnabled<TEntity>()) {
-                return Operations.ManageAll;
+                return Operations.All;
             }
 
             var aclType = _dataModelProvider.GetPluginCollectionAclType<TEntity>();

@@ -51,7 +51,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 var updatePolicy = _versionUpdatePolicy.GetVersionUpdatePolicy(trackedEnvelope);
 
                 // Always keep version if policy is DontCreate, otherwise consider the param.
-                if (updatePolicy == VersionUpdateOptions.DontCreate)
+                if (updatePolicy == VersionUpdateOptions.AlwaysKeepVersion)
                 {
                     return _UpdateImpl_KeepVersion(model, trackedEnvelope, updateComment, attachmentId, modelChanging, attachmentChanging);
                 }
@@ -106,7 +106,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 var updatePolicy = _versionUpdatePolicy.GetVersionUpdatePolicy(trackedEnvelope);
                 
                 // Always keep version if policy is DontCreate, otherwise consider the param.
-                if(updatePolicy == VersionUpdateOptions.DontCreate)
+                if(updatePolicy == VersionUpdateOptions.AlwaysKeepVersion)
                 {
                     return await _UpdateImpl_KeepVersionAsync(model, trackedEnvelope, updateComment, attachmentId, modelChanging, attachmentChanging);
                 }

@@ -8,9 +8,7 @@ using Microsoft.Extensions.Logging;
 using GrapeCity.Enterprise.Storage.Configuration;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
-using GrapeCity.Enterprise.Storage.Facade.Extension;
 using GrapeCity.Enterprise.Storage.Models;
-using GrapeCity.Enterprise.Storage.NpgSql;
 using System;
 using System.IO;
 using System.Linq;
@@ -18,14 +16,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Text.Json;
 using System.Threading.Tasks;
-using static GrapeCity.Enterprise.Storage.Facade.Utility.RetarderKit;
-using static GrapeCity.Enterprise.Storage.Facade.Activities.ActivityKit;
 using GrapeCity.Enterprise.Storage.Extension;
-using GrapeCity.Enterprise.Storage.Mysql;
-using GrapeCity.Enterprise.Storage.Dameng;
-using GrapeCity.Enterprise.Storage.KingBase;
-using GrapeCity.Enterprise.Storage.Oracle;
-using GrapeCity.Enterprise.Storage.MsSql;
 
 namespace GrapeCity.Enterprise.Storage.Servicing
 {
@@ -41,6 +32,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
     private const Operations _entity_max_permission = (Operations)62;
 
     private readonly IQueryFilterProvider _filterService;
+    private readonly RoleAclCacheRuntimeConfig _roleAclCacheConfig;
     private readonly IDataModelProvider _dataModelProvider;
     private readonly ITriggerProvider _triggerService;
     private readonly IAttachmentCacheManager _attachmentCacheManager;
@@ -85,9 +77,9 @@ namespace GrapeCity.Enterprise.Storage.Servicing
       {
         this._useAlternativeReadPermission = value;
         // Alternative read permission is checked only for execute sessions and only when it
-        // differs from None and plain Retrieve.
+        // differs from None and plain Read.
         _shouldCheckAltReadPermission = (this is IExecuteSession) && value != Operations.None &&
-          value != Operations.Retrieve;
+          value != Operations.Read;
       }
     }
     private bool _shouldCheckAltReadPermission;
@@ -106,6 +98,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
       this._logger = storageServices.GetService<ILogger<StorageSession>>(); // CAN BE NULL!
       this.SessionFactory = sessionFactory ?? storageServices.GetRequiredService<IStorageSessionFactory>();
       this._filterService = storageServices.GetRequiredService<IQueryFilterProvider>();
+      this._roleAclCacheConfig = storageServices.GetRequiredService<RoleAclCacheRuntimeConfig>();
       this._dataModelProvider = storageServices.GetRequiredService<IDataModelProvider>();
       this._triggerService = storageServices.GetRequiredService<ITriggerProvider>();
       this._attachmentCacheManager = storageServices.GetRequiredService<IAttachmentCacheManager>();
@@ -196,6 +189,8 @@ namespace GrapeCity.Enterprise.Storage.Servicing
           this._cacheScope.ResetScopeId();
         }
       }
+
+      this._RunAfterApplyChanges();
     }
 
     public Task ApplyChangesAsync()
@@ -320,7 +315,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
       // Check if the envelope has existed
 
       if (this._dbContext.Set<Envelope<TEntity>>().Any(env => env.Id == id))
-        throw new EntityExistsException<TEntity>(id);
+        throw new EntityExistsException<TEntity>(id, null);
 
       // Create new level-1 envelope
       var attId = string.IsNullOrEmpty(attachmentId) ? null : attachmentId;
@@ -457,7 +452,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
       // Check if the envelope has existed
 
       if ((await this._dbContext.Set<Envelope<TEntity>>().AnyAsync(env => env.Id == id)))
-        throw new EntityExistsException<TEntity>(id);
+        throw new EntityExistsException<TEntity>(id, null);
 
       // Create new level-1 envelope
       var attId = string.IsNullOrEmpty(attachmentId) ? null : attachmentId;

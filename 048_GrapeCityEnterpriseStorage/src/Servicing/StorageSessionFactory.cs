@@ -19,7 +19,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
     /// Creates storage sessions and holds the runtime configuration objects shared by every session
     /// it opens.
     /// </summary>
-    internal class StorageSessionFactory : IStorageSessionFactory, IExtendedStorageSessionFactory,IExtendedStorageSessionFactory10262021,IExtendedStorageSessionFactory12012021,IExtendedStorageSessionFactory12032021
+    internal class StorageSessionFactory : IStorageSessionFactory, IExtendedStorageSessionFactory,IExtendedStorageSessionFactory10262021,IExtendedStorageSessionFactory12012021,IExtendedStorageSessionFactory12032021, IExtendedStorageSessionFactory01142022, IExtendedStorageSessionFactory08112022
     {
         private readonly IServiceProvider _storageServices;
         private readonly StorageUserProviderConfig _userProviderConfig;
@@ -33,6 +33,8 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         private IVersionUpdateConfig _versionUpdateConfig;
         private IMaintenanceControl _maintenanceControl;
         private IRawSQLFacade _rawSQLFacade;
+        private ISoftDeletionTriggerRuntimeConfig _softDeletionTriggerConfig;
+        private IRoleAclCacheRuntimeConfig _roleAclCacheConfig;
 
         /// <summary>
         /// The database and tables are built, and plugin seed data applied, during construction.
@@ -206,6 +208,8 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             this._maintenanceControl = new MaintenanceControl(loggerConfig.LoggerFactory);
 
             this._rawSQLFacade = new RawSQLFacade(_storageServices);
+            this._softDeletionTriggerConfig = new SoftDeletionTriggerRuntimeConfig(this._storageServices);
+            this._roleAclCacheConfig = this._storageServices.GetRequiredService<RoleAclCacheRuntimeConfig>();
         }
 
 
@@ -217,6 +221,10 @@ namespace GrapeCity.Enterprise.Storage.Servicing
         public IMaintenanceControl MaintenanceControl => _maintenanceControl;
 
         public IRawSQLFacade RawSQLFacade => _rawSQLFacade;
+
+        public ISoftDeletionTriggerRuntimeConfig SoftDeletionTriggerConfig => _softDeletionTriggerConfig;
+
+        public IRoleAclCacheRuntimeConfig RoleAclCacheConfig => _roleAclCacheConfig;
     }
 
     internal class EnvelopeCacheRuntimeConfig : IEnvelopeCacheRuntimeConfig

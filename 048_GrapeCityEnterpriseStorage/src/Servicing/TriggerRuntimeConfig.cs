@@ -119,7 +119,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 };
                 // Triggers for one entity type and event pile up, so registering the same action
                 // twice makes it run twice.
-                _triggerConfig.AddEnvelopeTrigger(TriggerType.Inserting, entryTrigger);
+                _triggerConfig.AddEnvelopeTrigger<TEntity>(TriggerType.Inserting, entryTrigger);
             }
 
             return this;
@@ -134,7 +134,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                     IInsertedEnvelopeEventArg<TEntity> adaptedArg = new InsertedEventAdapter<TEntity>(arg);
                     action(adaptedArg);
                 };
-                _triggerConfig.AddEnvelopeTrigger(TriggerType.Inserted, entryTrigger);
+                _triggerConfig.AddEnvelopeTrigger<TEntity>(TriggerType.Inserted, entryTrigger);
             }
 
             return this;
@@ -149,7 +149,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                     IUpdatingEnvelopeEventArg<TEntity> adaptedArg = new UpdatingEventAdapter<TEntity>(arg);
                     action(adaptedArg);
                 };
-                _triggerConfig.AddEnvelopeTrigger(TriggerType.Updating, entryTrigger);
+                _triggerConfig.AddEnvelopeTrigger<TEntity>(TriggerType.Updating, entryTrigger);
             }
 
             return this;
@@ -164,7 +164,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                     IUpdatedEnvelopeEventArg<TEntity> adaptedArg = new UpdatedEventAdapter<TEntity>(arg);
                     action(adaptedArg);
                 };
-                _triggerConfig.AddEnvelopeTrigger(TriggerType.Updated, entryTrigger);
+                _triggerConfig.AddEnvelopeTrigger<TEntity>(TriggerType.Updated, entryTrigger);
             }
 
             return this;
@@ -183,7 +183,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                     IDeletingEnvelopeEventArg<TEntity> adaptedArg = new DeletingEventAdapter<TEntity>(arg);
                     action(adaptedArg);
                 };
-                _triggerConfig.AddEnvelopeTrigger(TriggerType.Deleting, entryTrigger);
+                _triggerConfig.AddEnvelopeTrigger<TEntity>(TriggerType.Deleting, entryTrigger);
             }
 
             return this;
@@ -198,7 +198,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                     IDeletedEnvelopeEventArg<TEntity> adaptedArg = new DeletedEventAdapter<TEntity>(arg);
                     action(adaptedArg);
                 };
-                _triggerConfig.AddEnvelopeTrigger(TriggerType.Deleted, entryTrigger);
+                _triggerConfig.AddEnvelopeTrigger<TEntity>(TriggerType.Deleted, entryTrigger);
             }
 
             return this;

@@ -11,5 +11,16 @@ namespace Grapecity.Enterprise.Server.Plugins
         ResourcePortalEn = 3,
         AdminPortalEn = 4,
         None = 5,
+        // Targets the plug-ins name; the server hands the name to the front end.
+        About,
+        Admin,
+        Portal,
+        PortalPreload,
+        DesignTime,
+        ReportView,
+        ReportDesigner,
+        DataAnalyts,
+        DataSourceDesigner,
+        DataSourceView,
     }
 }

@@ -23,7 +23,19 @@ namespace Grapecity.Enterprise.Server.Services
         Expired,
         VersionNotMatch,
         GracePeriod,
-        Licensed
+        Licensed,
+        // Names the server reads. Only Normal (= Licensed) and Empty (= None) stand for values the
+        // identity service issues; the others are values of their own, so none of them turns an
+        // issued status into a licensed one.
+        Normal = Licensed,
+        Empty = None,
+        Expire = 5,
+        Lost = 6,
+        OutDate = 7,
+        Trail = 8,
+        TrialLicense = 9,
+        Unknown = 10,
+        FeatureLicensed = 11
     }
 
     /// <summary>

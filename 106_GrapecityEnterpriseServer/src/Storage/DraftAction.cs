@@ -22,6 +22,17 @@ namespace Grapecity.Enterprise.Server.Storage
         Cancel=0,
         CreateNew=1,
         Overwrite = 2,
-        Upgrade = 4
+        Upgrade = 4,
+        // Upload actions: None, New (keep both) and Replace (overwrite) are the same choices as
+        // Cancel, CreateNew and Overwrite; InsertTopVersion puts the upload on top of the existing
+        // document as Replace does.
+        None = Cancel,
+        New = CreateNew,
+        Replace = Overwrite,
+        InsertTopVersion = Overwrite,
+        Create = 8,
+        Insert = 16,
+        Revert = 32,
+        UpdateMetaData = 64
     }
 }

@@ -14,6 +14,14 @@ namespace Grapecity.Enterprise.Server.Storage
         /// <summary>
         /// 使用Name属性鉴定是否存在
         /// </summary>
-        Name
+        Name,
+        /// <summary>
+        /// The name lookup carries the extended document info.
+        /// </summary>
+        ExtendedDocumentInfo = Name,
+        /// <summary>
+        /// The id lookup carries the document stream.
+        /// </summary>
+        DocumentContent = Id
     }
 }

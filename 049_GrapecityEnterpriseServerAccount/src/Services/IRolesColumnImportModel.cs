@@ -1,0 +1,7 @@
+namespace Grapecity.Enterprise.Server.Account.Services
+{
+    public interface IRolesColumnImportModel
+    {
+        IRoleBizModel[] Roles { get; }
+    }
+}
