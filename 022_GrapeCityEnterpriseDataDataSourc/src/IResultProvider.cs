@@ -16,6 +16,6 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
         /// Each inner sequence is one row, read in the order given by GetColumns.
         /// </summary>
         IEnumerable<IEnumerable<object>> GetRows();
-        (string ColumnName, Type ColumnType)[] GetColumns();
+        (string ColumnName, Type DataType)[] GetColumns();
     }
 }

@@ -10,7 +10,6 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlOptimize
         {
             // Collects every column referenced by the group by keys of the original query.
             var groupByColumnNames = originSelect.Groupby.Columns.SelectMany(s => Helper.GetColumnReferences(s, true))
-                .SelectMany(s => s)
                 .Select(c => c.ColumnName)
                 .ToList();
             // Having may reference columns outside the group keys, so those are fetched too;

@@ -10,7 +10,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlOptimize
         {
             // Names are collected once from the original query, so later changes to the select do
             // not alter which columns get added.
-            var orderByColumnNames = originSelect.Orderby.SelectMany(s => Helper.GetColumnReferences(s.Column, true)).SelectMany(s => s).Select(c => c.ColumnName).ToList();
+            var orderByColumnNames = originSelect.Orderby.SelectMany(s => Helper.GetColumnReferences(s.Column, true)).Select(c => c.ColumnName).ToList();
 
             this.DbSelectChanges = select =>
             {

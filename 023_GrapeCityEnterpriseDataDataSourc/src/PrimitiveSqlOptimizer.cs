@@ -827,7 +827,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlOptimize
                         yield break;
                     case ExpressionType.Function:
                         {
-                            var o = expr as OperationExpression;
+                            var o = expr;
                             foreach (var e in o.SubExpressions)
                             {
                                 // Nested calls always pass true, so asteriskAsColumn affects only

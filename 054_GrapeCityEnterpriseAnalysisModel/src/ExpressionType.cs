@@ -38,6 +38,47 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Common
         /// <summary>
         /// Null
         /// </summary>
-        Null = 6
+        Null = 6,
+
+        /// <summary>
+        /// An operator given by name (And, Or, +, …) over its arguments.
+        /// </summary>
+        Operator,
+
+        /// <summary>
+        /// Typed constants.
+        /// </summary>
+        String,
+        Integer,
+        DateTime,
+        Boolean,
+        ConstantTrue,
+        ConstantFalse,
+
+        /// <summary>
+        /// A name still to be resolved (identifier, property path, reference, variable).
+        /// </summary>
+        Ident,
+        Property,
+        Reference,
+        Variable,
+
+        /// <summary>
+        /// A value, a list of values, or a nested expression.
+        /// </summary>
+        Value,
+        ValueList,
+        Expression,
+
+        // Other spellings of the same kinds.
+        Column = Attribute,
+        COLUMN = Attribute,
+        Const = Constant,
+        Literal = Constant,
+        Func = Function,
+        Param = Parameter,
+        Binary = BinaryOperator,
+        Unary = UnaryOperator,
+        SingleOperate = UnaryOperator
     }
 }

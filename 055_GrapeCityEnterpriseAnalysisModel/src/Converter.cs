@@ -5,7 +5,6 @@ using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 using System.Linq;
-using EntityKind = GrapeCity.Enterprise.Analysis.Modeling.Abstractions.EntityKind;
 using IAttribute = GrapeCity.Enterprise.Analysis.Modeling.Abstractions.IAttribute;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataAnalysisModelAdapter

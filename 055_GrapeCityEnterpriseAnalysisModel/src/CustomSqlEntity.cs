@@ -1,7 +1,6 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
-using EntityKind = GrapeCity.Enterprise.Analysis.Modeling.Abstractions.EntityKind;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataAnalysisModelAdapter
 {

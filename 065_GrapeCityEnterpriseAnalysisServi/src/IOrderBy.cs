@@ -3,13 +3,7 @@ using Newtonsoft.Json.Converters;
 
 namespace GrapeCity.Enterprise.AnalysisService.Facade
 {
-    /// <summary>
-    /// A sorting rule for a dimension. The concrete type is picked by OrderByConverter.
-    /// </summary>
-    public interface IOrderBy
-    {
-        OrderByTypeEnum Type { get; set; }
-    }
+    // IOrderBy itself is declared in IOrderBy.2.cs (the newer form with ExtraInformation).
 
     public class OrderByAuto : IOrderBy
     {

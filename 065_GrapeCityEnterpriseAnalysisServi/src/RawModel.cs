@@ -65,7 +65,15 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         [EnumMember(Value = "measure")]
         measure,
         [EnumMember(Value = "calculatedColumn")]
-        calculatedColumn
+        calculatedColumn,
+        /// <summary>
+        /// A variable: references to it are replaced by its Definition when DAX is parsed.
+        /// </summary>
+        [EnumMember(Value = "var")]
+        VAR,
+
+        Measure = measure,
+        CalculatedColumn = calculatedColumn
     }
 
 
@@ -95,7 +103,7 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
                     var typeString = obj.Property("type").Value.ToString();
                     // Every value except "and", in any case, becomes or.
                     LogicalTypeEnum type = typeString.Equals("and", System.StringComparison.OrdinalIgnoreCase) ?
-                        LogicalTypeEnum.and : LogicalTypeEnum.or;
+                        LogicalTypeEnum.And : LogicalTypeEnum.Or;
                     FilterTree filter = new FilterTree()
                     {
                         Type = type,

@@ -13,7 +13,6 @@ using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using System.Collections;
 using Serilog;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlOptimize;
-using GrapeCity.Enterprise.Data.DataSource.Common.Context;
 using GrapeCity.Enterprise.Data.DataSource.Common.Cache;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlParse;
 using GrapeCity.Enterprise.Data.DataSource.Common.Delegate;

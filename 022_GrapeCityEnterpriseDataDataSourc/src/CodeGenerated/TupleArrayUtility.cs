@@ -10,7 +10,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
     /// dispatch to the tuple's own overrides. Two keys built from equal values therefore match as
     /// dictionary or set keys even though their static type is object.
     /// </summary>
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         /// <summary>
         /// Turns n key functions, with n from 1 to 64, into one selector that returns a boxed

@@ -43,7 +43,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 FuncGetColumnInfo = info =>
                 {
                     if (!colDict.TryGetValue(info.ColumnName, out var i))
-                        throw new GcException(GcErrorCode.SqlExecute_InvalidColumnName, null)
+                        throw new GcException(GcErrorCode.SqlExecute_InvalidColumnName)
                             .AddInfo("TargetTableName", info.OwnerTableIdentifier)
                             .AddInfo("TargetColumnName", info.ColumnName)
                             .AddInfo("AvailableColumns",
@@ -58,7 +58,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 MakeFuncGetRowCell = col =>
                 {
                     if (!colDict.TryGetValue(col.ColumnName, out var index))
-                        throw new GcException(GcErrorCode.SqlExecute_InvalidColumnName, null)
+                        throw new GcException(GcErrorCode.SqlExecute_InvalidColumnName)
                             .AddInfo("TargetTableName", col.OwnerTableIdentifier)
                             .AddInfo("TargetColumnName", col.ColumnName)
                             .AddInfo("AvailableColumns",
@@ -135,9 +135,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
             // Aliases are compared without regard to case. The applied table must have a different
             // identifier, or column references that qualify by owner would become ambiguous.
             if (secondTable.TableIdentifier.Equals(TableIdentifier, StringComparison.OrdinalIgnoreCase))
-                throw new GcException(GcErrorCode.SqlExecute_DuplicateTableAlias, null);
+                throw new GcException(GcErrorCode.SqlExecute_DuplicateTableAlias);
             if (!(secondTable is BasicTable appliedTable))
-                throw new GcException(GcErrorCode.SqlExecute_IncompatibleTableContext, null).AddInfo("TableContextType", secondTable.GetType().Name).AddInfo("ClauseType", "APPLY");
+                throw new GcException(GcErrorCode.SqlExecute_IncompatibleTableContext).AddInfo("TableContextType", secondTable.GetType().Name).AddInfo("ClauseType", "APPLY");
             // For example, table "a" cross-applied with "b" is named "a_CrossApply_b".
             var newTableName = $"{TableIdentifier}_{joinType}_{appliedTable.TableIdentifier}";
             Func<object?[], object?[], object?[][]> constructNestedRowFunc = (left, right) => new[] { left, right };
@@ -145,7 +145,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
             {
                 JoinType.CrossApply => CompilerCore.CrossApplyCore(Rows, _ => appliedTable.Rows, constructNestedRowFunc),
                 JoinType.OuterApply => CompilerCore.OuterApplyCore(Rows, _ => appliedTable.Rows, constructNestedRowFunc, appliedTable.CreateDefaultEmptyRow()),
-                _ => throw new GcException(GcErrorCode.RuntimeInternalError, null)
+                _ => throw new GcException(GcErrorCode.RuntimeInternalError)
             };
             // Each composite row has two parts, left then right, matching the order of the two
             // column arrays.
@@ -155,7 +155,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
         internal override TableContext ApplyTableValuedFunction(TableValuedFunctionQuery tableValuedFunctionQuery, string secondTableAlias, JoinType joinType, GlobalExecuteContext globalExecuteContext)
         {
             if (secondTableAlias.Equals(TableIdentifier, StringComparison.OrdinalIgnoreCase))
-                throw new GcException(GcErrorCode.SqlExecute_DuplicateTableAlias, null);
+                throw new GcException(GcErrorCode.SqlExecute_DuplicateTableAlias);
 
             // type-resolve
             var functionExp = tableValuedFunctionQuery;
@@ -174,9 +174,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
             var function = ExpressionCompilationHelper.MatchSignature(functionExp.FunctionExpression.FunctionName, inputExpCompiled, functionDefs) as TableValuedFunctionDef;
             //检查是否有相应列定义
             if (function.ExplicitSchemaRequirement == ExplicitSchemaRequirement.One && functionExp.WithColumnDefs.Any() == false)
-                throw new GcException(GcErrorCode.SqlExecute_MissingColumnDefinedForFunction, null).AddInfo("FunctionName", functionExp.FunctionExpression.FunctionName);
+                throw new GcException(GcErrorCode.SqlExecute_MissingColumnDefinedForFunction).AddInfo("FunctionName", functionExp.FunctionExpression.FunctionName);
             if (function.ExplicitSchemaRequirement == ExplicitSchemaRequirement.None && functionExp.WithColumnDefs.Any())
-                throw new GcException(GcErrorCode.SqlExecute_RedundantColumnDefinedForFunction, null).AddInfo("FunctionName", functionExp.FunctionExpression.FunctionName);
+                throw new GcException(GcErrorCode.SqlExecute_RedundantColumnDefinedForFunction).AddInfo("FunctionName", functionExp.FunctionExpression.FunctionName);
 
             // determin return columns
             var returnedColumns = functionExp.DeterminReturnedColumns();
@@ -201,7 +201,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
             {
                 JoinType.CrossApply => CompilerCore.CrossApplyCore(Rows, left => boundCompiledFunc.Function(left) as IEnumerable<object?[]>, constructNestedRowFunc),
                 JoinType.OuterApply => CompilerCore.OuterApplyCore(Rows, left => boundCompiledFunc.Function(left) as IEnumerable<object?[]>, constructNestedRowFunc, emptyRow),
-                _ => throw new GcException(GcErrorCode.RuntimeInternalError, null)
+                _ => throw new GcException(GcErrorCode.RuntimeInternalError)
             };
             return new CompositeTable(newTableName, new[] { Columns, returnedColumns }, nestedRows);
         }
@@ -233,8 +233,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
         public override TableContext Join(TableContext secondTable, JoinType joinType, IExpression joinConstraint, GlobalExecuteContext globalExecuteContext)
         {
             // Only equality joins are accepted, and the right side must also be a BasicTable.
-            if (!(joinConstraint is OperationExpression {OperationType: OperationType.Equal} op))
-                throw new GcException(GcErrorCode.SqlExecute_UnsupportedJoinConstraints, null);
+            if (!(joinConstraint is OperationExpression {Operator: "="} op))
+                throw new GcException(GcErrorCode.SqlExecute_UnsupportedJoinConstraints);
             if (secondTable is BasicTable appended)
             {
                 Func<ColumnInfo[], ColumnInfo[], ColumnInfo[][]> constructNestedColumnFunc = (leftColumnArray, rightColumnArray) => new ColumnInfo[][] { leftColumnArray, rightColumnArray };
@@ -245,7 +245,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     constructNestedRowFunc, constructCompositeTable, globalExecuteContext);
             }
 
-            throw new GcException(GcErrorCode.SqlExecute_IncompatibleTableContext, null).AddInfo("TableContextType", secondTable.GetType().Name).AddInfo("ClauseType", "JOIN");
+            throw new GcException(GcErrorCode.SqlExecute_IncompatibleTableContext).AddInfo("TableContextType", secondTable.GetType().Name).AddInfo("ClauseType", "JOIN");
         }
 
         public override TableContext Limit(int offset, int limit, GlobalExecuteContext globalExecuteContext)
@@ -283,7 +283,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
             // Multi-valued outputs are rejected before any row is evaluated, so each output column
             // always yields one cell per row.
             if (compiledFuncs.Any(f => f.FunctionOutputType == CompiledFunctionOutputType.MultipleValues))
-                throw new GcException(GcErrorCode.SqlExecute_MultipleValuesMixWithSingleValue, null);
+                throw new GcException(GcErrorCode.SqlExecute_MultipleValuesMixWithSingleValue);
 
             var (mixWithSingleValue, singleValueOnly) = CompilerHelper.CheckSelectReturnInfo(compiledFuncs);
             // Each projection gets a fresh random name, so two selects on the same source never
@@ -300,7 +300,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     {
                         CompiledFunctionInputType.DataScope => f.Function(Rows),
                         CompiledFunctionInputType.Constant => f.Function(null),
-                        _ => throw new GcException(GcErrorCode.SqlExecute_UnexpectedCompiledFunctionInputType, null).AddInfo("ExpectedTypes", "DataScope,Constant")
+                        _ => throw new GcException(GcErrorCode.SqlExecute_UnexpectedCompiledFunctionInputType).AddInfo("ExpectedTypes", "DataScope,Constant")
                     };
                 }).ToArray();
                 var newColumns = CreateSelectedColumnInfo(expandedCommonAsterisk, compiledFuncs, newTableName);
@@ -349,11 +349,11 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
             switch (secondTable)
             {
                 case BasicTable appended:
-                    return CompilerCore.UnionCore(this, appended, compoundType == CompoundType.UnionAll);
+                    return CompilerCore.UnionCore<BasicTable, object[], ColumnInfo, BasicTable, object[], ColumnInfo>(this, appended, compoundType == CompoundType.UnionAll);
                 case CompositeTable appendedNested:
-                    return CompilerCore.UnionCore(this, appendedNested, compoundType == CompoundType.UnionAll);
+                    return CompilerCore.UnionCore<BasicTable, object[], ColumnInfo, CompositeTable, object[][], ColumnInfo[]>(this, appendedNested, compoundType == CompoundType.UnionAll);
                 default:
-                    throw new GcException(GcErrorCode.SqlExecute_IncompatibleTableContext, null).AddInfo("TableContextType", secondTable.GetType().Name).AddInfo("ClauseType", "UNION");
+                    throw new GcException(GcErrorCode.SqlExecute_IncompatibleTableContext).AddInfo("TableContextType", secondTable.GetType().Name).AddInfo("ClauseType", "UNION");
             }
         }
 

@@ -7,6 +7,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
         /// constant.
         /// </summary>
         DataScope,
+        GroupRows = DataScope,
         DataRow,
         Constant
     }

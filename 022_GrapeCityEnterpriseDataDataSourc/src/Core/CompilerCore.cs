@@ -4,12 +4,9 @@ using System.Linq;
 using GrapeCity.Data.DataSource.Common.Abstraction;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
-using GrapeCity.Enterprise.Data.DataSource.Common.Expression.Execution;
-using GrapeCity.Enterprise.Data.DataSource.Common.Rename;
 using GrapeCity.Enterprise.Data.DataSource.Common.Statement;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated;
-using TableContext = GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core.TableContext;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
 {
@@ -70,7 +67,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
         /// compared case-insensitively. Grouping keys must be evaluated per row and give one value
         /// each, so aggregates and multi-value functions are rejected.
         /// </summary>
-        public static (IEnumerable<IGrouping<object, TRow>>, HashSet<string>) GroupByCore<TRow>(IEnumerable<TRow> rows, ExecuteDataContext<TRow> dataContext, IList<ColumnExpression> expressions)
+        public static (IEnumerable<IGrouping<object, TRow>> groups, HashSet<string> keys) GroupByCore<TRow>(IEnumerable<TRow> rows, ExecuteDataContext<TRow> dataContext, IList<ColumnExpression> expressions)
         {
             List<CompiledFunc> functions =
                 expressions.Select(exp => new ExecuteContext<TRow>(dataContext, exp).MakeFunc()).ToList();

@@ -1,17 +1,11 @@
 using GrapeCity.Data.DataSource.Common.Abstraction;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
-using GrapeCity.Enterprise.Data.DataSource.Common.Expression.ColumnContext;
-using GrapeCity.Enterprise.Data.DataSource.Common.Expression.ExpressionContext;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression.ExpressionExtensions;
-using GrapeCity.Enterprise.Data.DataSource.Common.Expression.FunctionContext;
-using GrapeCity.Enterprise.Data.DataSource.Common.Expression.FunctionContext.AggregateFunctions;
-using GrapeCity.Enterprise.Data.DataSource.Common.Expression.FunctionContext.TimeFunctions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using static GrapeCity.Enterprise.Data.DataSource.Common.VBFunctionLib.Utils;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
 {

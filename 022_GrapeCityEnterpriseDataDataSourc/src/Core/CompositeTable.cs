@@ -296,7 +296,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
         public override TableContext Join(TableContext secondTable, JoinType joinType, IExpression joinConstraint, GlobalExecuteContext globalExecuteContext)
         {
             // Only a single equality join constraint is accepted.
-            if (!(joinConstraint is OperationExpression opExp) || opExp.OperationType != OperationType.Equal)
+            if (!(joinConstraint is OperationExpression opExp) || opExp.Operator != "=")
             {
                 throw new GcException(GcErrorCode.DATA_SOURCE_SQLSERVER_UNSUPPORTED_JOIN_CONSTRAINT);
             }

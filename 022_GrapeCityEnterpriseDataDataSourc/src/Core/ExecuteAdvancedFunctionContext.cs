@@ -1,6 +1,4 @@
-using Enterprise.Data.DataSource.Common.SQLExtress.Core;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Enterprise.Data.DataSource.Common.Abstraction.AdditionalFunctions;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
 using Newtonsoft.Json.Linq;
 using System;

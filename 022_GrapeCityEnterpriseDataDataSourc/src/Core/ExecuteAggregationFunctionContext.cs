@@ -1,4 +1,3 @@
-using Enterprise.Data.DataSource.Common.SQLExtress.Core;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
 using System;

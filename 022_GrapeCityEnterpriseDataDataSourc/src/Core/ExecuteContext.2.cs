@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
-using GrapeCity.Enterprise.Data.DataSource.Common.Expression.InternalFunctions;
 using GrapeCity.Data.DataSource.Common.Abstraction;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using Newtonsoft.Json;
@@ -244,7 +243,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                             if (item == null) itemType = arrElementType;
                             else itemType = item.GetType();
                             if (baseType is null) baseType = itemType;
-                            else baseType = DataTypeConverterMatrix.GetCompatibleTypeConverter(baseType, itemType).CompatibleType;
+                            else baseType = DataTypeConverterMatrix.GetCompatibleTypeConverter(baseType, itemType).compatibleType;
                         }
                         elementType = baseType;
                     }

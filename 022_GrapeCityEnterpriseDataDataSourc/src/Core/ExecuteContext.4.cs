@@ -1,7 +1,5 @@
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Data.DataSource.Common.VbFunctionLib.StdFunction.SqlExecutor;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
-using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core.Function;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -800,7 +798,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     Signature = "public static bool IsNull(object value)",
                     Parameters = new List<ParameterDef> {
                         new ParameterDef("value", typeof(object), null, ParameterType.Required).
-                        ConfigNullValueStrategy(allowNullValue:true,doNotNeedInvokeWhenValueIsNull:false)
+                        ConfigNullValueStrategy(allowNullValue:true,defaultNullValueIsDBNull:false)
                     },
                     Implement = ExpressionCompilationHelper.Signature<object, bool>(
                         FunctionHelper.IsNull),
@@ -813,8 +811,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 {
                     Signature = "public static object IsNull(object value1, object value2)",
                     Parameters = new List<ParameterDef> {
-                        new ParameterDef("value1", typeof(object), null, ParameterType.Required).ConfigNullValueStrategy(allowNullValue:true,doNotNeedInvokeWhenValueIsNull:false),
-                        new ParameterDef("value2", typeof(object), null, ParameterType.Required).ConfigNullValueStrategy(allowNullValue:true,doNotNeedInvokeWhenValueIsNull:false),
+                        new ParameterDef("value1", typeof(object), null, ParameterType.Required).ConfigNullValueStrategy(allowNullValue:true,defaultNullValueIsDBNull:false),
+                        new ParameterDef("value2", typeof(object), null, ParameterType.Required).ConfigNullValueStrategy(allowNullValue:true,defaultNullValueIsDBNull:false),
                     },
                     Implement = ExpressionCompilationHelper.Signature<object, object, object>(
                         (o1, o2) => (object)FunctionHelper.IsNull(o1, o2, out Type _)),

@@ -1,10 +1,6 @@
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Data.DataSource.Common.Abstraction.Expression;
-using GrapeCity.Data.DataSource.Common.Abstraction.Schema;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
-using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Functions;
 using GrapeCity.Enterprise.Data.VisualBasicReplacement;
-using GrapeCity.Enterprise.Data.VisualBasicReplacement.Information;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -437,7 +433,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 // Reached for any name not listed above, including names that exist in Visual
                 // Basic but were never wired in here; the original spelling of the name is
                 // attached to the error, not the upper-cased one.
-                throw new GcException(GcErrorCode.SqlParse_UnSupportFunc, null)
+                throw new GcException(GcErrorCode.SqlParse_UnSupportFunc)
                     .AddInfo("FunctionName", funcName);
             }
 

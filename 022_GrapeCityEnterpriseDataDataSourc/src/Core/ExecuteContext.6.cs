@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GrapeCity.Enterprise.Data.SqlParse;
-using GrapeCity.Enterprise.Data.SqlParse.ASTNodes;
-using GrapeCity.Enterprise.Data.SqlParse.ASTNodes.Function;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
 {

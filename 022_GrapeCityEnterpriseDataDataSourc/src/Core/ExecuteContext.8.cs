@@ -2,9 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using GrapeCity.Enterprise.Data.SqlExecutor.Core;
-using GrapeCity.Enterprise.Data.SqlParser.Core.DataSetQuery;
-using GrapeCity.Enterprise.Data.SqlParser.Core.Visitor;
 using GrapeCity.Enterprise.Data.VisualBasicReplacement;
 using Newtonsoft.Json;
 using VisualBasicStrings = GrapeCity.Enterprise.Data.VisualBasicReplacement.Strings;
@@ -35,9 +32,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     Parameters = new List<ParameterDef>
                     {
                         new ParameterDef("string1", typeof(string), null, ParameterType.Required)
-                            .ConfigNullValueStrategy(treatNullAsZeroLength: true, compressZeroLengthToNull: false),
+                            .ConfigNullValueStrategy(allowNullValue: true, defaultNullValueIsDBNull: false),
                         new ParameterDef("string2", typeof(string), null, ParameterType.Required)
-                            .ConfigNullValueStrategy(treatNullAsZeroLength: true, compressZeroLengthToNull: false),
+                            .ConfigNullValueStrategy(allowNullValue: true, defaultNullValueIsDBNull: false),
                         new ParameterDef("compare", typeof(CompareMethod), CompareMethod.Binary, ParameterType.Optional),
                     },
                     Implement = ExpressionCompilationHelper.Signature<string, string, CompareMethod, int>(VisualBasicStrings.StrComp),

@@ -6,30 +6,12 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using GrapeCity.Utils;
 using GrapeCity.Data;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Data.ExpressionParser;
-using GrapeCity.Data.ExpressionParser.Expressions;
 using GrapeCity.Data.DataSource.Common.Abstraction;
 using System.Numerics;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
-using GrapeCity.Data.VBFunctionLib;
-using GrapeCity.Enterprise.Data.Common.Expression;
-using GrapeCity.Enterprise.Data.Common.Expression.LogicalExpressions;
-using GrapeCity.Enterprise.Data.DataSource.Common.Expression.Functions;
-using GrapeCity.Enterprise.Data.Common.Expression.LogicalExpressions.Functions;
-using GrapeCity.Enterprise.Data.DataSource.Common.Expression.LogicalExpressions;
-using GrapeCity.Data.Encirclement;
-using GrapeCity.Enterprise.Data.DataSource.Common.Expression.AggregateExpressions;
-using GrapeCity.Enterprise.Data.DataSource.Common.Expression.AggregateExpressions.AggregateFunctions;
-using GrapeCity.Data.VBFunctionLib.StatisticsAndFinancial;
-using GrapeCity.Data.DataSource.Common.Abstraction.Expressions;
-using GrapeCity.Data.DataSource.Common.Abstraction.Expression;
 using Newtonsoft.Json;
-using GrapeCity.Enterprise.Data.DataSource.Common.Expression.PivotExpressions;
-using GrapeCity.Data.DataSource.Common.Abstraction.Utils;
-using GrapeCity.Data.DataSource.Common.Expression;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
 {
@@ -45,12 +27,12 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 {
                     if (leftCompiledFunc.FunctionOutputType == CompiledFunctionOutputType.MultipleValues)
                     {
-                        throw new GcException(GcErrorCode.ExpressionIsInvalidReason_ColumnInCompiled, null);
+                        throw new GcException(GcErrorCode.ExpressionIsInvalidReason_ColumnInCompiled);
                     }
 
                     if (rightCompiledFunc.FunctionOutputType == CompiledFunctionOutputType.SingleValue)
                     {
-                        throw new GcException(GcErrorCode.ExpressionIsInvalidReason_ColumnListInCompiled, null);
+                        throw new GcException(GcErrorCode.ExpressionIsInvalidReason_ColumnListInCompiled);
                     }
                     // NOT IN reuses every IN branch and only inverts the final bool, so a change
                     // to membership rules in any branch applies to both operators.
@@ -308,7 +290,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 // so it is rejected before any operator-specific handling.
                 if (leftCompiledFunc.FunctionOutputType == CompiledFunctionOutputType.MultipleValues)
                 {
-                    throw new GcException(GcErrorCode.ExpressionIsInvalidReason_MultipleItemForOperation, null)
+                    throw new GcException(GcErrorCode.ExpressionIsInvalidReason_MultipleItemForOperation)
                         .AddInfo("Operation", op);
                 }
 
@@ -333,7 +315,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
 
                 if (rightCompiledFunc.FunctionOutputType == CompiledFunctionOutputType.MultipleValues)
                 {
-                    throw new GcException(GcErrorCode.ExpressionIsInvalidReason_MultipleItemForRightOperand, null)
+                    throw new GcException(GcErrorCode.ExpressionIsInvalidReason_MultipleItemForRightOperand)
                         .AddInfo("Operation", op);
                 }
 

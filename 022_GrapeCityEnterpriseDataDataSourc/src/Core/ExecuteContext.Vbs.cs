@@ -1,11 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GrapeCity.Enterprise.Data.Common;
-using GrapeCity.Enterprise.Data.SqlParser.Ast;
-using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core.Data;
-using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core.Misc;
-using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core.SqlAnalyze;
-using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core.VbFuncs;
 
 using GrapeCity.Enterprise.Data.VisualBasicReplacement;
 

@@ -9,7 +9,7 @@ using System.Linq;
 namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
 {
     internal sealed partial class ExecuteContext<TSourceRow>
-        : ExecuteContextBase<TSourceRow> where TSourceRow : class
+        : ExecuteContextBase<TSourceRow>
     {
         public ExecuteContext(ExecuteDataContext<TSourceRow> dataContext, IExpression expression)
             : base(dataContext, expression)

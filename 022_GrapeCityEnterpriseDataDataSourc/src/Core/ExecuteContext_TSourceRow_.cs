@@ -1,4 +1,3 @@
-using Fennetix.Data.DataSource.Common.Parse;
 using GrapeCity.Data.DataSource.Common.Abstraction;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
@@ -7,11 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using GrapeCity.DataEngine.Parsing.LiteralValue;
-using GrapeCity.Enterprise.Data.DataSource.Common.SqlParse.Functions;
-using GrapeCity.DataEngine;
-using GrapeCity.Data.DataSource.VBFunctionLib;
-using static Fennetix.Data.DataSource.Common.Parse.DataTypeHelper;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
 {
@@ -81,7 +75,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 {
                     // Any other input type is rejected, and the error code is the count error
                     // code, not a min-specific one.
-                    throw new GcException(GcErrorCode.AggCountError, null);
+                    throw new GcException(GcErrorCode.AggCountError);
                 }
             }
 
@@ -93,7 +87,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     var keyword = (this.Expression as KeywordExpression).Keyword;
                     // Only the * keyword is accepted inside COUNT; any other select keyword throws
                     // and names the bad keyword.
-                    if (keyword != "*") { throw new GcException(GcErrorCode.InvalidKeywordUsage, null).AddInfo("FunctionName", "COUNT").AddInfo("BadKeyword", keyword); }
+                    if (keyword != "*") { throw new GcException(GcErrorCode.InvalidKeywordUsage).AddInfo("FunctionName", "COUNT").AddInfo("BadKeyword", keyword); }
                     return new CompiledFunc()
                     {
                         Function = (scope) =>
@@ -150,7 +144,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 }
                 else
                 {
-                    throw new GcException(GcErrorCode.AggCountError, null);
+                    throw new GcException(GcErrorCode.AggCountError);
                 }
             }
 
@@ -161,7 +155,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     var keyword = (this.Expression as KeywordExpression).Keyword;
                     // A keyword such as * is always rejected in CountDistinct, because it has no
                     // per-row value to compare.
-                    throw new GcException(GcErrorCode.InvalidKeywordUsage, null).AddInfo("FunctionName", "CountDistinct").AddInfo("BadKeyword", keyword);
+                    throw new GcException(GcErrorCode.InvalidKeywordUsage).AddInfo("FunctionName", "CountDistinct").AddInfo("BadKeyword", keyword);
                 }
                 else if (innerCompiledFunc.FunctionInputType == CompiledFunctionInputType.DataRow)
                 {
@@ -200,7 +194,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 }
                 else
                 {
-                    throw new GcException(GcErrorCode.AggCountError, null);
+                    throw new GcException(GcErrorCode.AggCountError);
                 }
             }
 
@@ -210,7 +204,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 // fails before any rows are read.
                 if (!innerCompiledFunc.ResultValueType.IsNumericType())
                 {
-                    throw new GcException(GcErrorCode.SumAggOperandTypeNotSupported, null).AddInfo("FunctionName", "SUM").AddInfo("OperandDataType", innerCompiledFunc.ResultValueType.Name);
+                    throw new GcException(GcErrorCode.SumAggOperandTypeNotSupported).AddInfo("FunctionName", "SUM").AddInfo("OperandDataType", innerCompiledFunc.ResultValueType.Name);
                 }
                 else if (innerCompiledFunc.FunctionInputType == CompiledFunctionInputType.Constant)
                 {
@@ -294,7 +288,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 }
                 else
                 {
-                    throw new GcException(GcErrorCode.AggNumericOperationOperandTypeNotSupport, null).AddInfo("ValueType", type.Name).AddInfo("Aggregation", "AVG");
+                    throw new GcException(GcErrorCode.AggNumericOperationOperandTypeNotSupport).AddInfo("ValueType", type.Name).AddInfo("Aggregation", "AVG");
                 }
             }
 
@@ -333,7 +327,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 }
                 else
                 {
-                    throw new GcException(GcErrorCode.AggNumericOperationOperandTypeNotSupport, null);
+                    throw new GcException(GcErrorCode.AggNumericOperationOperandTypeNotSupport);
                 }
             }
 
@@ -407,7 +401,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 // values is rejected up front.
                 if (innerCompiledFuncs.Any(f => f.FunctionOutputType == CompiledFunctionOutputType.MultipleValues))
                 {
-                    throw new GcException(GcErrorCode.InvalidFunctionArugmentOutputType, null).AddInfo("FunctionName", funcName);
+                    throw new GcException(GcErrorCode.InvalidFunctionArugmentOutputType).AddInfo("FunctionName", funcName);
                 }
 
                 CompiledFunctionInputType inputType;
@@ -449,7 +443,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                         return MakeDateTimeGetUTCDateFunc(innerCompiledFuncs, funcName);
                 }
 
-                throw new GcException(GcErrorCode.InvocationMethodNotFound, null).AddInfo("FunctionName", funcName);
+                throw new GcException(GcErrorCode.InvocationMethodNotFound).AddInfo("FunctionName", funcName);
             }
 
             private CompiledFunc MakeDateTimeDateAddFunc(List<CompiledFunc> innerCompiledFuncs, string funcName, CompiledFunctionInputType inputType)

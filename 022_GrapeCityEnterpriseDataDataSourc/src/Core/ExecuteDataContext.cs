@@ -1,13 +1,8 @@
 using System;
 using System.Linq.Expressions;
-using GrapeCity.Data.SqlParse.Common;
-using GrapeCity.Data.SqlParse.Common.Expression;
 using GrapeCity.Data.DataSource.Common.Abstraction;
-using GrapeCity.Data.DataSource.Common.Abstraction.DbSchema;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Data.VBFunctionLib;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
-using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.SqlParse;
 using Newtonsoft.Json;
 using Serilog;
 using static GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core.ExpressionCompilationHelper;

@@ -1,6 +1,3 @@
-using Antlr4.Runtime;
-using GrapeCity.Enterprise.Data.DataSource.Common.Abstraction;
-using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core.VBHelper;
 using GrapeCity.Enterprise.Data.VisualBasicReplacement;
 using System.Collections.Generic;
 using System;

@@ -4,7 +4,6 @@ using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GrapeCity.Data.DataSource.Common.Abstraction.DbSchema;
 using static GrapeCity.Data.DataSource.Common.Abstraction.Exceptions.GcErrorCode;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core

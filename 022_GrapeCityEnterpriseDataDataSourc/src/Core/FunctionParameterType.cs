@@ -14,5 +14,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
         None,
         One,
         NoneOrOne,
+        NotApplicable = None,
+        NoSupport = None,
     }
 }

@@ -1,13 +1,8 @@
 using System;
 using GrapeCity.Data.DataSource.Common.Abstraction;
-using GrapeCity.Data.SqlParse.Common;
-using GrapeCity.Data.SqlParse.Common.Expression;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
 using Newtonsoft.Json;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Data.DataSource.Common.Abstraction.DbSchema;
-using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.SqlParse;
-using GrapeCity.Data.VBFunctionLib;
 using Serilog;
 
 using static GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core.ExpressionCompilationHelper;

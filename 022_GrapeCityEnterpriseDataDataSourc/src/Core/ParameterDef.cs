@@ -33,6 +33,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
 
         public bool? NullValueAsFalse { get; private set; } = null;
 
+        public ParameterDef(string name, Type expectingValueType) : this(name, expectingValueType, null, ParameterType.Required)
+        {
+        }
+
         public ParameterDef(string name, Type expectingValueType, object defaultValue, ParameterType parameterType)
         {
             Name = name;

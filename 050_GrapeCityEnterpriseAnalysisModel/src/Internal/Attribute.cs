@@ -50,7 +50,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Internal
         /// This holds either a ReferencedDataSource or an EmbeddedDataSource after loading. It is
         /// null when the JSON had no data source.
         /// </summary>
-        public IDataSource DataSource { get; set; }
+        public ITypedDataSource DataSource { get; set; }
     }
 
     internal sealed class EmbeddedDataSource : IEmbeddedDataSource

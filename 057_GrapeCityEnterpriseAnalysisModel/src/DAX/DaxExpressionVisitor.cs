@@ -257,7 +257,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
       if (context.ChildCount == 1)
       {
         if (context.return_expression() != null)
-          return _daxStatementVisitor.VisitReturn_expression(context.return_expression());
+          return (DaxExpressionItem)_daxStatementVisitor.VisitReturn_expression(context.return_expression());
         if (context.operation_expression() != null)
           return VisitOperation_expression(context.operation_expression());
         if (context.comparison_expression() != null)

@@ -74,7 +74,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DQL
             var dqlContext = parser.dql();
             var visitor = new QueryVisitor();
 
-            var statements = visitor.Visit(dqlContext)
+            var statements = ((IEnumerable<QueryStatement>)visitor.Visit(dqlContext))
                 .Select(seq => {
                     seq.AttributeModel = attMode;
                     return seq;

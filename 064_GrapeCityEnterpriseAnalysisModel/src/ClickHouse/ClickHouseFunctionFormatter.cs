@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProviderExtension.Abstractions;
 
 namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.ClickHouse
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
 using System.Data;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions.LocalEntity;
 using System.Text;
 
 namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.PostgreSql
@@ -31,6 +32,8 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.PostgreSql
         {
             get { return _functionFormatter; }
         }
+
+        public override LocalEntityGenerator LocalEntityGenerator => new PostgreSqlGenerator(LiteralFormatter, DelimitedIdentifierFormat);
 
 
         public override string DelimitedIdentifierFormat

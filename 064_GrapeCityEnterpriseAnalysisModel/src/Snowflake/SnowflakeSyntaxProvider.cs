@@ -5,7 +5,6 @@ using System.Text;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions.LocalEntity;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions.QueryBuilder;
 
 namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.Snowflake
 {

@@ -1,3 +1,4 @@
+using GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions.LocalEntity;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
 using System;
@@ -33,6 +34,8 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.SqlServer
         {
             get { return _functionFormatter; }
         }
+
+        public override LocalEntityGenerator LocalEntityGenerator => new SqlServerGenerator(LiteralFormatter, DelimitedIdentifierFormat);
 
         /// <summary>
         /// Identifier format for <see cref="String.Format(string,object[])"/>

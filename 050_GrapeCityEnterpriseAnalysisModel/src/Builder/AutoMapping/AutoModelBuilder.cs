@@ -35,7 +35,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping
             var model = new Model();
             var analysisModel = new DataAnalysisModel()
             {
-                DataSource = datasource,
+                DataSource = datasource.UnderlyingDataSource,
                 Model = model
             };
 
@@ -226,7 +226,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping
                     }
                 case Cardinality.ManyToOne:
                     {
-                        return sourceAttribute.IsNullable ? RelationType.ZeroOrOneToMany : RelationType.OneToMany;
+                        return sourceAttribute.IsNullable ? RelationType.ZeroOrOneToMany : RelationType.MultiToOne;
                     }
             }
             throw new InvalidOperationException("Internal error: Unsupported Cardinality enumeration value.");

@@ -3,17 +3,20 @@ using System;
 namespace GrapeCity.Data.DataSource.Common.Abstraction
 {
     /// <summary>
-    /// One side or none.
+    /// The side whose value is converted to the compatible type (First = the first type given), or none.
     /// </summary>
     public enum ConverterSide
     {
-        /// <summary>
-        /// None is also returned when the second side is converted, so None alone does not mean "no
-        /// conversion".
-        /// </summary>
         None = 0,
         First = 1,
         Second = 2,
+        LeftSide = First,
+        RightSide = Second,
+        Left = First,
+        Right = Second,
+        Origin = First,
+        Target = Second,
+        Equal = None,
     }
 
     /// <summary>
@@ -90,7 +93,7 @@ namespace GrapeCity.Data.DataSource.Common.Abstraction
                 var type = isT1High ? t1 : t2;
                 // The converter may be null when the matrix has no Convert for that direction.
                 Func<object, object> converter = isT1High ? GetConverter(t2, t1) : GetConverter(t1, t2);
-                return (isT1High ? ConverterSide.First : ConverterSide.None, type, converter);
+                return (isT1High ? ConverterSide.Second : ConverterSide.First, type, converter);
             }
         }
         #endregion

@@ -6,10 +6,10 @@ namespace GrapeCity.Data.DataSource.Common.Abstraction.Exceptions {
   /// Attached to GcErrorCode enum fields to give each code a category and a default message.
   /// </summary>
   [AttributeUsage(AttributeTargets.Field, Inherited = false, AllowMultiple = false)]
-  public sealed class ErrorCodeExtAttributeAttribute : Attribute {
+  public sealed class ErrorCodeExtAttribute : Attribute {
     public string DefaultMessage { get; }
     public GcErrorCategory Category { get; }
-    public ErrorCodeExtAttributeAttribute(GcErrorCategory category, string message) {
+    public ErrorCodeExtAttribute(GcErrorCategory category, string message) {
       this.Category = category;
       this.DefaultMessage = message;
     }
@@ -21,7 +21,7 @@ namespace GrapeCity.Data.DataSource.Common.Abstraction.Exceptions {
     /// member, because GetField then returns null.
     /// </summary>
     public static (GcErrorCategory category, string message) GetExtension(this GcErrorCode code) {
-      var attribute = typeof(GcErrorCode).GetField(code.ToString()).GetCustomAttribute(typeof(ErrorCodeExtAttributeAttribute), false) as ErrorCodeExtAttributeAttribute;
+      var attribute = typeof(GcErrorCode).GetField(code.ToString()).GetCustomAttribute(typeof(ErrorCodeExtAttribute), false) as ErrorCodeExtAttribute;
       return (attribute.Category, attribute.DefaultMessage);
     }
   }

@@ -1271,5 +1271,597 @@ namespace GrapeCity.Data.DataSource.Common.Abstraction.Exceptions
         /// </summary>
         [ErrorCodeExt(GcErrorCategory.Proxy, "Get databases from JDBC proxy error.")]
         E_110005,
+
+        // Descriptive names used by the providers and the SQL engine; each stands for the numbered code it equals.
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "An error occured when executing primitive query.")]
+        AdoProviderError = E_60028,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Invalid operand data types in aggregation function.")]
+        AggCountError = E_80036,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Invalid operand data types in aggregation function.")]
+        AggNumericOperationOperandTypeNotSupport = E_80036,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Function can not accept inner aggregation functions as parameter.")]
+        AggregationFunction_InnerFunctionResultInvalid = E_80038,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Invalid operand data types in aggregation function.")]
+        AggregationFunction_InvalidOperandDataType = E_80036,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Aggregation functions can not be nested.")]
+        AggregationFunction_OutterFunctionResultInvalid = E_80035,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Value tuple item index out of range.")]
+        ArgOutOfRange = E_80005,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Specified collection name is not supported in GetSchema series methods.")]
+        ASSERT = E_60001,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "401 Unauthorized Error. The request has not been applied because it lacks valid authentication credentials for the target resource.")]
+        AuthenticationFailed = E_70002,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid data source parameter text.")]
+        BadJsonWithDataSourceParameter = E_60052,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "The query result is not a scalar value.")]
+        BadQueryResult = E_60332,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "400 Bad Request Error. The server cannot or will not process the request due to something that is perceived to be a client error (e.g., malformed request syntax, invalid request message framing, or deceptive request routing).")]
+        BadRequest = E_70005,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "404 Not Found Error. The server can't find the requested resource.")]
+        BaseURINotFound = E_70003,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "Network error.")]
+        BasicAuthRequestFailed = E_70001,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "404 Not Found Error. The server can't find the requested resource.")]
+        BasicAuthRequestNotFound = E_70003,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "401 Unauthorized Error. The request has not been applied because it lacks valid authentication credentials for the target resource.")]
+        BasicAuthRequestUnauthorized = E_70002,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "Failed to acquire access token.")]
+        CannotAccessOAuthToken = E_70000,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "No data returned from the remote server. Please make sure that the remote server has data returned.")]
+        CanotProcessEmptyData = E_70004,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, " Failed to Open connection.")]
+        ClientConnectionError = E_60500,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Connection string config section is required.")]
+        ClientConnectionStringNotSet = E_60022,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Specified collection name is not supported in GetSchema series methods.")]
+        CollectionNameError = E_60001,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Specified collection name is not supported in GetSchema series methods.")]
+        CollectionNotFound = E_60001,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Specified collection name is not supported in GetSchema series methods.")]
+        CollectionNotSupported = E_60001,
+        [ErrorCodeExt(GcErrorCategory.SqlOptimizer, "Can not find specified column in context.")]
+        ColumnNameNotFoundInSchema = E_40003,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Method is not supported.")]
+        CommandExecuteNonQueryNotSupported = E_60000,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not create command on closed connection.")]
+        CommandRequireOpenConnection = E_60002,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not create command on closed connection.")]
+        CommandWithClosedConnection = E_60002,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified column.")]
+        CompilerException_ColumnNotFound = E_80001,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Aggregation functions can not be used in GROUPBY clause.")]
+        CompilerException_GroupbyWithAggregateingFunction = E_80003,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Expressions returning multiple values can not be used as GroupBy keys.")]
+        CompilerException_GroupbyWithMultipleReturningFunction = E_80004,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Expressions in HAVING clause must return a boolean value.")]
+        CompilerException_HavingWithInvalidExpression = E_80013,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Expressions returning multiple values can not be used in HAVING clause.")]
+        CompilerException_HavingWithMultipleReturningFunction = E_80012,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Unsupported ORDERBY direction.")]
+        CompilerException_InvalidOrderByDirection = E_80019,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Unexpected CompiledFunc input type.")]
+        CompilerException_InvalidOrderbyFunctionInputType = E_80011,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Aggregation functions can not be used in constraint of JOIN clause.")]
+        CompilerException_JoinWithAggregatingCondition = E_80015,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Boolean-value expression required.")]
+        CompilerException_JoinWithNonBooleanCondition = E_80043,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Offset can not be leass thant zero in LIMIT clause.")]
+        CompilerException_LimitOffsetCannotBeNegtive = E_80016,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Limit can not be leass thant zero in LIMIT clause.")]
+        CompilerException_LimitValueCannotBeNegtive = E_80017,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Aggregation functions can not be used in ORDERBY clause..")]
+        CompilerException_OrderbyWithAggregateFunction = E_80018,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Specified JOIN type not supported.")]
+        CompilerException_UnknownJoinType = E_80014,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Aggregation functions can not be used in WHERE cluase.")]
+        CompilerException_WhereWithAggregatingCondition = E_80022,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Expressions in WHERE clause must return a boolean value.")]
+        CompilerException_WhereWithInvalidExpression = E_80021,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "The format of the JSON connection string is incorrect.")]
+        ConfigWithBaseURIDeserializeError = E_60336,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not create command on closed connection.")]
+        ConnectionClosed = E_60002,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not create command on closed connection.")]
+        ConnectionIsClosed = E_60002,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "There is an open data reader already.")]
+        ConnectionIsExecuting = E_60038,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not create command on closed connection.")]
+        ConnectionIsNotOpen = E_60002,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid connection string pattern.")]
+        ConnectionStringInvalid = E_60056,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid config value.")]
+        ConversionOptionInValueError = E_60011,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Aliases of tables vialated.")]
+        DATA_SOURCE_DUPLICATE_TABLE_IDENTIFIER = E_80076,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified column.")]
+        DATA_SOURCE_SQLSERVER_COLUMNNAME_NOTFOUND = E_80001,
+        [ErrorCodeExt(GcErrorCategory.SqlParser, "Incorrect syntax in the sql statement.")]
+        DATA_SOURCE_SQLSERVER_SYNTAX_ERROR = E_90003,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Explicit WITH schema required by table-valued function.")]
+        DATA_SOURCE_SQLSERVER_TVF_EXPLICI_TSCHEMA_REQUIRED = E_80077,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Explicit WITH schema can not be used together with table-valued function.")]
+        DATA_SOURCE_SQLSERVER_TVF_NOT_SCHEMABOUND = E_80078,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Unexpected CompiledFunc input type.")]
+        DATA_SOURCE_SQLSERVER_UNEXPECTED_INPUT_TYPE = E_80011,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "CROSS APPLY and OUTER APPLY require no constraints.")]
+        DATA_SOURCE_SQLSERVER_UNSUPPORTED_JOIN_CONSTRAINT = E_80071,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Specified JOIN type not supported.")]
+        DATA_SOURCE_SQLSERVER_UNSUPPORTED_JOIN_TYPE = E_80014,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Internal executor error. Method or code should not be reached.")]
+        DATA_SOURCE_UNKNOWN_ERROR = E_80029,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Method is not supported.")]
+        DATA_SOURCE_UNSUPPORTED_USAGE = E_60000,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "500 Internal Server Error. The server encountered an unexpected condition that prevented it from fulfilling the request.")]
+        DataSourceInternalServerError = E_70008,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unrecognizable response from the ElasticSearch service.")]
+        DataSourceMalformedServerResponse = E_60504,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Duplicate data source parameter name.")]
+        DataSourceParameterNameDuplicated = E_60051,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Method is not supported.")]
+        DataSourceUnsupportedFeatureOrSyntax = E_60000,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid connection string pattern.")]
+        DataSourceURLParsingFailed = E_60056,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "CommandText is null or empty.")]
+        DbCommandTextIsEmpty = E_60010,
+        [ErrorCodeExt(GcErrorCategory.SourceLoader, "Try to unregister a null SourceLoader.")]
+        DeregisterEmptySourceLoader = E_50002,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Failed to parse command text to ElasticSearch query.")]
+        DSL_XX_00044 = E_60602,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Failed to parse command text to ElasticSearch query.")]
+        DSLException = E_60602,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Duplicate data source parameter name.")]
+        DuplicateDataSourceParameter = E_60051,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Duplicate data source parameter name.")]
+        DuplicateDataSourceParameterName = E_60051,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Duplicate data source parameter name.")]
+        DuplicateDataSourceParameterNamesAreAllowed = E_60051,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Connection string config section is required.")]
+        EmptyConnectionString = E_60022,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "No valid data rows found in the current datasource.")]
+        EmptyCsvFileLoaded = E_60006,
+        [ErrorCodeExt(GcErrorCategory.SourceLoader, "Try to register a null SourceLoader.")]
+        EmptySourceLoader = E_50000,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Failed to convert a value to specified type.")]
+        Error_NoAvailableValueConverter = E_60300,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "The ElasticSearch responsed an error message.")]
+        ES_EsServerErrorMessage = E_60503,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Failed to parse command text to ElasticSearch query.")]
+        ES_ParseQueryError = E_60602,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Failed to send request to ElasticSearch service.")]
+        ES_SendRequestError = E_60603,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Failed to connect to target ElasticSearch service or the service health is incorrect.")]
+        EsGetMappingError = E_60601,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "The ElasticSearch responsed an error message.")]
+        EsQueryResponseError = E_60503,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Some fields in includes node don't exsit in mapping.")]
+        EsUndefinedIncludeFields = E_60604,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Failed to convert a value to specified type.")]
+        ExcelColumnCastInvalid = E_60300,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Excel sheet columns do not match the ones defined in schema.")]
+        ExcelColumnNameInvalid = E_60048,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Excel sheet columns count does not match the count of columns defined in schema.")]
+        ExcelColumnNumberInvalid = E_60047,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Excel sheet should not be empty.")]
+        ExcelUsedRangeNotFound = E_60201,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "No available sheets found in Excel file.")]
+        ExcelValidSheetNotFound = E_60009,
+        [ErrorCodeExt(GcErrorCategory.SqlOptimizer, "Found more than on matched columns in context.")]
+        ExecuteError_ColumnIdentityAmbiguity = E_40004,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified column.")]
+        ExecuteError_ColumnNotExists = E_80001,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified table.")]
+        ExecuteError_TableNotExists = E_80028,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid sql statement type.")]
+        ExecutionQueryNotSupported = E_60005,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not identify owner table of specified column.")]
+        ExecutorColumnInfoNotFoundbtTableName = E_80030,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not convert string to number.")]
+        ExecutorNumberStringNotValid = E_60018,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unsupported aggregation function.")]
+        ExecutorUnKnownAggregationFunctionName = E_60014,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unsupported function.")]
+        ExecutorUnKnownFunctionName = E_60015,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unsupported operator.")]
+        ExecutorUnKnownOperator = E_60016,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid sql statement type.")]
+        ExecutorUnKnownStatementType = E_60005,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unexpected keyword.")]
+        ExecutorUnSupportKeyword = E_60017,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Invalid value type conversion.")]
+        ExpCantConvertToType = E_80057,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Expressions inside function should return single value.")]
+        ExpCantGetMultipleValue = E_80031,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Selected column expression is referencing columns which are not the group-by key columns in GROUPBY clause.")]
+        ExpressionIsInvalidReason_ColumnInCompiled = E_80027,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not used column-expressions and aggregation-expressions together in SELECT clause.")]
+        ExpressionIsInvalidReason_ColumnListInCompiled = E_80010,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not use a multi-value expression as left-side expression in a BinaryOperation.")]
+        ExpressionIsInvalidReason_MultipleItemForOperation = E_80044,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "In IN/NOTIN expression right-side expression must return a value collection.")]
+        ExpressionIsInvalidReason_MultipleItemForRightOperand = E_80046,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Boolean-value expression required.")]
+        ExpressionResultValueTypeMustBeBoolean = E_80043,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not get schema information.")]
+        FetchSchemaError = E_60039,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Start month of fiscal year is invalid.")]
+        FiscalMonth_StartMonthOfFiscalYearGreaterThan12 = E_80080,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "403 Forbidden Error. The server understood the request but refuses to authorize it.")]
+        Forbidden = E_70006,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Failed to convert a value to specified type.")]
+        FormatException = E_60300,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Specified function not supported in MemoryExecutor.")]
+        FunctionNameDoesNotExist = E_80032,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Function can not accept array values as parameter.")]
+        FunctionParametersNotSupportDataScope = E_80034,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Failed on matching function signature.")]
+        FunctionParameterTypeNotMatch = E_80033,
+        [ErrorCodeExt(GcErrorCategory.SqlParser, "Function not supported.")]
+        FunctionUnrecognized = E_90008,
+        [ErrorCodeExt(GcErrorCategory.SqlOptimizer, "Found more than on matched columns in context.")]
+        GcEngine_CombinedSql_Error_ColumnAmbiguous = E_40004,
+        [ErrorCodeExt(GcErrorCategory.SqlOptimizer, "Can not find specified column in context.")]
+        GcEngine_CombinedSql_Error_ColumnNotExistInTable = E_40003,
+        [ErrorCodeExt(GcErrorCategory.SqlOptimizer, "Can not find specified table in context.")]
+        GcEngine_CombinedSql_Error_TableNotExist = E_40002,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Specified JOIN type not supported.")]
+        GcEngine_CombinedSql_NotSupport_Join = E_80014,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Only V4 version service is supported for Odata.")]
+        GcODataDatasourceOnlyVersion4Supported = E_60334,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Failed to dispose SourceTable's inner resources.")]
+        GENERAL_ERROR_DB_READER_DISPOSE_FAILED = E_80065,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Value tuple item index out of range.")]
+        GetItem_IndexOutOfRange = E_80005,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not get schema information.")]
+        GetJsonDataSourceSchemaError = E_60039,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not get schema information.")]
+        GetSchemaFailed = E_60039,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not get schema information on closed connection.")]
+        GetSchemaWithClosedConnection = E_60003,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Connection string config section is required.")]
+        GetUnifiedSchemaNeedConnectionString = E_60022,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid restriction values.")]
+        IllegalArgument = E_60019,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Failed on matching function signature.")]
+        IncompatibleFunction = E_80033,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid connection string pattern.")]
+        InvalidDataSource = E_60056,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Invalid operator in operation expresssion.")]
+        InvalidExpOperator = E_80041,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Failed on matching function signature.")]
+        InvalidFunctionArugmentOutputType = E_80033,
+        [ErrorCodeExt(GcErrorCategory.SqlParser, "Function not supported.")]
+        InvalidFunctionName = E_90008,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Function can not accept inner aggregation functions as parameter.")]
+        InvalidInnerAggregationFunction = E_80038,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Incorrect json path.")]
+        InvalidJsonPath = E_60100,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid JSON content found.")]
+        InvalidJsonText = E_60330,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Keyword not supported in aggregation function.")]
+        InvalidKeywordUsage = E_80037,
+        [ErrorCodeExt(GcErrorCategory.SourceLoader, "Can't find proper SourceLoader.")]
+        InvalidNetSourceLoader = E_50004,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unsupported operation type.")]
+        InvalidOperation = E_60021,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified parameter.")]
+        InvalidParameter = E_80024,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unsupported parameter value type.")]
+        InvalidParameterValue = E_60026,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid restriction values.")]
+        InvalidRestrictionValues = E_60019,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Specified collection name is not supported in GetSchema series methods.")]
+        InvalidSchemaCollection = E_60001,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid restriction values.")]
+        InvalidSchemaRestrictionValue = E_60019,
+        [ErrorCodeExt(GcErrorCategory.SqlParser, "Incorrect syntax in the sql statement.")]
+        InvalidSQL = E_90003,
+        [ErrorCodeExt(GcErrorCategory.SqlParser, "Incorrect syntax in the sql statement.")]
+        InvalidSqlExpression = E_90003,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Invalid operand data type in operation expression.")]
+        InvalidTypeForOperator = E_80040,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Internal executor error. Method or code should not be reached.")]
+        InvocationMethodNotFound = E_80029,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not find sub-table.")]
+        JsonDataSourceSingleTableError = E_60020,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not extract JSON to specific schema.")]
+        JsonExtractUnknownFailure = E_60044,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not get schema information.")]
+        JsonGetSchemaError = E_60039,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Network JSON provider requires either SCHEMATREE or JSONPATH configured.")]
+        JsonInvalidParserConfig = E_60045,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid value of section 'SchemaTree' in connection string.")]
+        JsonInvalidParserConfig_InvalidSchemaTree = E_60041,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Validation on user-defined json schema-tree failed.")]
+        JsonInvalidSchemaFormat = E_60102,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not read JSON from file stream.")]
+        JsonLoaderError = E_60049,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid pre-query statement.")]
+        JsonPreQueryIncomplete = E_60103,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "PreQuery must be used @source")]
+        JsonPreQueryNotSupported = E_60053,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "The query result is not an object value or array value.")]
+        JsonQuery_NonComplexType = E_60333,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid JSON content found.")]
+        JsonValue_InvalidJsonExpression = E_60330,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Incorrect json path.")]
+        JsonValue_InvalidJsonPathExpression = E_60100,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "No elements were selected with given JsonPath.")]
+        JsonValue_NoMatchedJsonNode = E_60320,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "The query result is not a scalar value.")]
+        JsonValue_NonBasicType = E_60332,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Failed to set SpreadServices license.")]
+        LicenseCheckFailed = E_60007,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "List expression can only take a set of single-value expressions or an array-value expressions as content.")]
+        ListExpCanOnlyContainOneGroup = E_80039,
+        [ErrorCodeExt(GcErrorCategory.SourceLoader, "Can't find proper SourceLoader.")]
+        LoaderTypeNotSupported = E_50004,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "400 Bad Request Error. The server cannot or will not process the request due to something that is perceived to be a client error (e.g., malformed request syntax, invalid request message framing, or deceptive request routing).")]
+        LoadSourceFromNetBadRequest = E_70005,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Network error found when fetching remote data.")]
+        LoadSourceFromNetError = E_60024,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "403 Forbidden Error. The server understood the request but refuses to authorize it.")]
+        LoadSourceFromNetForbidden = E_70006,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "500 Internal Server Error. The server encountered an unexpected condition that prevented it from fulfilling the request.")]
+        LoadSourceFromNetInternalServerError = E_70008,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "405 Method Not Allowed. The request method is known by the server but is not supported by the target resource.")]
+        LoadSourceFromNetMethodNotAllowed = E_70007,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "405 Method Not Allowed. The request method is known by the server but is not supported by the target resource.")]
+        MethodNotAllowed = E_70007,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Connection string config section is required.")]
+        MissingConfig = E_60022,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Aliases of tables vialated.")]
+        MultipleTableIdentifierMappingOfSameSchemaTable = E_80076,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "Network error.")]
+        NetworkOverTryCount = E_70001,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "No available sheets found in Excel file.")]
+        NoAvailableWorksheet = E_60009,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Section 'SchemaDefinition' is missing in connection string.")]
+        NoColumnNameInSchemaDefinition = E_60040,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Specified function not supported in MemoryExecutor.")]
+        NotImplemented_FeatureInFunctionCalc = E_80032,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Method is not supported.")]
+        NotImplementedMethod = E_60000,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Method is not supported.")]
+        NotSupport = E_60000,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Method is not supported.")]
+        NotSupported = E_60000,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Function can not accept inner aggregation functions as parameter.")]
+        NotSupported_ValueEvaluateOnAggregateFunction = E_80038,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Invalid value type conversion.")]
+        NotSupportedCast = E_80057,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "JDBC Driver not found.")]
+        NotSupportedDS = E_60055,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "In salesforce provider only operator '=' is supported in JOIN clause.")]
+        NotSupportedJoinKeyCount = E_60030,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unsupported operation type.")]
+        NotSupportedOperation = E_60021,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not identify owner table of specified column.")]
+        ODataColumnCanNotBeIdentified = E_80030,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified column.")]
+        ODataTargetColumnNotFound = E_80001,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "There is an open data reader already.")]
+        OnlyOneCommandAllowed = E_60038,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unsupported operation type.")]
+        OperationNotSupportedException = E_60021,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not used column-expressions and aggregation-expressions together in SELECT clause.")]
+        OperationUnionDataScopeAndDataRow = E_80010,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unsupported operator.")]
+        OperatorNotSupport = E_60016,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Wrong parameter name prefix or bad format.")]
+        ParameterFormatError = E_80050,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Missing parameter(s).")]
+        ParameterIsNull = E_60023,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Parameter name is null or empty.")]
+        ParameterNullOrEmpty = E_80049,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Parameter name is null or empty.")]
+        ParamNameIsEmpty = E_80049,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Wrong parameter name prefix or bad format.")]
+        ParamNameMustStartWithAT = E_80050,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unsupported parameter value type.")]
+        ParamValueAndTypeProviderMistake = E_60026,
+        [ErrorCodeExt(GcErrorCategory.SqlParser, "SqlParser visitor error.")]
+        PARSER_ANALYZE_RESULT_SET_FAILED = E_90012,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid connection string pattern.")]
+        ParseSourceConnectionStringFailedDueToBadRequestURL = E_60056,
+        [ErrorCodeExt(GcErrorCategory.SqlOptimizer, "Can not find specified column in context.")]
+        PostgresAdapater_ColumnNotFoundInTable = E_40003,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not find specified table in adapter connection's schema.")]
+        PostgresAdapter_SchemaMissingInExtractConnection = E_60035,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not find specified table in adapter connection's schema.")]
+        PostgresAdapter_TableNotFound = E_60035,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Array subscript input error.")]
+        ProcessArrayedJsonDataTypeFailed = E_60337,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Specified collection name is not supported in GetSchema series methods.")]
+        QueryInvalidCollectionName = E_60001,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "There is an open data reader already.")]
+        ReaderStillOpen = E_60038,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Network error found when fetching remote data.")]
+        RemoteFileAccessError = E_60024,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Duplicated column names found.")]
+        ResultDataDuplicateColumn = E_80002,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Internal executor error. Method or code should not be reached.")]
+        RuntimeInternalError = E_80029,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "In Salesforce provider GROUPBY is not supported when there's sub-query.")]
+        SalesforceSubQueryDoesNotSupportGroupBy = E_60029,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Specified collection name is not supported in GetSchema series methods.")]
+        SchemaCollectionNameInvalid = E_60001,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Specified collection name is not supported in GetSchema series methods.")]
+        SchemaNotSupport = E_60001,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not get schema information on closed connection.")]
+        SchemaRequireOpenConnection = E_60003,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid restriction values.")]
+        SchemaRestrictionsWrongFormat = E_60019,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not used column-expressions and aggregation-expressions together in SELECT clause.")]
+        SelectParseError_ExpressionMixSingleRowAndMultipleRow = E_80010,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not modify connection string when connection is open.")]
+        SetConnectionStringOnOpenedConnection = E_60036,
+        [ErrorCodeExt(GcErrorCategory.SourceLoader, "Try to register a duplicated SourceLoader.")]
+        SourceLoaderKeyAlreadyRegistered = E_50001,
+        [ErrorCodeExt(GcErrorCategory.SourceLoader, "Can't find proper SourceLoader.")]
+        SourceLoaderKeyNotFound = E_50004,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "TableContext can not support clause.")]
+        SQL_ERROR_CLAUSE_NOT_IMPLEMENTED = E_80008,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Duplicated parameter names found.")]
+        SQL_ERROR_CUSTOM_PARAMETER_NAME_DUPLICATED = E_80023,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified parameter.")]
+        SQL_ERROR_CUSTOM_PARAMETER_NAME_NOT_FOUND = E_80024,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Invalid table-valued function parameters.")]
+        SQL_EXEC_BAD_TVF_FUNC_PARA = E_80073,
+        [ErrorCodeExt(GcErrorCategory.SqlOptimizer, "Found more than on matched columns in context.")]
+        SQL_EXEC_COLUMN_NAME_AMBIGUOUS = E_40004,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "A table-valued function can have only one signature.")]
+        SQL_EXEC_OVERLOAD_TABLE_VALUED_FUNC_NOT_ALLOWED = E_80075,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Table-valued function is undefined.")]
+        SQL_EXEC_TABLE_FUNC_NOT_FOUND = E_80079,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified column.")]
+        SQL_ILLEGAL_UNKNOWN_COLUMN = E_80001,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Aliases of tables vialated.")]
+        SqlExecute_DuplicateTableAlias = E_80076,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Renaming is not supported on specified table context.")]
+        SqlExecute_IncompatibleTableContext = E_80054,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified column.")]
+        SqlExecute_InvalidColumnName = E_80001,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Explicit WITH schema required by table-valued function.")]
+        SqlExecute_MissingColumnDefinedForFunction = E_80077,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not used column-expressions and aggregation-expressions together in SELECT clause.")]
+        SqlExecute_MultipleValuesMixWithSingleValue = E_80010,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Explicit WITH schema can not be used together with table-valued function.")]
+        SqlExecute_RedundantColumnDefinedForFunction = E_80078,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Unexpected CompiledFunc input type.")]
+        SqlExecute_UnexpectedCompiledFunctionInputType = E_80011,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "CROSS APPLY and OUTER APPLY require no constraints.")]
+        SqlExecute_UnsupportedJoinConstraints = E_80071,
+        [ErrorCodeExt(GcErrorCategory.SqlParser, "Function not supported.")]
+        SqlParse_UnSupportFunc = E_90008,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "An error occured when executing primitive query.")]
+        SqlTableResultFailed = E_60028,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Type of value is not supported in aggregation.")]
+        SumAggOperandTypeNotSupported = E_80056,
+        [ErrorCodeExt(GcErrorCategory.SqlParser, "Incorrect syntax in the sql statement.")]
+        SyntaxErrorInvalidExpr = E_90003,
+        [ErrorCodeExt(GcErrorCategory.SqlParser, "Incorrect syntax in the sql statement.")]
+        SyntaxErrorInvalidFrom = E_90003,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Sub-query expression requires an Alias.")]
+        SyntaxErrorSubQueryWithoutAlias = E_80053,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "CROSS APPLY or OUTER APPLY required by table-valued function.")]
+        SyntaxErrorTableValuedFunctionReferredAsStandAloneTableInFrom = E_80070,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Table(s) specified in restriction values can not be found.")]
+        TableDoesNotExist = E_60004,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not find specified table in adapter connection's schema.")]
+        TableNameNotFoundInSchema = E_60035,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified table.")]
+        TableNotExist = E_80028,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Table(s) specified in restriction values can not be found.")]
+        TableNotFoundInodataSource = E_60004,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "With-clause not supported by table-valued function.")]
+        TableValuedFunctionDoNotAllowSchema = E_80068,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "With-clause is required by table-valued function.")]
+        TableValuedFunctionRequireSchema = E_80069,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified column.")]
+        TargetColumnNotExist = E_80001,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "The specified database does not exist, please fill in a new database.")]
+        TargetDBNameNotSupported = E_60501,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified table in MemoryExecutor input tables.")]
+        TargetTableNotExist = E_80055,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Invalid value type conversion.")]
+        TypeCanNotConvert = E_80057,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Internal executor error. Method or code should not be reached.")]
+        Unexpected_internal_error = E_80029,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unsupported aggregation function.")]
+        UnknownAggregationFunctionName = E_60014,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified column.")]
+        UnknownColumnName = E_80001,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "The specified database does not exist, please fill in a new database.")]
+        UnknownDatabaseName = E_60501,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Can not find specified table.")]
+        UnknownTableName = E_80028,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Method is not supported.")]
+        Unsupported = E_60000,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Column expression being selected in SELECT clause must return single value.")]
+        UNSUPPORTED_COLUMN_EXPRESSION = E_80009,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Specified collection name is not supported in GetSchema series methods.")]
+        UnsupportedCollectionNameOfGetSchema = E_60001,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Unsupported data type of column in with-clause.")]
+        UnsupportedDataType = E_80072,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid restriction values.")]
+        UnsupportedGetSchemaRestrictionValues = E_60019,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Memory sql executor accepts only SELECT statement.")]
+        UnsupportedStatement = E_80052,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid data source parameter text.")]
+        UnsupportedURLQueryParameter = E_60052,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Exceeded max column's count.")]
+        UnsupportNumberOfFields = E_60101,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unsupported function.")]
+        UnSupportODataFunction = E_60015,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Unsupported LIKE/NOTLIKE value.")]
+        UnSupportODataLikeExpression = E_80064,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unsupported parameter value type.")]
+        UnSupportODataParamType = E_60026,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Specified collection name is not supported in GetSchema series methods.")]
+        UnSupportSchema = E_60001,
+        [ErrorCodeExt(GcErrorCategory.NetAuthentication, "404 Not Found Error. The server can't find the requested resource.")]
+        URLNotFound = E_70003,
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Can not find matched Excel sheet specified by defined schema.")]
+        ValidTableNotFound = E_60046,
+
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Invalid value type conversion.")]
+        EXPRESSION_PARAMETER_CANT_CONVERT = E_80057,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Incompatible expression input types found in BinaryOperation.")]
+        EXPRESSION_TYPE_MISMATCH = E_80047,
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Failed on matching function signature.")]
+        EXPRESSION_FUNCTION_SIGNATURE_MISSING = E_80033,
+
+        // Descriptive names with no numbered counterpart.
+        /// <summary>
+        /// The adapter does not support the target database.
+        /// </summary>
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "The adapter does not support the target database.")]
+        AdapterNotSupportDatabase = E_110005 + 1,
+        /// <summary>
+        /// Expression is a constant.
+        /// </summary>
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Expression is a constant.")]
+        ExpressionIsConstant,
+        /// <summary>
+        /// Relationship in JOIN clause is incomplete.
+        /// </summary>
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Relationship in JOIN clause is incomplete.")]
+        IncompleteRelationship,
+        /// <summary>
+        /// Column counts of the tables combined by UNION do not match.
+        /// </summary>
+        [ErrorCodeExt(GcErrorCategory.SqlExecutor, "Column counts of the tables combined by UNION do not match.")]
+        KCE_TABLE_CONTEXT_UNION_COLUMNS_COUNT_MISMATCH,
+        /// <summary>
+        /// More than one schema definition matched.
+        /// </summary>
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "More than one schema definition matched.")]
+        MultipleSchemaDefinitionResult,
+        /// <summary>
+        /// The data source is not a network data source.
+        /// </summary>
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "The data source is not a network data source.")]
+        NotNetworkDataSource,
+        /// <summary>
+        /// Parent table of the OData JOIN does not exist.
+        /// </summary>
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Parent table of the OData JOIN does not exist.")]
+        ODataJoinParentNotExist,
+        /// <summary>
+        /// Invalid OData JOIN condition.
+        /// </summary>
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Invalid OData JOIN condition.")]
+        OdataJoinConditionInvalidError,
+        /// <summary>
+        /// Unknown data provider.
+        /// </summary>
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "Unknown data provider.")]
+        UnknownProvider,
+        /// <summary>
+        /// User attribute is inconsistent with the connection string.
+        /// </summary>
+        [ErrorCodeExt(GcErrorCategory.DataProvider, "User attribute is inconsistent with the connection string.")]
+        userAttributeInconsistentWithConnectionString,
     }
+
 }

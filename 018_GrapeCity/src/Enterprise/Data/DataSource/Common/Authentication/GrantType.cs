@@ -10,6 +10,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Authentication
         /// renaming them changes the text sent.
         /// </summary>
         password,
-        client_credentials
+        client_credentials,
+        Password = password,
+        ClientCredentials = client_credentials
     }
 }

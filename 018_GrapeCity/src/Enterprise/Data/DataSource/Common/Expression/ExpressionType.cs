@@ -16,5 +16,17 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Expression
         SubQuery,
         Param,
         CaseWhen,
+        OperationExpression = Operation,
+        FunctionExpression = Function,
+        ColumnListExpression = List,
+        ColumnExpression = Column,
+        Literal = LiteralValue,
+        Parameter = Param,
+        BetweenExpression = Between,
+        Value = LiteralValue,
+        KeywordOfSelect = Keyword,
+        OperationList = Operation,
+        Unknown = -1,
+        NeverUsed = -2,
     }
 }

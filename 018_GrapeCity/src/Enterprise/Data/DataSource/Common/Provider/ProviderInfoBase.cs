@@ -4,8 +4,6 @@ using System.Data.Common;
 using System.Linq;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlParse;
 using GrapeCity.Enterprise.Data.DataSource.Common.Statement;
-using GrapeCity.Enterprise.Data.Common;
-using GrapeCity.Enterprise.Data.DataSource.Common.Abstraction;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Common.Provider
 {

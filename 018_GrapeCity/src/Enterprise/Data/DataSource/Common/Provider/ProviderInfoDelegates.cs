@@ -12,9 +12,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Provider
         public delegate string GetQuoteName(string schemaName, string tableName, DbConnection dbconnection = null);
 
         /// <summary>
-        /// Returns the text placed before and after a parameter name, such as a leading marker.
+        /// Returns the parameter as written in the SQL text and the name given to the driver's parameter.
         /// </summary>
-        public delegate (string prefix, string suffix) GetQuoteParameter(string parameterName);
+        public delegate (string parameterName, string quotedParameter) GetQuoteParameter(string parameterName);
 
         public delegate string GetStrConcate(string[] items);
 
