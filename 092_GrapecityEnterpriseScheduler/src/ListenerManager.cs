@@ -107,7 +107,7 @@ namespace Grapecity.Enterprise.Scheduler
         /// Yields nothing when no names were attached to the task; the lookup also creates the
         /// context if it is absent.
         /// </summary>
-        public IEnumerable<(Facade.TaskListener.IListener, HashSet<string>)> GetAvailables(TaskID taskID)
+        public IEnumerable<(Facade.TaskListener.IListener listener, HashSet<string> steps)> GetAvailables(TaskID taskID)
         {
             if (ContextManager.GetOrCreate(taskID).TryGetValue(_contextKey, out RawSerializable<string[]> raw))
             {
@@ -163,7 +163,7 @@ namespace Grapecity.Enterprise.Scheduler
         /// Context item wrapper whose serialize and deserialize steps both return a shallow copy
         /// holding the same Value reference.
         /// </summary>
-        private class RawSerializable<T> : IContextItemSerializable<RawSerializable<T>, RawSerializable<T>> where T : class
+        private class RawSerializable<T> : IContextItemSerializable<RawSerializable<T>, RawSerializable<T>>, IContextItemDeserializable<RawSerializable<T>> where T : class
         {
             public T? Value { get; set; }
 

@@ -1,4 +1,3 @@
-using Grapecity.Enterprise.Scheduler.Facade.Extensions.Namings;
 using System.Collections.Concurrent;
 
 namespace Grapecity.Enterprise.Scheduler.Common;

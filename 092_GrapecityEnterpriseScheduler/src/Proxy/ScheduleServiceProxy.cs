@@ -1,9 +1,10 @@
+using Akka;
 using Akka.Actor;
 using Akka.Actor.Setup;
 using Akka.Cluster;
 using Akka.Configuration;
 using Akka.DependencyInjection;
-using Grapecity.Enterprise.Scheduler.Schedule.Actors.MetricsActor;
+using static Grapecity.Enterprise.Scheduler.Schedule.Actors.MetricsActor;
 using Grapecity.Enterprise.Scheduler.Common.Actors;
 using Grapecity.Enterprise.Scheduler.Common.Exceptions;
 using Grapecity.Enterprise.Scheduler.Configuration;
@@ -84,8 +85,8 @@ namespace Grapecity.Enterprise.Scheduler.Proxy
 
             // Dead letter and quarantine monitors are top-level actors of this system and are made
             // again on each restart.
-            _deadLetterMonitoringActor = _system.ActorOf(Props.Create(() => new DeadletterMonitor()), "DeadLetterMonitor");
-            _system.ActorOf(Props.Create(() => new QuarantinedMonitor()), "QuarantinedMonitor");
+            _deadLetterMonitoringActor = _system.ActorOf(Akka.Actor.Props.Create(() => new DeadletterMonitor()), "DeadLetterMonitor");
+            _system.ActorOf(Akka.Actor.Props.Create(() => new QuarantinedMonitor()), "QuarantinedMonitor");
 
             // All lookups of the schedule and metrics actors go through this actor by Ask.
             _scheduleProxyActor = _system.ActorOf(ScheduleProxyActor.Props(_configuration), "schedule-proxy");
@@ -421,12 +422,12 @@ akka {{
                 using var source = LinkToSystemShutdown(token);
                 var actorRef = await GetScheduleActorRef(source.Token);
 
-                var response = await actorRef.Ask<TaskResponseMessage>(task.CloneTo<TaskRequestMessage>(), source.Token);
-                var r = response.CloneTo<TaskResult>();
+                var response = await actorRef.Ask<TaskResponseMessage>(task.CloneTo<ScheduleTask, TaskRequestMessage>(), source.Token);
+                var r = response.CloneTo<TaskResponseMessage, TaskResult>();
                 // Sub-task results are copied only when HasSubTasks is true and the list is not
                 // null; otherwise SubTaskResults keeps whatever CloneTo gave it.
                 if (response.HasSubTasks.GetValueOrDefault() && response.SubTaskResponses != null)
-                    r.SubTaskResults = response.SubTaskResponses.Select(response => response.CloneTo<TaskResult>()).ToArray();
+                    r.SubTaskResults = response.SubTaskResponses.Select(response => response.CloneTo<TaskResponseMessage, TaskResult>()).ToArray();
 
                 // Context for the task is removed only on success; if the Ask throws, this line is
                 // skipped.

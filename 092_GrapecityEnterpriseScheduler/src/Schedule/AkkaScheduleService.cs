@@ -99,7 +99,7 @@ namespace Grapecity.Enterprise.Scheduler.Schedule
                 return; //ignore in proxy mode
             }
 
-            if (_config.Value.Mode == ServiceMode.SingleProcess)
+            if (_config.Value.Mode == ServiceMode.InProcess)
                 ContextManager.SetStorage( _serviceProvider.GetRequiredService<IContextStorage>());
 
             _logger.LogInformation("will work on {mode} mode", _config.Value.Mode);
@@ -134,7 +134,7 @@ namespace Grapecity.Enterprise.Scheduler.Schedule
                         await RestartSystemTool.RestartAsync(() => {
                                 _shutdown?.Cancel();
                                 _shutdown?.Dispose();
-                                if (_config.Value.Mode == ServiceMode.SingleProcess)
+                                if (_config.Value.Mode == ServiceMode.InProcess)
                                     ContextManager.Clear();
                             },
                             InitActorSystem,

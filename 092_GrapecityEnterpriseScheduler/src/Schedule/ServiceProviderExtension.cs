@@ -28,7 +28,7 @@ namespace Grapecity.Enterprise.Scheduler.Schedule
             // empty, so this node runs no task processors.
             services.AddSingleton<TaskProcessorRegistry[]>(service => {
                 var options = service.GetRequiredService< IOptions<ScheduleConfig>>();
-                if (options.Value.Mode == ScheduleMode.Single)
+                if (options.Value.Mode == ServiceMode.InProcess)
                     return service.GetServices<TaskProcessorRegistry>().ToArray();
                 else
                     return new TaskProcessorRegistry[0];

@@ -4,7 +4,7 @@ using Grapecity.Enterprise.Scheduler.Facade.Models;
 namespace Grapecity.Enterprise.Scheduler.Facade.Serialization
 {
     public class PrimitiveTypeSerializable<T>
-        : IContextItemSerializable<PrimitiveTypeSerializable<T>, T>
+        : IContextItemSerializable<PrimitiveTypeSerializable<T>, T>, IContextItemDeserializable<T>
           where T : IComparable, IConvertible, IComparable<T>, IEquatable<T>
     {
         public T Value { get; set; }

@@ -20,7 +20,7 @@ namespace Grapecity.Enterprise.Scheduler.Common.Streaming
         /// Get next temp actor name.
         /// </summary>
         /// <returns>The next temp name.</returns>
-        private static string GetNextTempName() => "$$" + Base64Encoding.Base64Encode(Interlocked.Increment(ref _tempNumber));
+        private static string GetNextTempName() => "$$" + Interlocked.Increment(ref _tempNumber);
         /// <summary>
         /// Release  temp name
         /// </summary>

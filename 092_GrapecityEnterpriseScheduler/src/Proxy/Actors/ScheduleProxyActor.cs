@@ -2,8 +2,6 @@ using Akka.Actor;
 using Akka.Cluster.Tools.PublishSubscribe;
 using Akka.Remote;
 using Grapecity.Enterprise.Scheduler.Common.Messages.Internals.Proxy;
-using Grapecity.Enterprise.Scheduler.Common.Messages.Schedule.GetScheduleAddress;
-using Grapecity.Enterprise.Scheduler.Common.Schedulers;
 using Grapecity.Enterprise.Scheduler.Configuration;
 using Grapecity.Enterprise.Scheduler.Facade;
 using Grapecity.Enterprise.Scheduler.Facade.ServiceRegistration.Schedule;

@@ -10,7 +10,6 @@ using Grapecity.Enterprise.Scheduler.Extensions;
 using Grapecity.Enterprise.Scheduler.Facade.Extensions;
 using Grapecity.Enterprise.Scheduler.Facade;
 using Grapecity.Enterprise.Scheduler.Facade.Models.Quartz;
-using Grapecity.Enterprise.Scheduler.Proxy.Configurations;
 using Microsoft.Extensions.Configuration;
 using Grapecity.Enterprise.Scheduler.Proxy.Messages.Internals;
 
@@ -626,7 +625,7 @@ internal class SyncActor : Akka.Actor.ReceiveActor
             // Registered before the push, so a failed push is retried by CheckAckMessage using
             // streaming.
             acks.Add(ack);
-            await context.PushTo(scheduleRef, ack, self: self);
+            await context.PushTo(scheduleRef, ack, CancellationToken.None, self);
             _logger.Debug("quartz tasks have been sent to the schedule service");
         }
         catch (Exception e)

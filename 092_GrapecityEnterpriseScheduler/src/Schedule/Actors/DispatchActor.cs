@@ -7,7 +7,6 @@ using Grapecity.Enterprise.Scheduler.Common.Messages.Internals;
 using Grapecity.Enterprise.Scheduler.Common.Messages.Internals.Proxy;
 using Grapecity.Enterprise.Scheduler.Facade.Models;
 using Grapecity.Enterprise.Scheduler.Facade.Models.Schedule;
-using Grapecity.Enterprise.Scheduler.Facade.Models.Status;
 using Microsoft.Extensions.Configuration;
 using Serilog;
 using System.Collections.Immutable;

@@ -1,5 +1,6 @@
 using Akka.Actor;
 using Akka.Cluster;
+using Akka.Event;
 using Akka.DependencyInjection;
 using Grapecity.Enterprise.Scheduler.Common;
 using Grapecity.Enterprise.Scheduler.Common.Messages.Internals;
@@ -7,7 +8,6 @@ using Grapecity.Enterprise.Scheduler.Extensions;
 using Grapecity.Enterprise.Scheduler.Facade.Context;
 using Grapecity.Enterprise.Scheduler.Facade.Extensions;
 using Grapecity.Enterprise.Scheduler.Facade.Models;
-using Grapecity.Enterprise.Scheduler.Facade.Options;
 using Grapecity.Enterprise.Scheduler.Facade.ServiceRegistration.Schedule;
 using Grapecity.Enterprise.Scheduler.Facade.Servicing.Schedule;
 using Grapecity.Enterprise.Scheduler.Facade.TaskListener;

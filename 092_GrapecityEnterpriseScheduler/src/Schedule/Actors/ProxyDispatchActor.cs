@@ -1,4 +1,5 @@
 using Akka.Actor;
+using Akka.Event;
 using Grapecity.Enterprise.Scheduler.Common.Messages.Internals.Proxy;
 using Grapecity.Enterprise.Scheduler.Facade.Models;
 using Grapecity.Enterprise.Scheduler.Facade.ServiceRegistration.Schedule;

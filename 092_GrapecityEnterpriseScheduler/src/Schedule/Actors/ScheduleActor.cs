@@ -23,7 +23,7 @@ using Grapecity.Enterprise.Scheduler.Facade;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Options;
 using Grapecity.Enterprise.Scheduler.Quartz;
-using static Grapecity.Enterprise.Scheduler.Quartz.QuartzActor;
+using Grapecity.Enterprise.Scheduler.Quartz.QuartzActor;
 using static Akka.Cluster.ClusterEvent;
 
 namespace Grapecity.Enterprise.Scheduler.Schedule.Actors
