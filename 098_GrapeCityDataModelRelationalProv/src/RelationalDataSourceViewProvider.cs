@@ -4,7 +4,6 @@ using GrapeCity.DataModel.SemanticModeling.Definition;
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
 using GrapeCity.DataModel.SemanticModeling.Extensibility.Generation;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel;
-using GrapeCity.DataModel.SemanticModeling.Utility;
 using GrapeCity.DataModel.RelationalProvider.Generation;
 using GrapeCity.DataModel.RelationalProvider.Querying;
 using GrapeCity.DataModel.RelationalProvider.Serialization;

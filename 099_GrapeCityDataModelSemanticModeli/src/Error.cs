@@ -356,7 +356,72 @@ namespace GrapeCity.DataModel.SemanticModeling
 			/// <summary>
 			/// There is a limit on the constant for a person's attribute.
 			/// </summary>
-			WrongDatePartValue
+			WrongDatePartValue,
+
+			/// <summary>
+			/// The semantic query has no semantic model.
+			/// </summary>
+			ModelIsNull,
+
+			/// <summary>
+			/// A semantic query may hold only one hierarchy.
+			/// </summary>
+			OnlyOneHierarchyIsAllowed,
+
+			/// <summary>
+			/// A semantic query may hold only one measure group.
+			/// </summary>
+			OnlyOneMeasureGroupIsAllowed,
+
+			/// <summary>
+			/// A query parameter has no name.
+			/// </summary>
+			EmptyReservedParameter,
+
+			/// <summary>
+			/// The base entity of the hierarchy is not set.
+			/// </summary>
+			ByEntityIsNull,
+
+			/// <summary>
+			/// The expression of grouping '{0}' does not reference an entity.
+			/// </summary>
+			GroupingExpressionIsNotEntitiyReferenceNode,
+
+			/// <summary>
+			/// The expression of grouping '{0}' is an array.
+			/// </summary>
+			GroupingExpressionIsArray,
+
+			/// <summary>
+			/// The data type of the expression of grouping '{0}' is an array.
+			/// </summary>
+			GroupingExpressionDataTypeIsArray,
+
+			/// <summary>
+			/// The expression of grouping '{0}' is an aggregate.
+			/// </summary>
+			GroupingExpressionIsAggregation,
+
+			/// <summary>
+			/// Grouping by the expression of grouping '{0}' is discouraged.
+			/// </summary>
+			DiscourageByGroupingExpression,
+
+			/// <summary>
+			/// The entity parameter '{0}' needs a value.
+			/// </summary>
+			ModelParamterRequired,
+
+			/// <summary>
+			/// The entity parameter '{0}' is given more than once.
+			/// </summary>
+			ModelParamterDuplicated,
+
+			/// <summary>
+			/// The semantic query holds an expression with no node.
+			/// </summary>
+			QueryContainsNullNode
 		}
 		#endregion
 

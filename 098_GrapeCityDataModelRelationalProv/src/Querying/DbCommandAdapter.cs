@@ -7,6 +7,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
   using GrapeCity.DataModel.RelationalProvider.Data;
   using IDbCommand = GrapeCity.DataModel.SemanticModeling.Data.IDbCommand;
   using DbTransaction = GrapeCity.DataModel.SemanticModeling.RelationalModel.DbTransaction;
+  using DbCommand = System.Data.Common.DbCommand;
 
   /// <summary>
   /// Wraps a provider command so readers it returns expose the requested data fields, in their

@@ -14,6 +14,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
         internal enum JoinType
         {
             Outer,
+            LeftOuter = Outer,
             Inner
         }
 

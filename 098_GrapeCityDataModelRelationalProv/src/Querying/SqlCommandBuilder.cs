@@ -18,6 +18,7 @@ using IServiceProvider = GrapeCity.DataModel.SemanticModeling.Extensibility.ISer
 using RelationalColumn = GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.Column;
 using RelationalDataSourceView = GrapeCity.DataModel.RelationalProvider.Definition.RelationalDataSourceView;
 using TableType = GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.TableType;
+using Field = GrapeCity.DataModel.SemanticProvider.Querying.Field;
 
 namespace GrapeCity.DataModel.RelationalProvider.Querying
 {

@@ -106,5 +106,6 @@ public interface IDataRecord
 }
 public enum SchemaType
 {
-	Full, Tables, TablesWithColumns, Indexes, ForeignKeys, Procedures
+	Full, Tables, TablesWithColumns, Indexes, ForeignKeys, Procedures,
+	StoredProcedures = Procedures
 }

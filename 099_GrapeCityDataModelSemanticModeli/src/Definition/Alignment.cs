@@ -8,5 +8,7 @@ public enum Alignment
 	General,
 	Left,
 	Center,
-	Right
+	Right,
+	None,
+	Near
 }

@@ -7,5 +7,9 @@ public enum AttributeContextualName
 {
 	Attribute,
 	Role,
-	Merge
+	Merge,
+	Value,
+	Name,
+	Default,
+	Auto
 }

@@ -8,5 +8,14 @@ public enum Cardinality
 	One,
 	Many,
 	OptionalOne,
-	OptionalMany
+	OptionalMany,
+	ZeroOrOne,
+	ZeroOrMany,
+	OneToOne,
+	OneToMany,
+	ManyToOne,
+	OneToZeroOrOne,
+	Multiple,
+	MultipleChoice,
+	MultipleStrict
 }

@@ -8,5 +8,9 @@ public enum InstanceSelectionType
 	Dropdown,
 	FilteredList,
 	List,
-	MandatoryFilter
+	MandatoryFilter,
+	Typing,
+	SuggestOnly,
+	Random,
+	AsTopItem
 }

@@ -6,5 +6,6 @@ namespace GrapeCity.DataModel.SemanticModeling.Definition;
 public enum RelationEnd
 {
 	Source,
-	Target
+	Target,
+	Destination = Target
 }

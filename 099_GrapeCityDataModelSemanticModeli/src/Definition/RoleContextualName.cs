@@ -7,5 +7,6 @@ public enum RoleContextualName
 {
 	Default,
 	Role,
-	Merge
+	Merge,
+	None
 }

@@ -7,5 +7,6 @@ public enum SortDirection
 {
 	None,
 	Ascending,
-	Descending
+	Descending,
+	Unsorted = None
 }

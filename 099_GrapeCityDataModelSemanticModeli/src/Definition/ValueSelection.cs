@@ -7,5 +7,9 @@ public enum ValueSelection
 {
 	None,
 	Dropdown,
-	List
+	List,
+	Both,
+	Values,
+	Combo,
+	All
 }

@@ -21,5 +21,21 @@ public enum SqlDataType
 	SystemBoolean = 2048,
 	SystemGuid = 4096,
 	Object = 8192,
-	All = 5117
+	All = 5117,
+	BitFlags = 16384,
+	PlainText = 32768,
+	Category = 65536,
+	None = Null,
+	Void = Null,
+	Unknown = Null,
+	Double = Float,
+	Int = Integer,
+	Int32 = Integer,
+	Int64 = Long,
+	Bool = Boolean,
+	Bit = SystemBoolean,
+	Guid = SystemGuid,
+	Number = Float | Decimal | Short | Integer | Long,
+	AnyNumeric = Number,
+	Orderable = Number | DateTime | String
 }

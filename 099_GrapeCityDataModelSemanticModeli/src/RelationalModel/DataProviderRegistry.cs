@@ -21,7 +21,7 @@ namespace GrapeCity.DataModel.SemanticModeling.RelationalModel
         /// </summary>
         private static volatile Dictionary<string, DataProviderFactory> _registeredFactories;
 
-        private const string DefaultProvidersPath = @"..\\DataProviders";
+        private static readonly string DefaultProvidersPath = Path.Combine("..", "DataProviders");
         private static readonly object SyncRoot = new object();
 
         /// <summary>
@@ -229,12 +229,7 @@ namespace GrapeCity.DataModel.SemanticModeling.RelationalModel
         {
             get
             {
-                // CodeBase is a URI, so the path is unescaped (for example %20 becomes a space)
-                // before the directory is taken.
-                UriBuilder uri = new UriBuilder(Assembly.GetAssembly(typeof(DataProviderRegistry)).CodeBase);
-                var path = Uri.UnescapeDataString(uri.Path);
-
-                return Path.GetDirectoryName(path);
+                return Path.GetDirectoryName(typeof(DataProviderRegistry).Assembly.Location);
             }
         }
 

@@ -11,12 +11,13 @@ namespace GrapeCity.DataModel.SemanticModeling.RelationalModel
 
         public static string GetLocationPath ()
         {
-            // The path is relative, so the file is looked for in the current working directory.
+            // The file is looked for in the current working directory, then beside the program.
             // Without it the result is an empty string.
-            if (File.Exists (_configFileName))
+            var configPath = File.Exists (_configFileName) ? Path.GetFullPath (_configFileName) : Path.Combine (AppContext.BaseDirectory, _configFileName);
+            if (File.Exists (configPath))
             {
                 var config = new ConfigurationBuilder ()
-                         .AddJsonFile (_configFileName)
+                         .AddJsonFile (configPath)
                          .Build ();
 
                 var values = new DataProvidersSettings ();

@@ -12,5 +12,5 @@ public interface IRelationalDbConnection : IDbConnection
 
 	string ServerVersion { get; }
 
-	DbConnection UnderlayingConnection { get; }
+	System.Data.Common.DbConnection UnderlayingConnection { get; }
 }

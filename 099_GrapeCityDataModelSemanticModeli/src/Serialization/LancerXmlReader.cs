@@ -7,7 +7,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Schema;
 using GrapeCity.DataModel.SemanticModeling.Resources;
-using GrapeCity.DataModel.SemanticModeling.Serialization.Validation;
+using static GrapeCity.DataModel.SemanticModeling.Serialization.Validation;
 
 namespace GrapeCity.DataModel.SemanticModeling.Serialization
 {
@@ -43,7 +43,7 @@ namespace GrapeCity.DataModel.SemanticModeling.Serialization
 			// _validatingListener stays null and every use of it is null-checked.
 			_validatingReader = (settings == null || settings.ValidationType == ValidationType.None)
 				? _coreReader
-				: Validation.Validation.Wrap(_coreReader, _settings, GetSchemas(), out _validatingListener);
+				: Validation.Wrap(_coreReader, _settings, GetSchemas(), out _validatingListener);
 		}
 
 		/// <summary>

@@ -278,6 +278,7 @@ namespace GrapeCity.DataModel.SemanticProvider.Extensibility
     using GrapeCity.DataModel.SemanticModeling.Extensibility;
     using GrapeCity.DataModel.SemanticProvider.Compilation;
     using GrapeCity.DataModel.SemanticProvider.Querying;
+    using Field = GrapeCity.DataModel.SemanticProvider.Querying.Field;
     using System;
     using System.Collections.Generic;
     using System.IO;

@@ -6,6 +6,7 @@ using GrapeCity.DataModel.SemanticModeling.Data;
 using GrapeCity.DataModel.SemanticModeling.Data.Definition;
 using GrapeCity.DataModel.SemanticModeling.Definition;
 using GrapeCity.DataModel.SemanticProvider.Querying;
+using Field = GrapeCity.DataModel.SemanticProvider.Querying.Field;
 
 namespace GrapeCity.DataModel.SemanticProvider.Data
 {

@@ -25,6 +25,7 @@ using Relation = GrapeCity.DataModel.RelationalProvider.Definition.Relation;
 using LogicalRelation = GrapeCity.DataModel.RelationalProvider.Definition.LogicalRelation;
 using ISqlCommandBuilder = GrapeCity.DataModel.RelationalProvider.Querying.ISqlCommandBuilder;
 using DataRelation = System.Data.DataRelation;
+using Expression = GrapeCity.DataModel.SemanticProvider.Querying.Expression;
 
 namespace GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools
 {

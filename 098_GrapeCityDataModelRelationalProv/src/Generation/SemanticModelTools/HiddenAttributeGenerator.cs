@@ -1,5 +1,6 @@
 using GrapeCity.DataModel.RelationalProvider.Definition;
 using GrapeCity.DataModel.SemanticModeling.Definition;
+using Attribute = GrapeCity.DataModel.SemanticModeling.Definition.Attribute;
 
 namespace GrapeCity.DataModel.RelationalProvider.Generation.SemanticModelTools
 {

@@ -15,7 +15,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.SemanticModelTools {
 		/// </summary>
 		/// <param name="table"> Table which excluded columns are to be returned.</param>
 		/// <returns> Table excluded columns.</returns>
-		public static ICollection<Column> GetExcludedColumns(Table table) {
+		public static ICollection<Column> GetExcludedColumns(this Table table) {
 			if (table == null) {
 				throw new ArgumentNullException(nameof(table));
 			}

@@ -37,5 +37,9 @@ public interface IDataSourceViewGeneratorTool
 public enum GetDataBehavior
 {
 	Schema,
-	Sample
+	Sample,
+	Default,
+	SchemaOnly,
+	FillSchema,
+	FillData
 }

@@ -10,5 +10,6 @@ public enum TableType
 	SystemTable,
 	SystemView,
 	Function,
-	StoredProcedure
+	StoredProcedure,
+	Scalar
 }

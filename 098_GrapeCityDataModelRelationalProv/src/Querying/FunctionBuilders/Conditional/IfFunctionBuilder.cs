@@ -1,7 +1,7 @@
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
-using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
 
 namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.Conditional {
+  using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
   /// <summary>
   /// Emits a conditional expression: condition, value when true, value when false.
   /// </summary>

@@ -1,9 +1,9 @@
 using System.Linq;
-using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
 using System.Collections.Generic;
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
 
 namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.Conditional {
+  using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
   /// <summary>
   /// Emits set membership: the first argument is tested against every later argument, including
   /// their NextDescriptor chains.

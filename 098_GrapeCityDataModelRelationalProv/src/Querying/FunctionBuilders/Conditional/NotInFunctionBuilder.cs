@@ -1,9 +1,9 @@
 using System.Linq;
-using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
 using System.Collections.Generic;
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
 
 namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.Conditional {
+  using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
   /// <summary>
   /// Emits negated membership: the first argument must differ from every later value, including
   /// chained ones.

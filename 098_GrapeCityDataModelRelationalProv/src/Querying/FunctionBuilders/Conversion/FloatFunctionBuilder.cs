@@ -1,7 +1,7 @@
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
-using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
 
 namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.Conversion {
+  using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
   /// <summary>
   /// Converts to Float, typed Double; a chained first argument is converted per item.
   /// </summary>

@@ -1,7 +1,7 @@
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
-using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
 
 namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.DateTime {
+  using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
   /// <summary>
   /// Emits DateDiff from three argument expressions passed in order; the result is always typed
   /// Int32.

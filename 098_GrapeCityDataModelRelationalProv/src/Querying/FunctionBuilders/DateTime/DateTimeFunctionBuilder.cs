@@ -1,7 +1,7 @@
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
-using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
 
 namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.DateTime {
+  using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
   /// <summary>
   /// Emits DateTime from five argument expressions passed to the formatter in order; fewer than
   /// five throws IndexOutOfRangeException.

@@ -1,7 +1,9 @@
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
-using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
+
+using IServiceProvider = GrapeCity.DataModel.SemanticModeling.Extensibility.IServiceProvider;
 
 namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.DateTime {
+  using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
   /// <summary>
   /// Builds every single-part date extraction (Day, Month, Week and so on) under the name it is
   /// given; all return Int32.

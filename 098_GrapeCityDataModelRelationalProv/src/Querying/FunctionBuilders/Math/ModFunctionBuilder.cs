@@ -1,7 +1,7 @@
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
-using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
 
 namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.Math {
+  using SqlFunction = GrapeCity.DataModel.SemanticModeling.RelationalModel.FunctionFormatter;
   /// <summary>
   /// Emits the model's Mod function as SQL; the result type is fixed to Int32 through the base
   /// constructor, whatever the operand types.

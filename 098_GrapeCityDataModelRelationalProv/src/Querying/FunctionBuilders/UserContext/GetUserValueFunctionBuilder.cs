@@ -1,6 +1,8 @@
 using GrapeCity.DataModel.SemanticModeling.Diagnostics;
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
 
+using IServiceProvider = GrapeCity.DataModel.SemanticModeling.Extensibility.IServiceProvider;
+
 namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.UserContext
 {
     internal sealed class GetUserValueFunctionBuilder : UserFunctionBuilder

@@ -3,6 +3,8 @@ using System.Linq;
 using GrapeCity.DataModel.SemanticModeling.Diagnostics;
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
 
+using IServiceProvider = GrapeCity.DataModel.SemanticModeling.Extensibility.IServiceProvider;
+
 namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.UserContext
 {
     internal sealed class GetUserValuesFunctionBuilder : UserFunctionBuilder
