@@ -73,7 +73,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.ClickHouse
                             }
                         };
 
-                        SchemaTableMapping(tables, dsTable, targetMapping, null);
+                        SchemaTableMapping(tables, dsTable, targetMapping);
                         break;
                     }
                 case "columns":
@@ -138,7 +138,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.ClickHouse
                             }
                         };
 
-                        SchemaTableMapping(tables, dsTable, targetMapping, null);
+                        SchemaTableMapping(tables, dsTable, targetMapping);
                         break;
                     }
                 case "views":
@@ -163,7 +163,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.ClickHouse
                             }
                         };
 
-                        SchemaTableMapping(tables, dsTable, targetMapping, null);
+                        SchemaTableMapping(tables, dsTable, targetMapping);
                         break;
                     }
                 // ClickHouse has no foreign keys or unique constraints to report, so these
@@ -180,7 +180,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.ClickHouse
                     {
                         // Unknown collection names are rejected with the offending name attached,
                         // and a null name is turned into an empty string.
-                        throw new GcException(GcErrorCode.InvalidParameter, null)
+                        throw new GcException(GcErrorCode.InvalidParameter)
                             .AddInfo("CollectionName", collectionName ?? String.Empty);
                     }
             }

@@ -11,7 +11,7 @@ using GrapeCity.Enterprise.Data.DataSource.MonetDB.Internal;
 
 namespace GrapeCity.Enterprise.Data.DataSource.MonetDB
 {
-    [ProviderInfoAttribute(provType: typeof(MonetDBProviderInfo))]
+    [ProviderInfoAttribute(typeof(MonetDBProviderInfo))]
     /// <summary>
     /// Connection implementation of MonetDB data source.
     /// </summary>

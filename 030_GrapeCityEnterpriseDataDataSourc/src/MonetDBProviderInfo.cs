@@ -1,7 +1,7 @@
 using System;
 using GrapeCity.Enterprise.Data.DataSource.Common;
 using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
-using GrapeCity.Enterprise.Data.DataSource.Common.Provider.ProviderInfoDelegates;
+using static GrapeCity.Enterprise.Data.DataSource.Common.Provider.ProviderInfoDelegates;
 using System.Data.Common;
 using System.Linq;
 

@@ -9,6 +9,7 @@ using Akka.Configuration;
 using Akka.DependencyInjection;
 using Microsoft.Extensions.Options;
 using Akka.Cluster.SBR;
+using Akka;
 using Akka.Actor;
 using Akka.Actor.Setup;
 using System;
@@ -372,15 +373,15 @@ namespace Grapecity.Enterprise.MonetDb.Cluster.Client
                         Node = node
                     }, _shutdown.Token).ConfigureAwait(false);
 
-                // IsRemoting maps to Remoting status; otherwise the files are reported as ready to
-                // send.
+                // IsRemoting maps to a remote copy; otherwise the files are referenced where they
+                // already are.
                 if (response.Success)
                 {
                     return new TransportResult()
                     {
                         TransportID = (TransportID)response.TransportId,
                         RemoteFilePaths = response.RemoteFilePaths,
-                        TransportStatus = response.IsRemoting ? TransportStatus.Remoting : TransportStatus.SendReady
+                        TransportStatus = response.IsRemoting ? TransportStatus.RemoteCopy : TransportStatus.LocalReference
                     };
                 }
 

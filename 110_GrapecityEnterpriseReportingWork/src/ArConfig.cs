@@ -11,6 +11,7 @@ using Grapecity.Enterprise.ReportingWorker.Controllers;
 using Grapecity.Enterprise.ReportingWorker.UserFunctions;
 using Grapecity.Enterprise.WorkerApp;
 using Microsoft.AspNetCore.Http;
+using ReportingPayloads.Worker;
 
 namespace Grapecity.Enterprise.ReportingWorker
 {
@@ -97,7 +98,7 @@ namespace Grapecity.Enterprise.ReportingWorker
                         return null;
                     // Whitespace-only report code is treated as empty.
                     string codeBehind = !string.IsNullOrWhiteSpace(args.Report.Code) ? args.Report.Code : string.Empty;
-                    var arCodeSources = new SourceCode[] { new SourceCode { Type = SourceCodeType.ReportCode, Language = Language.Csharp, Code = codeBehind } };
+                    var arCodeSources = new SourceCode[] { new SourceCode { Type = SourceCodeType.ReportCode, Language = Language.C_Sharp, Code = codeBehind } };
                     // The report's own code always comes first, followed by any extra sources.
                     var allCodeSources = sourceCodes != null && sourceCodes.Length > 0 ? arCodeSources.Concat(sourceCodes).ToArray() : arCodeSources;
                     var codeClassInstances = args.Report.Classes.Select(t => new CodeClassInstance(t.ClassName, t.InstanceName)).ToArray();

@@ -1,4 +1,5 @@
 using Grapecity.Enterprise.WorkerApp;
+using DocumentReference = Grapecity.Enterprise.WorkerApp.DocumentReference;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.ActiveReports;
 using System;

@@ -10,7 +10,6 @@ using Grapecity.Enterprise.ReportingPayloads.Worker.Payloads.Exceptions;
 using Grapecity.Enterprise.ReportingPayloads.Worker.Rendering;
 using Grapecity.Enterprise.ReportingWorker.Controllers;
 using Grapecity.Enterprise.WorkerApp;
-using GrapeCity.Documents.Imaging;
 using GrapeCity.Enterprise.Data.Streaming.Client;
 using Microsoft.Extensions.Logging;
 

@@ -1,6 +1,7 @@
 using System;
 using Grapecity.Enterprise.ReportingWorker;
 using Grapecity.Enterprise.WorkerApp;
+using DocumentReference = Grapecity.Enterprise.WorkerApp.DocumentReference;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.ActiveReports;
 

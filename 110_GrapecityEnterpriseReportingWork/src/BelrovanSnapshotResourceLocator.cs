@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using Grapecity.Enterprise.ReportingWorker;
 using Grapecity.Enterprise.WorkerApp;
+using DocumentReference = Grapecity.Enterprise.WorkerApp.DocumentReference;
 using System.Net.Http;
 using GrapeCity.ActiveReports;
 using Grapecity.Enterprise.Server.Storage;

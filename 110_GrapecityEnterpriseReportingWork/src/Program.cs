@@ -39,7 +39,7 @@ namespace Grapecity.Enterprise.ReportingWorker
 
             var builder = WebHost.CreateDefaultBuilder(args)
                 .UseConfiguration(configuration)
-                .UseSerilog()
+                .ConfigureServices(services => services.AddSerilog())
                 .UseStartup<Startup>()
                 .ConfigureKestrel(serverOptions =>
                 {

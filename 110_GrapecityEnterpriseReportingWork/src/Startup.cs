@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using IdentityModel;
-using IdentityServer4.AccessTokenValidation;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Localization;
@@ -56,7 +55,7 @@ namespace Grapecity.Enterprise.ReportingWorker
             // .NET.
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             services.AddAuthentication("Bearer")
-            .AddIdentityServerAuthentication(options =>
+            .AddJwtBearer(options =>
             {
                 // The environment style key IDENTSERVER_URL takes precedence over the
                 // IdentityServer:Url section.
@@ -64,6 +63,8 @@ namespace Grapecity.Enterprise.ReportingWorker
                 // Metadata may be fetched over plain HTTP.
                 options.RequireHttpsMetadata = false;
                 options.SaveToken = false;
+                // IdentityServer4.AccessTokenValidation (not served) checked no audience when no ApiName was set.
+                options.TokenValidationParameters.ValidateAudience = false;
                 }
             );
 

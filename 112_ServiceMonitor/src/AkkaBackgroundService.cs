@@ -16,7 +16,6 @@ using System;
 using System.Diagnostics;
 using ServiceMonitor.Services;
 using Akka.Streams.Implementation;
-using ServiceMonitor.Models;
 using ConfigMigration.Configuration.V60;
 using System.Collections.Concurrent;
 using Akka.Streams;
@@ -27,16 +26,15 @@ using System.Linq;
 using ServiceMonitor.Events;
 using App.Metrics.Reporting;
 using SharedMessages;
-using ServiceMonitor.Actors.Remote.Tasks.Settings;
 using Akka.Streams.Dsl;
 using GrapeCity.Enterprise.Monitor.Common.Utils;
 using Npgsql;
-using ServiceMonitor.Services.Setting;
-using ServiceMonitor.Controllers.Dtos;
 using ServiceMonitor.Utils.Metrics;
 using System.Net.Http;
 using System.IO;
 using ServiceMonitor.Actors;
+
+using ConfigManager = ServiceMonitor.Utils.ConfigManager;
 
 namespace ServiceMonitor
 {

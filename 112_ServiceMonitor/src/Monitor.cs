@@ -10,17 +10,15 @@ using App.Metrics.Timer;
 using ConfigMigration.Configuration;
 using SharedMessages.Actors.SerializationData;
 using ExtendedXmlSerializer.Configuration;
-using SharedMessages.Files;
-using NodeConfig = ConfigMigration.Configuration.NodeConfig;
 using Hardware.Info;
 using Akka.Cluster;
-using ConfigMigration.Configuration.V470;
 using ExtendedXmlSerializer.ExtensionModel;
 using ExtendedXmlSerializer.ExtensionModel.Xml;
-using SharedMessages.Config;
 using Log = Serilog.Log;
 using ServiceMonitor.Utils;
 using ConfigMigration.Configuration.V60;
+
+using ConfigManager = ServiceMonitor.Utils.ConfigManager;
 
 namespace ServiceMonitor
 {

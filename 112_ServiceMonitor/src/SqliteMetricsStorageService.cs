@@ -13,7 +13,7 @@ using System.Security.Principal;
 using System.Threading;
 using System.Threading.Tasks;
 using Akka.Routing;
-using Fennetix.Monitor.Common.Utils;
+using GrapeCity.Enterprise.Monitor.Common.Utils;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Serilog;

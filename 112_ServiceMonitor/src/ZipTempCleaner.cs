@@ -12,13 +12,13 @@ namespace ServiceMonitor
     /// </summary>
     public class ZipTempCleaner : IDisposable
     {
-        private Timer Timer;
+        private System.Timers.Timer Timer;
 
         public bool IsDisposed { get; private set; }
 
         public ZipTempCleaner()
         {
-            Timer = new Timer();
+            Timer = new System.Timers.Timer();
             // 360000 ms is 6 minutes between sweeps.
             Timer.Interval = 360000;
         }

@@ -1,9 +1,4 @@
 using ConfigMigration.Configuration;
-using ConfigMigration.Configuration.V20;
-using ConfigMigration.Configuration.V30;
-using ConfigMigration.Configuration.V31;
-using ConfigMigration.Configuration.V32;
-using ConfigMigration.Configuration.V40;
 using ConfigMigration.Configuration.V50;
 using ConfigMigration.Configuration.V51;
 using System;
@@ -28,11 +23,7 @@ namespace ConfigMigration
         /// </summary>
         private readonly List<(string version, IConfigManager manager)> _managers = new List<(string version, IConfigManager manager)>()
         {
-            ("2.0", new ConfigMigration.Configuration.V20.ConfigManager()),
-            ("3.0", new ConfigMigration.Configuration.V30.ConfigManager()),
-            ("3.1", new ConfigMigration.Configuration.V31.ConfigManager()),
-            ("3.2", new ConfigMigration.Configuration.V32.ConfigManager()),
-            ("4.0", new ConfigMigration.Configuration.V40.ConfigManager()),
+            // Releases 2.0-4.0 are left out of the build (their models are incomplete in the tree); 5.0 is the oldest readable file.
             ("5.0", new ConfigMigration.Configuration.V50.ConfigManager()),
             ("5.1", new ConfigMigration.Configuration.V51.ConfigManager()),
             ("6.0", new ConfigMigration.Configuration.V60.ConfigManager())

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using ConfigMigration.Configuration.V40;
-using ConfigMigration.Helper;
-using YamlDotNet.Serialization;
 
 namespace ConfigMigration.Configuration.V50
 {
@@ -111,7 +108,7 @@ namespace ConfigMigration.Configuration.V50
 
         }
 
-        public override IConfigNode MigrateFromPrevious(ConfigMigration.Configuration.V40.IConfigNode prevNode, IConfigNode root)
+        public override IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
             return null;
         }

@@ -1,4 +1,3 @@
-using ConfigMigration.Configuration.V40;
 using System;
 
 namespace ConfigMigration.Configuration.V50
@@ -29,7 +28,7 @@ namespace ConfigMigration.Configuration.V50
             };
         }
 
-        public IConfigNode MigrateFromPrevious(ConfigMigration.Configuration.V40.IConfigNode prevNode, IConfigNode root)
+        public IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
             return null;
         }

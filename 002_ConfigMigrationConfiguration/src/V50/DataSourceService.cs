@@ -1,9 +1,6 @@
-using ConfigMigration.Configuration.V40;
-using ConfigMigration.Helper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using YamlDotNet.Serialization;
 
 namespace ConfigMigration.Configuration.V50
 {
@@ -135,7 +132,7 @@ namespace ConfigMigration.Configuration.V50
                    DependsOnNeedSerialize();
         }
 
-        public override IConfigNode MigrateFromPrevious(ConfigMigration.Configuration.V40.IConfigNode prevNode, IConfigNode root)
+        public override IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
             return null;
         }

@@ -19,8 +19,10 @@ namespace ConfigMigration.Configuration.V50
             };
         }
 
-        public IConfigNode MigrateFromPrevious(global::ConfigMigration.Configuration.V40.IConfigNode prevNode, IConfigNode root)
+        public IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
+            // Release 4.0 is left out of the build, so migrating from it is compiled only with V40 defined.
+#if V40
             if (prevNode is global::ConfigMigration.Configuration.V40.ExternalAuthentication auth)
             {
                 // Each previous provider is migrated into a new OAuthConfig. A null previous
@@ -30,6 +32,7 @@ namespace ConfigMigration.Configuration.V50
                 
                 return this;
             }
+#endif
             
             // Any other node type is not migrated and yields null.
             return null;
@@ -81,8 +84,10 @@ namespace ConfigMigration.Configuration.V50
             };
         }
 
-        public IConfigNode MigrateFromPrevious(global::ConfigMigration.Configuration.V40.IConfigNode prevNode, IConfigNode root)
+        public IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
+            // Release 4.0 is left out of the build, so migrating from it is compiled only with V40 defined.
+#if V40
             if (prevNode != null)
             {
                 // Cast without a type check: any non-null node that is not a V40 OAuthConfig
@@ -105,6 +110,7 @@ namespace ConfigMigration.Configuration.V50
                 
                 return this;
             }
+#endif
 
             return null;
         }
@@ -143,8 +149,10 @@ namespace ConfigMigration.Configuration.V50
             };
         }
 
-        public IConfigNode MigrateFromPrevious(global::ConfigMigration.Configuration.V40.IConfigNode prevNode, IConfigNode root)
+        public IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
+            // Release 4.0 is left out of the build, so migrating from it is compiled only with V40 defined.
+#if V40
             if (prevNode != null)
             {
                 // Cast without a type check, as in OAuthConfig.
@@ -159,6 +167,7 @@ namespace ConfigMigration.Configuration.V50
                 
                 return this;
             }
+#endif
 
             return null;
         }

@@ -46,8 +46,10 @@ namespace ConfigMigration.Configuration.V50
             return true;
         }
 
-        public override IConfigNode MigrateFromPrevious(global::ConfigMigration.Configuration.V40.IConfigNode prevNode, IConfigNode root)
+        public override IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
+            // Release 4.0 is left out of the build, so migrating from it is compiled only with V40 defined.
+#if V40
             if (prevNode != null)
             {
                 base.MigrateFromPrevious(prevNode, root);
@@ -67,6 +69,7 @@ namespace ConfigMigration.Configuration.V50
                 
                 return this;
             }
+#endif
 
             return null;
         }

@@ -1,6 +1,4 @@
 using System;
-using ConfigMigration.Helper;
-using YamlDotNet.Serialization;
 
 namespace ConfigMigration.Configuration.V50
 {
@@ -18,8 +16,10 @@ namespace ConfigMigration.Configuration.V50
             get => "wynis";
         }
 
-        public override IConfigNode MigrateFromPrevious(global::ConfigMigration.Configuration.V40.IConfigNode prevNode, IConfigNode root)
+        public override IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
+            // Release 4.0 is left out of the build, so migrating from it is compiled only with V40 defined.
+#if V40
             if (prevNode is global::ConfigMigration.Configuration.V40.IdentityServerNode service)
             {
                 Provider = service.Provider;
@@ -29,6 +29,7 @@ namespace ConfigMigration.Configuration.V50
                 ConnectionString = service.ConnectionString ?? $"Host=localhost;Port=5444;UserName=cyravex-enterprise;Password=PLACEHOLDER_DB_PASSWORD;Database={DefaultDatabase};";
                 return this;
             }
+#endif
             return null;
         }
 

@@ -1,4 +1,3 @@
-using ConfigMigration.Configuration.V40;
 using System;
 
 namespace ConfigMigration.Configuration.V50
@@ -12,7 +11,7 @@ namespace ConfigMigration.Configuration.V50
         const string DefaultUserName = "java_service";
         const string DefaultPassword = "PLACEHOLDER_PASSWORD";
 
-        public IConfigNode MigrateFromPrevious(ConfigMigration.Configuration.V40.IConfigNode prevNode, IConfigNode root)
+        public IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
             return null;
         }

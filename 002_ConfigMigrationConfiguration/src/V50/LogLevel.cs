@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ConfigMigration.Configuration.V40;
 
 namespace ConfigMigration.Configuration.V50
 {

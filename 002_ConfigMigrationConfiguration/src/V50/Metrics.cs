@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using ConfigMigration.Configuration.V40;
 
 namespace ConfigMigration.Configuration.V50
 {

@@ -1,4 +1,3 @@
-using ConfigMigration.Configuration.V40;
 using GrapeCity.Enterprise.Monitor.Common.Utils;
 using System;
 using System.Collections.Generic;
@@ -92,6 +91,8 @@ namespace ConfigMigration.Configuration.V50
 
         public override IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
+            // Release 4.0 is left out of the build, so migrating from it is compiled only with V40 defined.
+#if V40
             if (prevNode != null)
             {
                 // Base migration runs first; the assignments below then overwrite the
@@ -116,6 +117,7 @@ namespace ConfigMigration.Configuration.V50
                 ApplicationInsights = (ApplicationInsights) new ApplicationInsights().MigrateFromPrevious(prev.ApplicationInsights, root);
                 return this;
             }
+#endif
 
             return null;
         }

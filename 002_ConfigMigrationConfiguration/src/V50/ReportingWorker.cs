@@ -1,5 +1,3 @@
-using ConfigMigration.Configuration.V30;
-using ConfigMigration.Configuration.V40;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -60,6 +58,8 @@ namespace ConfigMigration.Configuration.V50
 
         public override IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
+            // Release 4.0 is left out of the build, so migrating from it is compiled only with V40 defined.
+#if V40
             if (prevNode != null)
             {
                 // The base migration runs before the worker fields are copied from the previous
@@ -76,6 +76,7 @@ namespace ConfigMigration.Configuration.V50
                 Culture = (ServerCulture)new ServerCulture().MigrateFromPrevious(prev.Culture, root);
                 return this;
             }
+#endif
 
             return null;
         }

@@ -1,4 +1,3 @@
-using ConfigMigration.Configuration.V40;
 using System;
 
 namespace ConfigMigration.Configuration.V50
@@ -15,12 +14,15 @@ namespace ConfigMigration.Configuration.V50
 
         public IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
+            // Release 4.0 is left out of the build, so migrating from it is compiled only with V40 defined.
+#if V40
             if (prevNode != null)
             {
                 var oldNode = (V40.Reports) prevNode;
                 ParametersPanelPosition = oldNode.ParametersPanelPosition;
                 return this;
             }
+#endif
 
             return null;
         }

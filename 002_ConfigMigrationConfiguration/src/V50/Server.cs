@@ -171,6 +171,8 @@ namespace ConfigMigration.Configuration.V50
         /// </summary>
         public override IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
+            // Release 4.0 is left out of the build, so migrating from it is compiled only with V40 defined.
+#if V40
             if (prevNode != null)
             {
                 base.MigrateFromPrevious(prevNode, root);
@@ -204,6 +206,7 @@ namespace ConfigMigration.Configuration.V50
                 Webpage = new WebPage().MigrateFromPrevious(null, root) as WebPage;
                 return this;
             }
+#endif
 
             return null;
         }
@@ -439,12 +442,22 @@ namespace ConfigMigration.Configuration.V50
         /// </summary>
         public IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
+            // Release 4.0 is left out of the build, so migrating from it is compiled only with V40 defined.
+#if V40
             if (prevNode != null)
             {
                 var prev = (V40.ServerScheduling)prevNode;
                 Engine = prev.Engine;
                 return this;
             }
+#else
+            // 5.1 keeps this node, so it migrates from a node of its own type.
+            if (prevNode is ServerScheduling prev)
+            {
+                Engine = prev.Engine;
+                return this;
+            }
+#endif
 
             return null;
         }
@@ -473,12 +486,22 @@ namespace ConfigMigration.Configuration.V50
 
         public IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {
+            // Release 4.0 is left out of the build, so migrating from it is compiled only with V40 defined.
+#if V40
             if (prevNode != null)
             {
                 var prev = (V40.ServerUpload)prevNode;
                 TempDirectory = prev.TempDirectory;
                 return this;
             }
+#else
+            // 5.1 keeps this node, so it migrates from a node of its own type.
+            if (prevNode is ServerUpload prev)
+            {
+                TempDirectory = prev.TempDirectory;
+                return this;
+            }
+#endif
 
             return null;
         }

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Reflection;
-using ConfigMigration.Extensions;
-using Fennetix.Monitor.Common.Utils;
-using ECAEngine.CommonHelper;
+using GrapeCity.Enterprise.Monitor.Common.Utils;
 
 namespace ConfigMigration.Configuration.V51
 {

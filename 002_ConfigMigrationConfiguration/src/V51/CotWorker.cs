@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Fennetix.Monitor.Common.Utils;
+using GrapeCity.Enterprise.Monitor.Common.Utils;
 
 
 namespace ConfigMigration.Configuration.V51

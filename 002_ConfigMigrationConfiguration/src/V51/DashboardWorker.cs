@@ -32,7 +32,7 @@ namespace ConfigMigration.Configuration.V51
 
         [DefaultValue(DefaultDisplayName)]
         public string DisplayName { get; set; } = DefaultDisplayName;
-        public override List<string> DependsOn { get; set; } = new List<string> { Server };
+        public override List<string> DependsOn { get; set; } = new List<string> { nameof(Server) };
         public WorkerBackend WorkerBackend { get; set; } = new WorkerBackend();
 
         [DefaultValue(DefaultWriteFileBufferSize)]
@@ -67,7 +67,7 @@ namespace ConfigMigration.Configuration.V51
 
         protected override bool DependsOnNeedSerialize()
         {
-            return DependsOn == null || 1 != DependsOn.Count || !string.Equals(DependsOn[0], Server, StringComparison.OrdinalIgnoreCase) ||!string.Equals(ChromeExecutablePath, DefaultChromeExecutablePath);
+            return DependsOn == null || 1 != DependsOn.Count || !string.Equals(DependsOn[0], nameof(Server), StringComparison.OrdinalIgnoreCase) ||!string.Equals(ChromeExecutablePath, DefaultChromeExecutablePath);
         }
 
         public override IConfigNode Simplize(IConfigNode root)

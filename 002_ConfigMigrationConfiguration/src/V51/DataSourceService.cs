@@ -72,7 +72,7 @@ namespace ConfigMigration.Configuration.V51
 
         protected override bool DependsOnNeedSerialize()
         {
-            return DependsOn == null || 1 != DependsOn.Count || !string.Equals(DependsOn[0], Server, StringComparison.OrdinalIgnoreCase);
+            return DependsOn == null || 1 != DependsOn.Count || !string.Equals(DependsOn[0], nameof(Server), StringComparison.OrdinalIgnoreCase);
         }
 
         public override IConfigNode Simplize(IConfigNode root)

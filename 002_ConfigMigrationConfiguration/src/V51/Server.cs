@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using Utils = ConfigMigration.Configuration.V50.Utils;
+using Utils = ConfigMigration.Configuration.Utils;
 
 namespace ConfigMigration.Configuration.V51
 {
@@ -374,10 +374,10 @@ namespace ConfigMigration.Configuration.V51
             // MemoryDBProxy are dereferenced without null checks here and below, so they must be
             // non-null.
             _environmentVariables["Storage:StorageType"] = this.Storage.StorageType;
-            _environmentVariables["Storage:ConnectionString"] = Utils.EncryptionContext.Decode(this.Storage.ConnectionString);
+            _environmentVariables["Storage:ConnectionString"] = EncryptionContext.Decode(this.Storage.ConnectionString);
 
             _environmentVariables["DataExtraction:StorageType"] = this.DataExtraction.StorageType;
-            _environmentVariables["DataExtraction:ConnectionString"] = Utils.EncryptionContext.Decode(this.DataExtraction.ConnectionString);
+            _environmentVariables["DataExtraction:ConnectionString"] = EncryptionContext.Decode(this.DataExtraction.ConnectionString);
 
             _environmentVariables["Portal:PortalUri"] = this.PortalUri;
 
@@ -395,7 +395,7 @@ namespace ConfigMigration.Configuration.V51
             _environmentVariables["IdentityServer:Provider"] = this.IdentityServer?.Provider;
 
             _environmentVariables["IdentityServer:StorageType"] = this.IdentityServer?.StorageType;
-            _environmentVariables["IdentityServer:ConnectionString"] = Utils.EncryptionContext.Decode(this.IdentityServer?.ConnectionString);
+            _environmentVariables["IdentityServer:ConnectionString"] = EncryptionContext.Decode(this.IdentityServer?.ConnectionString);
             // These two flags are dereferenced without a null check, although the lines above
             // tolerate a null IdentityServer.
             _environmentVariables["IdentityServer:HideCyravexIcon"] = this.IdentityServer.HideCyravexIcon.ToString().ToLower();
@@ -474,7 +474,7 @@ namespace ConfigMigration.Configuration.V51
 
             if (!string.IsNullOrEmpty(this.AnalysisService?.ConnectionString))
             {
-                _environmentVariables["AnalysisService:ConnectionString"] = Utils.EncryptionContext.Decode(this.AnalysisService.ConnectionString);
+                _environmentVariables["AnalysisService:ConnectionString"] = EncryptionContext.Decode(this.AnalysisService.ConnectionString);
             }
 
             if (this.ThemeDesigner != null)

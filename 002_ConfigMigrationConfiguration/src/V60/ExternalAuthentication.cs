@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using ConfigMigration.Configuration.Converting;
 
 namespace ConfigMigration.Configuration.V60
 {

@@ -1,4 +1,3 @@
-using ConfigMigration.Configuration.Converting;
 
 namespace ConfigMigration.Configuration.V60
 {

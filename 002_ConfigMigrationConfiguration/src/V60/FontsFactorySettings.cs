@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ConfigMigration.Configuration.Converting;
 
 namespace ConfigMigration.Configuration.V60
 {

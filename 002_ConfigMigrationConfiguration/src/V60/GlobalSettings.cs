@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using ConfigMigration.Configuration.Converting;
 
 namespace ConfigMigration.Configuration.V60
 {

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using ConfigMigration.Configuration.Converting;
 
 namespace ConfigMigration.Configuration.V60
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using ConfigMigration.Configuration.Converting;
 
 namespace ConfigMigration.Configuration.V60
 {

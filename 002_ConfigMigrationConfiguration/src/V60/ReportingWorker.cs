@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Fennetix.Common.CSharp.Utils;
 
 namespace ConfigMigration.Configuration.V60
 {

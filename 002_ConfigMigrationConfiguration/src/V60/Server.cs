@@ -1,4 +1,3 @@
-using Common;
 using GrapeCity.Enterprise.Monitor.Common.Utils;
 using System;
 using System.Collections.Generic;

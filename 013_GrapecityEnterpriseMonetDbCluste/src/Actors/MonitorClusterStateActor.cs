@@ -1,6 +1,6 @@
 using Akka.Actor;
 using Akka.Cluster;
-using Akka.Cluster.ClusterEvent;
+using static Akka.Cluster.ClusterEvent;
 using Akka.Event;
 using Grapecity.Enterprise.MonetDb.Cluster.Common.Model;
 using Murmur;

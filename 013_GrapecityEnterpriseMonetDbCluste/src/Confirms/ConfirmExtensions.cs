@@ -298,21 +298,22 @@ internal class InternalConfirmClientActor : ActorBase
 
     protected override bool Receive(object message)
     {
-        return message.Match()
-            .With<RequestConfirmMessage>(_ =>
+        if (message is RequestConfirmMessage)
+        {
+            //begin confirm
+            _seqNo = new Random().Next(1, 100000);
+            _confirmRequestActor = Sender;
+            Context.Parent.Tell(new ConfirmMessage
             {
-                //begin confirm
-                _seqNo = new Random().Next(1, 100000);
-                _confirmRequestActor = Sender;
-                Context.Parent.Tell(new ConfirmMessage
-                {
-                    SeqNo = _seqNo,
-                });
-                // After the first request any further RequestConfirmMessage goes unhandled; only
-                // acks and cancellation are accepted.
-                Become(ConfirmReceive);
-            })
-            .WasHandled;
+                SeqNo = _seqNo,
+            });
+            // After the first request any further RequestConfirmMessage goes unhandled; only
+            // acks and cancellation are accepted.
+            Become(ConfirmReceive);
+            return true;
+        }
+
+        return false;
     }
 
     bool ConfirmReceive(object message)

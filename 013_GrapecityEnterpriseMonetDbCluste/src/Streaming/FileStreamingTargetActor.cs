@@ -147,7 +147,7 @@ namespace Grapecity.Enterprise.MonetDb.Cluster.Common.Streaming
 
             var sender = Sender; _sender = sender;
             var self = Self;
-            await TaskScheduler.Default.SwitchTo(forceYielding: true);
+            await TaskScheduler.Default.SwitchTo(alwaysYield: true);
             try
             {
                 //不是路径则认为是ID，删除对应的目录

@@ -29,7 +29,22 @@ internal static class StreamingExtensions
         // Interlocked keeps names unique under concurrent calls; the encoded counter is appended
         // to child actor names so siblings do not collide.
         var temp = Interlocked.Increment(ref _tempNumber);
-        return "$$" + Base64Encoding.Base64Encode(temp);
+        return "$$" + Base64Encode(temp);
+    }
+
+    // Akka.Util.Base64Encoding is internal since Akka 1.5; same actor-name-safe alphabet.
+    private const string Base64Chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+~";
+
+    private static string Base64Encode(long value)
+    {
+        var sb = new System.Text.StringBuilder();
+        var next = value;
+        do
+        {
+            sb.Append(Base64Chars[(int)(next & 63)]);
+            next >>= 6;
+        } while (next != 0);
+        return sb.ToString();
     }
 
     private static void ReleaseTempName()
@@ -51,7 +66,7 @@ internal static class StreamingExtensions
             {
                 if (_semaphore == null)
                 {
-                    InitSemaphore(ServiceProvider.For(system).Provider.GetRequiredService<IOptions<FileTransportConfig>>().Value);
+                    InitSemaphore(Akka.DependencyInjection.ServiceProvider.For(system).Provider.GetRequiredService<IOptions<FileTransportConfig>>().Value);
                 }
             }
         }

@@ -177,10 +177,10 @@ namespace Grapecity.Enterprise.MonetDb.Cluster.Common.Streaming
             var watch = Context;
             S payload = default;
             //切换到线程池的线程
-            await TaskScheduler.Default.SwitchTo(forceYielding: true);
+            await TaskScheduler.Default.SwitchTo(alwaysYield: true);
             await _receiver.ConsumeStreamAsync(stream =>
             {
-                payload = stream.Deserialize<S>(needTypeName: this.NeedAttchTypeName());
+                payload = stream.Deserialize<S>(handleTypeName: this.NeedAttchTypeName());
                 return Task.CompletedTask;
             })
                 .ConfigureAwait(false);

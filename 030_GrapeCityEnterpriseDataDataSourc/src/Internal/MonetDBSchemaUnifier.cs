@@ -169,7 +169,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MonetDB.Internal
                     }
                 default:
                     {
-                        throw new GcException(InternalError).AddInfo("CollectionName", collectionName);
+                        throw new GcException(ASSERT).AddInfo("CollectionName", collectionName);
                     }
             }
             return dataTable;

@@ -3,7 +3,7 @@ using GrapeCity.Enterprise.Data.DataSource.MySql.Internal;
 using System;
 using System.Data.Common;
 
-namespace GrapeCity.Enterprise.Data.DataSource.MySql
+namespace GrapeCity.Enterprise.Data.DataSource.MySql.Internal
 {
     public class MySqlProviderInfo : ProviderInfoBase
     {

@@ -35,10 +35,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.ODBC.Internal
 
                         // Only base tables are kept: drivers report the type as "TABLE" or "BASE
                         // TABLE". Rows in the "sys" schema are dropped.
-                        SchemaTableMapping(tablesSchema, result, mappingRules,
+                        SchemaTableMapping(tablesSchema, result, mappingRules, new[] {
                             new SchemaMappingWhereClause { OriginColumn = "TABLE_TYPE", Predicate = (o) => StringComparer.InvariantCultureIgnoreCase.Equals(o, "BASE TABLE") || StringComparer.InvariantCultureIgnoreCase.Equals(o, "TABLE") },
                             new SchemaMappingWhereClause { OriginColumn = "TABLE_SCHEM", Predicate = (o) => !StringComparer.InvariantCultureIgnoreCase.Equals(o, "sys") }
-                            );
+                            });
                         break;
                     }
                 case "columns":
@@ -71,7 +71,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.ODBC.Internal
                         // Views in the schemas listed by OdbcSchemaUnifierHelper are hidden,
                         // compared without regard to case.
                         SchemaTableMapping(viewsSchema, result, mappingRules,
-                            whereClause: new SchemaMappingWhereClause() { OriginColumn = "TABLE_SCHEM", Predicate = (o) => !(OdbcSchemaUnifierHelper.FilterTableSchemaName().Any(r => StringComparer.InvariantCultureIgnoreCase.Equals(o as string, r))) }
+                            @where: new SchemaMappingWhereClause() { OriginColumn = "TABLE_SCHEM", Predicate = (o) => !(OdbcSchemaUnifierHelper.FilterTableSchemaName().Any(r => StringComparer.InvariantCultureIgnoreCase.Equals(o as string, r))) }
                         );
                         break;
                     }

@@ -1,5 +1,4 @@
 using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
-using GrapeCity.Enterprise.Data.DataSource.Common.Util;
 using System.Data.Common;
 
 namespace GrapeCity.Enterprise.Data.DataSource.SqlServer.Internal

@@ -193,7 +193,7 @@ from
                                 destTable = CreateEmptySchema(collectionName);
                                 // The catalog query reads only sys.tables and has no TABLE_TYPE
                                 // column, so no filter is passed.
-                                SchemaTableMapping(GetCRMTables(connection, restrictionValues), destTable, mappings, null);
+                                SchemaTableMapping(GetCRMTables(connection, restrictionValues), destTable, mappings);
                             }
                             catch
                             {
@@ -264,7 +264,7 @@ from
                             // ordinal position to keep columns in table order. ToTable copies the
                             // rows in the sorted order.
                             originTable.DefaultView.Sort = "ordinal_position ASC";
-                            SchemaTableMapping(originTable.DefaultView.ToTable(), destTable, mappings, null);
+                            SchemaTableMapping(originTable.DefaultView.ToTable(), destTable, mappings);
                             // The description query runs through a command, which needs an open
                             // connection, while GetSchema can be called on one that is not open.
                             if (connection.State != ConnectionState.Open)
@@ -282,7 +282,7 @@ from
                                 // have been half applied. The fallback gives no descriptions at
                                 // all.
                                 destTable = CreateEmptySchema(collectionName);
-                                SchemaTableMapping(GetCRMColumns(connection, restrictionValues), destTable, mappings, null);
+                                SchemaTableMapping(GetCRMColumns(connection, restrictionValues), destTable, mappings);
                             }
                             catch
                             {
@@ -437,7 +437,7 @@ from
                             ValueMapping = (o) => o
                         },
                     };
-                        SchemaTableMapping(originTable, destTable, mappings, null);
+                        SchemaTableMapping(originTable, destTable, mappings);
                     };
                     break;
                 case "foreignkeys":
@@ -485,7 +485,7 @@ from
                                 ValueMapping = o => o
                             },
                         };
-                        SchemaTableMapping(originTable, destTable, mappings, null);
+                        SchemaTableMapping(originTable, destTable, mappings);
                     }
                     ;
                     break;
@@ -532,7 +532,7 @@ from
                                 ValueMapping = o => o
                             }
                         };
-                        SchemaTableMapping(originTable, destTable, mappings, null);
+                        SchemaTableMapping(originTable, destTable, mappings);
                     }
                     ;
                     break;

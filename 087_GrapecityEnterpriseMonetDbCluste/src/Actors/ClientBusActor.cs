@@ -1,6 +1,5 @@
 using Akka.Actor;
 using Akka.Event;
-using Akka.PatternMatch;
 using Grapecity.Enterprise.MonetDb.Cluster.Client.Exceptions;
 using Grapecity.Enterprise.MonetDb.Cluster.Client.InternalService;
 using Grapecity.Enterprise.MonetDb.Cluster.Client.Messages;
@@ -370,38 +369,47 @@ class ClientBusActor : BaseBusActor
                 return;
             }
 
-            request.Match()
-                    .With<Client_RunDDLCommandRequestMessage>(msg =>
-                    {
+            switch (request)
+            {
+                case Client_RunDDLCommandRequestMessage msg:
+                {
                         // Each handler owns and disposes its TokenWrapper. The task is not
                         // awaited, so the actor keeps processing messages, and every result or
                         // failure reaches the sender from inside the handler.
                         RunDDLCommandHandle(msg, _servers[nodeInfo], new TokenWrapper(_systemShutdown.Token, _nodeToken[nodeInfo].Token, nodeInfo)).ConfigureAwait(false);
-                    })
-                   .With<Client_RunWriteCommandRequestMessage>(msg =>
-                   {
+                    break;
+                }
+                case Client_RunWriteCommandRequestMessage msg:
+                {
                        RunWriteCommandHandle(msg, _servers[nodeInfo], new TokenWrapper(_systemShutdown.Token, _nodeToken[nodeInfo].Token, nodeInfo)).ConfigureAwait(false);
-                   })
-                    .With<Client_TransportFilesRequestMessage>(msg =>
-                   {
+                    break;
+                }
+                case Client_TransportFilesRequestMessage msg:
+                {
                        TransportFilesHandle(msg, _servers[nodeInfo], new TokenWrapper(_systemShutdown.Token, _nodeToken[nodeInfo].Token, nodeInfo)).ConfigureAwait(false);
-                   })
-                   .With<Client_GetExclusiveLockRequestMessage>(msg =>
-                    {
+                    break;
+                }
+                case Client_GetExclusiveLockRequestMessage msg:
+                {
                         GetExclusiveLock(msg, _servers[nodeInfo], new TokenWrapper(_systemShutdown.Token, _nodeToken[nodeInfo].Token, nodeInfo)).ConfigureAwait(false);
-                    })
-                   .With<Client_ReleaseExclusiveLockRequestMessage>(msg =>
-                    {
+                    break;
+                }
+                case Client_ReleaseExclusiveLockRequestMessage msg:
+                {
                         ReleaseExclusiveLock(msg, _servers[nodeInfo], new TokenWrapper(_systemShutdown.Token, _nodeToken[nodeInfo].Token, nodeInfo)).ConfigureAwait(false);
-                    })
-                   .With<Client_CleanupTransportFilesRequestMessage>(msg =>
-                    {
+                    break;
+                }
+                case Client_CleanupTransportFilesRequestMessage msg:
+                {
                         CleanupTransportFiles(msg, _servers[nodeInfo], new TokenWrapper(_systemShutdown.Token, _nodeToken[nodeInfo].Token, nodeInfo)).ConfigureAwait(false);
-                    })
-                    .With<Client_CheckExclusiveLockRequestMessage>(msg =>
-                    {
+                    break;
+                }
+                case Client_CheckExclusiveLockRequestMessage msg:
+                {
                         CheckExclusiveLock(msg, _servers[nodeInfo], new TokenWrapper(_systemShutdown.Token, _nodeToken[nodeInfo].Token, nodeInfo)).ConfigureAwait(false);
-                    });
+                    break;
+                }
+            }
 
         });
 
@@ -498,9 +506,10 @@ class ClientBusActor : BaseBusActor
                 return;
             }
 
-            request.Match()
-                    .With<MonetDbMetaMessage>(msg =>
-                    {
+            switch (request)
+            {
+                case MonetDbMetaMessage msg:
+                {
                         // Fresh meta arrived, so the delayed forced reload scheduled in OnMemberUp
                         // is no longer needed.
                         if (_delaySendMessages.Remove(Sender, out var cancelable))
@@ -511,9 +520,10 @@ class ClientBusActor : BaseBusActor
                         _logger.Info("receive the MonetDb meta on {node}", Sender.Path);
                         _storeMonetDbMeta[node] = msg.MonetDbMeta;
                         Sender.Tell(new AckMessage { ID = msg.ID });
-                    })
-                    .With<EnterMaintenanceMessage>(msg =>
-                    {
+                    break;
+                }
+                case EnterMaintenanceMessage msg:
+                {
                         // Repeated Enter messages from the same node are acknowledged but counted
                         // once.
                         if (!_maintenanceLog.ContainsKey(node))
@@ -523,9 +533,10 @@ class ClientBusActor : BaseBusActor
                         }
                         _logger.Info("receive EnterMaintenanceMessage from {node}", Sender.Path);
                         Sender.Tell(new AckMessage { ID = msg.ID });
-                    })
-                    .With<ExitMaintenanceMessage>(msg =>
-                    {
+                    break;
+                }
+                case ExitMaintenanceMessage msg:
+                {
                         // Down only if the node was really in maintenance, which keeps the count
                         // equal to the size of _maintenanceLog.
                         if (_maintenanceLog.Remove(node))
@@ -534,7 +545,9 @@ class ClientBusActor : BaseBusActor
                         }
                         _logger.Info("receive ExitMaintenanceMessage from {node}", Sender.Path);
                         Sender.Tell(new AckMessage { ID = msg.ID });
-                    });
+                    break;
+                }
+            }
         });
     }
 

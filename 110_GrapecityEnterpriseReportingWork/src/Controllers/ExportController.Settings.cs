@@ -1,4 +1,5 @@
 using System.Collections.Specialized;
+using Grapecity.Enterprise.WorkerApp;
 
 namespace Grapecity.Enterprise.ReportingWorker.Controllers
 {

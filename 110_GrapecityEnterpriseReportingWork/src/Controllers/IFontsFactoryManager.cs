@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using GrapeCity.ActiveReports.Drawing.Core;
-using GrapeCity.ActiveReports.Rendering.Page;
-using GrapeCity.ActiveReports.Rendering.Page.Drawing;
 using FontCollection = System.Collections.Generic.Dictionary<string, string>;
 using GrapeCity.ActiveReports;
 using Grapecity.Enterprise.WorkerApp;

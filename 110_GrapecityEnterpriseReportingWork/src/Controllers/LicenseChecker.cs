@@ -5,7 +5,6 @@ using System.Security.Claims;
 using System.Text.Json;
 using Grapecity.Enterprise.Server.Services;
 using GrapeCity.ActiveReports.Drawing;
-using GrapeCity.ActiveReports.Extensibility.Layout;
 using GrapeCity.ActiveReports.Extensibility.Rendering.Components;
 using GrapeCity.ActiveReports.Rendering.Tools;
 

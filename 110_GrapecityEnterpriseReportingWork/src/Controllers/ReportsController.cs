@@ -2,10 +2,14 @@ using Grapecity.Enterprise.ReportingPayloads.Worker.Payloads.Exceptions;
 using Grapecity.Enterprise.ReportingPayloads.Worker.Payloads.Reports;
 using Grapecity.Enterprise.ReportingPayloads.Worker.Rendering;
 using Grapecity.Enterprise.ReportingPayloads.Worker.Report;
+using Grapecity.Enterprise.ReportingPayloads.Worker;
+using GrapeCity.ActiveReports;
+using GrapeCity.ActiveReports.Rdl.Persistence;
+using FileNotFoundException = System.IO.FileNotFoundException;
 using Grapecity.Enterprise.ReportingWorker.UserFunctions;
-using Grapecity.Enterprise.ServerCommon;
 using Grapecity.Enterprise.Server.Storage;
 using Grapecity.Enterprise.WorkerApp;
+using DocumentReference = Grapecity.Enterprise.ReportingPayloads.Worker.Payloads.Reports.DocumentReference;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
@@ -22,20 +26,14 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using GrapeCity.ActiveReports.Core.Rendering.ReportParameters;
 using ReportingPayloads.Worker;
-using GrapeCity.ActiveReports.NativeExport;
 using GrapeCity.ActiveReports.PageReportModel;
-using GrapeCity.ActiveReports.Rdl.Tools;
 using GrapeCity.ActiveReports.Core.Scripting;
 using GrapeCity.BI.Data.DataProviders;
 using GrapeCity.Enterprise.Data.Expressions.Evaluation;
-using GrapeCity.Enterprise.Data.Data.Rendering;
 using Microsoft.AspNetCore.Http.Features;
 using ReportData = Grapecity.Enterprise.ReportingWorker.ReportData;
 using GrapeCity.ActiveReports.Rendering;
 using GrapeCity.Enterprise.Data.Expressions;
-using GrapeCity.Enterprise.Json.Serialization;
-using GrapeCity.Enterprise.Json.Serialization.Action;
-using GrapeCity.Enterprise.ReportingPayloads.Worker.Payloads.ArConfig;
 
 namespace Grapecity.Enterprise.ReportingWorker.Controllers
 {
@@ -267,7 +265,7 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers
 
             try
             {
-                var reportData = await ReportDataFetcher.Fetch(this, server, reportId, DefaultReportReader.Read());
+                var reportData = await ReportDataFetcher.Fetch(this, server, reportId, DefaultReportReader.Read(null));
                 Response.RegisterForDispose(reportData.Report);
 
                 if (!string.IsNullOrEmpty(reportData.Description.Title))
@@ -320,7 +318,7 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers
 
             try
             {
-                var reportData = await ReportDataFetcher.Fetch(this, server, reportId, DefaultReportReader.Read());
+                var reportData = await ReportDataFetcher.Fetch(this, server, reportId, DefaultReportReader.Read(null));
 
                 Response.RegisterForDispose(reportData.Report);
 

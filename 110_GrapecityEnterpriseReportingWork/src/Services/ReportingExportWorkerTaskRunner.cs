@@ -25,6 +25,7 @@ using GrapeCity.ActiveReports.Rendering;
 using Grapecity.Enterprise.ReportingPayloads.Worker.Payloads.Exceptions;
 using Grapecity.Enterprise.ReportingPayloads.Worker.Rendering;
 using Grapecity.Enterprise.WorkerApp;
+using InvalidParametersException = Grapecity.Enterprise.ReportingPayloads.Worker.Export.InvalidParametersException;
 
 namespace Grapecity.Enterprise.ReportingWorker.Services
 {

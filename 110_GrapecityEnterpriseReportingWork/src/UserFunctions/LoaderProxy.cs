@@ -13,6 +13,7 @@ using System.Diagnostics;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Caching.Memory;
 using System.Xml.XPath;
+using ReportingPayloads.Worker;
 
 namespace Grapecity.Enterprise.ReportingWorker.UserFunctions
 {
@@ -154,7 +155,7 @@ namespace Grapecity.Enterprise.ReportingWorker.UserFunctions
             // The key mixes the code with the configured assemblies and namespaces, so changing
             // configuration forces a recompile.
             var hash = ComputeHash(sourceCode.Code + string.Join(',', userConfigAssemblies) + string.Join(',', userConfigNamespaces));
-            if (sourceCode.Type == CodeBlockDefinition.BlockType.UserFunction)
+            if (sourceCode.Type == SourceCodeType.UserFunction)
             {
                 // A matching hash for the same language reuses the stored result; any other code
                 // for that language replaces the entry.

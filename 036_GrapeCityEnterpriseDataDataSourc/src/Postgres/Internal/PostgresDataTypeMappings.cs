@@ -62,7 +62,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
             return "[Unknown-typed Data]";
         };
         static DataAccessor<NpgsqlDataReader> _timeSpanReader = (reader, indexer) => reader.GetTimeSpan(indexer);
-        static DataAccessor<NpgsqlDataReader> _timestampReader = (reader, indexer) => reader.GetTimeStamp(indexer);
+        static DataAccessor<NpgsqlDataReader> _timestampReader = (reader, indexer) => reader.GetDateTime(indexer);
         static DataAccessor<NpgsqlDataReader> _udtCompositeReader = (reader, indexer) => reader.GetValue(indexer);
         static DataAccessor<NpgsqlDataReader> _udtEnumReader = (reader, indexer) => reader.GetFieldValue<string>(indexer);
         static DataAccessor<NpgsqlDataReader> _udtRangeReader = (reader, indexer) => reader.GetValue(indexer);
@@ -358,7 +358,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
                 {
                     SqlType = "date",
                     ClrType = typeof(DateTime),
-                    Accessor = (r, i) => r.IsDBNull(i) ? _null : NpgsqlDate.ToDateTime(r.GetDate(i))
+                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i)
                 },
                 new DbDataMap<NpgsqlDataReader>()
                 {
@@ -370,19 +370,19 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
                 {
                     SqlType = "timestamp",
                     ClrType = typeof(DateTime),
-                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetTimeStamp(i).ToDateTime()
+                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i)
                 },
                 new DbDataMap<NpgsqlDataReader>()
                 {
                     SqlType = "timestamp with time zone",
                     ClrType = typeof(DateTime),
-                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetTimeStamp(i).ToDateTime()
+                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i)
                 },
                 new DbDataMap<NpgsqlDataReader>()
                 {
                     SqlType = "timestamp without time zone",
                     ClrType = typeof(DateTime),
-                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetTimeStamp(i).IsFinite ? r.GetTimeStamp(i).ToDateTime() : (object)_null
+                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i) is var t && t != DateTime.MaxValue && t != DateTime.MinValue ? t : (object)_null
                 },
                 new DbDataMap<NpgsqlDataReader>()
                 {
@@ -520,7 +520,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
                 {
                     SqlType = "timestamptz",
                     ClrType = typeof(DateTime),
-                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetTimeStamp(i).ToDateTime()
+                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i)
                 },
                 new DbDataMap<NpgsqlDataReader>()
                 {
@@ -538,7 +538,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
                 {
                     SqlType = "abstime",
                     ClrType = typeof(DateTime),
-                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetTimeStamp(i).ToDateTime()
+                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i)
                 },
                 new DbDataMap<NpgsqlDataReader>()
                 {
@@ -613,21 +613,21 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
                 SqlType = "timestamp() with time zone",
                 AlternativePattern = new Regex(@"^timestamp\(\d*\) with time zone$", RegexOptions.Compiled | RegexOptions.IgnoreCase),
                 ClrType = typeof(DateTime),
-                Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetTimeStamp(i).ToDateTime()
+                Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i)
             });
             _fuzzyMatchList.Add(new DbDataMap<NpgsqlDataReader>()
             {
                 SqlType = "timestamp() without time zone",
                 AlternativePattern = new Regex(@"^timestamp\(\d*\) without time zone$", RegexOptions.Compiled | RegexOptions.IgnoreCase),
                 ClrType = typeof(DateTime),
-                Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetTimeStamp(i).ToDateTime()
+                Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i)
             });
             _fuzzyMatchList.Add(new DbDataMap<NpgsqlDataReader>()
             {
                 SqlType = "timestamp()",
                 AlternativePattern = new Regex(@"^timestamp\(\d*\)$", RegexOptions.Compiled | RegexOptions.IgnoreCase),
                 ClrType = typeof(DateTime),
-                Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetTimeStamp(i).ToDateTime()
+                Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i)
             });
             _fuzzyMatchList.Add(new DbDataMap<NpgsqlDataReader>()
             {

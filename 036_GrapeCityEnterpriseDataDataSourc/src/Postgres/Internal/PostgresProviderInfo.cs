@@ -1,5 +1,4 @@
 using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
-using GrapeCity.Enterprise.Data.DataSource.Common.Utility;
 using System;
 using System.Data.Common;
 using System.Linq;

@@ -127,7 +127,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Redshift.Internal
                     }
                 },
             };
-            SchemaTableMapping(dt, schema, mappings, null);
+            SchemaTableMapping(dt, schema, mappings);
         }
         /// <summary>
         /// Always empty, so callers see no foreign keys for Redshift.

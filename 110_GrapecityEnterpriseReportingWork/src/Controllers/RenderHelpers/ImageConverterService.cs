@@ -1,6 +1,5 @@
 using System;
 using GrapeCity.ActiveReports.Extensibility.Rendering;
-using GrapeCity.ActiveReports.Rendering.Image;
 
 namespace Grapecity.Enterprise.ReportingWorker.Controllers.RenderHelpers
 {

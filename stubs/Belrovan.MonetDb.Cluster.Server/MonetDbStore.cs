@@ -1,0 +1,83 @@
+// Stand-in for the MonetDB database a cluster server node drives: every command is handed on to
+// PostgreSQL through Npgsql, and the schema/table meta is read from its information_schema.
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Grapecity.Enterprise.MonetDb.Cluster.Common.Model;
+using Npgsql;
+
+namespace Belrovan.MonetDb.Cluster.Server
+{
+    internal class MonetDbStore
+    {
+        private readonly string _connectionString;
+
+        public MonetDbStore(string connectionString)
+        {
+            _connectionString = connectionString;
+        }
+
+        public string ConnectionString => _connectionString;
+
+        public async Task ExecuteAsync(string command, CancellationToken token)
+        {
+            await using var conn = new NpgsqlConnection(_connectionString);
+            await conn.OpenAsync(token).ConfigureAwait(false);
+            await using var cmd = new NpgsqlCommand(command, conn);
+            await cmd.ExecuteNonQueryAsync(token).ConfigureAwait(false);
+        }
+
+        public async Task<bool> ExistSchemaAsync(string schemaName, string tableName, CancellationToken token)
+        {
+            await using var conn = new NpgsqlConnection(_connectionString);
+            await conn.OpenAsync(token).ConfigureAwait(false);
+            await using var cmd = string.IsNullOrEmpty(tableName)
+                ? new NpgsqlCommand("SELECT COUNT(*) FROM information_schema.schemata WHERE schema_name = @schema", conn)
+                : new NpgsqlCommand("SELECT COUNT(*) FROM information_schema.tables WHERE table_schema = @schema AND table_name = @table", conn);
+            cmd.Parameters.AddWithValue("schema", schemaName);
+            if (!string.IsNullOrEmpty(tableName))
+            {
+                cmd.Parameters.AddWithValue("table", tableName);
+            }
+            return (long)await cmd.ExecuteScalarAsync(token).ConfigureAwait(false) > 0;
+        }
+
+        /// <summary>
+        /// User schemas (system and default schemas left out) with their base tables.
+        /// </summary>
+        public async Task<MonetDbMeta> LoadMetaAsync(CancellationToken token)
+        {
+            await using var conn = new NpgsqlConnection(_connectionString);
+            await conn.OpenAsync(token).ConfigureAwait(false);
+            await using var cmd = new NpgsqlCommand(@"SELECT s.schema_name, t.table_name
+FROM information_schema.schemata s
+LEFT JOIN information_schema.tables t ON t.table_schema = s.schema_name AND t.table_type = 'BASE TABLE'
+WHERE s.schema_name NOT LIKE 'pg\_%' AND s.schema_name NOT IN ('information_schema', 'public')
+ORDER BY s.schema_name, t.table_name", conn);
+            var schemas = new Dictionary<string, List<MonetDbTableMeta>>();
+            await using (var reader = await cmd.ExecuteReaderAsync(token).ConfigureAwait(false))
+            {
+                while (await reader.ReadAsync(token).ConfigureAwait(false))
+                {
+                    var schema = reader.GetString(0);
+                    if (!schemas.TryGetValue(schema, out var tables))
+                    {
+                        tables = new List<MonetDbTableMeta>();
+                        schemas.Add(schema, tables);
+                    }
+                    if (!reader.IsDBNull(1))
+                    {
+                        tables.Add(new MonetDbTableMeta { Name = reader.GetString(1) });
+                    }
+                }
+            }
+
+            var result = new List<MonetDbSchemaMeta>();
+            foreach (var pair in schemas)
+            {
+                result.Add(new MonetDbSchemaMeta { Name = pair.Key, Tables = pair.Value.ToArray() });
+            }
+            return new MonetDbMeta { ConnectionString = _connectionString, Schemas = result.ToArray() };
+        }
+    }
+}

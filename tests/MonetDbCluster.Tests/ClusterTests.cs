@@ -1,0 +1,77 @@
+using Grapecity.Enterprise.MonetDb.Cluster.Client.Exceptions;
+using Grapecity.Enterprise.MonetDb.Cluster.Client.Model;
+
+namespace MonetDbCluster.Tests;
+
+public class ClusterTests : IClassFixture<ClusterFixture>
+{
+    private readonly ClusterFixture _cluster;
+
+    public ClusterTests(ClusterFixture cluster)
+    {
+        _cluster = cluster;
+    }
+
+    [Fact]
+    public async Task RunDDLCommand_CreatesSchemaAndTable_FoundOnTheNode()
+    {
+        await _cluster.Client.RunDDLCommandAsync("CREATE SCHEMA \"sales\"", _cluster.Node);
+        await _cluster.Client.RunDDLCommandAsync("CREATE TABLE \"sales\".\"orders\" (\"_id\" BIGINT, \"amount\" DECIMAL(18,2))", _cluster.Node);
+
+        var found = await _cluster.Client.FindMonetDbNodeAsync("sales", "orders");
+
+        Assert.Equal(_cluster.Node.NodeID, found.NodeID);
+        var missing = await Assert.ThrowsAsync<MonetDbClusterException>(() => _cluster.Client.FindMonetDbNodeAsync("sales", "returns"));
+        Assert.Equal(100000003, missing.ErrorCode);
+    }
+
+    [Fact]
+    public async Task RunDDLCommand_InvalidSql_FailsWithServerError()
+    {
+        var ex = await Assert.ThrowsAsync<MonetDbClusterException>(
+            () => _cluster.Client.RunDDLCommandAsync("CREATE TABLE \"no_such_schema\".\"t\" (\"a\" INT)", _cluster.Node));
+
+        Assert.Equal(200000002, ex.ErrorCode);
+    }
+
+    [Fact]
+    public async Task ExclusiveLock_TakenOnce_CheckedAndReleased()
+    {
+        var first = await _cluster.Client.TryGetExclusiveLock("model-1", _cluster.Node, expireTime: TimeSpan.FromMinutes(1));
+        Assert.True(first.LockTaken);
+
+        var second = await _cluster.Client.TryGetExclusiveLock("model-1", _cluster.Node, "other", TimeSpan.FromMilliseconds(500));
+        Assert.False(second.LockTaken);
+        Assert.True(await _cluster.Client.CheckExclusiveLock("model-1", first.LockNo, _cluster.Node, true));
+
+        var released = await _cluster.Client.ReleaseExclusiveLock("model-1", first.LockNo, _cluster.Node);
+
+        Assert.True(released.Released);
+        Assert.False(await _cluster.Client.CheckExclusiveLock("model-1", first.LockNo, _cluster.Node));
+        Assert.True((await _cluster.Client.TryGetExclusiveLock("model-1", _cluster.Node, "other")).LockTaken);
+    }
+
+    [Fact]
+    public async Task TransportFiles_StreamsFileToRemoteNode_AndCleansUp()
+    {
+        var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".bin");
+        var content = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
+        await File.WriteAllBytesAsync(file, content);
+        try
+        {
+            var result = await _cluster.Client.TransportFiles(new[] { file }, _cluster.Node);
+
+            Assert.Equal(TransportStatus.RemoteCopy, result.TransportStatus);
+            var remote = Assert.Single(result.RemoteFilePaths);
+            Assert.NotEqual(file, remote);
+            Assert.Equal(content, await File.ReadAllBytesAsync(remote));
+
+            await _cluster.Client.CleanupTransportFiles(result.TransportID, _cluster.Node);
+            Assert.False(File.Exists(remote));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+}
