@@ -62,6 +62,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
 
         IModel OwnerModel { get; }
 
+        IDataSource OwnerDataSource { get; }
+
         IAttribute FindAttributeByName(string name) => Attributes?.FirstOrDefault(a => a.Name == name);
     }
 

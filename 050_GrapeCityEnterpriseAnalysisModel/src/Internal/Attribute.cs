@@ -42,7 +42,20 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Internal
     /// </summary>
     internal sealed class DataAnalysisModel : IDataAnalysisModel
     {
-        public Model Model { get; set; }
+        private Model _model;
+
+        public Model Model
+        {
+            get => _model;
+            set
+            {
+                _model = value;
+                if (value != null)
+                {
+                    value.Owner = this;
+                }
+            }
+        }
 
         IModel IDataAnalysisModel.Model => Model;
    
@@ -74,6 +87,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Internal
         IModel IEntity.OwnerModel => OwnerModel;
         public Model OwnerModel { get; set; }
 
+        /// <summary>
+        /// The data source of the model that holds this entity.
+        /// </summary>
+        public IDataSource OwnerDataSource => ((IDataAnalysisModel)OwnerModel?.Owner)?.DataSources.FirstOrDefault();
+
         public string Id { get; set; }
 
         public string Name { get; set; }
@@ -87,6 +105,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Internal
 
     internal sealed class Model : IModel
     {
+        public DataAnalysisModel Owner { get; set; }
+
         /// <summary>
         /// The three collections start empty, so a new Model never exposes null lists through
         /// IModel.

@@ -55,7 +55,7 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Context
 
         public string? SchemaName { get; set; }
 
-        public ModelId ModelId { get; set; } = null!;
+        public ModelId ModelId { get; set; }
 
         public IEnumerable<IEntity> UsableEntities => _entities;
 

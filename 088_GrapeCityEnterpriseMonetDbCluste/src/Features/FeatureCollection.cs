@@ -59,4 +59,44 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Features
 
         void Set<TFeature>(TFeature instance);
     }
+
+    /// <summary>
+    /// Features keyed by their type; setting null removes one.
+    /// </summary>
+    public class FeatureCollection : IFeatureCollection
+    {
+        private readonly ConcurrentDictionary<Type, object> _features = new ConcurrentDictionary<Type, object>();
+        private volatile int _revision;
+
+        public bool IsReadOnly => false;
+
+        public int Revision => _revision;
+
+        public object this[Type key]
+        {
+            get => _features.TryGetValue(key, out var value) ? value : null;
+            set
+            {
+                if (value == null)
+                {
+                    if (_features.TryRemove(key, out _))
+                    {
+                        _revision++;
+                    }
+                    return;
+                }
+
+                _features[key] = value;
+                _revision++;
+            }
+        }
+
+        public TFeature Get<TFeature>() => (TFeature)this[typeof(TFeature)];
+
+        public void Set<TFeature>(TFeature instance) => this[typeof(TFeature)] = instance;
+
+        public IEnumerator<KeyValuePair<Type, object>> GetEnumerator() => _features.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
 }

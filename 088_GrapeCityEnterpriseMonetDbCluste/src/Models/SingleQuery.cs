@@ -12,6 +12,6 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Models
         public string Query { get; set; }
         public string ProviderName { get; set; }
         public string ConnectionString { get; set; }
-        public (string, object)[] Parameters { get; set; }
+        public (string Name, object Value)[] Parameters { get; set; }
     }
 }

@@ -200,9 +200,9 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Process
         {
             switch (sqlQuery.QueryType)
             {
-                // Statements of type NoneQuery run as DDL; every other type goes through the write
+                // DDL statements run as DDL; every other type goes through the write
                 // path.
-                case MonetDbSqlQueryType.NoneQuery:
+                case QueryType.DataDefinitionLanguage:
                     _logger.LogDebug("Execute sql statement: {sql}", sqlQuery.Query);
                     await _client.RunDDLCommandAsync(sqlQuery.Query, node, GetDataContext.Current.WaitingForDbLock, cancellationToken).ConfigureAwait(false);
                     break;

@@ -131,7 +131,7 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Process
         private RowBasedData TransformSingleData(RowBasedData rowBasedData)
         {
             var transformedTypes = rowBasedData.Entity.Attributes.Select(p => p.DataType.GetCLRType()).ToArray();
-            var originalTypes = rowBasedData.Columns.Select(p => p.DataType).ToArray();
+            var originalTypes = rowBasedData.Columns.Select(p => p.CsharpType).ToArray();
             if (transformedTypes.Select((type, index) => (type, index)).All(tuple => tuple.type == originalTypes[tuple.index]))
             {
                 // When every type already matches, the original data is returned unchanged and no
@@ -144,7 +144,7 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Process
             return new RowBasedData
             {
                 Entity = entity,
-                Columns = rowBasedData.Columns.Select((col, index) => (col.name, transformedTypes[index], transformedTypes[index].GetDataType())).ToList(),
+                Columns = rowBasedData.Columns.Select((col, index) => (col.ColumnName, transformedTypes[index], transformedTypes[index].GetDataType())).ToList(),
                 Rows = TransformRows(entity, rowBasedData.Rows, transformedTypes, originalTypes),
             };
         }

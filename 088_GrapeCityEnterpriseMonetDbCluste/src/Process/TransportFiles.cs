@@ -58,9 +58,9 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Process
                         context.LogBeginTransportFiles(entity, files);
                         var result = await _client.TransportFiles(files, node, context.Token).ConfigureAwait(false);
                         context.LogEndTransportFiles(entity, result.RemoteFilePaths, result.TransportStatus);
-                        // Only pending transfers are tracked for cleanup; other statuses need no
+                        // Only remote copies are tracked for cleanup; local references need no
                         // follow-up.
-                        if (result.TransportStatus == TransportStatus.Pending)
+                        if (result.TransportStatus == TransportStatus.RemoteCopy)
                             transports.Add(result.TransportID);
 
                         context.AddRemoteFiles(entity, result.RemoteFilePaths);

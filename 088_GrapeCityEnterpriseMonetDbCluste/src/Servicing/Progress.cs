@@ -22,4 +22,7 @@ public enum Progress
     BeginLoadToMonetDb, //Load文件开始
     ApplyCache, // cache 使用
     EndLoadToMonetDb,//Load文件完成
+
+    Failed,
+    Succeeded,
 }

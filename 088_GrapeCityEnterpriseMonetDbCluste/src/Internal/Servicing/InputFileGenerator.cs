@@ -84,7 +84,7 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Internal.Servicin
         /// by the column files in column order. With no rows, it returns an empty array and
         /// safePurgeFile is null.
         /// </summary>
-        public (long count, string[] files) GenerateBinaryFiles(RowBasedData data, long startRowId, out Action safePurgeFile)
+        public (long fetchRowCount, string[] fileFullNames) GenerateBinaryFiles(RowBasedData data, long startRowId, out Action safePurgeFile)
         {
             // A fresh GUID prefix keeps concurrent calls from colliding on file names.
             var filePrefix = Guid.NewGuid().ToString(); // each file will be named as prefix_columnIdx.bin, so use this as prefix
@@ -142,7 +142,7 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Internal.Servicin
                 {
                     // The delegate removes only the column files, prefix_N.bin. The id file,
                     // prefix__id.bin, does not match the pattern "prefix_*.bin".
-                    safePurgeFile = this.PurgeFile;
+                    safePurgeFile = PurgeFile;
                     // create rowid file
 
 

@@ -26,7 +26,7 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.FunctionalitiesExtensions
                 case AttributeLogicalDataType.Date:
                 case AttributeLogicalDataType.DateTime:
                     return typeof(DateTime);
-                case AttributeLogicalDataType.GUID:
+                case AttributeLogicalDataType.Guid:
                     return typeof(Guid);
                 case AttributeLogicalDataType.Text:
                     return typeof(string);
