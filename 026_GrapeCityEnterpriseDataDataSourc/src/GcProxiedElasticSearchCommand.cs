@@ -1,5 +1,4 @@
 using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
-using GrapeCity.Enterprise.Data.DataSource.Common.Utility;
 using GrapeCity.Enterprise.Data.DataSource.Common.Proxy;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Proxied.ElasticSearch

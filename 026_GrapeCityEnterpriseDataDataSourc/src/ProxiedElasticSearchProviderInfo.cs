@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
-using GrapeCity.Enterprise.Data.DataSource.Common.Utility;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Proxied.ElasticSearch
 {

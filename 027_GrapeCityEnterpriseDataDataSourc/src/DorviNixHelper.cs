@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Data.DataSource.Common.Abstraction.Log;
 using GrapeCity.Documents.Excel;
 using GrapeCity.Enterprise.Data.DataSource.AdoBase.FileDataSource;
 

@@ -1,6 +1,5 @@
 using System;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Data.DataSource.Common.Abstraction.Log;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Excel
 {

@@ -7,12 +7,10 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using GrapeCity.Data.DataSource.Common.Abstraction.Authorization;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using GrapeCity.Data.DataSource.Common.Abstraction.WebConfig;
 using GrapeCity.Enterprise.Data.DataSource.AdoBase.FileDataSource;
 using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
-using GrapeCity.Enterprise.Data.DataSource.Common.Query;
 using GrapeCity.Enterprise.Data.DataSource.Common.Schema;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlParse;
@@ -271,7 +269,7 @@ internal class GcMultiBaseURINetworkJsonConnection : DbConnection, IGetUnifiedSc
         var parameters = new List<WebConfigParameter>();
         foreach (var endpointParameter in endpointConfig.Parameters)
         {
-            parameters.Add(new WebConfigParameter
+            parameters.Add(new WebConfigParameter_51
             {
                 Name = endpointParameter.Name,
                 DataType = endpointParameter.DataType,
@@ -288,7 +286,7 @@ internal class GcMultiBaseURINetworkJsonConnection : DbConnection, IGetUnifiedSc
             // 默认为添加操作。
             if (parameterToChange == null)
             {
-                parameters.Add(new WebConfigParameter
+                parameters.Add(new WebConfigParameter_51
                 {
                     Name = baseURIItemParameter.Name,
                     DataType = baseURIItemParameter.DataType,

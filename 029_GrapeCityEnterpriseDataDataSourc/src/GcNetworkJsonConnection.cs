@@ -1,6 +1,5 @@
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Data.DataSource.Common.AdoBase;
-using GrapeCity.Enterprise.Data.DataSource.AdoBase.FileDataSource.FileDataTable;
+using static GrapeCity.Enterprise.Data.DataSource.AdoBase.FileDataSource.FileDataTable;
 using GrapeCity.Enterprise.Data.DataSource.AdoBase.FileDataSource;
 using GrapeCity.Enterprise.Data.DataSource.Common;
 using GrapeCity.Enterprise.Data.DataSource.Common.AdoBase;
@@ -9,9 +8,7 @@ using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated;
 using GrapeCity.Enterprise.Data.DataSource.Common.Statement;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlParse;
-using GrapeCity.Enterprise.Data.DataSource.Common.SqlParse.ParserTextProvider;
 using GrapeCity.Enterprise.Data.DataSource.Extension;
-using GrapeCity.Enterprise.Data.DataSource.Json.AdoLayer;
 using GrapeCity.Enterprise.Data.DataSource.Json.Internal;
 using Fennetix.Data.Common.Network;
 using Newtonsoft.Json;

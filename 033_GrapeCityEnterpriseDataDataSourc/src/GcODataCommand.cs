@@ -1,6 +1,5 @@
 using System.Data.Common;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Enterprise.Data.DataSource.Common.Extension;
 using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
 using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
 using GrapeCity.Enterprise.Data.DataSource.OData.Internal;

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using GrapeCity.Enterprise.Data.DataSource.Common.Schema;
+using GrapeCity.Enterprise.Data.DataSource.Xml.Internal;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Xml
 {

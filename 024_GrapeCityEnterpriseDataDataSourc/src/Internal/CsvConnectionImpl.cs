@@ -6,7 +6,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using GrapeCity.Enterprise.Data.DataSource.AdoBase.FileDataSource;
-using GrapeCity.Enterprise.Data.DataSource.Common.Extensions;
 using GrapeCity.Enterprise.Data.DataSource.Common.Schema;
 using Newtonsoft.Json.Linq;
 

@@ -43,7 +43,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Csv.Internal
         /// NetSourceLoader.
         /// </summary>
         public override ProviderInfoDelegates.CanImportToLocalDb FuncCanImportToLocalDb =>
-            (string connectionString) => new NetSourceLoader().CouldLoad(connectionString) == false;
+            (string connectionString) => new NetSourceLoader().CouldLoad(connectionString, null) == false;
 
         public override ProviderInfoDelegates.HasDataSourceParameters FuncHasDataSourceParameters =>
             (string connectionString) =>

@@ -118,7 +118,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
                 }
             }
 
-            var result = new SourceTable(requireMultipleAccess: false);
+            var result = new SourceTable();
             result.Columns = (from store in columnData
                               select (store.Key, GetColumnDataType(store.Value)))
                               .ToArray();
@@ -173,7 +173,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
                 }
             }
 
-            var result = new SourceTable(requireMultipleAccess: false);
+            var result = new SourceTable();
             result.Columns = (from store in columnData
                               select (store.Key, GetColumnDataType(store.Value)))
                               .ToArray();
@@ -553,7 +553,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
 
         SourceTable ProcessEmptyHits(ISearchRequest request, ISearchResponse<Dictionary<string, object>> response)
         {
-            var result = new SourceTable(requireMultipleAccess: false);
+            var result = new SourceTable();
 
             var (includes, excludes) = GetIncludesAndExcludes(request);
             // The mapping-and-fields path is used only when the source filter exists and lists
@@ -651,7 +651,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
             // shape leaves it empty.
             var tableName = string.Empty;
             string indexField = "_index";
-            var query = request.Query;
+            IQueryContainer query = request.Query;
             if (query is { })
             {
                 if (query.Term is { })
@@ -663,7 +663,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
                 }
                 else
                 {
-                    var indexMatchNode = query.Bool?.Must?.FirstOrDefault();
+                    IQueryContainer indexMatchNode = query.Bool?.Must?.FirstOrDefault();
                     if (indexField.Equals(indexMatchNode?.Match.Field.Name))
                     {
                         tableName = indexMatchNode.Match.Query;

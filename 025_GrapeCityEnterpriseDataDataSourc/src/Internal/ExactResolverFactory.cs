@@ -482,7 +482,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
                 // source table and reading its rows. A table sized for one placeholder row but
                 // given no data reports no rows, which keeps YieldRows from reading an empty
                 // column list.
-                return new SourceTable(caseSensitive: false)
+                return new SourceTable()
                 {
                     Columns = _fields,
                     Rows = _columnData.All(x => x.Count == 0)
@@ -3240,8 +3240,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
             /// </summary>
             private static Dictionary<TotalHitsRelation?, string> _relation = new Dictionary<TotalHitsRelation?, string>
             {
-                [TotalHitsRelation.Accurate] = "eq",
-                [TotalHitsRelation.LowerBound] = "gte",
+                [TotalHitsRelation.EqualTo] = "eq",
+                [TotalHitsRelation.GreaterThanOrEqualTo] = "gte",
             };
 
             /// <summary>

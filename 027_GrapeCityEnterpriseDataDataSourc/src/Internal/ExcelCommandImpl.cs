@@ -71,10 +71,11 @@ namespace GrapeCity.Enterprise.Data.DataSource.Excel.Internal
       {
         var sheet = _connection.Workbook!.Worksheets.First(sh => sh.Name == table.TableName);
         var loadedDataCount = table.Rows.Count();
-        // Already loaded rows include the header row when there is one, so reading resumes right
-        // after the last loaded row.
-        var loadedDataInitRow = sheet.UsedRange.Row + loadedDataCount;
-        var dataRowCount = sheet.UsedRange.Rows.Count - loadedDataCount;
+        // The header row, when there is one, is not among the loaded rows, so reading resumes after
+        // it and the loaded rows.
+        var headerRowCount = _connection.ExcelOptionModel.AutoColumnName ? 1 : 0;
+        var loadedDataInitRow = sheet.UsedRange.Row + headerRowCount + loadedDataCount;
+        var dataRowCount = sheet.UsedRange.Rows.Count - headerRowCount - loadedDataCount;
         var excelColCount = sheet.UsedRange.Columns.Count;
         var excelColBegin = sheet.UsedRange.Column;
         var list = new List<object[]>();
@@ -85,7 +86,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Excel.Internal
           {
             // Unlike the first load, time values are kept raw here, and types are not inferred
             // again.
-            temp[j - excelColBegin] = sheet.Cells[i][j].Value;
+            temp[j - excelColBegin] = sheet.Cells[i, j].Value;
           }
 
           list.Add(temp);

@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Linq;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using GrapeCity.Data.DataSource.Common.DataType;
-using GrapeCity.Data.DataSource.Common.Serilog;
 using GrapeCity.Enterprise.Data.DataSource.AdoBase.FileDataSource;
 using GrapeCity.Enterprise.Data.DataSource.Common;
 using GrapeCity.Enterprise.Data.DataSource.Common.AdoBase;

@@ -30,7 +30,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
 
         public override void Prepare() { }
 
-        protected override int ExecuteNonQueryCore() { throw new GcException(SystemErrorCode.NotSupport); }
+        protected override int ExecuteNonQueryCore() { throw new GcException(GcErrorCode.NotSupport); }
 
         /// <summary>
         /// Extends the partially loaded first table with the remaining rows, skipping the row count
@@ -42,7 +42,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
             // query, not ColumnSchemas.
             if (_connection.UsingPreQuery)
             {
-                throw new GcException(SourceErrorCode.SchemaImposedByPreQuery);
+                throw new GcException(GcErrorCode.NotSupportedOperation);
             }
 
             var decoder = new JsonDataExtractor(_connection.ColumnSchemas, _connection.JTokens);

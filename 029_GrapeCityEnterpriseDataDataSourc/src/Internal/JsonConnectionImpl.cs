@@ -87,7 +87,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
                     }
                     catch (JsonException ex)
                     {
-                        throw new GcException(SourceErrorCode.InvalidJsonPath, ex).AddInfo("JsonPath", _jsonPath);
+                        throw new GcException(GcErrorCode.InvalidJsonPath, ex).AddInfo("JsonPath", _jsonPath);
                     }
                 }
 
@@ -99,7 +99,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
         {
             if (this.State != ConnectionState.Open)
             {
-                throw new GcException(SystemErrorCode.NotOpenYet);
+                throw new GcException(GcErrorCode.CommandWithClosedConnection);
             }
 
             return new JsonCommandImpl(this, SourceDescription, _jsonPath);
@@ -109,7 +109,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
         {
             if (this.State != ConnectionState.Open)
             {
-                throw new GcException(SystemErrorCode.NotOpenBeforeGetSchema);
+                throw new GcException(GcErrorCode.GetSchemaWithClosedConnection);
             }
 
             if (restrictionValues == null || restrictionValues.Length == 0 || restrictionValues.Contains("DefaultTable", StringComparer.OrdinalIgnoreCase))
@@ -122,7 +122,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
             }
             else
             {
-                throw new GcException(SystemErrorCode.InValidRestrictions).AddInfo("RestrictionValues", restrictionValues);
+                throw new GcException(GcErrorCode.InvalidRestrictionValues).AddInfo("RestrictionValues", restrictionValues);
             }
         }
 
@@ -130,7 +130,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
         {
             if (this.State != ConnectionState.Open)
             {
-                throw new GcException(SystemErrorCode.NotOpenBeforeGetSchema);
+                throw new GcException(GcErrorCode.GetSchemaWithClosedConnection);
             }
 
             if (restrictionValues == null || restrictionValues.Length == 0 || restrictionValues.Contains("DefaultTable", StringComparer.OrdinalIgnoreCase))
@@ -161,7 +161,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
             }
             else
             {
-                throw new GcException(SystemErrorCode.InValidRestrictions).AddInfo("RestrictionValues", restrictionValues);
+                throw new GcException(GcErrorCode.InvalidRestrictionValues).AddInfo("RestrictionValues", restrictionValues);
             }
         }
 
@@ -190,7 +190,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
                 // document when it runs.
                 if (!preQuery.Contains("@source"))
                 {
-                    throw new GcException(SourceErrorCode.InvalidPrequery).AddInfo("PreQuery", preQuery);
+                    throw new GcException(GcErrorCode.JsonPreQueryIncomplete).AddInfo("PreQuery", preQuery);
                 }
 
                 // With a pre-query, an empty JSONPATH stays empty, so ReadFileJson passes the
@@ -336,7 +336,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
                         }
                         catch (JsonException ex)
                         {
-                            throw new GcException(SourceErrorCode.InvalidJsonPath, ex).AddInfo("JsonPath", _jsonPath);
+                            throw new GcException(GcErrorCode.InvalidJsonPath, ex).AddInfo("JsonPath", _jsonPath);
                         }
                     }
                     else
@@ -351,7 +351,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
             }
             catch (Exception ex)
             {
-                throw new GcException(SourceErrorCode.InvalidJsonFormat, ex);
+                throw new GcException(GcErrorCode.InvalidJsonText, ex);
             }
         }
 
@@ -364,7 +364,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
             }
             catch (Exception ex)
             {
-                throw new GcException(SourceErrorCode.InvalidPrequerySyntax, ex);
+                throw new GcException(GcErrorCode.JsonPreQueryNotSupported, ex);
             }
 
             // The query is run once against an empty object only to learn its result columns for
@@ -385,7 +385,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
         {
             if (_preQuery != null)
             {
-                throw new GcException(SourceErrorCode.SchemaImposedByPreQuery);
+                throw new GcException(GcErrorCode.NotSupportedOperation);
             }
         }
     }

@@ -22,7 +22,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
     {
         private const string WEB_CONFIG_WITH_MULTI_BASEURI = "WebConfigWithMultiBaseURI";
 
-        public override string ProviderName => nameof(DataSourceType.Json);
+        public override string ProviderName => "Json";
         public override string DisplayName => "Json";
         public override string Category => "File";
 
@@ -55,7 +55,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
         /// multi-base-URI web config nor from a network loader.
         /// </summary>
         public override ProviderInfoDelegates.CanImportToLocalDb FuncCanImportToLocalDb =>
-            (connectionString) => !GcMultiBaseURINetworkJsonConnection.ContainsWebConfigWithMultiBaseURI(connectionString) && !new NetSourceLoader().CouldLoad(connectionString);
+            (connectionString) => !GcMultiBaseURINetworkJsonConnection.ContainsWebConfigWithMultiBaseURI(connectionString) && !new NetSourceLoader().CouldLoad(connectionString, null);
 
         public override ProviderInfoDelegates.HasDataSourceParameters FuncHasDataSourceParameters =>
             (connectionString) =>
@@ -185,8 +185,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
             baseURI = null;
             // Endpoints whose base URI name equals the Embedded or Malformed marker, compared
             // without regard to case, never resolve to a base URI.
-            if (string.Equals(endpoint.BaseURIName, NullValue.Embedded.ToString(), StringComparison.InvariantCultureIgnoreCase)
-                || string.Equals(endpoint.BaseURIName, NullValue.Malformed.ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (string.Equals(endpoint.BaseURIName, NullValue.None.ToString(), StringComparison.InvariantCultureIgnoreCase)
+                || string.Equals(endpoint.BaseURIName, NullValue.Null.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 return false;
             }

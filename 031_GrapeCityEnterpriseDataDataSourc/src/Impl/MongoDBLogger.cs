@@ -24,15 +24,15 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Impl
         {
             switch (level)
             {
-                case LogLevel.Error:
+                case LogLevel.MONGOCRYPT_LOG_LEVEL_ERROR:
                     return "[ERR]";
-                case LogLevel.Info:
+                case LogLevel.MONGOCRYPT_LOG_LEVEL_INFO:
                     return "[INF]";
-                case LogLevel.Trace:
+                case LogLevel.MONGOCRYPT_LOG_LEVEL_TRACE:
                     return "[DBG]";
-                case LogLevel.Warning:
+                case LogLevel.MONGOCRYPT_LOG_LEVEL_WARNING:
                     return "[WAR]";
-                case LogLevel.Fatal:
+                case LogLevel.MONGOCRYPT_LOG_LEVEL_FATAL:
                     return "[FTL]";
                 default:
                     return "[INF]";
@@ -100,23 +100,23 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Impl
         /// </summary>
         public static string DebugText(string message)
         {
-            return GetLog(LogLevel.Trace, message);
+            return GetLog(LogLevel.MONGOCRYPT_LOG_LEVEL_TRACE, message);
         }
 
         public static string InformationText(string message)
         {
-            return GetLog(LogLevel.Info, message);
+            return GetLog(LogLevel.MONGOCRYPT_LOG_LEVEL_INFO, message);
         }
 
         public static string WarningText(string message)
         {
-            return GetLog(LogLevel.Warning, message);
+            return GetLog(LogLevel.MONGOCRYPT_LOG_LEVEL_WARNING, message);
         }
 
         public static string ErrorText(string message, Exception e = null)
         {
             var text = new StringBuilder();
-            text.Append(GetLog(LogLevel.Error, message));
+            text.Append(GetLog(LogLevel.MONGOCRYPT_LOG_LEVEL_ERROR, message));
             if (e != null)
             {
                 text.AppendLine(e.GetType().FullName);
@@ -128,22 +128,22 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Impl
 
         public static void Debug(string message)
         {
-            Log(LogLevel.Trace, message);
+            Log(LogLevel.MONGOCRYPT_LOG_LEVEL_TRACE, message);
         }
 
         public static void Information(string message)
         {
-            Log(LogLevel.Info, message);
+            Log(LogLevel.MONGOCRYPT_LOG_LEVEL_INFO, message);
         }
 
         public static void Warning(string message)
         {
-            Log(LogLevel.Warning, message);
+            Log(LogLevel.MONGOCRYPT_LOG_LEVEL_WARNING, message);
         }
 
         public static void Error(string message, Exception e = null)
         {
-            Log(LogLevel.Error, message, e);
+            Log(LogLevel.MONGOCRYPT_LOG_LEVEL_ERROR, message, e);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using StatementType = GrapeCity.Enterprise.Data.DataSource.Common.Expression.StatementType;
 using System.Data.Common;
 using System.Linq;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
@@ -142,7 +143,6 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                     return GenerateInsertCommandBsonDocument(statement as InsertStatement);
                 case StatementType.Update:
                     return GenerateUpdateCommandBsonDocument(statement as UpdateStatement);
-                case StatementType.None:
                 default:
                     throw new GcException(GcErrorCode.ExecutorUnKnownStatementType)
                         .AddInfo("StatementType", statement.Type.ToString());
@@ -565,9 +565,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                 // Right, Inner and Left joins drive the aggregation from the statement's main
                 // table. Other join types drive it from the joined table.
                 var localTable = joinTable.JoinType == JoinType.Right || joinTable.JoinType == JoinType.Inner || joinTable.JoinType == JoinType.Left ? statement.TableOrSubquery : joinTable.Table;
-                // Right, Inner and FullInner joins look up the joined table. Other join types look
+                // Right, Inner and FullOuter joins look up the joined table. Other join types look
                 // up the main table.
-                var foreignTable = joinTable.JoinType == JoinType.Right || joinTable.JoinType == JoinType.Inner || joinTable.JoinType == JoinType.FullInner ? joinTable.Table : statement.TableOrSubquery;
+                var foreignTable = joinTable.JoinType == JoinType.Right || joinTable.JoinType == JoinType.Inner || joinTable.JoinType == JoinType.FullOuter ? joinTable.Table : statement.TableOrSubquery;
                 aggregationTable = ((QualifiedTableName)localTable).Name;
                 // The $lookup output array is named after the foreign table's alias, or after its
                 // name when there is no alias. The $unwind and $addFields stages below refer to
@@ -1079,7 +1079,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
         private BsonValue GetOperationValue(OperationExpression oprtExpr, BsonDocument groupby, bool inAggregationFunc)
         {
             // Unary minus is emitted as a subtraction from zero, so -x becomes [0, x].
-            var minusInNegativeMode = oprtExpr.OperationType == OperationType.Negative;
+            var minusInNegativeMode = oprtExpr.OperationType == OperationType.Unary;
 
             BsonValue left = this.GetSubExpressionValue(oprtExpr.SubExpressions[0], groupby, inAggregationFunc);
             BsonArray array = new BsonArray();
@@ -1459,7 +1459,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
 
                 // Operations of any other type add no condition, so such a WHERE clause yields an
                 // empty filter.
-                if (oprtExpr.OperationType == OperationType.Logical)
+                if (oprtExpr.OperationType == OperationType.Binary)
                 {
                     if (MongoDBConstants.SupportedLogicalOperators.Keys.Contains(upperOprtor))
                     {

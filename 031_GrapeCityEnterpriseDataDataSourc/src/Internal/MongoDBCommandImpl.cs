@@ -6,6 +6,7 @@ using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
 using GrapeCity.Enterprise.Data.DataSource.Common.Statement;
 using System.Collections.Generic;
 using System.Data;
+using StatementType = GrapeCity.Enterprise.Data.DataSource.Common.Expression.StatementType;
 using System.Data.Common;
 using System.Linq;
 

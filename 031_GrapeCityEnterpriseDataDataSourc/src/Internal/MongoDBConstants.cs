@@ -232,7 +232,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
     /// <summary>
     /// 支持的数学运算符
     /// </summary>
-    public static IReadOnlyDictionary<string, (string, bool)> SupportedMathematicOperations = new Dictionary<string, (string, bool)>
+    public static IReadOnlyDictionary<string, (string opName, bool isMultiParams)> SupportedMathematicOperations = new Dictionary<string, (string opName, bool isMultiParams)>
     {
       { "+", ("$add", true) },
       { "-", ("$subtract", true) },
@@ -249,7 +249,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
     /// <summary>
     /// 支持的聚合函数
     /// </summary>
-    public static IReadOnlyDictionary<string, (string, bool)> SupportedAggregationFunctions = new Dictionary<string, (string, bool)>
+    public static IReadOnlyDictionary<string, (string opName, bool isMultiParams)> SupportedAggregationFunctions = new Dictionary<string, (string opName, bool isMultiParams)>
     {
       { "COUNT", ("$sum", false) },
       { "SUM", ("$sum", false) },
@@ -261,7 +261,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
     /// <summary>
     /// 支持的算术函数
     /// </summary>
-    public static IReadOnlyDictionary<string, (string, bool)> SupportedArithmeticFunctions = new Dictionary<string, (string, bool)>
+    public static IReadOnlyDictionary<string, (string opName, bool isMultiParams)> SupportedArithmeticFunctions = new Dictionary<string, (string opName, bool isMultiParams)>
     {
       { "ABS", ("$abs", false) },
       { "CEILING", ("$ceil", false) },
@@ -276,7 +276,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
     /// <summary>
     /// 支持的字符串函数
     /// </summary>
-    public static IReadOnlyDictionary<string, (string, bool)> SupportedStringFunctions = new Dictionary<string, (string, bool)>
+    public static IReadOnlyDictionary<string, (string opName, bool isMultiParams)> SupportedStringFunctions = new Dictionary<string, (string opName, bool isMultiParams)>
     {
       { "CONCAT", ("$concat", true) },
       { "INDEXOF", ("$indexOfCP", true) },
@@ -289,7 +289,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
     /// <summary>
     /// 支持的函数
     /// </summary>
-    public static IReadOnlyDictionary<string, (string, bool)> SupportedFunctions = SupportedAggregationFunctions
+    public static IReadOnlyDictionary<string, (string opName, bool isMultiParams)> SupportedFunctions = SupportedAggregationFunctions
       .Concat(SupportedArithmeticFunctions)
       .Concat(SupportedStringFunctions)
       .ToDictionary(d => d.Key, d => d.Value);

@@ -41,7 +41,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
             {
               new SchemaMapping { OriginColumn = "TableName",  TargetColumn = "TableName", ValueMapping = (object o) => o },
             };
-            SchemaTableMapping(dt, schemaTable, schemaMappings, null);
+            SchemaTableMapping(dt, schemaTable, schemaMappings);
             break;
           }
 
@@ -58,7 +58,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
               new SchemaMapping { OriginColumn = "IsSubTable", TargetColumn = "IsSubTable", ValueMapping = (object o) => o },
               new SchemaMapping { OriginColumn = "DataType", TargetColumn = "IsContainTimeZone", ValueMapping = (object o) => false }, // 不支持时区
             };
-            SchemaTableMapping(dt, schemaTable, schemaMappings, null);
+            SchemaTableMapping(dt, schemaTable, schemaMappings);
             break;
           }
 
@@ -77,7 +77,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
               new SchemaMapping { OriginColumn = "TableName", TargetColumn = "TableName", ValueMapping = (object o) => o },
               new SchemaMapping { OriginColumn = "Path", TargetColumn = "Path", ValueMapping = (object o) => o },
             };
-            SchemaTableMapping(dt, schemaTable, schemaMappings, null);
+            SchemaTableMapping(dt, schemaTable, schemaMappings);
             break;
           }
 

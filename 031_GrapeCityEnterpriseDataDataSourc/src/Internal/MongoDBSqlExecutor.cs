@@ -10,6 +10,7 @@ using MongoDB.Driver;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using StatementType = GrapeCity.Enterprise.Data.DataSource.Common.Expression.StatementType;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -48,7 +49,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                 case StatementType.Delete:
                     return ExecuteDelete(statement as DeleteStatement);
                 default:
-                    throw new GcException(GcErrorCode.ParameterFormatError, null).AddInfo("StatementType", statement.Type.ToString());
+                    throw new GcException(GcErrorCode.ParameterFormatError).AddInfo("StatementType", statement.Type.ToString());
             }
         }
 
@@ -272,7 +273,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
             if (subTable == null && statement.JoinTables != null && statement.JoinTables.Any())
             {
                 var join = statement.JoinTables.First();
-                var joinTbl = join.JoinType == JoinType.LeftOuterJoin || join.JoinType == JoinType.FullOuterJoin || join.JoinType == JoinType.Union
+                var joinTbl = join.JoinType == JoinType.LeftOuter || join.JoinType == JoinType.FullOuter
                     ? statement.TableOrSubquery
                     : join.Table;
                 // For left, full and union joins, the left side is the aggregate table; for the
@@ -583,7 +584,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
             var dataRows = GetDataRows(dataRowsCollection, dataColumns);
             // Rows are read lazily through the reader, so the server is queried while the reader
             // is consumed, not here.
-            return SourceTable.InitiateFromReader(new MongoDBDataReaderImpl(dataColumns, dataRows), ((QualifiedTableName)statement.TableOrSubquery).Name);
+            return SourceTable.InitiateFromReader(new MongoDBDataReaderImpl(dataColumns, dataRows), ((QualifiedTableName)statement.TableOrSubquery).Name, null);
         }
 
         // we don't like below, but have to use this way to let consumer quick call the API

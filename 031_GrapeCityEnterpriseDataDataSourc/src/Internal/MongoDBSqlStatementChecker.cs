@@ -17,7 +17,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
         private static bool IsSupportedJoinConstraint(IExpression expr, IEnumerable<TableOrSubquery> joinTables)
         {
             if (expr is OperationExpression operationExpr &&
-                operationExpr.OperationType == OperationType.BINARY_OPE &&
+                operationExpr.OperationType == OperationType.Binary &&
                 operationExpr.Operator == "=")
             {
                 var columnExpr1 = operationExpr.SubExpressions[0] as ColumnExpression;
@@ -54,14 +54,14 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
 
             switch (expr.Type)
             {
-                case ExpressionType.OP_EXPR:
+                case ExpressionType.Operation:
                     {
                         var operationExpr = expr as OperationExpression;
                         switch (operationExpr.OperationType)
                         {
-                            case OperationType.UNARY_OPE:
+                            case OperationType.Unary:
                                 return IsSupportedColumnExpression(operationExpr.SubExpressions[0]);
-                            case OperationType.BINARY_OPE:
+                            case OperationType.Binary:
                                 // Binary arithmetic is accepted only when the operator is a key of
                                 // SupportedMathematicOperations and every operand passes the same
                                 // check recursively.
@@ -74,7 +74,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                                     .AddInfo("OperationType", operationExpr.OperationType.ToString());
                         }
                     }
-                case ExpressionType.COLUMN_EXPR:
+                case ExpressionType.Column:
                     {
                         var colExpr = expr as ColumnExpression;
                         // A plain column reference is always fine; an aliased expression is judged
@@ -82,7 +82,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                         return !colExpr.IsExpression ||
                             IsSupportedColumnExpression(colExpr.SubExpressions[0]);
                     }
-                case ExpressionType.FUNCTION_EXPR:
+                case ExpressionType.Function:
                     {
                         var funcExpr = expr as FunctionExpression;
                         // Function names match ignoring case, but only the first argument is
@@ -90,9 +90,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                         return MongoDBConstants.SupportedFunctions.Keys.Contains(funcExpr.FunctionName, StringComparer.OrdinalIgnoreCase) &&
                             IsSupportedColumnExpression(funcExpr.SubExpressions[0]);
                     }
-                case ExpressionType.LITERIAL_VALUE_EXPR:
-                case ExpressionType.IN_EXPRESSION:
-                case ExpressionType.POSITION_EXPR:
+                case ExpressionType.LiteralValue:
+                case ExpressionType.List:
+                case ExpressionType.Param:
                     return true;
                 default:
                     return false;
@@ -117,42 +117,37 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
 
             switch (expr.Type)
             {
-                case ExpressionType.OP_EXPR:
+                case ExpressionType.Operation:
                     {
                         var operationExpr = expr as OperationExpression;
                         return MongoDBConstants.SupportedOperators.Contains(operationExpr.Operator, StringComparer.OrdinalIgnoreCase) &&
                             IsSupportedWhereExpressions(expr.SubExpressions);
                     }
-                case ExpressionType.COLUMN_EXPR:
+                case ExpressionType.Column:
                     {
                         var colExpr = expr as ColumnExpression;
                         return !colExpr.IsExpression ||
                             IsSupportedWhereExpressions(expr.SubExpressions);
                     }
-                case ExpressionType.FUNCTION_EXPR:
+                case ExpressionType.Function:
                     {
                         var funcExpr = expr as FunctionExpression;
                         return MongoDBConstants.SupportedFunctions.Keys.Contains(funcExpr.FunctionName, StringComparer.OrdinalIgnoreCase) &&
                             IsSupportedWhereExpressions(funcExpr.SubExpressions);
                     }
-                case ExpressionType.LITERIAL_VALUE_EXPR:
-                case ExpressionType.POSITION_EXPR:
+                case ExpressionType.LiteralValue:
+                case ExpressionType.Param:
                     return true;
-                case ExpressionType.IN_EXPRESSION:
-                case ExpressionType.EXIST_EXPR:
+                case ExpressionType.List:
+                case ExpressionType.SubQuery:
                     // IN and EXISTS are rejected when any direct child is an operation expression;
                     // literal lists and plain columns pass.
-                    if (expr.SubExpressions != null && expr.SubExpressions.Any(exp => exp.Type == ExpressionType.OP_EXPR))
+                    if (expr.SubExpressions != null && expr.SubExpressions.Any(exp => exp.Type == ExpressionType.Operation))
                     {
                         return false;
                     }
 
                     return true;
-                case ExpressionType.CAST_EXPRESSION:
-                    // A cast is checked through both of its sub-expressions, so it must always
-                    // carry two.
-                    return IsSupportedWhereExpression(expr.SubExpressions[0]) &&
-                        IsSupportedWhereExpression(expr.SubExpressions[1]);
                 default:
                     return false;
             }

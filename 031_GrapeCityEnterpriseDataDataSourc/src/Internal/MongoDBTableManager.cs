@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using StatementType = GrapeCity.Enterprise.Data.DataSource.Common.Expression.StatementType;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Collections.Generic;
@@ -37,7 +38,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
             var tableNames = new List<string>();
             switch (statement.Type)
             {
-                case StatementType.SELECT:
+                case StatementType.Select:
                     var statement1 = statement as SelectStatement;
                     // The casts assume every table source is a named table; a subquery source
                     // would throw here.
@@ -52,13 +53,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                     }
                     tableNames = tableNames.Distinct(StringComparer.OrdinalIgnoreCase).ToList();
                     break;
-                case StatementType.UPDATE:
+                case StatementType.Update:
                     tableNames.Add((statement as UpdateStatement).Table.Name);
                     break;
-                case StatementType.INSERT:
+                case StatementType.Insert:
                     tableNames.Add((statement as InsertStatement).Table.Name);
                     break;
-                case StatementType.DELETE:
+                case StatementType.Delete:
                     tableNames.Add((statement as DeleteStatement).Table.Name);
                     break;
                 default:

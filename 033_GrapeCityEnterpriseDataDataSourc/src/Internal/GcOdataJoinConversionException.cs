@@ -7,6 +7,6 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
     /// </summary>
     internal class GcOdataJoinConversionException : GcException
     {
-        public GcOdataJoinConversionException(GcErrorCode errorCode) : base(errorCode, null) { }
+        public GcOdataJoinConversionException(GcErrorCode errorCode) : base(errorCode) { }
     }
 }

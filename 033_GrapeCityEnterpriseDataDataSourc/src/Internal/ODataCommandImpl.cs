@@ -222,10 +222,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                 var opType = operatorExpression.OperationType;
                 switch (opType)
                 {
-                    case OperationType.LogicalNot:
+                    case OperationType.Unary:
                         return true;
-                    case OperationType.LogOrAdd:
-                        // An OR-type node is supported only when every operand is; one unsupported
+                    case OperationType.Binary:
+                        // A binary node is supported only when every operand is; one unsupported
                         // branch keeps the whole clause local.
                         return operatorExpression.SubExpressions.All(s => SupportWhere(s));
                     default:

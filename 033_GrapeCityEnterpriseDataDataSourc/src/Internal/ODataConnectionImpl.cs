@@ -52,10 +52,19 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
 
         #region overrides
         /// <inheritdoc/>
-        public override CachePolicy CachePolicy => CachePolicy.Short;
+        public override CachePolicy CachePolicy => CachePolicy.CacheQueryResult;
 
         /// <inheritdoc/>
         public override ConnectionState State => _state;
+
+        /// <inheritdoc/>
+        public override string Database => string.Empty;
+
+        /// <inheritdoc/>
+        public override string DataSource => BaseUrl;
+
+        /// <inheritdoc/>
+        public override string ServerVersion => string.Empty;
         #endregion
 
         #region methods

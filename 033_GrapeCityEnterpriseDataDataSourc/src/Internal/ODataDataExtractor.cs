@@ -145,7 +145,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                     var colSrcSchema = ODataHelper.TryToMatchOdataColumnSchema(table.Columns, colName, _expandComplexType, out string complexTypeFiled);                    
                     if (colSrcSchema is null)
                     {
-                        throw new GcException(GcErrorCode.ODataTargetColumnNotFound, null)
+                        throw new GcException(GcErrorCode.ODataTargetColumnNotFound)
                             .AddInfo("TargetColumnName", colName);
                     }                    
                     // An expanded complex-type field takes the field's type; a missing type falls

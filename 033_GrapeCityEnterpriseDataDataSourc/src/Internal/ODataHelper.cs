@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.Data.DataSource.Common.DataSource;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
 using GrapeCity.Enterprise.Data.DataSource.Common.Schema;
 using System;

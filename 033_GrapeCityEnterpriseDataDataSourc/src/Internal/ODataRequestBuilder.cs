@@ -8,7 +8,6 @@ using System.Text;
 using System.Web;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using GrapeCity.Enterprise.Data.DataSource.Common.DataType;
-using GrapeCity.Enterprise.Data.DataSource.Common.ExceptionWrapping;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression.ExpressionExtensions;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
@@ -192,16 +191,12 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
 
                 switch (valueExp.ValueType)
                 {
-                    case LiteralValueType.Numeric:
+                    case LiteralValueType.Number:
                         return valueExp.Value.ToString();
                     case LiteralValueType.String:
                         return "'" + valueExp.Value.Replace("'", "''") + "'";
                     case LiteralValueType.Boolean:
                         return valueExp.Value.ToLower();
-                    case LiteralValueType.Keyword:
-                        // A keyword literal produces nothing. The caller then treats it as an
-                        // absent filter part.
-                        return null;
                     case LiteralValueType.Null:
                         return "null";
                 }
@@ -296,9 +291,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
 
                 switch (operationExp.OperationType)
                 {
-                    case OperationType.UnaryPrefix:
+                    case OperationType.Unary:
                         return operatorStr + " " + BuildFilterString(operationExp.SubExpressions[0], parametersDict);
-                    case OperationType.InfixBetween:
+                    case OperationType.Binary:
                         // A logical operator wraps both sides in parentheses, so a nested "a or b"
                         // keeps its grouping when it is combined with "and".
                         if (operatorStr == K_and || operatorStr == K_or)
@@ -739,7 +734,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
             foreach (var rightTable in statement.JoinTables)
             {
                 //Odata just support inner join and left join 
-                if (rightTable.JoinType != JoinType.InnerJoin && rightTable.JoinType != JoinType.LeftJoin)
+                if (rightTable.JoinType != JoinType.Inner && rightTable.JoinType != JoinType.Left)
                 {
                     throw new GcOdataJoinConversionException(GcErrorCode.OdataJoinConditionInvalidError);
                 }
@@ -818,7 +813,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                             ParentTableIdentifier = parentRelateToChild,
                             ParentTableName = firstLeftParsedColumn.TableName,
                             RelationName = calatedExpandName,
-                            RelationType = isParentRelateToChild ? RelationType.ToOne : RelationType.ToMany,
+                            RelationType = isParentRelateToChild ? RelationType.Master : RelationType.Detail,
                         });
                         continue;
                     }

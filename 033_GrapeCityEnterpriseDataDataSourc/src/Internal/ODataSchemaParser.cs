@@ -62,7 +62,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
             // version form throws from the Version constructor.
             if (string.IsNullOrEmpty(versionAttr) || new Version(versionAttr).Major != 4)
             {
-                throw new GcException(GcErrorCode.GcODataDatasourceOnlyVersion4Supported, null);
+                throw new GcException(GcErrorCode.GcODataDatasourceOnlyVersion4Supported);
             }
 
 

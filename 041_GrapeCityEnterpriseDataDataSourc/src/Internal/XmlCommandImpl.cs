@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Data.DataSource.Common.Abstraction.Json;
-using GrapeCity.Data.DataSource.Common.Abstraction.Telemetry;
 using GrapeCity.Data.DataSource.Common.Abstraction.Wrappers;
 using GrapeCity.Enterprise.Data.DataSource.AdoBase.FileDataSource;
 using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;

@@ -5,8 +5,6 @@ using System.Data.Common;
 using System.Linq;
 using System.Xml.XPath;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Data.DataSource.Common.Abstraction.Json;
-using GrapeCity.Data.DataSource.Common.Abstraction.Telemetry;
 using GrapeCity.Data.DataSource.Common.Abstraction.Wrappers;
 using GrapeCity.Enterprise.Data.DataSource.AdoBase.FileDataSource;
 using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;

@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.XPath;
 using System.Xml.Serialization;
-using GrapeCity.Enterprise.Data.DataSource.Xml.XPath;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Xml.Internal
 {
@@ -201,7 +200,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Xml.Internal
                         {
                             var type1 = col.DataType;
                             var type2 = xsc.DataType;
-                            xsc.DataType = Common.DataType.DataTypeInfer.Refine(new[] { type1, type2 });
+                            xsc.DataType = Common.DataType.DataTypeInfer.Refine(type1, type2);
                         }
                         else
                         {

@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.Data.DataSource.Xml.XPath;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -20,5 +20,22 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.DataType
             var (side, compatibleType, converter) = DataTypeConverterMatrix.GetCompatibleTypeConverter(type1, type2);
             return side == ConverterSide.None || converter != null ? compatibleType : typeof(object);
         }
+
+        /// <summary>
+        /// The type a text value reads as: a number before a date, so "2024" is a number; empty or
+        /// other text is a string.
+        /// </summary>
+        public static Type Infer(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+                return typeof(string);
+            if (double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _))
+                return typeof(double);
+            if (DateTime.TryParse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out _))
+                return typeof(DateTime);
+            if (bool.TryParse(value, out _))
+                return typeof(bool);
+            return typeof(string);
+        }
     }
 }

@@ -36,7 +36,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
     /// </summary>
     class GCSalesforceJoinConversionException : GcException
     {
-        public GCSalesforceJoinConversionException(GcErrorCode errCode) : base(errCode, null)
+        public GCSalesforceJoinConversionException(GcErrorCode errCode) : base(errCode)
         {
         }
     }

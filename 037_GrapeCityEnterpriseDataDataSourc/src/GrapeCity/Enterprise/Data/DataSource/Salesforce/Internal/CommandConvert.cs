@@ -411,7 +411,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
                 ("IS", "="),
                 ("IS NOT", "!=")
             };
-            if (where.Type == ExpressionType.Operator)
+            if (where.Type == ExpressionType.Operation)
             {
                 var operationExpression = where as OperationExpression;
                 var upperOptr = operationExpression.Operator.ToUpper();
@@ -451,7 +451,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
                         break;
                 }
             }
-            else if (where.Type == ExpressionType.BetWeen)
+            else if (where.Type == ExpressionType.Between)
             {
                 string colName = GenerateWhere(where.SubExpressions[0], maps, parametersDict);
                 string min = GenerateWhere(where.SubExpressions[1], maps, parametersDict);

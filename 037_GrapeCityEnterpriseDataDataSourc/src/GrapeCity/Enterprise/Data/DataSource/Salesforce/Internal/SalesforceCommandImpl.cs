@@ -169,7 +169,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
             {
                 switch (opExp.OperationType)
                 {
-                    case OperationType.Unknown:
+                    case OperationType.Unary:
                         return true;
                     case OperationType.Binary:
                         // SOQL LIKE needs a string literal pattern, so a column or parameter on

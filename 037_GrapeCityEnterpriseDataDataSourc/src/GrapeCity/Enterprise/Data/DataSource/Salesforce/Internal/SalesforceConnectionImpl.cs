@@ -33,12 +33,18 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
             base.ParseConnectionString();
             // Reparsing clears the cached login so changed credentials take effect on next use.
             SecurityToken = ConnectionStringBuilder.GetItem("Security Token");
+            LoginUrl = ConnectionStringBuilder.GetItem("Login URL");
             _serverAccessInfo = null;
         }
 
-        public override CachePolicy CachePolicy => CachePolicy.AbsoluteExpiration;
+        public override CachePolicy CachePolicy => CachePolicy.CacheQueryResult;
 
         public string SecurityToken { get; private set; }
+
+        /// <summary>
+        /// The address logins go to; the public login address when not given.
+        /// </summary>
+        public string LoginUrl { get; private set; }
 
         public override string Database => string.Empty;
 
@@ -64,7 +70,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
                 // Logs in lazily on first use and reuses the session afterwards.
                 if (_serverAccessInfo == null)
                 {
-                    _serverAccessInfo = SalesforceSoapVisitor.GetServerAccessInfo(User, SalesforceConnectPassword);
+                    _serverAccessInfo = SalesforceSoapVisitor.GetServerAccessInfo(User, SalesforceConnectPassword, LoginUrl);
                 }
                 return _serverAccessInfo;
             }
