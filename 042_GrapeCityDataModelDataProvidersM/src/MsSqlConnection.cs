@@ -4,6 +4,7 @@ using System.Data.Common;
 using GrapeCity.DataModel.SemanticModeling.Data;
 using GrapeCity.DataModel.SemanticModeling.Data.Definition;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel;
+using DbConnection = System.Data.Common.DbConnection;
 
 namespace GrapeCity.DataModel.DataProviders.MSSQL
 {

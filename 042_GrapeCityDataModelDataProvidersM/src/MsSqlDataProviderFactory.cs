@@ -3,6 +3,7 @@ using System.Data.Common;
 using GrapeCity.DataModel.SemanticModeling.Data;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel;
 using Microsoft.Data.SqlClient;
+using DbConnection = System.Data.Common.DbConnection;
 
 namespace GrapeCity.DataModel.DataProviders.MSSQL
 {

@@ -9,6 +9,13 @@ using GrapeCity.DataModel.SemanticModeling.Data.Definition;
 using GrapeCity.DataModel.SemanticModeling.Diagnostics;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition;
+using DbConnection = System.Data.Common.DbConnection;
+using SchemaType = GrapeCity.DataModel.SemanticModeling.Data.SchemaType;
+using IDataReader = System.Data.IDataReader;
+using IDbCommand = System.Data.IDbCommand;
+using DbCommand = System.Data.Common.DbCommand;
+using CommandBehavior = System.Data.CommandBehavior;
+using Index = GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.Index;
 
 namespace GrapeCity.DataModel.DataProviders.MSSQL
 {
@@ -421,16 +428,16 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 			SchemaFilter schemaFilter = filter as SchemaFilter;
 			switch (schemaType)
 			{
-			case SchemaType.Table:
-			case SchemaType.View:
+			case SchemaType.Tables:
+			case SchemaType.TablesWithColumns:
 				// Materialised here so that all column queries run before the caller sees the
 				// result.
-				return GetTables(connection, schemaFilter, schemaType == SchemaType.View).ToList().AsReadOnly();
-			case SchemaType.Index:
+				return GetTables(connection, schemaFilter, true).ToList().AsReadOnly();
+			case SchemaType.Indexes:
 				return GetIndexes(connection, schemaFilter);
-			case SchemaType.ForeignKey:
+			case SchemaType.ForeignKeys:
 				return GetForeignKeys(connection);
-			case SchemaType.Procedure:
+			case SchemaType.Procedures:
 				return GetProcedures(connection, schemaFilter);
 			default:
 				// Every other schema type is rejected.
@@ -529,7 +536,7 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 							value = record,
 							type = GetTableType(record.GetString("TABLE_TYPE"))
 						} into record
-						where record.type == TableType.BaseTable || record.type == TableType.View
+						where record.type == TableType.Table || record.type == TableType.View
 						select new
 						{
 							Type = record.type,
@@ -539,8 +546,8 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 					select new
 					{
 						row = row,
-						columns = (withColumns ? GetColumns(connection, row.Schema, row.Name, row.Type == TableType.BaseTable) : new Column[0])
-					}).Select(g => (g.row.Type != TableType.BaseTable) ? (SchemaItem)new View(g.row.Schema, g.row.Name, g.columns) : new Table(g.row.Schema, g.row.Name, g.columns));
+						columns = (withColumns ? GetColumns(connection, row.Schema, row.Name, row.Type == TableType.Table) : new Column[0])
+					}).Select(g => (g.row.Type != TableType.Table) ? (SchemaItem)new View(g.row.Schema, g.row.Name, g.columns) : new Table(g.row.Schema, g.row.Name, g.columns));
 			}
 			catch (Exception ex)
 			{
@@ -573,7 +580,7 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 								value = record,
 								type = GetTableType(record.GetString("TABLE_TYPE"))
 							} into record
-							where record.type == TableType.BaseTable || record.type == TableType.View
+							where record.type == TableType.Table || record.type == TableType.View
 							select new
 							{
 								Type = record.type,
@@ -583,8 +590,8 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 						select new
 						{
 							row = row,
-							columns = (withColumns ? GetColumns(connection, row.Schema, row.Name, row.Type == TableType.BaseTable) : new Column[0])
-						}).Select(g => (g.row.Type != TableType.BaseTable) ? (SchemaItem)new View(g.row.Schema, g.row.Name, g.columns) : new Table(g.row.Schema, g.row.Name, g.columns));
+							columns = (withColumns ? GetColumns(connection, row.Schema, row.Name, row.Type == TableType.Table) : new Column[0])
+						}).Select(g => (g.row.Type != TableType.Table) ? (SchemaItem)new View(g.row.Schema, g.row.Name, g.columns) : new Table(g.row.Schema, g.row.Name, g.columns));
 				}
 				catch
 				{
@@ -819,7 +826,7 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 			switch (kind)
 			{
 			case ParameterKind.InOut:
-				return ParameterMode.InputOutput;
+				return ParameterMode.InOut;
 			case ParameterKind.Result:
 				return ParameterMode.Output;
 			default:
@@ -864,7 +871,7 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 			case "TABLE":
 			case "BASE TABLE":
 			case "USER":
-				return TableType.BaseTable;
+				return TableType.Table;
 			case "VIEW":
 				return TableType.View;
 			case "SYNONYM":

@@ -14,6 +14,12 @@ using GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition;
 using MySqlConnector;
 using TableDefinition = GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.Table;
 using IndexDefinition = GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.Index;
+using DbConnection = System.Data.Common.DbConnection;
+using SchemaType = GrapeCity.DataModel.SemanticModeling.Data.SchemaType;
+using IDataReader = System.Data.IDataReader;
+using IDataRecord = System.Data.IDataRecord;
+using CommandType = System.Data.CommandType;
+using CommandBehavior = System.Data.CommandBehavior;
 
 namespace GrapeCity.DataModel.DataProviders.MySQL
 {
@@ -217,19 +223,19 @@ namespace GrapeCity.DataModel.DataProviders.MySQL
 
             switch (schemaType)
             {
-                case SchemaType.Table:
-                case SchemaType.View:
+                case SchemaType.Tables:
+                case SchemaType.TablesWithColumns:
                     // Results are materialised so the connection is no longer needed once this
                     // returns.
-                    return GetTableSchema(connection, restrictionValues, schemaType == SchemaType.Table).ToList().AsReadOnly();
+                    return GetTableSchema(connection, restrictionValues, true).ToList().AsReadOnly();
 
-                case SchemaType.Index:
+                case SchemaType.Indexes:
                     return GetIndexSchema(connection, restrictionValues).ToList().AsReadOnly();
 
-                case SchemaType.ForeignKey:
+                case SchemaType.ForeignKeys:
                     return GetForeignKeySchema(connection, restrictionValues).ToList().AsReadOnly();
 
-                case SchemaType.Procedure:
+                case SchemaType.Procedures:
                     return new SchemaItem[0];
 
                 default:

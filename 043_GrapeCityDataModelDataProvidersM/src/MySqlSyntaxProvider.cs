@@ -1,6 +1,5 @@
 using GrapeCity.DataModel.SemanticModeling;
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
-using GrapeCity.DataModel.SemanticModeling.Infrastructure;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel;
 
 namespace GrapeCity.DataModel.DataProviders.MySQL

@@ -12,6 +12,9 @@ using System.Linq;
 using System.Text;
 using Index = GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.Index;
 using SchemaType = GrapeCity.DataModel.SemanticModeling.Data.SchemaType;
+using DbConnection = System.Data.Common.DbConnection;
+using CommandType = System.Data.CommandType;
+using CommandBehavior = System.Data.CommandBehavior;
 
 namespace GrapeCity.DataModel.DataProviders.Oracle
 {
@@ -177,11 +180,11 @@ namespace GrapeCity.DataModel.DataProviders.Oracle
             switch (schemaType)
             {
                 case SchemaType.Tables:
-                case SchemaType.Views:
-                    // Tables and Views share one reader; the flag only decides whether columns are
-                    // loaded, and both kinds come back either way. ToList forces the query now,
+                case SchemaType.TablesWithColumns:
+                    // Tables and views share one reader and both kinds come back with their
+                    // columns, which the data source view generator reads. ToList forces the query now,
                     // while the connection is in use, and the result is read-only.
-                    return GetTableSchema(connection, schemaFilter, schemaType == SchemaType.Tables).ToList().AsReadOnly();
+                    return GetTableSchema(connection, schemaFilter, true).ToList().AsReadOnly();
                 case SchemaType.Indexes:
                     return GetIndexSchema(connection, schemaFilter).ToList().AsReadOnly();
                 case SchemaType.ForeignKeys:
@@ -350,8 +353,8 @@ namespace GrapeCity.DataModel.DataProviders.Oracle
                 Select(s => new { s, name = ToString(s.row[ProcedureColumn.Name]) }).
                 Select(s => new { schemaName = s.s.owner, name = s.name }).
                 Select(row => new { row, parameters = GetParameters(connection, row.schemaName, row.name) }).
-                Select(s => new { s, inputs = s.parameters.Where(x => x.Mode != ParameterMode.ReturnValue).ToList().AsReadOnly() }).
-                Select(s => new { s, result = s.s.parameters.FirstOrDefault(x => x.Mode == ParameterMode.ReturnValue) }).
+                Select(s => new { s, inputs = s.parameters.Where(x => x.Mode != ParameterMode.Result).ToList().AsReadOnly() }).
+                Select(s => new { s, result = s.s.parameters.FirstOrDefault(x => x.Mode == ParameterMode.Result) }).
                 Select(s => new Procedure(s.s.s.row.schemaName, s.s.s.row.name, s.s.inputs, s.result));
         }
 
@@ -366,8 +369,8 @@ namespace GrapeCity.DataModel.DataProviders.Oracle
                 Select(s => new { s, position = ToInt32(s.row[ParameterColumn.Position], -1) }).
                 Select(s => new { s, dataType = ToString(s.s.row[ParameterColumn.DataType]) }).
                 Select(s => new { s, defaultValue = ToString(s.s.s.row[ParameterColumn.DefaultValue]) }).
-                Select(s => new { s, mode = s.s.s.position < 0 ? ParameterMode.ReturnValue : ToParameterMode(ToString(s.s.s.s.row[ParameterColumn.Mode])) }).
-                Select(s => new { s, isNullable = s.mode != ParameterMode.ReturnValue }).
+                Select(s => new { s, mode = s.s.s.position < 0 ? ParameterMode.Result : ToParameterMode(ToString(s.s.s.s.row[ParameterColumn.Mode])) }).
+                Select(s => new { s, isNullable = s.mode != ParameterMode.Result }).
                 Select(s => new { s, parameter = new Parameter(s.s.s.s.s.s.name, MapDataType(s.s.s.s.dataType), s.s.s.s.dataType, s.s.mode, !string.IsNullOrEmpty(s.s.s.defaultValue), s.isNullable) }).
                 Select(s => new KeyValuePair<int, Parameter>(s.s.s.s.s.s.position, s.parameter));
             // Parameters are returned in POSITION order, not in the order the collection delivers
@@ -385,7 +388,7 @@ namespace GrapeCity.DataModel.DataProviders.Oracle
         {
             return string.Compare(value, "OUT", StringComparison.OrdinalIgnoreCase) == 0 ?
                 ParameterMode.Output :
-                (string.Compare(value, "IN/OUT", StringComparison.OrdinalIgnoreCase) == 0 ? ParameterMode.InputOutput : ParameterMode.Input);
+                (string.Compare(value, "IN/OUT", StringComparison.OrdinalIgnoreCase) == 0 ? ParameterMode.InOut : ParameterMode.Input);
         }
 
         private static string ToString(object value)

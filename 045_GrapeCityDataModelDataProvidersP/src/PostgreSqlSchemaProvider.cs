@@ -14,6 +14,13 @@ using GrapeCity.DataModel.SemanticModeling.Data.Definition;
 using GrapeCity.DataModel.SemanticModeling.Diagnostics;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition;
+using DbConnection = System.Data.Common.DbConnection;
+using SchemaType = GrapeCity.DataModel.SemanticModeling.Data.SchemaType;
+using IDataReader = System.Data.IDataReader;
+using IDbCommand = System.Data.IDbCommand;
+using DbCommand = System.Data.Common.DbCommand;
+using CommandType = System.Data.CommandType;
+using CommandBehavior = System.Data.CommandBehavior;
 #endregion
 
 namespace GrapeCity.DataModel.DataProviders.PostgreSQL
@@ -27,18 +34,18 @@ namespace GrapeCity.DataModel.DataProviders.PostgreSQL
 			SchemaFilter sFilter = filter as SchemaFilter;
 			switch (schemaType)
 			{
-				case SchemaType.Table:
-				case SchemaType.View:
-					return GetTableSchema(connection, sFilter, schemaType == SchemaType.View).ToList().AsReadOnly();
+				case SchemaType.Tables:
+				case SchemaType.TablesWithColumns:
+					return GetTableSchema(connection, sFilter, true).ToList().AsReadOnly();
 
-				case SchemaType.Index:
+				case SchemaType.Indexes:
 					return GetIndexSchema(connection, sFilter).ToList().AsReadOnly();
 
-				case SchemaType.ForeignKey:
+				case SchemaType.ForeignKeys:
 					return GetForeignKeySchema(connection, sFilter).ToList().AsReadOnly();
 
-				case SchemaType.Constraint:
-					// Constraints are not read; callers always get an empty result.
+				case SchemaType.Procedures:
+					// Procedures are not read; callers always get an empty result.
 					return new SchemaItem[0];
 
 				default:

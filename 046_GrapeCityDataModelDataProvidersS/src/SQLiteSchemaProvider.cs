@@ -11,6 +11,14 @@ namespace GrapeCity.DataModel.DataProviders.SQLite {
     using GrapeCity.DataModel.SemanticModeling.Diagnostics;
     using GrapeCity.DataModel.SemanticModeling.RelationalModel;
     using GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition;
+    using DbConnection = System.Data.Common.DbConnection;
+    using SchemaType = GrapeCity.DataModel.SemanticModeling.Data.SchemaType;
+    using IDbConnection = System.Data.IDbConnection;
+    using CommandType = System.Data.CommandType;
+    using CommandBehavior = System.Data.CommandBehavior;
+    using Index = GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.Index;
+    using IDbCommand = System.Data.IDbCommand;
+    using IDataReader = System.Data.IDataReader;
 
     public sealed class SQLiteSchemaProvider : SchemaProvider {
         #region Schema representation
@@ -78,20 +86,19 @@ namespace GrapeCity.DataModel.DataProviders.SQLite {
                 restrictionValues[1] = connection.Database;
 
             switch (schemaType) {
-                case SchemaType.Table:
-                case SchemaType.View:
-                    // Columns are loaded only when views are requested. Table items are built with
-                    // null columns.
-                    return GetTableSchema(connection, restrictionValues, schemaType == SchemaType.View).ToList().AsReadOnly();
+                case SchemaType.Tables:
+                case SchemaType.TablesWithColumns:
+                    // Both requests load the columns, which the data source view generator reads.
+                    return GetTableSchema(connection, restrictionValues, true).ToList().AsReadOnly();
 
-                case SchemaType.PrimaryKey:
+                case SchemaType.Indexes:
                     return GetIndexSchema(connection, restrictionValues).ToList().AsReadOnly();
 
-                case SchemaType.ForeignKey:
+                case SchemaType.ForeignKeys:
                     return GetForeignKeySchema(connection, restrictionValues).ToList().AsReadOnly();
 
-                case SchemaType.Function:
-                    // Functions are not read from this source, so an empty result is returned.
+                case SchemaType.Procedures:
+                    // Procedures are not read from this source, so an empty result is returned.
                     return new SchemaItem[0];
 
                 default:
@@ -196,15 +203,17 @@ namespace GrapeCity.DataModel.DataProviders.SQLite {
                        g.Key, // name
                        g.First().referencedName,
                        from x in g
+                       // The referenced (key) side is the relation's source and the
+                       // referencing column its target, as the data source view generator reads it.
                        select new ConstraintRelation(
-                           new ColumnReference(
-                               x.sourceTableSchema,
-                               x.sourceTableName,
-                               x.sourceColumn),
                            new ColumnReference(
                                x.targetTableSchema,
                                x.targetTableName,
-                               x.targetColumn)));
+                               x.targetColumn),
+                           new ColumnReference(
+                               x.sourceTableSchema,
+                               x.sourceTableName,
+                               x.sourceColumn)));
         }
 
         /// <summary>

@@ -10,40 +10,29 @@ using Xunit;
 namespace Semantic.Tests;
 
 /// <summary>
-/// A SQLite database of customers and their orders, made for the test run, with the data source
-/// view and semantic model generated from its schema.
+/// The data source view and semantic model generated, through the provider registered under the
+/// given name, from a database of customers and their orders.
 /// </summary>
-public sealed class ShopDatabase : IDisposable
+public sealed class ShopModel
 {
-    public ShopDatabase()
-    {
-        Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "semantic_" + Guid.NewGuid().ToString("N") + ".db");
-        ConnectionString = new SqliteConnectionStringBuilder { DataSource = Path, Pooling = false }.ToString();
-        using (var connection = new SqliteConnection(ConnectionString))
-        {
-            connection.Open();
-            using var command = connection.CreateCommand();
-            command.CommandText = @"
-CREATE TABLE Customers (Id INTEGER PRIMARY KEY, Name TEXT NOT NULL, City TEXT NOT NULL);
-CREATE TABLE Orders (Id INTEGER PRIMARY KEY, CustomerId INTEGER NOT NULL REFERENCES Customers(Id), Amount REAL NOT NULL);
+    public const string Schema = @"
+CREATE TABLE Customers (Id INTEGER PRIMARY KEY, Name VARCHAR(20) NOT NULL, City VARCHAR(20) NOT NULL);
+CREATE TABLE Orders (Id INTEGER PRIMARY KEY, CustomerId INTEGER NOT NULL REFERENCES Customers(Id), Amount DECIMAL(10,2) NOT NULL);
 INSERT INTO Customers VALUES (1, 'Ann', 'Oslo'), (2, 'Bob', 'Rome'), (3, 'Cid', 'Oslo');
 INSERT INTO Orders VALUES (1, 1, 10.5), (2, 1, 4.5), (3, 2, 7), (4, 3, 100);";
-            command.ExecuteNonQuery();
-        }
 
-        DataProviderRegistry.Register("SQLITE", new SqliteTestProviderFactory());
-        var dataSource = new RelationalDataSource { Name = "Shop", Provider = "SQLITE", ConnectionString = ConnectionString };
+    public ShopModel(string provider, string connectionString)
+    {
+        var dataSource = new RelationalDataSource { Name = "Shop", Provider = provider, ConnectionString = connectionString };
         View = DataSourceViewManager.GenerateDataSourceView(dataSource, null, false, (string[])null);
         Model = SemanticModelManager.Generate(View);
     }
 
-    public string Path { get; }
-
-    public string ConnectionString { get; }
-
     public DataSourceView View { get; }
 
     public SemanticModel Model { get; }
+
+    public Entity Entity(string table) => Model.Entities.Single(e => e.Binding!.Name.EndsWith(table, StringComparison.OrdinalIgnoreCase));
 
     public string ModelXml()
     {
@@ -51,6 +40,48 @@ INSERT INTO Orders VALUES (1, 1, 10.5), (2, 1, 4.5), (3, 2, 7), (4, 3, 100);";
         new SemanticModelDefinition(Model).Save(stream);
         return Encoding.UTF8.GetString(stream.ToArray());
     }
+
+    /// <summary>
+    /// Writes the model to a file for the time of the action, as a semantic connection reads it.
+    /// </summary>
+    public void WithModelFile(Action<string> action)
+    {
+        var modelPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "semantic_" + Guid.NewGuid().ToString("N") + ".xml");
+        File.WriteAllText(modelPath, ModelXml());
+        try
+        {
+            action(modelPath);
+        }
+        finally
+        {
+            File.Delete(modelPath);
+        }
+    }
+}
+
+/// <summary>
+/// A SQLite database file made for the test run, read through the SQLite provider (046).
+/// </summary>
+public sealed class ShopDatabase : IDisposable
+{
+    public ShopDatabase()
+    {
+        Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "semantic_" + Guid.NewGuid().ToString("N") + ".db");
+        var connectionString = new SqliteConnectionStringBuilder { DataSource = Path, Pooling = false }.ToString();
+        using (var connection = new SqliteConnection(connectionString))
+        {
+            connection.Open();
+            using var command = connection.CreateCommand();
+            command.CommandText = ShopModel.Schema;
+            command.ExecuteNonQuery();
+        }
+
+        Shop = new ShopModel("SQLITE", connectionString);
+    }
+
+    public string Path { get; }
+
+    public ShopModel Shop { get; }
 
     public void Dispose()
     {
@@ -71,21 +102,21 @@ public class SemanticTests : IClassFixture<ShopDatabase>
     [Fact]
     public void ModelGeneratedFromSchemaHasEntitiesRolesAndReadsBackFromItsXml()
     {
-        var customers = _db.Model.Entities.Single(e => e.Binding!.Name == "_Customers");
+        var customers = _db.Shop.Entity("Customers");
         Assert.Contains(customers.Attributes, a => a.Name == "City");
         Assert.Single(customers.Roles);
 
-        var xml = _db.ModelXml();
+        var xml = _db.Shop.ModelXml();
         var definition = new SemanticModelDefinition(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
 
-        Assert.Equal(_db.Model.Entities.Count, definition.Model.Entities.Count);
+        Assert.Equal(_db.Shop.Model.Entities.Count, definition.Model.Entities.Count);
         Assert.Equal(xml, Save(definition));
     }
 
     [Fact]
     public void ModelXmlOutsideTheModelNamespaceIsRefused()
     {
-        var xml = _db.ModelXml().Replace("schemas/2008/9/semanticmodeling", "schemas/other");
+        var xml = _db.Shop.ModelXml().Replace("schemas/2008/9/semanticmodeling", "schemas/other");
 
         var ex = Assert.Throws<System.Xml.XmlException>(
             () => new SemanticModelDefinition(new MemoryStream(Encoding.UTF8.GetBytes(xml))));
@@ -95,22 +126,14 @@ public class SemanticTests : IClassFixture<ShopDatabase>
     [Fact]
     public void QueryWithFilterAndAggregateRunsThroughSemanticConnection()
     {
-        var rows = new Dictionary<string, double>();
-        RunQuery(new LiteralNode("Oslo"), command =>
-        {
-            using var reader = command.ExecuteReader();
-            while (reader.Read())
-                rows.Add((string)reader.GetValue(reader.GetOrdinal("Name")), Convert.ToDouble(reader.GetValue(reader.GetOrdinal("Total"))));
-        });
-
-        Assert.Equal(new Dictionary<string, double> { ["Ann"] = 15, ["Cid"] = 100 }, rows);
+        Assert.Equal(OsloTotals, Totals(_db.Shop));
     }
 
     [Fact]
     public void FilterComparingTextWithNumberIsRefusedWithItsDiagnostic()
     {
         var number = new LiteralNode(5);
-        RunQuery(number, command =>
+        RunQuery(_db.Shop, number, command =>
         {
             var ex = Assert.Throws<GrapeCity.DataModel.SemanticModeling.Data.SemanticException>(() => command.ExecuteReader());
             var error = Assert.IsType<ExpressionError>(Assert.Single(ex.Errors));
@@ -120,19 +143,35 @@ public class SemanticTests : IClassFixture<ShopDatabase>
         });
     }
 
+    public static readonly Dictionary<string, double> OsloTotals = new() { ["Ann"] = 15, ["Cid"] = 100 };
+
+    /// <summary>
+    /// Each Oslo customer's name with the total of their orders, read through a semantic
+    /// connection over the saved model.
+    /// </summary>
+    public static Dictionary<string, double> Totals(ShopModel shop)
+    {
+        var rows = new Dictionary<string, double>();
+        RunQuery(shop, new LiteralNode("Oslo"), command =>
+        {
+            using var reader = command.ExecuteReader();
+            while (reader.Read())
+                rows.Add((string)reader.GetValue(reader.GetOrdinal("Name")), Convert.ToDouble(reader.GetValue(reader.GetOrdinal("Total"))));
+        });
+        return rows;
+    }
+
     /// <summary>
     /// Runs, over the saved model, the query of each customer's name and order total for the
     /// customers whose city equals the given value.
     /// </summary>
-    private void RunQuery(ExpressionNode city, Action<GrapeCity.DataModel.SemanticModeling.Data.IDbCommand> run)
+    private static void RunQuery(ShopModel shop, ExpressionNode city, Action<GrapeCity.DataModel.SemanticModeling.Data.IDbCommand> run)
     {
-        var modelPath = _db.Path + Guid.NewGuid().ToString("N") + ".xml";
-        File.WriteAllText(modelPath, _db.ModelXml());
-        try
+        shop.WithModelFile(modelPath =>
         {
             var model = new SemanticModelDefinition(new FileInfo(modelPath)).Model;
-            var customer = model.Entities.Single(e => e.Binding!.Name == "_Customers");
-            var order = model.Entities.Single(e => e.Binding!.Name == "_Orders");
+            var customer = model.Entities.Single(e => e.Binding!.Name.EndsWith("Customers", StringComparison.OrdinalIgnoreCase));
+            var order = model.Entities.Single(e => e.Binding!.Name.EndsWith("Orders", StringComparison.OrdinalIgnoreCase));
 
             var grouping = new Grouping { Name = "Customer", Expression = new Expression { Node = new EntityReferenceNode(customer) } };
             grouping.Details.Add(new Expression("Name", new AttributeReferenceNode(Attr(customer, "Name"))));
@@ -158,15 +197,11 @@ public class SemanticTests : IClassFixture<ShopDatabase>
             var command = connection.CreateCommand();
             command.CommandText = text.ToString();
             run(command);
-        }
-        finally
-        {
-            File.Delete(modelPath);
-        }
+        });
     }
 
     private static GrapeCity.DataModel.SemanticModeling.Definition.Attribute Attr(Entity entity, string name)
-        => entity.Attributes.Single(a => a.Name == name);
+        => entity.Attributes.Single(a => a.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
 
     private static string Save(SemanticModelDefinition definition)
     {

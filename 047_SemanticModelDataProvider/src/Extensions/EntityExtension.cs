@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using GrapeCity.DataModel.SemanticModeling.Definition;
 
 
@@ -47,6 +49,14 @@ namespace SemanticModelDataProvider.Extensions
 
             // Null means neither an attribute nor a variation has that exact, case-sensitive name.
             return null;
+        }
+
+        /// <summary>
+        /// The role or attribute of that exact name, or null.
+        /// </summary>
+        internal static T Find<T>(this IList<T> fields, string name) where T : Field
+        {
+            return fields.FirstOrDefault(field => field.Name == name);
         }
     }
 }

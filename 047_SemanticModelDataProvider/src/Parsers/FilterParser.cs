@@ -1,6 +1,6 @@
 using SemanticModelDataProvider.Parsers.Bases;
 using SemanticModelDataProvider.Parsers.Models;
-using SemanticModelDataProvider.Sprache;
+using Sprache;
 using System;
 using System.Linq;
 using SemanticModelDataProviderResources = SemanticModelDataProvider.Resources.SemanticModelDataProvider;

@@ -218,7 +218,7 @@ namespace SemanticModelDataProvider.Query
 
             var measureGroups = semanticQuery.MeasureGroups;
 
-            var mainMeasureGroup = measureGroups.CreateGroup();
+            var mainMeasureGroup = new MeasureGroup();
             mainMeasureGroup.BaseEntity = baseEntity;
             mainMeasureGroup.BaseEntityId = baseEntity.Id;
             var measures = mainMeasureGroup.Measures;

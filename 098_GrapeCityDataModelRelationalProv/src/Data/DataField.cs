@@ -8,7 +8,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Data
     /// </summary>
     public sealed class DataField
     {
-        public DataField(string alias, string name, Type type)
+        public DataField(string name, string alias, Type type)
         {
             Alias = alias;
             Name = name;

@@ -17,5 +17,9 @@ public enum Cardinality
 	OneToZeroOrOne,
 	Multiple,
 	MultipleChoice,
-	MultipleStrict
+	MultipleStrict,
+	ManyRequired,
+	OneOrMore,
+	ApproximateToOne,
+	ExactlyOne
 }

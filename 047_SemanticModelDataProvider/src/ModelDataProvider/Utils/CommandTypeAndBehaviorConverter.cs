@@ -13,14 +13,14 @@ namespace SemanticModelDataProvider.ModelDataProvider.Utils
         {
             switch (commandType)
             {
-                // Template maps to Text and back, so a Text command round-trips to Template.
-                case GrapeCity.DataModel.SemanticModeling.Data.CommandType.Template:
+                // The semantic Text command maps to Text and back.
+                case GrapeCity.DataModel.SemanticModeling.Data.CommandType.Text:
                     return CommandType.Text;
 
                 case GrapeCity.DataModel.SemanticModeling.Data.CommandType.StoredProcedure:
                     return CommandType.StoreProcedure;
 
-                case GrapeCity.DataModel.SemanticModeling.Data.CommandType.MetadataRequest:
+                case GrapeCity.DataModel.SemanticModeling.Data.CommandType.TableDirect:
                     return CommandType.TableList;
 
                 // Any semantic command type outside the three mapped ones throws rather than
@@ -35,13 +35,13 @@ namespace SemanticModelDataProvider.ModelDataProvider.Utils
             switch (commandType)
             {
                 case CommandType.Text:
-                    return GrapeCity.DataModel.SemanticModeling.Data.CommandType.Template;
+                    return GrapeCity.DataModel.SemanticModeling.Data.CommandType.Text;
 
                 case CommandType.StoreProcedure:
                     return GrapeCity.DataModel.SemanticModeling.Data.CommandType.StoredProcedure;
 
                 case CommandType.TableList:
-                    return GrapeCity.DataModel.SemanticModeling.Data.CommandType.MetadataRequest;
+                    return GrapeCity.DataModel.SemanticModeling.Data.CommandType.TableDirect;
 
                 default:
                     throw new ArgumentOutOfRangeException(nameof(commandType));

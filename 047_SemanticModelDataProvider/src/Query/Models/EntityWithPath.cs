@@ -24,7 +24,7 @@ namespace SemanticModelDataProvider.Query.Models
         /// </summary>
         internal bool IsRole { get; set; }
 
-        internal EntityWithPath(Entity entity, IEnumerable<Role> roles, bool isRole)
+        internal EntityWithPath(Entity entity, IEnumerable<Role> roles, bool isRole = false)
         {
             // Entity is never null after construction.
             if (entity is null)
