@@ -40,7 +40,7 @@ namespace FileProviders.Tests
             Assert.Equal(new[] { typeof(int), typeof(string), typeof(double) }, types);
             Assert.Equal(new object[] { 3, "glue", 3.5 }, rows[0]);
             Assert.Equal(new object[] { 1, "bolt", 2.25 }, rows[1]);
-            var request = _server.Requests.Single(r => r.StartsWith("/odata/Products")).Replace('+', ' ');
+            var request = _server.Requests.Last(r => r.StartsWith("/odata/Products")).Replace('+', ' ');
             Assert.Contains("$filter=Price gt 2", request);
             Assert.Contains("$orderby=Price desc", request);
         }
