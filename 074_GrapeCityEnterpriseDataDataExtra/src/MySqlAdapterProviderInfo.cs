@@ -1,5 +1,4 @@
 using Belrovan.Data.Extraction.Adapter.Base;
-using GrapeCity.Enterprise.Data.DataSource.Common.Collections;
 using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
 using GrapeCity.Enterprise.Data.DataSource.Common.Schema;
 using GrapeCity.Enterprise.Data.DataSource.MySql.Internal;

@@ -193,7 +193,7 @@ namespace Belrovan.Data.Extraction.Adapter.Base
         protected override int ExecuteNonQueryCore()
         {
             // Non-query execution is not supported by adapter commands and always throws.
-            throw new GcException();
+            throw new GcException(GcErrorCode.CommandExecuteNonQueryNotSupported);
         }
         #endregion Serialize Functions
 

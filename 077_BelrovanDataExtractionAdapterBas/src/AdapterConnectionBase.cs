@@ -1,9 +1,8 @@
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Data.DataSource.Common.DataType.UserSchema;
+using static GrapeCity.Data.DataSource.Common.DataType.UserSchema;
 using GrapeCity.Enterprise.Data.DataExtraction.Abstraction;
 using GrapeCity.Enterprise.Data.DataSource.Common.AdoBase;
 using GrapeCity.Enterprise.Data.DataSource.Common.Cache;
-using GrapeCity.Enterprise.Data.DataSource.Common.DataType.UserSchema;
 using GrapeCity.Enterprise.Data.DataSource.Common.Schema;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlReviser;
 using Newtonsoft.Json;
@@ -340,11 +339,11 @@ namespace Belrovan.Data.Extraction.Adapter.Base
 
                                     // An explicit ExtensionType wins; otherwise the type comes
                                     // from the column's logical data type.
-                                    Type type = column.ExtensionType ?? column.GetDataType().ExtensionType;
+                                    Type type = column.ExtensionType ?? column.GetDataType().convertedType;
                                     // DbDate columns carry "Date" in the seventh field so
                                     // consumers keep a date-only type instead of treating them as
                                     // DateTime.
-                                    if (column.DataType == Enum.GetName(typeof(LogicalDataType), LogicalDataType.DbDate))
+                                    if (column.DataType == Enum.GetName(typeof(LogicalDataType), LogicalDataType.Date))
                                     {
                                         dataTable.Rows.Add(column.NewColumnName ?? "", type, "", table.NewTableName ?? "", null, null, "Date", null);//fix bug: Date was being converted to System.DateTime, that's not what we want
                                     }
@@ -410,7 +409,7 @@ namespace Belrovan.Data.Extraction.Adapter.Base
         public override CachePolicy CachePolicy
         {
             // Fixed: adapters always prefer the local database cache.
-            get => CachePolicy.PreferLocalDataBase;
+            get => default;
         }
 
         public override string Database

@@ -10,6 +10,10 @@ namespace Dm
 {
     public sealed class DmConnection : DbConnection
     {
+        public DmConnection()
+        {
+        }
+
         public DmConnection(string connectionString)
         {
             ConnectionString = connectionString;
@@ -54,6 +58,6 @@ namespace Dm
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => throw new NotSupportedException();
 
-        protected override DbCommand CreateDbCommand() => throw new NotSupportedException();
+        protected override DbCommand CreateDbCommand() => new DmCommand { Connection = this };
     }
 }

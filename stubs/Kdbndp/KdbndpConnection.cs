@@ -13,6 +13,11 @@ namespace Kdbndp
     {
         private readonly NpgsqlConnection _connection;
 
+        public KdbndpConnection()
+        {
+            _connection = new NpgsqlConnection();
+        }
+
         public KdbndpConnection(string connectionString)
         {
             _connection = new NpgsqlConnection(ToNpgsql(connectionString));
@@ -21,7 +26,7 @@ namespace Kdbndp
         public override string ConnectionString
         {
             get => _connection.ConnectionString;
-            set => _connection.ConnectionString = ToNpgsql(value);
+            set => _connection.ConnectionString = string.IsNullOrEmpty(value) ? value : ToNpgsql(value);
         }
 
         public override string Database => _connection.Database;
@@ -50,7 +55,11 @@ namespace Kdbndp
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => _connection.BeginTransaction(isolationLevel);
 
-        protected override DbCommand CreateDbCommand() => _connection.CreateCommand();
+        protected override DbCommand CreateDbCommand() => new KdbndpCommand { Connection = this };
+
+        internal NpgsqlConnection Inner => _connection;
+
+        public KdbndpBinaryImporter BeginBinaryImport(string copyFromCommand) => new KdbndpBinaryImporter(_connection.BeginBinaryImport(copyFromCommand));
 
         private static string ToNpgsql(string connectionString)
         {

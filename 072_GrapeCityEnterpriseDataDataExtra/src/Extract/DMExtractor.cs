@@ -454,7 +454,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Extract
             return p;
         }
 
-        public override IEnumerable<(string TableName, IEnumerable<object[]> Rows)> RetrieveDataPack(string connectionString, string datasourceId, int version, SchemaDefinition schemaDefinition)
+        public override IEnumerable<(string table, IEnumerable<object[]> data)> RetrieveDataPack(string connectionString, string datasourceId, int version, SchemaDefinition schemaDefinition)
         {
             List<(string TableName, IEnumerable<object[]> Rows)> result = new List<(string TableName, IEnumerable<object[]> Rows)>();
             using DmConnection connection = new DmConnection(connectionString);

@@ -106,9 +106,9 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Internal
                     if (colExp.IsExpression && colExp.SubExpressions[0] is LiteralValueExpression literalValue)
                     {
                         var columnAlias = string.IsNullOrEmpty(colExp.Alias) ? colExp.ColumnName : colExp.Alias;
-                        if (literalValue.ValueType == LiteralValueType.Numeric ||
+                        if (literalValue.ValueType == LiteralValueType.Number ||
                             literalValue.ValueType == LiteralValueType.Boolean ||
-                            literalValue.ValueType == LiteralValueType.NULL)
+                            literalValue.ValueType == LiteralValueType.Null)
                         {
                             columnStrings.Add(literalValue.Value + " as " + QuoteIdentifier(columnAlias));
                         }
@@ -264,9 +264,9 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Internal
                 {
                     if (colExp.IsExpression && colExp.SubExpressions[0] is LiteralValueExpression literalValue)
                     {
-                        if (literalValue.ValueType == LiteralValueType.Numeric ||
+                        if (literalValue.ValueType == LiteralValueType.Number ||
                             literalValue.ValueType == LiteralValueType.Boolean ||
-                            literalValue.ValueType == LiteralValueType.NULL)
+                            literalValue.ValueType == LiteralValueType.Null)
                         {
                             columnStrings.Add(literalValue.Value);
                         }

@@ -99,7 +99,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Kingbase.Internal
                     var alias = string.IsNullOrEmpty(colExp.Alias) ? colExp.ColumnName : colExp.Alias;
                     // 这三种类型，支持使用as:
                     if (subExp.ValueType == LiteralValueType.Null ||
-                        subExp.ValueType == LiteralValueType.Numeric ||
+                        subExp.ValueType == LiteralValueType.Number ||
                         subExp.ValueType == LiteralValueType.Boolean)
                     {
                         // Null, numeric and boolean literals are spliced in as their raw text.
@@ -153,7 +153,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Kingbase.Internal
             // The reader is disposed only after LoadFromReader has read every row.
             using (var reader = this.InnerCommand.ExecuteReader())
             {
-                var content = SourceTable.LoadFromReader(reader, string.Empty);
+                var content = SourceTable.LoadFromReader(reader, string.Empty, null);
                 return content;
             }
         }
@@ -178,7 +178,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Kingbase.Internal
                 {
                     // 这三种类型，直接使用字面值:
                     if (subExp.ValueType == LiteralValueType.Null ||
-                        subExp.ValueType == LiteralValueType.Numeric ||
+                        subExp.ValueType == LiteralValueType.Number ||
                         subExp.ValueType == LiteralValueType.Boolean)
                     {
                         // No alias is added in this mode, so the server chooses the output column
@@ -220,7 +220,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Kingbase.Internal
 
             using (var reader = this.InnerCommand.ExecuteReader())
             {
-                var content = SourceTable.LoadFromReader(reader, string.Empty);
+                var content = SourceTable.LoadFromReader(reader, string.Empty, null);
                 return content;
             }
         }

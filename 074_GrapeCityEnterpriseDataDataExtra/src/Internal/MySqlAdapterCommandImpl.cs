@@ -1,6 +1,4 @@
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
-using GrapeCity.Data.Models.Serializable;
-using GrapeCity.Enterprise.Data.DataSource.Common.Collections;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlReviser;
@@ -96,7 +94,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.MySql.Internal
 							var alias = string.IsNullOrEmpty(colExp.Alias) ? colExp.ColumnName : colExp.Alias;
 							// Numbers and null are inlined as text; every other literal goes
 							// through a parameter so its value never becomes SQL text.
-							if (v.ValueType == LiteralValueType.Integer || v.ValueType == LiteralValueType.Float || v.ValueType == LiteralValueType.Null)
+							if (v.ValueType == LiteralValueType.Number || v.ValueType == LiteralValueType.Null)
 							{
 								// Each value gets an alias (its own alias, else ColumnName) so the
 								// result column keeps the requested name.
@@ -139,7 +137,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.MySql.Internal
 			this.InnerCommand.CommandText = sql;
 			using (DbDataReader reader = this.InnerCommand.ExecuteReader())
 			{
-				return SourceTable.LoadFromReader(reader);
+				return SourceTable.LoadFromReader(reader, string.Empty, null);
 			}
 		}
 
@@ -166,7 +164,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.MySql.Internal
 						var v = colExp.SubExpressions[0] as LiteralValueExpression;
 						if (v != null)
 						{
-							if (v.ValueType == LiteralValueType.Integer || v.ValueType == LiteralValueType.Float || v.ValueType == LiteralValueType.Null)
+							if (v.ValueType == LiteralValueType.Number || v.ValueType == LiteralValueType.Null)
 							{
 								// Literals here get no alias, so MySQL chooses the result column
 								// name.
@@ -197,7 +195,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.MySql.Internal
 			this.InnerCommand.CommandText = sql;
 			using (DbDataReader reader = this.InnerCommand.ExecuteReader())
 			{
-				return SourceTable.LoadFromReader(reader);
+				return SourceTable.LoadFromReader(reader, string.Empty, null);
 			}
 		}
 	}

@@ -97,9 +97,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Postgres.Internal
 					string columnNameAlias = string.IsNullOrEmpty(colExp.Alias) ? colExp.ColumnName : colExp.Alias;
 					// Numeric literals are emitted bare; anything else becomes text with quotes
 					// doubled, e.g. it's becomes 'it''s'.
-					if (literalS.ValueType == LiteralValueType.Integer ||
-						literalS.ValueType == LiteralValueType.Numeric ||
-						literalS.ValueType == LiteralValueType.Decimal)
+					if (literalS.ValueType == LiteralValueType.Number)
 					{
 						columns.Add(literalS.Value + " as " + QuoteIdentifier(columnNameAlias));
 
@@ -172,9 +170,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Postgres.Internal
 				}
 				else if (colExp.IsExpression && (literalS = colExp.SubExpressions[0] as LiteralValueExpression) != null)
 				{
-					if (literalS.ValueType == LiteralValueType.Integer ||
-						literalS.ValueType == LiteralValueType.Numeric ||
-						literalS.ValueType == LiteralValueType.Decimal)
+					if (literalS.ValueType == LiteralValueType.Number)
 					{
 						// Literals here get no alias, so their result column names come from
 						// PostgreSQL.

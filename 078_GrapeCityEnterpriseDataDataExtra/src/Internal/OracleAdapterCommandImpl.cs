@@ -85,11 +85,10 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Oracle.Internal
                 if (colExp.IsExpression && colExp.SubExpressions[0] is LiteralValueExpression expression)
                 {
                     var colAlias = string.IsNullOrEmpty(colExp.Alias) ? colExp.ColumnName : colExp.Alias;
-                    // Numeric, binary and unknown literals are written as they are; every other
+                    // Numeric and binary literals are written as they are; every other
                     // literal becomes a quoted string with single quotes doubled, so O'Brien
                     // becomes 'O''Brien'.
-                    if (expression.ValueType == LiteralValueType.Number || expression.ValueType == LiteralValueType.Binary
-                        || expression.ValueType == LiteralValueType.Unknown)
+                    if (expression.ValueType == LiteralValueType.Number || expression.ValueType == LiteralValueType.Blob)
                     {
                         columnNames.Add($"{expression.Value} as {QuoteIdentifier(colAlias)}");
                     }
@@ -225,8 +224,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Oracle.Internal
                 {
                     if (colExp.IsExpression && colExp.SubExpressions[0] is LiteralValueExpression expression)
                     {
-                        if (expression.ValueType == LiteralValueType.Number || expression.ValueType == LiteralValueType.Binary
-                            || expression.ValueType == LiteralValueType.Unknown)
+                        if (expression.ValueType == LiteralValueType.Number || expression.ValueType == LiteralValueType.Blob)
                         {
                             // Unlike scoped mode, literals get no alias, so Oracle names the
                             // column itself.

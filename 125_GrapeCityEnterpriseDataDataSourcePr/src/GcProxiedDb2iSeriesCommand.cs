@@ -1,0 +1,20 @@
+using GrapeCity.Enterprise.Data.DataSource.Common.Proxy;
+using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
+
+namespace GrapeCity.Enterprise.Data.DataSource.Proxied.Db2iSeries;
+
+public class GcProxiedDb2iSeriesCommand : ProxiedDbCommandWrap
+{
+    public GcProxiedDb2iSeriesCommand() { }
+
+    protected override bool NeedArrayParameterConversion => true;
+
+    protected override GCDbParameter CreateInnerParameter(GCDbParameter genericParameter)
+    {
+        var innerParameter = UnderlyingCommand.CreateParameter();
+        innerParameter.ParameterName = new ProxiedDb2iSeriesProviderInfo().FuncQuoteParameter(genericParameter.ParameterName.TrimStart('@')).Item2;
+        innerParameter.Value = genericParameter.Value;
+        innerParameter.DbType = genericParameter.DbType;
+        return (GCDbParameter)innerParameter;
+    }
+}

@@ -1,0 +1,26 @@
+using GrapeCity.Data.DataSource.Common.Abstraction.Wrappers;
+using GrapeCity.Enterprise.Data.DataExtraction.Adapter.SqlServer.Internal;
+using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
+using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
+
+namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.SqlServer
+{
+    public class TaldeTecServerAdapterCommand : DbCommandWrap<SqlServerAdapterConnectionImpl, SqlServerAdapterCommandImpl, GCDbParameter>
+    {
+        public TaldeTecServerAdapterCommand() : base()
+        {
+        }
+
+        public TaldeTecServerAdapterCommand(TaldeTecServerAdapterConnection connection) : base(connection)
+        {
+        }
+
+        protected override bool NeedArrayParameterConversion => false;
+
+        protected override ProviderInfoBase ProviderInfo => new SqlServerAdapterProviderInfo();
+
+        protected override SqlServerAdapterCommandImpl CreateInnerCommand(SqlServerAdapterConnectionImpl connection) => (SqlServerAdapterCommandImpl)connection.CreateCommand();
+
+        protected override GCDbParameter CreateInnerParameter(GCDbParameter genericParameter) => genericParameter;
+    }
+}
