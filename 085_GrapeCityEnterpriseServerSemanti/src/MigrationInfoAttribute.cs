@@ -9,12 +9,12 @@ namespace GrapeCity.Enterprise.Server.Semantic
     [AttributeUsage(AttributeTargets.All, Inherited = false, AllowMultiple = false)]
     public sealed class MigrationInfoAttribute : Attribute
     {
-        public MigrationInfoAttribute(string product, string solution, string project, string codeFile)
+        public MigrationInfoAttribute(string releaseVersion, string solutionName, string projectName, string fileName)
         {
-            Product = product;
-            Solution = solution;
-            Project = project;
-            CodeFile = codeFile;
+            Product = releaseVersion;
+            Solution = solutionName;
+            Project = projectName;
+            CodeFile = fileName;
         }
 
         public string Product { get; }

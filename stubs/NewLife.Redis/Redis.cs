@@ -1,5 +1,7 @@
 // Stand-in for NewLife.Caching.Redis (package NewLife.Redis, not served by NuGet): only the members
-// the storage engine's Redis envelope cache calls, handed on to StackExchange.Redis.
+// the storage engine's Redis envelope cache and the semantic model draft cache call, handed on to
+// StackExchange.Redis. Init takes NewLife's connection string "server=host:port;password=...;db=n";
+// GetDictionary is a Redis hash whose values are JSON.
 using System.Text.Json;
 using StackExchange.Redis;
 
@@ -7,8 +9,12 @@ namespace NewLife.Caching
 {
     public class Redis : IDisposable
     {
-        private readonly Lazy<ConnectionMultiplexer> _connection;
-        private readonly int _db;
+        private Lazy<ConnectionMultiplexer> _connection;
+        private int _db;
+
+        public Redis()
+        {
+        }
 
         public Redis(string server, string password, int db) : this(server, null, password, db)
         {
@@ -40,6 +46,23 @@ namespace NewLife.Caching
 
         private IDatabase Database => _connection.Value.GetDatabase(_db);
 
+        public void Init(string config)
+        {
+            var settings = config.Split(';', StringSplitOptions.RemoveEmptyEntries)
+                .Select(p => p.Split('=', 2))
+                .ToDictionary(p => p[0].Trim(), p => p.Length > 1 ? p[1].Trim() : string.Empty, StringComparer.OrdinalIgnoreCase);
+            var options = ConfigurationOptions.Parse(settings.TryGetValue("server", out var server) ? server : config);
+            if (settings.TryGetValue("password", out var password) && password.Length > 0)
+                options.Password = password;
+            _db = settings.TryGetValue("db", out var db) && int.TryParse(db, out var n) ? n : 0;
+            _connection = new Lazy<ConnectionMultiplexer>(() => ConnectionMultiplexer.Connect(options));
+        }
+
+        public IDictionary<string, T> GetDictionary<T>(string key)
+        {
+            return new RedisDictionary<T>(Database, key);
+        }
+
         public int Remove(params string[] keys)
         {
             return (int)Database.KeyDelete(keys.Select(k => (RedisKey)k).ToArray());
@@ -69,8 +92,73 @@ namespace NewLife.Caching
 
         public void Dispose()
         {
-            if (_connection.IsValueCreated)
+            if (_connection != null && _connection.IsValueCreated)
                 _connection.Value.Dispose();
         }
+    }
+
+    internal sealed class RedisDictionary<T> : IDictionary<string, T>
+    {
+        private readonly IDatabase _database;
+        private readonly string _key;
+
+        public RedisDictionary(IDatabase database, string key)
+        {
+            _database = database;
+            _key = key;
+        }
+
+        private static T Read(RedisValue value) => JsonSerializer.Deserialize<T>((string)value);
+
+        private static RedisValue Write(T value) => JsonSerializer.Serialize(value);
+
+        private IEnumerable<KeyValuePair<string, T>> Entries
+            => _database.HashGetAll(_key).Select(e => new KeyValuePair<string, T>(e.Name, Read(e.Value)));
+
+        public T this[string key]
+        {
+            get => TryGetValue(key, out var value) ? value : throw new KeyNotFoundException(key);
+            set => _database.HashSet(_key, key, Write(value));
+        }
+
+        public ICollection<string> Keys => Entries.Select(e => e.Key).ToList();
+
+        public ICollection<T> Values => Entries.Select(e => e.Value).ToList();
+
+        public int Count => (int)_database.HashLength(_key);
+
+        public bool IsReadOnly => false;
+
+        public void Add(string key, T value)
+        {
+            if (!_database.HashSet(_key, key, Write(value), When.NotExists))
+                throw new ArgumentException($"An item with the key {key} already exists.");
+        }
+
+        public void Add(KeyValuePair<string, T> item) => Add(item.Key, item.Value);
+
+        public void Clear() => _database.KeyDelete(_key);
+
+        public bool Contains(KeyValuePair<string, T> item)
+            => TryGetValue(item.Key, out var value) && EqualityComparer<T>.Default.Equals(value, item.Value);
+
+        public bool ContainsKey(string key) => _database.HashExists(_key, key);
+
+        public void CopyTo(KeyValuePair<string, T>[] array, int arrayIndex) => Entries.ToList().CopyTo(array, arrayIndex);
+
+        public IEnumerator<KeyValuePair<string, T>> GetEnumerator() => Entries.GetEnumerator();
+
+        public bool Remove(string key) => _database.HashDelete(_key, key);
+
+        public bool Remove(KeyValuePair<string, T> item) => Contains(item) && Remove(item.Key);
+
+        public bool TryGetValue(string key, out T value)
+        {
+            var raw = _database.HashGet(_key, key);
+            value = raw.IsNull ? default : Read(raw);
+            return !raw.IsNull;
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

@@ -130,6 +130,25 @@ public class SemanticTests : IClassFixture<ShopDatabase>
     }
 
     [Fact]
+    public void QueryParameterValueReachesTheDatabase()
+    {
+        var city = new Parameter { Name = "City", DataType = DataType.String };
+        var rows = new Dictionary<string, double>();
+        RunQuery(_db.Shop, new ParameterReferenceNode(city), command =>
+        {
+            var value = command.CreateParameter();
+            value.Name = "City";
+            value.Value = "Oslo";
+            command.Parameters.Add(value);
+            using var reader = command.ExecuteReader();
+            while (reader.Read())
+                rows.Add((string)reader.GetValue(reader.GetOrdinal("Name")), Convert.ToDouble(reader.GetValue(reader.GetOrdinal("Total"))));
+        }, city);
+
+        Assert.Equal(OsloTotals, rows);
+    }
+
+    [Fact]
     public void FilterComparingTextWithNumberIsRefusedWithItsDiagnostic()
     {
         var number = new LiteralNode(5);
@@ -165,7 +184,7 @@ public class SemanticTests : IClassFixture<ShopDatabase>
     /// Runs, over the saved model, the query of each customer's name and order total for the
     /// customers whose city equals the given value.
     /// </summary>
-    private static void RunQuery(ShopModel shop, ExpressionNode city, Action<GrapeCity.DataModel.SemanticModeling.Data.IDbCommand> run)
+    private static void RunQuery(ShopModel shop, ExpressionNode city, Action<GrapeCity.DataModel.SemanticModeling.Data.IDbCommand> run, Parameter? parameter = null)
     {
         shop.WithModelFile(modelPath =>
         {
@@ -187,6 +206,8 @@ public class SemanticTests : IClassFixture<ShopDatabase>
             hierarchy.Groupings.Add(grouping);
             var query = new SemanticQuery(model);
             query.Hierarchies.Add(hierarchy);
+            if (parameter != null)
+                query.Parameters.Add(parameter);
 
             var text = new StringBuilder();
             using (var writer = System.Xml.XmlWriter.Create(text))

@@ -18,6 +18,12 @@ namespace GrapeCity.Enterprise.Server.Semantic.Migration
         /// <summary>
         /// Choose value from a list.
         /// </summary>
-        FromAList
+        FromAList,
+
+        NONE = AnyValue,
+
+        LOOKUP = FromTheDatabase,
+
+        ENUMERATION = FromAList
     }
 }

@@ -16,7 +16,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi
             /// to put the unresolved strings back; keep it alive while the resolved strings are in
             /// use.
             /// </summary>
-            public static IDataSourceViewState ProcessConnectionStringTokens(DataSourceView dataSourceView, IUserContextProvider userContextProvider)
+            public static IDataSourceViewState ProcessConnectionStringTokens(this DataSourceView dataSourceView, IUserContextProvider userContextProvider)
             {
             if (dataSourceView == null) throw new ArgumentNullException("dataSourceView");
 

@@ -1,3 +1,4 @@
+using GrapeCity.Enterprise.Server.Semantic.RestApi.Exceptions;
 using System;
 using System.Globalization;
 using System.Linq;

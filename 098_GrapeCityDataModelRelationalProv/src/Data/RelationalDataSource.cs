@@ -13,5 +13,13 @@ namespace GrapeCity.DataModel.RelationalProvider.Data
         {
             return DataProviderRegistry.GetFactory(Provider).CreateConnection(ConnectionString);
         }
+
+        /// <summary>
+        /// A copy with the same settings, whose connection string can be changed apart.
+        /// </summary>
+        public RelationalDataSource Clone()
+        {
+            return (RelationalDataSource)MemberwiseClone();
+        }
     }
 }

@@ -84,6 +84,12 @@ namespace GrapeCity.DataModel.RelationalProvider.Definition
 
         public ReadOnlyColumnCollection RelatedColumns
             => new ReadOnlyColumnCollection(DataForeignKeyConstraint.RelatedColumns.Select(c => RelatedTable.Columns.Find(c)).ToList());
+
+        /// <summary>
+        /// The unique key of the related table that this key references; null when none matches.
+        /// </summary>
+        public UniqueConstraint UniqueConstraint
+            => RelatedTable?.UniqueConstraints.FirstOrDefault(u => u.Columns.SequenceEqual(RelatedColumns));
     }
 
     /// <summary>

@@ -107,7 +107,9 @@ namespace GrapeCity.DataModel.RelationalProvider.Definition
     public enum ColumnType
     {
         Column,
-        Expression
+        Expression,
+        // A column read from the database, as opposed to an expression.
+        DB = Column
     }
 
     public enum DateTimeMode

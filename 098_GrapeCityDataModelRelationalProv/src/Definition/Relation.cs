@@ -187,5 +187,13 @@ namespace GrapeCity.DataModel.RelationalProvider.Definition
         {
             return Find(name) != null;
         }
+
+        /// <summary>
+        /// The relations the table takes part in, at either end.
+        /// </summary>
+        public IEnumerable<Relation> Find(Table table)
+        {
+            return Items.Where(r => r.SourceTable == table || r.DestinationTable == table).ToList();
+        }
     }
 }

@@ -64,6 +64,13 @@ namespace GrapeCity.DataModel.RelationalProvider.Definition
 
         public UniqueConstraint PrimaryKey => UniqueConstraints.FirstOrDefault(c => c.IsPrimaryKey);
 
+        public IList<ForeignKeyConstraint> ForeignKeyConstraints => _constraints.OfType<ForeignKeyConstraint>().ToList();
+
+        /// <summary>
+        /// The table's name in the view (its element name), by which the view's tables are found.
+        /// </summary>
+        public string Name => ElementName;
+
         public string ElementName
         {
             get { return _dataTable.TableName; }
@@ -295,6 +302,10 @@ namespace GrapeCity.DataModel.RelationalProvider.Definition
     /// </summary>
     public sealed class DbTableName : IEquatable<DbTableName>
     {
+        public DbTableName(string tableName) : this(string.Empty, tableName)
+        {
+        }
+
         public DbTableName(string schemaName, string tableName)
         {
             SchemaName = string.IsNullOrEmpty(schemaName) ? string.Empty : schemaName;

@@ -43,6 +43,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
         private readonly IList<StoredProcedureElement> _storedProcedureElements;
         private readonly IList<TemporaryVariableElement> _temporaryVariableElements;
         private readonly List<string> _storedProcedureNames;
+        private readonly Dictionary<string, SqlParameter> _commandParameters = new Dictionary<string, SqlParameter>();
         private readonly ILogger<SqlCommandBuilder> _logger;
         private SelectStatement _select;
         private bool _needGroupBy;
@@ -115,6 +116,14 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
         {
             var command = this._dataProviderFactory.CreateDbProviderFactory().CreateCommand();
             command.CommandText = this.Info.Query;
+            // The query refers to its single-valued parameters by name; their values go with it.
+            foreach (var parameter in this._commandParameters.Values)
+            {
+                var dbParameter = command.CreateParameter();
+                dbParameter.ParameterName = parameter.ParameterName;
+                dbParameter.Value = parameter.ParameterValue ?? DBNull.Value;
+                command.Parameters.Add(dbParameter);
+            }
             var result = new DbCommandAdapter(command, this.Info.DataFields, null, this._dataProviderFactory);
             if (this.CommandTimeout.HasValue)
             {
@@ -1266,6 +1275,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
         private SqlExpressionDescriptor BuildParameterExpression(SqlParameter parameter)
         {
             var value = string.Format(this._syntaxProvider.ParameterReferenceFormat, parameter.ParameterName);
+            this._commandParameters[parameter.ParameterName] = parameter;
             var dataType = ExpressionHelper.GetSqlDataType(parameter.DataType);
             return new SqlExpressionDescriptor(value, dataType, parameter.Nullable);
         }

@@ -104,8 +104,25 @@ public interface IDataRecord
 	object GetValue(int fieldIndex);
 	IDataReader? GetData(int fieldIndex);
 }
+/// <summary>
+/// Flags of the schema objects to read; the plural names are the same single kinds. A value
+/// combining kinds is read kind by kind (SchemaProvider.GetSchema).
+/// </summary>
+[Flags]
 public enum SchemaType
 {
-	Full, Tables, TablesWithColumns, Indexes, ForeignKeys, Procedures,
-	StoredProcedures = Procedures
+	Table = 1,
+	View = 2,
+	Procedure = 4,
+	Index = 8,
+	ForeignKey = 16,
+	Column = 32,
+	Tables = Table,
+	Views = View,
+	Procedures = Procedure,
+	StoredProcedures = Procedure,
+	Indexes = Index,
+	ForeignKeys = ForeignKey,
+	TablesWithColumns = Table | Column,
+	Full = Table | View | Procedure | Index | ForeignKey | Column
 }

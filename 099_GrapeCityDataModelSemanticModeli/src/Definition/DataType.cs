@@ -8,6 +8,8 @@ public enum DataType : int
 {
 	Null = 0,
 	Unknown = Null,
+	None = Null,
+	Unspecified = Null,
 	Void = Null,
 	DateTime = 1,
 	Date = DateTime,
@@ -22,6 +24,7 @@ public enum DataType : int
 	Int32 = Integer,
 	Boolean = 16,
 	Bool = Boolean,
+	Logical = Boolean,
 	String = 32,
 	Text = String,
 	Binary = 64,
@@ -36,6 +39,7 @@ public enum DataType : int
 	Numeric = Number,
 	Image = 0x1000,
 	Any = 0x2000,
+	TimeSpan = 0x4000,
 	IsValueNumber = Float | Decimal | Integer | Long | Number,
 	Orderable = IsValueNumber | DateTime | String
 }

@@ -656,6 +656,26 @@ public class LookupReference
 	/// </summary>
 	public AttributeReference? Reference { get; set; }
 
+	private Guid _baseEntityId;
+
+	/// <summary>
+	/// The entity the reference's path starts from: the one set, else the reference's entity,
+	/// the entity of the path's first role, or of the attribute when the path is empty.
+	/// </summary>
+	public Guid BaseEntityId
+	{
+		get
+		{
+			if (_baseEntityId != Guid.Empty || Reference == null)
+			{
+				return _baseEntityId;
+			}
+			var firstRole = Reference.Path.Count > 0 ? Reference.Path[0].Role : null;
+			return (Reference.Entity ?? firstRole?.Entity ?? Reference.Attribute?.Entity)?.Id ?? Guid.Empty;
+		}
+		set { _baseEntityId = value; }
+	}
+
 	internal ValidValues? ParentValidValues { get; set; }
 }
 

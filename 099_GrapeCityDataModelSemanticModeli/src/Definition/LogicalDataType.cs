@@ -7,5 +7,7 @@ public enum LogicalDataType
 {
 	Null,
 	DateTime,
-	Date
+	Date,
+	General,
+	DynamicAttribute
 }

@@ -7,5 +7,7 @@ public enum RelationEnd
 {
 	Source,
 	Target,
-	Destination = Target
+	Destination = Target,
+	// The end of the referenced key: a role bound to it leads to at most one instance.
+	Dependent = Target
 }

@@ -238,14 +238,29 @@ public class Entity : BindableItem
 
 	public EntityParameterCollection Parameters { get; }
 
-	public IList<Attribute> Attributes
+	public FieldList<Attribute> Attributes
 	{
-		get { return Fields.OfType<Attribute>().ToList(); }
+		get { return new FieldList<Attribute>(Fields.OfType<Attribute>()); }
 	}
 
-	public IList<Role> Roles
+	public FieldList<Role> Roles
 	{
-		get { return Fields.OfType<Role>().ToList(); }
+		get { return new FieldList<Role>(Fields.OfType<Role>()); }
+	}
+}
+
+/// <summary>
+/// A list of the attributes or roles of an entity, looked up by name.
+/// </summary>
+public class FieldList<T> : List<T> where T : Field
+{
+	public FieldList(IEnumerable<T> fields) : base(fields)
+	{
+	}
+
+	public T? Find(string name)
+	{
+		return this.FirstOrDefault(f => f.Name == name);
 	}
 }
 
@@ -265,6 +280,11 @@ public class FieldCollection : ModelCollection<Field>
 	public Field? Find(string name)
 	{
 		return this.Items.FirstOrDefault(f => f.Name == name);
+	}
+
+	public Field? Find(Guid id)
+	{
+		return this.Items.FirstOrDefault(f => f.Id == id);
 	}
 
 	public bool Contains(string name)
@@ -313,6 +333,11 @@ public class Attribute : Field
 		Name = name;
 	}
 
+	public Attribute(Guid id, string name) : this(name)
+	{
+		Id = id;
+	}
+
 	public Attribute()
 	{
 		Variations = new VariationCollection(this);
@@ -342,6 +367,31 @@ public class Attribute : Field
 	}
 
 	public bool IsAggregate { get; set; }
+
+	/// <summary>
+	/// True when the value is calculated by an expression rather than read from a column of the
+	/// entity or a related one.
+	/// </summary>
+	public bool IsCalculateField
+	{
+		get { return Expression?.Node != null && !(Expression.Node is AttributeReferenceNode); }
+	}
+
+	/// <summary>
+	/// Aggregate for an aggregate over related rows; Table for a value read from the entity's own
+	/// table; Record for any other value of one row (a related column or a calculation).
+	/// </summary>
+	public AttributeType AttributeType
+	{
+		get
+		{
+			if (IsAggregate)
+			{
+				return AttributeType.Aggregate;
+			}
+			return Binding is ColumnBinding ? AttributeType.Table : AttributeType.Record;
+		}
+	}
 
 	public bool IsFilter { get; set; }
 
@@ -464,6 +514,51 @@ public class Role : Field
 
 	public Cardinality Cardinality { get; set; }
 
+	/// <summary>
+	/// How many instances of the related entity one instance reaches through the role.
+	/// </summary>
+	public Multiplicity To
+	{
+		get
+		{
+			switch (Cardinality)
+			{
+				case Cardinality.One:
+				case Cardinality.OneToOne:
+				case Cardinality.ManyToOne:
+				case Cardinality.ExactlyOne:
+					return new Multiplicity(1, 1);
+				case Cardinality.OptionalOne:
+				case Cardinality.ZeroOrOne:
+				case Cardinality.OneToZeroOrOne:
+				case Cardinality.ApproximateToOne:
+					return new Multiplicity(0, 1);
+				case Cardinality.ManyRequired:
+				case Cardinality.OneOrMore:
+					return new Multiplicity(1, int.MaxValue);
+				default:
+					return new Multiplicity(0, int.MaxValue);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Composition when the role always reaches one related instance, Aggregation when at most
+	/// one, Association when many.
+	/// </summary>
+	public RoleType RoleType
+	{
+		get
+		{
+			var to = To;
+			if (to.Max > 1)
+			{
+				return RoleType.Association;
+			}
+			return to.Min == 1 ? RoleType.Composition : RoleType.Aggregation;
+		}
+	}
+
 	public RoleContextualName ContextualName { get; set; }
 
 	public HiddenFieldCollection HiddenFields { get; }
@@ -486,6 +581,16 @@ public class Linguistics
 
 public class Recursion
 {
+	public Recursion()
+	{
+	}
+
+	public Recursion(bool recursive, bool includeSelf)
+	{
+		Recursive = recursive;
+		IncludeSelf = includeSelf;
+	}
+
 	public bool Recursive { get; set; }
 
 	public bool IncludeSelf { get; set; }
@@ -504,7 +609,52 @@ public class HiddenFieldCollection : ModelCollection<FieldFolderItem>
 
 public class FieldFolderItem
 {
+	private Field? _field;
+
 	public Guid FieldId { get; set; }
+
+	/// <summary>
+	/// The field set through this item; setting it sets FieldId.
+	/// </summary>
+	public Field? Field
+	{
+		get { return _field; }
+		set
+		{
+			_field = value;
+			FieldId = value == null ? Guid.Empty : value.Id;
+		}
+	}
+}
+
+/// <summary>
+/// The lower and upper bound of a number of instances.
+/// </summary>
+public struct Multiplicity
+{
+	public Multiplicity(int min, int max)
+	{
+		Min = min;
+		Max = max;
+	}
+
+	public int Min { get; }
+
+	public int Max { get; }
+}
+
+public enum RoleType
+{
+	Association,
+	Aggregation,
+	Composition
+}
+
+public enum AttributeType
+{
+	Table,
+	Record,
+	Aggregate
 }
 
 public class Perspective : SemanticModelItem
@@ -586,6 +736,11 @@ public abstract class Binding
 	}
 
 	public BindingType BindingType { get; }
+
+	public BindingType Type
+	{
+		get { return BindingType; }
+	}
 
 	public string? Name { get; set; }
 }

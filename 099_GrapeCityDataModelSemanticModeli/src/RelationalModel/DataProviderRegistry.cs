@@ -55,10 +55,9 @@ namespace GrapeCity.DataModel.SemanticModeling.RelationalModel
         private static void InitRegisteredFactories()
         {
 
-            // Assigned before the scan because LoadFoundDataProviders calls Register, which reads
-            // RegisteredFactories again on the same thread inside the lock; a null field here
-            // would start initialization again.
-            _registeredFactories = new Dictionary<string, DataProviderFactory>();
+            // The scan fills a local dictionary, published only once it is complete, so another
+            // thread never sees a registry that is still being filled.
+            var factories = new Dictionary<string, DataProviderFactory>();
             var providers_path = GetProvidersLocation();
 
             // The handler stays attached for the life of the process and keeps its own copy of
@@ -150,7 +149,8 @@ namespace GrapeCity.DataModel.SemanticModeling.RelationalModel
 
                 return null;
             };
-            LoadFoundDataProviders(providers_path);
+            LoadFoundDataProviders(providers_path, factories);
+            _registeredFactories = factories;
         }
 
         /// <summary>
@@ -277,7 +277,7 @@ namespace GrapeCity.DataModel.SemanticModeling.RelationalModel
         /// loaded, and each concrete DataProviderFactory with a public parameterless constructor is
         /// created and registered under its Name.
         /// </summary>
-        private static void LoadFoundDataProviders(string path)
+        private static void LoadFoundDataProviders(string path, Dictionary<string, DataProviderFactory> factories)
         {
             if (Directory.Exists(path))
             {
@@ -305,7 +305,12 @@ namespace GrapeCity.DataModel.SemanticModeling.RelationalModel
                 foreach (var type in types.ToList())
                 {
                     var provider = (DataProviderFactory)Activator.CreateInstance(type);
-                    Register(provider.Name, provider);
+                    if (string.IsNullOrEmpty(provider.Name))
+                    {
+                        throw new ArgumentNullException("dataProviderName");
+                    }
+
+                    factories[provider.Name.ToUpper()] = provider;
                 }
             }
         }

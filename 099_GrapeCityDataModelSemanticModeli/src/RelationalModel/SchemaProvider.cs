@@ -26,6 +26,14 @@ namespace GrapeCity.DataModel.SemanticModeling.RelationalModel
 
         public IEnumerable<SchemaItem> GetSchema(System.Data.Common.DbConnection connection, SchemaType schemaType, ISchemaFilter filter)
         {
+            // A combination of kinds, such as View | Procedure, is read one single kind at a time.
+            if (!Enum.IsDefined(typeof(SchemaType), schemaType))
+            {
+                return Enum.GetValues(typeof(SchemaType)).Cast<SchemaType>().Distinct()
+                    .Where(x => x != SchemaType.Column && ((int)x & ((int)x - 1)) == 0 && schemaType.HasFlag(x))
+                    .SelectMany(x => GetSchema(connection, x, filter))
+                    .ToList();
+            }
             // Any exception from the implementation is traced and turned into an empty result, so
             // callers cannot tell a failed read from a schema with no items.
             try

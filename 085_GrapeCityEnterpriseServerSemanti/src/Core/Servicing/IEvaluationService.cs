@@ -1,12 +1,10 @@
 using System;
-using GrapeCity.DataModel.RDF;
 using GrapeCity.DataModel.SemanticModeling;
 using GrapeCity.DataModel.SemanticModeling.Data;
 using GrapeCity.DataModel.SemanticModeling.Definition;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition;
 using GrapeCity.DataModel.SemanticModeling.Serialization;
-using GrapeCity.DataModel.SemanticModeling.Serialization.Xml;
 
 namespace GrapeCity.Enterprise.Server.Semantic.Core.Servicing
 {

@@ -6,17 +6,17 @@ namespace GrapeCity.Enterprise.Server.Semantic.Extensibility.Documents
     /// <summary>
     /// At most one record may exist for each pair of Id and User values.
     /// </summary>
-    [CompositeIndex(unique: true, "Id", "User")]
+    [CompositeIndex(isUnique: true, "Id", "User")]
     public sealed class ModelDraft
     {
         public string ModelId { get; set; }
 
         public string User { get; set; }
 
-        [Index(unique: false)]
+        [Index(isUnique: false)]
         public string Title { get; set; }
 
-        [Index(unique: false)]
+        [Index(isUnique: false)]
         public string DocumentType { get; set; }
 
         public string FileExt { get; set; }

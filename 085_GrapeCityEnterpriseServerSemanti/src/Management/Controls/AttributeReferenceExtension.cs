@@ -1,5 +1,6 @@
 using System.Linq;
 using GrapeCity.DataModel.SemanticModeling.Definition;
+using Attribute = GrapeCity.DataModel.SemanticModeling.Definition.Attribute;
 
 namespace GrapeCity.Enterprise.Server.Semantic.Management.Controls
 {

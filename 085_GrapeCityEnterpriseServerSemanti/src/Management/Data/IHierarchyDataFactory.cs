@@ -1,7 +1,4 @@
 using GrapeCity.DataModel.SemanticModeling.Definition;
-using GrapeCity.DataModel.SemanticModeling.Querying;
-using GrapeCity.Enterprise.Server.Semantic.Data;
-using GrapeCity.Enterprise.Server.Semantic.Management.Core;
 
 namespace GrapeCity.Enterprise.Server.Semantic.Management.Data
 {

@@ -58,20 +58,20 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Data
             }
         }
 
-        public static IDataReader GetColumnData(SemanticModel model, string entityId, bool isBinding, string columnName, string sqlExpression,
-            GetDataBehavior behavior,IUserContextProvider userContextProvider)
+        public static IDataReader GetColumnData(SemanticModel model, string entityId, bool isBinding, string resultKey, string expression,
+            GetDataBehavior getDataIncludeData,IUserContextProvider userContextProvider)
         {
             if (model == null)
             {
                 throw new ArgumentNullException("model");
             }
-            if (string.IsNullOrEmpty(columnName))
+            if (string.IsNullOrEmpty(resultKey))
             {
-                throw new ArgumentException("The column name should not be null or empty.", "columnName");
+                throw new ArgumentException("The column name should not be null or empty.", "resultKey");
             }
-            if (string.IsNullOrEmpty(sqlExpression))
+            if (string.IsNullOrEmpty(expression))
             {
-                throw new ArgumentException("The SQL expression is incorrect.", "sqlExpression");
+                throw new ArgumentException("The SQL expression is incorrect.", "expression");
             }
 
             var dsv = (RelationalDataSourceView)model.DataSourceView;
@@ -82,12 +82,12 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Data
             {
                 if (isBinding)
                 {
-                    return DataSourceViewManager.GetTableData(dsv, table, null, behavior, model.GetCommandTimeout());
+                    return DataSourceViewManager.GetTableData(dsv, table, null, getDataIncludeData, model.GetCommandTimeout());
                 }
                 else
                 {
-                    var column = new LogicalColumnDescription(ds.Name, table, columnName, sqlExpression, string.Empty);
-                    return column.GetData(dsv,behavior, model.GetCommandTimeout());
+                    var column = new LogicalColumnDescription(ds.Name, table, resultKey, expression, string.Empty);
+                    return column.GetData(dsv,getDataIncludeData, model.GetCommandTimeout());
                 }
             }
         }

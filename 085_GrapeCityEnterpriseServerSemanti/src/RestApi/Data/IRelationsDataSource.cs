@@ -3,6 +3,7 @@ using GrapeCity.DataModel.RelationalProvider;
 using GrapeCity.DataModel.RelationalProvider.Definition;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition;
 using System.Collections.Generic;
+using Table = GrapeCity.DataModel.RelationalProvider.Definition.Table;
 
 namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Data
 {

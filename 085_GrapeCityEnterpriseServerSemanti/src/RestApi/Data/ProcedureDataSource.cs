@@ -1,3 +1,4 @@
+using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -10,13 +11,12 @@ using GrapeCity.DataModel.SemanticModeling.Data.Definition;
 using GrapeCity.DataModel.SemanticModeling.Definition;
 using GrapeCity.DataModel.SemanticModeling.Extensibility.Generation;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition;
-using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
-using GrapeCity.Enterprise.Server.Semantic.RestApi.Proxies;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Resources;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing;
 using DbTableName = GrapeCity.DataModel.RelationalProvider.Definition.DbTableName;
 using Column = GrapeCity.DataModel.RelationalProvider.Definition.Column;
 using SchemaColumn = GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.Column;
+using Parameter = GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.Parameter;
 
 namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Data
 {

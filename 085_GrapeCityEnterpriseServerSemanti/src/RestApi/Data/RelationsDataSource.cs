@@ -9,6 +9,9 @@ using GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition;
 using GrapeCity.DataModel.RelationalProvider.Definition;
 using GrapeCity.DataModel.RelationalProvider.Generation;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing;
+using Table = GrapeCity.DataModel.RelationalProvider.Definition.Table;
+using DataSourceViewTools = GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools;
+using Column = GrapeCity.DataModel.RelationalProvider.Definition.Column;
 
 namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Data
 {

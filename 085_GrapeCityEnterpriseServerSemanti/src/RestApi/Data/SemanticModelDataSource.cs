@@ -1,13 +1,14 @@
+using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using GrapeCity.DataModel.RelationalProvider.Definition;
+using GrapeCity.DataModel.RelationalProvider.Generation.SemanticModelTools;
 using GrapeCity.DataModel.SemanticModeling.Definition;
 using GrapeCity.DataModel.SemanticModeling.Extensibility.Generation;
 using GrapeCity.DataModel.SemanticModeling.Serialization;
 using GrapeCity.Enterprise.Server.Semantic.Core;
-using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing;
 using Attribute = GrapeCity.DataModel.SemanticModeling.Definition.Attribute;
 
@@ -30,6 +31,74 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Data
 			return attributes
 					.OrderBy(x => x.Name)
 					.ToArray();
+		}
+
+		/// <summary>
+		/// Adds the pair of roles over the named relation: the named role on entity1 and its
+		/// counterpart on entity2, with the cardinalities the relation's keys give, as the model
+		/// generator builds them.
+		/// </summary>
+		public Guid InsertRole(IGeneratorFactory generatorFactory, SemanticModel model, Entity entity1, Entity entity2, string relationName, string name, string description)
+		{
+			if (model == null)
+			{
+				throw new ArgumentNullException("model");
+			}
+			if (entity1 == null || entity2 == null)
+			{
+				throw new ArgumentException("Both entities of the role should be specified.");
+			}
+			if (string.IsNullOrEmpty(name))
+			{
+				throw new ArgumentException("The role name should be specified.", "name");
+			}
+
+			var dataSourceView = (RelationalDataSourceView)model.DataSourceView;
+			Relation relation = dataSourceView.Relations.Find(relationName);
+			if (relation == null)
+			{
+				throw new ArgumentException(string.Format("The relation '{0}' was not found.", relationName), "relationName");
+			}
+
+			// The entity over the relation's source (referencing) table is the source side.
+			bool entity1IsSource = entity1.Binding.Name == dataSourceView.Tables.Find(relation.SourceTable.Name)?.Name
+				|| relation.SourceTable == dataSourceView.Tables.Find(entity1.Binding.Name);
+			IBindingFactory bindingFactory = generatorFactory.CreateBindingFactory(dataSourceView);
+
+			string referringColumnNames = relation.SourceColumns[0].FriendlyName;
+			Cardinality toSourceCardinality = AreUnique(relation.SourceTable.UniqueConstraints, relation.SourceColumns) ? Cardinality.ZeroOrOne : Cardinality.ZeroOrMany;
+			Cardinality toDestinationCardinality = relation.DestinationConstraint == null
+				? Cardinality.ZeroOrMany
+				: ((relation.SourceConstraint == null || relation.SourceColumns.Any(c => c.IsNullable)) ? Cardinality.ZeroOrOne : Cardinality.One);
+
+			// The source entity's role leads to the destination, and the other way round.
+			Role sourceRole = new Role(entity1IsSource ? name : string.Format("{0} ({1})", referringColumnNames, relation.DestinationTable.FriendlyName))
+			{
+				Binding = bindingFactory.CreateRelationBinding(relation.Name, RelationEnd.Destination),
+				Cardinality = toDestinationCardinality,
+				Description = entity1IsSource ? description : string.Empty
+			};
+			Role destinationRole = new Role(entity1IsSource ? string.Format("{0} ({1})", relation.SourceTable.FriendlyName, referringColumnNames) : name)
+			{
+				Binding = bindingFactory.CreateRelationBinding(relation.Name, RelationEnd.Source),
+				Cardinality = toSourceCardinality,
+				Description = entity1IsSource ? string.Empty : description
+			};
+			sourceRole.RelatedRole = destinationRole;
+			destinationRole.RelatedRole = sourceRole;
+
+			Entity sourceEntity = entity1IsSource ? entity1 : entity2;
+			Entity destinationEntity = entity1IsSource ? entity2 : entity1;
+			sourceEntity.Fields.Add(sourceRole);
+			destinationEntity.Fields.Add(destinationRole);
+
+			return entity1IsSource ? sourceRole.Id : destinationRole.Id;
+		}
+
+		private static bool AreUnique(IEnumerable<UniqueConstraint> constraints, IList<Column> columns)
+		{
+			return constraints.Any(constraint => constraint.Columns.Count == columns.Count
+				&& constraint.Columns.Select((column, i) => column == columns[i]).All(x => x));
 		}
 
 		public void RemoveRole(Role role)
@@ -66,6 +135,88 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Data
 			var dsv = (RelationalDataSourceView)role.SemanticModel.DataSourceView;
 
 			dsv.Relations.Remove(relation);
+		}
+
+		/// <summary>
+		/// Adds an entity over the view's table named by tableId, with its attributes and roles,
+		/// through the model generator's entity tools. The entity takes the given name and
+		/// description. The regenerated model is returned.
+		/// </summary>
+		public static SemanticModel InsertEntity(IGeneratorFactory generatorFactory, SemanticModel model, string tableId, string name, string description)
+		{
+			if (model == null)
+			{
+				throw new ArgumentNullException("model");
+			}
+			if (string.IsNullOrEmpty(tableId))
+			{
+				throw new ArgumentException("The table ID should be specified.", "tableId");
+			}
+			if (string.IsNullOrEmpty(name))
+			{
+				throw new ArgumentException("The entity name should be specified.", "name");
+			}
+
+			var dataSourceView = (RelationalDataSourceView)model.DataSourceView;
+			Table table = dataSourceView.Tables.Find(tableId);
+			if (table == null)
+			{
+				throw new ArgumentException(string.Format("The table '{0}' was not found.", tableId), "tableId");
+			}
+
+			IBindingFactory bindingFactory = generatorFactory.CreateBindingFactory(dataSourceView);
+			var existingEntities = model.Entities.ToList();
+
+			// The generator's tools touch only the new entity, so the rest of the model is kept
+			// as it is.
+			ISemanticModelGenerator generator = generatorFactory.CreateSemanticModelGenerator(dataSourceView, GeneratorScope.Entity);
+			generator.RestrictEntities(x => !existingEntities.Contains(x));
+			model = generator.GenerateUnits(model, new ISemanticModelUnitDescription[] { new EntityDescription(bindingFactory.CreateBinding(table)) });
+
+			Entity entity = model.Entities.First(x => !existingEntities.Contains(x));
+			entity.Name = name;
+			entity.Description = description;
+			return model;
+		}
+
+		/// <summary>
+		/// Adds an attribute bound to the named column of the entity's table, through the model
+		/// generator. The attribute takes the given name and description. The regenerated model is
+		/// returned.
+		/// </summary>
+		public static SemanticModel InsertAttribute(IGeneratorFactory generatorFactory, SemanticModel model, string entityId, string columnName, string name, string description)
+		{
+			if (model == null)
+			{
+				throw new ArgumentNullException("model");
+			}
+			if (string.IsNullOrEmpty(columnName))
+			{
+				throw new ArgumentException("The column name should be specified.", "columnName");
+			}
+			if (string.IsNullOrEmpty(name))
+			{
+				throw new ArgumentException("The attribute name should be specified.", "name");
+			}
+
+			Entity entity = ResolveItem<Entity>(model, entityId);
+			var dataSourceView = (RelationalDataSourceView)model.DataSourceView;
+			IBindingFactory bindingFactory = generatorFactory.CreateBindingFactory(dataSourceView);
+			var existingAttributes = entity.Attributes.ToList();
+
+			ISemanticModelGenerator generator = generatorFactory.CreateSemanticModelGenerator(dataSourceView, GeneratorScope.Attribute);
+			generator.RestrictEntities(x => x == entity);
+			generator.RestrictAttributes(x => !existingAttributes.Contains(x));
+			model = generator.GenerateUnits(model, new ISemanticModelUnitDescription[] { new AttributeDescription(entity, bindingFactory.CreateColumnBinding(columnName)) });
+
+			Attribute attribute = entity.Attributes.FirstOrDefault(x => !existingAttributes.Contains(x));
+			if (attribute == null)
+			{
+				throw new ArgumentException(string.Format("The column '{0}' was not found.", columnName), "columnName");
+			}
+			attribute.Name = name;
+			attribute.Description = description;
+			return model;
 		}
 
 		public static SemanticModel InsertAttribute(IGeneratorFactory generatorFactory, SemanticModel model, string entityId, IEnumerable<string> roleIds, string attributeId, string name, string description, Guid insertedAttributeId)
@@ -254,7 +405,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Data
 			// Stored procedure and table function results are kept as they are; their columns are
 			// never removed from the view.
 			if (t.Type == GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.TableType.StoredProcedure
-					|| t.Type == GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.TableType.TableFunction)
+					|| t.Type == GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.TableType.Function)
 			{
 				return false;
 			}

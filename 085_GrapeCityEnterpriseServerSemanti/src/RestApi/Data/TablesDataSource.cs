@@ -14,6 +14,7 @@ using GrapeCity.DataModel.SemanticModeling.Extensibility.Generation;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing;
 using Column = GrapeCity.DataModel.RelationalProvider.Definition.Column;
+using Table = GrapeCity.DataModel.RelationalProvider.Definition.Table;
 
 namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Data
 {
@@ -250,6 +251,38 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Data
 
             IBindingFactory bindingFactory = generatorFactory.CreateBindingFactory(dataSourceView);
             return bindingFactory.CreateBinding(table).Name;
+        }
+
+        /// <summary>
+        /// Adds to a table already in the view the columns its database table has gained since.
+        /// The columns already there are kept, so what is bound to them stays valid.
+        /// </summary>
+        private static void UpdateTable(IGeneratorFactory generatorFactory, IUserContextProvider userContextProvider, SemanticModel model, Table table)
+        {
+            var dataSourceView = (RelationalDataSourceView)model.DataSourceView;
+            var dataSource = dataSourceView.DataSources[0];
+            var dbTable = dataSourceView.GetSchema(SchemaType.Table, new SchemaFilter(table.DbSchemaName, table.DbTableName), userContextProvider)
+                .OfType<TableItem>()
+                .FirstOrDefault();
+            if (dbTable == null)
+            {
+                return;
+            }
+
+            var columnDescriptions = dbTable.Columns
+                .Where(x => table.Columns.All(c => c.DbColumnName != x.Name))
+                .Select(x => new ColumnDescription(dataSource.Name, table, x.Name, string.Empty))
+                .ToArray();
+            if (columnDescriptions.Length == 0)
+            {
+                return;
+            }
+
+            IDataSourceViewGenerator dsvGenerator = generatorFactory.CreateDataSourceViewGenerator(dataSource, model.GetCommandTimeout(), columnDescriptions);
+            using (ConnectionStringFacility.IDataSourceViewState dataSourceViewState = ConnectionStringFacility.ProcessConnectionStringTokens(dataSourceView, userContextProvider))
+            {
+                model.DataSourceView = dataSourceViewState.DataSourceView = dsvGenerator.GenerateUnits(dataSourceView, columnDescriptions);
+            }
         }
 
         private static bool IsUniqueName(IGeneratorFactory generatorFactory, IUserContextProvider userContextProvider, RelationalDataSourceView dataSourceView, string name, string schemaName)

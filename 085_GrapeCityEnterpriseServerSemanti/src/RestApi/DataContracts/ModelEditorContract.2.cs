@@ -1,10 +1,7 @@
 using GrapeCity.DataModel.RelationalProvider;
 using GrapeCity.DataModel.RelationalProvider.Definition;
-using GrapeCity.DataModel.RelationalProvider.Expressions;
-using GrapeCity.DataModel.RelationalProvider.Expressions.BinaryExpressionProviders;
 using GrapeCity.DataModel.SemanticModeling.Definition;
 using GrapeCity.Enterprise.Server.Semantic.Management.Controls;
-using GrapeCity.Enterprise.Server.Semantic.RestApi.Controllers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System;

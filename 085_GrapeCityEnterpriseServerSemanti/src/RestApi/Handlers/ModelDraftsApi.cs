@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using GrapeCity.Enterprise.Storage.Facade;
-using GrapeCity.Enterprise.Storage.Extension.DocumentStorage;
 using GrapeCity.Enterprise.Server.Semantic.Extensibility.Documents;
 using GrapeCity.Enterprise.Server.Semantic.Management.Resources;
 using GrapeCity.Enterprise.Server.Semantic.Migration;

@@ -18,7 +18,6 @@ using GrapeCity.DataModel.RelationalProvider.Generation;
 using GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools;
 using GrapeCity.DataModel.RelationalProvider.Serialization;
 
-using GrapeCity.DataModel.SemanticModeling.Serialization.Model;
 
 using GrapeCity.DataModel.SemanticProvider;
 using GrapeCity.DataModel.SemanticProvider.Data;
@@ -28,12 +27,9 @@ using GrapeCity.Enterprise.Server.Semantic.RestApi.DataContracts;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Data;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.ModelEditor;
-using GrapeCity.Enterprise.Server.Semantic.Storage;
 using GrapeCity.Enterprise.Server.Semantic.Migration;
 using GrapeCity.Enterprise.Server.Semantic.Management.Data;
-using GrapeCity.Enterprise.Server.Semantic.Management.Serialization;
 using GrapeCity.Enterprise.Server.Semantic.Management.Controls.ModelEditorImpl;
-using GrapeCity.Enterprise.Server.Semantic.Database;
 
 using GrapeCity.Enterprise.Storage.Facade;
 
@@ -42,6 +38,8 @@ using GrapeCity.Enterprise.Server.Semantic.Management.Resources;
 using Attribute = GrapeCity.DataModel.SemanticModeling.Definition.Attribute;
 using Expression = GrapeCity.DataModel.SemanticModeling.Definition.Expression;
 using IServiceProvider = System.IServiceProvider;
+using GrapeCity.Enterprise.Server.Semantic.RestApi.Exceptions;
+using IUserContextProvider = GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing.IUserContextProvider;
 
 namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
 {
@@ -51,6 +49,11 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
         public ParameterValueContract[] GetValuesForAttributeReference(string id, Guid attributeId)
         {
             SemanticModel model = _modelDraftStorage.GetSemanticModel(id, _session);
+            return GetValuesForAttributeReference(model, attributeId);
+        }
+
+        private ParameterValueContract[] GetValuesForAttributeReference(SemanticModel model, Guid attributeId)
+        {
             Attribute attribute = FindItem<Attribute>(model, attributeId);
 
             ParameterValueContract[] ret;
@@ -273,7 +276,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
 
             // Parameter metadata is looked up only for procedure bindings. For tables and queries,
             // null is passed on.
-            ProcedureParameterInfo[] procedureParameters = entityContract.BindingType == TableType.Procedure ?
+            ProcedureParameterInfo[] procedureParameters = entityContract.BindingType == TableType.StoredProcedure ?
                 GetProcedureParameterInfo(entityContract.Binding, model.DataSourceView) :
                 null;
 
@@ -285,7 +288,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
         {
             SemanticModel model = _modelDraftStorage.GetSemanticModel(id, _session);
 
-            ProcedureParameterInfo[] procedureParameters = entityContract.BindingType == TableType.Procedure ?
+            ProcedureParameterInfo[] procedureParameters = entityContract.BindingType == TableType.StoredProcedure ?
                 GetProcedureParameterInfo(entityContract.Binding, model.DataSourceView) :
                 null;
 
@@ -336,7 +339,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
         {
             SemanticModel model = _modelDraftStorage.GetSemanticModel(id, _session);
 
-            ProcedureParameterInfo[] procedureParameters = entityContract.BindingType == TableType.Procedure ?
+            ProcedureParameterInfo[] procedureParameters = entityContract.BindingType == TableType.StoredProcedure ?
                 GetProcedureParameterInfo(entityContract.Binding, model.DataSourceView) :
                 null;
 

@@ -1,3 +1,5 @@
+using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
+using GrapeCity.Enterprise.Server.Semantic.RestApi.Exceptions;
 using System;
 using System.Data.Common;
 using System.IO;
@@ -5,26 +7,19 @@ using System.Linq;
 using System.Net;
 using GrapeCity.DataModel.RelationalProvider.Definition;
 using GrapeCity.DataModel.SemanticModeling.Definition;
-using GrapeCity.DataModel.SemanticModeling.Expressions;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition;
-using GrapeCity.Enterprise.Server.Document;
 using GrapeCity.Enterprise.Server.Semantic.Extensibility.Documents;
-using GrapeCity.Enterprise.Server.Semantic.Extensibility.OData;
 using GrapeCity.Enterprise.Server.Semantic.Management.Controls;
 using GrapeCity.Enterprise.Server.Semantic.Migration;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Data;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.DataContracts;
-using GrapeCity.Enterprise.Server.Semantic.RestApi.Extensions;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.ModelEditor;
-using GrapeCity.Enterprise.Server.Semantic.RestApi.Serialization;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing;
-using GrapeCity.Enterprise.Server.Semantic.Storage;
-using GrapeCity.Enterprise.Server.Semantic.Utilities;
-using GrapeCity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
-using GrapeCity.Enterprise.Storage.Governance;
 using Attribute = GrapeCity.DataModel.SemanticModeling.Definition.Attribute;
+using AttributeType = GrapeCity.Enterprise.Server.Semantic.RestApi.DataContracts.AttributeType;
+using Column = GrapeCity.DataModel.RelationalProvider.Definition.Column;
 
 namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
 {
@@ -251,7 +246,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
 
             // Only procedure bindings need parameter info. For any other binding type the value is
             // null.
-            ProcedureParameterInfo[] parameters = newEntity.BindingType == TableType.Procedure
+            ProcedureParameterInfo[] parameters = newEntity.BindingType == TableType.StoredProcedure
                 ? GetProcedureParameterInfo(newEntity.Binding, model.DataSourceView)
                 : null;
 

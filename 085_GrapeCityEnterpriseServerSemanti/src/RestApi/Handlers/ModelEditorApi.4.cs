@@ -1,3 +1,5 @@
+using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
+using GrapeCity.Enterprise.Server.Semantic.RestApi.Exceptions;
 using System;
 using System.Net;
 using System.Text.RegularExpressions;
@@ -14,16 +16,14 @@ using Servicing;
 using System.Linq;
 using Core;
 using Data;
-using RelationalProvider.Generation;
-using RelationalProvider;
-using RelationalProvider.Data;
-using SemanticModeling.Extensibility.Generation;
-using Generation;
-using Core.Extensions;
+using GrapeCity.DataModel.RelationalProvider.Generation;
+using GrapeCity.DataModel.RelationalProvider;
+using GrapeCity.DataModel.RelationalProvider.Data;
+using GrapeCity.DataModel.SemanticModeling.Extensibility.Generation;
 using ModelEditor;
 using Resources;
-using Storage;
 using Attribute = GrapeCity.DataModel.SemanticModeling.Definition.Attribute;
+using ProcedureParameterDescription = GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools.ProcedureParameterDescription;
 
 public sealed partial class ModelEditorApi : IModelEditorApi
 {
@@ -331,7 +331,7 @@ public sealed partial class ModelEditorApi : IModelEditorApi
                 tableId = TablesDataSource.InsertQuery(generatorFactory, userContextProvider, model, newEntity.Name
                     , newEntity.Description, newEntity.Binding, newEntity.Query);
                 break;
-            case TableType.Procedure:
+            case TableType.StoredProcedure:
                 // A procedure with no supplied parameters is still inserted, with an empty
                 // parameter list.
                 IEnumerable<ProcedureParameterDescription> parameters = newEntity.Parameters == null || procedureParameters == null

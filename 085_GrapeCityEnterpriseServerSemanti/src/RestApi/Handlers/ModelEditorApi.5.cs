@@ -1,3 +1,4 @@
+using GrapeCity.Enterprise.Server.Semantic.RestApi.Exceptions;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,7 +19,6 @@ using GrapeCity.Enterprise.Server.Semantic.RestApi.Data;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.DataContracts;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.ModelEditor;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing;
-using GrapeCity.Enterprise.Server.Semantic.Storage;
 using GrapeCity.Enterprise.Server.Semantic.Validation;
 using Attribute = GrapeCity.DataModel.SemanticModeling.Definition.Attribute;
 
@@ -136,7 +136,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
                 case TableType.Table:
                 case TableType.View:
                     return TablesDataSource.GetTableData(generatorFactory, userContextProvider, model, binding, behavior);
-                case TableType.SQLQuery:
+                case TableType.Query:
                     // When the SQL query text is only the formatted binding, the query is cleared
                     // so GetQueryData works from the binding alone rather than running that text
                     // as a separate query.
@@ -325,9 +325,9 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
             ValidateModelItem(newEntity);
             // A SQL query entity may have an empty binding, while every other binding type
             // requires one.
-            if (newEntity.BindingType != TableType.SQLQuery && string.IsNullOrEmpty(newEntity.Binding))
+            if (newEntity.BindingType != TableType.Query && string.IsNullOrEmpty(newEntity.Binding))
                 throw new InvalidRequestException("The entity binding must be specified.");
-            if (newEntity.BindingType == TableType.SQLQuery && string.IsNullOrEmpty(newEntity.Query))
+            if (newEntity.BindingType == TableType.Query && string.IsNullOrEmpty(newEntity.Query))
                 throw new InvalidRequestException("The entity query must be specified.");
             // Parameters are checked only for stored procedures; for other binding types they are
             // ignored here.

@@ -13,17 +13,11 @@ using Attribute = GrapeCity.DataModel.SemanticModeling.Definition.Attribute;
 using GrapeCity.Enterprise.Server.Semantic.Management.Controls;
 using System.IO;
 using GrapeCity.DataModel.RelationalProvider;
-using GrapeCity.DataModel.SemanticProvider.Reporting;
 using GrapeCity.Enterprise.Server.Semantic.Management;
 using System.Xml.Linq;
 using System.Security.Permissions;
-using GrapeCity.DataModel.RelationalProvider.Supports;
-using GrapeCity.Enterprise.Server.Semantic.Management.Controls.Models;
 using GrapeCity.Enterprise.Server.Semantic.Management.Resources;
-using GrapeCity.Enterprise.Server.Semantic.Validation.EntityValidators;
-using GrapeCity.Enterprise.Server.Semantic.RestApi.Security;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing;
-using GrapeCity.Enterprise.Server.Semantic.Common;
 using GrapeCity.Enterprise.Server.Semantic.Migration;
 using System.Security.Claims;
 using Newtonsoft.Json;
@@ -251,7 +245,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
 
             // Checks uniqueness against the base entity, after any old role was removed, so
             // reusing the removed role's name is allowed.
-            CheckRoleNameUniqueness(entity1, input.name);
+            RelationEditorHelper.CheckRoleNameUniqueness(entity1, input.name);
 
             RelationalDataSourceView sourceView = (RelationalDataSourceView)semanticModel.DataSourceView;
             // The relation in the data source view is created only when no relation with this

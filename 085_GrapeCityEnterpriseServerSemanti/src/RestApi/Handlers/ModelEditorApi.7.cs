@@ -1,3 +1,4 @@
+using GrapeCity.Enterprise.Server.Semantic.RestApi.DataContracts;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -20,9 +21,7 @@ using GrapeCity.Enterprise.Server.Semantic.Management.Resources;
 using GrapeCity.Enterprise.Server.Semantic.Migration;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Data;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing;
-using GrapeCity.Enterprise.Storage.Extension.DocumentStorage;
 using GrapeCity.Enterprise.Storage.Facade;
-using InputFilterItem = GrapeCity.Enterprise.Server.Semantic.Migration.InputFilterItem;
 using Attribute = GrapeCity.DataModel.SemanticModeling.Definition.Attribute;
 using DataType = GrapeCity.DataModel.SemanticModeling.Definition.DataType;
 using Role = GrapeCity.DataModel.SemanticModeling.Definition.Role;

@@ -12,12 +12,12 @@ using GrapeCity.Enterprise.Server.Semantic.RestApi.Data;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.DataContracts;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.ModelEditor;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing;
-using GrapeCity.Enterprise.Server.Semantic.RestApi.Services.DataModeling;
 using GrapeCity.Enterprise.Server.Semantic.Validation;
 using GrapeCity.Enterprise.Storage.Facade;
 using Newtonsoft.Json;
 using GrapeCity.Enterprise.Server.Semantic.Core;
 using Attribute = GrapeCity.DataModel.SemanticModeling.Definition.Attribute;
+using AttributeType = GrapeCity.DataModel.SemanticModeling.Definition.AttributeType;
 using ValidationResult = GrapeCity.Enterprise.Server.Semantic.RestApi.DataContracts.ValidationResult;
 
 namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers

@@ -1,3 +1,4 @@
+using GrapeCity.Enterprise.Server.Semantic.RestApi.DataContracts;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -357,7 +358,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
         {
             var semanticModel = this._modelDraftStorage.GetSemanticModel(id, this._session);
 
-            var entity = this.FindEntity(semanticModel, entityId);
+            var entity = FindEntity(semanticModel, entityId);
             var attribute = this.GetAttribute(entity, attributeId);
 
             // A fixed-format attribute offers only its own format, with the same text for display

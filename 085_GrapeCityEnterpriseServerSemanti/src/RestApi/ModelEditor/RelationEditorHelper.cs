@@ -1,3 +1,5 @@
+using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
+using GrapeCity.Enterprise.Server.Semantic.RestApi.Exceptions;
 namespace GrapeCity.Enterprise.Server.Semantic.RestApi.ModelEditor
 {
     using DataContracts;
@@ -7,7 +9,6 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.ModelEditor
     using System.Linq;
     using System.Text.RegularExpressions;
     using GrapeCity.DataModel.SemanticModeling.Definition;
-    using RestApi.Extensions;
 
     [MigrationInfo("ARS 12.2 release", "ars9.sln", "RestApi", "RelationEditorHelper.cs")]
     internal static class RelationEditorHelper
@@ -83,7 +84,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.ModelEditor
             }
         }
 
-        private static void CheckRoleNameUniqueness(Entity baseEntity, string name)
+        internal static void CheckRoleNameUniqueness(Entity baseEntity, string name)
         {
             var findField = baseEntity.Fields.Find(name);
             if (findField != null)

@@ -1,8 +1,8 @@
+using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
 using GrapeCity.Enterprise.Server.Semantic.Core.Servicing;
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
 using GrapeCity.DataModel.SemanticModeling.Extensibility.Generation;
@@ -111,7 +111,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing
         {
             return new IDataSourceViewGeneratorTool[]
             {
-                new RelationFinder(composite: true),
+                new RelationFinder(true),
                 new TableStatisticsProvider(),
                 new ColumnUniquenessStatisticsProvider(),
                 new ColumnWidthStatisticsProvider(),

@@ -1,3 +1,5 @@
+using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
+using GrapeCity.Enterprise.Server.Semantic.RestApi.Exceptions;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -7,19 +9,11 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using GrapeCity.DataModel.SemanticModeling.Definition;
-using GrapeCity.Enterprise.Server.Semantic.Core.Diagnostics;
-using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
-using GrapeCity.Enterprise.Server.Semantic.Core.Security;
 using GrapeCity.Enterprise.Server.Semantic.Extensibility.Documents;
-using GrapeCity.Enterprise.Server.Semantic.Storage;
 using GrapeCity.Enterprise.Storage.Facade;
 using Grapecity.Enterprise.Server.Storage;
 using System.Timers;
-using GrapeCity.DataModel.SemanticModeling.Expression;
 using GrapeCity.DataModel.SemanticModeling;
-using GrapeCity.DataModel.SemanticModeling.Dimension;
-using GrapeCity.DataModel.SemanticModeling.Link;
-using GrapeCity.DataModel.SemanticModeling.Measure;
 using System.Security.Permissions;
 using NewLife.Caching;
 
@@ -56,6 +50,10 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing
 			{
 				_redis = new RedisHelper(configuration);
 			}
+			// Unsaved drafts are written, and idle ones dropped, on every tick.
+			_hashWorkerTimer = new System.Timers.Timer(autoSaveInterval.TotalMilliseconds);
+			_hashWorkerTimer.Elapsed += OnHashWorkerTimerElapsed;
+			_hashWorkerTimer.Enabled = true;
 		}
 		public SemanticModel GetSemanticModel(string modelId, IStorageSession session)
 		{
@@ -149,6 +147,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing
 
 		public void Dispose()
 		{
+			_hashWorkerTimer.Dispose();
 		}
 
 		#region Auto Save
@@ -268,9 +267,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing
 					{
 						session.DeleteAttachmentById<ModelDraft>(modelDraft.AttachmentId);
 					}
-					// isForceWrite overwrites the draft record whatever its current state in
-					// storage.
-					session.Update(modelDraft.Id, modelDraft.Value, dataAttachmentId, isForceWrite: true);
+					session.Update(modelDraft.Id, modelDraft.Value, dataAttachmentId);
 				}
 			}
 			catch (Exception ex)

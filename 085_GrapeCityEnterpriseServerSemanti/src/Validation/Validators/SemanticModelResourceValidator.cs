@@ -1,3 +1,5 @@
+using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
+using GrapeCity.Enterprise.Server.Semantic.Management.Resources;
 using GrapeCity.DataModel.RelationalProvider;
 using GrapeCity.DataModel.RelationalProvider.Data;
 using GrapeCity.DataModel.RelationalProvider.Definition;
@@ -11,10 +13,8 @@ using GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition;
 using GrapeCity.DataModel.SemanticModeling.Serialization;
 using GrapeCity.DataModel.SemanticProvider.Compilation;
 using GrapeCity.Enterprise.Server.Semantic.Core;
-using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
 using GrapeCity.Enterprise.Server.Semantic.Migration;
 using GrapeCity.Enterprise.Server.Semantic.Validation.Servicing;
-using GrapeCity.Enterprise.Server.Semantic.Validation.Resources;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -23,6 +23,8 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Schema;
 using Column = GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.Column;
+using Table = GrapeCity.DataModel.RelationalProvider.Definition.Table;
+using Parameter = GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition.Parameter;
 
 namespace GrapeCity.Enterprise.Server.Semantic.Validation.Validators
 {

@@ -39,6 +39,10 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.SemanticModelTools
         Month,
         MonthName,
         QuarterNumber,
-        Year
+        Year,
+        DayName,
+        FullMonthName,
+        Number,
+        YearName
     }
 }

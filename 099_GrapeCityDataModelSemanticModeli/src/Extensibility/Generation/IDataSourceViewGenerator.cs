@@ -32,14 +32,19 @@ public interface IDataSourceViewGeneratorTool
 	void Run(DataSourceView dataSourceView);
 }
 /// <summary>
-/// Schema is value zero; reordering the members renumbers them.
+/// What reading a unit's data returns: its columns only (Schema), or its rows too (Default). The
+/// other names are the ones callers use for the same two kinds.
 /// </summary>
 public enum GetDataBehavior
 {
 	Schema,
-	Sample,
 	Default,
-	SchemaOnly,
-	FillSchema,
-	FillData
+	SchemaOnly = Schema,
+	FillSchema = Schema,
+	NoData = Schema,
+	FillData = Default,
+	Sample = Default,
+	Preview = Default,
+	Execute = Default,
+	None = Default
 }

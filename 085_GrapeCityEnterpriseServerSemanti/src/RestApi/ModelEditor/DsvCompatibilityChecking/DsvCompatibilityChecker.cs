@@ -1,10 +1,10 @@
+using GrapeCity.Enterprise.Server.Semantic.RestApi.Exceptions;
 using GrapeCity.Enterprise.Server.Semantic.Core.Servicing;
 using GrapeCity.Enterprise.Server.Semantic.Migration;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Resources;
 using GrapeCity.DataModel.RelationalProvider.Definition;
 using GrapeCity.DataModel.SemanticModeling.Definition;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition;
-using GrapeCity.DataModel.SemanticModeling.RelationalModel.Extensions;
 using System;
 using System.Linq;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Linq;
 using GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools;
 using GrapeCity.DataModel.SemanticModeling.Definition;
 using GrapeCity.DataModel.SemanticModeling.RelationalModel.Definition;
-using GrapeCity.DataModel.SemanticModeling.RelationalModel.Extensions;
 using GrapeCity.Enterprise.Server.Semantic.Migration;
 using System;
 using GrapeCity.DataModel.SemanticModeling.Extensibility.Generation;
