@@ -69,6 +69,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Common
         Value,
         ValueList,
         Expression,
+        FUNCTION,
+        WHERE_FILTER,
+        NUMBER,
+        ATTRIBUTE_WHERE,
+        PARAMETER,
+        STRING,
+        BOOLEAN,
 
         // Other spellings of the same kinds.
         Column = Attribute,

@@ -22,6 +22,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Model
 
         public override string BaseEntity => _entity;
 
+        public override void ChangeBaseEntity(string entityName)
+        {
+            if (!string.IsNullOrEmpty(entityName))
+            {
+                _entity = entityName;
+            }
+        }
+
         public override IEnumerable<QueryColumn> QueryColumns => _queryColumns;
 
         public override RowContext GetRowContext()

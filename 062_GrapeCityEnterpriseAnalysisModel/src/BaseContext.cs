@@ -36,9 +36,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Model
             Merge(items);
         }
 
-        public void Remove(T item)
+        public bool Remove(T item)
         {
-            _items.Remove(item);
+            return _items.Remove(item);
+        }
+
+        public void Clear()
+        {
+            _items.Clear();
         }
 
         public void Merge(IEnumerable<T> items)

@@ -1,5 +1,4 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Elements;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Definition;
 using System;
 

@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Elements;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Model
 {

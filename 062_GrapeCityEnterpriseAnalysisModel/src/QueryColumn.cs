@@ -69,6 +69,12 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Model
 
         public bool IsOrder { get; set; } = false;
 
+        /// <summary>True when the column was given a name of its own.</summary>
+        public bool HasSetColumnName()
+        {
+            return !string.IsNullOrEmpty(_queryItem.Alias);
+        }
+
         public virtual bool IsAggregate()
         {
             return this.QueryItem.HasAggregateFunction();

@@ -47,6 +47,77 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Model
             _queryColumns.AddRange(columns);
         }
 
+        /// <summary>True when a column of that name was found and removed.</summary>
+        public bool RemoveColumn(string name)
+        {
+            var column = GetColumn(name);
+            return column != null && _queryColumns.Remove(column);
+        }
+
+        public bool RemoveColumn(QueryColumn column)
+        {
+            return _queryColumns.Remove(column);
+        }
+
+        /// <summary>The column of that name, compared ignoring case; null when there is none.</summary>
+        public QueryColumn GetColumn(string name)
+        {
+            return QueryColumns.FirstOrDefault(column => string.Equals(column.Name, name, System.StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The column equal to the given one, else the column of the same name.</summary>
+        public QueryColumn GetColumn(QueryColumn column)
+        {
+            return QueryColumns.FirstOrDefault(c => c.Equals(column)) ?? GetColumn(column.Name);
+        }
+
+        /// <summary>The group-by columns of the outer query that this table's rows are filtered by.</summary>
+        public GroupByContext GroupFilter { get; } = new GroupByContext();
+
+        /// <summary>Tables whose rows filter the rows of this table; each becomes a child of it.</summary>
+        public IReadOnlyList<QueryTable> FilterTables => _filterTables;
+
+        private readonly List<QueryTable> _filterTables = new List<QueryTable>();
+
+        public void AddFilterTable(QueryTable table)
+        {
+            table.Parent = this;
+            _filterTables.Add(table);
+        }
+
+        public void AddFilterTables(IEnumerable<QueryTable> tables)
+        {
+            foreach (var table in tables.ToList())
+            {
+                AddFilterTable(table);
+            }
+        }
+
+        /// <summary>Makes the table read from the named entity; a null or empty name keeps it.</summary>
+        public virtual void ChangeBaseEntity(string entityName)
+        {
+            if (!string.IsNullOrEmpty(entityName) && entityName != BaseEntity)
+            {
+                throw new System.NotSupportedException($"The base entity of a {GetType().Name} cannot be changed.");
+            }
+        }
+
+        /// <summary>Copies the filter, order, group filter, filter tables and paging of this table to the given one.</summary>
+        internal void CopyStateTo(QueryTable table)
+        {
+            table.AddColumns(QueryColumns.Select(column => column.CloneColumn()));
+            table._filterContext = new FilterContext(FilterContext.Expressions);
+            table.OrderByContext = new OrderByContext();
+            table.OrderByContext.Merge(OrderByContext.Columns);
+            table.GroupFilter.Merge(GroupFilter);
+            table.AddFilterTables(FilterTables.Select(CalculatedTable.CloneTable));
+            table.Distinct = Distinct;
+            table.IsValueTable = IsValueTable;
+            table.LocalFilterParameters = LocalFilterParameters;
+            table.Limit = Limit;
+            table.Offset = Offset;
+        }
+
         public virtual FilterContext FilterContext
         {
             get => _filterContext;

@@ -6,7 +6,11 @@ using GrapeCity.Enterprise.Analysis.Modeling.Builder;
 using GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions.LocalEntity;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataAnalysisModelAdapter;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
 using GrapeCity.Enterprise.Analysis.Modeling.Serialization;
 using GrapeCity.Enterprise.AnalysisModel.ProviderInfo;
 using Npgsql;
@@ -187,6 +191,36 @@ namespace Analysis.Tests
             Assert.Equal(2m, Convert.ToDecimal(rows.Single()[0]));
             rows = Query($"SELECT id, {running} FROM orders ORDER BY id");
             Assert.Equal(new[] { 10.50m, 15.00m, 22.00m, 23.25m }, rows.Select(r => Convert.ToDecimal(r[1])));
+        }
+
+        [Fact]
+        public void QueryTable_OverModel_BuildsSqlThatRunsOnPostgres()
+        {
+            var model = MapModel();
+            var context = new AnalysisModelContext(model, ModelHelper.CreatePathFinder(model.Model));
+            var table = new AttributeQueryTable("orders");
+            table.AddColumn(new AttributeColumn("customers.region", "region"));
+            table.AddColumn(new CalculatedColumn(new ExpressionItem("Sum", ExpressionType.Function, new[] { new ExpressionItem("orders.amount", ExpressionType.Attribute) }), null, "total"));
+            table.SetFilterContext(new FilterContext(ExpressionItem.CreateBinaryOperator(">=", new ExpressionItem("orders.amount", ExpressionType.Attribute), new ExpressionItem(5, ExpressionType.Constant))));
+
+            var result = new QueryModelActuator(context).BuildQueryModel(table);
+
+            var rows = Query(result.Query).ToDictionary(r => (string)r[0], r => Convert.ToDecimal(r[1]));
+            Assert.Equal(new Dictionary<string, decimal> { ["North"] = 10.50m, ["South"] = 7.00m }, rows);
+            Assert.Equal(new[] { "region", "total" }, result.DataFields.Select(f => f.Name));
+            Assert.Contains("customers", result.Entities);
+        }
+
+        [Fact]
+        public void QueryTable_UnknownFunction_FailsCompilation()
+        {
+            var model = MapModel();
+            var context = new AnalysisModelContext(model, ModelHelper.CreatePathFinder(model.Model));
+            var table = new AttributeQueryTable("orders");
+            table.AddColumn(new CalculatedColumn(new ExpressionItem("Median", ExpressionType.Function, new[] { new ExpressionItem("orders.amount", ExpressionType.Attribute) }), null, "middle"));
+
+            var error = Assert.Throws<CompilationException>(() => new QueryModelActuator(context).BuildQueryModel(table));
+            Assert.Equal("Function 'Median' is not supported.", error.Message);
         }
 
         private sealed class TestContextValues : IContextValueProvider

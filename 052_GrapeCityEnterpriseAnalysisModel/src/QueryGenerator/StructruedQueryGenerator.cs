@@ -164,7 +164,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.QueryGenerator
         private string GetFunctionName(ExpressionItem expressionItem)
         {
             string functionNameOrNumber = expressionItem.Value.ToString();
-            return expressionItem.Type == ExpressionType.NUMBER ? functionNameOrNumber : FunctionMapper.GetFunction(functionNameOrNumber, ExpressionType.WHERE_FILTER == expressionItem.Type);
+            return expressionItem.Type == ExpressionType.NUMBER || expressionItem.Type == ExpressionType.Function ? functionNameOrNumber : FunctionMapper.GetFunction(functionNameOrNumber, ExpressionType.WHERE_FILTER == expressionItem.Type || ExpressionType.UnaryOperator == expressionItem.Type);
         }
 
         /// <summary>
@@ -476,14 +476,22 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.QueryGenerator
                 case ExpressionType.NUMBER:
                 case ExpressionType.FUNCTION:
                 case ExpressionType.WHERE_FILTER:
+                case ExpressionType.Function:
+                case ExpressionType.BinaryOperator:
+                case ExpressionType.UnaryOperator:
+                case ExpressionType.Operator:
                     expression.Node = this.CreateFunctionNode(entity, expressionItem);
                     return expression;
 
                 case ExpressionType.ATTRIBUTE_WHERE:
+                case ExpressionType.Attribute:
+                case ExpressionType.Property:
+                case ExpressionType.Reference:
                     var (_, attrExpr) = this.CtrateAttributeExpression(entity, expressionItem);
                     return attrExpr;
 
                 case ExpressionType.PARAMETER:
+                case ExpressionType.Parameter:
                     string parameterName = expressionItem.Value.ToString();
                     var theOtherAttrDataType = GetTheOtherAttributeDataType(entity, expressionItem);
                     Parameter parameter = new Parameter();
@@ -498,6 +506,12 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.QueryGenerator
                     return expression;
                 case ExpressionType.BOOLEAN:
                 case ExpressionType.STRING:
+                case ExpressionType.Constant:
+                case ExpressionType.String:
+                case ExpressionType.Integer:
+                case ExpressionType.Boolean:
+                case ExpressionType.DateTime:
+                case ExpressionType.Null:
                     LiteralNode literalNode = new LiteralNode();
                     var dataType1 = GetTheOtherAttributeDataType(entity, expressionItem);
                     // The type comes from the compared attribute when there is one. Otherwise it

@@ -1,6 +1,5 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Definition;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DQLParser;
 using System;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.SqlBuilder

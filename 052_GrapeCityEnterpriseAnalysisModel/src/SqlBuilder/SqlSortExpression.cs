@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Common.Abstractions.Model;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Definition;
 

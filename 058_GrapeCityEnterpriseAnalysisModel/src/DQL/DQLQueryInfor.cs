@@ -51,6 +51,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DQL
         /// 属性名使用[AS]ColumnAlias.TableAlias形式输出
         /// </summary>
         TableAttribute,
+        Default = FullPath,
     }
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Definition;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.QueryModel;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
 {

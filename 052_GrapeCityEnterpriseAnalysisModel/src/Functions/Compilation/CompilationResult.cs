@@ -4,23 +4,23 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
 {
     public class CompilationResult
     {
-        private readonly List<Definition.Error> _errors = new List<Definition.Error>();
+        private readonly List<Query.Definition.Error> _errors = new List<Query.Definition.Error>();
 
         public CompilationResult()
         {
         }
 
-        internal CompilationResult(Definition.Error error)
+        internal CompilationResult(Query.Definition.Error error)
         {
             _errors.Add(error);
         }
 
-        internal CompilationResult(IEnumerable<Definition.Error> errors)
+        internal CompilationResult(IEnumerable<Query.Definition.Error> errors)
         {
             _errors.AddRange(errors);
         }
 
-        public IList<Definition.Error> Errors
+        public IList<Query.Definition.Error> Errors
         {
             get { return _errors; }
         }
@@ -31,7 +31,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
             {
                 // Only entries at ErrorLevel.Error count as failure; a result holding just
                 // lower-level entries is still successful, and an empty one is too.
-                return !Errors.Any(error => error.Level == Definition.ErrorLevel.Error);
+                return !Errors.Any(error => error.Level == Query.Definition.ErrorLevel.Error);
             }
         }
 
@@ -50,5 +50,5 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
         }
     }
 
-    public class ErrorCollection : List<Definition.Error> { };
+    public class ErrorCollection : List<Query.Definition.Error> { };
 }

@@ -3,9 +3,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
+	using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 	using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 	using GrapeCity.Enterprise.Analysis.Modeling.Query.Definition;
-	using GrapeCity.Enterprise.Analysis.Modeling.Query.QueryModel;
 
 
 

@@ -1,5 +1,4 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Model;
 using static System.Diagnostics.Debug;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Definition;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.QueryModel;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Definition;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.QueryModel;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
 {

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Definition;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Definition.Datatypes;
 using static GrapeCity.Enterprise.Analysis.Modeling.Query.Definition.Error;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.QueryModel;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
 {
@@ -161,6 +160,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
     public abstract class SemanticQueryCompiler
     {
         private readonly FunctionCompilerManager _functionCompilerManager;
+
+        public static SemanticQueryCompiler DefaultInstance = new DefaultSemanticQueryCompiler(QueryFunctionCompilerManager.Instance);
 
         internal SemanticQueryCompiler(FunctionCompilerManager functionCompilerManager)
         {

@@ -1,5 +1,4 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Definition;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.QueryModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -88,6 +89,20 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Definition
         internal static bool IsComparisonFunction(string functionName)
         {
             return ComparisonFunctionNames.Any(name => name == functionName);
+        }
+
+        /// <summary>True for a call of a comparison function, such as EqualTo(a, b).</summary>
+        internal static bool IsComparisonExpression(ExpressionItem expression)
+        {
+            return expression.Type == ExpressionType.Function && IsComparisonFunction(expression.Value.ToString());
+        }
+
+        /// <summary>True for a call of And, Or or Not.</summary>
+        internal static bool IsLogicExpression(ExpressionItem expression)
+        {
+            var name = expression.Value.ToString();
+            return expression.Type == ExpressionType.Function
+                && (name == FunctionNames.And || name == FunctionNames.Or || name == FunctionNames.Not);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Commands.Expressions.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.SqlBuilder;

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions
+{
+    /// <summary>
+    /// Relation paths between the entities of a model context, read through IModelContext.GetPath.
+    /// </summary>
+    public static class ModelContextPathExtension
+    {
+        /// <summary>
+        /// The path joining the two entities and the entity it starts from: the path from the
+        /// first to the second when there is one, else the path from the second to the first;
+        /// (null, null) when neither reaches the other.
+        /// </summary>
+        public static (IEntity endEntity, IReadOnlyList<IRelation> paths) GetPaths(this IModelContext model, string baseEntityName, string targetEntityName)
+        {
+            var paths = model.GetPath(baseEntityName, targetEntityName);
+            if (paths != null)
+            {
+                return (model.GetEntity(baseEntityName), paths);
+            }
+            paths = model.GetPath(targetEntityName, baseEntityName);
+            if (paths != null)
+            {
+                return (model.GetEntity(targetEntityName), paths);
+            }
+            return (null, null);
+        }
+
+        /// <summary>True when one of the two entities reaches the other, or both are the same.</summary>
+        public static bool HasConsistentPath(this IModelContext model, string baseEntityName, string targetEntityName)
+        {
+            return string.Equals(baseEntityName, targetEntityName, StringComparison.OrdinalIgnoreCase)
+                || model.GetPaths(baseEntityName, targetEntityName).paths != null;
+        }
+
+        /// <summary>Adds the names of the entities along the path, from its start, that the list lacks.</summary>
+        public static void GetPathEntitys(this IModelContext model, IEntity endEntity, IEnumerable<IRelation> paths, ICollection<string> entities)
+        {
+            var names = new[] { endEntity?.Name }.Concat(paths.Select(relation => relation.TargetEntity?.Name));
+            foreach (var name in names.Where(name => name != null))
+            {
+                if (!entities.Contains(name))
+                {
+                    entities.Add(name);
+                }
+            }
+        }
+
+        /// <summary>True when a step of the path goes from one row to many.</summary>
+        public static bool HasToManyPath(this IModelContext model, IEntity endEntity, IEnumerable<IRelation> paths)
+        {
+            return paths.Any(relation => relation.TargetCardinality == Cardinality.Many || relation.TargetCardinality == Cardinality.ManyMay
+                || relation.TargetCardinality == Cardinality.ManyToMany);
+        }
+
+        /// <summary>
+        /// Orders entities so that one reaching another comes first: -1 when the first reaches
+        /// the second, 1 when the second reaches the first, 0 when neither does.
+        /// </summary>
+        [Obsolete]
+        public static int CompareEntity(this IModelContext model, string x, string y)
+        {
+            if (string.Equals(x, y, StringComparison.OrdinalIgnoreCase))
+            {
+                return 0;
+            }
+            if (model.GetPath(x, y) != null)
+            {
+                return -1;
+            }
+            return model.GetPath(y, x) != null ? 1 : 0;
+        }
+    }
+}
