@@ -59,7 +59,7 @@ namespace GrapeCity.Enterprise.CotManager
                 // The id stays null unless the transfer completed, so callers cannot purge files
                 // from an unfinished transport.
                 string? transportId = null;
-                if (result.TransportStatus is TransportStatus.Completed)
+                if (result.TransportStatus is TransportStatus.RemoteCopy)
                 {
                     transportId = (string) result.TransportID!;
                 }

@@ -9,7 +9,7 @@ namespace GrapeCity.Enterprise.CotManager.Internal
         /// The two Convert methods carry only the connection string and node id in each direction.
         /// </summary>
         public static AnalysisDbInfo Convert(this MonetDbNode node)
-            => new AnalysisDbInfo(AnalysisDatabaseType.MonetDb, node.ConnectionString, node.NodeID);
+            => new AnalysisDbInfo(AnalysisDatabaseType.MonetDB, node.ConnectionString, node.NodeID);
 
         public static MonetDbNode Convert(this AnalysisDbInfo dbInfo)
             => MonetDbNode.Create(dbInfo.NodeId, dbInfo.ConnectionString);

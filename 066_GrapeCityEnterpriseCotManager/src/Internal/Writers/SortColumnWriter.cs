@@ -34,7 +34,7 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Writers
 		private static readonly byte[] _empty = 
 			new byte[1];
 		private static Encoding _cnEncoding = 
-			System.Text.GB2312Encoding.Instance;
+			CodePagesEncodingProvider.Instance.GetEncoding("GB2312");
 
 
 		public void Write(BinaryWriter binaryWriter, object value)

@@ -14,5 +14,9 @@ namespace GrapeCity.Enterprise.CotManager.Abstractions
         Boolean,
         GUID,
         Binary,
+        // Names the writers (066) and the COT worker (068) use for the same types.
+        Guid = GUID,
+        Base64 = Binary,
+        General = Number,
     }
 }

@@ -25,6 +25,10 @@ namespace GrapeCity.Enterprise.CotManager.Abstractions
         /// </summary>
         public int ErrorCode { get => (int)Data["_errorCode"]; }
 
+        public CotManagerException(int errorCode, string message) : this(errorCode, message, null)
+        {
+        }
+
         public CotManagerException(int errorCode, string message, Exception innerException) : base(message, innerException)
         {
             // Data.Add throws on a duplicate key, so "_errorCode" cannot be passed to AddInfo.

@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using GrapeCity.Enterprise.CotManager.Abstractions;
+using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
+using GrapeCity.Enterprise.Data.Streaming.Client;
+using Grapecity.Enterprise.Scheduler.Facade.Extensions;
+using Grapecity.Enterprise.Scheduler.Facade.Models;
+using Grapecity.Enterprise.Scheduler.Facade.Servicing.Worker;
+using Grapecity.Enterprise.WorkerApp;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
+
+namespace Grapecity.Enterprise.CotWorker.Services
+{
+    /// <summary>
+    /// What the dataset plug-in sends with a "cot" task (the serialized part of its payload detail).
+    /// </summary>
+    public class CotWorkerPayload
+    {
+        public bool AppendData { get; set; }
+        public string CotKey { get; set; }
+        public bool AddSortColumns { get; set; }
+        public long RowCount { get; set; }
+    }
+
+    /// <summary>
+    /// Runs a "cot" task: reads the rows of the task's dataset from the server's dataset data
+    /// endpoint, converts each column to its COT type and creates (or appends to) the COT table.
+    /// The result carries what the plug-in keeps of it: CotKey, Columns, InsertedRows.
+    /// </summary>
+    public class CotWorkerTaskRunner : IWorkerTaskRunner, IPayloadBinding<CotWorkerPayload>
+    {
+        private readonly ICotDbManager _cotDbManager;
+        private readonly IConfiguration _configuration;
+        private readonly ILogger<CotWorkerTaskRunner> _logger;
+
+        public CotWorkerTaskRunner(ICotDbManager cotDbManager, IConfiguration configuration, ILogger<CotWorkerTaskRunner> logger)
+        {
+            _cotDbManager = cotDbManager;
+            _configuration = configuration;
+            _logger = logger;
+        }
+
+        public CotWorkerPayload Payload { get; set; }
+
+        public async Task<TaskResponseMessage> RunAsync(TaskSimpleRequestMessage task, CancellationToken token)
+        {
+            _logger.LogInformation("Building COT {cotKey} of dataset {datasetId}.", Payload?.CotKey, task.DocumentId);
+            try
+            {
+                var cotKey = Guid.Parse(Payload.CotKey);
+                await using var connection = new DatasetConnection($"Host={_configuration["Backend:ServerUrl"]};AccessToken={task.Token}");
+                connection.Open();
+                await using var command = connection.CreateCommand();
+                command.CommandText = "DatasetId=" + task.DocumentId;
+                await using var reader = await command.ExecuteReaderAsync(token);
+
+                var converters = Enumerable.Range(0, reader.FieldCount)
+                    .Select(i => CotDataTypeConversion.MakeValueConverter(reader.GetFieldType(i), GetClientDataType(reader.GetFieldType(i))))
+                    .ToArray();
+                var columns = converters.Select((c, i) => (reader.GetName(i), c.LogicalDataType, (bool?)null, CotColumnDataVizAIHint.None)).ToList();
+                var data = new RowBasedData { Columns = columns, Rows = ReadRows(reader, converters, token) };
+
+                long insertedRows;
+                if (Payload.AppendData)
+                {
+                    await _cotDbManager.AppendData(cotKey, data, Payload.RowCount, Payload.AddSortColumns);
+                    insertedRows = ((CountingRows)data.Rows).Count;
+                }
+                else
+                {
+                    insertedRows = await _cotDbManager.Create(cotKey, data, Payload.AddSortColumns);
+                }
+
+                var response = task.CreateSuccessResponse();
+                response.Result["CotKey"] = Payload.CotKey;
+                response.Result["Columns"] = JsonConvert.SerializeObject(columns.Select(c => new { ColumnName = c.Item1, DataType = c.LogicalDataType }));
+                response.Result["InsertedRows"] = insertedRows;
+                response.Result["Succeeded"] = true;
+                return response;
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "COT task of dataset {datasetId} failed.", task.DocumentId);
+                return task.CreateFailResponse(new TaskError { Message = ex.Message, Exception = ex.ToString() });
+            }
+        }
+
+        /// <summary>
+        /// The logical type name CotDataTypeConversion takes for a column of the given type.
+        /// </summary>
+        internal static string GetClientDataType(Type type)
+        {
+            if (type == typeof(bool)) return "boolean";
+            if (type == typeof(Guid)) return "guid";
+            if (type == typeof(byte[])) return "binary";
+            if (DataTypeHelper.DateTimeTypes.Contains(type)) return "datetime";
+            if (DataTypeHelper.IsNumericType(type)) return "number";
+            return "string";
+        }
+
+        private static IEnumerable<object[]> ReadRows(DbDataReader reader, CotDataTypeConversion.ConversionInfo[] converters, CancellationToken token)
+        {
+            return new CountingRows(Rows());
+
+            IEnumerable<object[]> Rows()
+            {
+                while (reader.Read())
+                {
+                    token.ThrowIfCancellationRequested();
+                    var row = new object[converters.Length];
+                    for (var i = 0; i < row.Length; i++)
+                    {
+                        row[i] = converters[i].Converter(reader.GetValue(i));
+                    }
+                    yield return row;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Counts the rows as the COT manager reads them, for appends, whose call returns no count.
+        /// </summary>
+        private class CountingRows : IEnumerable<object[]>
+        {
+            private readonly IEnumerable<object[]> _rows;
+
+            public CountingRows(IEnumerable<object[]> rows) => _rows = rows;
+
+            public long Count { get; private set; }
+
+            public IEnumerator<object[]> GetEnumerator()
+            {
+                foreach (var row in _rows)
+                {
+                    Count++;
+                    yield return row;
+                }
+            }
+
+            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
