@@ -1,5 +1,6 @@
 // Stand-in for the MonetDB database a cluster server node drives: every command is handed on to
-// PostgreSQL through Npgsql, and the schema/table meta is read from its information_schema.
+// PostgreSQL through Npgsql (MonetDB column types and COPY BINARY INTO through MonetDbBinaryCopy),
+// and the schema/table meta is read from its information_schema.
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
@@ -23,7 +24,12 @@ namespace Belrovan.MonetDb.Cluster.Server
         {
             await using var conn = new NpgsqlConnection(_connectionString);
             await conn.OpenAsync(token).ConfigureAwait(false);
-            await using var cmd = new NpgsqlCommand(command, conn);
+            if (MonetDbBinaryCopy.TryParse(command, out var schema, out var table, out var files))
+            {
+                await MonetDbBinaryCopy.LoadAsync(conn, schema, table, files, token).ConfigureAwait(false);
+                return;
+            }
+            await using var cmd = new NpgsqlCommand(MonetDbBinaryCopy.TranslateColumnTypes(command), conn);
             await cmd.ExecuteNonQueryAsync(token).ConfigureAwait(false);
         }
 

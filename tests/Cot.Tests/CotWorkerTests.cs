@@ -239,7 +239,7 @@ public class CotWorkerTests : IClassFixture<CotWorkerFixture>
         Assert.Equal(1L, await new NpgsqlCommand("select count(*) from information_schema.schemata where schema_name = 'cyravex'", db).ExecuteScalarAsync());
     }
 
-    [Fact(Skip = "waits on the MonetDB cluster stand-in: it hands SQL to PostgreSQL as written, so MonetDB's clob/double/tinyint columns and COPY BINARY INTO fail there")]
+    [Fact]
     public async Task Cot_task_copies_the_converted_rows_into_the_cot_table()
     {
         var cotKey = Guid.NewGuid().ToString();
