@@ -4,7 +4,6 @@ using System.Numerics;
 using System.Collections.Generic;
 using System.Linq;
 
-using GrapeCity.Enterprise.Data.Extraction.Abstraction;
 
 namespace GrapeCity.Enterprise.Data.DatasetManager
 {

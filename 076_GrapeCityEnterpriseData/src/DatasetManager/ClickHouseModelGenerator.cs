@@ -1,16 +1,7 @@
 using System.Data;
 using System.Linq;
-using Fennetix.Data.Common.SqlParse.IServices;
-using Fennetix.Data.Common.SqlParse.SqlAnalysis;
-using Belrovan.AnalysisService.Facade;
 using GrapeCity.Enterprise.Data.Abstraction;
-using GrapeCity.Enterprise.Data.Common;
-using GrapeCity.Enterprise.Data.CommonExtensions;
-using GrapeCity.Enterprise.Data.DataProcessing.Common;
-using GrapeCity.Enterprise.Data.DataProcessing.SqlParse.Expression;
-using GrapeCity.Enterprise.Data.DataProcessing.SqlParse.QueryModel;
 using GrapeCity.Enterprise.Data.DatasetManager;
-using GrapeCity.Enterprise.Data.DbInterface;
 using Microsoft.Extensions.Logging;
 using MySqlConnector;
 

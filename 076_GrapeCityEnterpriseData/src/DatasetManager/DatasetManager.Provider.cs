@@ -4,11 +4,6 @@ using System.Linq;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using GrapeCity.Enterprise.Data.Abstraction;
-using GrapeCity.Enterprise.Data.Common;
-using GrapeCity.Enterprise.Data.DataFactory;
-using GrapeCity.Enterprise.Data.DataFactory.Generator;
-using GrapeCity.Enterprise.Data.Profile;
-using GrapeCity.Enterprise.Data.ValueObjects;
 using dotDataDataset = System.Data.DataSet;
 using Microsoft.Extensions.Logging;
 

@@ -1,4 +1,3 @@
-using Grapecity.Enterprise.Analytics.LogServiceFacade;
 using GrapeCity.Enterprise.Data.DataExtraction.Abstraction;
 using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
 using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
@@ -17,7 +16,7 @@ using System.Linq;
 using GrapeCity.Enterprise.Data.Abstraction;
 using System.Collections;
 using Microsoft.Extensions.Logging.Abstractions;
-using GrapeCity.Enterprise.Data.DataSetInterface.Parameter;
+using CommandType = GrapeCity.Enterprise.Data.Abstraction.CommandType;
 
 namespace GrapeCity.Enterprise.Data.DatasetManager
 {
@@ -208,7 +207,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                 // Indexes that have no data do not have field mapping either.
                 if (columnsList.Rows.Count == 0)
                 {
-                    var emptyTable = new SourceTable(fixTypeChange: false)
+                    var emptyTable = new SourceTable()
                     {
                         TableName = tableName,
                         Columns = new List<(string Name, Type DataType)>(),
@@ -374,6 +373,29 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                     {
                         connection.Close();
                     }
+                }
+                catch { }
+            });
+
+            return (result, resourceCleanUp);
+        }
+
+        /// <summary>
+        /// Runs the command through the provider's preview SQL for rowLimit (cut in memory when no
+        /// preview SQL runs); the connection is closed by the returned cleanup.
+        /// </summary>
+        private (IResultProvider Result, ResourceCleanUp ResourceCleanUp) PreviewDataBySqlLegacy(string providerName, string connectionString, string tableName, string commandText, QueryType queryType, int rowLimit, List<(string ColumnName, object value, Type type, string targeType)> parameters, DataSourceParameter[] datasourceParameters, Dictionary<string, (string, string, List<CustomTableProcedureParameter>)> procedureParametersDic)
+        {
+            var (connection, connectionProviderInfo) = ProviderManager.CreateConnection(providerName, connectionString);
+            Dictionary<string, string> datasourceParameterDic = datasourceParameters?.ToDictionary(p => p.Name, p => p.Value);
+
+            var (result, resourceCleanUp) = _primitiveSqlQuery.Execute(connection, connectionProviderInfo, tableName, commandText, queryType,
+                parameters, datasourceParameterDic, procedureParametersDic, rowLimit);
+            resourceCleanUp.Add(() =>
+            {
+                try
+                {
+                    if (connection.State != ConnectionState.Closed) connection.Close();
                 }
                 catch { }
             });

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GrapeCity.Enterprise.Data.Abstraction;
-using GrapeCity.Enterprise.Data.DatasetManager.DatasetModelValidators;
+using static GrapeCity.Enterprise.Data.DatasetManager.DatasetModelValidators;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.DependencyInjection;
 

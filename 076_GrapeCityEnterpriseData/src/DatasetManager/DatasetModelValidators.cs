@@ -1,12 +1,8 @@
-using Belrovan.AnalysisService.Facade.Messages.Responses;
 using GrapeCity.Enterprise.Data.Abstraction;
-using GrapeCity.Enterprise.Data.ClientAdapter;
 using GrapeCity.Enterprise.Data.DataSource.Common;
-using GrapeCity.Enterprise.Data.DataSource.Common.DataProvider;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlParse;
 using GrapeCity.Enterprise.Data.DataSource.Common.Statement;
-using GrapeCity.Enterprise.Data.DatasetManager.ProviderManager;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;

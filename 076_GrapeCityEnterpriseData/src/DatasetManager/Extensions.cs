@@ -1,6 +1,5 @@
 using System.Data.Common;
 using GrapeCity.Enterprise.Data.Abstraction;
-using GrapeCity.Enterprise.Data.SqlParser;
 
 namespace GrapeCity.Enterprise.Data.DatasetManager
 {

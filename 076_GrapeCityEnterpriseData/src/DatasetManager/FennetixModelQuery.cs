@@ -2,21 +2,17 @@ using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
 using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
-using GrapeCity.Enterprise.Data.Extraction.DataProvider;
-using GrapeCity.Enterprise.Data.ViewModelGeneration;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
-using GrapeCity.Enterprise.Data.Abstraction.Property;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using Data.DataSource.Common.SqlParse;
-using GrapeCity.Enterprise.Data.AnalysisService.Extraction;
 using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
 using Microsoft.Extensions.Logging;
 using System.Linq;
 using System.Data;
 using System.Threading.Tasks;
+using CommandType = System.Data.CommandType;
 
 namespace GrapeCity.Enterprise.Data.DatasetManager
 {
@@ -85,8 +81,8 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                     }
                     var queryType = tableQuery.TableType == TableType.CustomSqlTable
                         ? datasetDoc.CustomSqlTables.Single(s => GetViewModelTableName(s.DataSourceId, s.CustomName) == newTableName).QueryType
-                        : QueryType.SqlText;
-                    List<Parameter.DataSourceParameter> datasourceParameters = new List<Parameter.DataSourceParameter>();
+                        : QueryType.Text;
+                    List<DataSourceParameter> datasourceParameters = new List<DataSourceParameter>();
                     if (tableQuery.Filters != null)
                     {
                         foreach (var filter in tableQuery.Filters.Where(f => f.FilterType == FilterType.Datasource))
@@ -95,7 +91,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                             {
                                 // A constant filter takes its first value only; a missing value
                                 // becomes an empty string.
-                                datasourceParameters.Add(new Parameter.DataSourceParameter { Name = filter.Column, Value = filter.FilterValue.First?.ToString() ?? string.Empty });
+                                datasourceParameters.Add(new DataSourceParameter { Name = filter.Column, Value = filter.FilterValue.First?.ToString() ?? string.Empty });
                             }
                             else if (filter.FilterValueDataType.Equals("Parameter", StringComparison.OrdinalIgnoreCase))
                             {
@@ -108,7 +104,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                                 {
                                     valText = string.Join(",", arr.Select(o => o.ToString()));
                                 }
-                                datasourceParameters.Add(new Parameter.DataSourceParameter { Name = filter.Column, Value = valText });
+                                datasourceParameters.Add(new DataSourceParameter { Name = filter.Column, Value = valText });
                             }
                         }
                     }
@@ -202,7 +198,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                 return command;
             }
 
-            void RecursiveTableContextTask(string providerName, string connectionString, string sql, QueryType queryType, string newTableName, List<(string name, object value, Type type, string targetType)> parameters, List<Parameter.DataSourceParameter> datasourceParameters, IEnumerable<(string name, string expr)> usedColumns, int[] dbNullColumnIndexes)
+            void RecursiveTableContextTask(string providerName, string connectionString, string sql, QueryType queryType, string newTableName, List<(string name, object value, Type type, string targetType)> parameters, List<DataSourceParameter> datasourceParameters, IEnumerable<(string name, string expr)> usedColumns, int[] dbNullColumnIndexes)
             {
                 var providerInfo = _providerMgr.GetExecutingProviderInfo(providerName, connectionString);
                 // The task is created but not started here; it is started only after all tables
@@ -291,10 +287,10 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                                 cmdReader = command.ExecuteReader();
                             }
                         }
-                        var stable = SourceTable.InitiateFromReader(cmdReader, newTableName);
+                        var stable = SourceTable.InitiateFromReader(cmdReader, newTableName, null);
                         if (dbNullColumnIndexes !=null && dbNullColumnIndexes.Any())
                         {
-                            stable.Columns = stable.Columns.Select((col, index) => dbNullColumnIndexes.Contains(index) ? (col.name, typeof(DBNull)) : col).ToList();
+                            stable.Columns = stable.Columns.Select((col, index) => dbNullColumnIndexes.Contains(index) ? (col.ColumnName, typeof(DBNull)) : col).ToList();
                         }
                         if (usedColumns != null && usedColumns.Any())
                         {
@@ -305,7 +301,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                                 SubExpressions = StringComparer.InvariantCultureIgnoreCase.Equals(v.name, "null")
                                     ? new List<IExpression>
                                     {
-                                        new LiteralValueExpression { ValueType = LiteralValueType.ObjectReference,
+                                        new LiteralValueExpression { ValueType = LiteralValueType.Null,
                                             Value = v.name}
                                     }
                                     : null
@@ -316,7 +312,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                             // object literal so the member still fills that slot.
                             var res = stable.ToTableContext().Select(columns, new GlobalExecuteContext());
                             var resReader = res.ToDbDataReader();
-                            var sourceTable = SourceTable.InitiateFromReader(resReader, newTableName);
+                            var sourceTable = SourceTable.InitiateFromReader(resReader, newTableName, null);
                             resourceCleanUp.Add(() =>
                             {
                                 // The query reader is closed here as well because the projected

@@ -1,6 +1,5 @@
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
-using GrapeCity.Enterprise.Data.DataSource.Common.ResultSet;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections;

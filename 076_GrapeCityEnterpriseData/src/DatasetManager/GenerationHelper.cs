@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.Data.ProviderManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +19,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
         /// Returns one (inner field, output field) pair per union-map entry, in map order. Every
         /// entry must contain innerTableName and OUTPUTNAME, or enumeration throws.
         /// </summary>
-        internal static IEnumerable<(string, string)> FlattenUnionFields(string innerTableName, List<Dictionary<string, string>> unionMap)
+        internal static IEnumerable<(string ColumnName, string FieldName)> FlattenUnionFields(string innerTableName, List<Dictionary<string, string>> unionMap)
         {
             return unionMap.Select(s => (s[innerTableName], s[OUTPUTNAME]));
         }
@@ -28,7 +27,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
         /// Returns (innerTableName, inner field, outer field) for the entry whose output name
         /// equals outerFieldName.
         /// </summary>
-        internal static (string, string, string) FlattenUnionField(string outerFieldName, string innerTableName, List<Dictionary<string, string>> unionMap)
+        internal static (string TableName, string ColumnName, string FieldName) FlattenUnionField(string outerFieldName, string innerTableName, List<Dictionary<string, string>> unionMap)
         {
             var s = unionMap.FirstOrDefault(s => s[OUTPUTNAME] == outerFieldName);
             var t = s[innerTableName];

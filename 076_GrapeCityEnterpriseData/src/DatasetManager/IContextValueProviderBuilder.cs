@@ -10,7 +10,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
         /// <summary>
         /// Builds one provider from the column schema and query parameters.
         /// </summary>
-        IContextValueProvider[] BuildProvider(IReadOnlyList<(string, ColumnLogicalDataType, Type)> columnSchema, FennetixQueryParameter queryParameter);
+        IContextValueProvider[] BuildProvider(IReadOnlyList<(string ColumnName, ColumnLogicalDataType LogicalDataType, Type RemoteDbDataType)> columnSchema, FennetixQueryParameter queryParameter);
 
         /// <summary>
         /// Returns a function that turns stored text back into a context value.

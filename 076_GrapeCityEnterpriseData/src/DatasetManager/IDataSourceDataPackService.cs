@@ -10,6 +10,6 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
         /// </summary>
         Task<Stream> ReadDataSourceDataPackAsync(string datasourceId, int version, string schemaDefinitionJson);
 
-        (string, int) ImportDataSourceDataPack(string base64DataPack);
+        (string datasourceId, int version) ImportDataSourceDataPack(string base64DataPack);
     }
 }

@@ -18,11 +18,11 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
         /// </summary>
         IProviderManager ProviderManager { get; }
 
-        (IResultProvider, ResourceCleanUp) QueryData(FennetixQueryParameter parameter, int? rowLimit);
+        (IResultProvider Result, ResourceCleanUp ResourceCleanUp) QueryData(FennetixQueryParameter parameter, int? rowLimit);
 
-        (IResultProvider, ResourceCleanUp) PreviewTableData(DataSourceInfo dataSource, string schemaName, string tableName, int rowLimit, DataSourceParameter[] datasourceParameters, Dictionary<string, (string, string, List<CustomTableProcedureParameter>)> procedureParametersDic);
+        (IResultProvider Result, ResourceCleanUp ResourceCleanUp) PreviewTableData(DataSourceInfo dataSource, string schemaName, string tableName, int rowLimit, DataSourceParameter[] datasourceParameters, Dictionary<string, (string, string, List<CustomTableProcedureParameter>)> procedureParametersDic);
 
-        (IResultProvider, ResourceCleanUp) PreviewDataBySql(string providerName, string connectionString, string tableName, string commandText, QueryType queryType, int rowLimit, List<(string, object, Type, string)> parameters, DataSourceParameter[] datasourceParameters, Dictionary<string, (string, string, List<CustomTableProcedureParameter>)> procedureParametersDic);
+        (IResultProvider Result, ResourceCleanUp ResourceCleanUp) PreviewDataBySql(string providerName, string connectionString, string tableName, string commandText, QueryType queryType, int rowLimit, List<(string ColumnName, object value, Type type, string targeType)> parameters, DataSourceParameter[] datasourceParameters, Dictionary<string, (string, string, List<CustomTableProcedureParameter>)> procedureParametersDic);
 
         /// <summary>
         /// Fills in the SQL command on the given query argument instead of returning it.
@@ -41,7 +41,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
         /// </summary>
         Action<string, int> ExtractData(DataSourceDocument datasourceDoc);
 
-        (IResultProvider, ResourceCleanUp) QueryDataInIndexedMode(FennetixQueryParameter parameter);
+        (IResultProvider Result, ResourceCleanUp ResourceCleanUp) QueryDataInIndexedMode(FennetixQueryParameter parameter);
 
         ILoggerFactory LoggerFactory { get; }
     }

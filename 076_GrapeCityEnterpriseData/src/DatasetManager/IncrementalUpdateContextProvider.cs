@@ -1,7 +1,6 @@
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator;
 using GrapeCity.Enterprise.Data.DatasetManager.IncrementalUpdate.Service;
-using GrapeCity.Enterprise.Data.SqlParser;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GrapeCity.Enterprise.Data.Common;
-using GrapeCity.Enterprise.Data.ProviderManagement.Utilities;
 using Microsoft.Extensions.Logging;
 using GrapeCity.Enterprise.Data.Abstraction;
 using System.Text.RegularExpressions;

@@ -1,5 +1,4 @@
 using GrapeCity.Enterprise.Data.Abstraction;
-using GrapeCity.Enterprise.Data.DataProcessing.SqlParse.Expression;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -88,7 +87,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
             set => base.Columns = value;
         }
         public ResultSet FirstResultSet { get; set; }
-        public IList<JoinedResultSetItem> JoinedResultSets { get; set; }
+        public List<JoinedResultSetItem> JoinedResultSets { get; set; }
     }
 
     public class JoinedResultSetItem

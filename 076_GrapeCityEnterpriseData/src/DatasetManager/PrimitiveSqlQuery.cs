@@ -1,7 +1,6 @@
 using System.Data;
 using System.Data.Common;
 using GrapeCity.Enterprise.Data.Abstraction;
-using GrapeCity.Enterprise.Data.DataSource.Common.Config;
 using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
 using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
@@ -164,7 +163,7 @@ internal class PrimitiveSqlQuery
             var reader = command.ExecuteReader();
             var cursorReader = gcDbParameter.Read();
 
-            sTable = SourceTable.InitiateFromReader(cursorReader);
+            sTable = SourceTable.InitiateFromReader(cursorReader, null, null);
             // Both readers are closed in this order on release; the connection itself is never
             // closed here.
             resourceCleanUp.Add(() =>
@@ -176,7 +175,7 @@ internal class PrimitiveSqlQuery
         else
         {
             var reader = command.ExecuteReader();
-            sTable = SourceTable.InitiateFromReader(reader);
+            sTable = SourceTable.InitiateFromReader(reader, null, null);
             resourceCleanUp.Add(() =>
             {
                 if (!reader.IsClosed) reader.Close();

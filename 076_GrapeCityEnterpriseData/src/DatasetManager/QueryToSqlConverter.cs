@@ -240,7 +240,7 @@ public class QueryToSqlConverter
         {
             var conditionExpression = new OperationExpression()
             {
-                OperationType = OperationType.BinaryOperator,
+                OperationType = OperationType.Binary,
                 Operator = condition.Operator,
                 SubExpressions = new List<IExpression>()
                 {
@@ -267,7 +267,7 @@ public class QueryToSqlConverter
             {
                 joinConditions = new OperationExpression()
                 {
-                    OperationType = OperationType.BinaryOperator,
+                    OperationType = OperationType.Binary,
                     Operator = "AND",
                     SubExpressions = new List<IExpression>()
                     {
@@ -293,7 +293,7 @@ public class QueryToSqlConverter
             case "right":
                 return JoinType.Right;
             case "full":
-                return JoinType.Full;
+                return JoinType.FullOuter;
             default:
                 throw new NotSupportedException("Specified join type unsupported.");
         }
@@ -307,9 +307,9 @@ public class QueryToSqlConverter
         switch (unionOperator)
         {
             case UnionType.Union:
-                return CompoundType.UNION;
+                return CompoundType.Union;
             case UnionType.UnionAll:
-                return CompoundType.UNION_ALL;
+                return CompoundType.UnionAll;
             default:
                 throw new InvalidOperationException("Invalid UnionType");
         }

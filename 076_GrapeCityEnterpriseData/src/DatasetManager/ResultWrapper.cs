@@ -1,6 +1,5 @@
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
-using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Exceptions;
 using System;
 using System.Collections.Generic;
 

@@ -84,7 +84,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                         var table = allTables.First(v => SqlGeneratorConstants.IdentifierComparer.Equals(v.TableName, s.TableName));
                         // An inner union passes the field through, while other union types expand
                         // it into one Normal field per member table, mapped through UnionMap.
-                        return (table.UnionType == UnionType.Inner)
+                        return (table.UnionType == UnionType.None)
                             ? Enumerable.Repeat(s, 1)
                             : table.Tables!.Select(unionedTable =>
                             {
@@ -225,7 +225,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                 // A non-inner union takes its data source from its first member, so all members
                 // are assumed to share it; an empty Tables list throws.
                 var dataSource = documents[
-                    viewModel.Query.CommandModel.FirstTable.UnionType == UnionType.Inner ?
+                    viewModel.Query.CommandModel.FirstTable.UnionType == UnionType.None ?
                         viewModel.Query.CommandModel.FirstTable.DataSourceId :
                         viewModel.Query.CommandModel.FirstTable.Tables[0].DataSourceId];
                 var provider = dataSource.Provider;

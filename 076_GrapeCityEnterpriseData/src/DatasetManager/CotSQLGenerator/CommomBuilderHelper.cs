@@ -1,7 +1,6 @@
 namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
 {
     using GrapeCity.Enterprise.AnalysisService.Facade;
-    using global::CotSQLGenerator.Models;
     using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentations;
     using System;
     using System.Globalization;

@@ -1,8 +1,5 @@
 using GrapeCity.Enterprise.AnalysisService.Facade;
-using GrapeCity.Enterprise.Data.DatasetManager.Abstractions;
 using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentations;
-using GrapeCity.Enterprise.Data.SQLParse;
-using GrapeCity.Enterprise.Data.StreamingProvider;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -23,7 +20,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
             (string, string) columnTuple = _complexHelper.ConvertSubColumnType(dimension.Column.ColumnId, dimension.Column.SubColumnType, dimension.Column.TimezoneOffset, out var quotedColumnName, out var columnAlias, _extensionInfo);
             string expr = "DISTINCT " + columnTuple.Item1;
             string quotedExpr = "DISTINCT " + quotedColumnName;
-            result.SelectItems.Add(new CotSQLGenerator.Item
+            result.SelectItems.Add(new Item
             {
                 DimensionType = DimensionType.Sort,
                 Expr = expr,
@@ -31,7 +28,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 Alias = columnTuple.Item2,
                 QuotedAlias = columnAlias
             });
-            result.From = new CotSQLGenerator.Item
+            result.From = new Item
             {
                 QuotedExpr = sourceClause.Alias
             };
@@ -51,7 +48,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 (string, string) columnTuple = _complexHelper.ConvertSubColumnType(dimension.Column.ColumnId, dimension.Column.SubColumnType, dimension.Column.TimezoneOffset, out var quotedColumnName, out var columnAlias, _extensionInfo);
                 string expr = "DISTINCT " + columnTuple.Item1;
                 string quotedExpr = "DISTINCT " + quotedColumnName;
-                result.SelectItems.Add(new CotSQLGenerator.Item
+                result.SelectItems.Add(new Item
                 {
                     DimensionType = DimensionType.Sort,
                     Expr = expr,
@@ -85,7 +82,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
             else
             {
                 (string, string) columnTuple = _complexHelper.ConvertSubColumnType(dimension.Column.ColumnId, dimension.Column.SubColumnType, dimension.Column.TimezoneOffset, out var quotedColumnName2, out var columnAlias2, _extensionInfo);
-                result.SelectItems.Add(new CotSQLGenerator.Item
+                result.SelectItems.Add(new Item
                 {
                     DimensionType = DimensionType.Sort,
                     Expr = columnTuple.Item1,
@@ -94,13 +91,13 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                     QuotedAlias = columnAlias2
                 });
                 result.SelectItems.Add(_complexHelper.ParseAggregationFunctionColumn(orderByValue.Value, AggregationValueType.Sort, _extensionInfo));
-                result.GroupByList.Add(new CotSQLGenerator.Item
+                result.GroupByList.Add(new Item
                 {
                     DimensionType = DimensionType.GroupBy,
                     QuotedExpr = columnAlias2
                 });
             }
-            result.From = new CotSQLGenerator.Item
+            result.From = new Item
             {
                 QuotedExpr = sourceClause.Alias
             };
@@ -258,7 +255,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                     throw Exceptions.OrderByTypeNotSupported();
             }
             (string, string) columnTuple = _complexHelper.ConvertSubColumnType(dimension.Column.ColumnId, dimension.Column.SubColumnType, dimension.Column.TimezoneOffset, out var quotedColumnName, out var columnAlias2, _extensionInfo);
-            result.SelectItems.Add(new CotSQLGenerator.Item
+            result.SelectItems.Add(new Item
             {
                 DimensionType = DimensionType.Sort,
                 Expr = columnTuple.Item2,
@@ -266,11 +263,11 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 Alias = columnTuple.Item2,
                 QuotedAlias = columnAlias2
             });
-            result.From = new CotSQLGenerator.Item
+            result.From = new Item
             {
                 QuotedExpr = sourceClause.Alias
             };
-            result.GroupByList.Add(new CotSQLGenerator.Item
+            result.GroupByList.Add(new Item
             {
                 DimensionType = DimensionType.GroupBy,
                 QuotedExpr = columnAlias2
@@ -282,7 +279,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
             if (NeedToUseChineseCharacterOrder(dimension))
             {
                 sortColumn = Quote(dimension.Column.ColumnId + "_sort");
-                result.GroupByList.Add(new CotSQLGenerator.Item
+                result.GroupByList.Add(new Item
                 {
                     DimensionType = DimensionType.GroupBy,
                     QuotedExpr = sortColumn
@@ -469,14 +466,14 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                     // DOUBLE so the division is not integer division; e.g. sum 7 and count 2 give
                     // 3.5.
                     string caseExpr = $"CASE WHEN {checkNullCondition} {countAlias} = 0 THEN NULL ELSE {sumExpr} / {countAlias} END";
-                    query.SelectItems.Add(new CotSQLGenerator.Item
+                    query.SelectItems.Add(new Item
                     {
                         RelatedInfo = relatedInfo,
                         CalcValueType = type,
                         QuotedExpr = caseExpr,
                         QuotedAlias = Quote($"{implicitWindowColumn.Target.Value.Column.ColumnId}_{implicitWindowColumn.Target.Value.AggregationType}_{implicitWindowColumn.Target.Type}{new Random().Next()}")
                     });
-                    query.From = new CotSQLGenerator.Item
+                    query.From = new Item
                     {
                         QuotedExpr = with.Alias
                     };
@@ -488,7 +485,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
 
         private SQLSelectQuery CreateGroupContextAggregationTableQuery(ICalcValue calcValue, bool afterFilter)
         {
-            CotSQLGenerator.Item orderItem = null;
+            Item orderItem = null;
             // After filter, the context is built from the Value with-clause, and before filter
             // from the Dimension clause.
             BusinessType type = (afterFilter ? BusinessType.Value : BusinessType.Dimension);
@@ -503,7 +500,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 {
                     Column column = identityValue.DivideBy.Columns[i];
                     (string, string) columnTuple = _complexHelper.ConvertSubColumnType(column.ColumnId, column.SubColumnType, column.TimezoneOffset, out var quotedColumnName, out var columnAlias, _extensionInfo);
-                    query.SelectItems.Add(new CotSQLGenerator.Item
+                    query.SelectItems.Add(new Item
                     {
                         DimensionType = DimensionType.Dimension,
                         Expr = columnTuple.Item1,
@@ -511,7 +508,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                         Alias = columnTuple.Item2,
                         QuotedAlias = columnAlias
                     });
-                    query.GroupByList.Add(new CotSQLGenerator.Item
+                    query.GroupByList.Add(new Item
                     {
                         DimensionType = DimensionType.GroupBy,
                         QuotedExpr = columnAlias
@@ -524,7 +521,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 {
                     Column dimensionColumn = _model.Dimensions[j].Column;
                     (string, string) dimensionTuple = _complexHelper.ConvertSubColumnType(dimensionColumn.ColumnId, dimensionColumn.SubColumnType, dimensionColumn.TimezoneOffset, out var quotedColumnName2, out var columnAlias2, _extensionInfo);
-                    query.SelectItems.Add(new CotSQLGenerator.Item
+                    query.SelectItems.Add(new Item
                     {
                         DimensionType = DimensionType.Dimension,
                         Expr = dimensionTuple.Item1,
@@ -532,7 +529,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                         Alias = dimensionTuple.Item2,
                         QuotedAlias = columnAlias2
                     });
-                    query.GroupByList.Add(new CotSQLGenerator.Item
+                    query.GroupByList.Add(new Item
                     {
                         DimensionType = DimensionType.GroupBy,
                         QuotedExpr = columnAlias2
@@ -545,7 +542,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                     List<IItem> orderItems = sourceClause.WithClasue.SelectItems.Where((IItem x) => x.CalcValueType == CalcValueType.Order).ToList();
                     foreach (IItem selectItem in orderItems)
                     {
-                        if (selectItem != null && selectItem is CotSQLGenerator.Item it)
+                        if (selectItem != null && selectItem is Item it)
                         {
                             orderItem = it;
                             FunctionItem node = new FunctionItem
@@ -563,7 +560,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
             // Adds the calc value's own aggregate after the grouping columns, so the group columns
             // come first in the select list.
             AddValueForCalcValue(calcValue, query, AggregationValueType.ValueForCalcValue, DivideTypeEnum.Group);
-            query.From = new CotSQLGenerator.Item
+            query.From = new Item
             {
                 QuotedExpr = sourceClause.Alias
             };

@@ -8,11 +8,8 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
     /// Assembles the context-table stage of a pivot query as a chain of WITH subqueries held in
     /// _management. Each step reads the latest context table and adds a new subquery on top of it.
     /// </summary>
-    class ComplexSQLBuilder
+    partial class ComplexSQLBuilder
     {
-        PivotModelSQLBuilderHelper _complexHelper;
-        PivotModel _model;
-        readonly WithSubQueryManagement _management;   // WITH子查询集合
 
         #region ContextTable阶段相关函数
         /// <summary>

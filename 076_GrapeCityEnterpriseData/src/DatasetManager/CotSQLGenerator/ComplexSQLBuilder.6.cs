@@ -1,24 +1,12 @@
-using GrapeCity.Enterprise.Data.DatasetManager.Common;
 using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentations;
-using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Inerfaces;
-using GrapeCity.Enterprise.Data.DatasetManager.Interface;
-using GrapeCity.Enterprise.Data.DatasetManager.ResourceHandling;
-using GrapeCity.Enterprise.Data.Security.Interface;
-using GrapeCity.Enterprise.Data.SqlExecutor;
 using System.Linq;
 using System.Security.Principal;
-using GrapeCity.Enterprise.Data.DatasetManager.MultiDatabases;
-using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.ExceptionSQLGenerator;
-using GrapeCity.Enterprise.Data.DatasetManager.SAobj;
 using GrapeCity.Enterprise.AnalysisService.Facade;
 using System.Text;
-using static GrapeCity.Enterprise.Data.DatasetManager.Common.SqlKeywords;
 using System;
 using Serilog;
 using System.Collections.Generic;
 using System.Data;
-using GrapeCity.Serilog;
-using GrapeCity.Enterprise.Data.Common;
 
 namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
 {

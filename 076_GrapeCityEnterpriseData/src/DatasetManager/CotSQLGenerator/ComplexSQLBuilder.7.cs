@@ -1,13 +1,10 @@
 using GrapeCity.Enterprise.AnalysisService.Facade;
-using GrapeCity.Enterprise.Data.DatasetManager.CSR.ObjectModel;
 using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentations;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentations.Extensions;
 using static GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Constants;
-using GrapeCity.Enterprise.Data.DatasetManager.CSR.ObjectModel.FilterPivot;
 using System.Data.Common;
 
 namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator

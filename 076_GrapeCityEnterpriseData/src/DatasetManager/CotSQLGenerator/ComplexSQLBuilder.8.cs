@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Fennetix.Data.Common.SqlExecutor;
-using Fennetix.Data.Common.SqlParse;
-using Belrovan.Data.Extraction.Abstraction;
 using GrapeCity.Enterprise.AnalysisService.Facade;
 namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
 {

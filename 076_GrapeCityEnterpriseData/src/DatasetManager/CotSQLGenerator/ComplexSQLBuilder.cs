@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GrapeCity.Enterprise.AnalysisService.Facade;
-using GrapeCity.Enterprise.Data.ProviderManager.Bridge;
 
 #nullable enable
 namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator

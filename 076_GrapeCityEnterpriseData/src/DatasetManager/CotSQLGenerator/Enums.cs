@@ -110,7 +110,9 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
         Date,
         Boolean,
         GUID,
-        Binary
+        Binary,
+        DateTimeOffset,
+        DateOffset
     }
     #endregion
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GrapeCity.Enterprise.AnalysisService.Facade;
-using GrapeCity.Enterprise.Data.DatasetManager.Cot;
 using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentations;
 
 namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator

@@ -1,8 +1,5 @@
 using GrapeCity.Enterprise.AnalysisService.Facade;
-using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Constants;
 using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentations;
-using GrapeCity.Enterprise.Data.DatasetManager.Utilities;
-using GrapeCity.Enterprise.Data.DatasetManager.Utilities.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

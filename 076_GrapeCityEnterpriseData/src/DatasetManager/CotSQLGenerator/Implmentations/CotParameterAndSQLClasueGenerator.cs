@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GrapeCity.Enterprise.Data.BaseConditionAlgorithm;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
-using GrapeCity.Enterprise.Data.Parser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Data;

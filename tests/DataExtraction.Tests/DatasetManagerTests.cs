@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GrapeCity.Enterprise.Data.Abstraction;
+using GrapeCity.Enterprise.Data.DataExtraction.Abstraction;
+using GrapeCity.Enterprise.Data.DatasetManager;
+using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
+using Npgsql;
+using Xunit;
+
+namespace DataExtraction.Tests
+{
+    /// <summary>
+    /// A dataset defined over a PostgreSQL table: the dataset manager writes its SQL through the
+    /// provider and runs it.
+    /// </summary>
+    public class DatasetManagerTests
+    {
+        private const string PgServer = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres";
+
+        private const string Table = "[public].[orders](pg)";
+
+        private static DatasetManager Manager()
+            => new DatasetManager(new DataProviderManager(new DataProviderManagerFactory(new ProvidersConfig(), new ProxyProvider(), null),
+                new DataExtractionConfig { StorageType = "postgres", ConnectionString = PgServer }, null));
+
+        private static DataSetDocument OrdersDataset(params DataSetField[] fields) => new DataSetDocument
+        {
+            Name = "orders",
+            Fields = fields.ToList(),
+            Query = new DataSetQuery
+            {
+                CommandType = CommandType.Model,
+                CommandModel = new TableJoinQuery
+                {
+                    FirstTable = new TableQuery { Id = "t1", TableType = TableType.NativeTable, TableName = Table, DataSourceId = "pg", UnionType = UnionType.None },
+                    JoinRelations = new List<JoinQuery>()
+                }
+            }
+        };
+
+        private static void WithOrders(Action<DataSourceInfo> test)
+        {
+            var db = "dsm_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            using (var admin = new NpgsqlConnection(PgServer)) { admin.Open(); new NpgsqlCommand($"create database {db}", admin).ExecuteNonQuery(); }
+            var cs = $"{PgServer};Database={db}";
+            try
+            {
+                using (var c = new NpgsqlConnection(cs))
+                {
+                    c.Open();
+                    new NpgsqlCommand("create table orders(id int, region varchar(20), amount int); insert into orders values (1,'north',10),(2,'south',5),(3,'north',7)", c).ExecuteNonQuery();
+                }
+                test(new DataSourceInfo { Id = "pg", Name = "pg", Provider = "Postgres", ConnectionString = cs });
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                using var admin = new NpgsqlConnection(PgServer);
+                admin.Open();
+                new NpgsqlCommand($"drop database if exists {db} with (force)", admin).ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void Sql_for_a_dataset_is_built_over_the_provider_and_runs()
+        {
+            WithOrders(source =>
+            {
+                var doc = OrdersDataset(
+                    new DataSetField { Name = "region", DataField = "region", TableName = Table, FieldType = "Normal" },
+                    new DataSetField { Name = "amount", DataField = "amount", TableName = Table, FieldType = "Normal" });
+                var parameter = new FennetixQueryParameter { DataSetDocument = doc, DataSourceInfos = new List<DataSourceInfo> { source } };
+                var manager = Manager();
+
+                manager.GenerateSqlCommand(parameter);
+                Assert.Equal(CommandType.Sql, doc.Query.CommandType);
+                Assert.Equal("SELECT \"region\",\"amount\" FROM \"public\".\"orders\"", doc.Query.CommandText.Trim());
+
+                var (result, cleanUp) = manager.QueryData(parameter, null);
+                try
+                {
+                    Assert.Equal(new[] { "region", "amount" }, result.GetColumns().Select(c => c.ColumnName));
+                    var rows = result.GetRows().Select(r => r.ToArray()).ToList();
+                    Assert.Equal(3, rows.Count);
+                    Assert.Equal(22, rows.Sum(r => Convert.ToInt32(r[1])));
+                }
+                finally { cleanUp.Release(); }
+            });
+        }
+
+        /// <summary>
+        /// A SQL parameter takes its value from the caller when the document leaves it empty; with
+        /// no value from anywhere the query is refused before it runs.
+        /// </summary>
+        [Fact]
+        public void Sql_parameter_without_a_value_from_anywhere_is_refused()
+        {
+            WithOrders(source =>
+            {
+                FennetixQueryParameter Query(Dictionary<string, object> values)
+                {
+                    var doc = OrdersDataset(new DataSetField { Name = "region", DataField = "region", TableName = Table, FieldType = "Normal" });
+                    doc.Query.CommandType = CommandType.Sql;
+                    doc.Query.CommandText = "select region from orders where amount > @min";
+                    doc.Query.SqlParameters = new List<DataSetQueryValue> { new DataSetQueryValue { ParameterIdentifier = "min", ParameterName = "@min" } };
+                    return new FennetixQueryParameter { DataSetDocument = doc, DataSourceInfos = new List<DataSourceInfo> { source }, Parameters = values, OptimizeSql = false };
+                }
+                var manager = Manager();
+
+                var (result, cleanUp) = manager.QueryData(Query(new Dictionary<string, object> { ["min"] = 6 }), null);
+                try
+                {
+                    Assert.Equal(new[] { "north", "north" }, result.GetRows().Select(r => (string)r.First()));
+                }
+                finally { cleanUp.Release(); }
+
+                Assert.Throws<ArgumentException>(() => manager.QueryData(Query(null), null));
+            });
+        }
+    }
+}
