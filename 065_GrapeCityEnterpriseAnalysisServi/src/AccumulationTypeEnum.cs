@@ -24,7 +24,14 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         Min,
 
         [System.Runtime.Serialization.EnumMember(Value = "avg")]
-        Avg
+        Avg,
+        // A user-defined accumulation, and the average of averages.
+        Custom,
+        AVGION_AVG,
+
+        // Other spellings of the same kinds.
+        Count = Cnt,
+        Average = Avg
     }
 
 }

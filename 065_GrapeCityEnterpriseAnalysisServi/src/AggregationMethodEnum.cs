@@ -24,6 +24,13 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
             [EnumMember(Value = "dst")]
         Dst,
         [EnumMember(Value = "fst")]
-        Fst
+        Fst,
+
+        // Other spellings of the same kinds.
+        Count = Cnt,
+        Average = Avg,
+        DistinctCount = Dst,
+        FirstValue = Fst,
+        FIRST = Fst
     }
 }

@@ -10,6 +10,8 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         BeingCreated,
         BeingAppendedWithData,
         BeingOverwritten,
-        Expired
+        Expired,
+        Invalid,
+        Deleted
     }
 }

@@ -22,6 +22,14 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         [EnumMember(Value = "dateTimeOffset")]
         DateTimeOffset,
         [EnumMember(Value = "identity")]
-        Identity
+        Identity,
+        // Kinds of the newer JSON engine and JSON-to-DAX builder.
+        Window,
+        PercentageRank,
+        CustomAttribute,
+
+        // Other spellings of the same kinds.
+        Percent = Percentage,
+        DateOffset = DateTimeOffset
     }
 }

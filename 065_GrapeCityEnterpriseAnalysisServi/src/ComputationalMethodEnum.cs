@@ -21,6 +21,15 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
              [EnumMember(Value = "avg")]
         Avg,
              [EnumMember(Value = "dst")]
-        Dst
+        Dst,
+        // A value computed by a user-defined expression rather than one aggregate.
+        Custom,
+
+        // Other spellings of the same kinds.
+        Count = Cnt,
+        Average = Avg,
+        AVG = Avg,
+        DistinctCount = Dst,
+        CountDistinct = Dst
     }
 }

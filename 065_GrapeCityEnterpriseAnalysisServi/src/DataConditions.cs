@@ -36,5 +36,9 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         /// 支持西方传统习惯，一年从一月了开始，自第一个完整的周日开始之前的几天被归为第 0 周，与 ss 格式相同。
         /// </summary>
         Western_traditional = 2,
+
+        // Other spellings: the ISO week starts on Monday.
+        StartByMonday = ISO_8601,
+        FirstDayOfWeekIsMonday = ISO_8601,
     }
 }

@@ -20,6 +20,16 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         Difference,
 
         [EnumMember(Value = "percentDifference")]
-        PercentDifference
+        PercentDifference,
+
+        // Other spellings of the same kinds.
+        OriginValue = Value,
+        NONE = Value,
+        PMReat = Ratio,
+        CHANGE_PERCENTAGE = Ratio,
+        ValueDifferences = Difference,
+        CHANGE_VALUE = Difference,
+        PMDifferenceRate = PercentDifference,
+        PERCENT_OF_PERIOD = PercentDifference
     }
 }

@@ -13,6 +13,15 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         [EnumMember(Value = "partition")]
         Partition,
         [EnumMember(Value = "group")]
-        Group
+        Group,
+        // No division (window calculations).
+        None,
+
+        // Other spellings of the same kinds.
+        GROUP = Group,
+        DIVIDE_NONE = Group,
+        ALL = Group,
+        DIVIDE_TABLE = Partition,
+        Column = Partition
     }
 }

@@ -13,6 +13,31 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         StartWith = 30,
         EndWith = 31,
         Contain = 32,
-        MatchWord = 33
+        MatchWord = 33,
+
+        // Other spellings of the same kinds. Range filters: Number keeps both bounds, Date only the
+        // lower (after) and Text only the upper (before) bound.
+        FilterByExact = Exact,
+        FilterByBetween = Range,
+        BetweenValues = Range,
+        Number = Range,
+        FilterByAbove = Greater,
+        AfterValue = Greater,
+        Date = Greater,
+        FilterByBelow = Less,
+        BeforeValue = Less,
+        Text = Less,
+        FilterByStartsWith = StartWith,
+        StartsWith = StartWith,
+        WildcardBegin = StartWith,
+        FilterByEndsWith = EndWith,
+        EndsWith = EndWith,
+        WildcardEnd = EndWith,
+        FilterByContains = Contain,
+        Contains = Contain,
+        WildcardContains = Contain,
+        FilterByIsEmpty = MatchWord,
+        EqualsValues = MatchWord,
+        WildcardEquals = MatchWord
     }
 }

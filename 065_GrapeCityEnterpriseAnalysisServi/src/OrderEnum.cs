@@ -13,6 +13,10 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         [System.Runtime.Serialization.EnumMember(Value = "ascending")]
         Asc,
         [System.Runtime.Serialization.EnumMember(Value = "descending")]
-        Desc
+        Desc,
+
+        // Other spellings of the same kinds.
+        ASC = Asc,
+        Descending = Desc
     }
 }

@@ -31,6 +31,8 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         /// against it with a bitwise AND.
         /// </summary>
         DatetimePart = Year | Quarter | Month | Week | Day | Hour | Minute | Second | Millisecond,
+        // The date without its time of day.
+        DATE = 1 << 9,
     }
 
     /// <summary>
@@ -55,6 +57,17 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         /// 非重复排序，若有两项并列同为1，则一项的值为 1，另一项的值依照原始输入的关系按顺序序号赋值
         /// </summary>
         Unique = 4,
+
+        // Other spellings of the same kinds.
+        Rank = ModifiedCompetition,
+        HaveSameOrdinal = ModifiedCompetition,
+        Range = Competition,
+        HaveSameRanking = Competition,
+        Dense_Rank = Dense,
+        DenseRank = Dense,
+        HaveConsecutiveRankings = Dense,
+        Ordinal = Unique,
+        Serialize = Unique,
     }
 
 }

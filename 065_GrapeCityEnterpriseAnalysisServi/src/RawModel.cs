@@ -73,7 +73,11 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         VAR,
 
         Measure = measure,
-        CalculatedColumn = calculatedColumn
+        CalculatedColumn = calculatedColumn,
+        // The kind an attribute has when the JSON names none.
+        Default = measure,
+        UserDefinedMeasure = measure,
+        Column = calculatedColumn
     }
 
 

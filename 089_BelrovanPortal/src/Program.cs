@@ -8,7 +8,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Serilog;
-using GrapeCity.Enterprise.Identity.MiddleLayers;
 
 namespace Belrovan.Portal
 {

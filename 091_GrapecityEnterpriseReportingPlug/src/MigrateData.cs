@@ -106,7 +106,7 @@ namespace Grapecity.Enterprise.Reporting.Plugin
                             reportEntity.Value.Meta = reportObj.ToString();
                             // The current revision comment is read so the update keeps it.
                             var doc = s.Get<Server.Storage.Document>(reportEntity.Id, reportEntity.Version);
-                            s.Update(reportEntity, revComment: doc.Comment);
+                            s.Update(reportEntity, updateComment: doc.Comment);
                             // Changes are applied per report, so a failure on one report does not
                             // undo those already saved.
                             s.ApplyChanges();

@@ -1,3 +1,4 @@
+using Belrovan.Server.Services;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -18,33 +19,21 @@ using System.Threading.Tasks;
 using CorrelationId.Abstractions;
 using Belrovan.Server.Helpers;
 using Belrovan.Server.License;
-using Belrovan.Server.Services;
 using Grapecity.Enterprise.Scheduler.Facade.Extensions;
-using Grapecity.Enterprise.Server.Extension;
 using Grapecity.Enterprise.Server.Helpers;
-using Grapecity.Enterprise.Server.License;
-using Grapecity.Enterprise.Server.Logging;
-using Grapecity.Enterprise.Server.Models;
-using Grapecity.Enterprise.Server.Models.Licensing;
 using Grapecity.Enterprise.Server.Proxy;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Services.AuditLogService;
-using Grapecity.Enterprise.Server.Services.BackgroundServices;
-using Grapecity.Enterprise.Server.Services.SubscribeService;
 using Grapecity.Enterprise.Server.Services.WorkerExecution;
 using Grapecity.Enterprise.Server.Storage;
-using Grapecity.Enterprise.Worker.Jobs;
 using Grapecity.Enterprise.WorkerApp;
 
-using GraphiQl;
+using GraphQL.Server.Ui.GraphiQL;
 
 using GrapeCity;
-using GrapeCity.ActiveReports.Services.Storage;
 using GrapeCity.Enterprise.Identity.Extensions;
-using GrapeCity.Enterprise.Identity.Options;
 using GrapeCity.Enterprise.Storage;
 using GrapeCity.Enterprise.Storage.Facade;
-using GrapeCity.Enterprise.Storage.Facade.Druid;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Servicing;
 
@@ -662,11 +651,11 @@ namespace Grapecity.Enterprise.Server
             {
                 // The GraphQL endpoint the page calls must include the path prefix, because the
                 // browser requests it directly.
-                app.UseGraphiQl("/graphiql", $"/{prefix.AsSpan().Trim('/')}/api/graphql");
+                app.UseGraphQLGraphiQL("/graphiql", new GraphiQLOptions { GraphQLEndPoint = $"/{prefix.AsSpan().Trim('/')}/api/graphql" });
             }
             else
             {
-                app.UseGraphiQl("/graphiql", "/api/graphql");
+                app.UseGraphQLGraphiQL("/graphiql", new GraphiQLOptions { GraphQLEndPoint = "/api/graphql" });
             }
         }
 
@@ -985,14 +974,12 @@ namespace Grapecity.Enterprise.Server
         internal static void UseWorkerAndJobMonitor(this IApplicationBuilder app, IServiceProvider serviceProvider)
         {
             //启动Worker监控
-            serviceProvider.StartWorkersMonitor(Program._progCancSource.Token);
+            WorkerInitExt.StartWorkersMonitor(serviceProvider, Program._progCancSource.Token);
 
             // 由宿主托管的常驻服务（IHostedService）可以使用IJobStore自动接口。
-            var jobStore = (JobStoreService)serviceProvider.GetService<IJobStore>();
-            if (jobStore != null)
-            {
-                jobStore.StartJobDisposalMonitor(Program._progCancSource.Token);
-            }
+            // (Build mend: 086's job store starts its disposal monitor when it is constructed and
+            // stops it when the container disposes it, so resolving it here starts the monitor.)
+            serviceProvider.GetService<Grapecity.Enterprise.LongRunningTask.IJobStore>();
         }
 
         internal static void WaitDataImporterTasks(this IApplicationBuilder app, IServiceProvider serviceProvider)
@@ -1002,7 +989,7 @@ namespace Grapecity.Enterprise.Server
 
             // On a single server a no-op lock is used. With several servers, only one node at a
             // time runs the built-in imports.
-            var @lock = DistributedLock.NullLockReleaser;
+            ILockReleaser @lock = DistributedLock.NullLockReleaser;
             var cancellationSource = new CancellationTokenSource();
             if (isEnableMultipleServers)
             {
@@ -1034,7 +1021,7 @@ namespace Grapecity.Enterprise.Server
             tasks.Add(importSampleFilesTask);
 
             //内置主题包更新
-            var updateCustomThemes = CustomThemeUpdater.Execute(serviceProvider);
+            var updateCustomThemes = CustomThemeUpdater.Execute(serviceProvider, null);
             tasks.Add(updateCustomThemes);
 
             //导入系统主题

@@ -36,13 +36,13 @@ namespace Grapecity.Enterprise.Server
             {
                 switch (_databaseType)
                 {
-                    case StorageEngineDatabaseType.PostgreSQL:
+                    case StorageEngineDatabaseType.Postgres:
                         optionsBuilder.UseNpgsql(_connectionString);
                         break;
                     case StorageEngineDatabaseType.SqlServer:
                         optionsBuilder.UseSqlServer(_connectionString);
                         break;
-                    case StorageEngineDatabaseType.MySQL:
+                    case StorageEngineDatabaseType.MySql:
                         // AutoDetect opens a connection to read the server version, so the MySQL
                         // server must be reachable even before the database exists.
                         optionsBuilder.UseMySql(_connectionString, ServerVersion.AutoDetect(_connectionString));
@@ -50,7 +50,7 @@ namespace Grapecity.Enterprise.Server
                     case StorageEngineDatabaseType.Oracle:
                         optionsBuilder.UseOracle(_connectionString);
                         break;
-                    case StorageEngineDatabaseType.KingbaseES:
+                    case StorageEngineDatabaseType.Kingbase:
                         optionsBuilder.UseKdbndp(_connectionString);
                         break;
                     default:

@@ -4,6 +4,7 @@ using Microsoft.Extensions.Logging;
 using NewLife.Caching;
 using NewLife.Serialization;
 using Microsoft.Extensions.Configuration;
+using Grapecity.Enterprise.Server.Services;
 
 namespace Grapecity.Enterprise.Server
 {

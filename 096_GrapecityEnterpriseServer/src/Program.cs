@@ -27,7 +27,6 @@ using Microsoft.Extensions.Logging;
 using Serilog.Events;
 using System.Runtime.Loader;
 using System.Reflection;
-using Grapecity.Enterprise.Server.Configuration;
 using Grapecity.Enterprise.Server.Helpers;
 
 

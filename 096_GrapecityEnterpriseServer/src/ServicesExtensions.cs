@@ -1,3 +1,4 @@
+using Belrovan.Server.Services;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,10 +20,11 @@ using GraphQL.SystemTextJson;
 using GraphQL.Types;
 using GraphQL.Validation;
 using GraphQL.Validation.Complexity;
+using GraphQL.Execution;
+using GraphQL.DI;
 using Grapecity.Enterprise.Server.Controllers.GraphQl;
 using Belrovan.Server.InternalSchedule;
 using Belrovan.Server.License;
-using Belrovan.Server.Services;
 using Grapecity.Enterprise.Server.Plugins;
 using Grapecity.Enterprise.Server.Scheduler;
 using Grapecity.Enterprise.Server.Portal;
@@ -58,7 +60,6 @@ using Newtonsoft.Json;
 using Serilog;
 using StackExchange.Profiling;
 using StackExchange.Profiling.SqlFormatters;
-using Belrovan.Server.Facade;
 using Grapecity.Enterprise.WorkerApp;
 using Serilog.AspNetCore;
 
@@ -66,7 +67,7 @@ namespace Grapecity.Enterprise.Server
 {
   public static class ServicesExtensions
   {
-    private static readonly DocumentType BaseType = new DocumentType();
+    private static readonly Controllers.GraphQl.DocumentType BaseType = new Controllers.GraphQl.DocumentType();
     private static List<string> NeedRedirectToLoginUrls = new List<string>
     {
       "/api/store/auth"
@@ -199,7 +200,7 @@ namespace Grapecity.Enterprise.Server
         };
       }
 
-      var identityRegion = Configuration[ConfigurationKeys.ProductEdition] == "EN" ? IdentityRegion.EN : IdentityRegion.CN;
+      var identityRegion = Configuration[ConfigurationKeys.ProductEdition] == "EN" ? IdentityRegion.US : IdentityRegion.CN;
       services.AddIdentityService(HostEnvironment, Configuration, identityRegion, CookieEventsHandler);
 
       AuthorizationPolicyService.AddAuthorizationPolicies(services);
@@ -450,14 +451,14 @@ namespace Grapecity.Enterprise.Server
 
     internal static void AddGraphQLCore(this IServiceCollection services)
     {
-      services.AddSingleton<IDocumentWriter, DocumentWriter>();
-      services.AddSingleton<IDocumentCache>(_ => new MemoryDocumentCache(new MemoryDocumentCacheOptions()
+      services.AddSingleton<IGraphQLSerializer, GraphQLSerializer>();
+      services.AddSingleton<IConfigureExecution>(_ => new MemoryDocumentCache(Microsoft.Extensions.Options.Options.Create(new MemoryDocumentCacheOptions()
       {
         SizeLimit = 20_000_000,
         SlidingExpiration = null //不启用过期淘汰
-      }));
+      })));
       services.AddSingleton<IDocumentExecuter>(svc =>
-        new DocumentExecuter(new GraphQLDocumentBuilder(), new DocumentValidator(), new ComplexityAnalyzer(), svc.GetRequiredService<IDocumentCache>()));
+        new DocumentExecuter(new GraphQLDocumentBuilder(), new DocumentValidator(), new DefaultExecutionStrategySelector(), svc.GetServices<IConfigureExecution>()));
     }
 
     internal static void AddStorage(this IServiceCollection services)
@@ -481,7 +482,7 @@ namespace Grapecity.Enterprise.Server
     {
       if (Configuration.GetValue<bool>(ConfigurationKeys.EnableSwagger))
       {
-        SwaggerService.SetupSwaggerGen(services);
+        Services.SwaggerService.SetupSwaggerGen(services);
       }
     }
 
@@ -529,7 +530,9 @@ namespace Grapecity.Enterprise.Server
           options.EnableServerTimingHeader = true;
 
           options.IgnoredPaths.Add("/dist");
-        }).AddEntityFramework();
+        // EF Core command profiling (MiniProfiler.EntityFrameworkCore's AddEntityFramework) is left
+        // out: that package is not served.
+        });
       }
     }
 

@@ -189,7 +189,7 @@ namespace Grapecity.Enterprise.Server
             services.AddSingleton<ILanguageSettingsFactory, LanguageSettingsFactory>();
             services.AddGoogleApisService();
 
-            services.AddSingleton<IResourceService, ResourceService>();
+            services.AddSingleton<IResourceService, Services.ResourceService>();
 
             services.AddAkka();
             services.AddNodeService();
@@ -329,7 +329,7 @@ namespace Grapecity.Enterprise.Server
             app.RestorePluginConfiguration(sessionFactory);
             customThemeCache.InitSettingsGroup();
             app.WaitDataImporterTasks(serviceProvider);
-            Grapecity.Enterprise.Server.Services.AuditLogService.AuditLogMigration.Migration(Configuration, logger);
+            Grapecity.Enterprise.Server.Services.AuditLogService.AuditLogMigration.Migration(Configuration, logger, default, null);
             app.AddCyravexStartUpSuccessAuditLog();
             plugins.InitializePlugin(app);
 

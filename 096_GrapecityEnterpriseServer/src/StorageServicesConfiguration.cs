@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Security.Claims;
 using Grapecity.Enterprise.Server;
-using Grapecity.Enterprise.Server.Configuration;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage;
 using GrapeCity.Enterprise.Storage.Configuration;

@@ -1,10 +1,10 @@
 using System;
+using UploadService = Grapecity.Enterprise.Server.Services.UploadService;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.Storage.Facade;
-using Grapecity.Enterprise.Server.Extensions;
 using Grapecity.Enterprise.Server.Plugins;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
@@ -266,7 +266,7 @@ internal static class UploadResolveRefsImpl
         {
             if (bestReference != null)
             {
-                ResolvePriority priority = bestReference.Value.Compat == ReferenceCompatibility.Name ? ResolvePriority.DbName : ResolvePriority.DbDocumentType;
+                ResolvePriority priority = bestReference.Value.Compat == ReferenceCompatibility.Name ? ResolvePriority.DbName : ResolvePriority.DbDocType;
                 validatedFile.ValidatedFile.SetResolvedReference(new ResolvedResourceRef(bestReference.Value.fileId, resourceRef, priority));
             }
         }

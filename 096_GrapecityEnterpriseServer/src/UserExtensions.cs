@@ -1,3 +1,4 @@
+using GrapeCity.Enterprise.Identity.Utility;
 using GrapeCity.Enterprise.Identity.Database.Initializer;
 using GrapeCity.Enterprise.Identity.Extensions;
 using GrapeCity.Enterprise.Storage.Facade;

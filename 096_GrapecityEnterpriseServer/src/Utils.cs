@@ -16,7 +16,7 @@ namespace Grapecity.Enterprise.Server
         /// </summary>
         private static readonly Regex _isValidDocumentNameRegex = new Regex(@"^(?!\.)((?!(\\|<|>|:|\?|\/|\||\*|"")).)+$", RegexOptions.Compiled);
 
-        public static string MakeFileName(Document document)
+        public static string MakeFileName(this Document document)
         {
             // The extension is added with exactly one leading dot: "Sales" with "xlsx" or ".xlsx"
             // both give "Sales.xlsx". A null or empty extension gives a trailing dot, as in
@@ -133,7 +133,7 @@ namespace Grapecity.Enterprise.Server
             return count;
         }
 
-        public static DateTime FixToLocalTime(DateTime time)
+        public static DateTime FixToLocalTime(this DateTime time)
         {
             if (time.Kind == DateTimeKind.Local)
             {
@@ -147,7 +147,7 @@ namespace Grapecity.Enterprise.Server
             }
         }
 
-        public static DateTime? FixToLocalTime(DateTime? time)
+        public static DateTime? FixToLocalTime(this DateTime? time)
         {
             if (time == null)
             {

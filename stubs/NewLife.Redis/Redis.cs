@@ -60,7 +60,7 @@ namespace NewLife.Caching
 
         public IDictionary<string, T> GetDictionary<T>(string key)
         {
-            return new RedisDictionary<T>(Database, key);
+            return new RedisHash<string, T>(Database, key);
         }
 
         public int Remove(params string[] keys)

@@ -69,7 +69,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Controllers
             {
                 DocumentName = doc?.Title ?? "",
                 DocumentPara = param?.Count > 0 ? EncodeURIComponent(JsonConvert.SerializeObject(param)) : null,
-                app = rootAppUri,
+                PortalUrl = rootAppUri,
                 token = payload.Token,
                 settings = payload.Settings,
                 WorkerTK = payload.WorkerTK
@@ -110,7 +110,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Controllers
             // without one.
             if (string.IsNullOrEmpty(payload.Token))
                 return NotFound(new { error = "executionErr_13003" });
-            var enableExport = config.GetValue<bool>("dashboards:dashboardsConfiguration:enablePdfExport");
+            var enableExport = config.GetValue<bool>("dashboards:dashboardsViewerConfiguration:enablePdfExport");
             if (!enableExport)
             {
                 return BadRequest(new { error = "executionErr_13005" });

@@ -425,10 +425,10 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Controllers
             switch (cultureInfo.DateTimeFormat.FirstDayOfWeek)
             {
                 case DayOfWeek.Sunday:
-                    return WeekType.SunBegin;
+                    return WeekType.Western_traditional;
                 case DayOfWeek.Monday:
                 default:
-                    return WeekType.MonBegin;
+                    return WeekType.ISO_8601;
             }
         }
 

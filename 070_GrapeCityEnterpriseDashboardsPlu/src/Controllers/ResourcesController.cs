@@ -1,7 +1,7 @@
+using Server = Grapecity.Enterprise.Server;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Dashboards.Plugin.ErrorHandling;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
-using GrapeCity.Enterprise.Storage.Extension.Extenstions;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -280,7 +280,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Controllers
                 return BadRequest(new ModelInvalidErrorModel(nameof(docIds)));
             }
             var docIdList = docIds.ToList();
-            var accessibleDocIds = _documentSession.GetEffectiveOperationsTable<Server.Storage.Document>(d => docIdList.Contains(d.Id)).Where(p => (p.Value & Operations.CanRead) == Operations.CanRead).Select(p => p.Key).ToList();
+            var accessibleDocIds = _documentSession.GetEffectiveOperationsTable<Server.Storage.Document>(d => docIdList.Contains(d.Id)).Where(p => (p.Value & Operations.Read) == Operations.Read).Select(p => p.Key).ToList();
             var existDocIds = new HashSet<string>();
             var data = _powerDocumentSession.Query<Server.Storage.Document>().Where(d => docIdList.Contains(d.Id))
                 .Select(d => new { id = d.Id, removed = false, canRead = accessibleDocIds.Contains(d.Id), name = accessibleDocIds.Contains(d.Id) ? d.Value.Title : null, type = DocumentTypes.GetDocumentTypeEnum(d.Value.DocumentType) }).ToList();

@@ -9,7 +9,6 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Models
     /// Only Name and DataType are validated. The nested value, binding and transform parts are not
     /// checked.
     /// </summary>
-    [FluentValidation.Attributes.Validator(typeof(DashboardParameterValidator))]
     public class DashboardParameter
     {
         public string Name { get; set; }

@@ -21,7 +21,6 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Models
         public List<DashboardParameter> Parameters { get; set; }
     }
 
-    [FluentValidation.Attributes.Validator(typeof(ScenarioModelValidator))]
     public class Scenario
     {
         public string Id { get; set; }
@@ -35,7 +34,6 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Models
         public string Name { get; set; }
     }
 
-    [FluentValidation.Attributes.Validator(typeof(DashboardPageModelValidator))]
     public class DashboardPage
     {
         public string Id { get; set; }

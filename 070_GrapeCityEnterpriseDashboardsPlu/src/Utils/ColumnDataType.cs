@@ -24,7 +24,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Utils
             var result = STRING;
             switch (columnType)
             {
-                case COTEntryColumnType.Bool:
+                case COTEntryColumnType.Boolean:
                     result = BOOL;
                     break;
                 case COTEntryColumnType.Date:
@@ -54,8 +54,8 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Utils
                 case AttributeViewLogicalDataType.DateTime:
                     result = DATETIME;
                     break;
-                // Only Int64 maps to Number here; other numeric logical types fall back to String.
-                case AttributeViewLogicalDataType.Int64:
+                // Only Number maps to Number here; every other logical type falls back to String.
+                case AttributeViewLogicalDataType.Number:
                     result = NUMBER;
                     break;
             }
@@ -67,7 +67,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Utils
             var result = STRING;
             switch (columnType)
             {
-                case StreamingDatasetColumnType.Bool:
+                case StreamingDatasetColumnType.Boolean:
                     result = BOOL;
                     break;
                 case StreamingDatasetColumnType.Date:
@@ -88,7 +88,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Utils
             var result = STRING;
             switch (columnType)
             {
-                case PushDatasetColumnType.Bool:
+                case PushDatasetColumnType.Boolean:
                     result = BOOL;
                     break;
                 case PushDatasetColumnType.Date:

@@ -39,7 +39,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Utils
         /// Walks a dotted path with indexers, e.g. "a.b" on {"a":{"b":1}} gives 1. An empty path
         /// returns obj itself. Any failure while indexing yields null instead of an exception.
         /// </summary>
-        public static object GetPropertyValue(object obj, string path)
+        public static dynamic GetPropertyValue(object obj, string path)
         {
             if (string.IsNullOrEmpty(path))
             {
@@ -79,7 +79,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Utils
             }
             return jObj.PathValueOr(defaultValue, path.Split('.'));
         }
-        public static JToken PathValueOr(this JToken jObj, JToken defaultValue, string[] props)
+        public static JToken PathValueOr(this JToken jObj, JToken defaultValue, params string[] props)
         {
             if (props == null || jObj.IsNull())
             {

@@ -6,7 +6,6 @@ using Microsoft.Extensions.Logging;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using GrapeCity.Enterprise.Storage.Extension;
 using System.Linq;
-using GrapeCity.Enterprise.Dashboards.Plugin.Service;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Utils
 {

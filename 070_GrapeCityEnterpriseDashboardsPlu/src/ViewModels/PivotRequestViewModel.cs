@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using FluentValidation;
 using GrapeCity.Enterprise.Dashboards.Core.Models;
+using Range = GrapeCity.Enterprise.Dashboards.Core.Models.Range;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.ViewModels
 {

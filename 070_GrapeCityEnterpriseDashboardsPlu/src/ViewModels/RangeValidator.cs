@@ -1,5 +1,6 @@
 using FluentValidation;
 using GrapeCity.Enterprise.Dashboards.Core.Models;
+using Range = GrapeCity.Enterprise.Dashboards.Core.Models.Range;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.ViewModels
 {

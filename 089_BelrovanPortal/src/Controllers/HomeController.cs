@@ -125,7 +125,7 @@ namespace Belrovan.Portal.Controllers
             ViewBag.Icon = "mdi-emoticon-dead";
             ViewBag.HeaderText = "headerServerUnavailable";
 
-            ViewBag.Language = portalSettings.Language;
+            ViewBag.Language = portalSettings?.Language;
             SetFavicon(portalSettings);
             SetEdition();
 
@@ -246,10 +246,10 @@ namespace Belrovan.Portal.Controllers
         public async Task<IActionResult> Error([FromServices] IHostEnvironment env)
         {
             PortalSettings portalSettings = await BackendClient.PortalSettings(HttpContext);
-            ViewBag.Title = portalSettings.Title;
+            ViewBag.Title = portalSettings?.Title;
             ViewBag.Theme = await PortalThemeSettings.GetThemeSettingsAsync(portalSettings, Request.Query["theme"]);
             ViewBag.IsDevEnv = env.IsDevelopment();
-            ViewBag.Language = portalSettings.Language;
+            ViewBag.Language = portalSettings?.Language;
             SetFavicon(portalSettings);
 
             return View();

@@ -17,7 +17,7 @@ namespace Belrovan.Portal.License
         /// </summary>
         /// <param name="httpContext">Http context.</param>
         /// <returns>License status.</returns>
-        public static NotificationModel GetLicenseStatus(HttpContext httpContext)
+        public static NotificationModel GetLicenseStatus(this HttpContext httpContext)
         {
             Log.Logger.Information("GetLicenseStatus entered.");
 

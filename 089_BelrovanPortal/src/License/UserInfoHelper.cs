@@ -17,7 +17,7 @@ namespace Belrovan.Portal.License
         /// </summary>
         /// <param name="httpContext">Http context.</param>
         /// <returns>User roles.</returns>
-        public static List<string> GetAllRoles(HttpContext httpContext)
+        public static List<string> GetAllRoles(this HttpContext httpContext)
         {
             return GetAllClaims(httpContext).Where(s => s.Type == JwtClaimTypes.Role).Select(s => s.Value).ToList();
         }

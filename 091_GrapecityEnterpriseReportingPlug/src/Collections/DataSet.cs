@@ -1,4 +1,4 @@
-using Grapecity.Enterprise.Storage.Facade.Annotations;
+using GrapeCity.Enterprise.Storage.Facade.Annotations;
 
 namespace Grapecity.Enterprise.Reporting.Plugin.Collections
 {

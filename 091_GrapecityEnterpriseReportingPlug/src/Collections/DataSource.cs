@@ -1,4 +1,5 @@
-using Grapecity.Enterprise.Storage.Facade.Annotations;
+using GrapeCity.ActiveReports.PageReportModel;
+using GrapeCity.Enterprise.Storage.Facade.Annotations;
 
 namespace Grapecity.Enterprise.Reporting.Plugin.Collections
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Grapecity.Enterprise.Reporting.Plugin.Controllers;
-using Grapecity.Enterprise.Storage.Facade.Annotations;
+using GrapeCity.Enterprise.Storage.Facade.Annotations;
 
 namespace Grapecity.Enterprise.Reporting.Plugin.Collections
 {

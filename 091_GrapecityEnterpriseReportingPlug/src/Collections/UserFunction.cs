@@ -7,7 +7,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using Grapecity.Enterprise.Storage.Facade.Annotations;
+using GrapeCity.Enterprise.Storage.Facade.Annotations;
 
 namespace Grapecity.Enterprise.Reporting.Plugin.Collections
 {

@@ -7,15 +7,12 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text.Json;
 using Microsoft.AspNetCore.Mvc;
-using Grapecity.Enterprise.Server.Controllers;
 using Grapecity.Enterprise.Server.Services;
 using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using GrapeCity.Enterprise.Storage.Facade;
-using GrapeCity.Enterprise.Reporting.RdlRenderer;
 using Grapecity.Enterprise.Server.Storage;
-using Grapecity.Enterprise.Reporting.Plugin.Utils;
 
 namespace Grapecity.Enterprise.Reporting.Plugin.Controllers
 {
@@ -235,7 +232,7 @@ namespace Grapecity.Enterprise.Reporting.Plugin.Controllers
         {
             switch (payload)
             {
-                case CachingType.All:
+                case CachingType.Preview:
                     return Grapecity.Enterprise.ReportingPayloads.Plugin.Payloads.Caching.CachingType.All;
                 case CachingType.Full:
                     return Grapecity.Enterprise.ReportingPayloads.Plugin.Payloads.Caching.CachingType.Full;

@@ -369,7 +369,7 @@ namespace Grapecity.Enterprise.Reporting.Plugin.Controllers
                             };
                         };
 
-                        await workerJobService.ReadResultFromWorker(resultRef, action);
+                        await workerJobService.ReadResultFromWorker(resultRef, action, HttpContext.RequestAborted);
                         return new JsonResult(new ReportingPayloads.Plugin.Payloads.Export.ExportResultPayload($"api/reporting/caching/{cacheKey}", $"api/reporting/caching/verify/{cacheKey}", cacheKey, false));
                     }
                     return new JsonResult(new ReportingPayloads.Plugin.Payloads.Export.ExportResultPayload(url, verificationUrl, resultRef.ResultId, nocontent));

@@ -7,7 +7,6 @@ using Grapecity.Enterprise.ReportingPayloads.Plugin.Exceptions;
 using Grapecity.Enterprise.ReportingPayloads.Plugin.Payloads.Exceptions;
 using Grapecity.Enterprise.ReportingPayloads.Plugin.Payloads.Reports;
 using Grapecity.Enterprise.ReportingPayloads.Worker.Payloads.Exceptions;
-using Grapecity.Enterprise.Server.Controllers;
 using Grapecity.Enterprise.Server.Plugins;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
@@ -259,7 +258,7 @@ namespace Grapecity.Enterprise.Reporting.Plugin.Controllers
             Utils.SetMeta(doc, key, values);
 
             var docRevison = storageSession.Get<T>(doc.Id, doc.Version);
-            storageSession.Update(doc, comment: docRevison.Comment);
+            storageSession.Update(doc, updateComment: docRevison.Comment);
 
             storageSession.ApplyChanges();
 

@@ -206,8 +206,8 @@ namespace Grapecity.Enterprise.Reporting.Plugin.Services
         }
 
         /// <summary>
-        /// Brings the ACL in line with template.Roles: roles newly listed get Visit, and roles no
-        /// longer listed are unset. Roles present in both lists are left as they are. A null Roles
+        /// Brings the ACL in line with template.Roles: roles newly listed get Read, and roles no
+        /// longer listed get None. Roles present in both lists are left as they are. A null Roles
         /// array makes Except throw.
         /// </summary>
         private void UpdatePermission(IStorageSession session, Envelope<ExportSettingTemplateEntity> exportSettingTemplate, ExportSettingTemplate template)
@@ -224,12 +224,12 @@ namespace Grapecity.Enterprise.Reporting.Plugin.Services
 
             foreach (string role in rolesToAllowVisit)
             {
-                session.ChangePermission(exportSettingTemplate, role, Operations.Visit);
+                session.ChangePermission(exportSettingTemplate, role, Operations.Read);
             }
 
             foreach (string role in rolesToDenyVisit)
             {
-                session.ChangePermission(exportSettingTemplate, role, Operations.Unset);
+                session.ChangePermission(exportSettingTemplate, role, Operations.None);
             }
         }
 

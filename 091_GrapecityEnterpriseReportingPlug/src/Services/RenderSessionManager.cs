@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using Grapecity.Enterprise.Reporting.Plugin.Controllers;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;

@@ -87,9 +87,7 @@ namespace Grapecity.Enterprise.Reporting.Plugin.Services
 
                 entity.Value.SetData(userFunction);
 
-                // needMerge true asks storage to merge with the stored entry instead of replacing
-                // it outright.
-                session.Update<UserFunctionEntity>(entity, null, null, needMerge: true);
+                session.Update<UserFunctionEntity>(entity, null, null);
                 session.ApplyChanges();
                 return userFunction;
             }

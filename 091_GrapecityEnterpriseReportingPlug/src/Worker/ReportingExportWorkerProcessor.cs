@@ -2,6 +2,8 @@ using System.Diagnostics.CodeAnalysis;
 using Grapecity.Enterprise.Reporting.Plugin.Controllers;
 using Grapecity.Enterprise.Reporting.Plugin.Services;
 using Grapecity.Enterprise.Scheduler.Facade.Models;
+using ReadStreamDirective = Grapecity.Enterprise.Scheduler.Facade.Models.ReadStreamDirective;
+using Belrovan.Server.Controllers;
 using Grapecity.Enterprise.Scheduler.Facade.Servicing.Schedule;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Configuration;

@@ -3,7 +3,7 @@ using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using CorrelationId.Abstractions;
-using Grapecity.Enterprise.Server.Model.DocumentDownload;
+using static Grapecity.Enterprise.Server.Model.DocumentDownload;
 using Grapecity.Enterprise.Server.Plugins;
 using Microsoft.AspNetCore.Mvc;
 using Serilog;

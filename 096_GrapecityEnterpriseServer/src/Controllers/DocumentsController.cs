@@ -14,11 +14,12 @@ using Grapecity.Enterprise.Server.Plugins;
 using Newtonsoft.Json;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Model;
-using Grapecity.Enterprise.Server.Controllers.GraphQl.Mutations;
 using Microsoft.AspNetCore.Http;
 using System.Security.Claims;
 using Microsoft.Extensions.Primitives;
 using Microsoft.EntityFrameworkCore;
+using static Grapecity.Enterprise.Server.Controllers.GraphQl.Mutations;
+using OperationComment = Grapecity.Enterprise.Server.Controllers.GraphQl.Mutations.OperationComment;
 
 namespace Grapecity.Enterprise.Server.Controllers
 {
@@ -164,7 +165,7 @@ namespace Grapecity.Enterprise.Server.Controllers
                     }
                 }
                 await storageSession.ApplyChangesAsync();
-                AuditLogService.AuditLogImpl.AddDocumentAuditLog(storageSession, auditLogService, this.HttpContext, "Change Thumbnail", document.Id, document.Value.Title, document.Value.DocumentType, document.Version.ToString(), correlationContextAccessor.CorrelationContext.CorrelationId, null, "Document thumbnail has been changed to " + imageFileName + ".");
+                Services.AuditLogService.AuditLogImpl.AddDocumentAuditLog(storageSession, auditLogService, this.HttpContext, "Change Thumbnail", document.Id, document.Value.Title, document.Value.DocumentType, document.Version.ToString(), correlationContextAccessor.CorrelationContext.CorrelationId, null, "Document thumbnail has been changed to " + imageFileName + ".");
             }
             catch
             {
@@ -244,7 +245,7 @@ namespace Grapecity.Enterprise.Server.Controllers
                     }
                 }
                 await storageSession.ApplyChangesAsync();
-                AuditLogService.AuditLogImpl.AddDocumentAuditLog(storageSession, auditLogService, this.HttpContext, "Remove Thumbnail", document.Id, document.Value.Title, document.Value.DocumentType, document.Version.ToString(), correlationContextAccessor.CorrelationContext.CorrelationId, null, "Document thumbnail '" + thumbnailId + "' has been removed.");
+                Services.AuditLogService.AuditLogImpl.AddDocumentAuditLog(storageSession, auditLogService, this.HttpContext, "Remove Thumbnail", document.Id, document.Value.Title, document.Value.DocumentType, document.Version.ToString(), correlationContextAccessor.CorrelationContext.CorrelationId, null, "Document thumbnail '" + thumbnailId + "' has been removed.");
             }
             catch (Exception ex)
             {

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.Storage.Facade;
-using GrapeCity.Enterprise.Storage.Facade.Entities;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 
 using Microsoft.AspNetCore.Mvc;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 
-using Grapecity.Enterprise.Server.Extensions;
 using Grapecity.Enterprise.Server.Model;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Services.Message;
@@ -69,7 +68,7 @@ namespace Grapecity.Enterprise.Server.Controllers
             {
                 var rawContacts = await notificationChannelProvider.GetContactsAsync(this.HttpContext?.RequestAborted ?? default);
                 // Users with repeated names get their id added so entries stay distinguishable.
-                rawContacts.Users = rawContacts.Users.ToList().AddIdWhenNameRepeat();
+                rawContacts.Users = ContactUtils.AddIdWhenNameRepeat(rawContacts.Users.ToList());
 
                 return Json(new { Success = true, Result = rawContacts });
             }

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
+using Grapecity.Enterprise.Server.Services;
 
 namespace Grapecity.Enterprise.Server.Controllers
 {
@@ -13,7 +14,7 @@ namespace Grapecity.Enterprise.Server.Controllers
         [HttpGet, AllowAnonymous]
         public async Task<PortalInitData> GetInitInfo([FromServices]IPortalInitDataService portalInitDataService, [FromQuery] bool isAdminPortal)
         {
-            var initData = await portalInitDataService.GetInitDataAsync(isAdminPortal);
+            var initData = await portalInitDataService.GetInitDataAsync(isAdminPortal, true);
             return initData;
         }
     }

@@ -4,7 +4,6 @@ namespace Grapecity.Enterprise.Server.Controllers
     using System.Linq;
     using System.Net;
     using System.Threading.Tasks;
-    using Grapecity.Enterprise.App.Common;
     using Grapecity.Enterprise.Server.Helpers;
     using Grapecity.Enterprise.Server.Plugins;
     using Grapecity.Enterprise.Server.Services;

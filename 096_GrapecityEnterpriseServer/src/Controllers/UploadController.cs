@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using CorrelationId.Abstractions;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
-using Grapecity.Enterprise.Server.Controllers.GraphQl.Mutations;
 using Grapecity.Enterprise.Server.Plugins;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Services.AuditLogService;
@@ -20,6 +19,8 @@ using Microsoft.Extensions.Primitives;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Converters;
+using FileAttributes = Grapecity.Enterprise.Server.Services.UploadService.FileAttributes;
+using static Grapecity.Enterprise.Server.Controllers.GraphQl.Mutations;
 
 namespace Grapecity.Enterprise.Server.Controllers
 {

@@ -3,7 +3,6 @@ using Akka.Cluster.Tools.Client;
 using Akka.Streams;
 using Akka.Streams.Dsl;
 using CorrelationId;
-using Grapecity.Enterprise.Server.Wrapper;
 using Newtonsoft.Json;
 using SharedMessages.Actors.SerializationData;
 using Serilog;
@@ -187,6 +186,16 @@ namespace Grapecity.Enterprise.Server.Services
                 await AskServiceLifeManager<Install, bool>(new Install() { AgentId = agentId, Module = module }, timeouts);
             return result;
         }
+
+        // The All variants hand the node agent the module name All, which stands for every module
+        // on that node.
+        public Task<Result<bool>> StartAllService(string agentId) => StartService(agentId, DownloadableModuleName.All);
+
+        public Task<Result<bool>> StopAllService(string agentId) => StopService(agentId, DownloadableModuleName.All);
+
+        public Task<Result<bool>> InstallAllService(string agentId) => InstallService(agentId, DownloadableModuleName.All);
+
+        public Task<Result<bool>> UninstallAllService(string agentId) => UninstallService(agentId, DownloadableModuleName.All);
 
         public async Task<Result<bool>> StartService(string agentId, DownloadableModuleName module)
         {
@@ -455,10 +464,10 @@ namespace Grapecity.Enterprise.Server.Services
 
         #endregion
 
-        public async Task<Result<List<ServiceInfo>>> GetInstalledServices(string agentId)
+        public async Task<Result<List<SharedMessages.Actors.SerializationData.ServiceInfo>>> GetInstalledServices(string agentId)
         {
             var result =
-                await AskServiceLifeManager<GetInstalledServiceInfo, List<ServiceInfo>>(
+                await AskServiceLifeManager<GetInstalledServiceInfo, List<SharedMessages.Actors.SerializationData.ServiceInfo>>(
                     new GetInstalledServiceInfo() { AgentId = agentId });
             return result;
         }

@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Caching.Distributed;
 using System;
 using System.Threading;
 using Microsoft.Extensions.Logging;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
-using Belrovan.Server.Facade;
 using Grapecity.Enterprise.Server.Services.WorkerExecution;
 using Microsoft.Extensions.Caching.Distributed;
 using JobInfo = Grapecity.Enterprise.Server.Services.QueueMonitorService.JobInfo;

@@ -14,7 +14,6 @@ using System.Text;
 using System.Net.Http;
 using Grapecity.Enterprise.Server.Plugins;
 using Grapecity.Enterprise.Server.Services.ImportExportService;
-using Belrovan.WorkerApp.HttpClients.Loopback;
 
 namespace Grapecity.Enterprise.Server.Services
 {
@@ -385,7 +384,7 @@ namespace Grapecity.Enterprise.Server.Services
             // for roles that had no entry before.
             if (document.Value.FileExt.EndsWith("cdst"))
             {
-                var httpClient = serviceProvider.GetRequiredService<Belrovan.WorkerApp.HttpClients.Loopback.IHttpLoopback2>();
+                var httpClient = serviceProvider.GetRequiredService<IHttpLoopback2>();
                 var idList = new HashSet<Guid>();
                 foreach (var perm in nonExistPermissions)
                 {
@@ -617,7 +616,7 @@ namespace Grapecity.Enterprise.Server.Services
         public List<DocumentCustomPermission> CheckCustomPermissions(ILicensedPlugins plugins, string documentType, List<DocumentCustomPermission> lstCustomPermissions)
         {
             List<string> lstKnownCustomPrm = new List<string>();
-            DocumentType docType = plugins.SelectMany(p => p.DocumentTypes).Where(dt => dt.Key == documentType).FirstOrDefault();
+            Plugins.DocumentType docType = plugins.SelectMany(p => p.DocumentTypes).Where(dt => dt.Key == documentType).FirstOrDefault();
             // If the type is not found or declares no custom permissions, every custom permission
             // is removed.
             if (docType != null && docType.CustomPermissions != null)

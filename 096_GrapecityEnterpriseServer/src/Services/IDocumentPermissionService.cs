@@ -8,7 +8,6 @@ using System.Linq;
 using System;
 using Grapecity.Enterprise.Server.Controllers.GraphQl;
 using GrapeCity.Enterprise.Identity.Database.Models;
-using Grapecity.Enterprise.Server.Services.Document;
 using Microsoft.Extensions.Logging;
 
 namespace Grapecity.Enterprise.Server.Services
@@ -28,7 +27,7 @@ namespace Grapecity.Enterprise.Server.Services
         /// Returns the entries granted, the entries revoked, and the role groups that had no
         /// permission before.
         /// </summary>
-        Task<(List<AccessControlEntry>, List<AccessControlEntry> , IEnumerable<System.Linq.IGrouping<string, GrapeCity.Enterprise.Storage.Facade.Operations>>)>
+        Task<(List<AccessControlEntry> GrantPermission, List<AccessControlEntry> RevokePermissions, IEnumerable<System.Linq.IGrouping<string, GrapeCity.Enterprise.Storage.Facade.Operations>> NonExistPermissions)>
             ChangePermissionAsync(IStorageSession adminSession, Envelope<Storage.Document> document, IReadOnlyDictionary<string, Operations> currentPermissions,
                 List<AccessEntryDto> grants, List<AccessEntryDto> revokes, IServiceProvider serviceProvider);
     
@@ -55,7 +54,7 @@ namespace Grapecity.Enterprise.Server.Services
 
         List<AccessControlEntry> GrantExecuteReadPermissionForDatasource(Envelope<Storage.Document> document, List<AccessControlEntry> grantPermissions);
         
-        (Dictionary<string, Operations>, IEnumerable<System.Linq.IGrouping<string, GrapeCity.Enterprise.Storage.Facade.Operations>>) AddNewPermissionToDocument<T>(IStorageSession session, Envelope<T> document,
+        (Dictionary<string, Operations> DicAcl, IEnumerable<System.Linq.IGrouping<string, GrapeCity.Enterprise.Storage.Facade.Operations>> NonExistPermissions) AddNewPermissionToDocument<T>(IStorageSession session, Envelope<T> document,
             List<AccessControlEntry> grantPermissions, IReadOnlyDictionary<string, Operations> currentPermissions) where T : Grapecity.Enterprise.Server.Storage.Document;
         
         /// <summary>
@@ -75,7 +74,7 @@ namespace Grapecity.Enterprise.Server.Services
         /// </summary>
         List<global::Grapecity.Enterprise.Server.Storage.DocumentCustomPermission> CheckCustomPermissions(Server.ILicensedPlugins plugins, string documentType, List<global::Grapecity.Enterprise.Server.Storage.DocumentCustomPermission> lstCustomPermissions);
 
-        (List<AccessEntryDto>, List<Storage.DocumentCustomPermission>) SplitPermissions(IList<AccessEntryStringDto> lstPermissions, string documentId = "");
+        (List<AccessEntryDto> lstPermissions, List<Storage.DocumentCustomPermission> lstCustomPermissions) SplitPermissions(IList<AccessEntryStringDto> lstPermissions, string documentId = "");
 
         void AfterAddNewPermissionToDocument(IStorageSession session, Envelope<Storage.Document> document, IServiceProvider serviceProvider, IEnumerable<System.Linq.IGrouping<string, Operations>> nonExistPermissions, Dictionary<string, Operations> changeList);
 

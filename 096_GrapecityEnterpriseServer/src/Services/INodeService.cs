@@ -52,7 +52,7 @@ namespace Grapecity.Enterprise.Server.Services
         /// </summary>
         Task<Result<byte[]>> GetLogs(IList<string> ids, IList<DownloadableModuleName> modules, 
                                                 string Pattern, bool IsDownSystemInfo, bool IsDownSystemConf);
-        Task<Result<List<ServiceInfo>>> GetInstalledServices(string nodeId);
+        Task<Result<List<SharedMessages.Actors.SerializationData.ServiceInfo>>> GetInstalledServices(string nodeId);
         /// <summary>
         /// Metrics are grouped by two string keys and then listed over the chosen time range.
         /// </summary>

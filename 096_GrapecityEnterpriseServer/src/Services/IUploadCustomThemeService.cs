@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Grapecity.Enterprise.Server.Storage;
 using System.IO;
-using Grapecity.Enterprise.Server.Controllers.CustomThemes;
 
 namespace Grapecity.Enterprise.Server.Services 
 {     
@@ -36,7 +35,7 @@ namespace Grapecity.Enterprise.Server.Services
         /// <summary>
         /// With a null predicate no filter is applied.
         /// </summary>
-        IEnumerable<(string key, MemoryStream stream)> GetCssFileStreams(Predicate<string> predicate = null);
+        IEnumerable<(string cssName, MemoryStream cssFile)> GetCssFileStreams(Predicate<string> predicate = null);
         MemoryStream GetSnapshot();
         void SetSnapshot(MemoryStream stream);
         bool TryGetCssFileStream(string name, out MemoryStream stream);

@@ -13,54 +13,6 @@ using NewLife.Collections;
 
 namespace Grapecity.Enterprise.Server.Services
 {
-    #region Interface
-
-    /// <summary>
-    /// Represents store of plain files on server side.
-    /// </summary>
-    public interface ILocalStoreService
-    {
-        /// <summary>
-        /// Deploys data to local storage.
-        /// </summary>
-        /// <param name="data">Data stream.</param>
-        /// <param name="fileDescription">File description object.</param>
-        /// <param name="expirationPolicy">Expiration policy.</param>
-        /// <returns>Unique ID of deployed object. </returns>
-        Task<string> DeployAsync(Stream data, StoreDataDescription fileDescription, StoreExpirationPolicy expirationPolicy);
-
-        /// <summary>
-        /// Obtains file by storage ID. 
-        /// </summary>
-        /// <param name="id">Unique resource ID. </param>
-        /// <returns>Stream with file content, NULL if file not found.</returns>
-        Stream GetFile(string id);
-
-        /// <summary>
-        /// Updates expiration policy for stored file.
-        /// </summary>
-        /// <param name="id">Unique resource ID.</param>
-        /// <param name="expirationPolicy">New expiration policy.</param>
-        /// <returns>TRUE if update was successful, otherwise FALSE.</returns>
-        bool UpdateExpirationPolicy(string id, StoreExpirationPolicy expirationPolicy);
-
-        /// <summary>
-        /// Gets stored file description.
-        /// </summary>
-        /// <param name="id">Unique resource ID.</param>
-        /// <returns>Instance if file found, otherwise <c>null</c>.</returns>
-        StoreDataDescription GetFileDescription(string id);
-
-        /// <summary>
-        /// Removes file by unique ID.
-        /// </summary>
-        /// <param name="id">Unique resource ID.</param>
-        /// <returns>TRUE is file was removed, otherwise FALSE.</returns>
-        bool RemoveFile(string id);
-    }
-
-    #endregion
-
     /// <summary>
     /// Represents store of plain files on server side.
     /// </summary>

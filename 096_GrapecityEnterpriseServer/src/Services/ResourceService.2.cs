@@ -1,4 +1,3 @@
-using Grapecity.Enterprise.Server.Services.Facade;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Annotations;
 using System;

@@ -1,5 +1,3 @@
-using Grapecity.Enterprise.Server.Services.Facade;
-using GrapeCity.Enterprise.Server.Services.Facade;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Annotations;
 using Microsoft.Extensions.Logging;

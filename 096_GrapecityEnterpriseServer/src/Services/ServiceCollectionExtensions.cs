@@ -21,7 +21,7 @@ namespace Grapecity.Enterprise.Server.Services
         {
             private const bool DEFAULT_ENABLED = false;
             private Action<IFieldMiddlewareBuilder>? _applyMetricMiddleware;
-            private Action<GraphQL.ExecutionResult>? _enrichExecutionResult;
+            private Action<global::GraphQL.ExecutionResult>? _enrichExecutionResult;
 
             public GraphQLMetricProvider(IConfiguration configuration)
             {
@@ -48,7 +48,7 @@ namespace Grapecity.Enterprise.Server.Services
             public void ApplyMetricMiddleware(IFieldMiddlewareBuilder middlewareBuilder)
                 => _applyMetricMiddleware?.Invoke(middlewareBuilder);
 
-            public void EnrichExecutionResult(GraphQL.ExecutionResult executionResult)
+            public void EnrichExecutionResult(global::GraphQL.ExecutionResult executionResult)
                 => _enrichExecutionResult?.Invoke(executionResult);
         }
     }

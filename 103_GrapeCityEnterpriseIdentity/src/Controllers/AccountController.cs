@@ -36,7 +36,6 @@ using Util = GrapeCity.Enterprise.Identity.Utility.Util;
 using System.Net.Http;
 using System.IO;
 using IdentityServer4.Events;
-using GrapeCity.Enterprise.Identity.Authentication.CAS;
 using GSS.Authentication.CAS;
 using GrapeCity.Enterprise.Identity.Authentication.SSO;
 
@@ -156,7 +155,7 @@ namespace GrapeCity.Enterprise.Identity.Controllers
         [HttpGet]
         public async Task<IActionResult> Login(string ule, string returnUrl, [FromServices] ILicenseInfoService licenseInfoService, [FromServices] ITrialInfoRegistrationService trialService, [FromQuery(Name = "lng")] string language = "")
         {
-            if (IdentityRegionHolder.IdentityRegion == IdentityRegion.China)
+            if (IdentityRegionHolder.IdentityRegion == IdentityRegion.CN)
             {
                 var licenseInfo = licenseInfoService.GetDisplayedLicenseInfo();
                 if (licenseInfo == null || licenseInfo.LicenseInfo == null || !licenseInfo.LicenseInfo.Any())
@@ -461,7 +460,7 @@ namespace GrapeCity.Enterprise.Identity.Controllers
                         var identification = await TryLoginAsync(model.Username, model.Password, provider.ProviderName);
                         if (!string.IsNullOrEmpty(identification))
                         {
-                            var providerType = provider.ProviderName.IgnoreCaseEquals("local") ? UserProviderTypes.LocalAuthenticationSystem : UserProviderTypes.SecurityProvider;
+                            var providerType = provider.ProviderName.IgnoreCaseEquals("local") ? UserProviderTypes.Local : UserProviderTypes.SecurityProvider;
                             try
                             {
                                 await _loginLogService.LogSuccessAsync(model.Username);

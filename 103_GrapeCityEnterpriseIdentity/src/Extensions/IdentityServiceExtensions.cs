@@ -83,9 +83,14 @@ namespace GrapeCity.Enterprise.Identity.Extensions
 					{
 						await dbContext.Database.MigrateAsync();
 					}
+					else
+					{
+						// No migrations are built: the schema is made from the model.
+						await dbContext.Database.EnsureCreatedAsync();
+					}
 
 					StorageInitializer.Initialize(dbContext, env, config, loggerFactory?.CreateLogger(typeof(StorageInitializer)));
-					if (IdentityRegionHolder.IdentityRegion == IdentityRegion.China)
+					if (IdentityRegionHolder.IdentityRegion == IdentityRegion.CN)
 					{
 						CNLicenseInitializer.Initialize(dbContext, loggerFactory?.CreateLogger(typeof(CNLicenseInitializer)));
 					}
@@ -208,7 +213,7 @@ namespace GrapeCity.Enterprise.Identity.Extensions
 					break;
 				case ISDbProviders.MySql:
 					services.AddDbContextPool<MySqlISDbContext>(
-						options => options.UseMySql(connectionString,
+						options => options.UseMySql(connectionString, ServerVersion.AutoDetect(connectionString),
 							o => o.UseQuerySplittingBehavior(QuerySplittingBehavior.SplitQuery)), 1024);
 					services.AddScoped<ISDbContext>(
 						serviceProvider => serviceProvider.GetRequiredService<MySqlISDbContext>());

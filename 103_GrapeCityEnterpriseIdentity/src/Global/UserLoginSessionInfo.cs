@@ -42,5 +42,17 @@ namespace GrapeCity.Enterprise.Identity.Global
             Password = password;
             Token = token;
         }
+
+        public UserLoginSessionInfo(UserProviderTypes providerType, string providerName, string username,
+            string password, string token, string sid)
+            : this(providerType, providerName, username, password, token)
+        {
+            Sid = sid;
+        }
+
+        /// <summary>
+        /// The external session id the sign-in came with, if any.
+        /// </summary>
+        public string Sid { get; set; }
     }
 }

@@ -22,7 +22,7 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
         private readonly ISecurityProviderLoadService _splService;
         private readonly ILogger<ISTokenService> _logger;
 
-        public ISTokenService(IClaimsService claimsProvider, IReferenceTokenStore referenceTokenStore, ITokenCreationService creationService, IHttpContextAccessor contextAccessor, ISystemClock clock, IKeyMaterialService keyMaterialService, IdentityServerOptions options, IUserManagementService userService, ISecurityProviderLoadService splService, ILogger<ISTokenService> logger) : base(claimsProvider, referenceTokenStore, creationService, contextAccessor, clock, keyMaterialService, options, logger)
+        public ISTokenService(IClaimsService claimsProvider, IReferenceTokenStore referenceTokenStore, ITokenCreationService creationService, IHttpContextAccessor contextAccessor, ISystemClock clock, IKeyMaterialService keyMaterialService, IdentityServerOptions options, IUserManagementService userService, ISecurityProviderLoadService splService, ILogger<ISTokenService> logger) : base(claimsProvider, referenceTokenStore, creationService, contextAccessor, clock, keyMaterialService, logger)
         {
             _userService = userService;
             _splService = splService;
@@ -31,13 +31,13 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
 
         public override async Task<Token> CreateAccessTokenAsync(TokenCreationRequest request)
         {
-            if (!request.ValidatedResources.Succeeded)
+            if (request.Resources == null)
             {
                 return null;
             }
 
             // 添加自定义校验逻辑
-            if (request.ValidatedResources.Resources.IdentityResources.Any())
+            if (request.Resources.IdentityResources.Any())
             {
                 var sub = request.Subject.Claims.FirstOrDefault(c => c.Type.Equals("sub"))?.Value;
                 var provider = request.Subject.Claims.FirstOrDefault(c => c.Type.Equals("idp"))?.Value;

@@ -46,6 +46,8 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
             return query.Select(g => g.ToPersistedGrant());
         }
 
+        public Task<IEnumerable<PersistedGrant>> GetAllAsync(string subjectId) => GetAllAsync(new PersistedGrantFilter { SubjectId = subjectId });
+
         public async Task<PersistedGrant> GetAsync(string key)
         {
             var grant = await _dbContext.Grants.FindAsync(key);

@@ -3,6 +3,7 @@ using GrapeCity.Enterprise.Identity.Database.Models;
 using IdentityServer4.Models;
 using IdentityServer4.Services;
 using IdentityServer4.Stores;
+using ApiScope = IdentityServer4.Models.Scope;
 using Microsoft.EntityFrameworkCore;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,7 +111,7 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
                 var resources = await _cache.GetAsync(IdentityCacheHelper.ApiScopeCacheScopeKey(scopeName));
                 if (resources != null)
                 {
-                    rst.AddRange(resources.ApiScopes);
+                    rst.AddRange(resources.ApiResources.SelectMany(r => r.Scopes));
                 }
                 else
                 {
@@ -126,7 +127,7 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
                     // API resources.
                     var apiScopeModels = await _dbContext.ApiScopes.Include(s => s.UserClaims).Where(s => s.Name.ToUpper() == upperName).Select(s => s.ToIdentity4Scope()).ToListAsync();
                     rst.AddRange(apiScopeModels);
-                    await _cache.SetAsync(IdentityCacheHelper.ApiScopeCacheScopeKey(scopeName), new Resources() { ApiScopes = apiScopeModels }, IdentityCacheHelper.DefaultExpiration);
+                    await _cache.SetAsync(IdentityCacheHelper.ApiScopeCacheScopeKey(scopeName), new Resources() { ApiResources = new[] { new ApiResource { Scopes = apiScopeModels } } }, IdentityCacheHelper.DefaultExpiration);
                 }
             }
             return rst;
@@ -158,6 +159,12 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
             }
             return rst.Distinct().ToList();
         }
+
+        public Task<IEnumerable<IdentityResource>> FindIdentityResourcesByScopeAsync(IEnumerable<string> scopeNames) => FindIdentityResourcesByScopeNameAsync(scopeNames);
+
+        public Task<IEnumerable<ApiResource>> FindApiResourcesByScopeAsync(IEnumerable<string> scopeNames) => FindApiResourcesByScopeNameAsync(scopeNames);
+
+        public async Task<ApiResource> FindApiResourceAsync(string name) => (await FindApiResourcesByNameAsync(new[] { name })).FirstOrDefault();
 
         public async Task<Resources> GetAllResourcesAsync()
         {

@@ -138,7 +138,7 @@ namespace GrapeCity.Enterprise.Identity.Services
             // send mail via traditional method
             if (emailSetting.EmailSenderType == EmailSenderType.SMTP)
             {
-                var smtp = CreateSmtpClient(emailSetting);
+                using var smtp = CreateSmtpClient(emailSetting);
                 await smtp.SendMailAsync(mailMsg);
                 return;
             }

@@ -18,6 +18,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.Identity.Database;
 using GrapeCity.Enterprise.Identity.Extensions;
+using GrapeCity.Enterprise.Identity.Utility;
 using Microsoft.Extensions.DependencyInjection;
 using System.Runtime.Loader;
 

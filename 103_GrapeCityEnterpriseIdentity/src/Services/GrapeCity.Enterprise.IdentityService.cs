@@ -88,15 +88,15 @@ namespace GrapeCity.Enterprise.Identity.Services.License
         /// The summary is returned as a name-to-count dictionary, while the full license model
         /// comes back through the out parameter.
         /// </summary>
-        System.Collections.Generic.Dictionary<string, int> GetSummarizedLicenseInfo(out GrapeCity.Enterprise.Identity.Models.LicenseInfoModel infoModel);
+        System.Collections.Generic.Dictionary<string, int> GetSummarizedLicenseInfo(out GrapeCity.Enterprise.Identity.Services.License.LicenseInfoModel infoModel);
 
-        GrapeCity.Enterprise.Identity.Models.DisplayLicenseViewModel GetDisplayedLicenseInfo();
+        GrapeCity.Enterprise.Identity.Services.License.DisplayLicenseViewModel GetDisplayedLicenseInfo();
 
-        System.Threading.Tasks.Task<GrapeCity.Enterprise.Identity.Models.ActiveResult> ActiveAsync(string key, bool forceOffline);
+        System.Threading.Tasks.Task<GrapeCity.Enterprise.Identity.Services.License.ActiveResult> ActiveAsync(string key, bool forceOffline);
 
-        GrapeCity.Enterprise.Identity.Models.ActiveResult OfflineActive(string responsedInfo);
+        GrapeCity.Enterprise.Identity.Services.License.ActiveResult OfflineActive(string responsedInfo);
 
-        System.Threading.Tasks.Task<GrapeCity.Enterprise.Identity.Models.ActiveResult> DeactiveAsync(string key, bool forceOffline);
+        System.Threading.Tasks.Task<GrapeCity.Enterprise.Identity.Services.License.ActiveResult> DeactiveAsync(string key, bool forceOffline);
 
         /// <summary>
         /// Null when no node count can be determined, which callers must keep apart from a count of

@@ -26,6 +26,8 @@ namespace GrapeCity.Documents.Text
 
         public string FamilyName { get; }
 
+        public string FontFamilyName => FamilyName;
+
         public bool IsBold { get; }
 
         public bool IsItalic { get; }
@@ -39,6 +41,11 @@ namespace GrapeCity.Documents.Text
         {
             return new Font(data, FontNames.ReadFullName(data) ?? "font");
         }
+
+        /// <summary>
+        /// The second argument (load lazily) has no effect here: the bytes are read at once.
+        /// </summary>
+        public static Font FromArray(byte[] data, bool loadLazily) => FromArray(data);
     }
 
     /// <summary>

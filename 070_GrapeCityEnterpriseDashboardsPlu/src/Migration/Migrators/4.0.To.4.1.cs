@@ -3,7 +3,7 @@ using Microsoft.CSharp.RuntimeBinder;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators {
-  public class V4_0_To_V4_1 : DocumentMigratorBase {
+  public partial class V4_0_To_V4_1 : DocumentMigratorBase {
     public void MigrateDatasetAutoRefresh(dynamic doc)
     {
       MigratorHelpers.IterateDatasetProfiles(doc, new Action<dynamic, string>((profile, datasetId) => {

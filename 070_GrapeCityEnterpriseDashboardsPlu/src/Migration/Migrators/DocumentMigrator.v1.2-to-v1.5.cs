@@ -1,17 +1,12 @@
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 using GrapeCity.Enterprise.Dashboards.Core.Models;
-using GrapeCity.Enterprise.Dashboards.Plugin.ElementTypes.Register;
 using GrapeCity.Enterprise.Dashboards.Plugin.Migration;
-using GrapeCity.Enterprise.Dashboards.Plugin.Services;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using GrapeCity.Enterprise.Dashboards.Plugin.Models;
 using GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators;
 using GrapeCity.Enterprise.Dashboards.Core.Caching;
-using GrapeCity.Enterprise.Dashboards.Core.Services;
 using GrapeCity.Enterprise.Dashboards.Core;
-using GrapeCity.Enterprise.Dashboards.Core.Helper;
-using GrapeCity.Enterprise.Dashboards.Core.ResourceManager;
 using Microsoft.Extensions.Logging;
 using System.Linq.Expressions;
 

@@ -2,7 +2,6 @@ using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
-using GrapeCity.Enterprise.Dashboards.Core.Plugin.Migration;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 {

@@ -1,5 +1,4 @@
 using System;
-using GrapeCity.Enterprise.Dashboards.Plugin.Base;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -3,13 +3,12 @@ using Newtonsoft.Json.Linq;
 using Microsoft.CSharp.RuntimeBinder;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 using Semver;
-using Fennetix.Storage.Facade.ADO.Interfaces;
 using System;
 using System.Web;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 {
-    public class V0_To_V1_2 : DocumentMigratorBase
+    public partial class V0_To_V1_2 : DocumentMigratorBase
     {
         public void AdjustWildcardFilterModel(dynamic doc)
         {

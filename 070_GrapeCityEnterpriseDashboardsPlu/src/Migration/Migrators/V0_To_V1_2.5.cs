@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 {
-    public class V0_To_V1_2 : DocumentMigratorBase
+    public partial class V0_To_V1_2 : DocumentMigratorBase
     {
         public void AdjustFilterRangeModel(dynamic doc)
         {

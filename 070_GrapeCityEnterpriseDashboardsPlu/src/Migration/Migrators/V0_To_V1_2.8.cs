@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.Data.DataSetProfile;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Fennetix.Storage.Extension;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

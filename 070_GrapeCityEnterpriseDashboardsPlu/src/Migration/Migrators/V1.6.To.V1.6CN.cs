@@ -1,13 +1,9 @@
 using GrapeCity.Enterprise.AnalysisService.Facade;
-using GrapeCity.Enterprise.Dashboards.Plugin.Migration.Contract;
-using GrapeCity.Enterprise.Dashboards.Plugin.Migration.Extensions;
-using GrapeCity.Enterprise.Dashboards.Plugin.Migration.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Dynamic;
 using System.IO;
-using File = GrapeCity.Enterprise.Dashboards.Plugin.Migration.Models.File;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 {

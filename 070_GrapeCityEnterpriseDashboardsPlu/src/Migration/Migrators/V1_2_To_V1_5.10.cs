@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 {
-	public class V1_2_To_V1_5: DocumentMigratorBase
+	public partial class V1_2_To_V1_5: DocumentMigratorBase
 	{
 		// migrate from v1.2, some of properties lelated with custom data are not same in 1.5, so I need to migrate again
 		public object MigrateCustomData(dynamic scenarioV12, dynamic scenarioV15)

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using GrapeCity.Enterprise.Dashboards.Plugin.Migration.Exceptions;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators;
@@ -10,8 +9,8 @@ public partial class V1_2_To_V1_5 : DocumentMigratorBase
     #region Dashboard metadata
     private object MigrateDashboard(dynamic dasbhoard)
     {
-        var content = JsonHelper.GetPropertyValue(dasbhoard, nameof(content));
-        var options = JsonHelper.GetPropertyValue(dasbhoard, nameof(options));
+        var content = JsonHelper.GetPropertyValue(dasbhoard, "content");
+        var options = JsonHelper.GetPropertyValue(dasbhoard, "options");
         // Missing content or options become empty objects, so MoveProperties always sees objects;
         // an empty string is not treated as missing and would fail parsing.
         var widgetsObject = content != null ? JObject.Parse((string)content) : new JObject();

@@ -1,20 +1,7 @@
 using Microsoft.AspNetCore.Mvc;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 using Newtonsoft.Json.Linq;
-using GrapeCity.Enterprise.Dashboards.Plugin.Contracts.Document;
-using GrapeCity.Enterprise.Dashboards.Plugin.Contracts.Dataset;
-using GrapeCity.Enterprise.Dashboards.Plugin.Utils.V1_2.Document;
-using GrapeCity.Enterprise.Dashboards.Plugin.Utils.V1_2.Document.Migration;
-using GrapeCity.Enterprise.Dashboards.Plugin.Utils.V1_2.Document.Validation;
-using GrapeCity.Enterprise.Dashboards.Plugin.Utils.V1_2.Widget;
-using GrapeCity.Enterprise.Dashboards.Plugin.Utils.V1_5.Document.Migration;
-using GrapeCity.Enterprise.Dashboards.Plugin.Utils.V1_5.Widget;
-using GrapeCity.Enterprise.Dashboards.Plugin.Contracts.Part;
-using GrapeCity.Enterprise.Dashboards.Plugin.Utils.V1_5.Dataset;
 using Microsoft.Extensions.DependencyInjection;
-using GrapeCity.Enterprise.Dashboards.Plugin.Contracts.Filter;
-using GrapeCity.Enterprise.Dashboards.Exceptions;
-using GrapeCity.Enterprise.Dashboards.Exceptions.Document;
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 {
     public partial class V1_2_To_V1_5 : DocumentMigratorBase

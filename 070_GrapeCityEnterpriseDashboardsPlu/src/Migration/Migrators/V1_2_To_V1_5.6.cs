@@ -1,4 +1,3 @@
-using Belrovan.Dashboards.Core;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 using Newtonsoft.Json.Linq;
 

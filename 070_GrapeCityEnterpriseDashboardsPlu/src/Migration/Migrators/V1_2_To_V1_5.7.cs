@@ -1,6 +1,3 @@
-using GrapeCity.Enterprise.Dashboards.Storage;
-using GrapeCity.Enterprise.Dashboards.Plugin.Migration.Abstractions;
-using GrapeCity.Enterprise.Dashboards.Plugin.Migration.Contract;
 using GrapeCity.Enterprise.Dashboards.Plugin.Models;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 using Microsoft.Extensions.Caching.Memory;

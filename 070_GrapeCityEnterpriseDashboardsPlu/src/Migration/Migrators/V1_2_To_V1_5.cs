@@ -17,7 +17,6 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
         /// <inheritdoc />
         public override List<string> MigratesFrom => new List<string>() { "1.2" };
 
-        private static JObject _migrationConfig;
 
         /// <inheritdoc />
         protected override dynamic MigrateImpl(dynamic doc)

@@ -6,7 +6,7 @@ using System;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 {
-    public class V1_5_CN_To_V1_6 : DocumentMigratorBase
+    public partial class V1_5_CN_To_V1_6 : DocumentMigratorBase
     {
         /// <summary>
         /// fixedColumnsWidthInfo must be non-null when any group has a width.

@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.CommonFacade.Migration;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,5 +1,4 @@
 using System;
-using GrapeCity.Enterprise.Dashboards.Plugin.Migration.Models;
 using Newtonsoft.Json;
 using Semver;
 

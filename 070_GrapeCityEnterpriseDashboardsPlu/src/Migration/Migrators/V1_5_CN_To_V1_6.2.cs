@@ -1,4 +1,3 @@
-using Belrovan.Dashboards.Core;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -7,7 +6,7 @@ using System.Linq;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 {
-	public class V1_5_CN_To_V1_6 : DocumentMigratorBase
+	public partial class V1_5_CN_To_V1_6 : DocumentMigratorBase
 	{
 		public void ChangeConditionAndRank(dynamic doc)
         {

@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 {
-    public class V1_5_CN_To_V1_6 : DocumentMigratorBase
+    public partial class V1_5_CN_To_V1_6 : DocumentMigratorBase
     {
         public void AdjustPadding(dynamic doc)
         {

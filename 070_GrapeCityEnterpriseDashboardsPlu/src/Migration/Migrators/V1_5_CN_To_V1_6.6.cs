@@ -1,6 +1,3 @@
-using Fennetix.Storage.Facade;
-using Belrovan.Dashboards.Core.Kernel;
-using Belrovan.Dashboards.Core.Migration;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 using Newtonsoft.Json;
 using Semver;

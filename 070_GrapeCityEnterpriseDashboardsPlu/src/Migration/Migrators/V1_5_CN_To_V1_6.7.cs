@@ -1,9 +1,8 @@
-using GrapeCity.Enterprise.Dashboards.Plugin.Migration.VersionInfos;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 {
-    public class V1_5_CN_To_V1_6: DocumentMigratorBase
+    public partial class V1_5_CN_To_V1_6: DocumentMigratorBase
     {
 
         #region Migrate from V1_5 to V1_6

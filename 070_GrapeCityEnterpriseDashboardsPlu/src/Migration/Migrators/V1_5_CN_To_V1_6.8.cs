@@ -1,6 +1,4 @@
 using System.Security.Claims;
-using Fennetix.Storage.Facade;
-using GrapeCity.Enterprise.Dashboards.Plugin.Migration.Models;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

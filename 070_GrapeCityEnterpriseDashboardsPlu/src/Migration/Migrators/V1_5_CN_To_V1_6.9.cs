@@ -1,7 +1,5 @@
 using GrapeCity.Enterprise.Dashboards.Core;
-using GrapeCity.Enterprise.Dashboards.Core.Users;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
-using GrapeCity.Enterprise.Dashboards.Server.Configuration;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;

@@ -28,7 +28,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
         /// <param name="doc"></param>
         public void ConvertLayout(dynamic doc)
         {
-            IterateScenarios(doc, (scenario) =>
+            IterateScenarios((object)doc, (scenario) =>
             {
                 // Every scenario must have content.layout; a missing one makes the dynamic
                 // multiply throw at runtime, since null is not checked here.
@@ -48,7 +48,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
         /// <param name="doc"></param>
         public void ConvertMobileLayout(dynamic doc)
         {
-            IterateScenarios(doc, (scenario) =>
+            IterateScenarios((object)doc, (scenario) =>
             {
                 // Like the desktop layout, mobileLayout is required on every scenario. For
                 // example, left 3 becomes 60.

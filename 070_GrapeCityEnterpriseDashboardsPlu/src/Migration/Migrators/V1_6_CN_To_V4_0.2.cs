@@ -13,7 +13,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
     /// Map 区域地图：下钻换路径。content.drillDown: { type, items[] }
     /// 
     /// </summary>
-    public class V1_6_CN_To_V4_0: DocumentMigratorBase
+    public partial class V1_6_CN_To_V4_0: DocumentMigratorBase
     {
         public void MigrateMap(dynamic doc)
         {

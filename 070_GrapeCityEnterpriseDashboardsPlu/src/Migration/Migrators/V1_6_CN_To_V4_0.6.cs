@@ -12,7 +12,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
         {
             // Runs the callback once per scenario in the document; only KPI matrix scenarios are
             // changed.
-            MigratorHelpers.IterateScenarios(doc,
+            MigratorHelpers.IterateScenarios((object)doc,
                 (dynamic scenario) =>
                 {
                     var type = GetChartType(scenario);

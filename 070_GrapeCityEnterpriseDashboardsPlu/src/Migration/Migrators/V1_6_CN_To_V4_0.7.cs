@@ -1,8 +1,3 @@
-using Fennetix.Storage.Facade;
-using Belrovan.Dashboards.Core.Facade.Data;
-using Belrovan.Dashboards.Core.Facade.Model;
-using Belrovan.Dashboards.Core.Presentation;
-using Belrovan.Dashboards.Plugin.Migration.MigrationModels;
 using Newtonsoft.Json.Linq;
 using System;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;

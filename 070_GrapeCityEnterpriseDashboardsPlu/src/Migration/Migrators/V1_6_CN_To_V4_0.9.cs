@@ -10,7 +10,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
     /// Migrates saved dashboard documents to the V4.0 layout by moving the display unit of KPI,
     /// gauge and indicator widgets from the value-axis setting to the data-label setting.
     /// </summary>
-    public class V1_6_CN_To_V4_0 : DocumentMigratorBase
+    public partial class V1_6_CN_To_V4_0 : DocumentMigratorBase
     {
         /// <summary>
         /// 到 V4.0 时，对比图表显示单位显示位数问题，

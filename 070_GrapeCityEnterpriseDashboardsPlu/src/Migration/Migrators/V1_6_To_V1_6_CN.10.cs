@@ -1,5 +1,3 @@
-using GrapeCity.Enterprise.Dashboards.Plugin.Migration.Dom.v1_6_CN;
-using GrapeCity.Enterprise.Dashboards.Plugin.Migration.Persistence;
 using Serilog;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators

@@ -1,4 +1,3 @@
-using Fennetix.Storage.Extension.Interface;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 using Newtonsoft.Json.Linq;
 using Serilog;

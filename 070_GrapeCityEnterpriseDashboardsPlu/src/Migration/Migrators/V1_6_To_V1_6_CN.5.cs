@@ -1,6 +1,4 @@
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
-using Belrovan.Server.Facade.Extensions;
-using Belrovan.Server.Facade;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 {

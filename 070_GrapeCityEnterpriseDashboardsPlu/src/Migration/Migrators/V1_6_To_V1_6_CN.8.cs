@@ -97,7 +97,7 @@ public partial class V1_6_To_V1_6_CN : DocumentMigratorBase
     {
         if (string.IsNullOrEmpty(datasetId) || string.IsNullOrEmpty(columnName))
         {
-            return COTEntryColumnType.STRING;
+            return COTEntryColumnType.Text;
         }
 
         // Once a dataset is cached, a column missing from its cached map falls back to STRING with
@@ -109,11 +109,11 @@ public partial class V1_6_To_V1_6_CN : DocumentMigratorBase
                 return _dataSetColumnTypeCache[datasetId][columnName];
             }
 
-            return COTEntryColumnType.STRING;
+            return COTEntryColumnType.Text;
         }
 
         // STRING is the result if the dataset meta has no column with the requested name.
-        var columnType = COTEntryColumnType.STRING;
+        var columnType = COTEntryColumnType.Text;
         var colDict = new Dictionary<string, COTEntryColumnType>();
         var entryMeta = getDatasetMeta(datasetId);
         foreach (var col in entryMeta.Columns)

@@ -1,11 +1,9 @@
 using GrapeCity.Enterprise.AnalysisService.Facade;
-using GrapeCity.Enterprise.AnalysisService.Facade.Dataset;
 using GrapeCity.Enterprise.Dashboards.Core;
 using Newtonsoft.Json.Linq;
 using System;
 using Newtonsoft.Json;
 using Serilog;
-using GrapeCity.Enterprise.Dashboards.Core.Common.Service.AnalysisService;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 {
@@ -29,7 +27,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
             var type = GetDatasetColumnType(datasetId, columnName);
 
             // 如果是NumberColumn或者DatetimeColumn
-            if (type != COTEntryColumnType.NumberColumn && type != COTEntryColumnType.DatetimeColumn)
+            if (type != COTEntryColumnType.Number && type != COTEntryColumnType.DateTime)
             {
                 return;
             }

@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.Dashboards.Backend.Core;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators

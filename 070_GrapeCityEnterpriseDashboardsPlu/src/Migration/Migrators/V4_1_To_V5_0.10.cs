@@ -6,7 +6,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
     /// <summary>
     /// Upgrades documents from version 4.1 to 5.0.
     /// </summary>
-    public class V4_1_To_V5_0 : DocumentMigratorBase
+    public partial class V4_1_To_V5_0 : DocumentMigratorBase
     {
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json.Linq;
-using GrapeCity.Enterprise.Dashboards.Plugin.Document;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators

@@ -1,6 +1,3 @@
-using GrapeCity.Enterprise.Dashboards.Plugin.Core.Exceptions;
-using GrapeCity.Enterprise.Dashboards.Plugin.Models.Domain;
-using GrapeCity.Enterprise.Dashboards.Plugin.Models.Interface;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 using Newtonsoft.Json.Linq;
 

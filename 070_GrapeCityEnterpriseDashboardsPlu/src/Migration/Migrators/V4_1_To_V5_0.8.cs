@@ -1,7 +1,4 @@
 using System;
-using Belrovan.Dashboards.Core;
-using Belrovan.Dashboards.Core.Helpers;
-using Belrovan.Dashboards.Core.Models;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;

@@ -1,15 +1,11 @@
 using Newtonsoft.Json.Linq;
 using System;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
-using GrapeCity.Enterprise.Dashboards.DataEngineDataSource;
 using System.Collections.Generic;
-using static GrapeCity.Enterprise.Dashboards.Plugin.Scenarios.ScenarioHelpers;
-using GrapeCity.Enterprise.Dashboards.Plugin.Scenarios.Models;
-using GrapeCity.Enterprise.Dashboards.Application.Models;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 {
-    public class V4_1_To_V5_0 : DocumentMigratorBase
+    public partial class V4_1_To_V5_0 : DocumentMigratorBase
     {
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using GrapeCity.Enterprise.Dashboards.Plugin.Utils;
-using GrapeCity.Enterprise.Dashboards.Server.Customization;
 using Newtonsoft.Json.Linq;
 
 namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators

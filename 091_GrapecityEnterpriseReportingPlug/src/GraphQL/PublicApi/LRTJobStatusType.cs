@@ -12,9 +12,9 @@ namespace Grapecity.Enterprise.Reporting.Plugin.GraphQL.PublicApi
     {
         public LRTJobStatusEnum()
         {
-            AddValue("RUNNING", "", 0);
-            AddValue("SUCCESS", "", 1);
-            AddValue("ERROR", "", 2);
+            Add("RUNNING", 0, "");
+            Add("SUCCESS", 1, "");
+            Add("ERROR", 2, "");
         }
     }
     /// <summary>
@@ -31,8 +31,8 @@ namespace Grapecity.Enterprise.Reporting.Plugin.GraphQL.PublicApi
                 context.Source.Status.Status switch
                 {
                     LRTJobStatus.Running => 0,
-                    LRTJobStatus.Success => 1,
-                    LRTJobStatus.Error => 2,
+                    LRTJobStatus.ResultReady => 1,
+                    LRTJobStatus.JobFailed => 2,
                     _ => throw new InvalidOperationException()
                 }
             );

@@ -103,18 +103,18 @@ namespace Grapecity.Enterprise.Reporting.Plugin.GraphQL.PublicApi
                     switch (status.Status)
                     {
                         case LRTJobStatus.Running:
-                            return (status, null, null);
-                        case LRTJobStatus.Succeeded:
+                            return (status, (string)null, (string)null);
+                        case LRTJobStatus.ResultReady:
                             var result = await RedirectToInternalApi<RenderStatusPayload>(context, HttpMethod.Get, $"api/job/{jobId}/result", null, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
                             return (status, result.DocumentId, result.Error);
-                        case LRTJobStatus.Failed:
+                        case LRTJobStatus.JobFailed:
                             // throwIfError is false so the error body is read even when the
                             // endpoint itself answers with a failure status.
                             var ex = await RedirectToInternalApi<ReportingPluginExceptionDTO>(context, HttpMethod.Get, $"api/job/{jobId}/error", null, new JsonSerializerOptions { PropertyNameCaseInsensitive = true }, throwIfError: false);
-                            return (status, null, ex.ToString());
+                            return (status, (string)null, ex.ToString());
                     }
 
-                    // Any status other than Running, Succeeded or Failed is reported as a missing
+                    // Any status other than Running, ResultReady or JobFailed is reported as a missing
                     // job.
                     throw new ExecutionError("Job not found");
                 }

@@ -1,8 +1,4 @@
-using GrapeCity.Enterprise.Reporting.RdlRenderer;
-using Grapecity.Enterprise.Reporting.Plugin.ExternalServices;
-using Grapecity.Enterprise.Reporting.Plugin.GraphQL.Services;
 using Grapecity.Enterprise.ReportingPayloads.Common.Payloads;
-using Grapecity.Enterprise.ReportingPayloads.Plugin.Payloads.Report;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,7 @@
 using GraphQL;
 using GraphQL.DataLoader;
 using GraphQL.Types;
+using GraphQL.Federation.Types;
 using GraphQL.Utilities.Federation;
 using Grapecity.Enterprise.ReportingPayloads.Worker.Payloads.Reports;
 

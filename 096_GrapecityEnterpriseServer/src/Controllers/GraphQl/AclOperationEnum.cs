@@ -11,15 +11,15 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 	{
 		public AclOperationEnum()
 		{
-			AddValue("None", "", Operations._);
-			AddValue("Create", "", Operations.Create);
-			AddValue("Read", "", Operations.Read);
-			AddValue("Update", "", Operations.Update);
-			AddValue("Delete", "", Operations.Delete);
-			AddValue("ChangePermission", "", Operations.ChangePermission);
-			AddValue("Execute", "", Operations.Execute);
-			AddValue("FullControl", "", Operations.FullControl);
-			AddValue("All", "", Operations.All);
+			Add("None", Operations._, "");
+			Add("Create", Operations.Create, "");
+			Add("Read", Operations.Read, "");
+			Add("Update", Operations.Update, "");
+			Add("Delete", Operations.Delete, "");
+			Add("ChangePermission", Operations.ChangePermission, "");
+			Add("Execute", Operations.Execute, "");
+			Add("FullControl", Operations.FullControl, "");
+			Add("All", Operations.All, "");
 		}
 	}
 }

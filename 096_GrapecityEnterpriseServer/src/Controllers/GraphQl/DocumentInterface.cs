@@ -126,9 +126,9 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
         {
             public PermissionEnum()
             {
-                AddValue("NONE", "", DocumentRefEnums.NONE);
-                AddValue("EXECUTE", "", DocumentRefEnums.EXECUTE);
-                AddValue("READ", "", DocumentRefEnums.READ);
+                Add("NONE", DocumentRefEnums.NONE, "");
+                Add("EXECUTE", DocumentRefEnums.EXECUTE, "");
+                Add("READ", DocumentRefEnums.READ, "");
             }
         }
     }

@@ -1,3 +1,4 @@
+using GraphQL;
 using System.Linq;
 using System;
 using GraphQL.Types;
@@ -12,7 +13,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
     /// GraphQL type exposing one plugin-provided document type, with the documents of that type and
     /// their count.
     /// </summary>
-    public class DocumentTypeType : ObjectGraphType<DocumentType>
+    public class DocumentTypeType : ObjectGraphType<Plugins.DocumentType>
     {
         public DocumentTypeType()
         {

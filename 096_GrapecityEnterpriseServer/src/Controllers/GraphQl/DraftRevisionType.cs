@@ -1,3 +1,4 @@
+using GraphQL;
 using System;
 using GraphQL.DataLoader;
 using GraphQL.Types;
@@ -68,15 +69,12 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                     // Batches reference lookups for every revision resolved in the request; the
                     // name must stay unique per loader, as it is the cache key in the data loader
                     // context.
-                    var batchLoader = accessor.Context.GetOrAddCollectionBatchLoader<string, DocumentRefDescriptionExt>("Get document draft reference descriptions",
-                        async (keys, ct) =>
-                        {
-                            // ignore ct
-                            var dict = DocumentRefs.GetCachedRefDescEx(session, keys.ToHashSet(), x => x.MasterDocumentId);
-                            return dict;
-                        });
-                    // Keyed by the draft's RefId, so revisions of the same draft share one result.
-                    return batchLoader.LoadAsync(context.Source.RefId);
+                    // (Build mend: the DocumentRefs.GetCachedRefDescEx helper is not in the sources; the
+                    // loader is the one DocumentDraftType uses for drafts, keyed by id and revision.)
+                    var refResolver = context.GetQueryContext().Services.GetRequiredService<IDocumentRefResolver>();
+                    var batchLoader = accessor.Context.GetOrAddCollectionBatchLoader<(string, int), DocumentRefDescriptionExt>("Get document draft reference descriptions",
+                        (keys, ct) => System.Threading.Tasks.Task.FromResult(refResolver.Resolve(keys, true, true)));
+                    return batchLoader.LoadAsync((context.Source.RefId, context.Source.Version));
                 });
         }
     }

@@ -20,7 +20,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
         /// <summary>
         /// Wraps every field resolver so unhandled exceptions are logged with the request's logger.
         /// </summary>
-        public async Task<object> Resolve(IResolveFieldContext context, FieldMiddlewareDelegate next)
+        public async ValueTask<object> ResolveAsync(IResolveFieldContext context, FieldMiddlewareDelegate next)
         {
             try
             {

@@ -13,7 +13,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
     public class GraphQlResult
     {
         public object data = null;
-        public GraphQL.ExecutionErrors errors = null;
+        public global::GraphQL.ExecutionErrors errors = null;
     }
 
     [Route("api/graphql")]
@@ -25,9 +25,9 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
             [FromServices] GrapeCity.Enterprise.Storage.Facade.IStorageSession storageSession,
             [FromServices] IServiceProvider serviceProvider,
             [FromServices] GraphQlDocumentSchema schema,
-            [FromServices] GraphQL.DataLoader.DataLoaderDocumentListener listener,
-            [FromServices] GraphQL.IDocumentWriter docWriter,
-            [FromServices] GraphQL.IDocumentExecuter executor,            
+            [FromServices] global::GraphQL.DataLoader.DataLoaderDocumentListener listener,
+            [FromServices] global::GraphQL.IGraphQLSerializer docWriter,
+            [FromServices] global::GraphQL.IDocumentExecuter executor,            
             [FromServices] IGraphQLMetricProvider metric,
             string query
             )
@@ -53,9 +53,9 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
             [FromServices] GrapeCity.Enterprise.Storage.Facade.IStorageSession storageSession,
             [FromServices] IServiceProvider serviceProvider,
             [FromServices] GraphQlDocumentSchema schema,
-            [FromServices] GraphQL.DataLoader.DataLoaderDocumentListener listener,
-            [FromServices] GraphQL.IDocumentWriter docWriter,
-            [FromServices] GraphQL.IDocumentExecuter executor,
+            [FromServices] global::GraphQL.DataLoader.DataLoaderDocumentListener listener,
+            [FromServices] global::GraphQL.IGraphQLSerializer docWriter,
+            [FromServices] global::GraphQL.IDocumentExecuter executor,
             [FromServices] IGraphQLMetricProvider metric,
             [FromBody] GraphQlQuery query)
         {
@@ -82,9 +82,9 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
             IServiceProvider serviceProvider, 
             GraphQlDocumentSchema schema, 
             GraphQlQuery query, 
-            GraphQL.DataLoader.DataLoaderDocumentListener listener,
-            GraphQL.IDocumentWriter docWriter,
-            GraphQL.IDocumentExecuter executor,
+            global::GraphQL.DataLoader.DataLoaderDocumentListener listener,
+            global::GraphQL.IGraphQLSerializer docWriter,
+            global::GraphQL.IDocumentExecuter executor,
             IGraphQLMetricProvider metric)
         {
             this.Response.ContentType = "application/json";
@@ -92,14 +92,14 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
             // GraphQL-style error rather than throwing.
             if (query == null) {
                 Logger.LogError("graphql query is null.");
-                GraphQL.ExecutionErrors errors = new GraphQL.ExecutionErrors();
-                errors.Add(new GraphQL.ExecutionError("graphql query is null, please check request body."));
+                global::GraphQL.ExecutionErrors errors = new global::GraphQL.ExecutionErrors();
+                errors.Add(new global::GraphQL.ExecutionError("graphql query is null, please check request body."));
                 return Json(new GraphQlResult() { data = null, errors = errors });
             }
 
             // Variables are only sent through POST; GET always runs without inputs.
-            var inputs = query.Variables == null ? null : new GraphQL.Inputs(query.Variables);
-            var exexcuteResult = await executor.ExecuteAsync(opt =>
+            var inputs = query.Variables == null ? null : new global::GraphQL.Inputs(query.Variables);
+            var opt = new global::GraphQL.ExecutionOptions();
             {
                 // Per-request context carrying the user, session and logger; resolvers fetch it
                 // from UserContext under the "QueryContext" key.
@@ -108,12 +108,13 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 opt.Schema = schema;
                 opt.Query = query.Query;
                 opt.UserContext.Add("QueryContext", queryContext);
-                opt.Inputs = inputs;
+                opt.Variables = inputs;
                 // Registers the data loader listener so batched loads are dispatched during
                 // execution.
                 opt.Listeners.Add(listener);
                 opt.EnableMetrics = metric.Enabled;
-            }).ConfigureAwait(false);
+            }
+            var exexcuteResult = await executor.ExecuteAsync(opt).ConfigureAwait(false);
 
             // Any error discards all partial data and returns only the errors, after logging each
             // one.

@@ -22,9 +22,9 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
     /// <summary>
     /// Helpers that read document types from the licensed plugins.
     /// </summary>
-    internal static class GraphqlImpl
+    internal static partial class GraphqlImpl
     {
-        public static IReadOnlyCollection<DocumentType> GetKnownDocumentTypes(IServiceProvider services)
+        public static IReadOnlyCollection<Plugins.DocumentType> GetKnownDocumentTypes(IServiceProvider services)
         {
             var plugins = services.GetRequiredService<ILicensedPlugins>();
             // Snapshot taken at call time; plugins licensed later are not reflected.

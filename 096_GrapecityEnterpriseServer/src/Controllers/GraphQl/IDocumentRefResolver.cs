@@ -13,7 +13,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
         /// <summary>
         /// Indirect references are included by default; isDraft resolves against drafts.
         /// </summary>
-        ILookup<(string docId, int version), DocumentRefDescriptionExt> Resolve
-            (IEnumerable<(string docId, int version)> primaryDocIds, bool includeIndirectReference = true,bool isDraft=false);
+        ILookup<(string workspaceId, int revision), DocumentRefDescriptionExt> Resolve
+            (IEnumerable<(string workspaceId, int revision)> primaryDocIds, bool includeIndirectReference = true,bool isDraft=false);
     }
 }

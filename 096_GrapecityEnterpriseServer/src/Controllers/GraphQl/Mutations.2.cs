@@ -15,16 +15,12 @@ using Microsoft.Extensions.DependencyInjection;
 using Grapecity.Enterprise.Server.Storage;
 using Grapecity.Enterprise.Server.Plugins;
 using Microsoft.Extensions.Configuration;
-using Grapecity.Enterprise.Server.LiveReport;
-using Grapecity.Enterprise.Server.Utilities;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using Microsoft.Extensions.Options;
 using Grapecity.Enterprise.Server;
-using Grapecity.Enterprise.Server.Util.Fennetix.Storage;
 using Grapecity.Enterprise.Server.Services.AuditLogService;
 using GrapeCity.Enterprise.Storage.Extension;
-using GrapeCity.Enterprise.Storage.Users;
 
 namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 {
@@ -55,7 +51,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 }
             }
 
-            Field<DeletedReplyType, object>(
+            Field<DeletedReplyType>(
                 "deleteDocument",
                 "Delete a document by specified id.",
                 new QueryArguments(
@@ -98,7 +94,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                     }
                 });
 
-            Field<BatchDeletedReplyType, object>(
+            Field<BatchDeletedReplyType>(
                 "deleteDocuments",
                 "Delete a batch of documents by specified a list of document id.",
                 new QueryArguments(
@@ -138,7 +134,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                     }
                 });
 
-            Field<RestoredReplyType, object>(
+            Field<RestoredReplyType>(
                 "restoreDocument",
                 "Restore a document by specified id.",
                 new QueryArguments(
@@ -153,7 +149,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                     return MutationsAboutDeleteDocument.RestoreSoftDeletedDocument(context);
                 });
 
-            Field<BatchRestoredReplyType, object>(
+            Field<BatchRestoredReplyType>(
                 "restoreDocuments",
                 "Restore a batch of documents by specified a list of document id.",
                 new QueryArguments(
@@ -168,7 +164,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                     return MutationsAboutDeleteDocument.RestoreSoftDeletedDocuments(context);
                 });
 
-            Field<RenamedReplyType, object>(
+            Field<RenamedReplyType>(
                 "renameDocument",
                 "Rename a specified document.",
                 new QueryArguments(
@@ -319,7 +315,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 }
                 );
 
-            Field<SetFontOriginalNameType, object>(
+            Field<SetFontOriginalNameType>(
                 "setFontOriginalName",
                 "Set Font Original Name.",
                 new QueryArguments(
@@ -382,7 +378,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 }
                 );
 
-            Field<UpdateMetaReplyType, object>(
+            Field<UpdateMetaReplyType>(
                 "updateDocumentMeta",
                 "Update a document meta.",
                 new QueryArguments(
@@ -453,7 +449,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 }
                 );
 
-            Field<UpdateDescriptionReplyType, object>(
+            Field<UpdateDescriptionReplyType>(
                 "updateDocumentDescription",
                 "Update a document description.",
                 new QueryArguments(
@@ -524,7 +520,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 }
                 );
 
-            Field<CopiedReplyType, object>(
+            Field<CopiedReplyType>(
                 "copyDocument",
                 "Copy a new document from a existing document.",
                 new QueryArguments(
@@ -677,7 +673,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                         // its own attachment id.
                         using (var steam = session.GetAttachmentContent(document))
                         {
-                            attachmentId = session.UploadAttachment(steam);
+                            attachmentId = session.UploadAttachment<Document>(steam);
                         }
                         var copyComment = new Dictionary<string, string>();
                         copyComment.Add("originName", document.Value.Title);
@@ -729,11 +725,11 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                         {
                             var items = reportInfo.Value.Thumbnail.Split("/");
                             var resourceService = queryContext.Services.GetService<IResourceService>();
-                            resourceService.AddResourceReferences(new ResourceReferenceViewModel()
+                            resourceService.AddResourceReferences(new[] { new ResourceReferenceViewModel()
                             {
                                 EntityId = reportInfo.Id,
                                 ResourceId = items[items.Length - 1]
-                            }, session);
+                            } }, session);
                         }
 
                         // StoreDocument runs inside the same commit as the new document.
@@ -767,7 +763,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                     return null;
                 });
 
-            Field<UpdateHideOnMobileReplyType, object>(
+            Field<UpdateHideOnMobileReplyType>(
                 "updateDocumentHideOnMobile",
                 "Set whether to hide the specified document on the mobile devices.",
                 new QueryArguments(
@@ -838,7 +834,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 }
                 );
 
-            Field<UpdateHideInDocumentPortalReplyType, object>(
+            Field<UpdateHideInDocumentPortalReplyType>(
                 "updateHideInDocumentPortal",
                 "Modify whether the specified document is hidden in the document portal and the default is true.",
                 new QueryArguments(
@@ -926,7 +922,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 }
                 );
 
-            Field<BatchUpdateHideInDocumentPortalGraphType, object>(
+            Field<BatchUpdateHideInDocumentPortalGraphType>(
                 "batchUpdateHideInDocumentPortal",
                 "Modify whether the specified documents is hidden in the document portal and the default is true.",
                 new QueryArguments(

@@ -18,6 +18,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
+using static Grapecity.Enterprise.Server.Controllers.GraphQl.Mutations;
+
 namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 {
     public static class MutationsAboutDeleteDocument
@@ -566,7 +568,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
             {
                 // The revision query is assumed to return Remove<Document> entries; any other type
                 // becomes null and fails at the next line.
-                var refDocVersion = documentreferenceRevision.ds as Remove<Document>;
+                var refDocVersion = (Remove<Document>)documentreferenceRevision.ds; // (build mend: the conversion is 106's implicit operator, which "as" cannot use)
                 refDocVersion.Removed = dt;
                 refDocVersion.RemovedBy = session.CurrentUser.Key;
                 documentreferenceRevision.dr.Value.SetRemovedRefDocument(refDocVersion);

@@ -1,27 +1,19 @@
+using GraphQL;
 using GraphQL.Types;
 using Grapecity.Enterprise.Server.GraphQL;
 using Microsoft.Extensions.Logging;
 using GrapeCity.Enterprise.Storage.Facade;
-using GrapeCity.Enterprise.Server.Security;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using Microsoft.Extensions.DependencyInjection;
-using GrapeCity.Enterprise.Server.Utility;
-using GrapeCity.Enterprise.Storage.Facade.Sessions;
 using Microsoft.Extensions.Configuration;
 using GrapeCity.Enterprise.Identity.Database.Interfaces;
 using GrapeCity.Enterprise.Identity.Database.Models;
-using GrapeCity.Enterprise.Server.GraphQL.Extensions;
+using static GrapeCity.Enterprise.Identity.Database.Models.Consts;
 using Newtonsoft.Json;
 using System.Linq.Expressions;
-using GrapeCity.Enterprise.Storage.Linq;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
-using GrapeCity.Enterprise.Identity.Consts;
-using Grapecity.Enterprise.Plugins.Identity.Utility;
-using GrapeCity.Enterprise.Server.GraphQL.Types;
-using GrapeCity.Enterprise.Identity.Database.Exceptions;
 using Microsoft.Extensions.Hosting;
-using GrapeCity.Enterprise.Identity.Database.Types;
 using System.Net.Http;
 using GrapeCity.Enterprise.Identity.Database;
 
@@ -311,7 +303,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                         && ((grant.Operations & Operations.AccessData) == Operations.AccessData))
                     {
                       //apply permission to references
-                      docPermissionService.ApplyReferencedDocumentPermissionAsync(addNewSession, sp, grant.Role, document.Id).Wait();
+                      docPermissionService.ApplyReferencedDocumentPermissionAsync<Document>(addNewSession, sp, grant.Role, document.Id).Wait();
                     }
                   }
                   (var resultGrants, var refAffectedList) = docPermissionService.AddNewPermissionToDocument(addNewSession, document, grantAccess, currentPermissions);
@@ -344,7 +336,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                     if (((grant.Operations & Operations.ReadRun) == Operations.ReadRun)
                         && ((grant.Operations & Operations.AccessData) == Operations.AccessData))
                     {
-                      docPermissionService.ApplyReferencedDocumentPermissionAsync(removeAddNewSession, sp, grant.Role, document.Id).Wait();
+                      docPermissionService.ApplyReferencedDocumentPermissionAsync<Document>(removeAddNewSession, sp, grant.Role, document.Id).Wait();
                     }
                   }
 

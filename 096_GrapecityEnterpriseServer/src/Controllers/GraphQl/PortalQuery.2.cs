@@ -1,11 +1,8 @@
 using Akka.Actor;
 using GraphQL;
-using GraphQL.Authorization;
 using GraphQL.Types;
 using Grapecity.Enterprise.Server.GraphQL;
-using Grapecity.Enterprise.Server.Models.Enums;
 using Grapecity.Enterprise.Server.Storage;
-using Grapecity.Enterprise.Server.Utilities;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
 using LinqKit;

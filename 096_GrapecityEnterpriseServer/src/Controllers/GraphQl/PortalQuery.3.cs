@@ -1,6 +1,7 @@
 namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 {
-    using GraphQL.Types;
+    using global::GraphQL;
+    using global::GraphQL.Types;
     using System.Collections.Generic;
     using System.Linq;
     using Grapecity.Enterprise.Server.GraphQL;

@@ -1,24 +1,14 @@
 using GraphQL;
 using GraphQL.Types;
-using GrapeCity.Enterprise.Collections.Abstraction;
-using GrapeCity.Enterprise.Server.GraphQL.Abstraction;
-using GrapeCity.Enterprise.Server.UI;
 using GrapeCity.Enterprise.Storage.Facade;
-using GrapeCity.Enterprise.Storage.FacadeLambda;
 using GrapeCity.Enterprise.Storage;
 using GrapeCity.Enterprise.Storage.Extension;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Grapecity.Enterprise.Server.Controllers.GraphQl.GraphType;
-using GrapeCity.Enterprise.Server.GraphQL;
 using Grapecity.Enterprise.Server.Storage;
-using static Grapecity.Enterprise.Server.Controllers.GraphQl.SearchDraftsQueryArguments;
-using Grapecity.Enterprise.Server.GraphQL.GraphType.Graphs;
-using Grapecity.Enterprise.Server.Controllers.GraphQl.ReferenceCheck;
-using Grapecity.Enterprise.Server.Controllers.GraphQl.Ordering;
-using GrapeCity.Enterprise.Storage.PushEntitiesQueryResult;
+using Grapecity.Enterprise.Server.GraphQL;
 
 namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 {

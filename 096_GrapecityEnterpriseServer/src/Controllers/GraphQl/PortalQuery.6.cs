@@ -84,7 +84,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 		private void getUser()
 		{
 			
-			Field<NonNullGraphType<DbUser>>
+			Field<NonNullGraphType<UserType>>
 				(
 				  name: "user",
 				  description: "get current user",
@@ -102,7 +102,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 		private void getPlugins()
 		{
 
-			Field<ListGraphType<PluginGraphType>>
+			Field<ListGraphType<PluginType>>
 			(
 				name: "plugins",
 				resolve: (context) =>

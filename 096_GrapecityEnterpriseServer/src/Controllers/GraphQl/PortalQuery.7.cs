@@ -9,7 +9,6 @@ using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GrapeCity.Enterprise.Licensing.Constants;
 
 namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 {
@@ -163,7 +162,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
         private static object ResolveDocumentTypes(IResolveFieldContext<object> context)
         {
             var queryContext = context.GetQueryContext();
-            IReadOnlyCollection<DocumentType> docTypes = GraphqlImpl.GetKnownDocumentTypes(queryContext.Services);
+            IReadOnlyCollection<Plugins.DocumentType> docTypes = GraphqlImpl.GetKnownDocumentTypes(queryContext.Services);
             var key = context.GetArgument<string>("key");
             if (key != null)
             {

@@ -1,9 +1,6 @@
 using GraphQL;
 using GraphQL.Types;
-using Grapecity.Enterprise.Server.Entity;
 using Grapecity.Enterprise.Server.GraphQL;
-using Grapecity.Enterprise.Server.Models;
-using Grapecity.Enterprise.Server.POCO.QueryModel;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage.Facade;

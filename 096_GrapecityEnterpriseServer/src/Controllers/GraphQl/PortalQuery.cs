@@ -9,11 +9,6 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
     using System.Linq.Expressions;
     using System.Net.Http;
     using System.Security.Claims;
-    using Belrovan.Server.Facade;
-    using Belrovan.Server.Facade.v6;
-    using Belrovan.Server.GraphQL;
-    using Belrovan.Server.Plugins;
-    using Belrovan.Server.Services;
     using Grapecity.Enterprise.Server.GraphQL;
     using Grapecity.Enterprise.Server.Plugins;
     using Grapecity.Enterprise.Server.Services;
@@ -21,17 +16,14 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
     using GrapeCity.Enterprise.Identity.Utility;
     using GrapeCity.Enterprise.Storage.Extension;
     using GrapeCity.Enterprise.Storage.Facade;
-    using GrapeCity.Enterprise.Storage.Facade.DocumentManagement.Service;
-    using GrapeCity.Enterprise.Storage.Facade.DocumentPermission.Services.Interface;
-    using GraphQL;
-    using GraphQL.Types;
+    using global::GraphQL;
+    using global::GraphQL.Types;
     using Microsoft.AspNetCore.Http;
     using Microsoft.Extensions.Configuration;
     using Microsoft.Extensions.DependencyInjection;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using Belrovan.Server.License;
-    using GrapeCity.Enterprise.Storage.v6;
 
     public partial class PortalQuery : ObjectGraphType
     {
@@ -632,14 +624,14 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 arguments: new QueryArguments(
                     new QueryArgument<StringGraphType> { Name = "types" },
                     new QueryArgument<StringGraphType> { Name = "prType" }),
-                resolve: GetPublishRequest);
+                resolve: UserRequests);
             Field<IntGraphType>(
                 "publishRequestTypesCount",
                 "The count of publish request type list",
                 arguments: new QueryArguments(
                     new QueryArgument<StringGraphType> { Name = "types" },
                     new QueryArgument<StringGraphType> { Name = "prType" }),
-                resolve: GetPublishRequestCount);
+                resolve: Collect);
         }
     }
 }

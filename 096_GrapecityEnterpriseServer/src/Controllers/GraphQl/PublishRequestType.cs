@@ -1,3 +1,4 @@
+using GraphQL;
 using GraphQL.DataLoader;
 using GraphQL.Types;
 using System;
@@ -5,7 +6,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Belrovan.Server.Facade;
 using Grapecity.Enterprise.Server.GraphQL;
 using GrapeCity.Enterprise.Storage.Facade;
 using Grapecity.Enterprise.Server.Storage;
@@ -17,7 +17,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
     /// GraphQL object for a stored publish request envelope; id and audit fields come from the
     /// envelope, the rest from its value.
     /// </summary>
-    class PublishRequestType : GraphQL.Types.ObjectGraphType<GrapeCity.Enterprise.Storage.Facade.Envelope<Grapecity.Enterprise.Server.Storage.PublishRequest>>
+    class PublishRequestType : global::GraphQL.Types.ObjectGraphType<GrapeCity.Enterprise.Storage.Facade.Envelope<Grapecity.Enterprise.Server.Storage.PublishRequest>>
     {
         public PublishRequestType()
         {

@@ -1,4 +1,3 @@
-using Grapecity.Authority.Model;
 using Grapecity.Enterprise.Server.GraphQL;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.AspNetCore.Http;

@@ -1,3 +1,4 @@
+using GraphQL;
 using GrapeCity.Enterprise.Storage.Facade;
 using GraphQL.Types;
 using Grapecity.Enterprise.Server.GraphQL;

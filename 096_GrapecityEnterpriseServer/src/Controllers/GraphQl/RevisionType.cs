@@ -1,3 +1,4 @@
+using GraphQL;
 using GrapeCity.Enterprise.Storage.Facade;
 using GraphQL.DataLoader;
 using GraphQL.Types;
@@ -33,8 +34,12 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                     var resolver = context.GetQueryContext().Services.GetRequiredService<IDataLoaderContextAccessor>();
                     // Batched under a fixed key, so references for all revisions in one query are
                     // fetched together per RefId.
-                    var loader = resolver.Context.GetOrAddCollectionBatchLoader("Get document reference descriptions", new DataLoaderFetchDocumentReferences(session).Loader);
-                    return loader.LoadAsync(context.Source.RefId);
+                    // (Build mend: the DataLoaderFetchDocumentReferences helper is not in the sources;
+                    // the loader is the one DocumentDraftType uses, keyed by id and this revision's number.)
+                    var refResolver = context.GetQueryContext().Services.GetRequiredService<IDocumentRefResolver>();
+                    var loader = resolver.Context.GetOrAddCollectionBatchLoader<(string, int), DocumentRefDescriptionExt>("Get document reference descriptions",
+                        (tups, token) => System.Threading.Tasks.Task.FromResult(refResolver.Resolve(tups, true, false)));
+                    return loader.LoadAsync((context.Source.RefId, context.Source.Version));
                 });
         }
     }

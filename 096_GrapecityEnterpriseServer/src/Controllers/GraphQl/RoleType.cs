@@ -1,4 +1,3 @@
-using Grapecity.Authority.Model;
 using GraphQL.Types;
 
 namespace Grapecity.Enterprise.Server.Controllers.GraphQl

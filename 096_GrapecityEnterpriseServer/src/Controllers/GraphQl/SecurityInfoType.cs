@@ -1,8 +1,8 @@
+using GraphQL;
 using GraphQL.DataLoader;
 using GraphQL.Types;
 using Grapecity.Enterprise.Server.GraphQL;
 using Grapecity.Enterprise.Server.Storage;
-using Grapecity.Enterprise.Server.Util;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.Extensions.DependencyInjection;
 using System;

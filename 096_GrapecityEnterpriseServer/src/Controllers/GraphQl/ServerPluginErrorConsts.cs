@@ -1,4 +1,3 @@
-using Grapecity.Enterprise.Server.Extensions;
 using Grapecity.Enterprise.Server.Storage;
 using GraphQL;
 using GraphQL.DataLoader;
@@ -13,7 +12,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.IdentityModel.Tokens;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using NLog;
 using System;
 using System.Collections.Immutable;
 using System.ComponentModel.DataAnnotations;
@@ -21,9 +19,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq.Expressions;
 using Grapecity.Enterprise.Server.Controllers.GraphQl;
-using Grapecity.Enterprise.Server.Storage.RestApi;
 using Microsoft.IdentityModel.JsonWebTokens;
-using MongoDB.Driver;
 using Serilog;
 namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using GrapeCity.Enterprise.Identity.Database.Models;
 using GraphQL;
 using GraphQL.Types;
-using Grapecity.Enterprise.Server.Extensions;
 using Grapecity.Enterprise.Server.GraphQL;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;

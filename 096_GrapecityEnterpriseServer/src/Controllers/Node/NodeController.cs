@@ -155,7 +155,7 @@ namespace Grapecity.Enterprise.Server.Controllers.Node
         /// 获取特定集群安装的所有服务
         /// </summary>
         [HttpGet("{id}/installed/services")]/*: api/node/{id}/installed/services */
-        [ProducesResponseType(typeof(Result<Result<IEnumerable<ServiceInfo>>>), 200)]
+        [ProducesResponseType(typeof(Result<Result<IEnumerable<SharedMessages.Actors.SerializationData.ServiceInfo>>>), 200)]
         public async Task<IActionResult> GetInstalledModules(string id, [FromServices] INodeService clusterService)
         {
             var moduleResult = await clusterService.GetInstalledServices(id);

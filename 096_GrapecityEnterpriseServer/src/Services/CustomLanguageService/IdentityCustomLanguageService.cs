@@ -1,5 +1,4 @@
 using GrapeCity.Enterprise.Identity.Services;
-using Grapecity.Enterprise.Server.Services.Core.Utils;
 using Grapecity.Enterprise.Server.Services.LanguagePackageService.Interfaces;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,9 +9,9 @@ using Grapecity.Enterprise.Server.Services.DistributedCache.Database.Oracle;
 using Grapecity.Enterprise.Server.Services.DistributedCache.Database.Postgres;
 using Grapecity.Enterprise.Server.Services.DistributedCache.Database.SqlServer;
 using Grapecity.Enterprise.Server.Services.DistributedCache.Redis;
-using Grapecity.Enterprise.Storage;
 using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.Configuration;
+using GrapeCity.Enterprise.Storage;
 using NewLife;
 
 namespace Grapecity.Enterprise.Server.Services.DistributedCache
@@ -85,7 +85,7 @@ namespace Grapecity.Enterprise.Server.Services.DistributedCache
             // build the database distributed cache service
             switch (storageType)
             {
-                case StorageEngineDatabaseType.MsSql:
+                case StorageEngineDatabaseType.SqlServer:
                     return new SqlServerDistributedCache(connectionString, databaseCacheOptions, configuration);
                 case StorageEngineDatabaseType.MySql:
                     return new MySqlDistributedCache(connectionString, databaseCacheOptions, configuration);
@@ -112,8 +112,8 @@ namespace Grapecity.Enterprise.Server.Services.DistributedCache
             // as separators when no semicolon is present, so a semicolon string can still carry
             // commas inside values.
             var dict = (redisConfigString.Contains(',') && !redisConfigString.Contains(';'))
-                ? redisConfigString.SplitAsDictionary("=", ",", trimKeyAndValue: true)
-                : redisConfigString.SplitAsDictionary("=", ";", trimKeyAndValue: true);
+                ? redisConfigString.SplitAsDictionary("=", ",")
+                : redisConfigString.SplitAsDictionary("=", ";");
             // Keys are looked up by exact name. The Trim calls repeat the trimming already
             // requested from the split.
             string server = dict["Server"]?.Trim();

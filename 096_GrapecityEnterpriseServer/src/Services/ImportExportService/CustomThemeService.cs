@@ -1,7 +1,5 @@
 using GrapeCity.Enterprise.Storage.Facade;
-using Grapecity.Enterprise.Server.BridgeServices.ThemeDesigner.Models;
 using Grapecity.Enterprise.Server.Storage;
-using Grapecity.Enterprise.Server.Utility;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using System;

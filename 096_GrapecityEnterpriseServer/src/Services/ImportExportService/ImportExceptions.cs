@@ -1,4 +1,5 @@
 using System;
+using Grapecity.Enterprise.Server.Storage;
 
 namespace Grapecity.Enterprise.Server.Services.ImportExportService
 {

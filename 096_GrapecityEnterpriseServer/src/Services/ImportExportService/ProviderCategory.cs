@@ -1,7 +1,7 @@
 namespace Grapecity.Enterprise.Server.Services.ImportExportService
 {
     /// <summary>
-    /// Values follow declaration order, from File=0 to ODBC=4. Append new members at the end.
+    /// Values follow declaration order, from File=0 to System=5. Append new members at the end.
     /// </summary>
     public enum ProviderCategory
     {
@@ -13,6 +13,8 @@ namespace Grapecity.Enterprise.Server.Services.ImportExportService
 
         Web,
 
-        ODBC
+        ODBC,
+
+        System
     }
 }

@@ -7,12 +7,11 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using Belrovan.Server.Host.Extensions;
-using Grapecity.Enterprise.Server.Services.StorageService;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.AspNetCore.Hosting;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using IHostingEnvironment = Microsoft.AspNetCore.Hosting.IHostingEnvironment;
 
 namespace Grapecity.Enterprise.Server.Services.ImportExportService
 {

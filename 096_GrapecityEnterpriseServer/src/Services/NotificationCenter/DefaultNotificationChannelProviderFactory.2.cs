@@ -9,7 +9,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using RateLimiter;
 using SlackAPI;
-using SlackAPI.RPCMessages;
 using Grapecity.Enterprise.Server.Model;
 using Grapecity.Enterprise.Server.Services.Message;
 
@@ -20,6 +19,7 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter;
 /// </summary>
 internal partial class DefaultNotificationChannelProviderFactory : INotificationChannelProviderFactory
 {
+#if SLACK_CONVERSATIONS_CLIENT // a second version of the Slack provider's SendNotificationAsync/GetContactsAsync; the fuller provider in DefaultNotificationChannelProviderFactory.cs is built
     private partial class SlackNotificationChannelProvider : BaseAppNotificationChannelProvider
     {
         public override async Task SendNotificationAsync(IMessage message, CancellationToken cancellationToken)
@@ -139,6 +139,7 @@ internal partial class DefaultNotificationChannelProviderFactory : INotification
             return contacts;
         }
     }
+#endif
     
     
     private partial class WeChat4WorkNotificationChannelProvider : BaseAppNotificationChannelProvider

@@ -7,11 +7,6 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Belrovan.Server.Facade.NotificationCenter;
-using Grapecity.Enterprise.Server.DataAccess.NotificationCenter;
-using Grapecity.Enterprise.Server.Managers;
-using Grapecity.Enterprise.Server.Managers.NotificationCenter;
-using Grapecity.Enterprise.Server.Services.Utils;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
@@ -68,7 +63,7 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                                 IEnumerable<WeChat4WorkDepartment> deptInfoResults = await WeChat4WorkMessageRequests.GetDepartmentInfoAsync(
                                                                                            httpClient: DefaultHttpClient,
                                                                                            accessToken: accessToken,
-                                                                                           departmentId: long.Parse(id),
+                                                                                           deptId: long.Parse(id),
                                                                                            cancelToken);
 
                                 foreach (var item in deptInfoResults)

@@ -1,6 +1,4 @@
 using Grapecity.Enterprise.Server.Model;
-using Grapecity.Enterprise.Server.Services.Organization;
-using Grapecity.Enterprise.Server.Services.Role;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
@@ -175,12 +173,11 @@ internal partial class DefaultNotificationChannelProviderFactory :
                     var order = i.Value<int>("order");
 
                     var dept = new WeChat4WorkDepartment(
-                        Id: id,
-                        Name: name,
-                        ParentId: parentId,
-                        Order: order,
-                        Users: null,
-                        Childs: null);
+                        id: id,
+                        name: name,
+                        parentId: parentId,
+                        order: order,
+                        users: null);
 
                     rtn.Add(dept);
                 }
@@ -385,7 +382,7 @@ internal partial class DefaultNotificationChannelProviderFactory :
 
         #region Directory Related Methods
 
-        protected override async Task<List<ContactRole>> GetAllRolesAsync(
+        private async Task<List<ContactRole>> GetAllRolesAsync(
             CancellationToken cancellationToken)
         {
             List<WeChat4WorkRole> rolesDetail;

@@ -239,7 +239,7 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                     return this;
                 }
 
-                public IMessageBuilder SetBodyWithLinkedResources(string body, IEnumerable<(Stream contentStream, string contentId)> linkedResources)
+                public IMessageBuilder SetBodyWithLinkedResources(string body, IEnumerable<(Stream ContentStream, string Name)> linkedResources)
                 {
                     throw new NotSupportedException();
                 }
@@ -614,7 +614,7 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                     return this;
                 }
 
-                public IMessageBuilder SetBodyWithLinkedResources(string body, IEnumerable<(Stream contentStream, string contentId)> linkedResources)
+                public IMessageBuilder SetBodyWithLinkedResources(string body, IEnumerable<(Stream ContentStream, string Name)> linkedResources)
                 {
                     CheckDisposed();
                     // This path always switches the message to HTML. Unlike SetBody, it does not
@@ -630,7 +630,7 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                             // Supplied resources are added after the embedded data-URI images,
                             // whose content ids are "1", "2" and so on. Callers should therefore
                             // avoid those ids.
-                            alternateView.LinkedResources.Add(new LinkedResource(item.contentStream, item.contentId));
+                            alternateView.LinkedResources.Add(new LinkedResource(item.ContentStream, item.Name));
                         }
                     }
                     _mailMessage.AlternateViews.Add(alternateView);

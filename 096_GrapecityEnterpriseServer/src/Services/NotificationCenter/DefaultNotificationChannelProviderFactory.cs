@@ -2,12 +2,11 @@ using Azure.Core;
 using Azure.Identity;
 using Grapecity.Enterprise.Server.Model;
 using Grapecity.Enterprise.Server.Services.Message;
-using Grapecity.Enterprise.Server.Services.NotificationCenter.NotificationChannel;
-using Grapecity.Enterprise.Server.Services.UserAndOrg;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Logging;
 using Microsoft.Graph;
+using Microsoft.Graph.Models;
 using Microsoft.IdentityModel.Tokens;
 using Microsoft.Net.Http.Headers;
 using Newtonsoft.Json;
@@ -32,6 +31,11 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
 {
     internal partial class DefaultNotificationChannelProviderFactory : INotificationChannelProviderFactory
     {
+#if DINGTALK_PROVIDER
+        // Left out of the build: of the DingTalk provider only these constants and the send-result
+        // request are in the sources (its Name, contacts, sending and settings are missing), and the
+        // factory does not construct it (DefaultNotificationChannelProviderFactory.Core.cs registers
+        // Email, Slack, WeChat4Work and MSTeams). Define DINGTALK_PROVIDER once the rest is written.
         private partial class DingTalkNotificationChannelProvider : BaseAppNotificationChannelProvider
         {
             public static class DingTalkAuthenticationDefaults
@@ -177,6 +181,7 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
             }
         }
 
+#endif
         private class MSTeamsNotificationChannelProvider : BaseAppNotificationChannelProvider
         {
             public static class MSTeamsAuthenticationDefaults
@@ -288,12 +293,12 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                             // The signed-in account is fetched because a one-on-one chat needs
                             // exactly two members: the recipient and the sender. Both are bound by
                             // user id and both are given the owner role.
-                            var user = await GetAPIRateLimiter().Enqueue(async () => await graphClient.Me.Request().GetAsync(cancellationToken), cancellationToken);
+                            var user = await GetAPIRateLimiter().Enqueue(async () => await graphClient.Me.GetAsync(cancellationToken: cancellationToken), cancellationToken);
 
                             var newChatInfo = new Chat
                             {
                                 ChatType = ChatType.OneOnOne,
-                                Members = new ChatMembersCollectionPage()
+                                Members = new List<ConversationMember>()
                                 {
                                     new AadUserConversationMember
                                     {
@@ -316,7 +321,7 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
 
                             // A chat is requested for every user recipient, and the message is
                             // posted to whichever chat id Graph returns.
-                            var createdChat = await GetAPIRateLimiter().Enqueue(async () => await graphClient.Chats.Request().AddAsync(newChatInfo, cancellationToken), cancellationToken);
+                            var createdChat = await GetAPIRateLimiter().Enqueue(async () => await graphClient.Chats.PostAsync(newChatInfo, cancellationToken: cancellationToken), cancellationToken);
 
                             var chatMessage = new ChatMessage
                             {
@@ -327,7 +332,7 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                                 },
                             };
 
-                            await GetAPIRateLimiter().Enqueue(async () => await graphClient.Chats[createdChat.Id].Messages.Request().AddAsync(chatMessage, cancellationToken), cancellationToken);
+                            await GetAPIRateLimiter().Enqueue(async () => await graphClient.Chats[createdChat.Id].Messages.PostAsync(chatMessage, cancellationToken: cancellationToken), cancellationToken);
                         }
                         else if (messageRec.AddressType.ToLower() == "organization")
                         {
@@ -349,7 +354,7 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                                 },
                             };
 
-                            await GetAPIRateLimiter().Enqueue(async () => await graphClient.Teams[currentChannel.ParentId].Channels[currentChannelId].Messages.Request().AddAsync(chatMessage, cancellationToken), cancellationToken);
+                            await GetAPIRateLimiter().Enqueue(async () => await graphClient.Teams[currentChannel.ParentId].Channels[currentChannelId].Messages.PostAsync(chatMessage, cancellationToken: cancellationToken), cancellationToken);
                         }
                     }
                 }
@@ -387,18 +392,20 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                 IEnumerable<ContactUser> users = null;
                 try
                 {
-                    List<Microsoft.Graph.User> mUsers = new List<Microsoft.Graph.User>();
-                    IGraphServiceUsersCollectionPage usersPage =
-                        await GetAPIRateLimiter().Enqueue(async () => await graphClient.Users.Request().GetAsync(cancellationToken), cancellationToken);
-                    mUsers.AddRange(usersPage.CurrentPage);
+                    List<Microsoft.Graph.Models.User> mUsers = new List<Microsoft.Graph.Models.User>();
+                    // (Graph SDK v5: pages are UserCollectionResponse; the next page is read from OdataNextLink.)
+                    var usersPage =
+                        await GetAPIRateLimiter().Enqueue(async () => await graphClient.Users.GetAsync(cancellationToken: cancellationToken), cancellationToken);
+                    mUsers.AddRange(usersPage?.Value ?? new List<Microsoft.Graph.Models.User>());
 
                     // Graph returns users in pages. NextPageRequest stays non-null until the last
                     // page, and each page request passes through the rate limiter.
-                    while (usersPage.NextPageRequest != null)
+                    while (!string.IsNullOrEmpty(usersPage?.OdataNextLink))
                     {
+                        var nextLink = usersPage.OdataNextLink;
                         usersPage =
-                            await GetAPIRateLimiter().Enqueue(async () => await usersPage.NextPageRequest.GetAsync(cancellationToken), cancellationToken);
-                        mUsers.AddRange(usersPage.CurrentPage);
+                            await GetAPIRateLimiter().Enqueue(async () => await graphClient.Users.WithUrl(nextLink).GetAsync(cancellationToken: cancellationToken), cancellationToken);
+                        mUsers.AddRange(usersPage?.Value ?? new List<Microsoft.Graph.Models.User>());
                     }
 
                     // Duplicates are removed with ContactUserComparer. The query is deferred, so
@@ -407,7 +414,7 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                         .Distinct(new ContactUserComparer());
 
                     var currentUser =
-                        await GetAPIRateLimiter().Enqueue(async () => await graphClient.Me.Request().GetAsync(cancellationToken), cancellationToken);
+                        await GetAPIRateLimiter().Enqueue(async () => await graphClient.Me.GetAsync(cancellationToken: cancellationToken), cancellationToken);
 
                     // The signed-in account is removed from the list, since messaging it would
                     // create a chat with itself. The filter uses the id captured from the single
@@ -430,17 +437,17 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                 try
                 {
                     var myJoinedTeams =
-                        await GetAPIRateLimiter().Enqueue(async () => await graphClient.Me.JoinedTeams.Request().GetAsync(cancellationToken), cancellationToken);
+                        await GetAPIRateLimiter().Enqueue(async () => await graphClient.Me.JoinedTeams.GetAsync(cancellationToken: cancellationToken), cancellationToken);
 
-                    foreach (var team in myJoinedTeams)
+                    foreach (var team in myJoinedTeams?.Value ?? new List<Team>())
                     {
                         var teamChannels =
-                            await GetAPIRateLimiter().Enqueue(async () => await graphClient.Teams[team.Id].Channels.Request().GetAsync(cancellationToken), cancellationToken);
+                            await GetAPIRateLimiter().Enqueue(async () => await graphClient.Teams[team.Id].Channels.GetAsync(cancellationToken: cancellationToken), cancellationToken);
 
                         // Channels get Order 1 and point at their team through ParentId. Each team
                         // is then added as a root entry with Order 0 and a null ParentId, which
                         // gives a two-level tree of teams and their channels.
-                        var teamChannelInfo = teamChannels.Select(c => new ContactOrganization { Id = c.Id, Name = c.DisplayName, ParentId = team.Id, Order = 1 });
+                        var teamChannelInfo = (teamChannels?.Value ?? new List<Microsoft.Graph.Models.Channel>()).Select(c => new ContactOrganization { Id = c.Id, Name = c.DisplayName, ParentId = team.Id, Order = 1 });
 
                         channels.AddRange(teamChannelInfo.ToList());
                         channels.AddRange(new List<ContactOrganization> { new ContactOrganization { Id = team.Id, Name = team.DisplayName, ParentId = null, Order = 0 } });

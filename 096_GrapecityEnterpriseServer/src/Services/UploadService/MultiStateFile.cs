@@ -427,6 +427,12 @@ namespace Grapecity.Enterprise.Server.Services.UploadService
             await UpdateFileInfoAsync(null, $"Update file state to '{FileState.Uploaded}'");
         }
 
+        /// <summary>
+        /// Promotes the file to invalid with one validation error.
+        /// </summary>
+        public Task PromoteToInvalidAsync(UploadException validationError)
+            => PromoteToInvalidAsync(new[] { validationError });
+
         public async Task PromoteToInvalidAsync(IEnumerable<UploadException> validationErrors)
         {
             if (!State.HasFlag(FileState.Uploaded))

@@ -1,5 +1,4 @@
 using Grapecity.Enterprise.Server.Plugins;
-using Grapecity.Enterprise.Server.Services.StorageService;
 using Grapecity.Enterprise.Server.Storage;
 using System;
 using System.Collections.Generic;

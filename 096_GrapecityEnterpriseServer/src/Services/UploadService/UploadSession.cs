@@ -1,14 +1,7 @@
 using Akka.Actor;
-using GrapeCity.Enterprise.Resources.Common.Model;
 using GrapeCity.Enterprise.Storage.Facade;
-using Fennetix.Common.ActivityLogger;
-using Fennetix.Server.Facade;
-using Grapecity.Enterprise.Server.Data;
-using Grapecity.Enterprise.Server.Managers;
 using Grapecity.Enterprise.Server.Plugins;
-using Grapecity.Enterprise.Server.Services.UploadService.Exceptions;
 using Grapecity.Enterprise.Server.Storage;
-using Grapecity.Enterprise.Server.Utilities;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
@@ -130,7 +123,7 @@ namespace Grapecity.Enterprise.Server.Services.UploadService
             if (envelope?.Value == null || envelope.Value.SessionId != _sessionInfo.Id)
                 return null;
 
-            return new MultiStateFile(_sessionInfo.Id, envelope, _storageSession, shouldSave: true);
+            return new MultiStateFile(_sessionInfo.Id, envelope, _storageSession, inferValidationResult: true);
         }
 
         public async Task<IEnumerable<MultiStateFile>> GetFilesAsync(FileState fileState)
@@ -142,7 +135,7 @@ namespace Grapecity.Enterprise.Server.Services.UploadService
 
             // The projection is lazy, so a new wrapper is created every time the result is
             // enumerated.
-            return data.Select(e => new MultiStateFile(Id, e, _storageSession, shouldSave: true));
+            return data.Select(e => new MultiStateFile(Id, e, _storageSession, inferValidationResult: true));
         }
 
         public async Task<IEnumerable<MultiStateFile>> GetFilesAsync()
@@ -152,7 +145,7 @@ namespace Grapecity.Enterprise.Server.Services.UploadService
                 .Where(e => e.Value != null && e.Value.SessionId == Id)
                 .ToListAsync();
 
-            return data.Select(e => new MultiStateFile(Id, e, _storageSession, shouldSave: true));
+            return data.Select(e => new MultiStateFile(Id, e, _storageSession, inferValidationResult: true));
         }
 
         public async Task<bool> IsValidAsync(IEnumerable<MultiStateFile> files = null)

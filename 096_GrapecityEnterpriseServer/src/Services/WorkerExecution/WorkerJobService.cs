@@ -1,3 +1,4 @@
+using Belrovan.Server.Services;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Localization;
 using Microsoft.AspNetCore.WebUtilities;
@@ -15,7 +16,6 @@ using System.Net.Http;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Belrovan.Server.Services;
 using Grapecity.Enterprise.LongRunningTask;
 using Grapecity.Enterprise.Server;
 using IdentityModel.Client;
@@ -153,7 +153,7 @@ namespace Grapecity.Enterprise.Server.Services.WorkerExecution
             // active state is reported as cancelled before the shared cleanup.
             _jobs.Add(job.Id, job, (key, value, reason) =>
             {
-                if (reason == ExpirationDictionaryRemovalReason.Removed) { return; }
+                if (reason == ExpirationDictionaryRemovalReason.Manual) { return; }
                 if (new[] { WorkerJobState.Running, WorkerJobState.ResultReady, WorkerJobState.StreamingResult }.Contains(job.State))
                 {
                     _jobMonitor.JobCancelled(job.Id);
@@ -576,6 +576,12 @@ namespace Grapecity.Enterprise.Server.Services.WorkerExecution
         {
             return new Uri($"api/workerJob/{resultRef.ResultId}/verify", UriKind.Relative);
         }
+
+        /// <summary>
+        /// The earlier form: the result is read and then verified by the worker.
+        /// </summary>
+        public Task RunOnWorker(WorkerJobDescription jobDescription, Func<HttpResponseMessage, CancellationToken, Task> processResultFromWorker, CancellationToken cancellationToken, string overrideAuthHeader = null)
+            => RunOnWorker(jobDescription, processResultFromWorker, true, cancellationToken, overrideAuthHeader);
 
         public async Task RunOnWorker(WorkerJobDescription jobDescription, Func<HttpResponseMessage, CancellationToken, Task> processResultFromWorker, bool doResultValidation, CancellationToken cancellationToken, string overrideAuthHeader = null)
         {

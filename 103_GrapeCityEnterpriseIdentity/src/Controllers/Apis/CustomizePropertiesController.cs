@@ -1,7 +1,6 @@
 using GrapeCity.Enterprise.Identity.Database.Interfaces;
 using GrapeCity.Enterprise.Identity.Database.Models;
 using GrapeCity.Enterprise.Identity.Extensions;
-using GrapeCity.Enterprise.Identity.Localization;
 using GrapeCity.Enterprise.Identity.Utility;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;

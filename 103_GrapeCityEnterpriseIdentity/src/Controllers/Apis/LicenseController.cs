@@ -221,7 +221,7 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
             try
             {
                 var success = await cvLicenseService.DeleteAsync(cvLicenseId);
-                result.Result = success ? ActiveResulEnum.Success : ActiveResulEnum.Failed;
+                result.Result = success ? ActiveResulEnum.Succeed : ActiveResulEnum.Failed;
                 return Ok(result);
             }
             catch (Exception ex)

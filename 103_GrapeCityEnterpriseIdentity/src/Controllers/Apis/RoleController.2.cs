@@ -6,7 +6,6 @@ using GrapeCity.Enterprise.Identity.Database;
 using GrapeCity.Enterprise.Identity.Database.Initializer;
 using GrapeCity.Enterprise.Identity.Database.Interfaces;
 using GrapeCity.Enterprise.Identity.Database.Models;
-using GrapeCity.Enterprise.Identity.DefaultConfiguration;
 using GrapeCity.Enterprise.Identity.Error;
 using GrapeCity.Enterprise.Identity.Extensions;
 using GrapeCity.Enterprise.Identity.Models;

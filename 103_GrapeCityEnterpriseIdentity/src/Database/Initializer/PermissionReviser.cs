@@ -36,7 +36,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Initializer
             }
             // The input-form permission is only added in the Mad region, and no role is granted it
             // here.
-            if (IdentityRegionHolder.IdentityRegion == Region.Mad)
+            if ((IdentityRegionDefines)IdentityRegionHolder.IdentityRegion == IdentityRegionDefines.Mad)
             {
                 if (!_dbContext.Permissions.Any(p => p.Name == PermissionStorageConsts.CreateInputForm.Name))
                 {

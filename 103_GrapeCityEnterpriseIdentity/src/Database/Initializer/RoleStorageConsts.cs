@@ -27,19 +27,19 @@ namespace GrapeCity.Enterprise.Identity.Database.Initializer
         /// These are shared static instances, so every producer that returns them hands out the
         /// same objects.
         /// </summary>
-        public static RoleModel RoleAdmin = new(RoleAdminId, RoleAdminName)
+        public static RoleModel RoleAdmin = new(RoleAdminId, RoleAdminName, null)
         {
             IsBuiltin = true,
             AllowEditPermissions = false
         };
 
-        public static RoleModel RoleEveryone = new(RoleEveryoneId, RoleEveryoneName) 
+        public static RoleModel RoleEveryone = new(RoleEveryoneId, RoleEveryoneName, null)
         { 
             IsBuiltin = true,
             AllowEditPermissions = true
         };
 
-        public static RoleModel RoleApprover = new(RoleApproverId, RoleApproverName)
+        public static RoleModel RoleApprover = new(RoleApproverId, RoleApproverName, null)
         {
             IsBuiltin = true,
             AllowEditPermissions = true
@@ -48,7 +48,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Initializer
         /// <summary>
         /// The test role is the only one not marked built-in.
         /// </summary>
-        public static RoleModel RoleTester = new(RoleTesterId, RoleTesterName)
+        public static RoleModel RoleTester = new(RoleTesterId, RoleTesterName, null)
         {
             IsBuiltin = false,
             AllowEditPermissions = true

@@ -19,6 +19,6 @@ namespace GrapeCity.Enterprise.Identity.Database.Interfaces
         /// Returns the token and its custom parameters together, with the parameters as a single
         /// string.
         /// </summary>
-        Task<(string token, string customParams)> GetTokenAsync(string provider, string userId, Dictionary<string, string> customParams = null);
+        Task<(string id, string token)> GetTokenAsync(string provider, string userId, Dictionary<string, string> customParams = null);
     }
 }

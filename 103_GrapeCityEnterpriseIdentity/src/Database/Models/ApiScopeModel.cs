@@ -1,4 +1,5 @@
 using IdentityServer4.Models;
+using ApiScope = IdentityServer4.Models.Scope;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;

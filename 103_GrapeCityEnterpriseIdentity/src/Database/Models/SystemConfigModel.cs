@@ -1,8 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using GrapeCity.Enterprise.Identity;
-using GrapeCity.Enterprise.Identity.Utils.Encryption;
-using GrapeCity.Enterprise.Identity.Utils;
 
 namespace GrapeCity.Enterprise.Identity.Database.Models
 {

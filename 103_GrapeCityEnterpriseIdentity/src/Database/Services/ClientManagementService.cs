@@ -171,7 +171,7 @@ public class ClientManagementService : ModelManagementServiceBase<string, Client
                 var orderExpression = FunctionBuilderService.BuildGetPropertyFunc<ClientModel>(search.OrderBy);
                 if (orderExpression != null)
                 {
-                    clients = search.OrderType == OrderType.Ascending ?
+                    clients = search.OrderType == OrderType.ASC ?
                               clients.OrderBy(orderExpression) :
                               clients.OrderByDescending(orderExpression);
                 }
@@ -238,7 +238,7 @@ public class ClientManagementService : ModelManagementServiceBase<string, Client
                 var orderExpression = FunctionBuilderService.BuildGetPropertyFunc<ClientModel>(search.OrderBy);
                 if (orderExpression != null)
                 {
-                    clients = search.OrderType == OrderType.Ascending ?
+                    clients = search.OrderType == OrderType.ASC ?
                               clients.OrderBy(orderExpression) :
                               clients.OrderByDescending(orderExpression);
                 }

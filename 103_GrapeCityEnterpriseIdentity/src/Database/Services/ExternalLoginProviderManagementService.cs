@@ -272,7 +272,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
             if (topTenant == null)
             {
                 var topMapping = name.GetExternalProviderMappingName();
-                topTenant = new TenantModel(topTenantId, null, topMapping)
+                topTenant = new TenantModel(topTenantId, null, topMapping, null)
                 {
                     Path = $"/{topMapping}",
                     Order = DbContext.Tenants.Count(t => t.ParentTenantId == null) + 1,
@@ -293,7 +293,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
             string buildParentId(IExternalOrganization org) => string.IsNullOrEmpty(org.ParentId) ? topTenant.Id : org.ParentId.BuildExternalOrganizationId(name);
 
             // 初始化外部组织
-            var actualTenants = orgs.Select(o => new TenantModel(o.Id.BuildExternalOrganizationId(name), buildParentId(o), o.Name.ReviseExternalOrganizationName())
+            var actualTenants = orgs.Select(o => new TenantModel(o.Id.BuildExternalOrganizationId(name), buildParentId(o), o.Name.ReviseExternalOrganizationName(), null)
             {
                 Order = o.Order
             }).ToList();

@@ -117,7 +117,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
                     // unchanged instead of failing.
                     if (orderByPropertyFunc != null)
                     {
-                        items = search.OrderType == OrderType.Asc ? items.OrderBy(orderByPropertyFunc) : items.OrderByDescending(orderByPropertyFunc);
+                        items = search.OrderType == OrderType.ASC ? items.OrderBy(orderByPropertyFunc) : items.OrderByDescending(orderByPropertyFunc);
                     }
                 }
                 var total = items.Count();
@@ -154,7 +154,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
                     var orderByPropertyFunc = FunctionBuilderService.BuildGetPropertyFunc<ExternalUserModel>(search.OrderBy);
                     if (orderByPropertyFunc != null)
                     {
-                        items = search.OrderType == OrderType.Asc ? items.OrderBy(orderByPropertyFunc) : items.OrderByDescending(orderByPropertyFunc);
+                        items = search.OrderType == OrderType.ASC ? items.OrderBy(orderByPropertyFunc) : items.OrderByDescending(orderByPropertyFunc);
                     }
                 }
                 var total = items.Count();

@@ -255,7 +255,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
         {
             // The returned grouping is not materialised inside Task.Run, so the query runs only
             // when the result is enumerated.
-            return Task.Run(() =>
+            return Task.Run<IEnumerable<RoleBizModel>>(() =>
             {
                 // Left join of roles to their user links. A role with no members yields one row
                 // with a null UserId, and that null is filtered out when grouping, so the role
@@ -328,7 +328,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
         /// </remarks>
         public Task<IEnumerable<RoleBizModel>> GetAllNonTenantRolesWithMembersAsync()
         {
-            return Task.Run(() =>
+            return Task.Run<IEnumerable<RoleBizModel>>(() =>
             {
                 var roles = from r in DbContext.Roles
                             from ur in (DbContext.UserRoles.Where(o => r.Id == o.RoleId)).DefaultIfEmpty()

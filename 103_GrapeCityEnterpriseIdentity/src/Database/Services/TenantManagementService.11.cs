@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.Identity.Database.Extensions;
 using GrapeCity.Enterprise.Identity.Database.Interfaces;
 using GrapeCity.Enterprise.Identity.Database.Models;
 using GrapeCity.Enterprise.Identity.Utility;

@@ -166,13 +166,6 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
         }
 
         /// <inheritdoc />
-        public override async Task DeleteAsync(TenantModel model)
-        {
-            DbContext.Tenants.Remove(model);
-            await DbContext.SaveChangesAsync();
-        }
-
-        /// <inheritdoc />
         public override Task DeleteRangeAsync(IEnumerable<string> keys)
         {
             // Tenants can only be deleted one at a time.
@@ -288,11 +281,6 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
                 .Select(t => t.ToBizModel());
         }
 
-        public async Task<bool> IsSubTenantAsync(string tenantId, string subTenantId)
-        {
-            //在所有组织中找出所有属于自己的组织，看其中是否包含目标租户
-            return (await GetAllSubTenantsAsync(tenantId)).Any(t => t.Id == subTenantId);
-        }
 
         /// <inheritdoc />
         public async Task<TenantBizModel?> FindBizModelByPathAsync(string tenantPath)

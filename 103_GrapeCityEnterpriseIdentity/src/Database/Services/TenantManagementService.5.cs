@@ -41,10 +41,10 @@ public partial class TenantManagementService : ModelManagementServiceBase<string
 		{
 			return await DbContext.Roles.AsNoTracking().Where(r => r.TenantId == tenantId).Select(r => r.ToBizModel()).ToListAsync();
 		}
-		var tenantPath = await DbContext.Tenants.Where(t => t.Id == tenantId).Select(t => t.TreePath).FirstOrDefaultAsync();
+		var tenantPath = await DbContext.Tenants.Where(t => t.Id == tenantId).Select(t => t.Path).FirstOrDefaultAsync();
 		return await DbContext.Roles.AsNoTracking()
 			.Include(r => r.Tenant)
-			.Where(r => r.Tenant!.TreePath!.StartsWith(tenantPath!))
+			.Where(r => r.Tenant!.Path!.StartsWith(tenantPath!))
 			.Select(r => r.ToBizModel())
 			.ToListAsync();
 	}

@@ -13,7 +13,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
     /// Tenant-scoped role and plugin-setting operations. Role operations do nothing when the role
     /// does not belong to the tenant.
     /// </summary>
-    public class TenantManagementService : ModelManagementServiceBase<string, TenantModel, TenantBizModel>, ITenantManagementService
+    public partial class TenantManagementService : ModelManagementServiceBase<string, TenantModel, TenantBizModel>, ITenantManagementService
     {
         /// <summary>
         /// Removes one user from a role. It returns quietly when the role is outside the tenant or

@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.Identity.Database.Exceptions;
 using GrapeCity.Enterprise.Identity.Database.Interfaces;
 using GrapeCity.Enterprise.Identity.Database.Models;
 using GrapeCity.Enterprise.Identity.Utility;
@@ -100,7 +99,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
 
             var tenantPropRestrictions = DbContext.TenantPropRestrictions.ToList();
 
-            return await GetTenantBizModelsAsync(tenants, tenantProps, tenantPropValues, tenantPropRestrictions);
+            return await GetTenantBizModelsAsync(tenants, tenantProps, tenantPropValues, tenantPropRestrictions, null);
         }
 
         public async Task<IEnumerable<RoleBizModel>> GetSubTenantRolesAsync(string tenantId, bool includeSubTenantRoles, RoleOptions options = null)

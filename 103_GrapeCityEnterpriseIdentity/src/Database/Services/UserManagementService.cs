@@ -88,7 +88,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
         // The query is projected to an anonymous type and materialized first, so the name/provider
         // tuples are built in memory. Tokens are only staged here; the SaveChangesAsync below
         // commits them with the user removals.
-        await _tokenModelService.RemoveTokenWithoutSaveAsync(data.Select(u => new { u.Username, u.ProviderId }).ToList().Select(u => (u.Username, u.ProviderId)), DbContext);
+        await _tokenModelService.RemoveTokenWithoutSaveAsync(data.Select(u => new { u.Username, u.ProviderId }).ToList().Select(u => (u.Username, u.ProviderId)).ToList(), DbContext);
         await DbContext.SaveChangesAsync();
       }
     }
@@ -107,7 +107,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
         {
           DbContext.UserDefaultTenants.RemoveRange(defaultTenantData);
         }
-        await _tokenModelService.RemoveTokenWithoutSaveAsync(models.Select(u => new { u.Username, u.ProviderId }).ToList().Select(u => (u.Username, u.ProviderId)), DbContext);
+        await _tokenModelService.RemoveTokenWithoutSaveAsync(models.Select(u => new { u.Username, u.ProviderId }).ToList().Select(u => (u.Username, u.ProviderId)).ToList(), DbContext);
         await DbContext.SaveChangesAsync();
       }
     }
@@ -185,7 +185,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
     {
       return Task.Run(() =>
       {
-        return DbContext.Users.FirstOrDefault(u => u.Email is not null && u.Email.ToUpper() == email.ToUpper() && u.ProviderId.ToUpper() == provider.ToUpper());
+        return DbContext.Users.FirstOrDefault(u => u.Email != null && u.Email.ToUpper() == email.ToUpper() && u.ProviderId.ToUpper() == provider.ToUpper());
       });
     }
 
@@ -193,7 +193,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
     {
       return Task.Run(() =>
       {
-        return DbContext.Users.FirstOrDefault(u => u.Mobile is not null && u.Mobile.ToUpper() == mobile.ToUpper() && u.ProviderId.ToUpper() == provider.ToUpper());
+        return DbContext.Users.FirstOrDefault(u => u.Mobile != null && u.Mobile.ToUpper() == mobile.ToUpper() && u.ProviderId.ToUpper() == provider.ToUpper());
       });
     }
 
@@ -202,7 +202,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
       // Uppercased once here so the comparison inside the query uses fixed values.
       var upperName = name.ToUpper();
       var upperProvider = provider.ToUpper();
-      return DbContext.Users.FirstOrDefaultAsync(u => u.Username is not null && u.Username.ToUpper() == upperName && u.ProviderId.ToUpper() == upperProvider);
+      return DbContext.Users.FirstOrDefaultAsync(u => u.Username != null && u.Username.ToUpper() == upperName && u.ProviderId.ToUpper() == upperProvider);
     }
 
     public override Task<ModelSearchResponse<UserModel>> SearchAsync(SearchModel search, Func<UserModel, bool> predicate = null)
@@ -231,7 +231,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
           var orderFunction = FunctionBuilderService.BuildGetPropertyFunc<UserModel>(search.OrderBy);
           if (orderFunction is not null)
           {
-            result = search.OrderType == OrderType.Ascending ? result.OrderBy(orderFunction) : result.OrderByDescending(orderFunction);
+            result = search.OrderType == OrderType.ASC ? result.OrderBy(orderFunction) : result.OrderByDescending(orderFunction);
           }
         }
         else
@@ -296,7 +296,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
           var orderFunction = FunctionBuilderService.BuildGetPropertyFunc<UserModel>(search.OrderBy);
           if (orderFunction is not null)
           {
-            result = search.OrderType == OrderType.Ascending ? result.OrderBy(orderFunction) : result.OrderByDescending(orderFunction);
+            result = search.OrderType == OrderType.ASC ? result.OrderBy(orderFunction) : result.OrderByDescending(orderFunction);
           }
         }
         else

@@ -4,6 +4,7 @@ using System.Threading;
 using Microsoft.AspNetCore;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
+using Grapecity.Enterprise.WorkerApp;
 using Serilog;
 
 namespace Belrovan.Enterprise.DashboardWorker
@@ -28,7 +29,7 @@ namespace Belrovan.Enterprise.DashboardWorker
             var Configuration = configBuilder.Build();
             var host = WebHost.CreateDefaultBuilder(args)
                 .UseConfiguration(Configuration)
-                .UseSerilog()
+                .ConfigureServices(services => services.AddSerilog())
                 .UseStartup<Startup>()
                 .ConfigureKestrel(serverOptions =>
                 {
@@ -49,7 +50,8 @@ namespace Belrovan.Enterprise.DashboardWorker
                 };
                 // Whenever the host stops on its own, the token is cancelled too so that a pending
                 // ReadLine returns null and the loop can end.
-                var host1task = host1.RunAsync(cts.Token).ContinueWith(t =>
+                // Registers with the server as the worker for dashboard exports (dbd$export) while it runs.
+                var host1task = host1.RunWorker(new[] { "dbd$export" }, cts.Token).ContinueWith(t =>
                 {
                     if (!cts.IsCancellationRequested)
                     {

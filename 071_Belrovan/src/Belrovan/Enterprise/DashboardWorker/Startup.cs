@@ -13,6 +13,8 @@ using Grapecity.Enterprise.Scheduler.Facade.Models;
 using System.Net.Http;
 using System.Threading;
 using System;
+using Grapecity.Enterprise.LongRunningTask;
+using Grapecity.Enterprise.WorkerApp;
 
 namespace Belrovan.Enterprise.DashboardWorker
 {
@@ -67,6 +69,9 @@ namespace Belrovan.Enterprise.DashboardWorker
                        AllowAutoRedirect = false,
                    };
                });
+            // The server's worker jobs (api/export/{id}) run through the long-running-task store.
+            services.AddWorkerAppServices();
+            services.AddLongRunningTasks();
             services.AddScheduleWorker(Configuration)
                .RegisterWorkerTaskRunner(TaskRunnerRegistry.RegisterRunner<DashboardWorkerTaskRunner>("dashboard", DashboardExport.Instance));
         }
@@ -86,6 +91,7 @@ namespace Belrovan.Enterprise.DashboardWorker
                     name: "default",
                     pattern: "{controller=Home}/{action=Index}/{id?}");
             });
+            app.UseLongRunningTasks();
             // Registered before Start so the worker is told to stop as soon as the application
             // begins shutting down.
             worker.RegisterStop(applicationLifetime.ApplicationStopping);

@@ -9,10 +9,8 @@ using System.Threading.Tasks;
 using System.Dynamic;
 using Newtonsoft.Json;
 using System.Linq.Expressions;
-using GrapeCity.ActiveReports.Core.Rdl;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
-using Belrovan.LongRunningTask;
 using Grapecity.Enterprise.Server;
 using Grapecity.Enterprise.Reporting.Plugin;
 

@@ -1,14 +1,5 @@
-using GrapeCity.Enterprise.Reporting.DataProvider;
-using DD = GrapeCity.Data.DesignFacade;
-using ExternalVariablesService;
-using GrapeCity.Enterprise.Common.Users;
 using Grapecity.Enterprise.Server.Services;
-using GrapeCity.Enterprise.Server.Utils;
 using GrapeCity.Enterprise.Storage.Facade;
-using GrapeCity.Enterprise.Storage.Facade.Models;
-using GrapeCity.Enterprise.Util;
-using GrapeCity.Enterprise.Util.Xml;
-using GrapeCity.Localization;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Extensions;
@@ -25,7 +16,6 @@ using System.Threading.Tasks;
 
 namespace Belrovan.Server.Controllers
 {
-    using DD = GrapeCity.Data.DesignFacade;
 
     [Route("templates")]
     public class DesignTemplatesController : Controller

@@ -1,14 +1,6 @@
-using DD = GrapeCity.Data.DesignFacade;
-using GrapeCity.Enterprise.Reporting.DataProvider;
-using ExternalVariablesService;
-using GrapeCity.Enterprise.Common.Users;
 using Grapecity.Enterprise.Reporting.Plugin;
 using Grapecity.Enterprise.Server.Services;
 using GrapeCity.Enterprise.Storage.Facade;
-using GrapeCity.Enterprise.Storage.Facade.Models;
-using GrapeCity.Enterprise.Util;
-using GrapeCity.Enterprise.Util.Xml;
-using GrapeCity.Localization;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -21,12 +13,10 @@ using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using GrapeCity.Enterprise.Server.Utils;
 using Microsoft.AspNetCore.Http.Extensions;
 
 namespace Belrovan.Server.Controllers
 {
-    using DD = GrapeCity.Data.DesignFacade;
 
     [Route("reports/view")]
     [Route("templates/view")]

@@ -3,7 +3,6 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
     using GrapeCity.Enterprise.Storage.Facade;
     using Grapecity.Enterprise.Server.Areas.Admin.Erros;
     using Grapecity.Enterprise.Server.Controllers;
-    using Grapecity.Enterprise.Server.Controllers.GraphQl.Mutations;
     using Grapecity.Enterprise.Server.Plugins;
     using Grapecity.Enterprise.Server.Services;
     using Grapecity.Enterprise.Server.Storage;
@@ -14,14 +13,15 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
     using Microsoft.Extensions.Logging;
     using Microsoft.Extensions.Primitives;
     using Newtonsoft.Json;
-    using System;
-    using System.Collections.Generic;
-    using System.IO;
-    using System.Linq;
-    using System.Reflection;
-    using System.Threading.Tasks;
+    using static Grapecity.Enterprise.Server.Controllers.GraphQl.Mutations;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.IO;
+    using global::System.Linq;
+    using global::System.Reflection;
+    using global::System.Threading.Tasks;
 
-    using StringDictionary = System.Collections.Generic.Dictionary<string, string>;
+    using StringDictionary = global::System.Collections.Generic.Dictionary<string, string>;
 
     [Authorize("OrgAdmin")]
     [ResponseCache(Location = ResponseCacheLocation.None, NoStore = true)]

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Grapecity.Enterprise.Server.Models;
 using Grapecity.Enterprise.Server.Plugins;
 using Grapecity.Enterprise.Server.Services.AuditLogService;
 using Grapecity.Enterprise.Server.Services.DistributedCache.Redis;
@@ -21,7 +20,7 @@ using Grapecity.Enterprise.Server.Services.ImportExportService;
 using Grapecity.Enterprise.Server.Controllers;
 using Newtonsoft.Json;
 using System.Text;
-using Grapecity.Enterprise.Server.Services.CommonServices;
+using ImportContext = Grapecity.Enterprise.Server.Services.ImportExportService.ImportContext;
 
 namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
 {
@@ -57,9 +56,9 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
                 return auditLogData?.RequestID;
             }
 
-            protected override IEnumerable<System.Security.Claims.Claim> GetUserClaims()
+            protected override IEnumerable<global::System.Security.Claims.Claim> GetUserClaims()
             {
-                return auditLogData?.UserInfo?.Claims ?? Enumerable.Empty<System.Security.Claims.Claim>();
+                return auditLogData?.UserInfo?.Claims ?? Enumerable.Empty<global::System.Security.Claims.Claim>();
             }
         }
 
@@ -136,7 +135,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
         {
             // The whole upload stream is parsed into an in-memory ImportContext. Attachments stay
             // as streams in context.Attachment until ClearContext closes them.
-            ImportContext context = _importService.ParseImportStream(sourceStream, out _, out _, cancellationToken: null);
+            ImportContext context = _importService.ParseImportStream(sourceStream, out _, out _);
             context.AuditLogService = auditLogService;
             context.CorrelationContextAccessor = correlationContextAccessor;
             context.Plugins = plugins;
@@ -564,7 +563,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
             var importLogger = new ImportLogger(context.AuditLogData, ControllerContext?.ActionDescriptor);
 
             context.Logger = importLogger;
-            context.CurrentUser = new Models.DbUser(User);
+            context.CurrentUser = new DbUser(User);
 
             ProcessImportingContext context3 = new ProcessImportingContext(context, sessionId);
             // The task is stored on a context rebuilt from the cache, and nothing here waits on
@@ -630,7 +629,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
             // below.
             var logContext = importLogger.InitGlobalLogContext();
             context.Logger = importLogger;
-            context.CurrentUser = new Models.DbUser(User);
+            context.CurrentUser = new DbUser(User);
 
             ProcessImportingContext context2 = new ProcessImportingContext(context, sessionId);
             // LongRunning asks for a dedicated thread because an import can take far longer than a
@@ -1074,7 +1073,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
 
         private void SessionExpiredFunc(string session, ImportContext context, ExpirationDictionaryRemovalReason reason)
         {
-            if (reason == ExpirationDictionaryRemovalReason.Remove)
+            if (reason == ExpirationDictionaryRemovalReason.Manual)
             {
                 // An explicit Remove (cancel or failed status) already cleared or still owns the
                 // context, so expiry cleanup must not run ClearContext on it a second time.

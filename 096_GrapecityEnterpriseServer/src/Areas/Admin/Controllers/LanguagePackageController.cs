@@ -424,7 +424,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
 
             // Fallback code taken from the current culture and lowercased, for example "zh-CN"
             // becomes "zh-cn". It is used only when the requested code is unknown.
-            var processedLanguageCode = System.Globalization.CultureInfo.CurrentCulture.Name.ToLowerInvariant();
+            var processedLanguageCode = global::System.Globalization.CultureInfo.CurrentCulture.Name.ToLowerInvariant();
 
             // The requested code is tried first, then the culture fallback. A built-in language in
             // either case gives 404, because built-in packages hold no key/value data.
@@ -509,7 +509,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
             }
             catch (Exception ex)
             {
-                Logger.Error("Failed to delete official language package with id \"{packageId}\". Message: {exceptionMessage}", packageId, ex.Message);
+                Logger.Error(ex, "Failed to delete official language package with id \"{packageId}\". Message: {exceptionMessage}", packageId, ex.Message);
             }
             // Reached only when the delete throws. The details are logged and the response carries
             // code 100101 with an empty message.
@@ -576,7 +576,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
             }
             catch (Exception ex)
             {
-                Logger.Error("Failed to download language package.\n\tMessage:{exceptionMessage}", ex.Message);
+                Logger.Error(ex, "Failed to download language package.\n\tMessage:{exceptionMessage}", ex.Message);
                 return ErrorResult(100004, "download error when getting attchment");
             }
         }

@@ -41,9 +41,9 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
             var productVersion = default(Version);
             string  fileName = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "version.txt");
             
-            if (System.IO.File.Exists(fileName))
+            if (global::System.IO.File.Exists(fileName))
             {
-                string verBuild = System.IO.File.ReadAllText(fileName);
+                string verBuild = global::System.IO.File.ReadAllText(fileName);
                 Version.TryParse(verBuild, out productVersion);
             }
             
@@ -286,7 +286,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
                 client.Timeout = Timeout.InfiniteTimeSpan;
                 client.BaseAddress = new Uri(url);
                 string fileName = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "version.txt");
-                var productVersionStr = System.IO.File.ReadAllText(fileName);
+                var productVersionStr = global::System.IO.File.ReadAllText(fileName);
                 var list = new List<Task>();
                 foreach (var theme in themes)
                 {
@@ -391,7 +391,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
                 string newThemeId;
                 using (var data = new StreamContent(memory))
                 {
-                    data.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json")
+                    data.Headers.ContentType = new global::System.Net.Http.Headers.MediaTypeHeaderValue("application/json")
                     {
                         CharSet = Encoding.UTF8.WebName
                     };

@@ -1,6 +1,5 @@
 using Google.Apis.Auth.OAuth2.Flows;
 using Grapecity.Enterprise.Server.Areas.Google.Model;
-using Grapecity.Enterprise.Server.Exceptions;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Services.GoogleApis;
 using GrapeCity.Enterprise.Storage.Facade;
@@ -142,7 +141,7 @@ namespace Grapecity.Enterprise.Server.Areas.Google.Controllers
 
             AuthStore store = AuthStore.FromConfiguration(configuration);
 
-            string id = System.Guid.NewGuid().ToString();
+            string id = global::System.Guid.NewGuid().ToString();
             var tenantId = User.Claims?.FirstOrDefault(c => c.Type.Equals("tenant$Id", StringComparison.OrdinalIgnoreCase))?.Value;
 
             store.AddContext(id, AuthContext.CreateInstance(id, portalUrl, model, tenantId));
@@ -302,7 +301,7 @@ namespace Grapecity.Enterprise.Server.Areas.Google.Controllers
                     string redisConfigString = configuration[ConfigurationKeys.DistributedMemoryCache_ConfigString];
                     if (string.IsNullOrEmpty(redisConfigString))
                     {
-                        throw new System.Exception("Invalid redis config string configuration.");
+                        throw new global::System.Exception("Invalid redis config string configuration.");
                     }
                     return new RedisAuthStore(redisConfigString);
                 }

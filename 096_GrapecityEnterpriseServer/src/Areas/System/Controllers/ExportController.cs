@@ -37,7 +37,7 @@ namespace Grapecity.Enterprise.Server.Areas.System.Controllers
             }
 
             // All requested document ids are wrapped as one item group of the "$$documents" type.
-            ExportContext context = export.CreateContext(new ExportItemModel[] { new ExportItemModel { Type = "$$documents", Items = model.Items.Documents } });
+            ExportContext context = export.CreateContext(new Services.ImportExportService.ExportItemModel[] { new Services.ImportExportService.ExportItemModel { Type = "$$documents", Items = model.Items.Documents } });
             context.Logger = logger;
             context.Plugins = plugins;
             context.AuditLogService = auditLogService;

@@ -19,6 +19,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using ImportContext = Grapecity.Enterprise.Server.Services.ImportExportService.ImportContext;
 
 namespace Grapecity.Enterprise.Server.Areas.System.Controllers
 {

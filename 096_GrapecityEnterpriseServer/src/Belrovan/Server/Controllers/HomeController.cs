@@ -10,7 +10,6 @@ using Grapecity.Enterprise.ViewDataUtils;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Authorization;
 using System.Threading.Tasks;
-using Grapecity.Enterprise.Server.Services.IdentityServices;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Configuration;
 using IdentityModel.Client;
@@ -20,7 +19,6 @@ using System.Globalization;
 using Microsoft.AspNetCore.Mvc.Razor;
 using Microsoft.AspNetCore.Http;
 using System.IO;
-using Belrovan.Server.Configs;
 using Akka;
 
 namespace Belrovan.Server.Controllers

@@ -41,7 +41,7 @@ namespace Belrovan.Server.Controllers
             {
                 return this.Redirect($"{_pathBase}/initializing");
             }
-            var portalSettings = await ViewDataHelper.GetPortalSettingsAsync(portalInitDataService, initialize: false, withThemeSettings: true);
+            var portalSettings = await ViewDataHelper.GetPortalSettingsAsync(portalInitDataService);
             // The request path must pass the document-portal URL check before any view data is
             // built; otherwise the user is sent to the common error page.
             if (urlCheckerService.CheckUrl("document-portal", this.Request.Path) != "valid")

@@ -22,11 +22,6 @@ namespace Grapecity.Enterprise.Server.Services.LanguagePackageService.Interfaces
             string referenceLngCode, Stream packageStream);
 
         ///<summary>
-        ///更新数据库中的自定义多语言包
-        /// </summary>
-        Task<bool> UpdatePackageLocaleAsync(string packageId, Stream packageStream);
-
-        ///<summary>
         ///删除数据库中的自定义多语言包
         /// </summary>
         Task<bool> DeletePackageLocaleAsync(string packageId);

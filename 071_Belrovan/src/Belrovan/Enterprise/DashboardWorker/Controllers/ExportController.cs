@@ -175,7 +175,7 @@ namespace Belrovan.Enterprise.DashboardWorker.Controllers
                 Directory.CreateDirectory(Path.Combine(".", tempDir));
             }
             var imgPaths = new List<string>();
-            Func<PuppeteerSharp.Page, Task> TakeScreenAsync = async (page) =>
+            Func<PuppeteerSharp.IPage, Task> TakeScreenAsync = async (page) =>
             {
                 _logger.LogInformation("Taking Screenshot");
                 var imgPath = Path.Combine(".", tempDir, DateTime.Now.ToFileTime().ToString() + ".png");

@@ -154,7 +154,7 @@ public class DashboardWorkerTaskRunner : IWorkerTaskRunner, IDisposable, ISuppor
             Directory.CreateDirectory(Path.Combine(".", tempDir));
         }
         var imgPaths = new List<string>();
-        var TakeScreenAsync = async (PuppeteerSharp.Page page) =>
+        var TakeScreenAsync = async (PuppeteerSharp.IPage page) =>
         {
             _logger.LogInformation("Taking Screenshot");
             // file name need to be unique to prevent conflict (especially when two tasks are running simultaneously)

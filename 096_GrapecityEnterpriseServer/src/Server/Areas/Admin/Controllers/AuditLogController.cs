@@ -764,6 +764,23 @@ namespace Server.Areas.Admin.Controllers
             return (Expression.Lambda(body, param), valueType);
         }
 
+        /// <summary>
+        /// Orders by one "_"-separated property path, for example "Info_DocumentName"; a leading
+        /// "-" sorts descending, a leading "+" or none ascending. An empty order leaves the query
+        /// as it is. (Written for the build from the call in GetAuditLogsPagination.)
+        /// </summary>
+        private IQueryable<TEntity> Sort<TEntity>(IQueryable<TEntity> source, string order)
+        {
+            if (string.IsNullOrWhiteSpace(order))
+            {
+                return source;
+            }
+            order = order.Trim();
+            var desc = order.StartsWith("-");
+            var property = order.TrimStart('-', '+').Trim();
+            return OrderBy(source, property, desc);
+        }
+
         private IOrderedQueryable<TEntity> OrderBy<TEntity>(IQueryable<TEntity> source, string orderByProperty, bool desc)
         {
             string command = desc ? "OrderByDescending" : "OrderBy";

@@ -1,3 +1,4 @@
+using GrapeCity.Enterprise.Identity.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using Grapecity.Enterprise.Server.Services;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
-using Belrovan.Server.Facade;
+using Grapecity.Enterprise.Server;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;

@@ -14,6 +14,7 @@ using Grapecity.Enterprise.Server;
 using Grapecity.Enterprise.Server.Storage;
 using Belrovan.SharedResources.Plugin.ErrorHandling;
 using Belrovan.SharedResources.Plugin.Models;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Primitives;
@@ -493,7 +494,7 @@ namespace Belrovan.SharedResources.Plugin.Controllers
                     d => d.Id,
                     (v, d) => new {
                         v.Value.DocumentId,
-                        v.Value.Info,
+                        Info = v.Value,
                         d.Value.Title,
                         v.Modified
                     })

@@ -1,4 +1,4 @@
-using GrapeCity.Enterprise.Server.Storage;
+using Grapecity.Enterprise.Server.Storage;
 using Grapecity.Enterprise.Server.GraphQL;
 using GraphQL.Types;
 using GrapeCity.Enterprise.Storage.Facade;

@@ -37,7 +37,12 @@ namespace Belrovan.SharedResources.Plugin.Models
         /// <summary>
         /// 已授权
         /// </summary>
-        Licensed
+        Licensed,
+
+        /// <summary>
+        /// Trial use has ended for this visual.
+        /// </summary>
+        TrialEnd
 
     }
 }

@@ -1,5 +1,4 @@
 using Grapecity.Enterprise.Server.Storage;
-using Grapecity.Enterprise.Server.Storage.Services;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.Extensions.Logging;
 using Serilog;

@@ -1,0 +1,32 @@
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
+
+namespace GrapeCity.Enterprise.Identity.Extensions
+{
+    /// <summary>
+    /// Binds posted strings as given: an empty value stays "" instead of becoming null.
+    /// </summary>
+    public class PreserveEmptyStringModelBinderProvider : IModelBinderProvider
+    {
+        public IModelBinder GetBinder(ModelBinderProviderContext context)
+        {
+            return context.Metadata.ModelType == typeof(string) ? new PreserveEmptyStringModelBinder() : null;
+        }
+    }
+
+    public class PreserveEmptyStringModelBinder : IModelBinder
+    {
+        public Task BindModelAsync(ModelBindingContext bindingContext)
+        {
+            var value = bindingContext.ValueProvider.GetValue(bindingContext.ModelName);
+            if (value == ValueProviderResult.None)
+            {
+                return Task.CompletedTask;
+            }
+
+            bindingContext.ModelState.SetModelValue(bindingContext.ModelName, value);
+            bindingContext.Result = ModelBindingResult.Success(value.FirstValue);
+            return Task.CompletedTask;
+        }
+    }
+}

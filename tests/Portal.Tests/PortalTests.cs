@@ -1,0 +1,263 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IdentityModel.Tokens.Jwt;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Security.Claims;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Authentication;
+using Microsoft.AspNetCore.Authentication.Cookies;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Options;
+using Xunit;
+
+namespace Portal.Tests
+{
+    /// <summary>
+    /// The portal program (Program.CreateWebHostBuilder with its Startup) on loopback, beside a
+    /// fake server.
+    /// </summary>
+    public sealed class PortalFixture : IAsyncLifetime
+    {
+        public FakeServer Server { get; private set; }
+        public IHost Host { get; private set; }
+        public string Url { get; private set; }
+
+        public async Task InitializeAsync()
+        {
+            Server = await FakeServer.StartAsync();
+            var server = new Uri(Server.Url);
+            Host = Belrovan.Portal.Program.CreateWebHostBuilder(new[]
+            {
+                "--urls", "http://127.0.0.1:0",
+                "--Backend:Host", "127.0.0.1", "--Backend:Port", server.Port.ToString(),
+                "--IdentityServer:Provider", "Server", "--IdentityServer:Url", Server.Url,
+            }).Build();
+            await Host.StartAsync();
+            Url = Host.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
+        }
+
+        /// <summary>
+        /// A client signed in as after the identity server's sign-in: the portal's own cookie
+        /// ticket, issued through the OpenIdConnect scheme, with the user's claims and access token.
+        /// </summary>
+        public HttpClient SignedIn(string userId, string licenseInfo, string authTime, params Claim[] claims)
+        {
+            var all = new List<Claim>
+            {
+                new Claim("userid", userId), new Claim("name", userId),
+                new Claim("licenseInfo", licenseInfo), new Claim("auth_time", authTime)
+            };
+            all.AddRange(claims);
+            var properties = new AuthenticationProperties();
+            properties.Items[".AuthScheme"] = "OpenIdConnect";
+            properties.StoreTokens(new[] { new AuthenticationToken { Name = "access_token", Value = "tok-" + userId } });
+            var ticket = new AuthenticationTicket(new ClaimsPrincipal(new ClaimsIdentity(all, "OpenIdConnect", "name", "role")), properties, "Cookies");
+            var options = Host.Services.GetRequiredService<IOptionsMonitor<CookieAuthenticationOptions>>().Get("Cookies");
+            var client = Anonymous();
+            client.DefaultRequestHeaders.Add("Cookie", $"{options.Cookie.Name}={options.TicketDataFormat.Protect(ticket)}");
+            return client;
+        }
+
+        public HttpClient Anonymous() =>
+            new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false }) { BaseAddress = new Uri(Url) };
+
+        public async Task DisposeAsync()
+        {
+            await Host.StopAsync();
+            Host.Dispose();
+            await Server.DisposeAsync();
+        }
+    }
+
+    public class PortalTests : IClassFixture<PortalFixture>
+    {
+        private const string License = "{\"Dashboard\":10,\"Report\":10,\"licenseStatus\":0}";
+        private readonly PortalFixture _portal;
+
+        public PortalTests(PortalFixture portal)
+        {
+            _portal = portal;
+        }
+
+        [Fact]
+        public async Task HomePageRendersServerSettingsAndOnlyLicensedAssets()
+        {
+            var state = await _portal.Anonymous().GetStringAsync("/ServerState");
+            Assert.Contains("true", state);
+
+            var licensed = await _portal.SignedIn("home1", License, "1000", new Claim("license", "Dashboard")).GetAsync("/");
+            var page = await licensed.Content.ReadAsStringAsync();
+            Assert.Equal(HttpStatusCode.OK, licensed.StatusCode);
+            Assert.Contains("<title>Fake Portal</title>", page);
+            Assert.Contains("/PluginAssets/dashboard-1.2.3/dashboard.js", page);
+            Assert.Contains("/api/themefiles/portal.css?theme=blue&amp;version=2.0.0&amp;plugin=portal", page);
+            Assert.Contains(_portal.Server.Calls, c => c.StartsWith("GET /portalinitdata?isAdminPortal=False Bearer tok-home1"));
+
+            var unlicensed = await _portal.SignedIn("home2", License, "1000").GetStringAsync("/Integration/categories");
+            Assert.Contains("<title>Fake Portal</title>", unlicensed);
+            Assert.DoesNotContain("dashboard.js", unlicensed);
+
+            // A licence without any plug-in keeps the portal closed.
+            var expired = await _portal.SignedIn("home3", "{\"licenseStatus\":65536}", "1000").GetAsync("/");
+            Assert.Equal("/error?errorid=err_invalid_license&cnVersionExpired=true", expired.Headers.Location.ToString());
+        }
+
+        [Fact]
+        public async Task AdminPageRefusedForNonAdmin()
+        {
+            var refused = await _portal.SignedIn("user1", License, "1000").GetAsync("/Admin/settings");
+            Assert.Equal(HttpStatusCode.Redirect, refused.StatusCode);
+            Assert.Contains("AccessDenied", refused.Headers.Location.ToString());
+
+            var admin = await _portal.SignedIn("admin1", License, "1000", new Claim("role", "administrator")).GetAsync("/Admin/settings");
+            Assert.Equal(HttpStatusCode.OK, admin.StatusCode);
+            Assert.Contains(_portal.Server.Calls, c => c.StartsWith("GET /portalinitdata?isAdminPortal=True Bearer tok-admin1"));
+
+            // The Swagger document at swagger/portal lists the API to administrators only.
+            Assert.DoesNotContain("certificate/upload", await _portal.SignedIn("user1", License, "1000").GetStringAsync("/swagger/portal/pv1/swagger.json"));
+            Assert.Contains("/admin/api/portal/certificate/upload",
+                await _portal.SignedIn("admin1", License, "1000", new Claim("role", "administrator")).GetStringAsync("/swagger/portal/pv1/swagger.json"));
+        }
+
+        [Fact]
+        public async Task LogoutSignsOutAtIdentityServerAndLocally()
+        {
+            var client = _portal.SignedIn("leaving", License, "1000");
+            client.DefaultRequestHeaders.Add("Authorization", "Bearer tok-leaving");
+            var response = await client.GetAsync("/Logout");
+            Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+            Assert.Equal("/", response.Headers.Location.ToString());
+            Assert.Contains(response.Headers.GetValues("Set-Cookie"), c => c.StartsWith(".AspNetCore.Cookies=;"));
+            Assert.Contains(_portal.Server.Calls, c => c == "POST /account/logout Bearer tok-leaving");
+        }
+
+        [Fact]
+        public async Task ResourcesComeFromTheServer()
+        {
+            var asset = await _portal.Anonymous().GetStringAsync("/PluginAssets/dashboard-1.2.3/dashboard.js");
+            Assert.Equal("/* dashboard-1.2.3/dashboard.js */", asset);
+
+            var favicon = await _portal.Anonymous().GetByteArrayAsync("/favicon");
+            Assert.Equal(new byte[] { 0, 0, 1, 0 }, favicon);
+        }
+
+        [Fact]
+        public async Task ConcurrentUserLicenceRefusesUserBeyondLicensedCount()
+        {
+            const string oneSeat = "{\"Dashboard\":1,\"Report\":1,\"licenseStatus\":0}";
+            var first = await _portal.SignedIn("seat1", oneSeat, "2000000000", new Claim("role", "view-report")).GetAsync("/");
+            Assert.Equal(HttpStatusCode.OK, first.StatusCode);
+
+            var second = await _portal.SignedIn("seat2", oneSeat, "2000000000", new Claim("role", "view-report")).GetAsync("/");
+            Assert.Equal(HttpStatusCode.Redirect, second.StatusCode);
+            Assert.Equal("/ConcurrenceCountInsufficient", second.Headers.Location.ToString());
+
+            // A scheduled worker's call, with a worker token the server accepts, takes no seat.
+            var workerToken = new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(claims: new[]
+            {
+                new Claim("userid", "seat2"), new Claim("licenseInfo", oneSeat), new Claim("auth_time", "2000000000"),
+                new Claim("role", "view-report"), new Claim("jti", "worker-1")
+            }));
+            var worker = _portal.Anonymous();
+            worker.DefaultRequestHeaders.Add("Authorization", "Bearer " + workerToken);
+            var workerCall = await worker.GetAsync("/ServerState");
+            Assert.Equal(HttpStatusCode.OK, workerCall.StatusCode);
+        }
+    }
+
+    /// <summary>
+    /// The portal program started as its own process, the way the README starts it.
+    /// </summary>
+    public class PortalProgramTests
+    {
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        private static async Task RunPortal(string arguments, Func<HttpClient, string, Task> check)
+        {
+            var port = FreePort();
+            var portalDll = Path.Combine(AppContext.BaseDirectory, "Belrovan.Portal.dll");
+            var start = new ProcessStartInfo("dotnet", $"\"{portalDll}\" --urls http://127.0.0.1:{port} {arguments.Replace("{port}", port.ToString())}")
+            {
+                WorkingDirectory = AppContext.BaseDirectory,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            using var process = Process.Start(start);
+            process.OutputDataReceived += (_, _) => { };
+            process.ErrorDataReceived += (_, _) => { };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            try
+            {
+                using var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri($"http://127.0.0.1:{port}") };
+                string state = null;
+                for (var i = 0; i < 300 && state == null && !process.HasExited; i++)
+                {
+                    try { state = await client.GetStringAsync("/ServerState"); }
+                    catch (HttpRequestException) { await Task.Delay(200); }
+                }
+                await check(client, state);
+            }
+            finally
+            {
+                process.Kill();
+                process.WaitForExit();
+            }
+        }
+
+        [Fact]
+        public async Task StartedWithServerUnreachableShowsNoConnection()
+        {
+            var deadPort = FreePort();
+            await RunPortal($"--Backend:Port {deadPort} --IdentityServer:Url http://127.0.0.1:{deadPort}", async (client, state) =>
+            {
+                Assert.Equal("{\"success\":false}", state);
+                var page = await client.GetAsync("/no-connection");
+                Assert.Equal(HttpStatusCode.OK, page.StatusCode);
+                Assert.Contains("headerServerUnavailable", await page.Content.ReadAsStringAsync());
+            });
+        }
+
+        [Fact]
+        public async Task HostsIdentityServiceWhenProviderIsPortal()
+        {
+            var database = "portal_is_" + Guid.NewGuid().ToString("N");
+            var connection = $"Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database={database}";
+            try
+            {
+                await RunPortal($"--Backend:Port {FreePort()} --IdentityServer:Provider Portal --IdentityServer:Url http://127.0.0.1:{{port}} " +
+                    $"--IdentityServer:StorageType postgres \"--IdentityServer:ConnectionString={connection}\"", async (client, state) =>
+                {
+                    Assert.NotNull(state);
+                    var discovery = await client.GetStringAsync("/.well-known/openid-configuration");
+                    Assert.Contains("/connect/authorize", discovery);
+                    var home = await client.GetAsync("/");
+                    Assert.Equal(HttpStatusCode.Redirect, home.StatusCode);
+                    Assert.StartsWith(client.BaseAddress + "connect/authorize?client_id=http-portal", home.Headers.Location.ToString());
+                });
+            }
+            finally
+            {
+                await using var admin = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database=postgres");
+                await admin.OpenAsync();
+                await using var drop = new Npgsql.NpgsqlCommand($"DROP DATABASE IF EXISTS \"{database}\" WITH (FORCE)", admin);
+                await drop.ExecuteNonQueryAsync();
+            }
+        }
+    }
+}
