@@ -11,6 +11,7 @@ using GrapeCity.Enterprise.AnalysisService.Facade;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using IEntity = GrapeCity.Enterprise.Analysis.Modeling.Abstractions.IEntity;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Processor
 {

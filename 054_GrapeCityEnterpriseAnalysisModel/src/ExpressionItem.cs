@@ -27,7 +27,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Common
         /// <summary>
         /// 표현식의 부모 항목을 리턴.
         /// </summary>
-        public ExpressionItem Parent { get; private set; }
+        public ExpressionItem Parent { get; set; }
 
         /// <summary>
         /// ASC 정렬 여부를 가져오거나 설정.
@@ -44,7 +44,15 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Common
         /// </summary>
         /// <param name="value"></param>
         /// <param name="type"></param>
-        public ExpressionItem(object value, ExpressionType type)
+        /// <summary>
+        /// Shared constant items: null, zero, and the true/false markers callers compare by reference.
+        /// </summary>
+        public static readonly ExpressionItem Null = new ExpressionItem(System.DBNull.Value, ExpressionType.Null);
+        public static readonly ExpressionItem Zero = new ExpressionItem(0, ExpressionType.Constant);
+        public static readonly ExpressionItem True = new ExpressionItem(true, ExpressionType.Boolean);
+        public static readonly ExpressionItem False = new ExpressionItem(false, ExpressionType.Boolean);
+
+        public ExpressionItem(object value, ExpressionType type = ExpressionType.Function)
         {
             // A null value is stored as DBNull so Equals, GetHashCode and ToString can call into
             // Value without a null check.
@@ -75,6 +83,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Common
             // Each argument's Parent is overwritten, so passing an item already owned by another
             // tree moves its Parent link here.
             Arguments.ForEach(w => w.Parent = this);
+        }
+
+        public ExpressionItem(object value, ExpressionType type, params ExpressionItem[] arguments)
+            : this(value, type, (IEnumerable<ExpressionItem>)arguments)
+        {
         }
 
         /// <summary>

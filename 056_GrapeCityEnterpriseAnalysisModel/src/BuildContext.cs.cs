@@ -6,7 +6,6 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.DAX;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Utilities;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine
 {

@@ -16,7 +16,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine
         /// <param name="expression">The expression.</param>
         /// <param name="bFilter">if set to <c>true</c> [b filter].</param>
         /// <returns>CompileNode.</returns>
-        internal static CompileNode Build(this IBuildContext buildContext, DaxExpressionItem expression, bool bFilter)
+        internal static CompileNode Build(this IBuildContext buildContext, DaxExpressionItem expression, bool bFilter = false)
             => buildContext.DaxCompiler.Build(buildContext, expression, bFilter);
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine
         /// <param name="expression">The expression.</param>
         /// <param name="bFilter">if set to <c>true</c> [b filter].</param>
         /// <returns>CompileNode.</returns>
-        internal static CompileNode BuildAttribute(this IBuildContext buildContext, DaxExpressionItem expression, bool bFilter)
+        internal static CompileNode BuildAttribute(this IBuildContext buildContext, DaxExpressionItem expression, bool bFilter = false)
             => buildContext.DaxCompiler.BuildAttribute(buildContext, expression, bFilter);
 
         /// <summary>

@@ -1,5 +1,4 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Utilities;
 using System;
 using System.Linq;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel;

@@ -20,7 +20,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine
         /// Arguments are built in order against one shared context, so context changes made while
         /// building one argument are seen by the next.
         /// </summary>
-        public virtual (IReadOnlyList<CompileNode> argNodes, IBuildContext) BuildArguments(IBuildContext buildContext, IReadOnlyList<DaxExpressionItem> arguments, bool bFilter)
+        public virtual (IReadOnlyList<CompileNode>, IBuildContext) BuildArguments(IBuildContext buildContext, IReadOnlyList<DaxExpressionItem> arguments, bool bFilter)
         {
             var argNodes = new List<CompileNode>();
             foreach (var c in arguments)
@@ -156,7 +156,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine
         /// Arity is checked before any argument is built, so a wrong count fails without side
         /// effects on the build context.
         /// </summary>
-        public override (IReadOnlyList<CompileNode> argNodes, IBuildContext) BuildArguments(IBuildContext buildContext, IReadOnlyList<DaxExpressionItem> arguments, bool bFilter)
+        public override (IReadOnlyList<CompileNode>, IBuildContext) BuildArguments(IBuildContext buildContext, IReadOnlyList<DaxExpressionItem> arguments, bool bFilter)
         {
             this.BeforeCheckArguments(buildContext, arguments, bFilter);
             var (a, b) = base.BuildArguments(buildContext, arguments, bFilter);

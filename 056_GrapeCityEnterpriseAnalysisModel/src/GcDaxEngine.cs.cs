@@ -4,7 +4,6 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DAX;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Utilities;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine

@@ -2,7 +2,6 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DAX;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Expressions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Definition;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
 using System;
@@ -357,7 +356,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine
                 }
             }
         }
-        internal static ExpressionItem OptimizeBooleanExpression(ExpressionItem expression)
+        internal static ExpressionItem OptimizeBooleanExpression(this ExpressionItem expression)
         {
             // A bare attribute used as a condition becomes a NotEqualTo-zero call; logical
             // expressions are rewritten in place, and anything else is returned unchanged.

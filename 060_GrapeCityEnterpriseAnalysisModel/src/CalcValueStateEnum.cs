@@ -14,6 +14,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine
         Partition = 5,
         Before = 6,
         After = 7,
-        None = 8
+        None = 8,
+        // A date-offset value computed after, or before, the calculated filters.
+        DateOffsetCalcOverFilter = 9,
+        DateOffsetCalcOverValue = 10
     }
 }

@@ -16,6 +16,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine
         OrderByValue,
         OrderByManual,
         OrderByAuto,
-        First
+        First,
+        Measure,
+        CalculatedMeasure
     }
 }

@@ -213,7 +213,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
                 : CreateSelectAttributes(null, column, targeTableName ?? column.TableName);
         }
 
-        public virtual IDaxElement CreateAddColumnsOrSelectColumns(string targeTableName, Column column, List<(IDaxElement Name, IDaxElement Expression)> extraList)
+        public virtual IDaxElement CreateAddColumnsOrSelectColumns(string targeTableName, Column column, List<(IDaxElement, IDaxElement)> extraList)
         {
             return IsCalcColumn(column)
                 ? CreateSelectColumns(targeTableName ?? column.TableName, column, extraList)
@@ -599,7 +599,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             }
             else
             {
-                isCalcColumn = (column.SubColumnType != SubColumnTypeEnum.Default || column.TimezoneOffset != 0)
+                isCalcColumn = (column.SubColumnType != SubColumnTypeEnum.None || column.TimezoneOffset != 0)
                                 ? //specific subcolumn
                               !useExtraColumn
                                 : false;

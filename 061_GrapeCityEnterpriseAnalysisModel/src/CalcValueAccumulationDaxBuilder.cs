@@ -1,5 +1,4 @@
 using GrapeCity.Enterprise.AnalysisService.Facade;
-using GrapeCity.Enterprise.AnalysisService.Utility;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DAX;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 using System.Linq;
@@ -393,7 +392,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 			var computationString = aggrType ?? Helper.GetAggregationStringX(CalcValue.Value.AggregationType);
 
 			// no mdx_name and mdx_property_name of subtype, maybe OK
-			if (CalcValue.Value.Column.SubColumnType == SubColumnTypeEnum.Value)
+			if (CalcValue.Value.Column.SubColumnType == SubColumnTypeEnum.None)
 			{
 				// The name format is table___column___aggregation___function___calcType. For
 				// example, with table T, column C, SUMX, SUMW and RunningNormal_PartitionBy it

@@ -1,17 +1,13 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEntity;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 using GrapeCity.Enterprise.AnalysisService.Facade;
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using System.Text.Json;
 using GrapeCity.Enterprise.AnalysisModel.ProviderInfo;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.AnalysisModel.Abstractions.Provider;
 using GrapeCity.Enterprise.Analysis.Modeling.Query;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonConverters;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.ModelConvertToDax;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine;
  
  

@@ -10,7 +10,7 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 {
-    internal class Helper
+    internal static class Helper
     {
         /// <summary>
         /// GetAggregationStringX
@@ -186,7 +186,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         /// </summary>
         /// <param name="parent"></param>
         /// <param name="arguments"></param>
-        public static void AddRelationAndArguments(DaxExpressionItem parent, params DaxExpressionItem[] arguments)
+        public static void AddRelationAndArguments(this DaxExpressionItem parent, params DaxExpressionItem[] arguments)
         {
             foreach (var argument in arguments)
             {
@@ -200,7 +200,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         /// </summary>
         /// <param name="parent"></param>
         /// <param name="arguments"></param>
-        public static void AddRelationAndElements(IDaxElement parent, params IDaxElement[] arguments)
+        public static void AddRelationAndElements(this IDaxElement parent, params IDaxElement[] arguments)
         {
             foreach (var argument in arguments)
             {
@@ -214,7 +214,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         /// </summary>
         /// <param name="parent"></param>
         /// <param name="arguments"></param>
-        public static void AddRelationAndArguments(DaxExpressionItem parent, params IEnumerable<DaxExpressionItem>[] arguments)
+        public static void AddRelationAndArguments(this DaxExpressionItem parent, params IEnumerable<DaxExpressionItem>[] arguments)
         {
             foreach (var argument in arguments)
             {
@@ -230,7 +230,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         /// </summary>
         /// <param name="parent"></param>
         /// <param name="arguments"></param>
-        public static void AddRelationAndElements(IDaxElement parent, params IEnumerable<IDaxElement>[] arguments)
+        public static void AddRelationAndElements(this IDaxElement parent, params IEnumerable<IDaxElement>[] arguments)
         {
             foreach (var argument in arguments)
             {
@@ -305,7 +305,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             }
         }
 
-        public static IDaxElement CreateFunctionDaxExpressionElement(string functionName, IDaxElement[] parameters)
+        public static IDaxElement CreateFunctionDaxExpressionElement(string functionName, params IDaxElement[] parameters)
         {
             var element = new DaxExpressionElement(JsonDaxExpressionType.Function, functionName);
             Helper.AddRelationAndElements(element, parameters);
@@ -398,7 +398,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 
         public static string GetSubType(SubColumnTypeEnum type)
         {
-            if (type == SubColumnTypeEnum.Original)
+            if (type == SubColumnTypeEnum.None)
             {
                 return string.Empty;
             }
@@ -555,7 +555,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             {
                 // The inner DATEADD uses Original so it yields a shifted date and not a date part,
                 // and only the outer call extracts the requested sub type.
-                return CreateDateAddFun(CreateDateAddFun(expression, columnTimezoneOffset, SubColumnTypeEnum.Hour.ToString(), SubColumnTypeEnum.Original, extensionInfo),
+                return CreateDateAddFun(CreateDateAddFun(expression, columnTimezoneOffset, SubColumnTypeEnum.Hour.ToString(), SubColumnTypeEnum.None, extensionInfo),
                     dateOffset.Options.Offset,
                     dateOffset.Options.Subdate.SubColumnType.ToString(), columnSubColumnType, extensionInfo);
             }
@@ -617,7 +617,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             // With Original the shifted date itself is returned; any other sub type wraps the
             // shift in its extraction function, so the time-zone shift is applied before the date
             // part is taken.
-            if (extractType == SubColumnTypeEnum.Original)
+            if (extractType == SubColumnTypeEnum.None)
             {
                 return dateAdd;
             }
@@ -626,7 +626,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
                 var noe = new DaxExpressionElement(JsonDaxExpressionType.Function, GetSubColumnTypeStr(extractType));
                 // Only WEEKNUM takes a second argument, the first-day-of-week number from the
                 // extension info; other date-part functions get the date alone.
-                if (extractType == SubColumnTypeEnum.Weeknum)
+                if (extractType == SubColumnTypeEnum.Week)
                 {
                     var firstDay = new DaxExpressionElement(JsonDaxExpressionType.Constant, GetFirstDayNumberOfWeek(extensionInfo));
                     Helper.AddRelationAndElements(noe, dateAdd, firstDay);
@@ -648,14 +648,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
                 new DaxExpressionItem(type));
             // Mirrors CreateDateAddFun on the DaxExpressionItem tree, so both builders must stay
             // in step when date-part handling changes.
-            if (extractType == SubColumnTypeEnum.Original)
+            if (extractType == SubColumnTypeEnum.None)
             {
                 return dateAdd;
             }
             else
             {
                 var noe = new DaxExpressionItem(GetSubColumnTypeStr(extractType), DaxExpressionType.Function);
-                if (extractType == SubColumnTypeEnum.Weeknum)
+                if (extractType == SubColumnTypeEnum.Week)
                 {
                     var firstDay = new DaxExpressionItem(GetFirstDayNumberOfWeek(extensionInfo));
                     Helper.AddRelationAndArguments(noe, dateAdd, firstDay);
@@ -675,12 +675,12 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         /// <param name="isASC"></param>
         /// <param name="extensionInfo"></param>
         /// <returns></returns>
-        public static IDaxElement GetOriginalColumnExpressionElement(Column column, IReadOnlyDictionary<string, object> extensionInfo = null, bool isASC = true)
+        public static IDaxElement GetOriginalColumnExpressionElement(Column column, IReadOnlyDictionary<string, object> extensionInfo = null, bool isASC = true, bool useColumnFilter = false)
         {
             // An Original column with an offset of 0 is the bare 'Table'[Column] reference; a
             // non-zero offset wraps it in DATEADD by hours, and with Original no extraction is
             // added.
-            if (column.SubColumnType == SubColumnTypeEnum.Original)
+            if (column.SubColumnType == SubColumnTypeEnum.None)
             {
                 var exp = new DaxExpressionItem(CreateTableColumnNameWithoutSubTypeExpressionText(column), DaxExpressionType.Name) { IsASC = isASC };
                 var columnExp = new DaxExpressionElement(JsonDaxExpressionType.Table_Column, exp);
@@ -702,7 +702,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
                 if (column.TimezoneOffset==0)
                 {
                     var subElement = new DaxExpressionElement(JsonDaxExpressionType.Function, GetSubColumnTypeStr(column.SubColumnType));
-                    if (column.SubColumnType == SubColumnTypeEnum.Weeknum)
+                    if (column.SubColumnType == SubColumnTypeEnum.Week)
                     {
                         var firstDay = new DaxExpressionElement(JsonDaxExpressionType.Constant, GetFirstDayNumberOfWeek(extensionInfo));
                         Helper.AddRelationAndElements(subElement, columnExp, firstDay);
@@ -740,7 +740,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
                 // in hours, the outer one applies the date offset and extracts the column's sub
                 // type.
                 return CreateDateAddFun(CreateDateAddFun(new DaxExpressionElement(JsonDaxExpressionType.Table_Column, exp),
-                    columnTimezoneOffset, SubColumnTypeEnum.Hour.ToString(), SubColumnTypeEnum.Original, extensionInfo), dateOffset.Options.Offset,
+                    columnTimezoneOffset, SubColumnTypeEnum.Hour.ToString(), SubColumnTypeEnum.None, extensionInfo), dateOffset.Options.Offset,
                     dateOffset.Options.Subdate.SubColumnType.ToString(), columnSubColumnType, extensionInfo);
             }
         }
@@ -803,11 +803,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         /// <returns></returns>
         public static DaxExpressionItem GetOriginalColumnExpression(Column column, IReadOnlyDictionary<string, object> extensionInfo)
         {
-            if (column.SubColumnType != SubColumnTypeEnum.Original)
+            if (column.SubColumnType != SubColumnTypeEnum.None)
             {
                 var exp = new DaxExpressionItem(GetSubColumnTypeStr(column.SubColumnType), DaxExpressionType.Function);
                 var columnExp = new DaxExpressionItem(CreateTableColumnNameWithoutSubTypeExpressionText(column), DaxExpressionType.Name);
-                if (column.SubColumnType == SubColumnTypeEnum.Weeknum)
+                if (column.SubColumnType == SubColumnTypeEnum.Week)
                 {
                     var firstDay = new DaxExpressionItem(GetFirstDayNumberOfWeek(extensionInfo));
                     Helper.AddRelationAndArguments(exp, columnExp, firstDay);
@@ -875,9 +875,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         /// <param name="otherInfo"></param>
         /// <param name="isASC"></param>
         /// <returns></returns>
-        public static IDaxElement CreateFullValueExpressionElement(Value value, string otherInfo = null, bool isASC = true)
+        public static IDaxElement CreateFullValueExpressionElement(Value value, string otherInfo = null, bool isAsc = true)
         {
-            var exp = new DaxExpressionItem($"{DaxWordTable.LeftSquareBracket}{Helper.CreateFullName(value, otherInfo)}{DaxWordTable.RightSquareBracket}", DaxExpressionType.Name) { IsASC = isASC };
+            var exp = new DaxExpressionItem($"{DaxWordTable.LeftSquareBracket}{Helper.CreateFullName(value, otherInfo)}{DaxWordTable.RightSquareBracket}", DaxExpressionType.Name) { IsASC = isAsc };
             return new DaxExpressionElement(JsonDaxExpressionType.Column, exp);
         }
 
@@ -895,7 +895,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 
         public static string GetSubColumnTypeStr(SubColumnTypeEnum type)
         {
-            if (type == SubColumnTypeEnum.Weeknum)
+            if (type == SubColumnTypeEnum.Week)
             {
                 return "WEEKNUM";
             }
@@ -1008,19 +1008,19 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         }
 
         public static IDaxElement CreateWindowFunctionElement(string windowFunctionName, IDaxElement table,
-            IDaxElement expression = null, IDaxElement partitionBy = null, IDaxElement orderBy = null,
-            IDaxElement frame = null, IDaxElement removeFilters = null, IDaxElement filterExpression = null, IEnumerable<IDaxElement> calcFilters = null)
+            IDaxElement expression = null, IDaxElement partitionBy = null, IDaxElement orderByElement = null,
+            IDaxElement frame = null, IDaxElement removeFilterLists = null, IDaxElement calcFilterElement = null, IEnumerable<IDaxElement> calcFilterLists = null)
         {
             // The table is filtered by CALCULATETABLE inside the window function, while
-            // removeFilters goes to the outer CALCULATE, so filters limit the rows the window
+            // removeFilterLists goes to the outer CALCULATE, so filters limit the rows the window
             // sees, and removal applies to the context of the whole result.
             var calcuate = new DaxExpressionElement(JsonDaxExpressionType.Function, "CALCULATE");
             var winFuc = new DaxExpressionElement(JsonDaxExpressionType.Function, windowFunctionName);
 
             var calcuateTable = new DaxExpressionElement(JsonDaxExpressionType.Function, "CALCULATETABLE");
             Helper.AddRelationAndElements(calcuateTable, table);
-            if (filterExpression != null) Helper.AddRelationAndElements(calcuateTable, filterExpression);
-            if (calcFilters != null) Helper.AddRelationAndElements(calcuateTable, calcFilters);
+            if (calcFilterElement != null) Helper.AddRelationAndElements(calcuateTable, calcFilterElement);
+            if (calcFilterLists != null) Helper.AddRelationAndElements(calcuateTable, calcFilterLists);
 
             // Arguments are added in table, expression, partition, order, frame order, and null
             // ones are omitted, so the order of optional arguments must match what the window
@@ -1028,13 +1028,17 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             Helper.AddRelationAndElements(winFuc, calcuateTable);
             if (expression != null) Helper.AddRelationAndElements(winFuc, expression);
             if (partitionBy != null) Helper.AddRelationAndElements(winFuc, partitionBy);
-            if (orderBy != null) Helper.AddRelationAndElements(winFuc, orderBy);
+            if (orderByElement != null) Helper.AddRelationAndElements(winFuc, orderByElement);
             if (frame != null) Helper.AddRelationAndElements(winFuc, frame);
 
             Helper.AddRelationAndElements(calcuate, winFuc);
-            if (removeFilters != null) Helper.AddRelationAndElements(calcuate, removeFilters);
+            if (removeFilterLists != null) Helper.AddRelationAndElements(calcuate, removeFilterLists);
             return calcuate;
         }
+
+        public static IDaxElement CreateWindowFunctionElement(string windowFunctionName, IDaxElement inner, IDaxElement over,
+            IDaxElement relation = null, IDaxElement filters = null, IEnumerable<IDaxElement> windowFilters = null)
+            => CreateWindowFunctionElement(windowFunctionName, inner, orderByElement: over, removeFilterLists: filters, calcFilterElement: relation, calcFilterLists: windowFilters);
 
         public static IDaxElement UseDistinctFunctionOrNot(IModelContext modelContext, ILoggerFactory loggerFactory,
             IDaxElement table, string baseTableName, HashSet<string> otherTableNames)

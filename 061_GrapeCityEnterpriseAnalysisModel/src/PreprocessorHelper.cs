@@ -95,7 +95,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         {
             // Takes columns that need a date part or a time-zone shift. Custom attributes are left
             // out because GetUsedCustomAttributes handles them.
-            Func<Column, bool> predicate = x => (x.SubColumnType != SubColumnTypeEnum.NONE || x.TimezoneOffset != 0) && !x.IsCustomAttribute;
+            Func<Column, bool> predicate = x => (x.SubColumnType != SubColumnTypeEnum.None || x.TimezoneOffset != 0) && !x.IsCustomAttribute;
 
             return GetNeededColumns(model, extensionInfo, predicate);
         }

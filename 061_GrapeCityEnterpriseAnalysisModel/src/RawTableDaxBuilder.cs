@@ -1,14 +1,13 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine.Extensions;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
-using AnalysisModel = GrapeCity.Enterprise.AnalysisService.Facade;
 using System.Collections.Generic;
 using System.Linq;
 using AnalysisModelFilter = GrapeCity.Enterprise.AnalysisService.Facade.Filter;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 {
+    using AnalysisModel = GrapeCity.Enterprise.AnalysisService.Facade;
     /// <summary>
     /// Builds the DAX for a raw detail table: one page of rows via TOPNSKIP, or the total row count
     /// via BuildRawTableCount.

@@ -1,11 +1,11 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 using System.Collections.Generic;
 using System.Data;
-using AnalysisModel = GrapeCity.Enterprise.AnalysisService.Facade;
 
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 {
+    using AnalysisModel = GrapeCity.Enterprise.AnalysisService.Facade;
     /// <summary>
     /// Shared state for builders that turn a batch of raw or pivot models into named DAX queries,
     /// each with an optional data reader wrapper.
@@ -66,7 +66,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         /// Each entry pairs a query name with its DAX elements and a function that wraps the reader
         /// returned for that query.
         /// </summary>
-        public abstract List<(string name, List<IDaxElement> elements, System.Func<IDataReader, IDataReader> wrapper)> Build();
+        public abstract List<(string, List<IDaxElement>, System.Func<IDataReader, IDataReader>)> Build();
 
 
     }

@@ -1,13 +1,12 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine.Extensions;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
-using AnalysisModel = GrapeCity.Enterprise.AnalysisService.Facade;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 {
+    using AnalysisModel = GrapeCity.Enterprise.AnalysisService.Facade;
     /// <summary>
     /// Builds the aggregated DAX expression for one pivot value, evaluated over a table shaped by
     /// the pivot filters, the global filter and any row-level security tables.
@@ -60,9 +59,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             return _pivotModel.Values?.Select(value => Helper.CreateFullValueExpressionElement(value, null));
         }
 
-        public IDaxElement GetExpression(IDaxElement filterExpression, IEnumerable<IDaxElement> calcFilters, AnalysisModel.DateOffsetValue dateOffset = null,
-            string targetAggregationType = null, IDaxElement removeFilters = null)
+        public IDaxElement GetExpression(IDaxElement filterExpression = null, IEnumerable<IDaxElement> calcFilters = null, AnalysisModel.DateOffsetValue dateOffset = null,
+            string targetAggregationType = null, IDaxElement removeDimensionsFun = null)
         {
+            var removeFilters = removeDimensionsFun;
             // A custom attribute of type UserDefinedMeasure goes through the same aggregation path
             // as a plain column; every other custom attribute type uses its own measure
             // expression, which takes the filters directly.

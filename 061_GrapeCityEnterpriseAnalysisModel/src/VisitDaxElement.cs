@@ -65,7 +65,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             {
                 // Value is passed as the arguments unchanged and does not go through Visit.
                 var orderByExpression = new DaxExpressionItem("OrderBy", DaxExpressionType.Unknown);
-                orderByExpression.AddRelationAndArguments(daxOrderByElement.Value);
+                orderByExpression.AddRelationAndArguments((DaxExpressionItem)daxOrderByElement.Value);
                 return orderByExpression;
             }
             else

@@ -5,14 +5,19 @@ using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Builder;
 using GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions.LocalEntity;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.DAX;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataAnalysisModelAdapter;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
 using GrapeCity.Enterprise.Analysis.Modeling.Serialization;
 using GrapeCity.Enterprise.AnalysisModel.ProviderInfo;
+using GrapeCity.Enterprise.AnalysisService.Facade;
 using Npgsql;
 using Xunit;
 using QueryDataType = GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions.DataType;
@@ -221,6 +226,67 @@ namespace Analysis.Tests
 
             var error = Assert.Throws<CompilationException>(() => new QueryModelActuator(context).BuildQueryModel(table));
             Assert.Equal("Function 'Median' is not supported.", error.Message);
+        }
+
+        [Fact]
+        public void DaxQuery_OverModel_BuildsSqlThatRunsOnPostgres_AndUnknownTableFails()
+        {
+            var model = MapModel();
+            var context = new AnalysisModelContext(model, ModelHelper.CreatePathFinder(model.Model));
+            var statement = DaxParser.ParseQueryStatement(
+                "EVALUATE CALCULATETABLE(SUMMARIZE('orders', 'customers'[region]), 'orders'[amount] >= 5) ORDER BY 'customers'[region] DESC");
+
+            var table = new GcDaxEngine(context).Build(statement);
+            var result = new QueryModelActuator(context).BuildQueryModel(table);
+
+            Assert.Equal(new[] { "South", "North" }, Query(result.Query).Select(r => (string)r[0]));
+            Assert.Equal(new[] { "customers.region" }, result.DataFields.Select(f => f.Name));
+
+            var error = Assert.Throws<InvalidOperationException>(() => new GcDaxEngine(context).Build(DaxParser.ParseQueryStatement("EVALUATE VALUES('suppliers'[name])")));
+            Assert.Contains("suppliers", error.Message);
+        }
+
+        [Fact]
+        public void JsonRawQuery_OverModel_BuildsPagedSqlThatRunsOnPostgres()
+        {
+            var model = MapModel();
+            var context = new AnalysisModelContext(model, ModelHelper.CreatePathFinder(model.Model));
+            const string json =
+                "{ \"pivots\": [], \"tables\": [ { \"id\": \"r1\", \"options\": { \"capacity\": 2, \"index\": 0 }," +
+                "  \"dimensions\": [ { \"column\": { \"tableName\": \"orders\", \"columnId\": \"amount\" }, \"orderBy\": { \"type\": \"auto\", \"order\": \"descending\" } }," +
+                "                    { \"column\": { \"tableName\": \"customers\", \"columnId\": \"name\" } } ]," +
+                "  \"filters\": { \"type\": \"and\", \"items\": [ { \"itemType\": \"filter\", \"columns\": [ { \"tableName\": \"orders\", \"columnId\": \"amount\" } ], \"filterBy\": { \"type\": 21, \"range\": { \"min\": 5 } } } ] } } ] }";
+
+            var raw = new JsonQueryModelBuilder(context).Build(json, new ExtensionInfo()).First(r => r.ModelId == "r1");
+            var result = new QueryModelActuator(context).BuildQueryModel(raw.Table);
+
+            using var connection = new NpgsqlConnection(_connectionString);
+            connection.Open();
+            using var command = new NpgsqlCommand(result.Query, connection);
+            foreach (var parameter in result.Parameters)
+                command.Parameters.AddWithValue(parameter.Name, parameter.Value);
+            using var reader = command.ExecuteReader();
+            var rows = new List<(decimal, string)>();
+            while (reader.Read())
+                rows.Add((reader.GetDecimal(0), reader.GetString(1)));
+            Assert.Equal(new[] { (10.50m, "Ann"), (7.00m, "Bob") }, rows);
+        }
+
+        [Fact]
+        public void JsonToDax_RawTable_GivesDaxThatTheEngineBuildsOverTheModel()
+        {
+            var model = MapModel();
+            var context = new AnalysisModelContext(model, ModelHelper.CreatePathFinder(model.Model));
+            const string json =
+                "{ \"pivots\": [], \"tables\": [ { \"id\": \"r1\", \"options\": { \"capacity\": 0, \"index\": 0 }," +
+                "  \"dimensions\": [ { \"column\": { \"tableName\": \"orders\", \"columnId\": \"amount\" } }, { \"column\": { \"tableName\": \"customers\", \"columnId\": \"name\" } } ] } ] }";
+
+            var dax = Assert.Single(new JsonToDaxBuilder(context, 1000).Build(json, new Dictionary<string, object>())).ToDaxString();
+            var table = new GcDaxEngine(context).Build(DaxParser.ParseQueryStatement(dax));
+
+            Assert.Contains("SELECTCOLUMNS(", dax);
+            Assert.Equal("orders", table.BaseEntity);
+            Assert.Equal(new[] { "orders___amount", "customers___name" }, table.QueryColumns.Select(c => c.Name));
         }
 
         private sealed class TestContextValues : IContextValueProvider

@@ -163,7 +163,7 @@ public sealed class CotWorkerFixture : IAsyncLifetime
             "--MonetDbCluster:Client:MonetDbClientConfig:Port=52295",
             "--MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0=" + Seed,
         }));
-        for (var i = 0; i < 200 && (Registrations.IsEmpty || (await Schedule.QueryOneTypeWorker("cot"))?.Length is not > 0); i++) await Task.Delay(100);
+        for (var i = 0; i < 900 && (Registrations.IsEmpty || (await Schedule.QueryOneTypeWorker("cot"))?.Length is not > 0); i++) await Task.Delay(100);
     }
 
     public async Task<TaskResult> RunCotTask(string datasetId, string cotKey)

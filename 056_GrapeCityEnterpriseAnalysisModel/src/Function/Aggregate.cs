@@ -1,5 +1,4 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Expressions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
 using System;
 using System.Collections.Generic;
@@ -31,7 +30,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
             { IsAggregate = true };
         }
 
-        public override (IReadOnlyList<CompileNode> args, IBuildContext context) BuildArguments(IBuildContext buildContext, IReadOnlyList<DaxExpressionItem> arguments, bool bFilter)
+        public override (IReadOnlyList<CompileNode>, IBuildContext) BuildArguments(IBuildContext buildContext, IReadOnlyList<DaxExpressionItem> arguments, bool bFilter)
         {
             // At least a table and an expression are required; any arguments beyond those are
             // compiled but not used by Build.
@@ -104,6 +103,6 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
         /// <summary>
         /// All aggregates report the same double return type whatever the input column type.
         /// </summary>
-        public override GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions.DataType ReturnDataType => GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions.DataType.Doulble;
+        public override GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions.DataType ReturnDataType => GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions.DataType.Double;
     }
 }

@@ -5,7 +5,6 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DAX;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.QueryModel;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
 {

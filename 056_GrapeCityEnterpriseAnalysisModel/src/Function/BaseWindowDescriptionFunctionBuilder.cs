@@ -3,7 +3,6 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DAX;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Expression;
 
 using System;
 using System.Collections.Generic;

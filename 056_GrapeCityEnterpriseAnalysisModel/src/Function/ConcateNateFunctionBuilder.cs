@@ -1,7 +1,6 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DAX;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Expression;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
 
 using System.Collections.Generic;

@@ -160,9 +160,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
                 newbuildContext.Dimension.Merge(newbuildContext.GetPrimaryColumns(selTable));
             }
 
-            // A function call as first argument counts as the first attribute; a table name only
-            // sets the base table.
-            var paraIndex = arguments[0].Type == DaxExpressionType.Function ? 0 : 1;
+            // A column as first argument counts as the first attribute; a table name only sets the
+            // base table.
+            var paraIndex = arguments[0].Type == DaxExpressionType.Attribute ? 0 : 1;
             var columnNodeList = new List<CompileNode>();
             for (var i = paraIndex; i < arguments.Count; i++)
             {
@@ -253,9 +253,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
             // BuildTableNode and is not checked for null before use.
             var resTable = newBuildContext.BuildEntity(arguments[0]).QueryTable;
             newBuildContext.SetBaseTable(resTable);
-            // Leading function-call arguments are the grouping attributes; duplicates, compared by
-            // display name, are added only once.
-            for (; paraIndex < arguments.Count && arguments[paraIndex].Type == DaxExpressionType.Function; paraIndex++)
+            // Leading column arguments are the grouping attributes; duplicates, compared by display
+            // name, are added only once.
+            for (; paraIndex < arguments.Count && arguments[paraIndex].Type == DaxExpressionType.Attribute; paraIndex++)
             {
                 //计算所有属性列
                 var attr = newBuildContext.BuildAttribute(arguments[paraIndex]);
@@ -330,7 +330,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
             List<CompileNode> attributeDimension = new List<CompileNode>();
 
             //解析所有属性列
-            for (; paraIndex < arguments.Count && arguments[paraIndex].Type == DaxExpressionType.Function; paraIndex++)
+            for (; paraIndex < arguments.Count && arguments[paraIndex].Type == DaxExpressionType.Attribute; paraIndex++)
             {
                 var attr = newBuildContext.BuildAttribute(arguments[paraIndex]);
                 attributeDimension.Add(attr);

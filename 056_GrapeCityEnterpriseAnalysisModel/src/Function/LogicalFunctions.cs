@@ -4,8 +4,6 @@ using System.Linq;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DAX;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataDriver;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.QueryModel;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
 {

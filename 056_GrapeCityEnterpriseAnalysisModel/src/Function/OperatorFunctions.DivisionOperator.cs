@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataDriver;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
 {

@@ -18,7 +18,45 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
         TableName,
         VariableName,
         MeasureName,
-        Null
+        Null,
+
+        // Kinds the engine and the JSON-to-DAX builder name that the parser does not produce.
+        Integer,
+        Boolean,
+        Date,
+        DaxFunction,
+        AllCols,
+        Empty,
+        Error,
+        IDT,
+        Text,
+        AggregateName,
+        Identity,
+        Long,
+        PlaceHolder,
+
+        // Other spellings of the same kinds.
+        EntityName = TableName,
+        Table = TableName,
+        TableExpression = TableName,
+        FunctionName = Function,
+        Unknown = Function,
+        Operator = BinaryOperator,
+        CompareOperator = BinaryOperator,
+        OperandSeparator = BinaryOperator,
+        Column = Attribute,
+        COLUMN = Attribute,
+        Property = Attribute,
+        AttributeName = Attribute,
+        Name = Attribute,
+        Table_Column = Attribute,
+        Variable = VariableName,
+        String = Constant,
+        STRING = Constant,
+        StringConstant = Constant,
+        Const = Constant,
+        Value = Constant,
+        NumberConstant = Integer
     }
 
     /// <summary>

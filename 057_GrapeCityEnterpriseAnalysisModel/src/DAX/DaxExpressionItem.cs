@@ -36,6 +36,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
             this.Parent = parent;
         }
 
+        /// <summary>
+        /// A literal: NULL for a null or DBNull value, otherwise a constant.
+        /// </summary>
+        public DaxExpressionItem(object value)
+            : this(value, value == null || value is DBNull ? DaxExpressionType.Null : DaxExpressionType.Constant)
+        {
+        }
+
         public DaxExpressionItem(object value, DaxExpressionType type, IEnumerable<DaxExpressionItem> arguments, DaxExpressionItem parent = null)
             : this(value, type, parent)
         {

@@ -1,16 +1,10 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Model;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataSource.Storage.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Builders;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Common;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.DataSouece;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Ext.CalcFilters;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Ext.CalcValues;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Extention;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Helper;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
-using GrapeCity.Enterprise.Analysis.Modeling.QueryEngine.SemanticModel;
 using GrapeCity.Enterprise.AnalysisService.Facade;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;

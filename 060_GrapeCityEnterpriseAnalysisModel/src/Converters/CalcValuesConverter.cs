@@ -1,5 +1,4 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Builders;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Extention;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Ext.CalcValues;
 using GrapeCity.Enterprise.AnalysisService.Facade;
 using Microsoft.Extensions.Logging;
@@ -7,7 +6,6 @@ using Microsoft.Extensions.Logging.Abstractions;
 using System;
 using System.Collections.Generic;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Model;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Ext.CalcFilters;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;

@@ -1,9 +1,6 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Model;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataSource.Storage.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Builders;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.DataSouece;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Helper;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
 using GrapeCity.Enterprise.AnalysisService.Facade;

@@ -1,10 +1,7 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Builders;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Extention;
 using GrapeCity.Enterprise.AnalysisModel.ProviderInfo;
 using GrapeCity.Enterprise.AnalysisService.Facade;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Model;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Common;
 using System.Linq;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
 using Microsoft.Extensions.Logging;

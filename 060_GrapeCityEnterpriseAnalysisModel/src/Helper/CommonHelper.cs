@@ -99,7 +99,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Helper
 
             LogicalTypeEnum logicalType = tree.Type;
 
-            foreach (var node in tree.GetItems() ?? new IFilter[0])
+            foreach (var node in tree.GetItems() ?? new GrapeCity.Enterprise.AnalysisService.Facade.IFilter[0])
             {
 
                 if (node is Filter filter)
@@ -124,9 +124,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Helper
         /// Stores filterColumn and parameterInfo in fields, so they affect every expression and
         /// parameter built until the next call. Range and wildcard filters only use columns[0].
         /// </summary>
-        public ExpressionItem ParseFilter(Filter filter, ExpressionItem dateoffsetExp = null, bool usePercentage = false, ParameterInfo parameterInfo = null, CalculatedColumn filterColumn = null)
+        public ExpressionItem ParseFilter(Filter filter, ExpressionItem dateoffsetExp = null, bool usePercentage = false, ParameterInfo parameterInfo = null, CalculatedColumn calculatedColumn = null)
         {
-            _filterColumn = filterColumn;
+            _filterColumn = calculatedColumn;
             _parameterInfo = parameterInfo;
             var columns = filter.Columns;
             var filterBy = filter.FilterBy;
@@ -606,13 +606,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Helper
                 case SubColumnTypeEnum.None:
                     left.IsASC = isASC;
                     return left;
-                case SubColumnTypeEnum.DateTimeYear:
-                case SubColumnTypeEnum.DateTimeQuarter:
-                case SubColumnTypeEnum.DateTimeMonth:
-                case SubColumnTypeEnum.DateTimeDay:
-                case SubColumnTypeEnum.DateTimeHour:
-                case SubColumnTypeEnum.DateTimeMinute:
-                case SubColumnTypeEnum.DateTimeSecond:
+                case SubColumnTypeEnum.Year:
+                case SubColumnTypeEnum.Quarter:
+                case SubColumnTypeEnum.Month:
+                case SubColumnTypeEnum.Day:
+                case SubColumnTypeEnum.Hour:
+                case SubColumnTypeEnum.Minute:
+                case SubColumnTypeEnum.Second:
                     return new ExpressionItem(column.SubColumnType.ToString(), ExpressionType.Function, new[] { left })
                     {
                         IsASC = isASC
@@ -677,13 +677,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Helper
             {
                 case SubColumnTypeEnum.None:
                     return new AttributeColumn(left);
-                case SubColumnTypeEnum.DateTimeYear:
-                case SubColumnTypeEnum.DateTimeQuarter:
-                case SubColumnTypeEnum.DateTimeMonth:
-                case SubColumnTypeEnum.DateTimeDay:
-                case SubColumnTypeEnum.DateTimeHour:
-                case SubColumnTypeEnum.DateTimeMinute:
-                case SubColumnTypeEnum.DateTimeSecond:
+                case SubColumnTypeEnum.Year:
+                case SubColumnTypeEnum.Quarter:
+                case SubColumnTypeEnum.Month:
+                case SubColumnTypeEnum.Day:
+                case SubColumnTypeEnum.Hour:
+                case SubColumnTypeEnum.Minute:
+                case SubColumnTypeEnum.Second:
                     var dateTimeExpressionItem = new ExpressionItem(column.SubColumnType.ToString(), ExpressionType.Function, new[] { left });
                     if (this._builder.ColumnNameDict.TryGetValue(c, out var name2))
                     {
@@ -748,6 +748,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Helper
         }
 
 
+        public AttributeQueryTable BuildAttributeQueryTable(PivotModel pivotModel, FilterTree globalFilter, Dimension dimension)
+            => this.BuildAttributeQueryTable(pivotModel, globalFilter, new[] { dimension });
+
         public AttributeQueryTable BuildAttributeQueryTable(PivotModel pivotModel, FilterTree globalFilter, Dimension[] dimensions)
             => this.BuildAttributeQueryTable(pivotModel, globalFilter, dimensions.Select(dimension => dimension.Column).ToArray());
 
@@ -774,13 +777,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Helper
         #endregion
 
         #region QueryContext相关
-        public QueryContext BuildQueryContext(QueryTable attributeQueryTable, int last = 0, bool skipAdjustDirection = false)
+        public QueryContext BuildQueryContext(QueryTable attributeQueryTable, int addition = 0, bool skipAdjustDirection = false)
         {
             var adjustedTable = skipAdjustDirection ? attributeQueryTable : this.AdjustDirection(attributeQueryTable);
             var queryContext = new QueryContext(adjustedTable);
-            // The last "last" columns are left out of the grouping; with 0, every column is
+            // The last "addition" columns are left out of the grouping; with 0, every column is
             // grouped.
-            queryContext.GroupByBaseTablePartialColumns(adjustedTable.QueryColumns.SkipLast(last));
+            queryContext.GroupByBaseTablePartialColumns(adjustedTable.QueryColumns.SkipLast(addition));
             return queryContext;
         }
 
@@ -808,11 +811,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Helper
             { AccumulationTypeEnum.Min.ToString(),nameof(AccumulationTypeEnum.Min)},
             {AccumulationTypeEnum.Avg.ToString(),nameof(AccumulationTypeEnum.Avg)},
             {ComputationalMethodEnum.CountDistinct.ToString(),nameof(ComputationalMethodEnum.CountDistinct)},
-            {TreatDuplicateAsEnum.HaveSameRanking.ToString(),nameof(Functions.Rank)},
-            {TreatDuplicateAsEnum.HaveConsecutiveRankings.ToString(), nameof(Functions.DenseRank)},
-            {TreatDuplicateAsEnum.HaveSameOrdinal.ToString(), nameof(Functions.Count)},
-            {TreatDuplicateAsEnum.Serialize.ToString(), nameof(Functions.RowNumber)},
-            {AggregationMethodEnum.FirstValue.ToString(), nameof(Functions.FirstValue)},
+            {TreatDuplicateAsEnum.HaveSameRanking.ToString(),"Rank"},
+            {TreatDuplicateAsEnum.HaveConsecutiveRankings.ToString(), "DenseRank"},
+            {TreatDuplicateAsEnum.HaveSameOrdinal.ToString(), "Count"},
+            {TreatDuplicateAsEnum.Serialize.ToString(), "RowNumber"},
+            {AggregationMethodEnum.FirstValue.ToString(), "FirstValue"},
         };
 
         /// <summary>

@@ -47,6 +47,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions
         NVarChar = String,
         Bytes = Binary,
         Blob = Binary,
-        BinaryLarge = Binary
+        BinaryLarge = Binary,
+        Single = Float,
+        Object = Any
     }
 }

@@ -40,6 +40,12 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions
 
         public virtual string FalseConstant { get { return "CAST(0 AS BIT)"; } }
 
+        /// <summary>
+        /// Whether boolean expressions stand as values and conditions: true where the true constant
+        /// is the literal TRUE, not a number or a cast such as CAST(1 AS BIT).
+        /// </summary>
+        public virtual bool IsSupportBoolean => string.Equals(TrueConstant, "TRUE", StringComparison.OrdinalIgnoreCase);
+
         public abstract string DelimitedIdentifierFormat { get; }
 
         /// <summary>

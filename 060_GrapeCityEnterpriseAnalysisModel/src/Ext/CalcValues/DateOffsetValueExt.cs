@@ -152,7 +152,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Ext.CalcValues
             var leftTableQueryColumnList = leftTable.QueryColumns.ToList();
             // A left join keeps every current-period row; rows with no earlier period get a null
             // earlier value, and so a null result.
-            var joinTable = new JoinTable(mainTable, leftTable, JoinType.LeftJoin);
+            var joinTable = new JoinTable(mainTable, leftTable, JoinType.Left);
             // The joined row is main columns then left columns; the last column of each side is
             // its value column, so BuildDateoffsetValueTable must keep adding the value column
             // after the dimension columns.
