@@ -57,7 +57,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring
                 return Json(BuildResultOnException(DataMonitoringException.BuildPortalUriIsEmpty()));
             }
 
-            var isExist = await session.Query<DataMonitoring.Models.DataMonitoring>().Where(d => d.Value.Name.ToLower() == addModel.Name.ToLower()).AsAsync(session).AnyAsync();
+            var isExist = await session.AsAsync(session.Query<DataMonitoring.Models.DataMonitoring>().Where(d => d.Value.Name.ToLower() == addModel.Name.ToLower())).AnyAsync();
             if (isExist)
             {
                 var nameDict = new Dictionary<string, string> { { "name", addModel.Name } };
@@ -110,7 +110,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring
                 return Json(BuildResultOnException(DataMonitoringException.BuildPortalUriIsEmpty()));
             }
 
-            var dm = await session.Query<DataMonitoring.Models.DataMonitoring>().Where(d => d.Id != id && d.Value.Name.ToLower() == updateModel.Name.ToLower()).AsAsync(session).AnyAsync();
+            var dm = await session.AsAsync(session.Query<DataMonitoring.Models.DataMonitoring>().Where(d => d.Id != id && d.Value.Name.ToLower() == updateModel.Name.ToLower())).AnyAsync();
             if (dm)
             {
                 var nameDict = new Dictionary<string, string> { { "name", updateModel.Name } };
@@ -267,7 +267,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring
                 return Json(BuildResultOnException(DataMonitoringException.BuildInvalidParameterException()));
             }
 
-            var dm = await session.Query<DataMonitoring.Models.DataMonitoring>().Where(d => d.Id != id && d.Value.Name.ToLower() == newName.ToLower()).AsAsync(session).AnyAsync();
+            var dm = await session.AsAsync(session.Query<DataMonitoring.Models.DataMonitoring>().Where(d => d.Id != id && d.Value.Name.ToLower() == newName.ToLower())).AnyAsync();
             if (dm)
             {
                 var nameDict = new Dictionary<string, string> { { "name", newName } };

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
 	/// <summary>
 	/// In NETCore, Assembly.CodeBase return a string starts with 'file:///', the slashes should be removed.

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Dynamic;
 using GrapeCity.Enterprise.Data.Abstraction;
-using GrapeCity.Enterprise.Data.DataSource.Common.ConnectionString;
 using GrapeCity.Enterprise.Data.DatasetManager;
+using Grapecity.Enterprise.Server.Dataset.Model;
 
 namespace Grapecity.Enterprise.Server.Dataset
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     /// <summary>
     /// Request shapes for querying a data set, a data source by SQL, or a semantic model, each with

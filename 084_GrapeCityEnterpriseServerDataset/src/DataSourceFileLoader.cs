@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using GrapeCity.Enterprise.Data.DataSource.Client.Model;
 using GrapeCity.Enterprise.Data.DataSource.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.Extensions.DependencyInjection;

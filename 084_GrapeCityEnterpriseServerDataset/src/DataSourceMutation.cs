@@ -1,5 +1,4 @@
 using GrapeCity.Enterprise.Data.Abstraction;
-using Grapecity.Enterprise.Server.Dataset.Controllers.GraphQL;
 using Grapecity.Enterprise.Server.Dataset.Services;
 using GraphQL;
 using GraphQL.Types;

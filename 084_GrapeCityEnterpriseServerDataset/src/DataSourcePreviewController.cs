@@ -3,22 +3,20 @@ using System.Security.Claims;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
-using GrapeCity.Enterprise.Data.DataEngine.Core;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
-using Grapecity.Enterprise.Server.PluginExtension.Model;
 using Grapecity.Enterprise.Server;
 using Grapecity.Enterprise.Server.Services;
 using Microsoft.AspNetCore.Authorization;
-using GrapeCity.Data.ProviderManager;
+using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
 using System.ComponentModel.DataAnnotations;
 using Newtonsoft.Json.Linq;
 using Grapecity.Enterprise.Server.Dataset;
-using GrapeCity.Enterprise.Server.Dataset;
+using Grapecity.Enterprise.Server.Dataset;
 
 namespace Grapecity.Enterprise.Server.Dataset
 {

@@ -10,7 +10,6 @@ using GrapeCity.Enterprise.Data.DataExtraction.Abstraction;
 using GrapeCity.Enterprise.Data.DataSource.Common.Schema;
 using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
 using Microsoft.Extensions.DependencyInjection;
-using Grapecity.Enterprise.Server.Dataset.Controllers.GraphQL;
 using Grapecity.Enterprise.Server.Dataset.Services;
 using Grapecity.Enterprise.Server.Dataset.Utils;
 using Grapecity.Enterprise.Server.GraphQL;
@@ -19,7 +18,7 @@ using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
 using GrapeCity.Enterprise.Storage.Extension;
-using GrapeCity.Enterprise.Server.Dataset;
+using Grapecity.Enterprise.Server.Dataset;
 
 namespace Grapecity.Enterprise.Server.Dataset
 {

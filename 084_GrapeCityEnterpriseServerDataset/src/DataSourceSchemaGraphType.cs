@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using GraphQL.Execution;
-using GraphQL.Language.AST;
 using GraphQL.Resolvers;
 using GraphQL.Types;
 using GrapeCity.Enterprise.Data.DatasetManager;
-using GrapeCity.Enterprise.Data.DatasetManager.Model;
-using GrapeCity.DataTransfer.Migration.Configuration;
 using CorrelationId;
 #nullable enable
 namespace Grapecity.Enterprise.Server.Dataset

@@ -1,12 +1,8 @@
-using Belrovan.AnalysisService.Facade;
-using Belrovan.Dataset.Semantic;
-using Belrovan.Server.Facade;
+using GrapeCity.Enterprise.AnalysisService.Facade;
 using GrapeCity.DataModel.SemanticModeling.Definition;
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager;
 using GrapeCity.Enterprise.Data.Streaming.Host;
-using GrapeCity.Enterprise.Semantic.MetaModel;
-using GrapeCity.Enterprise.Server.Auditing;
 using GrapeCity.Enterprise.Server.Semantic.Core.Extensions;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.SemanticModelDataProvider.Extensibility.Data;
@@ -28,7 +24,7 @@ using System.Security.Claims;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
 	public partial class DatasetController : NoCacheControllerBase<DatasetController>
 	{

@@ -21,7 +21,7 @@ using System.Data.Common;
 using Newtonsoft.Json.Linq;
 using GrapeCity.Enterprise.Data.Streaming.Host;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     /// <summary>
     /// DataSet management controller

@@ -2,13 +2,6 @@ using CorrelationId.Abstractions;
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager;
 using Grapecity.Enterprise.Scheduler.Facade;
-using GrapeCity.Enterprise.Server.Audit.Utils;
-using GrapeCity.Enterprise.Server.FileModule;
-using GrapeCity.Enterprise.Server.Optimistic;
-using GrapeCity.Enterprise.Server.Semantic.Storage;
-using GrapeCity.Enterprise.Server.Semantic.Storage.EntityAttachments;
-using GrapeCity.Enterprise.Server.Semantic.Storage.Extensions;
-using GrapeCity.Enterprise.Server.Semantic.Storage.SqlExtraction;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage.Extension;
@@ -24,11 +17,9 @@ using Grapecity.Enterprise.Server.Dataset.Tasks;
 using Grapecity.Enterprise.Server.Dataset.Helper;
 using System.Collections.Generic;
 using Grapecity.Enterprise.Server.Dataset.Utils;
-using Grapecity.Enterprise.Server.Dataset.Model.Dataset;
-using GrapeCity.Enterprise.Server.Semantic.Storage.Analytics;
 using Grapecity.Enterprise.Server.Dataset;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     public partial class DatasetController : NoCacheControllerBase<DatasetController>
     {

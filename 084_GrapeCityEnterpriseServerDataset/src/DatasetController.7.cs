@@ -15,49 +15,19 @@ using Grapecity.Enterprise.MonetDb.Cluster.Client;
 using Grapecity.Enterprise.Scheduler.Facade;
 using Grapecity.Enterprise.Server.Dataset;
 using Grapecity.Enterprise.Server.Dataset.Helper;
-using Grapecity.Enterprise.Server.Dataset.Models;
 using Grapecity.Enterprise.Server.Dataset.Utils;
-using Grapecity.Enterprise.Server.Security;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
-using GrapeCity.Enterprise.Server.Dataset.Migration;
-using GrapeCity.Enterprise.Server.DataSource;
+using Grapecity.Enterprise.Server.Dataset.Migration;
 using GrapeCity.Enterprise.Server.Semantic.Migration;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing;
-using GrapeCity.Enterprise.Server.Semantic.SemanticModel;
-using GrapeCity.Enterprise.Spreadsheet.API.Core;
 using GrapeCity.Enterprise.AnalysisService.Facade;
 using GrapeCity.Enterprise.CotManager.Internal;
-using GrapeCity.Enterprise.CotManager.Models;
 using GrapeCity.Enterprise.Data.Abstraction;
-using GrapeCity.Enterprise.Data.Common.Extension.DataAccess;
 using GrapeCity.Enterprise.Data.DataSource.Common;
-using GrapeCity.Enterprise.Data.DataSource.Common.Mapping;
-using GrapeCity.Enterprise.Data.DataSource.Common.Mapping.Abstraction;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
-using GrapeCity.Enterprise.Data.DataSource.DataModel;
 using GrapeCity.Enterprise.Data.DatasetManager;
-using GrapeCity.Enterprise.Data.Extraction;
-using GrapeCity.Enterprise.Data.Extraction.Csv;
-using GrapeCity.Enterprise.Data.Extraction.Excel;
-using GrapeCity.Enterprise.Data.Extraction.Json;
-using GrapeCity.Enterprise.Data.Extraction.Xml;
-using GrapeCity.Enterprise.Data.ProviderManager;
-using GrapeCity.Enterprise.Data.StreamingHost.Helper;
-using GrapeCity.Enterprise.Data.Utility;
-using GrapeCity.Enterprise.Data.Utility.DataSource;
-using GrapeCity.Enterprise.DataSet.Plugin.Utils;
-using GrapeCity.Enterprise.Interoperation.Namespace;
-using GrapeCity.Enterprise.Plugin;
-using GrapeCity.Enterprise.Semantic.Modeling.Storage;
-using GrapeCity.Enterprise.Server.Authorization.Mvc;
-using GrapeCity.Enterprise.Server.Caching;
-using GrapeCity.Enterprise.Server.Dataset.SqlImporter;
-using GrapeCity.Enterprise.Server.Dataset.Utils.Options;
-using GrapeCity.Enterprise.Server.Extensions;
-using GrapeCity.Enterprise.Server.Job;
-using GrapeCity.Enterprise.Server.Utils;
-using GrapeCity.Enterprise.Server.Utils.HttpUtils;
+using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
 using IdentityModel;
@@ -71,9 +41,9 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Primitives;
 using Newtonsoft.Json;
 using Npgsql;
-using SqlNodeTypes = GrapeCity.Enterprise.CotManager.Internal.SqlNodeTypes;
+using Grapecity.Enterprise.Server.Dataset.Model;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     public partial class DatasetController : NoCacheControllerBase<DatasetController>
     {

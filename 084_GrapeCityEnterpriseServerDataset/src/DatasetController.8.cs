@@ -1,28 +1,21 @@
 using CorrelationId.Abstractions;
 using Grapecity.Enterprise.Server.Dataset;
-using Grapecity.Enterprise.Server.Semantic.Utils;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.DataModel.RelationalProvider;
 using GrapeCity.DataModel.RelationalProvider.Data;
 using GrapeCity.DataModel.RelationalProvider.Definition;
-using GrapeCity.Enterprise.Data.Dataset;
 using GrapeCity.Enterprise.Server.Semantic.Extensibility;
-using GrapeCity.Enterprise.Server.Semantic.Extensibility.Administration;
 using GrapeCity.Enterprise.Server.Semantic.Extensibility.Security;
 using GrapeCity.Enterprise.Server.Semantic.Migration;
 using GrapeCity.Enterprise.Server.Semantic.RestApi;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Data;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing;
-using GrapeCity.Enterprise.Server.Semantic.Runner.Executing.SemanticModeling;
-using GrapeCity.Enterprise.Server.Semantic.Storage;
-using GrapeCity.Enterprise.Server.Storage.Managed;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.DataModel.SemanticModeling;
 using GrapeCity.DataModel.SemanticModeling.Definition;
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
-using GrapeCity.Enterprise.Server.Semantic.RestApi.Security;
 using Microsoft.AspNetCore.Authorization;
 using System;
 using System.Data.Common;
@@ -33,9 +26,10 @@ using System.IO;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
-using SemanticViewModels;
+using static Grapecity.Enterprise.Server.Dataset.SemanticViewModels;
+using IUserContextProvider = GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing.IUserContextProvider;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     public partial class DatasetController : NoCacheControllerBase<DatasetController>
     {

@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Mvc;
 
 #nullable enable
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     public partial class DatasetController : NoCacheControllerBase<DatasetController>
     {

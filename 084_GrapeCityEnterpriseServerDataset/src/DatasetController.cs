@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Threading.Tasks;
-using Belrovan.Data.Extraction.Abstraction;
 using GrapeCity.Enterprise.Data.Streaming.Host;
-using GrapeCity.Data.Common.SqlExecutor.SqlProvider;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -13,49 +11,26 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Grapecity.Enterprise.Server.Dataset;
 using Grapecity.Enterprise.Server.Dataset.Model;
-using Grapecity.Enterprise.Server.Dataset.Models.Datapackage;
 using Grapecity.Enterprise.Server.Dataset.Services;
 using Grapecity.Enterprise.Server.Dataset.Utils;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
-using GrapeCity.Enterprise.Data.DatasetExecute.Contract;
 using GrapeCity.Enterprise.Data.DatasetManager;
-using GrapeCity.Enterprise.Data.DatasetManager.DerivedColumnValueEngine;
-using GrapeCity.Enterprise.Server.Storage;
-using GrapeCity.Enterprise.Server.Utils;
-using GrapeCity.Enterprise.Server.Dataset.Utils;
+using Grapecity.Enterprise.Server.Dataset.Utils;
 using GrapeCity.Enterprise.Storage.Facade;
-using GrapeCity.Enterprise.Storage.Facade.Security;
-using GrapeCity.Enterprise.Storage.Facade.Users;
-using GrapeCity.Enterprise.Server.Dataset.TaskScheduler;
 using System.Runtime.CompilerServices;
-using Fennetix.Data.Common.Abstraction;
-using Grapecity.Enterprise.Server.Contracts.Streaming;
-using Fennetix.Data.Common.Extension;
+using GrapeCity.Data.DataSource.Common.Abstraction;
 using System.Net.Http;
-using GrapeCity.Enterprise.Server.Dataset.Model;
-using Grapecity.Enterprise.Server.Storage.AppResources;
-using Grapecity.Server.Dataset.Model;
+using Grapecity.Enterprise.Server.Dataset.Model;
 using Grapecity.Enterprise.Server.Services;
-using Fennetix.Storage.Facade.Store;
 using NewLife.Caching;
 using System.ComponentModel.DataAnnotations;
-using GrapeCity.Enterprise.Server.Models;
-using GrapeCity.Enterprise.Server.DataEngine;
-using GrapeCity.Enterprise.Server.Dataset.FileModeling;
-using Grapecity.Enterprise.Server.Semantic.Migration.Contracts.V3.Model;
-using Grapecity.Enterprise.Server.Semantic.RelationalDataProvider;
 using GrapeCity.Enterprise.Server.Semantic.Migration;
-using GrapeCity.DataModel.SemanticModeling.Metadata;
-using Grapecity.Enterprise.Server.Semantic.Migration.Contracts.Model;
-using GrapeCity.Data.Common.SqlExecutor.SqlResultParser;
-using GrapeCity.Enterprise.Server.Semantic.PublishManager.Models;
 using GrapeCity.DataModel.RelationalProvider;
-using Grapecity.Enterprise.Server.AnalysisHub;
-using GrapeCity.Server.Impl.DSManager;
+using static GrapeCity.Enterprise.Storage.Facade.Users;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     [Route("/api/datasetmanagement")]
     public partial class DatasetController : NoCacheControllerBase<DatasetController>

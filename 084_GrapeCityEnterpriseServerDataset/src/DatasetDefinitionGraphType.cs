@@ -1,5 +1,4 @@
 using GraphQL.Types;
-using Grapecity.Enterprise.Server.Dataset.GraphQL;
 namespace Grapecity.Enterprise.Server.Dataset
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using Grapecity.Enterprise.Server.Dataset.Cache;
 using Grapecity.Enterprise.Server.Dataset.COT;
 using Grapecity.Enterprise.Server.Services;
 using GrapeCity.DataModel.DataProviders.MSSQL;

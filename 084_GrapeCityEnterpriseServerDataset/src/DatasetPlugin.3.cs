@@ -6,10 +6,8 @@ using System.Security.Claims;
 using System.Text;
 using GrapeCity.Enterprise.AnalysisModel.Provider.Facade;
 using GrapeCity.Enterprise.CotManager;
-using GrapeCity.Enterprise.Data.CoreEngineProvider.Protocol.QueryBuilder;
 using GrapeCity.Enterprise.Data.DatasetManager;
 using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
-using GrapeCity.Enterprise.Data.Extraction.Abstraction;
 using Grapecity.Enterprise.Server.Dataset.Analyzer.COT;
 using Grapecity.Enterprise.Server.Dataset.Analyzer.PushDataset;
 using Grapecity.Enterprise.Server.Dataset.Analyzer.Shared;
@@ -18,12 +16,9 @@ using Grapecity.Enterprise.Server.Dataset.COT;
 using Grapecity.Enterprise.Server.Dataset.GlobalLockService;
 using Grapecity.Enterprise.Server.Dataset.Services;
 using Grapecity.Enterprise.Server.Dataset.Tasks;
-using Grapecity.Enterprise.Server.Extension;
 using Grapecity.Enterprise.Server.Plugins;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
-using Grapecity.Enterprise.Server.Util;
-using GrapeCity.Enterprise.Data.DatasetManager.Utilities;
 using Grapecity.Enterprise.MonetDb.Cluster.Client;
 using Grapecity.Enterprise.MonetDb.Cluster.Client.DependencyInjection;
 using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities;
@@ -38,17 +33,13 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using GrapeCity.Enterprise.Server.Semantic;
-using GrapeCity.Enterprise.Server.Monitor.Models;
-using GrapeCity.Enterprise.Server.Dataset;
+using Grapecity.Enterprise.Server.Dataset;
 
 
 namespace Grapecity.Enterprise.Server.Dataset
 {
-    public class DatasetPlugin : ServerPlugin
+    public partial class DatasetPlugin : ServerPlugin
     {
-        [MigrationInfo("ARS 12.2 release", "ars9.sln", "RestApi", "RestApiServer.cs")]
-        private const int ModelEditorHashClearInterval = 60;
-
         /// <summary>
         /// Registers every dataset-module service in one pass; the order matters only where a later
         /// factory resolves a service registered here, such as IMonetDbClusterClient used by the

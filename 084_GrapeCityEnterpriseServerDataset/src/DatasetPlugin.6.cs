@@ -1,5 +1,4 @@
 using Grapecity.Enterprise.Server.Plugins;
-using GrapeCity.Enterprise.Plugins.Client;
 using System.IO;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.AspNetCore.Mvc.Filters;

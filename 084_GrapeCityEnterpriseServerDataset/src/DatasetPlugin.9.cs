@@ -4,14 +4,11 @@ using GrapeCity.Enterprise.Storage.Facade;
 
 using GrapeCity.Enterprise.Data.Abstraction;
 
-using Grapecity.Enterprise.Server.Dataset.Base.Controllers;
 using Grapecity.Enterprise.Server.Dataset.COT;
-using Grapecity.Enterprise.Server.Dataset.Model.DocumentInfo;
 using Grapecity.Enterprise.Server.Dataset.Utils;
-using Grapecity.Enterprise.Server.Model.DocumentDownload;
 using Grapecity.Enterprise.Server.Plugins;
 using Grapecity.Enterprise.Server.Storage;
-using Grapecity.Enterprise.Web.Server.Dataset.Services;
+using Grapecity.Enterprise.Server.Dataset.Services;
 using GrapeCity.Enterprise.Data.DatasetManager;
 using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
 using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
@@ -30,6 +27,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using static Grapecity.Enterprise.Server.Model.DocumentDownload;
 
 namespace Grapecity.Enterprise.Server.Dataset
 {

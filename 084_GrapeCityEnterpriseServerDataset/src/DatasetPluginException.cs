@@ -9,7 +9,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using GrapeCity.Enterprise.CotManager.Abstractions;
-using Grapecity.Enterprise.Server.Dataset.Services.DatasetDataProviderBase;
+using static Grapecity.Enterprise.Server.Dataset.Services.DatasetDataProviderBase;
 
 namespace Grapecity.Enterprise.Server.Dataset
 {

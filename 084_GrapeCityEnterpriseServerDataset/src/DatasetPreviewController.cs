@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager;
-using GrapeCity.Enterprise.Server.Dataset;
+using Grapecity.Enterprise.Server.Dataset;
 using Grapecity.Enterprise.Server.Dataset.FileWriter;
 using Grapecity.Enterprise.Server.Dataset.Model;
 using Grapecity.Enterprise.Server.Dataset.Services;

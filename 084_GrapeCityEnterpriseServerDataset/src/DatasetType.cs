@@ -2,7 +2,7 @@ using GraphQL;
 using GraphQL.Types;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Data.Abstraction;
-using Grapecity.Enterprise.Storage.Facade;
+using GrapeCity.Enterprise.Storage.Facade;
 using GraphQL.DataLoader;
 using System.Linq;
 using System.Collections.Generic;
@@ -10,8 +10,7 @@ using System.Threading.Tasks;
 using Grapecity.Enterprise.Server.GraphQL;
 using Grapecity.Enterprise.Server.Dataset.Services;
 using Microsoft.Extensions.DependencyInjection;
-using Grapecity.Enterprise.Storage.Extension;
-using Grapecity.Enterprise.Server.Dataset.GraphQL;
+using GrapeCity.Enterprise.Storage.Extension;
 
 namespace Grapecity.Enterprise.Server.Dataset
 {

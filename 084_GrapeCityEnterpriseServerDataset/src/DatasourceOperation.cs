@@ -1,4 +1,4 @@
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     internal enum DatasourceOperation
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     static class DateTimeRoundingHelper
     {

@@ -7,7 +7,7 @@ using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     static class DocumentSessionExtensions
     {

@@ -1,4 +1,4 @@
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     /// <summary>
     /// Maps column types to the type names written by the encoder; the values are stored strings,

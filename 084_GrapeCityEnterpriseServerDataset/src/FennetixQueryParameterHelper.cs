@@ -2,16 +2,15 @@ using System.Linq.Expressions;
 using System.Security.Claims;
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager;
-using GrapeCity.Enterprise.Data.DatasourceManager;
-using GrapeCity.Enterprise.Server.Dataset.Helper;
-using GrapeCity.Enterprise.Server.Dataset.Services;
+using Grapecity.Enterprise.Server.Dataset.Helper;
+using Grapecity.Enterprise.Server.Dataset.Services;
 using Grapecity.Enterprise.Server.Dataset;
 using Grapecity.Enterprise.Server.Dataset.Services;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.Extensions.DependencyInjection;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     /// <summary>
     /// Builds query parameters for a saved dataset: checks data source access, loads connection

@@ -2,7 +2,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Reflection;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     /// <summary>
     /// Loads localized function description JSON from embedded resources, cached per culture and

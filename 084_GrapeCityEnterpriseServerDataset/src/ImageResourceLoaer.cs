@@ -2,7 +2,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Reflection;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     /// <summary>
     /// Loads embedded images by a name fragment and caches the bytes per requested name.

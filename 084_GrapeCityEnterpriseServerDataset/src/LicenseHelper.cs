@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
 	internal static class LicenseHelper
 	{

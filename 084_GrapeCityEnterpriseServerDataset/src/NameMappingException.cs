@@ -1,4 +1,4 @@
-namespace GrapeCity.Enterprise.Server.Dataset;
+namespace Grapecity.Enterprise.Server.Dataset;
 
 /// <summary>
 /// Carries a string error code next to the message for name mapping failures.

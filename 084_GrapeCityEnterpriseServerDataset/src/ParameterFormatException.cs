@@ -1,4 +1,4 @@
-namespace GrapeCity.Enterprise.Server.Dataset;
+namespace Grapecity.Enterprise.Server.Dataset;
 
 /// <summary>
 /// 参数格式不符合类型要求

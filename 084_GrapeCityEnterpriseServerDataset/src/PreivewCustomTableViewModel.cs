@@ -1,6 +1,7 @@
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager;
 using System.Collections.Generic;
+using Grapecity.Enterprise.Server.Dataset.Model;
 
 namespace Grapecity.Enterprise.Server.Dataset
 {

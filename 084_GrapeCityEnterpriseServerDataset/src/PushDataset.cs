@@ -1,4 +1,3 @@
-using Grapecity.Enterprise.Server.Dataset.Abstraction;
 using Grapecity.Enterprise.Server.Dataset.Utils;
 using System;
 using System.Collections.Generic;

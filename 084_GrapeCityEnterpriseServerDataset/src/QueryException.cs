@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Grapecity.Enterprise.Server.Dataset.Model;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     /// <summary>
     /// Query failure with a QueryErrorCodes value. Named detail values go into Exception.Data,

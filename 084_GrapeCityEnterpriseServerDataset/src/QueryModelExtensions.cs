@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Grapecity.Enterprise.Server.Dataset.Model;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     static class QueryModelExtensions
     {

@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Mvc.Formatters;
 using System.Text;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
 	public static class ResponseContentTypeHelper
 	{

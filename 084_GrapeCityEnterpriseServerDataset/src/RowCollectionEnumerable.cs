@@ -1,7 +1,7 @@
 using System.Collections;
 using GrapeCity.Enterprise.Data.DatasetManager;
 
-namespace GrapeCity.Enterprise.Server.Dataset;
+namespace Grapecity.Enterprise.Server.Dataset;
 
 /// <summary>
 /// Wraps rows with a cleanup handle; one enumerator is made up front and returned by every

@@ -1,6 +1,6 @@
 using System.Collections;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     /// <summary>
     /// Wraps a row sequence so that disposing the enumerator also releases the associated
@@ -9,10 +9,10 @@ namespace GrapeCity.Enterprise.Server.Dataset
     internal class RowCollectionEnumerator : IEnumerator<IEnumerable<object>>
     {
         readonly IEnumerator<IEnumerable<object>> _underlying;
-        readonly Enterprise.Data.DatasetManager.ResourceCleanUp _resourceCleanUp;
+        readonly GrapeCity.Enterprise.Data.DatasetManager.ResourceCleanUp _resourceCleanUp;
         bool _disposed;
 
-        public RowCollectionEnumerator(IEnumerable<IEnumerable<object>> rows, Enterprise.Data.DatasetManager.ResourceCleanUp resourceCleanUp)
+        public RowCollectionEnumerator(IEnumerable<IEnumerable<object>> rows, GrapeCity.Enterprise.Data.DatasetManager.ResourceCleanUp resourceCleanUp)
         {
             _underlying = rows.GetEnumerator();
             _resourceCleanUp = resourceCleanUp;

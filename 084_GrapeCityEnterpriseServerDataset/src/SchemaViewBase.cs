@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GrapeCity.Enterprise.Data.DataSource.CacheManager;
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
 using GrapeCity.Enterprise.Data.DatasetManager;
-using GrapeCity.Enterprise.Data.DataSource.Common.ConnectionString;
 using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
 using System.Data;
 using System.Dynamic;

@@ -2,7 +2,7 @@ using GrapeCity.Enterprise.Data.Abstraction;
 using Grapecity.Enterprise.Server.Dataset;
 using System.Collections.Generic;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     internal static class SchemaViewModelHelper
     {

@@ -10,7 +10,6 @@ using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
 
 using Grapecity.Enterprise.Server.Dataset;
-using Grapecity.Enterprise.Server.Utilities.Api.Responses;
 
 namespace Grapecity.Enterprise.Server.Dataset
 {

@@ -15,7 +15,7 @@ using Grapecity.Enterprise.Server.Storage;
 using System.Text;
 using RxpDefn = GrapeCity.DataModel.SemanticModeling.Definition;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     public static class SemanticViewModels
     {

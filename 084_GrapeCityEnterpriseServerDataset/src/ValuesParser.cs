@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
 
-namespace GrapeCity.Enterprise.Server.Dataset
+namespace Grapecity.Enterprise.Server.Dataset
 {
     /// <summary>Builds fields from string values that are delimited by regular expressions.</summary>
     /// <remarks>

@@ -11,7 +11,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Models
     /// Stored monitor entity; the required Status and the nullable scheduler, notification and rule
     /// are filled by the service layer.
     /// </summary>
-    public class DataMonitoring : BaseEntity
+    public class DataMonitoring : BaseEntity, ICloneable
     {
         public string? Name { get; set; }
         public string? DataMonitoringId { get; set; }
@@ -33,6 +33,10 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Models
         public DataMonitoringScheduler? Scheduler { get; set; }
         public Notification? Notification { get; set; }
         public Rule? TriggerRule { get; set; }
+        public string? DashboardId { get; set; }
+        public bool Enabled { get; set; }
+
+        public object Clone() => MemberwiseClone();
     }
 
     public class DataMonitoringScheduler

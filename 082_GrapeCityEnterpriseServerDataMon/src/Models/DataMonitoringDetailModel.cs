@@ -10,5 +10,11 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Models
         public string? Name { get; set; }
         public bool Enable { get; set; }
         public string? Description { get; set; }
+        public string? DashboardId { get; set; }
+        public QueryInfo? Query { get; set; }
+        public ConditionInfo? Condition { get; set; }
+        public System.Collections.Generic.List<NotificationInfo>? Notifications { get; set; }
+        public NotificationStrategyInfo? NotificationStrategy { get; set; }
+        public RecurrenceInfo? ExecutionPlan { get; set; }
     }
 }

@@ -28,5 +28,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Models
         public DataMonitoringScheduler? Scheduler { get; set; }
         public Notification? Notification { get; set; }
         public Rule? TriggerRule { get; set; }
+        public string? DashboardId { get; set; }
+        public DataMonitoringStatusInfoBaseModel? StatusInfo { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 
 namespace GrapeCity.Enterprise.Server.DataMonitoring.Models
@@ -35,5 +37,29 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Models
         /// 通知配置
         /// </summary>
         public Notification? Notification { get; set; }
+        public string DashboardId { get; set; } = null!;
+        public QueryInfo? Query { get; set; }
+        public ConditionInfo? Condition { get; set; }
+        public List<NotificationInfo>? Notifications { get; set; }
+        public NotificationStrategyInfo? NotificationStrategy { get; set; }
+        public RecurrenceInfo? ExecutionPlan { get; set; }
+
+        /// <summary>
+        /// A monitoring needs a name, a dashboard, a query on a document, a supported operator, a
+        /// schedule pattern, a notification strategy and at least one notification to supported
+        /// channels and address types.
+        /// </summary>
+        public bool IsValid()
+        {
+            return !string.IsNullOrWhiteSpace(Name)
+                && !string.IsNullOrEmpty(DashboardId)
+                && !string.IsNullOrEmpty(Query?.DocumentId)
+                && Condition != null && Constants.SupportedOperations.Contains(Condition.Operator)
+                && !string.IsNullOrEmpty(ExecutionPlan?.Pattern)
+                && !string.IsNullOrEmpty(NotificationStrategy?.Type)
+                && Notifications != null && Notifications.Count > 0
+                && Notifications.All(n => Channel.IsSupportedChannel(n.Channel) && n.Contacts != null
+                    && n.Contacts.All(c => n.Channel == Channel.Email || AddressType.IsSupportedAddressType(c.AddressType)));
+        }
     }
 }

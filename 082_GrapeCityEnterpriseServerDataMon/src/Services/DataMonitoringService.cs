@@ -64,6 +64,8 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Services
                 Description = dataMonitoringModel.Description,
                 DashboardId = dataMonitoringModel.DashboardId,
                 Enabled = true,
+                // The stored entity requires a status; a new monitoring starts running.
+                Status = "Running",
                 CreatorName = currentUserName,
                 ModifierName = currentUserName
             };
@@ -137,7 +139,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Services
             dataMonitoring.Value.Description = dataMonitoringModel.Description;
             dataMonitoring.Value.ModifierName = GetFriendlyName(storageSession);
 
-            var dataMonitoringEnvelope = await storageSession.UpdateAsync(id, dataMonitoring.Value, attachmentName, touchModified: true);
+            var dataMonitoringEnvelope = await storageSession.UpdateAsync(id, dataMonitoring.Value, attachmentName);
 
             var svcProvider = storageSession.Services;
             await _dataMonitoringTaskService.UpdateDataMonitoringTaskAsync(svcProvider, dataMonitoringEnvelope.Id, dataMonitoringEnvelope.Value.Name, dataMonitoringEnvelope.Value.DashboardId, dataMonitoringInfo);
@@ -170,7 +172,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Services
                     dataMonitoring.Enabled = true;
                     dataMonitoring.ModifierName = friendlyName;
 
-                    var dataMonitoringEnvelope = await storageSession.UpdateAsync(id, dataMonitoring, touchModified: true);
+                    var dataMonitoringEnvelope = await storageSession.UpdateAsync(id, dataMonitoring);
                     needEnabledDic.Add(id, dataMonitoringEnvelope.Value.Name);
                 }
             }
@@ -217,7 +219,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Services
                     dataMonitoring.Enabled = false;
                     dataMonitoring.ModifierName = friendlyName;
 
-                    var dataMonitoringEnvelope = await storageSession.UpdateAsync(id, dataMonitoring, touchModified: true);
+                    var dataMonitoringEnvelope = await storageSession.UpdateAsync(id, dataMonitoring);
                     needDisabledDic.Add(dataMonitoringEnvelope.Id, dataMonitoringEnvelope.Value.Name);
                 }
             }
@@ -263,7 +265,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Services
             var oldName = dataMonitoring.Value.Name;
             dataMonitoring.Value.Name = newName;
             dataMonitoring.Value.ModifierName = GetFriendlyName(storageSession);
-            await storageSession.UpdateAsync(dataMonitoring, touchModified: true);
+            await storageSession.UpdateAsync(dataMonitoring);
 
             await storageSession.ApplyChangesAsync();
 
@@ -288,7 +290,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Services
 
             dataMonitoring.Value.Description = newDescription;
             dataMonitoring.Value.ModifierName = GetFriendlyName(storageSession);
-            await storageSession.UpdateAsync(dataMonitoring, touchModified: true);
+            await storageSession.UpdateAsync(dataMonitoring);
 
             await storageSession.ApplyChangesAsync();
         }
@@ -668,16 +670,16 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Services
         }
 
         /// <summary>
-        /// Only a Sunday first day gives WeekType.Sunday. Every other first day, such as Saturday,
-        /// falls back to Monday.
+        /// Only a Sunday first day gives WeekType.Western_traditional (weeks from Sunday). Every other first day, such as Saturday,
+        /// falls back to WeekType.ISO_8601 (weeks from Monday).
         /// </summary>
         private static WeekType GetWeekType(CultureInfo cultureInfo)
         {
             return cultureInfo.DateTimeFormat.FirstDayOfWeek switch
             {
-                DayOfWeek.Monday => WeekType.Monday,
-                DayOfWeek.Sunday => WeekType.Sunday,
-                _ => WeekType.Monday,
+                DayOfWeek.Monday => WeekType.ISO_8601,
+                DayOfWeek.Sunday => WeekType.Western_traditional,
+                _ => WeekType.ISO_8601,
             };
         }
 
@@ -739,7 +741,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Services
         {
             storageSession.CurrentUser.GetOrgAdminRolesInTheOrgPath().ForEach(orgAdminRole =>
             {
-                storageSession.ChangePermission(envelope, orgAdminRole, Operations.Manage | Operations.Peruse);
+                storageSession.ChangePermission(envelope, orgAdminRole, Operations.All);
             });
         }
     }

@@ -1,4 +1,3 @@
-using Belrovan.Data.Common.Abstractions.Configuration;
 
 namespace Grapecity.Enterprise.Server.Dataset.COT;
 

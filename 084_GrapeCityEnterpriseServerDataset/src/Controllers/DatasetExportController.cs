@@ -1,13 +1,10 @@
 using Grapecity.Enterprise.Server.Dataset.FileWriter;
 using System;
 using System.Threading.Tasks;
-using Grapecity.Enterprise.Server.Dataset.Model.Dataset;
 using Grapecity.Enterprise.Server.Services;
-using Grapecity.Enterprise.Server.Services.GraphQL;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
-using Grapecity.Enterprise.ErrorHandling;
 using Grapecity.Enterprise.Server.Dataset.Services;
 using Grapecity.Enterprise.Server.Dataset.Utils;
 using Grapecity.Enterprise.Server.Storage;
@@ -20,7 +17,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Security.Claims;
 using System.IO;
-using Belrovan.Dataset.Semantic;
 using Grapecity.Enterprise.Server.Dataset.Model;
 
 namespace Grapecity.Enterprise.Server.Dataset.Controllers

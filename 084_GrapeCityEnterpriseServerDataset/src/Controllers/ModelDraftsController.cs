@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Http;
 
 using GrapeCity.Enterprise.Server.Semantic.Migration;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers;
-using Grapecity.Enterprise.Server.Storage.Extensibility;
 
 namespace Grapecity.Enterprise.Server.Dataset.Controllers
 {

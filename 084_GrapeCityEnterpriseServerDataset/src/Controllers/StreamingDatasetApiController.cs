@@ -5,7 +5,6 @@ using System.Security.Principal;
 using System.Threading.Tasks;
 using Grapecity.Enterprise.Server.Storage;
 using Grapecity.Enterprise.Server.Services;
-using Grapecity.Enterprise.Server.Services.Context;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using Microsoft.AspNetCore.Authorization;

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Threading.Tasks;
-using Grapecity.Enterprise.Server.Dataset.Model.Dataset;
 
 namespace Grapecity.Enterprise.Server.Dataset.FileWriter
 {

@@ -6,7 +6,7 @@ using GrapeCity.Enterprise.Data.DatasetManager;
 using GrapeCity.Enterprise.Data.DataSource.MonetDB;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
 using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentations;
-using GrapeCity.Enterprise.Server.Dataset;
+using Grapecity.Enterprise.Server.Dataset;
 using Grapecity.Enterprise.Server.Dataset.Analyzer.COT;
 using Grapecity.Enterprise.Server.Dataset.Analyzer.Shared;
 using Grapecity.Enterprise.Server.Dataset.Model;
@@ -26,6 +26,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
+using QueryType = Grapecity.Enterprise.Server.Dataset.Model.QueryType;
 
 namespace Grapecity.Enterprise.Server.Dataset.Services
 {

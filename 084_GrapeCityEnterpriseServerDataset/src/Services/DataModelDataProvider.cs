@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.Query.Interface;
 using Grapecity.Enterprise.Server.Dataset.Model;
 using Grapecity.Enterprise.Server.Storage;
 using Microsoft.AspNetCore.Http;

@@ -12,7 +12,7 @@ using GrapeCity.Enterprise.Data.DataSource.Common.AdoBase;
 using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
 using GrapeCity.Enterprise.Data.DatasetManager;
 using Grapecity.Enterprise.Server.Dataset.Helper;
-using GrapeCity.Enterprise.Server.Dataset;
+using Grapecity.Enterprise.Server.Dataset;
 using Grapecity.Enterprise.Server.Dataset.Tasks;
 using Grapecity.Enterprise.Server.Dataset.Utils;
 using Grapecity.Enterprise.Server.Storage;

@@ -12,45 +12,28 @@ using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
 using System.Threading;
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager;
-using GrapeCity.Enterprise.Server.Dataset.Sqls;
-using GrapeCity.Enterprise.Server.Dataset.Utils;
-using GrapeCity.Enterprise.Server.Dataset.Model;
+using Grapecity.Enterprise.Server.Dataset.Utils;
+using Grapecity.Enterprise.Server.Dataset.Model;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
-using GrapeCity.Enterprise.Server.Contracts.Authority.Deprecated;
-using GrapeCity.Enterprise.Server.Dataset.Model.Document;
 using Microsoft.Extensions.Logging.Abstractions;
-using Docs = DataCore.Datasets.Documents;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.AspNetCore.Http;
-using DataCore;
 using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;
-using GrapeCity.Enterprise.Storage.Identity.Http;
 using Newtonsoft.Json;
 using GrapeCity.Enterprise.Storage.Facade;
 using Belrovan.CotManager.Facade;
-using GrapeCity.Enterprise.Server.Dataset.DatasetQuery;
-using GrapeCity.Enterprise.Data.Scheduler;
-using GrapeCity.Enterprise.Server.Dataset.TagScanningHost;
-using static Fennetix.Data.Common.Utils.DataSetResultTableJsonWriter;
-using Grapecity.Enterprise.Server.Dataset.Model.Document;
 using StackExchange.Redis;
 using CorrelationId;
-using Grapecity.Enterprise.Server.Dataset.Statics;
-using GrapeCity.Enterprise.Storage.Facade.Communication;
 using Grapecity.Enterprise.Server.Storage;
-using Grapecity.Enterprise.Server.Dataset.DatasetPush;
-using GrapeCity.Enterprise.Storage.Core;
-using Fennetix.SemanticModelDataProvider.Extensibility;
+using GrapeCity.SemanticModelDataProvider.Extensibility;
 using Microsoft.Extensions.Hosting;
-using Grapecity.Enterprise.Server.Dataset.Model.Dataset;
-using Grapecity.Enterprise.Server.Dataset.Utils.DatetimeConvert;
-using Belrovan.AnalysisService.Facade;
-using Belrovan.Data.Streaming.Host;
-using Belrovan.Dataset.Semantic;
+using GrapeCity.Enterprise.AnalysisService.Facade;
+using GrapeCity.Enterprise.Data.Streaming.Host;
 using Microsoft.Extensions.Configuration;
-using Belrovan.Scheduler.Facade;
+using Grapecity.Enterprise.Scheduler.Facade;
+using static Grapecity.Enterprise.Server.Dataset.DatasetQuery;
 
 namespace Grapecity.Enterprise.Server.Dataset.Services
 {
@@ -536,7 +519,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
                 }
             }
 
-            public async Task<(bool isOptSuccess, object dataModel, Envelope<Storage.Document> docEnv, string error)> GetDataSetDocumentByDocIdAsync(string documentId, IStorageSession documentSession)
+            public async Task<(bool success, object dataset, Envelope<Storage.Document> envelope, string errorMsg)> GetDataSetDocumentByDocIdAsync(string documentId, IStorageSession documentSession)
             {
                 if (string.IsNullOrEmpty(documentId))
                 {
@@ -780,7 +763,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
                     // database adapter.
                     var (pushRows, pushColumns) = await pushDatasetDatabaseAdapter.QueryDataAsync(id, (PushDatasetModel)dataModel, limitInt);
 
-                    result.Cols = pushColumns.Select(item => new ColDefinition { Name = item.name, DataType = item.type.Name }).ToList();
+                    result.Cols = pushColumns.Select(item => new ColDefinition { Name = item.Name, DataType = item.Type.Name }).ToList();
                     result.Rows = ConvertDateToString(pushRows.Select(item => item.ToList()).ToList(), result.Cols);
                 }
                 else

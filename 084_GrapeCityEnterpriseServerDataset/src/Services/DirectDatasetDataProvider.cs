@@ -7,16 +7,16 @@ using System.Threading.Tasks;
 using Grapecity.Enterprise.Server.Dataset.Model;
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager;
-using GrapeCity.Enterprise.Data.DatasetManager.DatasetModelValidators;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
 using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
-using GrapeCity.Enterprise.Server.Dataset;
+using Grapecity.Enterprise.Server.Dataset;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Microsoft.Extensions.DependencyInjection;
+using QueryType = Grapecity.Enterprise.Server.Dataset.Model.QueryType;
 
 namespace Grapecity.Enterprise.Server.Dataset.Services
 {

@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Http;
 using GrapeCity.Enterprise.Data.DatasetManager;
 using GrapeCity.Enterprise.Data.Abstraction;
 using Grapecity.Enterprise.Server.Dataset.FileWriter;
-using Grapecity.Enterprise.Server.Dataset.Model.Dataset;
 using GrapeCity.Enterprise.Storage.Facade;
 using System;
 using Grapecity.Enterprise.Server.Storage;

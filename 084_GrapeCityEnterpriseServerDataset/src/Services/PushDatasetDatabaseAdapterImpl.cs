@@ -10,13 +10,11 @@ using System.Threading.Tasks;
 using Grapecity.Enterprise.MonetDb.Cluster.Client;
 using Grapecity.Enterprise.MonetDb.Cluster.Client.Model;
 using Grapecity.Enterprise.Server.Dataset.Analyzer.PushDataset;
-using Grapecity.Enterprise.Server.Facade.Session;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
 using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
 using GrapeCity.Enterprise.Storage.Facade;
-using GrapeCity.Enterprise.Storage.Facade.Search;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -189,7 +187,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
             return (conn, command.ExecuteReader());
         }
 
-        public async Task<(IEnumerable<IEnumerable<object>> values, IReadOnlyList<(string, Type)>)> QueryDataAsync(string datasetId, PushDatasetModel pushDatasetModel, int rowLimit = -1)
+        public async Task<(IEnumerable<IEnumerable<object>> Data, IReadOnlyList<(string Name, Type Type)> Columns)> QueryDataAsync(string datasetId, PushDatasetModel pushDatasetModel, int rowLimit = -1)
         {
             var tableName = PushDatasetSqlBuilder.BuildTableName(datasetId);
             var sql = PushDatasetSqlBuilder.SelectRows(tableName, rowLimit);

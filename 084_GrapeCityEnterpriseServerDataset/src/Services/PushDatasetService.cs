@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading.Tasks;
-using Grapecity.Enterprise.Server.Facade.Session;
 using GrapeCity.Enterprise.Storage.Facade;
 using Grapecity.Enterprise.Server.Storage;
 using Microsoft.Extensions.Logging;

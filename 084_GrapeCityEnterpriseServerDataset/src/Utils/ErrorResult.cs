@@ -1,4 +1,3 @@
-using GrapeCity.Enterprise.Data.DataModel.Serialization;
 using Microsoft.AspNetCore.Mvc;
 using System.Collections.Generic;
 using System.Linq;

@@ -16,7 +16,6 @@ using Newtonsoft.Json;
 using Grapecity.Enterprise.Server.Dataset.Utils;
 using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator;
 using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentations;
-using GrapeCity.Enterprise.Server.Dataset.COT.Implementations;
 using GrapeCity.Enterprise.Analysis.Modeling.Builder;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine;
@@ -27,8 +26,6 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataAnalysisModelAdapter;
 using GrapeCity.Enterprise.AnalysisModel.ProviderInfo;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DAX.Model;
-using Grapecity.Enterprise.Server.Dataset.Analyzer.COT.COT;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using System.Security.AccessControl;
 using Microsoft.AspNetCore.Http;
@@ -167,16 +164,16 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
                 }
             }
 
-            public Abstractions.DataVizAIHint ConvertCOTEntryColumnDataVizAIHintToDataVizAIHint() {
+            public GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint ConvertCOTEntryColumnDataVizAIHintToDataVizAIHint() {
                 switch (this.DataVizAIHint) {
-                case COTEntryColumnDataVizAIHint.Location: return Abstractions.DataVizAIHint.Location;
-                case COTEntryColumnDataVizAIHint.Ratio: return Abstractions.DataVizAIHint.Ratio;
-                case COTEntryColumnDataVizAIHint.YearSeries: return Abstractions.DataVizAIHint.YearSeries;
-                case COTEntryColumnDataVizAIHint.QuarterSeries: return Abstractions.DataVizAIHint.QuarterSeries;
-                case COTEntryColumnDataVizAIHint.MonthSeries: return Abstractions.DataVizAIHint.MonthSeries;
-                case COTEntryColumnDataVizAIHint.DaySeries: return Abstractions.DataVizAIHint.DaySeries;
+                case COTEntryColumnDataVizAIHint.Location: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.Location;
+                case COTEntryColumnDataVizAIHint.Ratio: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.Ratio;
+                case COTEntryColumnDataVizAIHint.YearSeries: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.YearSeries;
+                case COTEntryColumnDataVizAIHint.QuarterSeries: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.QuarterSeries;
+                case COTEntryColumnDataVizAIHint.MonthSeries: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.MonthSeries;
+                case COTEntryColumnDataVizAIHint.DaySeries: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.DaySeries;
                 // Unmapped hints fall back to None.
-                default: return Abstractions.DataVizAIHint.None;
+                default: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.None;
                 }
             }
         }
@@ -277,6 +274,27 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
         /// <returns></returns>
         public async Task<ICOTEntryMeta> GetEntryMeta(string datasetDocumentId) {
             return await GetEntryMetaImpl(datasetDocumentId);
+        }
+
+        /// <summary>
+        /// The COT entries of every cached dataset the user can see; datasets without an entry are
+        /// left out.
+        /// </summary>
+        public async Task<IReadOnlyList<ICOTEntryMeta>> ListEntries() {
+            List<string> datasetDocumentIds;
+            using (var exeSession = this.OpenExecuteSession()) {
+                var datasets = exeSession.Query<Grapecity.Enterprise.Server.Storage.Document>()
+                    .Where(d => d.Value.FileExt == "cdst" || d.Value.FileExt == ".cdst")
+                    .Select(d => d.Id);
+                datasetDocumentIds = await exeSession.AsAsync(datasets).ToListAsync();
+            }
+            var entries = new List<ICOTEntryMeta>();
+            foreach (var datasetDocumentId in datasetDocumentIds) {
+                if (await GetEntryMetaImpl(datasetDocumentId) is { } entry) {
+                    entries.Add(entry);
+                }
+            }
+            return entries;
         }
 
         public async Task<IAnalysisResult> Analyze(string dashboardId, string datasetDocumentId, AggregationModel queryModel, IReadOnlyDictionary<string, object> extensiveConfigs = null) {

@@ -20,13 +20,13 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine;
 using GrapeCity.Enterprise.Analysis.Modeling.Serialization;
 using GrapeCity.Enterprise.AnalysisService.Facade;
 using Grapecity.Enterprise.Server.Storage;
-using GrapeCity.Enterprise.Storage.Extension.StorageSessionExtensions10282021;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using static GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine.ExtensionHelper;
+using static GrapeCity.Enterprise.Storage.Extension.StorageSessionExtensions10282021;
 
 
 namespace Grapecity.Enterprise.Server.Dataset.Analyzer.PushDataset;

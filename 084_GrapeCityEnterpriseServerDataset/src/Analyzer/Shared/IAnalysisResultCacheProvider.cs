@@ -1,6 +1,7 @@
 using NewLife.Caching;
 using System;
 using Microsoft.Extensions.Caching.Memory;
+using MemoryCache = Microsoft.Extensions.Caching.Memory.MemoryCache;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;

@@ -1,5 +1,3 @@
-using Grapecity.Enterprise.Server.Dataset.Services.Interactions.Directquery;
-using GrapeCity.Enterprise.Analysis.Common.Extension;
 using GrapeCity.Enterprise.Data.DataSource;
 using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
 

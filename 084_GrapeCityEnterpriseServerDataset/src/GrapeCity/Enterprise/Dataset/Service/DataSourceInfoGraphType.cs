@@ -11,6 +11,7 @@ using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Data.Abstraction;
 using Grapecity.Enterprise.Server.Dataset.Utils;
+using Grapecity.Enterprise.Server.Dataset;
 #if  SERVICES_SERVER
 namespace Grapecity.Enterprise.Dataset.Service
 #elif PORTAL_SERVER

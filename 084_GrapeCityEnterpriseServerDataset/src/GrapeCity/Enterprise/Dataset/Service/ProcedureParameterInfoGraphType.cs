@@ -7,7 +7,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 namespace Grapecity.Enterprise.Server
 #endif
 {
-    public class ProcedureParameterInfoGraphType : GraphQL.Types.ObjectGraphType<ProcedureParameterInfoType>
+    public class ProcedureParameterInfoGraphType : global::GraphQL.Types.ObjectGraphType<ProcedureParameterInfoType>
     {
         public ProcedureParameterInfoGraphType()
         {

@@ -9,7 +9,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 namespace Grapecity.Enterprise.Server
 #endif
 {
-    public class ProcedureParametersGraphType : GraphQL.Types.ObjectGraphType<ProcedureParametersType>
+    public class ProcedureParametersGraphType : global::GraphQL.Types.ObjectGraphType<ProcedureParametersType>
     {
         public ProcedureParametersGraphType()
         {

@@ -1,5 +1,3 @@
-using GrapeCity.Data.DataSource.Common.Extensibility;
-using Grapecity.Enterprise.Server.Data.Extraction;
 using Grapecity.Enterprise.Server.Dataset;
 using Grapecity.Enterprise.Server.Dataset.Utils;
 using Microsoft.Extensions.Logging;
