@@ -9,13 +9,16 @@ using System.Text;
 using System.Threading;
 using GrapeCity.Enterprise.Data.DataSource.Common.Proxy;
 using GrapeCity.Enterprise.Data.DataSource.Proxied.GBase8s;
+using GrapeCity.Enterprise.Data.DataSource.Proxied.Hive;
+using GrapeCity.Enterprise.Data.DataSource.Proxied.GBase8a;
+using GrapeCity.Enterprise.Data.DataSource.Proxied.ElasticSearch;
 using Npgsql;
 using Xunit;
 
 namespace FileProviders.Tests
 {
     /// <summary>
-    /// A proxied provider (GBase8s) running its query through the JDBC proxy stand-in, which runs
+    /// The proxied providers (GBase8s, Hive, GBase8a, Elasticsearch SQL) running their query through the JDBC proxy stand-in, which runs
     /// it on a local PostgreSQL database made for the test.
     /// </summary>
     public class ProxiedProviderTests : IDisposable
@@ -90,10 +93,21 @@ namespace FileProviders.Tests
             drop.ExecuteNonQuery();
         }
 
-        [Fact]
-        public void QueryRunsThroughTheProxyService()
+        [Theory]
+        [InlineData("GBase8s")]
+        [InlineData("Hive")]
+        [InlineData("GBase8a")]
+        [InlineData("ElasticSearch")]
+        public void QueryRunsThroughTheProxyService(string provider)
         {
-            var connection = new GcProxiedGBase8sConnection($"jdbc:gbasedbt-sqli://127.0.0.1:9088/{_database}", new TestProxy(_port, _password));
+            var proxy = new TestProxy(_port, _password);
+            System.Data.Common.DbConnection connection = provider switch
+            {
+                "GBase8s" => new GcProxiedGBase8sConnection($"jdbc:gbasedbt-sqli://127.0.0.1:9088/{_database}", proxy),
+                "Hive" => new GcProxiedHiveConnection($"jdbc:hive2://127.0.0.1:10000/{_database}", proxy),
+                "GBase8a" => new GcProxiedGBase8aConnection($"jdbc:gbase://127.0.0.1:5258/{_database}", proxy),
+                _ => new GcProxiedElasticSearchConnection($"jdbc:es://127.0.0.1:9200/{_database}", proxy),
+            };
 
             var (types, rows) = FileProviderTests.Query(connection, "SELECT name, qty FROM items WHERE qty > 5 ORDER BY name");
 
