@@ -10,6 +10,7 @@ using Grapecity.Enterprise.Server.Scheduler.Schedule.Recurrence;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using Grapecity.Enterprise.Scheduler.Facade.Models.Quartz;
 
 namespace Grapecity.Enterprise.Server.Scheduler.Execution {
     /// <summary>
@@ -88,6 +89,32 @@ namespace Grapecity.Enterprise.Server.Scheduler.Execution {
                 }
             }
             logger.LogInformation("Schedule synchronization finished.");
+        }
+
+        /// <summary>
+        /// The stored tasks the schedule service has to hold jobs for (valid, not outdated, not explicit),
+        /// in the form it asks for when it rebuilds its jobs.
+        /// </summary>
+        public static List<ExecutableTaskDTO> GetExecutableTasks(IStorageSession session, ILogger logger) {
+            if (session == null) {
+                throw new ArgumentNullException(nameof(session));
+            }
+            var result = new List<ExecutableTaskDTO>();
+            foreach (var envelope in session.Query<ScheduledTaskEntity>().ToList()) {
+                var taskInfo = envelope.Value.GetData()?.ValidInstance();
+                if (taskInfo == null) {
+                    logger?.LogError($"Invalid task with id <{envelope.Id}> found in storage.");
+                    continue;
+                }
+                if (CheckOutdated(taskInfo)) {
+                    continue;
+                }
+                var execTask = ToExecutableTask(envelope.Id, taskInfo);
+                if (execTask != null) {
+                    result.Add(execTask.ToDTO());
+                }
+            }
+            return result;
         }
 
         private static bool AreMatching(TaskExecutionService.ExecutableTask execTask, QuartzTask externalTask) {

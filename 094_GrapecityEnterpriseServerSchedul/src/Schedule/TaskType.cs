@@ -28,6 +28,11 @@ namespace Grapecity.Enterprise.Server.Scheduler.Schedule
         /// <summary>
         /// Clean up dataset cache.
         /// </summary>
-        DatasetCleanup
+        DatasetCleanup,
+
+        /// <summary>
+        /// Run the local task processor named by the task's InternalScheduleKey.
+        /// </summary>
+        InternalSchedule
     }
 }
