@@ -115,7 +115,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Processor
                 TableExpression = createStatement
             };
 
-            AnalysisModelContext context = new AnalysisModelContext(_decompress, model, pathFinder);
+            AnalysisModelContext context = new AnalysisModelContext(model, pathFinder);
             GcDaxEngine daxEngine = new GcDaxEngine(context);
             QueryTable queryTable = daxEngine.Build(statement);
 
@@ -143,7 +143,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Processor
                 // Fields that match an existing attribute by short alias, case-insensitively, are
                 // rebound to the query's column name, so attribute ids stay stable. Only unmatched
                 // fields become new attributes.
-                var attr = modelEnt.Attributes.FirstOrDefault((attr) => StringCompareExtersion.IEquals(attr.Name, dataField.ShortAlias()));
+                var attr = modelEnt.Attributes.FirstOrDefault((attr) => StringCompareExtersion.IEquals(attr.Name, dataField.Alias.Split('.', StringSplitOptions.RemoveEmptyEntries).LastOrDefault()));
                 if (attr != null)
                 {
                     (attr as GrapeCity.Enterprise.Analysis.Modeling.Internal.Attribute).Binding = dataField.Name;

@@ -2,12 +2,9 @@ using Grapecity.Enterprise.Server.Storage;
 using System.Linq;
 using Microsoft.Extensions.Logging;
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
-using GrapeCity.Enterprise.Server.AnalysisModel.di.service;
 using GrapeCity.Enterprise.Server.AnalysisModel.DataSourceModels;
-using GrapeCity.Enterprise.Server.AnalysisModel.ExposedService.MemorydbQueryModel;
 using GrapeCity.Enterprise.Server.AnalysisModel.Exceptions;
 using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices;
-using GrapeCity.Enterprise.Server.AnalysisModel.Services;
 using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels;
 using Grapecity.Enterprise.Server.Utils;
 using Microsoft.AspNetCore.Http;
@@ -25,6 +22,7 @@ using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Extension;
 using StoreDocument = Grapecity.Enterprise.Server.Storage.Document;
 using Document = Grapecity.Enterprise.Server.Storage.Document;
+using static GrapeCity.Enterprise.Server.AnalysisModel.ExposedService.MemorydbQueryModel;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel
 {

@@ -10,51 +10,22 @@ using System.Text;
 using Grapecity.Enterprise.Server.Utils;
 using GrapeCity.Enterprise.Analysis.Modeling;
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
-using GrapeCity.Enterprise.Analysis.Modeling.Builder.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping;
-using GrapeCity.Enterprise.Analysis.Modeling.Builder.ViewModel;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
 using GrapeCity.Enterprise.AnalysisModel.Provider.Facade;
 using GrapeCity.Enterprise.AnalysisService.Facade;
-using GrapeCity.Enterprise.AnalysisService.Facade.Model;
-using GrapeCity.Enterprise.AnalysisService.Facade.Services;
 using GrapeCity.Enterprise.Server.AnalysisModel.Exceptions;
 using GrapeCity.Enterprise.Server.AnalysisModel.ExposedService;
-using GrapeCity.Enterprise.Server.AnalysisModel.ExposedService.MemorydbQueryModel;
-using GrapeCity.Enterprise.Server.AnalysisModel.ExposedService.Serivces;
-using GrapeCity.Enterprise.Server.AnalysisModel.ExposedService.Serivces.Abstractions;
+using static GrapeCity.Enterprise.Server.AnalysisModel.ExposedService.MemorydbQueryModel;
 using GrapeCity.Enterprise.Server.AnalysisModel.Extensions;
 using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices;
-using GrapeCity.Enterprise.Server.AnalysisModel.Permission;
-using GrapeCity.Enterprise.Server.AnalysisModel.Repos.Abstractions;
-using GrapeCity.Enterprise.Server.AnalysisModel.Services;
-using GrapeCity.Enterprise.Server.AnalysisModel.Services.Abstractions;
-using GrapeCity.Enterprise.Server.AnalysisModel.Utility;
-using GrapeCity.Enterprise.Server.AnalysisModel.Utility.Authorization;
-using GrapeCity.Enterprise.Server.AnalysisModel.Utility.Execution;
 using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels;
-using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels.Excel;
-using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels.ExcelImport;
-using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels.FileStorage;
-using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels.LocalAnalysis;
-using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels.Scheduler;
-using GrapeCity.Enterprise.Server.AnalysisService.EntityHandler;
-using GrapeCity.Enterprise.Server.AnalysisService.SchemaSync;
-using GrapeCity.Enterprise.Storage.Extension.API;
-using GrapeCity.Enterprise.Storage.Extension.API.Model;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Primitives;
-using MonetDB.Cluster.Client;
-using MonetDB.Cluster.Functionalities;
-using MonetDB.Cluster.Functionalities.Models;
-using MonetDB.Cluster.Functionalities.Models.Clusters;
-using MonetDB.Cluster.Functionalities.Models.PayLoads;
-using MonetDB.Cluster.Functionalities.Services;
-using MonetDB.Cluster.Functionalities.Services.Monet;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Serilog;
@@ -118,7 +89,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
             }
         }
 
-        private static IEnumerable<ColumnInfo> GetColumnInfos(EntityBindingViewModel entityBinding, DataSourceInfoViewModel dataSourceInfo, IDataSourceBridge datasourceBridge, IDataSourceCharacter character, IDataSourceUtility dsUtil)
+        private IEnumerable<ColumnInfo> GetColumnInfos(EntityBindingViewModel entityBinding, DataSourceInfoViewModel dataSourceInfo, IDataSourceBridge datasourceBridge, IDataSourceCharacter character, IDataSourceUtility dsUtil)
         {
             // A set is used so that a repeated schema and table pair is listed only once.
             HashSet<(string, string)> restricitons = new HashSet<(string, string)>();
@@ -241,7 +212,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
             return true;
         }
 
-        private static ModelingApiResponse BuildResultOnException(Exception capturedException)
+        private ModelingApiResponse BuildResultOnException(Exception capturedException)
         {
             var ace = BuildAnalysisControllerException(capturedException);
             // Exception data is flattened to strings so the response carries a plain string map.
@@ -391,7 +362,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
             return dataModel;
         }
 
-        private static string GenerateMemoryDbConnectionSting(string documentId, List<MemorydbQueryModel.QueryEntity> bindingList, string token, Dictionary<string, List<MemorydbQueryModel.EntityParameter>> entityParamDic = null)
+        private string GenerateMemoryDbConnectionSting(string documentId, List<MemorydbQueryModel.QueryEntity> bindingList, string token, Dictionary<string, List<MemorydbQueryModel.EntityParameter>> entityParamDic = null)
         {
             // Each connection string gets a fresh session id, so two calls never produce the same
             // string.

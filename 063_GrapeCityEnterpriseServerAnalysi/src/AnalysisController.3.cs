@@ -4,18 +4,13 @@ using NewLife.Caching;
 using NewLife.Log;
 using Grapecity.Enterprise.MonetDb.Cluster.Client;
 using Grapecity.Enterprise.MonetDb.Cluster.Common.Model;
-using Grapecity.Enterprise.MonetDb.Cluster.Functionalities;
 using Grapecity.Enterprise.Server.Storage;
 using Grapecity.Enterprise.Server.Services;
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.Server.AnalysisModel.Exceptions;
-using GrapeCity.Enterprise.Server.AnalysisModel.Adapters;
 using GrapeCity.Enterprise.Server.AnalysisModel.DataSourceModels;
-using GrapeCity.Enterprise.Server.AnalysisModel.StateValidationHandler;
-using GrapeCity.Enterprise.Server.AnalysisModel.StateValidationHandler.ModelingStateValidationHandlers;
 using GrapeCity.Enterprise.Server.AnalysisModel.Helper;
 using GrapeCity.Enterprise.Storage.Facade;
-using Belrovan.AnalysisModel.Provider.Facade;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
@@ -24,14 +19,7 @@ using System.IO.Compression;
 using Microsoft.AspNetCore.Http.Features;
 using GrapeCity.Enterprise.Server.AnalysisModel.Models;
 using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.CacheMode;
-using Belrovan.AnalysisModel.ProviderInfo;
-using Grapecity.Enterprise.Server.ServiceBase;
-using BelrovanException = GrapeCity.Enterprise.Server.ExceptionHandling.BelrovanServiceException;
-using Grapecity.Enterprise.Server.Events;
 using GrapeCity.Enterprise.Analysis.Modeling;
-using Belrovan.Analysis.ModelDesign.Exceptions;
-using GrapeCity.Enterprise.Analysis.Logging;
-using FacadeOpTypes = Belrovan.Analysis.Modeling.Common.BuiltInMetaDataFacadeOperationTypes;
 
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel

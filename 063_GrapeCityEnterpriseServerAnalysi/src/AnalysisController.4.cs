@@ -5,20 +5,14 @@ using System.Data.Common;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using Belrovan.Query.Error;
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping;
 using GrapeCity.Enterprise.AnalysisModel.Provider.Facade;
 using GrapeCity.Enterprise.Server.AnalysisModel.DataSourceModels;
-using GrapeCity.Enterprise.Server.AnalysisModel.ExposedService.CubeAvailablitySvcOperationModel;
 using GrapeCity.Enterprise.Server.AnalysisModel.Exceptions;
 using GrapeCity.Enterprise.Server.AnalysisModel.ExposedService;
 using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices;
 using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels;
-using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels.BusinessModels;
-using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels.CubeModels;
-using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels.AttributeRoleMapping;
-using GrapeCity.Enterprise.Server.Serialize;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -53,13 +47,13 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                 return Json(this.BuildResultOnException(AnalysisControllerException.BadRequestBody));
             }
 
-            if (!this.ReviseDataSourceInfo(viewModel.DataSourceInfo, storageSession, out _,
+            if (!ReviseDataSourceInfo(viewModel.DataSourceInfo, storageSession, out _,
                     out var exception))
             {
                 return Json(this.BuildResultOnException(exception));
             }
 
-            if (!this.CheckDataSourceInfo(viewModel.DataSourceInfo,
+            if (!CheckDataSourceInfo(viewModel.DataSourceInfo,
                     datasourceBridgeFactory, out exception))
             {
                 return Json(this.BuildResultOnException(exception));
@@ -209,13 +203,13 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                 return Json(this.BuildResultOnException(AnalysisControllerException.BadRequestBody));
             }
 
-            if (!this.ReviseDataSourceInfo(viewModel.DataSourceInfo, storageSession, out _,
+            if (!ReviseDataSourceInfo(viewModel.DataSourceInfo, storageSession, out _,
                     out var exception))
             {
                 return Json(this.BuildResultOnException(exception));
             }
 
-            if (!this.CheckDataSourceInfo(viewModel.DataSourceInfo,
+            if (!CheckDataSourceInfo(viewModel.DataSourceInfo,
                     datasourceBridgeFactory, out exception))
             {
                 return Json(this.BuildResultOnException(exception));

@@ -2,7 +2,6 @@ using GrapeCity.Enterprise.AnalysisModel.Provider.Facade;
 using GrapeCity.Enterprise.Analysis.Modeling;
 using GrapeCity.Enterprise.Analysis.Modeling.Builder;
 using GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping;
-using GrapeCity.Enterprise.Fennetix.Storage;
 using GrapeCity.Enterprise.Server.AnalysisModel.Exceptions;
 using GrapeCity.Enterprise.Server.AnalysisModel.DataSourceModels;
 using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices;
@@ -11,7 +10,6 @@ using GrapeCity.Enterprise.Storage.Facade;
 using System;
 using System.Collections.Generic;
 using GrapeCity.Enterprise.Server.AnalysisModel.Enum;
-using GrapeCity.Enterprise.Server.AnalysisModel.Helpers;
 using Grapecity.Enterprise.MonetDb.Cluster.Client;
 using Grapecity.Enterprise.MonetDb.Cluster.Client.Model;
 using Grapecity.Enterprise.MonetDb.Cluster.Common.Model;
@@ -22,7 +20,6 @@ using Microsoft.Extensions.Logging;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using FieldInfo = GrapeCity.Enterprise.Server.AnalysisModel.ViewModels.FieldInfo;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel
 {

@@ -4,12 +4,10 @@ using GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping;
 using GrapeCity.Enterprise.AnalysisModel.Provider.Facade;
 using GrapeCity.Enterprise.Server.AnalysisModel.DataSourceModels;
 using GrapeCity.Enterprise.Server.AnalysisModel.Exceptions;
-using GrapeCity.Enterprise.Server.AnalysisModel.ExposedService.MemorydbQueryModel;
 using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices;
 using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
-using GrapeCity.Enterprise.Storage.Facade.ViewModels;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.AspNetCore.Mvc;
@@ -25,6 +23,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Security.Cryptography;
+using static GrapeCity.Enterprise.Server.AnalysisModel.ExposedService.MemorydbQueryModel;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel
 {

@@ -10,7 +10,6 @@ using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.CacheMode;
 using Grapecity.Enterprise.MonetDb.Cluster.Client;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
-using Constants = GrapeCity.Enterprise.Server.AnalysisModel.ProviderInfo.Analysis.Constants;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel
 {

@@ -2,8 +2,6 @@ using Grapecity.Enterprise.MonetDb.Cluster.Client;
 using Grapecity.Enterprise.Server.Services;
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Builder;
-using GrapeCity.Enterprise.MonetDb.Cluster.Client;
-using GrapeCity.Enterprise.MonetDb.Cluster.Client.Extensions.MonetDB;
 using Grapecity.Enterprise.MonetDb.Cluster.Client.Model;
 using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities;
 using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Context;

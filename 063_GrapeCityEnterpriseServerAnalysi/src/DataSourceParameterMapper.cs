@@ -1,6 +1,5 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping;
-using GrapeCity.Enterprise.Server.AnalysisModel.Common;
 using System.Collections.Generic;
 using ProviderEntityParameter = GrapeCity.Enterprise.AnalysisModel.Provider.Facade.IEntityParameter;
 

@@ -13,10 +13,16 @@ namespace GrapeCity.Enterprise.Storage.Facade
 
         private static IEnumerable<string>YieldNames(Operations operations)
         {
-            // Goes through declared members in enum value order. A value that is not declared
+            // Goes through declared values in value order. A value that is not declared
             // contributes nothing.
+            var seen = new HashSet<Operations>();
             foreach (Operations current in System.Enum.GetValues(typeof(Operations)))
             {
+                // A value declared under several names is written once, under its ToString name.
+                if (!seen.Add(current))
+                {
+                    continue;
+                }
                 // Zero is skipped because every mask contains it. Combined members whose bits are
                 // all set are listed as well as their parts.
                 if (current != 0 && (operations & current) == current)

@@ -1,7 +1,8 @@
 // Stand-in for NewLife.Caching.Redis (package NewLife.Redis, not served by NuGet): only the members
-// the storage engine's Redis envelope cache and the semantic model draft cache call, handed on to
-// StackExchange.Redis. Init takes NewLife's connection string "server=host:port;password=...;db=n";
-// GetDictionary is a Redis hash whose values are JSON.
+// the storage engine's Redis envelope cache, the semantic model draft cache and the server's caches
+// call, handed on to StackExchange.Redis. Init takes NewLife's connection string
+// "server=host:port;password=...;db=n"; GetDictionary is a Redis hash whose values are JSON, GetList
+// a Redis list, Pool hands out clients for SUBSCRIBE.
 using System.Text.Json;
 using StackExchange.Redis;
 
@@ -46,6 +47,11 @@ namespace NewLife.Caching
 
         private IDatabase Database => _connection.Value.GetDatabase(_db);
 
+        /// <summary>Clients for commands that hold a connection, such as SUBSCRIBE.</summary>
+        public RedisPool Pool => new RedisPool(_connection.Value, _db);
+
+        internal ISubscriber Subscriber => _connection.Value.GetSubscriber();
+
         public void Init(string config)
         {
             var settings = config.Split(';', StringSplitOptions.RemoveEmptyEntries)
@@ -63,6 +69,27 @@ namespace NewLife.Caching
             return new RedisHash<string, T>(Database, key);
         }
 
+        public IList<T> GetList<T>(string key)
+        {
+            return new RedisList<T>(Database, key);
+        }
+
+        public bool ContainsKey(string key)
+        {
+            return Database.KeyExists(key);
+        }
+
+        public bool SetExpire(string key, TimeSpan expire)
+        {
+            return Database.KeyExpire(key, expire);
+        }
+
+        /// <summary>The value under key, or default when there is none.</summary>
+        public T Get<T>(string key)
+        {
+            return TryGetValue<T>(key, out var value) ? value : default;
+        }
+
         public int Remove(params string[] keys)
         {
             return (int)Database.KeyDelete(keys.Select(k => (RedisKey)k).ToArray());
@@ -76,6 +103,12 @@ namespace NewLife.Caching
             if (expire < 0)
                 expire = Expire;
             return Database.StringSet(key, text, expire > 0 ? TimeSpan.FromSeconds(expire) : null);
+        }
+
+        /// <summary>Zero or a negative expiry keeps the key forever.</summary>
+        public bool Set<T>(string key, T value, TimeSpan expire)
+        {
+            return Set(key, value, expire > TimeSpan.Zero ? Math.Max(1, (int)expire.TotalSeconds) : 0);
         }
 
         public bool TryGetValue<T>(string key, out T value)
@@ -129,11 +162,8 @@ namespace NewLife.Caching
 
         public bool IsReadOnly => false;
 
-        public void Add(string key, T value)
-        {
-            if (!_database.HashSet(_key, key, Write(value), When.NotExists))
-                throw new ArgumentException($"An item with the key {key} already exists.");
-        }
+        /// <summary>Like NewLife's hash, Add is HSET: an existing field is overwritten.</summary>
+        public void Add(string key, T value) => _database.HashSet(_key, key, Write(value));
 
         public void Add(KeyValuePair<string, T> item) => Add(item.Key, item.Value);
 

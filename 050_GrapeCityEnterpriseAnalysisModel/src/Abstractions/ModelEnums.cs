@@ -143,4 +143,19 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
         Measure,
         CalculatedColumn
     }
+
+    /// <summary>
+    /// How a visualisation should present an attribute's values (the same order as the view's
+    /// AttributeViewDataVizAIHint).
+    /// </summary>
+    public enum DataVizAIHint
+    {
+        None,
+        Currency,
+        ImageURL,
+        ImageBinary,
+        GeoRegion,
+        GeoLatitude,
+        GeoLongitude
+    }
 }

@@ -38,6 +38,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
         IReadOnlyList<IRelation> Relations { get; }
 
         IReadOnlyList<ISecurityFilter> SecurityFilters { get; }
+
+        IEntity FindEntityById(string id) => Entities?.FirstOrDefault(e => e.Id == id);
     }
 
     /// <summary>
@@ -65,6 +67,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
         IDataSource OwnerDataSource { get; }
 
         IAttribute FindAttributeByName(string name) => Attributes?.FirstOrDefault(a => a.Name == name);
+
+        IAttribute FindAttributeById(string id) => Attributes?.FirstOrDefault(a => a.Id == id);
     }
 
     public interface IAttribute : IModelItem
@@ -84,6 +88,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
         string CLRDataTypeName { get; }
 
         bool IsHidden { get; }
+
+        bool IsDate { get; }
+
+        DataVizAIHint DataVizAIHint { get; }
     }
 
     /// <summary>

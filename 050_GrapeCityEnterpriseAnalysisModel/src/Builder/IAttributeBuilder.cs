@@ -48,5 +48,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder
         /// Specifies a flag to hide the attribute.
         /// </summary>
         IAttributeBuilder Hide();
+
+        IAttributeBuilder SetAttributeId(string id);
+
+        IAttributeBuilder SetCLRDataType(string clrDataTypeName);
+
+        IAttributeBuilder SetIsDate(bool isDate);
+
+        IAttributeBuilder SetDataVizAIHint(DataVizAIHint hint);
     }
 }

@@ -28,5 +28,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder
         /// Specifies a flag to hide the entity.
         /// </summary>
         IEntityBuilder Hide();
+
+        IEntityBuilder SetEntityId(string id);
     }
 }

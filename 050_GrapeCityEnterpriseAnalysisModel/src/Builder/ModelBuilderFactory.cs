@@ -156,6 +156,30 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder
                 _attribute.IsHidden = true;
                 return this;
             }
+
+            public IAttributeBuilder SetAttributeId(string id)
+            {
+                _attribute.Id = id;
+                return this;
+            }
+
+            public IAttributeBuilder SetCLRDataType(string clrDataTypeName)
+            {
+                _attribute.CLRDataTypeName = clrDataTypeName;
+                return this;
+            }
+
+            public IAttributeBuilder SetIsDate(bool isDate)
+            {
+                _attribute.IsDate = isDate;
+                return this;
+            }
+
+            public IAttributeBuilder SetDataVizAIHint(DataVizAIHint hint)
+            {
+                _attribute.DataVizAIHint = hint;
+                return this;
+            }
         }
 
         /// <summary>
@@ -203,6 +227,12 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder
             public IEntityBuilder Hide()
             {
                 _entity.IsHidden = true;
+                return this;
+            }
+
+            public IEntityBuilder SetEntityId(string id)
+            {
+                _entity.Id = id;
                 return this;
             }
         }

@@ -34,6 +34,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Internal
         public string CLRDataTypeName { get; set; }
 
         public bool IsHidden { get; set; }
+
+        public bool IsDate { get; set; }
+
+        public DataVizAIHint DataVizAIHint { get; set; }
     }
 
     /// <summary>

@@ -96,7 +96,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                             IsNullable = a.IsNullable,
                             IsUnique = a.IsUnique,
                             CLRDataTypeName = a.CLRDataTypeName,
-                            IsHidden = a.IsHidden
+                            IsHidden = a.IsHidden,
+                            IsDate = a.IsDate,
+                            DataVizAIHint = a.DataVizAIHint
                         }).ToList()
                     }).ToList(),
                     Relations = dataAnalysisModel.Model.Relations.SafeEnumerate().Select(r => new SerializationModel.Relation
@@ -166,7 +168,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                         IsUnique = sa.IsUnique,
                         OwnerEntity = e,
                         CLRDataTypeName = sa.CLRDataTypeName,
-                        IsHidden = sa.IsHidden
+                        IsHidden = sa.IsHidden,
+                        IsDate = sa.IsDate,
+                        DataVizAIHint = sa.DataVizAIHint
                     };
                     e.Attributes.Add(a);
                 }
@@ -323,6 +327,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                 public string CLRDataTypeName { get; set; }
 
                 public bool IsHidden { get; set; }
+
+                public bool IsDate { get; set; }
+
+                public DataVizAIHint DataVizAIHint { get; set; }
             }
 
 

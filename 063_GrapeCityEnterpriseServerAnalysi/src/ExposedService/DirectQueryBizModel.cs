@@ -1,4 +1,3 @@
-using Fennetix.Storage.Facade;
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.AnalysisService.Facade;
 using System;
@@ -19,6 +18,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ExposedService
             public string DocumentId { get; set; }
             public string DocumentTitle { get; set; }
             public DateTime LastUpdated { get; set; }
+            public GrapeCity.Enterprise.AnalysisService.Facade.ModelType ModelType { get; set; }
         } 
         #endregion
     }

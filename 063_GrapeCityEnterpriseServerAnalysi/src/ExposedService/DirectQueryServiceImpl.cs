@@ -26,6 +26,7 @@ using GrapeCity.Enterprise.AnalysisModel.ProviderInfo;
 using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
+using IFilter = GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions.IFilter;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel.ExposedService
 {

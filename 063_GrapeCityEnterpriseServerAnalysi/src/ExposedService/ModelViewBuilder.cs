@@ -1,5 +1,6 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.AnalysisService.Facade;
+using IEntityParameter = GrapeCity.Enterprise.AnalysisService.Facade.IEntityParameter;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel.ExposedService
 {
@@ -77,7 +78,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ExposedService
                 DataType = attribute.DataType;
                 CLRDataTypeName = attribute.CLRDataTypeName;
                 IsHidden = attribute.IsHidden;
-                DataVizAIHint = attribute.DataVizAIHint;
+                DataVizAIHint = (AttributeViewDataVizAIHint)attribute.DataVizAIHint;
                 IsContainTimeZone= attribute.IsContainTimeZone;
             }
 

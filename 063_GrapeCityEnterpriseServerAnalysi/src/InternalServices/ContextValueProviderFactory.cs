@@ -1,4 +1,4 @@
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions;
+using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 
 using System.Security.Claims;
 

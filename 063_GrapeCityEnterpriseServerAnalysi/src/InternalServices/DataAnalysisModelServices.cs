@@ -38,6 +38,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices
         public EntityBindingType BindingType { get; set; }
         public IReadOnlyList<IAttribute> Attributes { get; set; }
         public IModel OwnerModel { get; set; }
+        public IDataSource OwnerDataSource { get; set; }
         public bool IsHidden { get; set; }
         public string Id { get; set; }
         public string Name { get; set; }
@@ -52,6 +53,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices
         public bool IsNullable { get; set; }
         public bool IsUnique { get; set; }
         public bool IsHidden { get; set; }
+        public bool IsDate { get; set; }
+        public DataVizAIHint DataVizAIHint { get; set; }
         public string Id { get; set; }
         public string Name { get; set; }
     }

@@ -12,7 +12,6 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions;
 using GrapeCity.Enterprise.AnalysisModel.Provider.Facade;
-using GrapeCity.Enterprise.AnalysisModel.ServiceFacade;
 using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels;
 using GrapeCity.Enterprise.Server.AnalysisModel.DataSourceModels;
 using Grapecity.Enterprise.Server.Storage;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GrapeCity.Enterprise.Analysis.Modeling.Abstractions.Models;
 using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices

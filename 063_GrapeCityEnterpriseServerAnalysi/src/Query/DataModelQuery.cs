@@ -14,11 +14,6 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions.LocalEntity;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DAX;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataAnalysisModelAdapter;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataSourceEngine;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataSourceEngine.Common;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataSourceEngine.DataSource;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataSourceEngine.Json;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataSourceEngine.Json.Api;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine;
 using GrapeCity.Enterprise.AnalysisModel.ProviderInfo;
@@ -26,7 +21,6 @@ using GrapeCity.Enterprise.AnalysisService.Facade;
 using GrapeCity.Enterprise.Query.Interface;
 using GrapeCity.Enterprise.Server.AnalysisModel.Analyzer.ModelX;
 using GrapeCity.Enterprise.Server.AnalysisModel.Exceptions;
-using GrapeCity.Enterprise.Server.AnalysisModel.ExposedService.MemorydbQueryModel;
 using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage.Extension;
@@ -34,8 +28,7 @@ using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Newtonsoft.Json;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions.QueryModelParameter;
-using GrapeCity.Enterprise.Analysis.Modeling.Query.DataAnalysisModelAdapter.FormulaEntity;
+using static GrapeCity.Enterprise.Server.AnalysisModel.ExposedService.MemorydbQueryModel;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel.Query
 {

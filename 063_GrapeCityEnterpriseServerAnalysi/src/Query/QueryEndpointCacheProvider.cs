@@ -4,6 +4,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using NewLife.Caching;
+using MemoryCache = Microsoft.Extensions.Caching.Memory.MemoryCache;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel.Query
 {

@@ -12,9 +12,17 @@ namespace Grapecity.Enterprise.Server.Services
     public enum LicensedPluginEnum
     {
         None = 0,
+        // Dashboards and Reports are the names the licence claims map to; each comes before its
+        // member so that ToString keeps writing Dashboard and Report.
+        Dashboards = Dashboard,
         Dashboard = 1,
+        Reports = Report,
         Report = 2,
         DataMonitoring = 4,
+        /// <summary>
+        /// The board-service plugin, which opens .dst documents.
+        /// </summary>
+        LicensedBoardService = 8,
     }
 
     public enum PureLicenseStatus

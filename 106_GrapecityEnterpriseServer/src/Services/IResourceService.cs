@@ -9,9 +9,18 @@ namespace Grapecity.Enterprise.Server.Services
     {
         //System.Drawing.Image
         Image,
+        // JavaScript and CSS are other names the server uses for Js and Css; each comes before
+        // its member so that ToString keeps writing Js and Css.
+        JavaScript,
         //文本类型资源
-        Js,
-        Css
+        Js = JavaScript,
+        CSS,
+        Css = CSS,
+        // Document attachments (thumbnails), resources stored with an export package, and
+        // other binary data.
+        Attachment,
+        Local,
+        Binary
     }
 
     

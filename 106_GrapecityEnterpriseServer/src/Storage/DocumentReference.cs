@@ -117,5 +117,14 @@ namespace Grapecity.Enterprise.Server.Storage
             }
             return JsonConvert.DeserializeObject<Remove<Document>>(this.RemovedRefInfo);
         }
+
+        /// <summary>
+        /// A copy of this reference, removal record included, for a new document version to
+        /// point at the same target.
+        /// </summary>
+        public DocumentReference Clone()
+        {
+            return (DocumentReference)MemberwiseClone();
+        }
     }
 }

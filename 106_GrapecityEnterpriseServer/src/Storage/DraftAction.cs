@@ -4,12 +4,20 @@ namespace Grapecity.Enterprise.Server.Storage
 {
     public enum DocumentOperation
     {
+        // Names the import uses for the same outcomes (new document, same version replaced, old
+        // or invalid file kept as it is, newer version on top of the existing id); each comes
+        // before its member so that ToString keeps writing the member's name.
+        Create = Add,
         Add = 0,
+        Replace = Update,
         Update = 1,
         /// <summary>
-        /// Value 2 is not used, and the numbers are fixed explicitly.
+        /// No plug-in handles the document's type.
         /// </summary>
+        NotFound = 2,
+        ReplaceAndPanic = Ignore,
         Ignore = 3,
+        Reuse = Upgrade,
         Upgrade = 4
     }
 

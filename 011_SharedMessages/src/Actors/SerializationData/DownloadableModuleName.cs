@@ -60,5 +60,8 @@ public enum DownloadableModuleName
     ServicePluginDataMonitoring,
     ServicePluginDataSet,
     ServicePluginReportScreen,
-    ServicePluginSpatialAnalysis
+    ServicePluginSpatialAnalysis,
+    // performance-monitor data and the system-information report the server asks the monitor for
+    PerformanceMonit,
+    SystemInfo
 }

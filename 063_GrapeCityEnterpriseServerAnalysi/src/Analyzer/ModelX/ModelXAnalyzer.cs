@@ -50,6 +50,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using EntityParameter = GrapeCity.Enterprise.Server.AnalysisModel.ExposedService.MemorydbQueryModel.EntityParameter;
 using JsonException = Newtonsoft.Json.JsonException;
+using IEntity = GrapeCity.Enterprise.Analysis.Modeling.Abstractions.IEntity;
+using IAttribute = GrapeCity.Enterprise.Analysis.Modeling.Abstractions.IAttribute;
 using ModelType = GrapeCity.Enterprise.Analysis.Modeling.Abstractions.ModelType;
 using FacadeModelType = GrapeCity.Enterprise.AnalysisService.Facade.ModelType;
 

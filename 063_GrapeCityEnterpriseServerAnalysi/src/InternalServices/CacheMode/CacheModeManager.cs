@@ -1,10 +1,6 @@
 using Grapecity.Enterprise.MonetDb.Cluster.Client;
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.AnalysisModel.Provider.Facade;
-using GrapeCity.Enterprise.Server.AnalysisModel.Provider;
-using GrapeCity.Enterprise.Server.AnalysisModel.ProviderInfo;
-using GrapeCity.Enterprise.Server.Storage;
-using Grapecity.Enterprise.Server.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.Extensions.Hosting;
@@ -12,6 +8,7 @@ using Microsoft.Extensions.Logging;
 using System.Data;
 using System.Data.Common;
 using System.Text.RegularExpressions;
+using Document = Grapecity.Enterprise.Server.Storage.Document;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.CacheMode
 {
@@ -127,10 +124,10 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.CacheMode
                 return;
             }
             using var session = _storageSessionFactory.OpenSession(Users.LocalAdmin);
-            var targetDoc = await session.FetchAsync<Storage.Document>(modelDocId);
+            var targetDoc = await session.FetchAsync<Document>(modelDocId);
             if (targetDoc == null)
             {
-                targetDoc = await session.AsAsync(session.QuerySoftDeleted<Storage.Document>()
+                targetDoc = await session.AsAsync(session.QuerySoftDeleted<Document>()
                     .Where(d => d.Id == modelDocId))
                     .FirstOrDefaultAsync();
             }
@@ -193,7 +190,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.CacheMode
         /// column whose name is not an attribute id is dropped. Every drop is attempted on its own,
         /// and a failure only logs a warning, so one bad object does not stop the rest.
         /// </summary>
-        private async Task CompareAndClearCacheCore(Envelope<Storage.Document> modelEnvelope, string schemaName, CacheModeSchemaMeta meta)
+        private async Task CompareAndClearCacheCore(Envelope<Document> modelEnvelope, string schemaName, CacheModeSchemaMeta meta)
         {
             using var session = _storageSessionFactory.OpenSession(Users.LocalAdmin);
             IDataAnalysisModel dataModel;
@@ -201,7 +198,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.CacheMode
             {
                 // The model cannot be read, so nothing is deleted. This avoids dropping a whole
                 // schema just because the model failed to load.
-                dataModel = await session.GetAttachmentContentAsync<Storage.Document, IDataAnalysisModel>(modelEnvelope);
+                dataModel = await session.GetAttachmentContentAsync<Document, IDataAnalysisModel>(modelEnvelope);
             }
             catch (Exception ex)
             {
@@ -271,9 +268,9 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.CacheMode
         /// the Meta text match runs in memory after loading. Only documents whose Meta contains
         /// ANALYSIS_MODEL_TYPE=Live are returned, and a null or empty Meta is excluded.
         /// </summary>
-        internal static async Task<IReadOnlyList<Envelope<Storage.Document>>> GetAllModels(IStorageSession session, IQueryable<Envelope<Storage.Document>> queryable)
+        internal static async Task<IReadOnlyList<Envelope<Document>>> GetAllModels(IStorageSession session, IQueryable<Envelope<Document>> queryable)
         {
-            var envelopes = await session.AsAsync<Envelope<Storage.Document>>(
+            var envelopes = await session.AsAsync<Envelope<Document>>(
                     queryable
                     .Where(e => e.Value.DocumentType == "smdsc")
                     .Where(e => e.Value.FileExt == "modelx" || e.Value.FileExt == ".modelx"))

@@ -28,14 +28,18 @@ namespace Grapecity.Enterprise.Server.Services.Message
     /// </summary>
     public enum MessageTypes
     {
+        // EMAIL and APP are the names the server's senders use; each comes before its member so
+        // that ToString keeps writing Email and AppMsg.
+        EMAIL,
         /// <summary>
         /// 邮件类型消息
         /// </summary>
-        Email,
+        Email = EMAIL,
+        APP,
         /// <summary>
         /// 应用内消息，即程序内部弹窗消息
         /// </summary>
-        AppMsg,
+        AppMsg = APP,
         /// <summary>
         /// 手机消息，通过短信发送
         /// </summary>

@@ -7,7 +7,7 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
 
         }
 
-        public NotificationChannelSetting(string name, string displayName, string description, ChannelConfigurationValueType valueType, ChannelConfigurationRestriction restricion)
+        public NotificationChannelSetting(string name, string displayName, string description, ChannelConfigurationValueType valueType = ChannelConfigurationValueType.Text, ChannelConfigurationRestriction restricion = ChannelConfigurationRestriction.Mandatory)
         {
             Name = name;
             DisplayName = displayName;
