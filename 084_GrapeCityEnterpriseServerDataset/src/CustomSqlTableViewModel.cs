@@ -3,6 +3,7 @@ using System.Dynamic;
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager;
 using Grapecity.Enterprise.Server.Dataset.Model;
+using QueryType = GrapeCity.Enterprise.Data.Abstraction.QueryType;
 
 namespace Grapecity.Enterprise.Server.Dataset
 {

@@ -143,7 +143,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                     {
                         CustomName = item.Name,
                         DataSourceId = item.Datasource,
-                        SqlCommand = item.QueryType == QueryType.SQL ? SQLDecryption(item.SqlCommand) : item.SqlCommand,
+                        SqlCommand = item.QueryType == QueryType.Text ? SQLDecryption(item.SqlCommand) : item.SqlCommand,
                         ProcedureSchema = item.ProcedureSchema,
                         ProcedureName = item.ProcedureName,
                         QueryType = item.QueryType,

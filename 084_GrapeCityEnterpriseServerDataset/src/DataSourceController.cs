@@ -241,7 +241,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 
                 var sql = table.SqlCommand;
                 var queryParameters = new SqlGenerator(providerMgr.LoggerFactory).ReadParametersInCustomSql(table.SqlCommand);
-                var matchedParameters = table.QueryType == QueryType.Sql
+                var matchedParameters = table.QueryType == QueryType.Text
                        ? queryParameters.Select(s => parameters.FirstOrDefault(v => SqlGeneratorConstants.IdentifierComparer.Equals(v.Item1, s.ParameterIdentifier))).ToList()
                        : parameters;
                 var procedureParameters = table.ProcedureParameters.Parameters.ToList();
@@ -488,7 +488,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 
 
             var sql = "select " + model.Expression + " from " + quotedTableName;
-            var (result, cleanUp) = datasetManager.PreviewDataBySql(source.Provider, source.ConnectionString, null, sql, QueryType.Sql, parameters: datasourceSvc.GenerateFakeParameterValue(model.Parameters));
+            var (result, cleanUp) = datasetManager.PreviewDataBySql(source.Provider, source.ConnectionString, null, sql, QueryType.Text, parameters: datasourceSvc.GenerateFakeParameterValue(model.Parameters));
 
             var colList = new List<ColumnViewModel>();
             var columns = result.GetColumns();
@@ -666,7 +666,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 return (s.ParameterIdentifier, value ?? s.Value, (Type)null, s.TargetType);
             }).ToList();
 
-            var (result, cleanUp) = datasetManager.PreviewDataBySql(source.Provider, source.ConnectionString, null, sql, QueryType.Sql, parameters: queryParameters);
+            var (result, cleanUp) = datasetManager.PreviewDataBySql(source.Provider, source.ConnectionString, null, sql, QueryType.Text, parameters: queryParameters);
 
             var columns = result.GetColumns();
 

@@ -3,6 +3,7 @@ using Grapecity.Enterprise.Server.Dataset.Services;
 using GraphQL;
 using GraphQL.Types;
 using Grapecity.Enterprise.Server.GraphQL;
+using Grapecity.Enterprise.Server.Dataset.Controllers.GraphQL;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 

@@ -13,6 +13,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Grapecity.Enterprise.Server.Dataset.Services;
 using Grapecity.Enterprise.Server.Dataset.Utils;
 using Grapecity.Enterprise.Server.GraphQL;
+using Grapecity.Enterprise.Server.Dataset.Controllers.GraphQL;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;

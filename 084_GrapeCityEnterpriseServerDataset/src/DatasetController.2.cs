@@ -20,6 +20,7 @@ using Grapecity.Enterprise.Server.Dataset;
 using System.Data.Common;
 using Newtonsoft.Json.Linq;
 using GrapeCity.Enterprise.Data.Streaming.Host;
+using QueryType = Grapecity.Enterprise.Server.Dataset.Model.QueryType;
 
 namespace Grapecity.Enterprise.Server.Dataset
 {

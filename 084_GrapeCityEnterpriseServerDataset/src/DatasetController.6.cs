@@ -6,6 +6,7 @@ using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
+using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Infrastructure;

@@ -42,6 +42,7 @@ using Microsoft.Extensions.Primitives;
 using Newtonsoft.Json;
 using Npgsql;
 using Grapecity.Enterprise.Server.Dataset.Model;
+using QueryType = GrapeCity.Enterprise.Data.Abstraction.QueryType;
 
 namespace Grapecity.Enterprise.Server.Dataset
 {
@@ -451,7 +452,7 @@ namespace Grapecity.Enterprise.Server.Dataset
         {
             List<ValueTuple<string, object, Type, string>> calculatedParameters = new List<ValueTuple<string, object, Type, string>>();
 
-            if (queryType == QueryType.SQL)
+            if (queryType == QueryType.Text)
             {
                 if (queryParameters != null)
                 {

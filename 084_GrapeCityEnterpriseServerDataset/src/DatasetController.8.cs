@@ -13,6 +13,7 @@ using GrapeCity.Enterprise.Server.Semantic.RestApi.Data;
 using GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
+using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using GrapeCity.DataModel.SemanticModeling;
 using GrapeCity.DataModel.SemanticModeling.Definition;
 using GrapeCity.DataModel.SemanticModeling.Extensibility;
@@ -33,6 +34,14 @@ namespace Grapecity.Enterprise.Server.Dataset
 {
     public partial class DatasetController : NoCacheControllerBase<DatasetController>
     {
+        /// <summary>
+        /// Semantic model answers keep their property names as declared (Title case), not camel case.
+        /// </summary>
+        private static readonly JsonSerializerSettings _titleCaseSettings = new JsonSerializerSettings
+        {
+            ContractResolver = new Newtonsoft.Json.Serialization.DefaultContractResolver()
+        };
+
         [HttpPost("/api/semantic")]
         [Authorize(Roles = "create-semantic-model")]
         [ProducesResponseType(typeof(SemanticViewModels.ModelEx), 200)]

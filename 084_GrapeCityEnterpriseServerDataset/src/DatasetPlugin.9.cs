@@ -296,7 +296,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             }
         }
 
-        private bool CheckIfFileBasedDataSource(ref rc context)
+        private bool CheckIfFileBasedDataSource(ref FileContentContext context)
         {
             // A data pack is imported only for .dsc uploads of a file based provider that carry
             // both a DataPack value and a SchemaDefinition key in the connection string.
@@ -318,7 +318,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             return builder.TryGetValue("SchemaDefinition", out object _);
         }
 
-        private void TryToImportDataPack(ref rc context)
+        private void TryToImportDataPack(ref FileContentContext context)
         {
             _logger?.LogDebug("Importing data source data pack from uploaded file...");
             // The pack is imported before the upload is rewritten, so a failing import leaves the

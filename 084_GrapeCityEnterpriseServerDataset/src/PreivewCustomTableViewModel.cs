@@ -2,6 +2,7 @@ using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager;
 using System.Collections.Generic;
 using Grapecity.Enterprise.Server.Dataset.Model;
+using QueryType = GrapeCity.Enterprise.Data.Abstraction.QueryType;
 
 namespace Grapecity.Enterprise.Server.Dataset
 {

@@ -28,6 +28,10 @@ namespace Grapecity.Enterprise.Server.Dataset.Model
         Native = 2,
 
         WAX = 3,
+
+        Tabular = 4,
+
+        Semantic = 5,
     }
 
     /// <summary>

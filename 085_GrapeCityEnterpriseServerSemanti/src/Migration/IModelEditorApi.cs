@@ -105,6 +105,10 @@ namespace GrapeCity.Enterprise.Server.Semantic.Migration
 
         bool SaveEntityAttributeFromSQLExpression(string id, Guid entityId, CyravexSaveAttributeFromSQLExpressionContract contract);
 
+        void SaveRoleBindingRelation(string id, Guid entityId, Guid relationId, CyravexSaveRoleBindingRelationContract contract);
+
+        void SaveRoleRelations(string id, Guid entityId, Guid relationId, CyravexSaveRoleRelationsContract contract);
+
         EntityTreeContract GetEntityAttributesTree(string id, Guid entityId, string path);
 
         void VerifyExpression(string id, Guid entityId, string expression);
