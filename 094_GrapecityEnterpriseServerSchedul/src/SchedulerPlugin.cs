@@ -29,6 +29,7 @@ namespace Grapecity.Enterprise.Server.Scheduler
         public void ConfigureServices(IServiceCollection services, IConfiguration configuration)
         {
             services.AddSingleton<TaskExecutionService>();
+            services.AddSingleton<WorkerTokenService>();
             services.AddSingleton<IScheduleTemplateOperationService, ScheduleTemplateOperationService>();
         }
 

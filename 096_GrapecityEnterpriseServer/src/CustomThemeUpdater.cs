@@ -314,7 +314,7 @@ internal class CustomThemeUpdater
             {
                 enveloped.Value.Snapshot = uploadThemeContext.Snapshot.ToArray();
             }
-            session.Update(enveloped, forceUpdate: true);
+            session.Update(enveloped);
             // Files are staged in the same session as the theme update, so one ApplyChanges stores
             // both together.
             UpdateThemeFiles(session, id, uploadThemeContext);
@@ -380,7 +380,7 @@ internal class CustomThemeUpdater
         {
             foreach (var theme in updateQueryThemeFileList)
             {
-                session.Update(theme, forceUpdate: true);
+                session.Update(theme);
             }
         }
 

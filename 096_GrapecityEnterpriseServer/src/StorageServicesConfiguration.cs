@@ -504,7 +504,7 @@ namespace Grapecity.Enterprise.Server
         {
             return (serviceProvider, config) =>
             {
-                config.Subscribe(StorageSessionFactoryEvent.CreateSchema, (factory) =>
+                config.Subscribe(StorageSessionFactoryEvent.Initialized, (factory) =>
                 {
                     var migrationToolTargetPath = Path.Combine("..", "Tools", "TeslaMigrationTool",
                                                         "Belrovan.Storage.Migration.dll");
@@ -518,7 +518,7 @@ namespace Grapecity.Enterprise.Server
                     if (!File.Exists(migrationToolTargetPath))
                     {
                         // A missing tool skips the run but leaves the marker in place, so the
-                        // migration is attempted again on the next schema creation.
+                        // migration is attempted again on the next start.
                         Log.Warning($"Tesla migration tool not found, migration skipped.");
                         return;
                     }

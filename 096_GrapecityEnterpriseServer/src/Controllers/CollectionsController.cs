@@ -81,18 +81,18 @@ namespace Grapecity.Enterprise.Server.Controllers
                     return NotFound(new { message = "Document with id <" + id + "> is provided by a plugin you do not have license for!" });
                 }
                
-                this._storageSession.AddDocumentAuditLog(
+                AuditLogImpl.AddDocumentAuditLog(
+                    this._storageSession,
                     auditLogService: auditLogService,
                     httpContext: HttpContext,
-                    action: "Download",
+                    actionType: "Download",
                     documentId: docRev.RefId,
-                    title: docRev.Value.Title,
+                    documentName: docRev.Value.Title,
                     documentType: docRev.Value.DocumentType,
-                    version: docRev.Version.ToString(),
-                    correlationId: correlationContextAccessor.CorrelationContext.CorrelationId,
-                    api: Request.Path.Value,
-                    message: "Document downloaded successfully",
-                    success: false
+                    documentVersion: docRev.Version.ToString(),
+                    requestId: correlationContextAccessor.CorrelationContext.CorrelationId,
+                    link: Request.Path.Value,
+                    description: "Document downloaded successfully"
                     );
 
                 Logger.Info("get {@Document} attachment successfully", docRev);

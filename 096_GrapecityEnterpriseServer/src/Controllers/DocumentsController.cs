@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using GrapeCity.Enterprise.Storage.Facade;
+using GrapeCity.Enterprise.Storage.Extension;
 using System.ComponentModel.DataAnnotations;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using System.IO;

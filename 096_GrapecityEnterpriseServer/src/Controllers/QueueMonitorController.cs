@@ -172,11 +172,11 @@ namespace Grapecity.Enterprise.Server.Controllers
             public static TaskStatus ToScheduleTaskStatus(JobStatus status) => status switch
             {
                 JobStatus.NotStarted => TaskStatus.NotStarted,
-                JobStatus.Started => TaskStatus.Running,
-                JobStatus.Failed => TaskStatus.Complete,
-                JobStatus.Verifying => TaskStatus.Acked,
-                JobStatus.Cancelled => TaskStatus.Cancelled,
-                JobStatus.Completed or JobStatus.Verified or JobStatus.Finished => TaskStatus.Complete,
+                JobStatus.Started => TaskStatus.Started,
+                JobStatus.Failed => TaskStatus.Finished,
+                JobStatus.Verifying => TaskStatus.Verifying,
+                JobStatus.Cancelled => TaskStatus.Canceled,
+                JobStatus.Completed or JobStatus.Verified or JobStatus.Finished => TaskStatus.Finished,
                 _ => throw new NotSupportedException("TaskStatus"),
             };
 

@@ -167,9 +167,9 @@ namespace Grapecity.Enterprise.Server.Services
                 _logger.LogInformation("Begin update resource data. ResourceId:" + resourceId);
                 var resourceModel = storageSession.Get<ResourceModel>(resourceId);
                 resourceModel.Value.Data = data;
-                // checkVersion makes the update fail on a concurrent change; the exception is
+                // The envelope Version is a concurrency token, so a concurrent change fails the save; the exception is
                 // caught and reported as false.
-                storageSession.Update(resourceModel, checkVersion: true);
+                storageSession.Update(resourceModel);
 
                 _logger.LogDebug("Update resource data successful. ResourceId:" + resourceId);
                 return true;
@@ -267,7 +267,7 @@ namespace Grapecity.Enterprise.Server.Services
                         // A version conflict on any reference aborts the rest of the batch and the
                         // method returns false, with earlier updates still pending in the caller's
                         // session.
-                        storageSession.Update(referenceResFromStore, checkVersion: true);
+                        storageSession.Update(referenceResFromStore);
                     }
                 }
                 _logger.LogDebug("Delete resource references successful.");

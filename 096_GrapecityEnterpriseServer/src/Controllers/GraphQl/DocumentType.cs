@@ -531,7 +531,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
             {
                 // Old entities stored DeleteAfter value in seconds, so convert it to days.
                 // Note, this modifies the input object
-                storePolicy.Unit = DeleteAfterUnit.Days;
+                storePolicy.Unit = DeleteAfterUnit.Day;
                 storePolicy.DeleteAfter = storePolicy.DeleteAfter / 60 / 60 / 24; // Convert back to days
             }
         }

@@ -430,7 +430,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 
                         // The stored revision is read only to reuse its existing comment, so that
                         // this update does not replace the revision's comment.
-                        var revision = session.Get<Document>(documentId);
+                        var revision = session.Get<Document>(documentId, null);
 
                         session.Update(document, comment: revision.Comment);
                         session.ApplyChanges();
@@ -501,7 +501,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 
                         // The existing revision comment is reused here for the same reason as in
                         // the meta update.
-                        var revision = session.Get<Document>(documentId);
+                        var revision = session.Get<Document>(documentId, null);
 
                         session.Update(document, comment: revision.Comment);
                         session.ApplyChanges();
@@ -815,7 +815,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 
                         // The existing revision comment is reused so the hide-on-mobile change
                         // keeps the current comment.
-                        var revision = session.Get<Document>(documentId);
+                        var revision = session.Get<Document>(documentId, null);
 
                         session.Update(document, comment: revision.Comment);
                         session.ApplyChanges();
@@ -903,7 +903,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                     {
                         document.Value.HideInDocumentPortal = hideInDocumentPortal;
 
-                        var revision = session.Get<Document>(documentId);
+                        var revision = session.Get<Document>(documentId, null);
 
                         session.Update(document, comment: revision.Comment);
                         session.ApplyChanges();

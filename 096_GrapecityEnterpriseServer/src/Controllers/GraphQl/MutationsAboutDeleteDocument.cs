@@ -313,9 +313,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                     taskDTO.IsActive = false;
                     taskDTO.Task.StatusBeforeSoftDeleted = true;
                     task.Value.SetData(taskDTO);
-                    // The task record is updated with softDelete set, which keeps it visible to
-                    // the soft-delete query path used on restore.
-                    session.Update(task, softDelete: true);
+                    session.Update(task);
                 }
             }
         }
@@ -547,7 +545,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
             resourceReferences.ForEach(r => r.Value.Deleted = true);
             foreach (var resourceReference in resourceReferences)
             {
-                session.Update(resourceReference, softDelete: true);
+                session.Update(resourceReference);
             }
         }
         private static void DeleteDocumentsRevision(IStorageSession session, List<string> documentIds)
@@ -573,7 +571,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 refDocVersion.RemovedBy = session.CurrentUser.Key;
                 documentreferenceRevision.dr.Value.SetRemovedRefDocument(refDocVersion);
 
-                session.Update(documentreferenceRevision.dr, softDelete: false);
+                session.Update(documentreferenceRevision.dr);
             }
         }
         private static void RestoreDocumentsRevision(IStorageSession session, List<string> documentIds)
@@ -588,7 +586,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
             {
                 documentreferenceRevision.Value.RestoreRemovedRefDocument();
 
-                session.Update(documentreferenceRevision, softDelete: false);
+                session.Update(documentreferenceRevision);
             }
         }
 
@@ -662,7 +660,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                     scheduledTaskInfo.IsActive = true;
                     scheduledTaskInfo.Task.StatusBeforeSoftDeleted = null;
                     task.Value.SetData(scheduledTaskInfo);
-                    session.Update(task, softDelete: true);
+                    session.Update(task);
 
                     var quartzTasks = quartzScheduler.GetQuartzTaskListAsync(documentId).Result;
                     // The scheduler job is resumed only if it still exists there, because a hard

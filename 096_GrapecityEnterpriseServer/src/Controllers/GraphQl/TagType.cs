@@ -93,7 +93,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                                      where subDT == null
 
                                      select document;
-                                documentQuery1 = documentQuery1.Where(d => !d.IsDeleted && !d.IsSharedToConnections &&
+                                documentQuery1 = documentQuery1.Where(d => d.IsSoftDeleted != true &&
                                                                            (!isMobile || d.Value.HideOnMobile != true) &&
                                                                            (search == "" || d.Value.Title.ToUpper().Contains(search)) &&
                                                                            licensedKnownTypes.Contains(d.Value.DocumentType) && 
@@ -240,8 +240,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                                     on document.Id equals dt.Value.DocumentId into dTags
                                 from subDT in dTags.DefaultIfEmpty()
                                 where subDT == null
-                                && !document.IsDeleted
-                                && !document.IsSharedToConnections
+                                && document.IsSoftDeleted != true
                                 && (!isMobile || document.Value.HideOnMobile != true)
                                 && licensedKnownTypes.Contains(document.Value.DocumentType)
                                 && (document.Value.HideInDocumentPortal != true ||

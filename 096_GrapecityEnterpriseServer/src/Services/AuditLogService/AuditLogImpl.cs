@@ -17,7 +17,7 @@ namespace Grapecity.Enterprise.Server.Services.AuditLogService
     /// </summary>
     internal static class AuditLogImpl
     {
-        internal static void AddDocumentAuditLog(IStorageSession storageSession, IServiceProvider svcProvider, string actionType,
+        internal static void AddDocumentAuditLog(this IStorageSession storageSession, IServiceProvider svcProvider, string actionType,
            string documentId, string documentName, string documentType, string documentVersion, string description, bool isDraft = false)
         {
             // Without a service provider there is no audit service or request context to draw on,

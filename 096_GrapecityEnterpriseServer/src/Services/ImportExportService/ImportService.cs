@@ -1166,7 +1166,7 @@ public class ImportService : IImportService
                                 if (!string.IsNullOrEmpty(thumbnail))
                                 {
                                     resultValue.Document.Value.Thumbnail = thumbnail;
-                                    session.Update(resultValue.Document, operationName: "imported");
+                                    session.Update(resultValue.Document);
                                 }
                                 else
                                 {

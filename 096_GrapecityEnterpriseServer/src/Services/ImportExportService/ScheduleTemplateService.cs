@@ -22,11 +22,11 @@ namespace Grapecity.Enterprise.Server.Services.ImportExportService
         List<ScheduleTemplateViewModel> templates = new List<ScheduleTemplateViewModel>();
 
         /// <summary>
-        /// Type key of this resource; AssociateTypes ties it to the export template resource type.
+        /// Type key of this resource.
         /// </summary>
         public override string Type => "sys-st";
 
-        public override string[] AssociateTypes => new[] { new ExportTemplateService().Type };
+        // No associate types: the export template resource service (ExportTemplateService) is not in this build.
 
         public override Task InitImportResource(IStorageSession session, IServiceProvider serviceProvider, CancellationToken token)
         {

@@ -708,15 +708,14 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
                             session,
                             auditLogService,
                             HttpContext,
-                            action: "System Settings Import",
-                            resourceId: set.Id,
-                            resourceName: (set.Type == "sys-conf-ui") ? "System" : set.Name,
-                            resourceType: set.Type,
-                            resourceData: null,
-                            correlationId: correlationContextAccessor.CorrelationContext.CorrelationId,
-                            extensionData: null,
-                            description: "System settings imported successfully",
-                            strictCheckStatus: false
+                            actionType: "System Settings Import",
+                            documentId: set.Id,
+                            documentName: (set.Type == "sys-conf-ui") ? "System" : set.Name,
+                            documentType: set.Type,
+                            documentVersion: null,
+                            requestId: correlationContextAccessor.CorrelationContext.CorrelationId,
+                            link: null,
+                            description: "System settings imported successfully"
                         );
                     }
                 }
@@ -859,15 +858,14 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
                                 session,
                                 auditLogService,
                                 HttpContext,
-                                action: "System Settings Import",
-                                resourceId: set.Id,
-                                resourceName: (set.Type == "sys-conf-ui") ? "System" : set.Name,
-                                resourceType: set.Type,
-                                resourceData: null,
-                                correlationId: correlationContextAccessor.CorrelationContext.CorrelationId,
-                                extensionData: null,
-                                description: "System settings imported successfully",
-                                strictCheckStatus: false
+                                actionType: "System Settings Import",
+                                documentId: set.Id,
+                                documentName: (set.Type == "sys-conf-ui") ? "System" : set.Name,
+                                documentType: set.Type,
+                                documentVersion: null,
+                                requestId: correlationContextAccessor.CorrelationContext.CorrelationId,
+                                link: null,
+                                description: "System settings imported successfully"
                             );
                         }
                     }

@@ -2,6 +2,7 @@ using Grapecity.Enterprise.Server.Controllers;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage.Facade;
+using GrapeCity.Enterprise.Storage.Extension;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
