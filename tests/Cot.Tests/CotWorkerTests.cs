@@ -45,7 +45,8 @@ public sealed class CotTaskProcessor : IWorkerTaskProcessor
 public sealed class CotWorkerFixture : IAsyncLifetime
 {
     private const string Admin = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database=postgres";
-    private const string Seed = "akka.tcp://MonetDbCluster@127.0.0.1:52293";
+    private static readonly int SeedPort = FreePort(), SchedulePort = FreePort();
+    private static readonly string Seed = $"akka.tcp://MonetDbCluster@127.0.0.1:{SeedPort}";
     public const string DatasetId = "orders-dataset";
     public const string Token = "token-1";
     private readonly string _database = "cot_" + Guid.NewGuid().ToString("N").Substring(0, 12);
@@ -121,12 +122,12 @@ public sealed class CotWorkerFixture : IAsyncLifetime
         await _server.StartAsync();
         var serverUrl = _server.Urls.First();
 
-        _bootstrap = BootstrapNode.Start(new ClusterBaseConfig { LogLevel = "WARNING", HostName = "127.0.0.1", Port = 52293, SeedNodes = new[] { Seed } }, NullLogger.Instance);
+        _bootstrap = BootstrapNode.Start(new ClusterBaseConfig { LogLevel = "WARNING", HostName = "127.0.0.1", Port = SeedPort, SeedNodes = new[] { Seed } }, NullLogger.Instance);
         var monetConfig = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
         {
             ["MonetDbCluster:Server:MonetDbServerConfig:LogLevel"] = "WARNING",
             ["MonetDbCluster:Server:MonetDbServerConfig:HostName"] = "127.0.0.1",
-            ["MonetDbCluster:Server:MonetDbServerConfig:Port"] = "52294",
+            ["MonetDbCluster:Server:MonetDbServerConfig:Port"] = FreePort().ToString(),
             ["MonetDbCluster:Server:MonetDbServerConfig:SeedNodes:0"] = Seed,
             ["MonetDbCluster:Server:MonetDbServerConfig:MonetDbConnectionString"] = ConnectionString,
         }).Build();
@@ -137,7 +138,7 @@ public sealed class CotWorkerFixture : IAsyncLifetime
         {
             ["ScheduleConfig:Mode"] = "InProcess",
             ["ScheduleConfig:HostName"] = "127.0.0.1",
-            ["ScheduleConfig:Port"] = "52291",
+            ["ScheduleConfig:Port"] = SchedulePort.ToString(),
             ["ScheduleConfig:LogLevel"] = "WARNING",
         }).Build();
         var services = new ServiceCollection();
@@ -156,18 +157,27 @@ public sealed class CotWorkerFixture : IAsyncLifetime
             "--urls=http://127.0.0.1:0",
             "--Backend:ServerUrl=" + serverUrl,
             "--TempDataFileDirectory=" + Path.Combine(Path.GetTempPath(), _database),
-            "--WorkerConfig:LocalPort=52292",
+            "--WorkerConfig:LocalPort=" + FreePort(),
             "--WorkerConfig:Identities:0=cot",
             "--WorkerConfig:LocalHost=127.0.0.1",
             "--WorkerConfig:ServerHost=127.0.0.1",
             "--MonetDbCluster:Client:MonetDbClientConfig:HostName=127.0.0.1",
-            "--WorkerConfig:ServerPort=52291",
+            "--WorkerConfig:ServerPort=" + SchedulePort,
             "--WorkerConfig:LogLevel=WARNING",
             "--MonetDbCluster:Client:MonetDbClientConfig:LogLevel=WARNING",
-            "--MonetDbCluster:Client:MonetDbClientConfig:Port=52295",
+            "--MonetDbCluster:Client:MonetDbClientConfig:Port=" + FreePort(),
             "--MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0=" + Seed,
         }));
         for (var i = 0; i < 900 && (Registrations.IsEmpty || (await Schedule.QueryOneTypeWorker("cot"))?.Length is not > 0); i++) await Task.Delay(100);
+    }
+
+    private static int FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 
     public async Task<TaskResult> RunCotTask(string datasetId, string cotKey)

@@ -20,7 +20,8 @@ namespace MonetDbCluster.Tests;
 /// </summary>
 public sealed class ClusterFixture : IAsyncLifetime
 {
-    private const string Seed = "akka.tcp://MonetDbCluster@127.0.0.1:52310";
+    private static readonly int SeedPort = FreePort("127.0.0.1");
+    private static readonly string Seed = $"akka.tcp://MonetDbCluster@127.0.0.1:{SeedPort}";
     private const string Admin = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database=postgres";
     private readonly string _database = "mdbcluster_" + Guid.NewGuid().ToString("N");
     private readonly CancellationTokenSource _stop = new();
@@ -44,20 +45,20 @@ public sealed class ClusterFixture : IAsyncLifetime
 
         _bootstrap = BootstrapNode.Start(new ClusterBaseConfig
         {
-            LogLevel = "WARNING", HostName = "127.0.0.1", Port = 52310, SeedNodes = new[] { Seed }
+            LogLevel = "WARNING", HostName = "127.0.0.1", Port = SeedPort, SeedNodes = new[] { Seed }
         }, NullLogger.Instance);
 
         var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
         {
             ["MonetDbCluster:Server:MonetDbServerConfig:LogLevel"] = "WARNING",
             ["MonetDbCluster:Server:MonetDbServerConfig:HostName"] = "127.0.0.2",
-            ["MonetDbCluster:Server:MonetDbServerConfig:Port"] = "52311",
+            ["MonetDbCluster:Server:MonetDbServerConfig:Port"] = FreePort("127.0.0.2").ToString(),
             ["MonetDbCluster:Server:MonetDbServerConfig:SeedNodes:0"] = Seed,
             ["MonetDbCluster:Server:MonetDbServerConfig:MonetDbConnectionString"] =
                 $"Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database={_database}",
             ["MonetDbCluster:Client:MonetDbClientConfig:LogLevel"] = "WARNING",
             ["MonetDbCluster:Client:MonetDbClientConfig:HostName"] = "127.0.0.1",
-            ["MonetDbCluster:Client:MonetDbClientConfig:Port"] = "52312",
+            ["MonetDbCluster:Client:MonetDbClientConfig:Port"] = FreePort("127.0.0.1").ToString(),
             ["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = Seed,
             ["MonetDbCluster:Client:MonetDbClientConfig:WaitingForClusterReadyTimeout"] = "30",
         }).Build();
@@ -70,6 +71,15 @@ public sealed class ClusterFixture : IAsyncLifetime
         Client = _clientProvider.GetRequiredService<IMonetDbClusterClient>();
         Client.RegisterStop(_stop.Token);
         Node = await Client.SelectOneAvailableNodeAsync("test", TimeSpan.FromSeconds(30));
+    }
+
+    private static int FreePort(string host)
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Parse(host), 0);
+        listener.Start();
+        var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 
     public async Task DisposeAsync()

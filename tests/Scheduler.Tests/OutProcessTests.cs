@@ -19,7 +19,7 @@ public class OutProcessTests
     [Fact]
     public async Task ServiceProgram_FiresJobScheduledThroughProxy_AndRunsItsTaskOnTheProxy()
     {
-        const int servicePort = 52191, proxyPort = 52192;
+        int servicePort = SchedulerFixture.FreePort(), proxyPort = SchedulerFixture.FreePort();
         var serviceDir = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../095_BelrovanSchedulerService",
             Path.GetRelativePath(Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../..")), AppContext.BaseDirectory)));
         var start = new ProcessStartInfo("dotnet", "Belrovan.Scheduler.Service.dll")
@@ -30,7 +30,7 @@ public class OutProcessTests
             RedirectStandardError = true,
         };
         start.Environment["ScheduleConfig__Port"] = servicePort.ToString();
-        start.Environment["Urls"] = "http://127.0.0.1:52190";
+        start.Environment["Urls"] = "http://127.0.0.1:" + SchedulerFixture.FreePort();
         using var service = Process.Start(start)!;
         var output = new ConcurrentQueue<string>();
         service.OutputDataReceived += (_, e) => { if (e.Data != null) output.Enqueue(e.Data); };

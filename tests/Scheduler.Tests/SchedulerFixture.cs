@@ -128,8 +128,17 @@ public sealed class UpperCaseRunner : IWorkerTaskRunner
 /// </summary>
 public sealed class SchedulerFixture : IDisposable
 {
-    public const int ServicePort = 52091;
-    public const int WorkerPort = 52092;
+    public static readonly int ServicePort = FreePort();
+    public static readonly int WorkerPort = FreePort();
+
+    public static int FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
 
     private readonly ServiceProvider _service;
     private readonly ServiceProvider _worker;
