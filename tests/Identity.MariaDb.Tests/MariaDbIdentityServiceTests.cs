@@ -1,3 +1,6 @@
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Json;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.Identity.Services;
 using IdentityModel.Client;
@@ -34,7 +37,7 @@ public sealed class MariaDbIdentityHost : IdentityHost
 }
 
 /// <summary>
-/// The token job on MariaDB.
+/// The token and user jobs on MariaDB.
 /// </summary>
 public class MariaDbIdentityServiceTests : IClassFixture<MariaDbIdentityHost>
 {
@@ -64,5 +67,37 @@ public class MariaDbIdentityServiceTests : IClassFixture<MariaDbIdentityHost>
         var token = await RequestPasswordTokenAsync(_host, "admin", "admin");
         Assert.False(token.IsError, token.Error + " " + token.ErrorDescription);
         Assert.True((await RequestPasswordTokenAsync(_host, "admin", "wrong-password")).IsError);
+
+        // A reference token is a grant row in the database.
+        var reference = await _host.Client.RequestPasswordTokenAsync(new PasswordTokenRequest
+        {
+            Address = "http://localhost/connect/token",
+            ClientId = TokenHelper.ClientId,
+            ClientSecret = SecretGenerator.ConstSecret,
+            Scope = "openid profile server_portal",
+            UserName = "admin",
+            Password = "admin",
+            Parameters = { { "use-reference", "true" } }
+        });
+        Assert.False(reference.IsError, reference.Error + " " + reference.ErrorDescription);
+        Assert.DoesNotContain(".", reference.AccessToken);
+    }
+
+    [Fact]
+    public async Task AdminAddsAUserWhoCanSignInAndRemovesIt()
+    {
+        var admin = (await RequestPasswordTokenAsync(_host, "admin", "admin")).AccessToken;
+        Task<HttpResponseMessage> Send(HttpMethod method, string path, object body = null)
+        {
+            var request = new HttpRequestMessage(method, path) { Content = body == null ? null : JsonContent.Create(body) };
+            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", admin);
+            return _host.Client.SendAsync(request);
+        }
+
+        var added = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Post, "/api/v1/users", new { Username = "alice", Email = "alice@example.com", Password = "alice123" })).Content.ReadAsStringAsync());
+        Assert.False((await RequestPasswordTokenAsync(_host, "alice", "alice123")).IsError);
+
+        Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Delete, "/api/v1/users/" + (string)added["model"]["id"])).StatusCode);
+        Assert.True((await RequestPasswordTokenAsync(_host, "alice", "alice123")).IsError);
     }
 }

@@ -45,20 +45,25 @@ public class IdentityHost : IAsyncLifetime
 
     public HttpClient Client { get; private set; }
 
+    public IServiceProvider Services => _host.Services;
+
     public IPAddress RemoteAddress { get; set; } = IPAddress.Loopback;
 
     public async Task InitializeAsync()
     {
         await CreateDatabaseAsync();
-        // Security provider plug-ins built beside the tests go where the service looks for them.
-        var plugins = Path.Combine(AppContext.BaseDirectory, "SecurityProviders");
-        if (Directory.Exists(plugins))
+        // Security and external login provider plug-ins built beside the tests go where the service looks for them.
+        foreach (var folder in new[] { "SecurityProviders", "ExternalLoginProviders" })
         {
-            foreach (var file in Directory.GetFiles(plugins, "*", SearchOption.AllDirectories))
+            var plugins = Path.Combine(AppContext.BaseDirectory, folder);
+            if (Directory.Exists(plugins))
             {
-                var target = Path.Combine(ContentRoot, "SecurityProviders", Path.GetRelativePath(plugins, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
+                foreach (var file in Directory.GetFiles(plugins, "*", SearchOption.AllDirectories))
+                {
+                    var target = Path.Combine(ContentRoot, folder, Path.GetRelativePath(plugins, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target);
+                }
             }
         }
 

@@ -9,7 +9,7 @@ using GrapeCity.Enterprise.Identity.Services;
 using IdentityModel.Client;
 using Newtonsoft.Json.Linq;
 
-public class IdentityServiceTests : IClassFixture<IdentityHost>
+public partial class IdentityServiceTests : IClassFixture<IdentityHost>
 {
     private readonly IdentityHost _host;
 

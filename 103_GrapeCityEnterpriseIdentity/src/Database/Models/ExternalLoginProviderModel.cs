@@ -35,6 +35,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Models
         /// The provider's settings, kept as JSON in SettingsText.
         /// </summary>
         [NotMapped]
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public List<ConfigurationItem> Settings
         {
             get => string.IsNullOrEmpty(SettingsText) ? new List<ConfigurationItem>() : JsonConvert.DeserializeObject<List<ConfigurationItem>>(SettingsText);
