@@ -5,6 +5,7 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.DQL;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Model;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.SqlBuilder;
 using GrapeCity.Enterprise.AnalysisModel.ProviderInfo;
@@ -23,12 +24,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
         private readonly IModelContext _modelContext;
         private readonly ILogger _logger;
         private readonly QueryStatementBuilder _statementBuilder;
+        private readonly QueryEntityContext _queryContext;
 
         public QueryModelActuator(IModelContext modelContext, ILoggerFactory loggerFactory = null)
         {
             _modelContext = modelContext ?? throw new ArgumentNullException(nameof(modelContext));
             _logger = loggerFactory?.CreateLogger<QueryModelActuator>() ?? NullLogger<QueryModelActuator>.Instance;
             _statementBuilder = new QueryStatementBuilder(modelContext, loggerFactory);
+            _queryContext = new QueryEntityContext(modelContext);
         }
 
         public void SetGlobalFilter(ExpressionItem filter, IParameterCollection parameters)
@@ -42,8 +45,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
         }
 
         /// <summary>
-        /// Tables whose columns are attributes of the model or expressions over them are
-        /// supported; a table built over other query tables throws NotSupportedException.
+        /// The SQL of a query table. A table whose columns read other query tables, or are
+        /// measures evaluated in a query context (pivots), reads each such table as a sub-query.
         /// </summary>
         public QueryResult BuildQueryModel(QueryTable table)
         {
@@ -51,19 +54,30 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             {
                 throw new ArgumentNullException(nameof(table));
             }
+            return Build(table, column => column.Name);
+        }
+
+        /// <summary>Each column of the table is returned under the name the alias function gives it.</summary>
+        private QueryResult Build(QueryTable table, Func<QueryColumn, string> alias)
+        {
             var columns = table.QueryColumns.ToList();
-            if (columns.Any(column => !(column is AttributeColumn) && !(column is CalculatedColumn calculated && calculated.QueryContext == null)))
+            if (table is CombinationTable || table.FilterTables.Any() || columns.Any(column => !(column is AttributeColumn) && !(column is CalculatedColumn)))
             {
-                throw new NotSupportedException($"Query table '{table.GetType().Name}' over other query tables is not supported.");
+                throw new NotSupportedException($"Query table '{table.GetType().Name}' is not supported.");
+            }
+            if (columns.Any(column => column is CalculatedColumn calculated && calculated.QueryContext != null)
+                || columns.Select(column => column.QueryItem).Append(table.FilterContext?.Filter).Any(item => References(item).Any()))
+            {
+                return BuildNested(table, columns, alias);
             }
 
             var statement = _statementBuilder.CreateQueryFromQueryTable(table, null);
             var baseEntity = statement.BaseEntity;
             statement.Distinct |= table.Distinct;
-            statement.QueryItems.AddRange(columns.Select(column => ToPath(baseEntity, column.QueryItem, column.Name)));
+            statement.QueryItems.AddRange(columns.Select(column => ToPath(baseEntity, column.QueryItem, alias(column))));
             if (columns.Any(column => column.IsAggregate()))
             {
-                statement.GroupList.AddRange(columns.Where(column => !column.IsAggregate()).Select(column => ToPath(baseEntity, column.QueryItem, column.Name)));
+                statement.GroupList.AddRange(columns.Where(column => !column.IsAggregate()).Select(column => ToPath(baseEntity, column.QueryItem, alias(column))));
             }
             var orders = statement.OrderList.Select(item => ToPath(baseEntity, item, item.Alias)).ToList();
             statement.OrderList.Clear();
@@ -71,10 +85,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             statement.SetFilter(ToPath(baseEntity, statement.Filter, null));
 
             var syntaxProvider = SyntaxProviderFactory.GetSyntaxProvider(_modelContext.Provider);
-            var info = new SqlCommandBuilder(_modelContext, syntaxProvider).Build(statement);
+            var info = new SqlCommandBuilder(_queryContext, syntaxProvider).Build(statement);
             if (table.Limit.HasValue || table.Offset.HasValue)
             {
-                var sort = table.OrderByContext.Columns.Select(item => new SortDataField(item.DisplayName(), item.IsASC));
+                var sort = table.OrderByContext.Columns.Select(item => new SortDataField(SortName(columns, item, alias), item.IsASC));
                 info = syntaxProvider.LimitOffset(info, sort, table.Limit, table.Offset);
             }
             _logger.LogDebug("SQL of query table: {0}", info.Query);
@@ -95,6 +109,217 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
                 Entities = entities,
                 Parameters = parameters
             };
+        }
+
+        /// <summary>
+        /// The SQL of a parsed DQL statement (QueryParser.ParseQuery). Attributes written as
+        /// "entity.attribute" (AttributeMode.TableAttribute) become paths from the base entity;
+        /// the security and global filters that apply to the base entity are merged in.
+        /// </summary>
+        public QueryResult BuildQueryModel(QueryStatement statement)
+        {
+            if (statement == null)
+            {
+                throw new ArgumentNullException(nameof(statement));
+            }
+            var baseEntity = statement.BaseEntity;
+            Func<ExpressionItem, ExpressionItem> path = item => statement.AttributeModel == AttributeMode.TableAttribute ? ToPath(baseEntity, item, item?.Alias) : item;
+            var filters = _statementBuilder.CreateQueryFromQueryTable(new AttributeQueryTable(baseEntity), null);
+            var query = new QueryStatement { BaseEntity = baseEntity, Distinct = statement.Distinct || filters.Distinct };
+            query.QueryItems.AddRange(statement.QueryItems.Select(path));
+            query.GroupList.AddRange(statement.GroupList.Select(path));
+            query.OrderList.AddRange(statement.OrderList.Select(path));
+            query.SetFilter(path(statement.Filter));
+            query.MergeFilter(ToPath(baseEntity, filters.Filter, null));
+
+            var syntaxProvider = SyntaxProviderFactory.GetSyntaxProvider(_modelContext.Provider);
+            var info = new SqlCommandBuilder(_modelContext, syntaxProvider).Build(query);
+            if (statement.Limit.HasValue)
+            {
+                info = syntaxProvider.LimitOffset(info, Enumerable.Empty<SortDataField>(), (long)statement.Limit.Value, null);
+            }
+            _logger.LogDebug("SQL of DQL statement: {0}", info.Query);
+
+            // Each attribute path is walked from the base entity to find the entities it joins.
+            var entities = new List<string> { baseEntity };
+            foreach (var item in query.QueryItems.Concat(query.GroupList).Concat(query.OrderList).Append(query.Filter).Where(item => item != null).SelectMany(Flatten).Where(item => IsAttribute(item.Type)))
+            {
+                var entity = _modelContext.GetEntity(baseEntity);
+                foreach (var relationName in item.Value.ToString().Split('.').SkipLast(1))
+                {
+                    entity = entity?.GetSourceRelation(relationName)?.TargetEntity;
+                    entities.Add(entity?.Name);
+                }
+            }
+            return new QueryResult
+            {
+                Query = info.Query,
+                DataFields = info.DataFields,
+                PrimaryKeys = new AttributeQueryTable(baseEntity).GetPrimaryKeyFromModel(_modelContext).ToList(),
+                Entities = entities.Where(name => !string.IsNullOrEmpty(name)).Distinct().ToList(),
+                Parameters = _statementBuilder.UsedParameters.ToList()
+            };
+        }
+
+        private static IEnumerable<ExpressionItem> Flatten(ExpressionItem item)
+        {
+            return new[] { item }.Concat(item.Arguments.SelectMany(Flatten));
+        }
+
+        /// <summary>
+        /// The rows of the table's plain columns, each measure column joined to them from a
+        /// sub-query that evaluates it over its context's base table, grouped by the context's
+        /// group-by columns and matched to the row columns of the same name.
+        /// </summary>
+        private QueryResult BuildNested(QueryTable table, List<QueryColumn> columns, Func<QueryColumn, string> alias)
+        {
+            if (References(table.FilterContext?.Filter).Any(column => column.Table == table))
+            {
+                throw new NotSupportedException($"A filter over the columns of query table '{table.GetType().Name}' itself is not supported.");
+            }
+            var results = new List<QueryResult>();
+            var measures = columns.OfType<CalculatedColumn>().Where(column => column.QueryContext != null).ToList();
+            var rowColumns = columns.Where(column => !measures.Contains(column)).ToList();
+            var sources = new List<string>();
+            if (rowColumns.Any())
+            {
+                var rows = TableOver(table.BaseEntity, rowColumns.Select((column, i) => ("r" + i, column.QueryItem)), table.FilterContext?.Filter, results);
+                rows.Distinct = table.Distinct;
+                results.Add(Build(rows, column => column.Name));
+                sources.Add($"({results.Last().Query}) r");
+            }
+
+            var syntax = SyntaxProviderFactory.GetSyntaxProvider(_modelContext.Provider);
+            for (var m = 0; m < measures.Count; m++)
+            {
+                var context = measures[m].QueryContext;
+                if (context.FilterTables.Any())
+                {
+                    throw new NotSupportedException("A query context with filter tables is not supported.");
+                }
+                var groups = context.GroupByContext.Columns.ToList();
+                var items = groups.Select((column, i) => ("g" + i, column.Table == context.BaseTable ? new ExpressionItem(column, ExpressionType.Column) : column.QueryItem))
+                    .Append(("v", measures[m].QueryItem)).ToList();
+                var filter = context.FilterContext?.Filter;
+                if (!items.Any(item => References(item.Item2).Any()))
+                {
+                    // Nothing reads the base table's columns: the measure is evaluated on the model.
+                    filter = new FilterContext(new[] { context.BaseTable.FilterContext?.Filter, filter }.Where(item => item != null)).Filter;
+                }
+                results.Add(Build(TableOver(context.BaseTable.BaseEntity, items, filter, results), column => column.Name));
+                var keys = groups.Select((column, i) => (row: rowColumns.FindIndex(row => row.Name == column.Name), i)).Where(key => key.row >= 0)
+                    .Select(key => $"({Field("r", "r" + key.row)} = {Field("a" + m, "g" + key.i)} OR ({Field("r", "r" + key.row)} IS NULL AND {Field("a" + m, "g" + key.i)} IS NULL))");
+                sources.Add(sources.Count == 0 ? $"({results.Last().Query}) a{m}" : $"LEFT OUTER JOIN ({results.Last().Query}) a{m} ON {string.Join(" AND ", keys.DefaultIfEmpty("1 = 1"))}");
+            }
+
+            var fields = columns.Select(column => measures.Contains(column) ? Field("a" + measures.IndexOf((CalculatedColumn)column), "v") : Field("r", "r" + rowColumns.IndexOf(column)));
+            var info = new QueryInfo($"SELECT {string.Join(", ", fields.Zip(columns, (field, column) => field + " AS " + syntax.Format(alias(column))))} FROM {string.Join(" ", sources)}",
+                columns.Select(column => new DataField(column.Name, alias(column), typeof(object))).ToArray());
+            var sort = table.OrderByContext.Columns.Select(item => new SortDataField(SortName(columns, item, alias), item.IsASC)).ToList();
+            if (table.Limit.HasValue || table.Offset.HasValue)
+            {
+                info = syntax.LimitOffset(info, sort, table.Limit, table.Offset);
+            }
+            else if (sort.Any())
+            {
+                info = new QueryInfo(info.Query + " ORDER BY " + string.Join(", ", sort.Select(field => syntax.Format(field.Name) + (field.Ascending ? " ASC" : " DESC"))), info.DataFields);
+            }
+            _logger.LogDebug("SQL of query table: {0}", info.Query);
+
+            return new QueryResult
+            {
+                Query = info.Query,
+                DataFields = info.DataFields,
+                PrimaryKeys = table.GetPrimaryKeyFromModel(_modelContext).ToList(),
+                Entities = results.SelectMany(result => result.Entities).Where(name => _queryContext.GetEntity(name) is not QueryEntity).Distinct().ToList(),
+                Parameters = results.SelectMany(result => result.Parameters).Concat(table.LocalFilterParameters?.Parameters ?? Enumerable.Empty<IQueryParameter>()).Distinct().ToList()
+            };
+
+            string Field(string source, string name) => source + "." + syntax.Format(name);
+        }
+
+        /// <summary>
+        /// A table of the named columns over the model entity, or, when the items read the columns
+        /// of a query table, over the query entity of that table.
+        /// </summary>
+        private QueryTable TableOver(string baseEntity, IEnumerable<(string Name, ExpressionItem Item)> items, ExpressionItem filter, List<QueryResult> results)
+        {
+            var list = items.ToList();
+            var tables = list.SelectMany(item => References(item.Item)).Select(column => column.Table).Distinct().ToList();
+            if (tables.Count > 1)
+            {
+                throw new NotSupportedException("Columns that read more than one query table are not supported.");
+            }
+            var entity = tables.Count == 1 ? Wrap(tables[0], results) : null;
+            var table = new AttributeQueryTable(entity?.Name ?? baseEntity);
+            table.AddColumns(list.Select(item => new CalculatedColumn(Replace(item.Item, entity, tables.FirstOrDefault()), null, item.Name)));
+            table.SetFilterContext(new FilterContext(Replace(filter, entity, tables.FirstOrDefault())));
+            return table;
+        }
+
+        /// <summary>The query table as a query entity, its columns named c0, c1 … in their order.</summary>
+        private QueryEntity Wrap(QueryTable table, List<QueryResult> results)
+        {
+            var columns = table.QueryColumns.ToList();
+            var result = Build(table, column => "c" + columns.FindIndex(c => ReferenceEquals(c, column)));
+            results.Add(result);
+            var fields = columns.Select((column, i) => new DataField("c" + i, "c" + i, TypeOf(column.QueryItem))).ToArray();
+            var entity = new QueryEntity(new QueryResult { Query = result.Query, DataFields = fields, PrimaryKeys = new string[0] }, "cte" + _queryContext.Count);
+            _queryContext.Add(entity);
+            return entity;
+        }
+
+        /// <summary>
+        /// A copy of the expression in which each column of the table reads the query entity's
+        /// field, and a column of another table is replaced by the expression it stands for.
+        /// </summary>
+        private static ExpressionItem Replace(ExpressionItem item, QueryEntity entity, QueryTable table)
+        {
+            if (item == null)
+            {
+                return null;
+            }
+            if (item.Value is QueryColumn column)
+            {
+                if (entity == null || column.Table != table)
+                {
+                    return column is CalculatedColumn calculated && calculated.QueryContext != null
+                        ? throw new NotSupportedException($"A measure column '{column.Name}' read from another query table is not supported.")
+                        : Replace(column.QueryItem, entity, table);
+                }
+                var index = table.QueryColumns.ToList().FindIndex(c => ReferenceEquals(c, column));
+                return new ExpressionItem(entity.Name + ".c" + index, ExpressionType.Attribute);
+            }
+            var copy = new ExpressionItem(item.Value, item.Type, item.Arguments.Select(argument => Replace(argument, entity, table)));
+            copy.IsASC = item.IsASC;
+            return copy;
+        }
+
+        /// <summary>The name a sort item is returned under: that of the column of its name.</summary>
+        private static string SortName(List<QueryColumn> columns, ExpressionItem item, Func<QueryColumn, string> alias)
+        {
+            var column = columns.FirstOrDefault(c => c.Name == item.DisplayName());
+            return column == null ? item.DisplayName() : alias(column);
+        }
+
+        /// <summary>The columns of other query tables that the expression reads.</summary>
+        private static IEnumerable<QueryColumn> References(ExpressionItem item)
+        {
+            return item == null ? Enumerable.Empty<QueryColumn>() : Flatten(item).Select(node => node.Value).OfType<QueryColumn>();
+        }
+
+        /// <summary>The type of a model attribute or of a column read through; a function takes its first argument's type.</summary>
+        private Type TypeOf(ExpressionItem item)
+        {
+            if (item.Value is QueryColumn column)
+            {
+                return TypeOf(column.QueryItem);
+            }
+            if (item.Arguments.Count == 0)
+            {
+                return _modelContext.GetEntity(item.GetEntityName())?.GetAttribute(item.Value?.ToString().LastName())?.TypeName ?? typeof(object);
+            }
+            return item.Arguments.Select(TypeOf).FirstOrDefault(type => type != typeof(object)) ?? typeof(object);
         }
 
         /// <summary>True when joining one of the entities to the base entity can repeat base rows.</summary>
@@ -129,7 +354,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             var entity = item.GetEntityName();
             if (item.Arguments.Count == 0 && IsAttribute(item.Type) && !string.IsNullOrEmpty(entity))
             {
-                var attribute = item.GetColumnName();
+                var attribute = item.Value.ToString().LastName();
                 var path = string.Equals(entity, baseEntity, StringComparison.OrdinalIgnoreCase)
                     ? new[] { attribute }
                     : _modelContext.GetPath(baseEntity, entity, attribute);
