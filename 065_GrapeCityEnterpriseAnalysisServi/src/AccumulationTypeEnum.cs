@@ -31,7 +31,11 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
 
         // Other spellings of the same kinds.
         Count = Cnt,
-        Average = Avg
+        Average = Avg,
+        // The COT pivot builder (076) tests an average accumulation of an average value under
+        // these names too.
+        Cum = Avg,
+        None = Avg
     }
 
 }

@@ -25,12 +25,20 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         Dst,
         [EnumMember(Value = "fst")]
         Fst,
+        // A raw (not aggregated) value.
+        [EnumMember(Value = "none")]
+        none,
 
         // Other spellings of the same kinds.
         Count = Cnt,
         Average = Avg,
         DistinctCount = Dst,
         FirstValue = Fst,
-        FIRST = Fst
+        FIRST = Fst,
+        COUNT = Cnt,
+        DST = Dst,
+        Distinct = Dst,
+        FST = Fst,
+        First = Fst
     }
 }

@@ -30,6 +30,16 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
 
         // Other spellings of the same kinds.
         Percent = Percentage,
-        DateOffset = DateTimeOffset
+        DateOffset = DateTimeOffset,
+        ACC_VAL = Accumulation,
+        AGG_VAL = Aggregation,
+        PERCENT_VAL = Percentage,
+        RANK_VAL = Rank,
+        RankValue = Rank,
+        IDENTITY_VAL = Identity,
+        // The date offset (relative value) is the kind the COT pivot builder keeps out of its
+        // group and filter-join stages.
+        RelativeValue = DateTimeOffset,
+        Summary = DateTimeOffset
     }
 }

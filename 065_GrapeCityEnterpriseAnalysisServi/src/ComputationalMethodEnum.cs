@@ -30,6 +30,12 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         Average = Avg,
         AVG = Avg,
         DistinctCount = Dst,
-        CountDistinct = Dst
+        CountDistinct = Dst,
+        SUM = Sum,
+        COUNT = Cnt,
+        MAX = Max,
+        MIN = Min,
+        DISTINCT = Dst,
+        Distinct = Dst
     }
 }

@@ -40,5 +40,11 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         // Other spellings: the ISO week starts on Monday.
         StartByMonday = ISO_8601,
         FirstDayOfWeekIsMonday = ISO_8601,
+        // The COT pivot builder (076) writes the database's ISO week for these two names, and its
+        // Sunday-based week (week 1 holds 1 January) for the other two.
+        DefaultWeekOfYear = ISO_8601,
+        UnitedState = ISO_8601,
+        EuropeStandard = Western_traditional,
+        WeekOfYear = Western_traditional,
     }
 }

@@ -30,6 +30,10 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         ValueDifferences = Difference,
         CHANGE_VALUE = Difference,
         PMDifferenceRate = PercentDifference,
-        PERCENT_OF_PERIOD = PercentDifference
+        PERCENT_OF_PERIOD = PercentDifference,
+        Alter = Value,
+        OffsetPercent = Ratio,
+        Sub = Difference,
+        PercentSub = PercentDifference
     }
 }

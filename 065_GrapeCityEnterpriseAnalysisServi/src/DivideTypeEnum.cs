@@ -22,6 +22,18 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         DIVIDE_NONE = Group,
         ALL = Group,
         DIVIDE_TABLE = Partition,
-        Column = Partition
+        Column = Partition,
+        // The names the COT pivot SQL builder (076) uses. Partition values are computed as windows
+        // over the context table, where their base aggregates are added (stage "First"); group
+        // values get their own grouped tables.
+        AllRows = Partition,
+        First = Partition,
+        Calculation = Partition,
+        Dimension = Partition,
+        Specific = Partition,
+        OverSeries = Partition,
+        BelongModel = Group,
+        Grand = Group,
+        OverXAxis = Group
     }
 }

@@ -38,6 +38,26 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         WildcardContains = Contain,
         FilterByIsEmpty = MatchWord,
         EqualsValues = MatchWord,
-        WildcardEquals = MatchWord
+        WildcardEquals = MatchWord,
+        // The names the COT SQL builders (076) use. Their pivot switch handles the four wildcard
+        // kinds alike, so each Wildcard* name only has to stand for a different one of them.
+        exact = Exact,
+        range = Range,
+        AbsoluteRange = Range,
+        InBetween = Range,
+        moreThan = Greater,
+        AbsoluteLeftRange = Greater,
+        GreaterThan = Greater,
+        lessThan = Less,
+        AbsoluteRightRange = Less,
+        LessThan = Less,
+        prefix = StartWith,
+        suffix = EndWith,
+        contain = Contain,
+        wildcard = MatchWord,
+        Wildcard = MatchWord,
+        WildcardKeepCase = StartWith,
+        WildcardIgnoreCase = EndWith,
+        WildcardInvertedKeepCase = Contain
     }
 }

@@ -13,12 +13,12 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         auto,
         manual,
         value,
-        topN,
 
         Auto = auto,
         Manual = manual,
         Value = value,
-        TopN = topN,
+        // The raw-table builder (076) numbers rows by an automatic order under this name.
+        TopN = auto,
         AUTO = auto,
         MANUAL = manual,
         DATA = value,

@@ -17,6 +17,7 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
 
         // Other spellings of the same kinds.
         ASC = Asc,
-        Descending = Desc
+        Descending = Desc,
+        DESC = Desc
     }
 }

@@ -33,6 +33,42 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         DatetimePart = Year | Quarter | Month | Week | Day | Hour | Minute | Second | Millisecond,
         // The date without its time of day.
         DATE = 1 << 9,
+        // Further parts the COT SQL builders (076) extract.
+        WeekDay = 1 << 10,
+        WeekOfMonth = 1 << 11,
+        DayOfYear = 1 << 12,
+        HalfYear = 1 << 13,
+        Time = 1 << 14,
+
+        // Other spellings. Origin, Raw, Default, Value and expanded are the column itself; the
+        // week shifted as a US week is the week.
+        Origin = None,
+        Raw = None,
+        Default = None,
+        Value = None,
+        expanded = None,
+        All = DatetimePart,
+        YEAR = Year,
+        year = Year,
+        halfYear = HalfYear,
+        QUARTER = Quarter,
+        quarter = Quarter,
+        MONTH = Month,
+        month = Month,
+        WEEK = Week,
+        week = Week,
+        USWEEK = Week,
+        WeekOfYear = Week,
+        DAY = Day,
+        day = Day,
+        DayOfWeek = WeekDay,
+        HOUR = Hour,
+        hour = Hour,
+        MINUTE = Minute,
+        minute = Minute,
+        SECOND = Second,
+        second = Second,
+        time = Time,
     }
 
     /// <summary>
@@ -68,6 +104,10 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         HaveConsecutiveRankings = Dense,
         Ordinal = Unique,
         Serialize = Unique,
+        // The COT pivot builder (076) writes COUNT over a range frame for Count, which ranks ties
+        // like ModifiedCompetition, and ROW_NUMBER for RowNumber.
+        Count = ModifiedCompetition,
+        RowNumber = Unique,
     }
 
 }

@@ -389,8 +389,8 @@ namespace Grapecity.Enterprise.Server
 
                         var docTypeLocales = LocaleMigrateHelper.GetDocTypeLocales();
                         var docExtLocales = LocaleMigrateHelper.GetDocExtLocales();
-                        docTypeLocales.ForEach(t => session.Add(new DocTypeLocale(t.DocType, t.Locale, t.FriendlyName)));
-                        docExtLocales.ForEach(t => session.Add(new DocExtLocale(t.DocType, t.Locale, t.FriendlyName)));
+                        docTypeLocales.ForEach(t => session.Add(new DocTypeLocale(t.Locale, t.DocType, t.FriendlyName)));
+                        docExtLocales.ForEach(t => session.Add(new DocExtLocale(t.Locale, t.DocType, t.FriendlyName)));
                         session.ApplyChanges();
                         // The flag is written only after ApplyChanges succeeds; any exception
                         // skips it, so the refresh is retried on the next start.

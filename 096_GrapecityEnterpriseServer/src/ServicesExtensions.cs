@@ -559,6 +559,18 @@ namespace Grapecity.Enterprise.Server
       }
     }
 
+    /// <summary>
+    /// The server runs the schedule service itself ("ScheduleConfig:Mode" InProcess, the default)
+    /// or joins the separate scheduler service as its proxy.
+    /// </summary>
+    internal static void AddScheduler(this IServiceCollection services, IConfiguration configuration)
+    {
+      if (configuration.GetValue("ScheduleConfig:Mode", Grapecity.Enterprise.Scheduler.Configuration.ServiceMode.InProcess) == Grapecity.Enterprise.Scheduler.Configuration.ServiceMode.InProcess)
+        Grapecity.Enterprise.Scheduler.Schedule.ServiceProviderExtension.AddScheduleService(services, configuration);
+      else
+        Grapecity.Enterprise.Scheduler.Proxy.ServiceProviderExtension.AddScheduleServiceProxy(services, configuration);
+    }
+
     internal static void AddInternalSchedules(this IServiceCollection services)
     {
       // 任务服务中自动清理数据任务处理器

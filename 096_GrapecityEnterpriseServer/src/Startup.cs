@@ -164,6 +164,7 @@ namespace Grapecity.Enterprise.Server
             services.AddSingleton<Services.IDocumentPermissionService, Services.DocumentPermissionService>();
             services.AddSingleton<Services.ITenantEventProcess, Services.TenantEventProcess>();
             services.AddSingleton<Services.IUserEventProcess, Services.UserEventProcess>();
+            services.AddScheduler(this.Configuration);
             services.AddInternalSchedules();
             services.AddProxyLongRunningTasks(this.Configuration);
             services.AddLongRunningTasks();
@@ -347,9 +348,9 @@ namespace Grapecity.Enterprise.Server
 
             var scheduleService = serviceProvider.GetService<IScheduleService>();
 
-            // GetService may return null here, and a null value would make this call throw during
-            // start-up.
             scheduleService.UseTaskLocalization(serviceProvider);
+            scheduleService.RegisterStop(applicationLifetime.ApplicationStopping);
+            scheduleService.Start();
         }
 
         /// <summary>

@@ -48,6 +48,30 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
         GroupValue_After_AVG,
         GroupFilter,
         ContextReduce,
-        ContextHandle
+        ContextHandle,
+
+        // The names the pipeline steps register and look up. Dimension and Value are the sources
+        // of the group tables before and after the calc filter: the filter table, and the filter
+        // table joined to the reduced context.
+        Dimension = Filter,
+        Value = FilterJoin,
+        ContextBeforeFilter = GroupAggregation_Before,
+        ContextAfterFilter = GroupAggregation_After,
+        ValueBeforeFilter = GroupValue_Before,
+        ValueAfterFilter = GroupValue_After,
+        ValueBeforeFilterAndOnAvg = GroupValue_Before_AVG,
+        ValueAfterFilterAndOnAvg = GroupValue_After_AVG,
+        ContextCalcField_Before = AppendCalcValue_Before_Original,
+        ContextCalcField_After = AppendCalcValue_After_Original,
+        ContextCalcField_Before_AVG = AppendCalcValue_Before_Avg,
+        ContextCalcField_After_AVG = AppendCalcValue_After_Avg,
+        ContextCalcField_Before_JoinCalcValues = AppendCalcValue_Before_Union,
+        ContextCalcField_After_JoinCalcValues = AppendCalcValue_After_Union,
+        AppendTableMoving = AppendCalcValue_Before_Union,
+        AppendTableMovingFilter = AppendCalcValue_After_Union,
+        GroupAppendTableMoving = GroupValue_Before,
+        GroupAppendTableMovingFilter = GroupValue_After,
+        ExcludingMoving = PartitionUnionTable,
+        ExcludingMovingGroup = GroupUnionTable
     }
 }

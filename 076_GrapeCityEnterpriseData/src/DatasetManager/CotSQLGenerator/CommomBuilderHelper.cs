@@ -86,7 +86,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                     return $" {name} {logicalClause} '%{pattern}' {escapeClause} ";
                 case FilterByTypeEnum.Contains:
                     return $" {name} {logicalClause} '%{pattern}%' {escapeClause} ";
-                case FilterByTypeEnum.Equals:
+                case FilterByTypeEnum.WildcardEquals:
                     return $" {name} {logicalClause} '{pattern}' {escapeClause} ";
                 default:
                     throw Exceptions.FilterByTypeNotSupported();
@@ -382,7 +382,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                     WeekType actualWeekType;
                     if (this._extensionInfo != null)
                     {
-                        if (this._extensionInfo.TryGetValue(nameof(ColumnVariables.WeekType), out var value))
+                        if (this._extensionInfo.TryGetValue(nameof(ExtensionInfo.WeekType), out var value))
                         {
                             if (value != null)
                             {

@@ -195,11 +195,11 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                                         // hold plain values, so they take the numeric path below.
                                         if (dimension.Column.SubColumnType == SubColumnTypeEnum.None && value is DateTime dateTimeValue)
                                         {
-                                            literal = FormatDateTimeWithDialect(dateTimeValue);
+                                            literal = ConvertToMySqlTimestampWithFormat(dateTimeValue);
                                         }
                                         else if (dimension.Column.SubColumnType == SubColumnTypeEnum.None && DateTime.TryParse(value.ToString(), out var parsedDateTime))
                                         {
-                                            literal = FormatDateTimeWithDialect(parsedDateTime);
+                                            literal = ConvertToMySqlTimestampWithFormat(parsedDateTime);
                                         }
                                         else
                                         {
@@ -209,11 +209,11 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                                     case ColumnLogicalDataType.Date:
                                         if (dimension.Column.SubColumnType == SubColumnTypeEnum.None && value is DateTime dateValue)
                                         {
-                                            literal = FormatDateByDialect(dateValue);
+                                            literal = ConvertToMySqlDateWithFormat(dateValue);
                                         }
                                         else if (dimension.Column.SubColumnType == SubColumnTypeEnum.None && DateTime.TryParse(value.ToString(), out var parsedDate))
                                         {
-                                            literal = FormatDateByDialect(parsedDate);
+                                            literal = ConvertToMySqlDateWithFormat(parsedDate);
                                         }
                                         else
                                         {
@@ -223,13 +223,13 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                                     case ColumnLogicalDataType.Text:
                                         {
                                             bool isChange;
-                                            literal = " '" + _commomHelper.ReplaceEscapeCharacters(value.ToString(), castAsString: false, out isChange, ColumnLogicalDataType.Number) + "' ";
+                                            literal = " '" + _commomHelper.ReplaceEscapeCharacters(value.ToString(), isLikeClause: false, out isChange, ColumnLogicalDataType.Number) + "' ";
                                             break;
                                         }
                                     default:
                                         {
                                             bool isChange;
-                                            literal = " '" + _commomHelper.ReplaceEscapeCharacters(value.ToString(), castAsString: false, out isChange, ColumnLogicalDataType.Number) + "' ";
+                                            literal = " '" + _commomHelper.ReplaceEscapeCharacters(value.ToString(), isLikeClause: false, out isChange, ColumnLogicalDataType.Number) + "' ";
                                             break;
                                         }
                                 }
@@ -313,7 +313,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 return " " + doubleValue.ToString("R", CultureInfo.InvariantCulture) + " ";
             }
             bool isChange;
-            return " '" + _commomHelper.ReplaceEscapeCharacters(text, castAsString: false, out isChange, ColumnLogicalDataType.Number) + "' ";
+            return " '" + _commomHelper.ReplaceEscapeCharacters(text, isLikeClause: false, out isChange, ColumnLogicalDataType.Number) + "' ";
         }
 
         private bool NeedToUseChineseCharacterOrder(Dimension dimension)
@@ -333,7 +333,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
         /// and after filter, and each non-summary calc value is handled only in the phase that
         /// CheckAfterFilterAndGroup reports.
         /// </summary>
-        private void CreateGroupTables(bool afterFilter)
+        private void CreateGroupTables(bool afterFilter = false)
         {
             if (_model.CalcValues == null)
             {
@@ -459,7 +459,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                     SQLSelectQuery query = new SQLSelectQuery();
                     // Carries over every column of the value table, so the new clause can replace
                     // it for later steps.
-                    SelectItemsAddRange(query, with.WithClasue.SelectItems, with.Alias, listOnly: true);
+                    SelectItemsAddRange(query, with.WithClasue.SelectItems, with.Alias, needAlias: true);
                     string sumExpr = $"{"CAST"}({(implicitWindowColumn.SumExpr as WindowItem).QuotedAlias} {"AS"} {"DOUBLE"})";
                     string countAlias = (implicitWindowColumn.CountExpr as WindowItem).QuotedAlias ?? string.Empty;
                     // A zero count yields NULL instead of dividing by zero. The sum is cast to

@@ -166,7 +166,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
             }
         }
 
-        private void JoinGroupTablesToContextTable(bool afterFilter)
+        private void JoinGroupTablesToContextTable(bool afterFilter = false)
         {
             var groupValueTables = GetGroupValueTableList(afterFilter);
             if (groupValueTables.Count > 0)
@@ -185,7 +185,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
         #endregion
 
         #region SQL组装流水线
-        private void AppendCalcFieldOnContextTablePipeline(bool afterFilter)
+        private void AppendCalcFieldOnContextTablePipeline(bool afterFilter = false)
         {
             var newAccumulationExists = false;
             if (_model.CalcValues != null)

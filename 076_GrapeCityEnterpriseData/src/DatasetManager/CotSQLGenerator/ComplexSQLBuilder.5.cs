@@ -296,7 +296,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 orderedDimensions.Add(orders[i]);
             }
             outputQuery.SelectItems.AddRange(orderedDimensions);
-            var values = finalTable.WithClasue.SelectItems.Where(x => (x.AggregationValueType == AggregationValueType.None || x.AggregationValueType == AggregationValueType.First)).Select(x => CreateSimpleItem(x)).ToList();
+            var values = finalTable.WithClasue.SelectItems.Where(x => (x.AggregationValueType == AggregationValueType.Value || x.AggregationValueType == AggregationValueType.First)).Select(x => CreateSimpleItem(x)).ToList();
             if (_model.Values != null)
             {
                 foreach (var value in _model.Values)

@@ -216,7 +216,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
         {
             switch (treatDuplicateAsType)
             {
-                case TreatDuplicateAsEnum.Rank:
+                case TreatDuplicateAsEnum.Competition:
                     return "RANK";
                 case TreatDuplicateAsEnum.Count:
                     return "COUNT";

@@ -39,7 +39,39 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
         PercentValue_Partition,
         DateOffsetValue,
         Order,
-        OrderDST
+        OrderDST,
+
+        // The names the window builders tag their columns with. "WithDivideColumn", "OverSeries"
+        // and "TotalRows" are the partition kinds, the others the group kinds; the "Average" forms
+        // are the count parts of an average of averages.
+        AggregationOverSeries = AggregationValue_Partition,
+        AggregationOverXAxis = AggregationValue_Group,
+        AggregationAvgOnAvgWithDivideColumn = AggregationValue_Partition_SumForAvgOnAvg,
+        AggregationAvgOnAvgWithoutDivideColumn = AggregationValue_Group_SumForAvgOnAvg,
+        CountForAvgOnAvg = AggregationValue_Partition_CountForAvgOnAvg,
+        CountForAvgOnAvgOverXAxis = AggregationValue_Group_CountForAvgOnAvg,
+        AccumulationWithDivideColumn = AccumulationValue_Running_Partition,
+        AccumulationWithoutDivideColumn = AccumulationValue_Running_Group,
+        AccumulationAvgOnAvgWithDivideColumn = AccumulationValue_Running_Partition_SumForAvgOnAvg,
+        AccumulationAvgOnAvgWithoutDivideColumn = AccumulationValue_Running_Group_SumForAvgOnAvg,
+        AccumulationAvgOnAvgWithDivideColumnAverage = AccumulationValue_Running_Partition_CountForAvgOnAvg,
+        AccumulationAvgOnAvgWithoutDivideColumnAverage = AccumulationValue_Running_Group_CountForAvgOnAvg,
+        SumTotalRows = AccumulationValue_Moving_Partition,
+        SumTotalColumns = AccumulationValue_Moving_Group,
+        MovingAccumulationAvgWithDivideColumn = AccumulationValue_Moving_Partition,
+        MovingAccumulationAvgWithoutDivideColumn = AccumulationValue_Moving_Group,
+        MovingAvgOnAvgWithDivideColumn = AccumulationValue_Moving_Partition_SumForAvgOnAvg,
+        MovingAvgOnAvgWithoutDivideColumn = AccumulationValue_Moving_Group_SumForAvgOnAvg,
+        MovingAvgOnAvgWithDivideColumnAverage = AccumulationValue_Moving_Partition_CountForAvgOnAvg,
+        MovingAvgOnAvgWithoutDivideColumnAverage = AccumulationValue_Moving_Group_CountForAvgOnAvg,
+        RankTotalRows = RankValue_Partition,
+        RankTotalColumns = RankValue_Group,
+        RankAfterFiltersTotalRows = RankValue_Partition_Filter,
+        RankAfterFiltersTotalColumns = RankValue_Group_Filter,
+        PercentTotalRows = PercentValue_Partition,
+        PercentTotalColumns = PercentValue_Group,
+        IdentityValueOverSeries = IdentityValue_Partition,
+        IdentityValueOverXAxis = IdentityValue_Group
     }
 
     #endregion
@@ -112,7 +144,24 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
         GUID,
         Binary,
         DateTimeOffset,
-        DateOffset
+        DateOffset,
+
+        // Other spellings of the same types.
+        String = Text,
+        Bool = Boolean,
+        Guid = GUID,
+        Datetimeoffset = DateTimeOffset,
+        OlapDateTime = DateTimeOffset
+    }
+    #endregion
+
+    #region LogicOperator
+    /// <summary>
+    /// Logical operators whose names are written into generated conditions.
+    /// </summary>
+    internal enum LogicOperator
+    {
+        AND
     }
     #endregion
 

@@ -16,6 +16,10 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 Arguments = new List<WhereClauseAttribute>(arguments);
             }
         }
+        public WhereClauseAttribute(string value, AttributeType type, params WhereClauseAttribute[] arguments)
+            : this(value, type, (IEnumerable<WhereClauseAttribute>)arguments)
+        {
+        }
         public string Value { get; set; }
         public AttributeType Type { get; set; }
         /// <summary>

@@ -479,7 +479,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					}
 					else
 					{
-						return obj => !IsNull(obj) && obj.Equal(rightValue1, resultType);
+						return obj => !IsNull(obj) && FunctionHelper.Equal(obj, rightValue1, resultType);
 					}
 				case "<":
 					if (IsNull(rightValue1))
@@ -490,7 +490,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : obj.LessThan(rightValue1);
+						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.LessThan(obj, rightValue1);
 					}
 				case ">":
 					if (IsNull(rightValue1))
@@ -499,7 +499,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : obj.GreaterThan(rightValue1);
+						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.GreaterThan(obj, rightValue1);
 					}
 				case "<=":
 					if (IsNull(rightValue1))
@@ -508,7 +508,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : obj.LessThanOrEqual(rightValue1);
+						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.LessThanOrEqual(obj, rightValue1);
 					}
 				case ">=":
 					if (IsNull(rightValue1))
@@ -517,7 +517,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : obj.GreaterThanOrEqual(rightValue1);
+						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.GreaterThanOrEqual(obj, rightValue1);
 					}
 				case "!=":
 					if (IsNull(rightValue1))
@@ -529,7 +529,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					{
 						// A null left value counts as different from a non-null right value, so
 						// such rows pass.
-						return obj => IsNull(obj) || obj.NotEqual(rightValue1, resultType);
+						return obj => IsNull(obj) || FunctionHelper.NotEqual(obj, rightValue1, resultType);
 					}
 				case "is":
 					return obj => IsNull(obj);
@@ -543,7 +543,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					else
 					{
 						// Both bounds are inclusive. For example, 5 BETWEEN 1 AND 5 is true.
-						return obj => IsNull(obj) ? (bool?)null : (obj.GreaterThanOrEqual(rightValue1) && obj.LessThanOrEqual(rightValue2));
+						return obj => IsNull(obj) ? (bool?)null : (FunctionHelper.GreaterThanOrEqual(obj, rightValue1) && FunctionHelper.LessThanOrEqual(obj, rightValue2));
 					}
 				case "startswith":
 					// These patterns use the SQL LIKE wildcard. For example, "ab" gives "ab%" for
@@ -555,7 +555,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : obj.Like(pattern_startswith);
+						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.Like(obj, pattern_startswith);
 					}
 				case "notstartswith":
 					var pattern_notstartswith = $"{rightValue1}%";
@@ -565,7 +565,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : obj.NotLike(pattern_notstartswith);
+						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.NotLike(obj, pattern_notstartswith);
 					}
 				case "endswith":
 					var pattern_endswith = $"%{rightValue1}";
@@ -575,7 +575,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : obj.Like(pattern_endswith);
+						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.Like(obj, pattern_endswith);
 					}
 				case "notendswith":
 					var pattern_notendswith = $"%{rightValue1}";
@@ -585,7 +585,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : obj.NotLike(pattern_notendswith);
+						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.NotLike(obj, pattern_notendswith);
 					}
 				case "contains":
 					var pattern_contains = $"%{rightValue1}%";
@@ -595,7 +595,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : obj.Like(pattern_contains);
+						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.Like(obj, pattern_contains);
 					}
 				case "notcontains":
 					var pattern_notcontains = $"%{rightValue1}%";
@@ -605,16 +605,16 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : obj.NotLike(pattern_notcontains);
+						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.NotLike(obj, pattern_notcontains);
 					}
 				case "in":
 					var inValues = rightValue1 as IEnumerable<object>;
 					// A null left value gives unknown for both In and NotIn, so such rows are
 					// excluded.
-					return obj => IsNull(obj) ? (bool?) null : inValues.Any(v => v.Equal(obj, resultType));
+					return obj => IsNull(obj) ? (bool?) null : inValues.Any(v => FunctionHelper.Equal(v, obj, resultType));
 				case "notin":
 					var notInValues = rightValue1 as IEnumerable<object>;
-					return obj => IsNull(obj) ? (bool?) null : notInValues.All(v => v.NotEqual(obj, resultType));
+					return obj => IsNull(obj) ? (bool?) null : notInValues.All(v => FunctionHelper.NotEqual(v, obj, resultType));
 				default:
 					throw new NotSupportedException($"Operator {oprtor} is not supported.");
 			}
