@@ -27,7 +27,8 @@ namespace Grapecity.Enterprise.Server.Controllers
     [Route("api/workers")]
     public class WorkersRegistrarController : BaseController<WorkersRegistrarController>
     {
-        [HttpPost]
+        // workers register and leave without a user's token (WorkerApp sends none)
+        [HttpPost, AllowAnonymous]
         public IActionResult Register([FromBody] RegisterWorkerRequest req, [FromServices] IWorkerRegistry registry)
         {
             if (string.IsNullOrWhiteSpace(req?.Url))
@@ -48,7 +49,7 @@ namespace Grapecity.Enterprise.Server.Controllers
             return Ok();
         }
 
-        [HttpPost]
+        [HttpPost, AllowAnonymous]
         [Route("leave")]
         public void Leave([FromBody] Uri uri, [FromServices] IWorkerRegistry registry)
         {
