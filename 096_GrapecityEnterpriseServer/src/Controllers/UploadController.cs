@@ -403,7 +403,7 @@ namespace Grapecity.Enterprise.Server.Controllers
                 return BadRequest($"File with name " + filename + " already exists in current session");
             }
 
-            var fileAttributes = new FileAttributes(contentType, filename, Request.Headers.ContentLength.HasValue ? Request.Headers.ContentLength.Value : 0);
+            var fileAttributes = new FileAttributes(filename, contentType, Request.Headers.ContentLength.HasValue ? Request.Headers.ContentLength.Value : 0);
             var file = session.StartFileUpload(fileAttributes);
             await file.UploadByStreamAsync(this.HttpContext.Request.Body);
 

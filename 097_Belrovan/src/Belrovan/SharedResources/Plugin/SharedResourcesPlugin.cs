@@ -7,6 +7,8 @@ using Grapecity.Enterprise.Server.Plugins;
 using Grapecity.Enterprise.Server.Storage;
 using GrapeCity.Enterprise.Storage.Facade;
 using GraphQL.Types;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Belrovan.SharedResources.Plugin
 {
@@ -37,6 +39,21 @@ namespace Belrovan.SharedResources.Plugin
                 FloorPlanDocType, FontDocType, LanguageResourceType, WebPageDocType
             };
             StorageCollections = new[] { typeof(Visual), typeof(Image), typeof(GeoJson) };
+            // The server marks uploaded documents of these types as resources (Document.IsResource).
+            ResourceCollections = new[] { new ResourceDescriptor(Key, DocumentTypes.Where(t => t.ContainsResource).Select(t => t.Key).ToList()) { IconCssClass = IconCssClass } };
+        }
+
+        public void ConfigureServices(IServiceCollection services, IConfiguration configuration)
+        {
+            services.AddScoped<ILanguageResourceService, LanguageResourceService>();
+        }
+
+        /// <summary>
+        /// Language resource documents are stored as CSV and read back as LanguageResource.
+        /// </summary>
+        public void Configure(IStorageSessionFactory sessionFactory)
+        {
+            sessionFactory.RegisterAttachmentSerializer<LanguageResource>(resource => resource.Serialize(), stream => new LanguageResource().Deserialize(stream));
         }
 
         public override int DataModelVersion => Migrators.Max(m => m.ToVersion);
@@ -58,9 +75,16 @@ namespace Belrovan.SharedResources.Plugin
         /// <summary>
         /// Font documents get their original font name as meta; a font whose name can't be read
         /// throws CanNotExtractFontOriginalNameException, which the upload reports as a warning.
+        /// Map data documents get their GeoJson record (projection), which dashboards read.
         /// </summary>
         public override void StoreDocument(IStorageSession session, string documentId, object extendedInfo = null)
         {
+            if (session.Get<Document>(documentId).Value.DocumentType == GeoJsonDocType.Key
+                && !session.Query<GeoJson>().Any(g => g.Value.DocumentId == documentId))
+            {
+                session.Add(new GeoJson { DocumentId = documentId });
+                session.ApplyChanges();
+            }
             FontService.HandleFontExtendedInfo(session, documentId);
         }
 
@@ -81,6 +105,7 @@ namespace Belrovan.SharedResources.Plugin
             {
                 session.Delete(geoJson);
             }
+            base.DeleteDocument(session, documentId);
         }
     }
 }

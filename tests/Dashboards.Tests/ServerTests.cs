@@ -1,0 +1,274 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using PdfSharp.Pdf.IO;
+using Server.Tests;
+using Xunit;
+
+namespace Dashboards.Tests
+{
+    /// <summary>
+    /// The server (096) started from its output folder with the shared-resources plug-in (097)
+    /// built in and the dashboards plug-in (070, with 069) in Plugins/Dashboard; its portal
+    /// address points at a loopback dashboard viewer page.
+    /// </summary>
+    public sealed class StartedServer : IAsyncLifetime
+    {
+        public ServerProcess Server { get; private set; }
+        public HttpClient Admin { get; private set; }
+        public LoopbackServer Viewer { get; private set; }
+        public int SchedulerPort { get; } = ServerProcess.FreePort();
+
+        public async Task InitializeAsync()
+        {
+            Viewer = new LoopbackServer("#40a040");
+            Server = await ServerProcess.StartAsync(new Dictionary<string, string>
+            {
+                ["portal:portal:portalUri"] = Viewer.Url,
+                ["ScheduleConfig:Port"] = SchedulerPort.ToString(),
+            });
+            Admin = await Server.AdminClientAsync();
+        }
+
+        public static StringContent Json(object value) =>
+            new StringContent(JsonConvert.SerializeObject(value), Encoding.UTF8, "application/json");
+
+        public async Task<JObject> PostAsync(string url, object body)
+        {
+            var response = await Admin.PostAsync(url, Json(body));
+            return JObject.Parse(await response.Content.ReadAsStringAsync());
+        }
+
+        public Task<JObject> GraphQlAsync(string query) => PostAsync("api/graphql", new { query });
+
+        /// <summary>
+        /// Uploads files the way the portal streams them (one upload session, committed at once)
+        /// and returns the stored documents by title.
+        /// </summary>
+        public async Task<IDictionary<string, (string Id, JObject Document)>> UploadAsync(params (string Name, string ContentType, byte[] Content)[] files)
+        {
+            var session = (string)(await PostAsync("api/upload/new", new { }))["id"];
+            foreach (var (name, contentType, content) in files)
+            {
+                var body = new ByteArrayContent(content);
+                body.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(contentType);
+                var sent = await Admin.PostAsync($"api/upload/{session}/file/stream?filename={name}&contentType={contentType}", body);
+                Assert.True(sent.IsSuccessStatusCode, await sent.Content.ReadAsStringAsync());
+            }
+            var commit = await PostAsync($"api/upload/{session}/commit", new { });
+            Assert.Equal("Successful", (string)commit["description"]);
+            return ((JObject)commit["files"]).Properties()
+                .ToDictionary(p => (string)p.Value["title"], p => (p.Name, (JObject)p.Value));
+        }
+
+        public async Task DisposeAsync()
+        {
+            Admin?.Dispose();
+            if (Server != null) await Server.DisposeAsync();
+            if (Viewer != null) await Viewer.DisposeAsync();
+        }
+    }
+
+    public class ServerTests : IClassFixture<StartedServer>
+    {
+        private readonly StartedServer _host;
+
+        public ServerTests(StartedServer host)
+        {
+            _host = host;
+        }
+
+        private HttpClient Admin => _host.Admin;
+
+        [Fact]
+        public async Task Uploaded_images_are_shared_resources_listed_and_served_to_dashboards()
+        {
+            var png = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 7, 7 };
+            var (id, document) = (await _host.UploadAsync(("logo.png", "image/png", png)))["logo"];
+
+            Assert.Equal("image", (string)document["documentType"]);
+            Assert.Equal("image/png", (string)document["contentType"]);
+            Assert.True((bool)document["isResource"]);
+
+            var listed = await _host.GraphQlAsync("{ documents(types: \"image\") { id } resources { name documents(filterbytype: \"image\") { id } } }");
+            Assert.Contains(id, listed.SelectTokens("data.documents[*].id").Select(t => (string)t));
+            var resources = Assert.Single((JArray)listed.SelectToken("data.resources"));
+            Assert.Equal("sharedResources", (string)resources["name"]);
+            Assert.Contains(id, resources.SelectTokens("documents[*].id").Select(t => (string)t));
+
+            // The dashboards plug-in serves the shared image with its type.
+            var image = await Admin.GetAsync($"api/dashboardResources/image/{id}");
+            Assert.Equal("image/png", image.Content.Headers.ContentType.MediaType);
+            Assert.Equal(png, await image.Content.ReadAsByteArrayAsync());
+        }
+
+        [Fact]
+        public async Task A_theme_is_created_previewed_and_its_title_taken_once()
+        {
+            var created = await _host.PostAsync("api/resources/theme", new
+            {
+                Title = "Sea",
+                Info = new { Accent1 = "#106080", Dark1 = "#000000", MajorFontFamily = "Arial", MinorFontFamily = "'Tahoma'" }
+            });
+            var id = (string)created["id"];
+
+            var preview = JObject.Parse(await Admin.GetStringAsync($"api/resources/theme/preview/{id}"));
+            Assert.Equal("#106080", (string)preview["accent1"]);
+            Assert.Equal("Tahoma", (string)preview["minorFontFamily"]);
+
+            var theme = await _host.GraphQlAsync($"{{ document(id: \"{id}\") {{ ... on Theme {{ info {{ dark1 }} isDefault }} }} }}");
+            Assert.Equal("#000000", (string)theme.SelectToken("data.document.info.dark1"));
+            Assert.False((bool)theme.SelectToken("data.document.isDefault"));
+
+            // Theme titles are unique regardless of case.
+            var again = await _host.PostAsync("api/resources/theme", new { Title = "SEA", Info = new { MajorFontFamily = "Arial", MinorFontFamily = "Arial" } });
+            Assert.Equal(300001, (int)again["errorCode"]);
+        }
+
+        [Fact]
+        public async Task Language_resources_are_imported_from_csv_and_exported_as_csv()
+        {
+            var csv = "key,en-US,zh-CN\nfile,File,文件\nedit,\"Edit, more\",编辑\n";
+            var (imported, document) = (await _host.UploadAsync(("Menu.csv", "text/csv", Encoding.UTF8.GetBytes(csv))))["Menu"];
+            Assert.Equal("lr", (string)document["documentType"]);
+
+            var chinese = JObject.Parse(await Admin.GetStringAsync($"languageResources/{imported}?lng=zh-CN"));
+            var language = Assert.Single((JArray)chinese.SelectToken("data.languages"));
+            Assert.Equal("编辑", (string)language.SelectToken("values[?(@.key=='edit')].value"));
+            var edit = JObject.Parse(await Admin.GetStringAsync($"languageResources/{imported}?resourceKeys=edit"));
+            Assert.Equal(new[] { "Edit, more", "编辑" }, edit.SelectTokens("data.languages[*].values[*].value").Select(t => (string)t));
+
+            // Edited in the portal, the resource is stored and downloaded as CSV.
+            var created = await _host.PostAsync("languageResources", new
+            {
+                Title = "Toolbar",
+                Languages = new[] { "en-US", "zh-CN" },
+                Data = new[] { new[] { "save", "Save \"all\"", "保存" } }
+            });
+            var exported = await Admin.GetStringAsync($"api/documents/{(string)created["id"]}.1");
+            Assert.Equal("key,en-US,zh-CN\r\nsave,\"Save \"\"all\"\"\",保存", exported.Trim());
+
+            var unsupported = await _host.PostAsync("languageResources", new { Title = "Odd", Languages = new[] { "xx-XX" }, Data = new[] { new[] { "a", "b" } } });
+            Assert.Equal(300015, (int)unsupported["errorCode"]);
+        }
+
+        [Fact]
+        public async Task Hierarchies_refer_to_uploaded_map_data_and_reject_unknown_regions()
+        {
+            var geoJson = "{\"type\":\"FeatureCollection\",\"features\":[]}";
+            var (region, _) = (await _host.UploadAsync(("region.geojson", "application/json", Encoding.UTF8.GetBytes(geoJson))))["region"];
+            // The map data is served to dashboards with its projection.
+            var map = JObject.Parse(await Admin.GetStringAsync($"api/dashboardResources/geoJson/{region}"));
+            Assert.Equal("Mercator", (string)map["projection"]);
+            Assert.Equal("FeatureCollection", (string)map.SelectToken("geoJson.type"));
+
+            var id = (string)(await _host.PostAsync("api/hierarchy", new { Title = "World", Content = new { NodeId = "w", GeoJsonId = region } }))["id"];
+            var put = await Admin.PutAsync($"api/hierarchy/{id}", StartedServer.Json(new
+            {
+                Id = id,
+                Title = "World",
+                Content = new { NodeId = "w", GeoJsonId = region, Children = new[] { new { NodeId = "a", GeoJsonId = region } } }
+            }));
+            Assert.True(put.IsSuccessStatusCode, await put.Content.ReadAsStringAsync());
+            var stored = JObject.Parse(await Admin.GetStringAsync($"api/hierarchy/{id}"));
+            Assert.Equal("Hierarchy", (string)stored["type"]);
+            Assert.Equal("a", (string)stored.SelectToken("content.children[0].nodeId"));
+
+            var unknown = await Admin.PostAsync("api/hierarchy", StartedServer.Json(new { Title = "Lost", Content = new { GeoJsonId = "nothing" } }));
+            Assert.Equal(HttpStatusCode.BadRequest, unknown.StatusCode);
+            Assert.Equal("nothing", (string)JObject.Parse(await unknown.Content.ReadAsStringAsync()).SelectToken("context.DocId"));
+
+            Assert.True((await Admin.DeleteAsync($"api/hierarchy/{id}")).IsSuccessStatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await Admin.GetAsync($"api/hierarchy/{id}")).StatusCode);
+        }
+
+        [Fact]
+        public async Task Web_pages_keep_their_address_and_refuse_relative_ones()
+        {
+            var added = await _host.GraphQlAsync("mutation { addWebPage(name: \"Docs\", url: \"https://example.org/docs\", comments: \"new\") }");
+            var id = (string)added.SelectToken("data.addWebPage");
+            await _host.GraphQlAsync($"mutation {{ updateWebPage(id: \"{id}\", url: \"https://example.org/v2\", comments: \"moved\") }}");
+            var page = await _host.GraphQlAsync($"{{ document(id: \"{id}\") {{ type ... on WebPage {{ url }} }} }}");
+            Assert.Equal("wbp", (string)page.SelectToken("data.document.type"));
+            Assert.Equal("https://example.org/v2", (string)page.SelectToken("data.document.url"));
+
+            var relative = await _host.GraphQlAsync("mutation { addWebPage(name: \"Local\", url: \"/local/page\", comments: \"new\") }");
+            Assert.Equal(300010, (int)relative.SelectToken("errors[0].code"));
+        }
+
+        [Fact]
+        public async Task Worker_registers_with_the_server_and_exports_a_dashboard_to_pdf_through_it()
+        {
+            var configuration = Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/')));
+            var start = new ProcessStartInfo("dotnet")
+            {
+                WorkingDirectory = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../071_Belrovan/bin", configuration, "net10.0")),
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            foreach (var arg in new[] { "Belrovan.Dashboards.Worker.dll", "--urls=http://127.0.0.1:0", "--Backend:ServerUrl=" + _host.Server.Url + "/",
+                "--IdentityServer:Url=" + _host.Server.Url, "--WorkerConfig:LocalPort=" + ServerProcess.FreePort(), "--WorkerConfig:ServerPort=" + _host.SchedulerPort })
+            {
+                start.ArgumentList.Add(arg);
+            }
+            using var worker = Process.Start(start);
+            var output = new StringBuilder();
+            worker.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+            worker.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+            worker.BeginOutputReadLine();
+            worker.BeginErrorReadLine();
+            try
+            {
+                HttpResponseMessage listed = null;
+                for (var i = 0; i < 300 && !worker.HasExited; i++)
+                {
+                    listed = await Admin.GetAsync("api/workers/dbd$export");
+                    if (listed.IsSuccessStatusCode) break;
+                    await Task.Delay(100);
+                }
+                Assert.True(listed.IsSuccessStatusCode, output.ToString());
+                var registered = Assert.Single(JArray.Parse(await listed.Content.ReadAsStringAsync()));
+                Assert.Equal("dashboard-worker", (string)registered["displayName"]);
+
+                // The export job the dashboards plug-in hands to its worker, run through the server's
+                // worker jobs with the signed-in user's token.
+                var payload = JsonConvert.SerializeObject(new { DocumentName = "Sales", PortalUrl = _host.Viewer.Url, Token = "tk1", Settings = new Dictionary<string, string>() });
+                var exported = await Admin.PostAsync("api/workerJob", StartedServer.Json(new
+                {
+                    DocumentId = "dbd1",
+                    DocumentName = "Sales",
+                    DocumentType = "dbd",
+                    ContentType = "application/json",
+                    WorkerRequirements = "dbd$export",
+                    Uri = "api/export/dbd1",
+                    Payload = payload
+                }));
+                Assert.Equal("application/pdf", exported.Content.Headers.ContentType?.MediaType);
+                using (var pdf = PdfReader.Open(new MemoryStream(await exported.Content.ReadAsByteArrayAsync()), PdfDocumentOpenMode.Import))
+                {
+                    Assert.Equal(1, pdf.PageCount);
+                }
+                Assert.Equal("dbd1?token=tk1&lite=true&static=true token=", Assert.Single(_host.Viewer.ViewRequests));
+
+                await worker.StandardInput.WriteLineAsync("q");
+                await worker.StandardInput.FlushAsync();
+                Assert.True(worker.WaitForExit(30000), output.ToString());
+                // Gone from the server's registry once it has left.
+                Assert.Equal(HttpStatusCode.BadRequest, (await Admin.GetAsync("api/workers/dbd$export")).StatusCode);
+            }
+            finally
+            {
+                if (!worker.HasExited) worker.Kill(true);
+            }
+        }
+    }
+}
