@@ -25,7 +25,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         /// </summary>
         static readonly char[] _reservedKeywords = new char[] { '.', '[', ']', '\'' };
 
-        public static string TrimReservedKeywordsForWaxEngine(string str)
+        public static string TrimReservedKeywordsForWaxEngine(this string str)
         {
             // Null and empty strings come back unchanged, so null table names pass through the
             // trim.

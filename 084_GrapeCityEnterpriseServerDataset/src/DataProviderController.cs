@@ -59,7 +59,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             IProviderManager providerMgr)
         {
 
-            var providerList = providerMgr.GetLoadedProviders().Select(p => new DataSourceCategory
+            var providerList = providerMgr.GetLoadedProviders(false).Select(p => new DataSourceCategory
             {
                 Name = p.ProviderName,
                 DisplayName = p.DisplayName,

@@ -42,7 +42,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             {
                 Filters = new List<IncrementalUpdateFilter>()
                 {
-                    new IncrementalUpdateFilter(){Field = viewModel.Field,Name=viewModel.Alias,FilterType=FilterType.CustomExpression,Operator=">"
+                    new IncrementalUpdateFilter(){Field = viewModel.Field,Name=viewModel.Alias,FilterType=GrapeCity.Enterprise.Data.Abstraction.FilterType.Table,Operator=">"
                     ,Table=viewModel.Table}
                 },
                 OrderList = new List<OrderInfo>()
@@ -59,7 +59,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             // be null here, unlike the list converters below.
             return new DataSetQuery
             {
-                CommandType = (CommandType)Enum.Parse(typeof(CommandType), viewModel.CommandType),
+                CommandType = (GrapeCity.Enterprise.Data.Abstraction.CommandType)Enum.Parse(typeof(GrapeCity.Enterprise.Data.Abstraction.CommandType), viewModel.CommandType),
                 CommandModel = viewModel.CommandModel.ToDataModel(),
                 CommandText = viewModel.CommandText,
                 DataSources = (viewModel.DataSources.Select(d => new DataSetQuerySource
@@ -172,7 +172,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                         FilterExpression = item.Expression,
                         Table = item.Table,
                         Column = item.Column,
-                        FilterType = (FilterType)Enum.Parse(typeof(FilterType), item.Type),
+                        FilterType = (GrapeCity.Enterprise.Data.Abstraction.FilterType)Enum.Parse(typeof(GrapeCity.Enterprise.Data.Abstraction.FilterType), item.Type),
                         Multivalue = item.Multivalue
                     });
                 }
@@ -224,7 +224,7 @@ namespace Grapecity.Enterprise.Server.Dataset
         /// </summary>
         private static string SQLDecryption(string encryptedSql) => !encryptedSql.StartsWith("DP")
             ? encryptedSql
-            : Utils.DataProtector.TextDecode(encryptedSql);
+            : Grapecity.Enterprise.Server.Utils.DataProtector.TextDecode(encryptedSql);
         /// <summary>
         /// Shapes the value list by operator. One value goes into First. "between" with two values
         /// fills First and Second. Anything else stores the whole list in First. For example, "in"
@@ -551,13 +551,13 @@ namespace Grapecity.Enterprise.Server.Dataset
 
                 var fc = new FilterCondition
                 {
-                    ConditionType = ConditionType.And
+                    ConditionType = ConditionType.AndGroup
                 };
                 fc.ConditionItems.AddRange(filters.Select((FilterExpression f) =>
                   {
                       return new FilterCondition
                       {
-                          ConditionType = ConditionType.Simple,
+                          ConditionType = ConditionType.Rule,
                           Type = f.Type,
                           Table = f.Table,
                           Column = f.Column,
@@ -581,7 +581,7 @@ namespace Grapecity.Enterprise.Server.Dataset
         /// </summary>
         internal static DataSetFilterTree Trans(FilterCondition filterCondition)
         {
-            if (filterCondition.ConditionType == ConditionType.Simple)
+            if (filterCondition.ConditionType == ConditionType.Rule)
             {
                 var tree = new DataSetFilterTree
                 {
@@ -597,7 +597,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 filter.Table = filterCondition.Table;
                 filter.Column = filterCondition.Column;
                 // Enum.Parse throws on an unknown or null Type, which aborts the whole tree.
-                filter.FilterType = (FilterType)Enum.Parse(typeof(FilterType), filterCondition.Type);
+                filter.FilterType = (GrapeCity.Enterprise.Data.Abstraction.FilterType)Enum.Parse(typeof(GrapeCity.Enterprise.Data.Abstraction.FilterType), filterCondition.Type);
                 return tree;
             }
             else
@@ -612,7 +612,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 
         internal static FilterCondition Trans(DataSetFilterTree dataSetFilterTree)
         {
-            if (dataSetFilterTree.ConditionType == ConditionType.Simple)
+            if (dataSetFilterTree.ConditionType == ConditionType.Rule)
             {
                 DataSetFilter filter = dataSetFilterTree;
                 // TargetType and Expression are not copied back into the view on this path.

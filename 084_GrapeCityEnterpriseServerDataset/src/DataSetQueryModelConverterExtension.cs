@@ -158,9 +158,9 @@ namespace Grapecity.Enterprise.Server.Dataset
             switch (unionType)
             {
                 case "unionAll":
-                    return GrapeCity.Enterprise.Data.Abstraction.UnionType.All;
+                    return GrapeCity.Enterprise.Data.Abstraction.UnionType.UnionAll;
                 case "union":
-                    return GrapeCity.Enterprise.Data.Abstraction.UnionType.Distinct;
+                    return GrapeCity.Enterprise.Data.Abstraction.UnionType.Union;
                 // Any unrecognised or null text falls back to None, so a misspelled union type
                 // silently disables the union.
                 case "none":
@@ -214,9 +214,9 @@ namespace Grapecity.Enterprise.Server.Dataset
             {
                 case GrapeCity.Enterprise.Data.Abstraction.UnionType.None:
                     return "none";
-                case GrapeCity.Enterprise.Data.Abstraction.UnionType.All:
+                case GrapeCity.Enterprise.Data.Abstraction.UnionType.UnionAll:
                     return "unionAll";
-                case GrapeCity.Enterprise.Data.Abstraction.UnionType.Distinct:
+                case GrapeCity.Enterprise.Data.Abstraction.UnionType.Union:
                     return "union";
                 // Undefined enum values are shown as "none" rather than failing.
                 default:

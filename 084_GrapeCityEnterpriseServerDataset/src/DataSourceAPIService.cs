@@ -449,7 +449,7 @@ class DataSourceAPIService : IDataSourceAPIService
             jsonPatch = Newtonsoft.Json.JsonConvert.SerializeObject(oc);
         }
         //Check if you have permission to edit
-        var hasPermission = await session.HasPermissionsAsync(datasourceDocEnv, Operations.Write);
+        var hasPermission = await session.HasPermissionsAsync(datasourceDocEnv, Operations.Update);
         if (!hasPermission)
         {
             rtn.Errors.Add(new ExecuteError() { Code = 20004, Message = "No permission to update datasource.", Context = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) });

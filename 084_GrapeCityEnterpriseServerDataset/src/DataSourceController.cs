@@ -9,6 +9,7 @@ using GrapeCity.Enterprise.Data.DataExtraction.Abstraction;
 using GrapeCity.Enterprise.Data.DataSource.Common.Schema;
 using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
 using GrapeCity.Enterprise.Data.DatasetManager;
+using static GrapeCity.Enterprise.Data.DatasetManager.DatasetModelValidators;
 using Grapecity.Enterprise.Server.Dataset;
 using Grapecity.Enterprise.Server.Dataset.Helper;
 using Grapecity.Enterprise.Server.Dataset.Utils;
@@ -262,7 +263,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                     int dynamicRowLimit = needRowValidation ? 1 : 0;
 
 
-                    var (resultSchema, resourceCleanUp) = datasetManager.PreviewDataBySql(attachment.Provider, attachment.ConnectionString, table.CustomName, sql, table.QueryType, dynamicRowLimit, matchedParameters, procedureParametersDic: procedureParametersDic);
+                    var (resultSchema, resourceCleanUp) = datasetManager.PreviewDataBySql(attachment.Provider, attachment.ConnectionString, table.CustomName, sql, table.QueryType, dynamicRowLimit, matchedParameters, datasourceParameters: null, procedureParametersDic: procedureParametersDic);
                     var colList = new List<ColumnViewModel>();
                     var columns = resultSchema.GetColumns();
 
@@ -488,7 +489,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 
 
             var sql = "select " + model.Expression + " from " + quotedTableName;
-            var (result, cleanUp) = datasetManager.PreviewDataBySql(source.Provider, source.ConnectionString, null, sql, QueryType.Text, parameters: datasourceSvc.GenerateFakeParameterValue(model.Parameters));
+            var (result, cleanUp) = datasetManager.PreviewDataBySql(source.Provider, source.ConnectionString, null, sql, QueryType.Text, rowLimit: 0, parameters: datasourceSvc.GenerateFakeParameterValue(model.Parameters), datasourceParameters: null, procedureParametersDic: null);
 
             var colList = new List<ColumnViewModel>();
             var columns = result.GetColumns();
@@ -666,7 +667,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 return (s.ParameterIdentifier, value ?? s.Value, (Type)null, s.TargetType);
             }).ToList();
 
-            var (result, cleanUp) = datasetManager.PreviewDataBySql(source.Provider, source.ConnectionString, null, sql, QueryType.Text, parameters: queryParameters);
+            var (result, cleanUp) = datasetManager.PreviewDataBySql(source.Provider, source.ConnectionString, null, sql, QueryType.Text, rowLimit: 0, parameters: queryParameters, datasourceParameters: null, procedureParametersDic: null);
 
             var columns = result.GetColumns();
 

@@ -49,6 +49,12 @@ namespace Grapecity.Enterprise.Server.Dataset
 
         public bool TryAdd(string fileId, Stream content) => _contents.TryAdd(fileId, content);
 
+        public bool TryGetValue(string fileId, out Stream content)
+        {
+            content = null;
+            return fileId != null && _contents.TryGetValue(fileId, out content);
+        }
+
         public void AddOrUpdate(string fileId, Stream content)
         {
             _contents.AddOrUpdate(fileId, content, (_, old) =>

@@ -727,7 +727,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                                 var colSchemaDefi = new ColumnSchemaDefinition();
                                 colSchemaDefi.OriginColumnName = dc.ColumnName;
                                 colSchemaDefi.NewColumnName = dc.ColumnName;
-                                colSchemaDefi.DataType = "Double".Equals(dc.DataType.Name) ? ColummnSchemaDefinitionDataType.NVarChar.ToString() : dc.DataType.Name;
+                                colSchemaDefi.DataType = "Double".Equals(dc.DataType.Name) ? ColummnSchemaDefinitionDataType.String.ToString() : dc.DataType.Name;
                                 tabSchemaDefi.Columns.Add(colSchemaDefi);
                             }
                             list.Add(tabSchemaDefi);

@@ -55,6 +55,10 @@ namespace Grapecity.Enterprise.Server.Dataset
         Processing = 2,
 
         Failed = 3,
+
+        Initialized = 4,
+
+        Available = 5,
     }
 
     public enum Status

@@ -15,7 +15,7 @@ namespace Grapecity.Enterprise.Server.Dataset
         /// source reference is removed, missing or not queryable by the caller; returns quietly
         /// when the model references no data source.
         /// </summary>
-        private async Task CheckStreamRelatedDatasource(Revision<Document> semanticModelRevision, IExecuteSession executeSession)
+        private async Task ValidateRefDatasourceAsync(Revision<Document> semanticModelRevision, IExecuteSession executeSession)
         {
             // Opened as the local admin so the lookups below see every document; the caller's own
             // rights are checked separately against the execute session.
@@ -61,7 +61,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             }
 
             //The Datasource exists but execute user has no enough permission to access
-            bool selectPermission = await executeSession.HasPermissionsAsync<Document>(possibleDatasourceReference.DsId, Operations.Query);
+            bool selectPermission = await executeSession.HasPermissionsAsync<Document>(possibleDatasourceReference.DsId, Operations.Execute);
             // Checked only after existence, so 1401 is returned only for a data source that
             // exists.
             if (!selectPermission)

@@ -112,7 +112,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 {
                     if (!runtimeParameters.ContainsKey(parameter.Name))
                     {
-                        var ret = GetDefaultParameterValue(parameter.DefaultConstant.DataType.ToString());
+                        var ret = GetDefaultParameterValue(parameter.DataType);
                         runtimeParameters[parameter.Name] = ret.ParameterJsonString;
                     }
                 }
@@ -259,7 +259,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 var datasourceName = string.Empty;
                 try
                 {
-                    dsDocEnvelope = await executeSession.GetAsync<Document>(dsId);
+                    dsDocEnvelope = await executeSession.GetAsync<Document>(dsId, null);
                     datasourceName = dsDocEnvelope.Value.Title;
                 }
                 catch (InvalidOperationException ex)
@@ -488,7 +488,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 var datasourceEnvelope = await GetDatasourceDocumentAsync(executeSession, model.DatasourceId);
                 documentTitle = datasourceEnvelope.Value.Title;
                 var datasourceDoc = await GetDatasourceModelAsync(executeSession, datasourceEnvelope.RefId);
-                return ExecuteDatasourceQuery(datasourceDoc, model.Sql);
+                return ExecuteDatasourceQuery(datasourceDoc, model.Sql, model.Parameters, providerMgr);
             }
             catch (StreamDataHostException hostEx)
             {
@@ -591,7 +591,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 var datasourceEnvelope = await GetDatasourceDocumentAsync(executeSession, model.DatasourceId);
                 documentTitle = datasourceEnvelope.Value.Title;
                 var datasourceDoc = await GetDatasourceModelAsync(executeSession, datasourceEnvelope.RefId);
-                return ExecuteDatasourceQueryV1(datasourceDoc, model.Sql);
+                return ExecuteDatasourceQueryV1(datasourceDoc, model.Sql, model.Parameters, providerMgr);
             }
             catch (StreamDataHostException hostEx)
             {

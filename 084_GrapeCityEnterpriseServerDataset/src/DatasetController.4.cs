@@ -1,5 +1,6 @@
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager;
+using static GrapeCity.Enterprise.Data.DatasetManager.DatasetModelValidators;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using Grapecity.Enterprise.Server.Dataset;
@@ -44,7 +45,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 
                 // Without permission, control falls through to the error redirect at the end,
                 // which is the same response as a missing document.
-                if (await documentSession.HasPermissionsAsync<Document>(id))
+                if (await documentSession.HasPermissionsAsync<Document>(id, Operations.Read))
                 {
                     var doc = await documentSession.GetAsync<Document>(id);
 
@@ -266,7 +267,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             datasetDocument = parameter.DataSetDocument;
 
             //这里使用一个DataSetDocument做校验,校验时为了不影响正常数据,所以复制一个dataset在验证完后自动销毁.
-            var cloneDatasetDoc = datasetDocument.Clone();
+            var cloneDatasetDoc = (DataSetDocument)datasetDocument.Clone();
             var validationResults = modelValidatorFactory.Default.Validate(new DatasetModelValidatorContext { 
                 DatasetDoc = cloneDatasetDoc, 
                 DatasourceInfoList = parameter.DataSourceInfos.ToList(), 
@@ -376,7 +377,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             datasetDocument = parameter.DataSetDocument;
 
             //这里使用一个DataSetDocument做校验,校验时为了不影响正常数据,所以复制一个dataset在验证完后自动销毁.
-            var cloneDatasetDoc = datasetDocument.Clone();
+            var cloneDatasetDoc = (DataSetDocument)datasetDocument.Clone();
             var validationResults = modelValidatorFactory.Default.Validate(new DatasetModelValidatorContext
             {
                 DatasetDoc = cloneDatasetDoc,

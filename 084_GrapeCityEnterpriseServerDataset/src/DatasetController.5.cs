@@ -4,6 +4,7 @@ using Grapecity.Enterprise.Server.Dataset;
 using Grapecity.Enterprise.Server.Dataset.Utils;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using GrapeCity.Enterprise.Data.DatasetManager;
+using static GrapeCity.Enterprise.Data.DatasetManager.DatasetModelValidators;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Extension;
 using Sturity = Grapecity.Enterprise.Server.Storage;
@@ -137,7 +138,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 ConnectionString = source.ConnectionString,
                 MappingConfigs = source.MappingConfigs
             };
-            var (result, cleanUp) = datasetManager.PreviewTableData(dataSourceInfo, schemaName, tableName, viewModel.RowLimit, viewModel.DataSourceParameters);
+            var (result, cleanUp) = datasetManager.PreviewTableData(dataSourceInfo, schemaName, tableName, viewModel.RowLimit, viewModel.DataSourceParameters, null);
             return await GetPreviewData(result, false, cleanUp, actionContextAccessor.ActionContext, executor);
         }
 
@@ -157,7 +158,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             try
             {
                 //预览的时候需要替换dataset的的displayName,因为在DB上的时候，显示名称替换成了唯一标识,为了预览的时候的查询及对数据的DisplayName的处理，需要替换回显示名称。
-                parameter = await FennetixQueryParameterHelper.CreateQueryParameterAsync(User, documentSession, tempDatasetDoc, incrementalSwitch: true, parameterValues, ignoreUserContext: ignoreUserContext);
+                parameter = await FennetixQueryParameterHelper.CreateQueryParameterAsync(User, documentSession, tempDatasetDoc, true, parameterValues, ignoreUserContext: ignoreUserContext);
                 parameter.DatasetModelConverterWithDisplayName(true);
             }
             catch (ParameterFormatException ex)
@@ -269,7 +270,7 @@ namespace Grapecity.Enterprise.Server.Dataset
            
             var session = sessionFactory.OpenSession(GrapeCity.Enterprise.Storage.Facade.Users.LocalAdmin);
 
-            if (!await session.HasPermissionsAsync<Document>(documentId, GrapeCity.Enterprise.Storage.Facade.Operations.Admin))
+            if (!await session.HasPermissionsAsync<Document>(documentId, GrapeCity.Enterprise.Storage.Facade.Operations.Administrator))
             {
                 //"417002", "datasetschedule.cotTask.noPermisson.toCotdataset"
                 return Json(new { errorCode = 417002 });

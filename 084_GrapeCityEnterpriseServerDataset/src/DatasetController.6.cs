@@ -42,7 +42,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             {
                 return new ErrorResult(DatasetPluginErrors.InvalidParameterError(role));
             }
-            if (!await documentSession.HasPermissionsAsync<Document>(documentId, Operations.DataAccess))
+            if (!await documentSession.HasPermissionsAsync<Document>(documentId, Operations.AccessData))
             {
                 return new ErrorResult(100018, "Document not found.", new Dictionary<string, object>() { { "ids", documentId } });
             }
@@ -104,7 +104,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             {
                 return new ErrorResult(DatasetPluginErrors.InvalidParameterError(param));
             }
-            if (!await documentSession.HasPermissionsAsync<Document>(param, Operations.DataAccess))
+            if (!await documentSession.HasPermissionsAsync<Document>(param, Operations.AccessData))
             {
                 return new ErrorResult(100018, "Document not found.", new Dictionary<string, object>() { { "ids", param } });
             }
@@ -163,7 +163,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                     resultList.Add(new BatchRefreshDatasetResultModel(documentId, false, 100001, "Invalid parameter."));
                     continue;
                 }
-                if (!await documentSession.HasPermissionsAsync<Document>(documentId, Operations.DataAccess))
+                if (!await documentSession.HasPermissionsAsync<Document>(documentId, Operations.AccessData))
                 {
                     resultList.Add(new BatchRefreshDatasetResultModel(documentId, false, 100018, "Document not found."));
                     continue;
@@ -239,7 +239,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             var task = taskMgr.FindTask(taskId);
             if (task != null)
             {
-                await taskMgr.WaitAsync(taskId);
+                await taskMgr.WaitAsync(taskId, CancellationToken.None);
                 return new JsonResult(task);
             }
             else
@@ -258,7 +258,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             {
                 var parameters = model.Parameters;
                 var parameter = await FennetixQueryParameterHelper.CreateQueryParameterAsync(User, docSession, model.Dataset, false, parameters, true);
-                (IResultProvider result, ResourceCleanUp resourceCleanUp) = datasetManager.QueryData(parameter);
+                (IResultProvider result, ResourceCleanUp resourceCleanUp) = datasetManager.QueryData(parameter, null);
                 return await GetPreviewData(result, false, resourceCleanUp, actionContextAccessor.ActionContext,
                         executor);
             }

@@ -223,8 +223,8 @@ namespace Grapecity.Enterprise.Server.Dataset
             [FromServices] IStorageSession session)
         {
             var model = _modelDraftStorage.GetSemanticModel(id, session);
-            var entity = model.FindItem<Entity>(entityId);
-            if (entity == null) throw new EntityNotFoundException($"Entity with id {entityId} not found");
+            var entity = model.FindItem<GrapeCity.DataModel.SemanticModeling.Definition.Entity>(entityId);
+            if (entity == null) throw new EntityNotFoundException(entityId.ToString(), typeof(GrapeCity.DataModel.SemanticModeling.Definition.Entity));
             var table = ((RelationalDataSourceView)(model.DataSourceView)).Tables.Find(entity.Binding.Name);
             if (table is StoredProcedureTable)
             {
@@ -236,9 +236,9 @@ namespace Grapecity.Enterprise.Server.Dataset
                     var rp = entity.Parameters.FirstOrDefault(p=>p.Name==paramInfo.Name);
                     if(rp==null || rp.Type!= paramInfo.DataType.ToSemanticType())
                     {
-                        var rp1 = _modelEditorApi.CreateEntityParameter(model,paramInfo, new Semantic.RestApi.DataContracts.ParameterContract { 
+                        var rp1 = _modelEditorApi.CreateEntityParameter(model,paramInfo, new GrapeCity.Enterprise.Server.Semantic.RestApi.DataContracts.ParameterContract { 
                             Name = paramInfo.Name,
-                            Value = new Semantic.RestApi.DataContracts.ValueContract{ IsSpecial = true ,StringValue="(null)"   }
+                            Value = new GrapeCity.Enterprise.Server.Semantic.RestApi.DataContracts.ValueContract{ IsSpecial = true ,StringValue="(null)"   }
                            
                         });
                         hasDiff=true;

@@ -42,7 +42,7 @@ namespace Grapecity.Enterprise.Server.Dataset
         {
             // Titles are read as the local admin, so a document title can be found even when the
             // caller's own session could not query that document.
-            using var adminSession = storageSession.Impersonate(LocalAdmin.Instance);
+            using var adminSession = storageSession.Impersonate(Users.LocalAdmin);
             // With a version, the title comes from that revision of the document, matched by
             // RefId. Without one, it comes from the current document, matched by Id. Both return
             // null if nothing matches.

@@ -7,6 +7,7 @@ using Grapecity.Enterprise.Server.Dataset.Model;
 using Grapecity.Enterprise.Server.Dataset.Services;
 using Grapecity.Enterprise.Server.Plugins;
 using Grapecity.Enterprise.Server.Storage;
+using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using CsvHelper;
@@ -46,9 +47,9 @@ namespace Grapecity.Enterprise.Server.Dataset
                         // The property lookups below ignore case. A file with "provider" or
                         // "connectionstring" in lower case still passes.
                         var jObject = JObject.Parse(content);
-                        var providerPropTag = jObject.GetValue(nameof(DataSourceProcessModel.Provider), StringComparison.OrdinalIgnoreCase);
-                        var connectionStringPropTag = jObject.GetValue(nameof(DataSourceProcessModel.ConnectionString), StringComparison.OrdinalIgnoreCase);
-                        var useAdvancedConfigPropTag = jObject.GetValue(nameof(DataSourceProcessModel.UseAdvancedConfig), StringComparison.OrdinalIgnoreCase);
+                        var providerPropTag = jObject.GetValue(nameof(GrapeCity.Enterprise.Data.Abstraction.DataSourceDocument.Provider), StringComparison.OrdinalIgnoreCase);
+                        var connectionStringPropTag = jObject.GetValue(nameof(GrapeCity.Enterprise.Data.Abstraction.DataSourceDocument.ConnectionString), StringComparison.OrdinalIgnoreCase);
+                        var useAdvancedConfigPropTag = jObject.GetValue(nameof(GrapeCity.Enterprise.Data.Abstraction.DataSourceDocument.UseAdvancedConfig), StringComparison.OrdinalIgnoreCase);
                         // Error codes 0, 1 and 2 identify which required key is missing. A key
                         // that is present with a null or empty value still passes these checks.
                         if (providerPropTag == null)
@@ -244,7 +245,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                             foreach (var dataSource in m.DataSources)
                             {
                                 index++;
-                                if (dataSource.Type == DataSourceType.Documental)
+                                if (dataSource.Type == DataSourceType.Referenced)
                                 {
                                     string referenceName = null;
                                     // When both forms are present, the single "DataSource" form
@@ -296,7 +297,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                         // case. A missing or different ModelType gives General.
                         extendedDocumentInfo = new AnalysisModelInfo()
                         {
-                            ModelType = string.Compare(model["DataAnalysisModel"].Value<string>("ModelType"), "cachemode", true) == 0 ? ModelType.Cached : ModelType.General,
+                            ModelType = string.Compare(model["DataAnalysisModel"].Value<string>("ModelType"), "cachemode", true) == 0 ? ModelType.CacheMode : ModelType.Live,
                         };
                     }
                     else
@@ -335,7 +336,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 {
                     if (context.KeyType == ExistenceValidationKeyType.ExtendedDocumentInfo &&
                         context.ExtendedDocumentInfo is AnalysisModelInfo &&
-                        (context.ExtendedDocumentInfo as AnalysisModelInfo).ModelType == ModelType.Cached)
+                        (context.ExtendedDocumentInfo as AnalysisModelInfo).ModelType == ModelType.CacheMode)
                     {
                         // This keeps the validity of the base result and its ExistingId, but
                         // signals that no model with this name exists, so the import creates

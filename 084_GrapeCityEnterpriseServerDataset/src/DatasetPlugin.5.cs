@@ -28,7 +28,7 @@ namespace Grapecity.Enterprise.Server.Dataset
     {
         public override void StoreDocument(IStorageSession session, string documentId, object extendedInfo)
         {
-            var document = session.Get<Storage.Document>(documentId);
+            var document = session.Get<Storage.Document>(documentId, null);
             // Documents with this extension need no bookkeeping here, so they are accepted as they
             // are.
             if (document.Value.FileExt.TrimStart('.') == "smdsc")
@@ -314,7 +314,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                         }
 
                         document.Value.Meta = document.Value.Meta.AddOrUpdateDocumentMeta("DSC_PROVIDER", dataProviderName);
-                        session.Update(document.RefId, document.Value, comment: document.Comment);
+                        session.Update(document.RefId, document.Value, updateComment: document.Comment);
                     }
 
                 }
@@ -339,7 +339,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 
         private void DuplicateStreamingDataset(IStorageSession session, string documentId)
         {
-            var streamingDataset = session.GetAttachmentContent<Storage.Document, GrapeCity.Enterprise.Data.Streaming.Host.Models.StreamingDatasetModel>(documentId);
+            var streamingDataset = session.GetAttachmentContent<Storage.Document, StreamingDatasetModel>(documentId);
 
             var dbAdapter = session.Services.GetRequiredService<IDatabaseOperationService>();
             // The table name is "table-" plus the document id, sized by the model's columns and
@@ -350,7 +350,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 
         private void DuplicatePushDataset(IStorageSession session, string documentId)
         {
-            var pushDataset = session.GetAttachmentContent<Storage.Document, GrapeCity.Enterprise.Data.Push.Host.Models.PushDatasetModel>(documentId);
+            var pushDataset = session.GetAttachmentContent<Storage.Document, PushDatasetModel>(documentId);
 
             var dbAdatpter = session.Services.GetRequiredService<IPushDatasetDatabaseAdapter>();
             try

@@ -341,7 +341,7 @@ public partial class DatasetPlugin : ServerPlugin
     /// <param name="token"></param>
     public override void OnUploaded(IStorageSession session, IServiceProvider serviceProvider, string documentId, string token)
     {
-        var rev = session.Get<Server.Storage.Document>(documentId);
+        var rev = session.Get<Server.Storage.Document>(documentId, null);
         var fileExt = rev.Value.FileExt.TrimStart('.');
 
         if (fileExt.Equals(CACHED_DATASET_DOC_EXT, StringComparison.OrdinalIgnoreCase))
@@ -436,7 +436,7 @@ public partial class DatasetPlugin : ServerPlugin
                 // missing one.
                 int dataSourceCount = 0; 
                 // 检查所有引用数据源所指定的文档是否确实存在
-                foreach (var depdsId in content.DataSources.Where(ds => ds.Type == DataSourceType.ReferencedDataSource).Select(ds => ds.Read<IReferencedDatasource>().DocumentId))
+                foreach (var depdsId in content.DataSources.Where(ds => ds.Type == DataSourceType.Referenced).Select(ds => ds.Read<IReferencedDatasource>().DocumentId))
                 {
                     dataSourceCount++;
                     if (session.Fetch<Server.Storage.Document>(depdsId) is null)

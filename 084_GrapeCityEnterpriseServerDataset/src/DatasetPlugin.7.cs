@@ -147,7 +147,7 @@ namespace Grapecity.Enterprise.Server.Dataset
         {
             // The document is stored and changes applied before OnUploaded, so upload handling
             // sees the persisted document; the stream is released only after both.
-            StoreDocument(context.ImportSession, context.DocumentEnvelop.Id);
+            StoreDocument(context.ImportSession, context.DocumentEnvelop.Id, null);
             context.ImportSession.ApplyChanges();
             OnUploaded(context.ImportSession, context.ServiceProvider, context.DocumentEnvelop.Id, null);
 

@@ -310,7 +310,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             _logger?.LogInformation("Starting 'TenantContextProperties' property migration.");
             using (var session = sessionFactory.OpenSession(Users.LocalAdmin))
             {
-                var datasetDocs = session.Query<Dataset.Dataset>().Where(s => s.Value.TenantContextProperties == null).ToArray();
+                var datasetDocs = session.Query<Grapecity.Enterprise.Server.Dataset.Dataset>().Where(s => s.Value.TenantContextProperties == null).ToArray();
 
                 if (!datasetDocs.Any())
                 {
@@ -326,7 +326,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                         // a dataset whose attachment cannot be read is logged and left null.
                         var dataSetDocument = session.GetAttachmentContent<Document, DataSetDocument>(doc.Value.DocId);
                         var ids = dataSetDocument.Query.DataSources.Select(s => s.Id).ToArray();
-                        var props = GetTenantContextProperties(session, ids).tenantContextProperties;
+                        var props = GetTenantContextProperties(session, ids).Item1;
                         doc.Value.TenantContextProperties = string.Join(";", props);
                         session.Update(doc, null, null, true);
                         // Changes are applied per dataset, so datasets already processed keep

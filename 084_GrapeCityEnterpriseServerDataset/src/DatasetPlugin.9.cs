@@ -40,7 +40,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             {
                 var docEnvQuery = session.Query<Grapecity.Enterprise.Server.Storage.Document>()
                                       .Where(d => d.Value.DocumentType == Services.DataSourceConstants.DocumentType);
-                var dsExtEnvQuery = session.Query<Storage.DataSource>()
+                var dsExtEnvQuery = session.Query<Grapecity.Enterprise.Server.Dataset.DataSource>()
                                       .Where(d => d.Value.Provider == "Json");
                 var matchedDocEnvQuery = docEnvQuery
                                           .Join(dsExtEnvQuery, doc => doc.Id, dsExt => dsExt.Value.DocId, (doc, dsExt) => new 
@@ -228,7 +228,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             {
                 var docEnvQuery = session.Query<Grapecity.Enterprise.Server.Storage.Document>()
                                       .Where(d => d.Value.DocumentType == Services.DataSourceConstants.DocumentType && d.Value.SchemaVersion != "5.1.1");
-                var dsExtEnvQuery = session.Query<Storage.DataSource>()
+                var dsExtEnvQuery = session.Query<Grapecity.Enterprise.Server.Dataset.DataSource>()
                                       .Where(d => d.Value.Provider == "Json");
                 var matchedDocEnvQuery = docEnvQuery
                                           .Join(dsExtEnvQuery, doc => doc.Id, dsExt => dsExt.Value.DocId, (doc, dsExt) => new

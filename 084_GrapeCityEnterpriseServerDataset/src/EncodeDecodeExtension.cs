@@ -14,7 +14,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 
             try
             {
-                return Utils.DataProtector.TextDecode(connectionString);
+                return Grapecity.Enterprise.Server.Utils.DataProtector.TextDecode(connectionString);
             }
             catch
             {

@@ -53,21 +53,21 @@ namespace Grapecity.Enterprise.Server.Dataset
             {
                 // All numeric kinds, including INTEGER, map to decimal.
                 case "INTEGER":
-                    return EntityParameterDataType.@decimal;
+                    return EntityParameterDataType.Number;
                 case "FLOAT":
-                    return EntityParameterDataType.@decimal;
+                    return EntityParameterDataType.Number;
                 case "NUMBER":
-                    return EntityParameterDataType.@decimal;
+                    return EntityParameterDataType.Number;
                 case "TEXT":
-                    return EntityParameterDataType.@string;
+                    return EntityParameterDataType.Text;
                 case "DATE":
-                    return EntityParameterDataType.date;
+                    return EntityParameterDataType.Date;
                 case "DATETIME":
-                    return EntityParameterDataType.dateTime;
+                    return EntityParameterDataType.DateTime;
                 case "BOOLEAN":
-                    return EntityParameterDataType.boolean;
+                    return EntityParameterDataType.Boolean;
                 default:
-                    return EntityParameterDataType.@string;
+                    return EntityParameterDataType.Text;
             }
         }
     }

@@ -141,7 +141,7 @@ namespace Grapecity.Enterprise.Server.Dataset
         /// between display names and real names, in place on the dataset document. displayToReal
         /// true maps display to real, false maps back.
         /// </summary>
-        public static void DatasetModelConverterWithDisplayName(FennetixQueryParameter result, bool displayToReal = true)
+        public static void DatasetModelConverterWithDisplayName(this FennetixQueryParameter result, bool displayToReal = true)
         {
             DataSetDocument datasetDocument = result.DataSetDocument;
             TableQuery firstTable = datasetDocument.Query.CommandModel.FirstTable;
@@ -182,7 +182,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                     }
                 }
                 // 修改Tables中名称
-                if (firstTable.UnionType != UnionType.NoUion)
+                if (firstTable.UnionType != GrapeCity.Enterprise.Data.Abstraction.UnionType.None)
                 {
                     string fullTableName = firstTable.TableName.Replace('+', ' ').Trim();
                     var (fullName, table, isChange) =
@@ -259,7 +259,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                         }
                     }
 
-                    if (joinTable.RightTable.UnionType != UnionType.NoUion)
+                    if (joinTable.RightTable.UnionType != GrapeCity.Enterprise.Data.Abstraction.UnionType.None)
                     {
                         GenerateUnionInfo(joinTable.RightTable, datasourceInfos, displayToReal);
                     }

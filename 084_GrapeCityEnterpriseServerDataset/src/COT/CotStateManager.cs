@@ -836,6 +836,42 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
             }
         }
 
+        /// <summary>
+        /// Removes the cached tables that no search entry reads or builds any more (replaced by a
+        /// refresh whose cleanup did not finish): their entries and their MonetDB tables. Entries
+        /// in the middle of an operation are left alone.
+        /// </summary>
+        private async Task CleanupOldCotkeysAsync()
+        {
+            try
+            {
+                using (var session = _sessionFactory.OpenSession(Users.LocalAdmin))
+                {
+                    var usedKeys = (await session.Query<CotSearchEntry>()
+                            .Select(p => new { p.Value.CotKey, p.Value.RunningCotKey })
+                            .AsAsync(session).ToListAsync())
+                        .SelectMany(p => new[] { p.CotKey, p.RunningCotKey })
+                        .Where(k => !string.IsNullOrEmpty(k))
+                        .ToHashSet();
+                    var standbyKeys = await session.Query<CotEntry>()
+                        .Where(p => p.Value.Operation == CotOperation.Standby)
+                        .Select(p => p.Value.CotKey)
+                        .AsAsync(session).ToListAsync();
+                    var oldKeys = standbyKeys.Where(k => !usedKeys.Contains(k)).ToHashSet();
+                    if (oldKeys.Any())
+                    {
+                        _logger.LogDebug("Cleaning up {count} dataset cache no longer used...", oldKeys.Count);
+                        await BatchCleanupCotEntriesAsync(oldKeys);
+                        await BatchCleanupMonetDbTablesAsync(oldKeys);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                _logger.LogWarning(e, "Cleanup old cot keys failed");
+            }
+        }
+
         private async Task CleanupExpiredCotsAsync()
         {
             try

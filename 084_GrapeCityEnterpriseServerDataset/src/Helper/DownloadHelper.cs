@@ -122,7 +122,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Helper
                         foreach (var datasource in model.DataSources)
                         {
                             count++;
-                            if (datasource.Type == DataSourceType.Document)
+                            if (datasource.Type == DataSourceType.Referenced)
                             {
                                 using (var adminSession = session.Impersonate(Users.LocalAdmin))
                                 {

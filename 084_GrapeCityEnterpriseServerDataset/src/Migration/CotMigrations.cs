@@ -13,6 +13,7 @@ using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using ITempDirectoryProvider = Grapecity.Enterprise.Server.Dataset.Services.ITempDirectoryProvider;
 
 namespace Grapecity.Enterprise.Server.Dataset.Migration
 {
@@ -147,7 +148,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Migration
                     // next one.
                     try
                     {
-                        payloadDetail = _cotStateManager.BeginTask(document.Value.DatasetDocId, tenant, migrateFlag: true);
+                        payloadDetail = _cotStateManager.BeginTaskAsync(document.Value.DatasetDocId, tenant, forceUpdate: true, forceOverwriteForIncrementalUpdate: true).GetAwaiter().GetResult();
                     }
                     catch (Exception e)
                     {
@@ -270,7 +271,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Migration
 
                     // Sort files are written only for String columns, in the same order they
                     // appear in cot.Columns.
-                    foreach (var column in cot.Columns.Where(c => GetNewDataType(c.Value) == CotColumnLogicalDataType.String))
+                    foreach (var column in cot.Columns.Where(c => GetNewDataType(c.Value) == CotColumnLogicalDataType.Text))
                     {
                         var sortColumnFilePath = Path.Combine(_tempDataFileDirectory.FullName,
                             $"{binaryFilePrefix}_sort_{idx++}.bin");
@@ -393,7 +394,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Migration
         {
             try
             {
-                _cotStateManager.EndTask(payload, response);
+                _cotStateManager.EndTaskAsync(payload, response).GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -420,7 +421,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Migration
                     return CotColumnLogicalDataType.Boolean;
 
                 case TypeCode.String:
-                    return CotColumnLogicalDataType.String;
+                    return CotColumnLogicalDataType.Text;
 
                 case TypeCode.Int16:
                 case TypeCode.UInt16:
@@ -431,14 +432,14 @@ namespace Grapecity.Enterprise.Server.Dataset.Migration
                 case TypeCode.Single:
                 case TypeCode.Double:
                 case TypeCode.Decimal:
-                    return CotColumnLogicalDataType.Numeric;
+                    return CotColumnLogicalDataType.Number;
 
                 case TypeCode.DateTime:
                     // A DateTime column becomes Date only when DateTimeType equals "Date" ignoring
                     // case; any other value, including null, becomes TimeStamp.
                     return StringComparer.InvariantCultureIgnoreCase.Equals(dataColumn.DateTimeType, "Date")
                         ? CotColumnLogicalDataType.Date
-                        : CotColumnLogicalDataType.TimeStamp;
+                        : CotColumnLogicalDataType.DateTime;
 
                 default:
                     throw new InvalidCastException($"invalid {dataColumn.ClrTypeName} on stroage type name.");

@@ -25,6 +25,14 @@ namespace Grapecity.Enterprise.Server.Dataset.Model
         public ResultFormat Format { get; set; }
 
         public FormatOptions Options { get; set; } = new FormatOptions();
+
+        /// <summary>
+        /// Replaces the query's parameters by the given ones.
+        /// </summary>
+        public void SetQueryParameters(Dictionary<string, string[]> parameters)
+        {
+            QueryParameters = parameters ?? new Dictionary<string, string[]>();
+        }
     }
 
     /// <summary>
@@ -41,13 +49,19 @@ namespace Grapecity.Enterprise.Server.Dataset.Model
     }
 
     /// <summary>
-    /// A result set: its columns and its rows, read once by the formatter.
+    /// A result set: its columns and its rows, read once by the formatter. Disposing it releases
+    /// what the rows still hold (reader, connection).
     /// </summary>
-    public class QueryResultModel
+    public class QueryResultModel : IDisposable
     {
         public ColumnInfo[] Columns { get; set; }
 
         public IEnumerable<IEnumerable<object>> Rows { get; set; }
+
+        public void Dispose()
+        {
+            (Rows as IDisposable)?.Dispose();
+        }
     }
 
     public class ColumnInfo

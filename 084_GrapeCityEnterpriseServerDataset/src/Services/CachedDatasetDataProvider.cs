@@ -139,7 +139,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
             {
                 var reader = new ReaderConverter(originalReader, "MonetDB");
 
-                var dataTable = SourceTable.InitiateFromReader(reader, "ResultTable");
+                var dataTable = SourceTable.InitiateFromReader(reader, "ResultTable", null);
 
                 var cleanup = new ResourceCleanUp();
                 cleanup.Add(

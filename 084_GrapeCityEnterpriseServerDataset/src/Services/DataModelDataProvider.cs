@@ -1,5 +1,6 @@
 using Grapecity.Enterprise.Server.Dataset.Model;
 using Grapecity.Enterprise.Server.Storage;
+using GrapeCity.Enterprise.Query.Interface;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;

@@ -14,6 +14,7 @@ using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager;
 using Grapecity.Enterprise.Server.Dataset.Utils;
 using Grapecity.Enterprise.Server.Dataset.Model;
+using Grapecity.Enterprise.Server.Services;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Extensions.DependencyInjection;
@@ -24,6 +25,7 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using GrapeCity.Enterprise.Storage.Facade;
 using Belrovan.CotManager.Facade;
+using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentations;
 using StackExchange.Redis;
 using CorrelationId;
 using Grapecity.Enterprise.Server.Storage;
@@ -80,7 +82,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
                     Meta =$"{DatasetConstants.Meta_SupportIncrementalUpdate}={supportIncreUpdate};",
                 };
 
-                var attachmentId = await session.UploadAttachmentAsync(document);
+                var attachmentId = await session.UploadAttachmentAsync<Storage.Document, DataSetDocument>(document);
                 var docEnv = await session.AddAsync<Storage.Document>(model, attachmentId, comment);
                 var dsIds = document.Query.DataSources.Select(ds => ds.Id).ToList();
                 var dss = await session.Query<Storage.Document>().Where(d => dsIds.Contains(d.Id))
@@ -165,7 +167,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
                 docEnv.Value.Title = document.Name;
                 docEnv.Value.Meta = $"{DatasetConstants.Meta_SupportIncrementalUpdate}={supportIncreUpdate};";
 
-                var attachmentId = session.UploadAttachment(document);
+                var attachmentId = session.UploadAttachment<Storage.Document, DataSetDocument>(document);
                 docEnv = await session.UpdateAsync(docEnv, attachmentId, comment);
                 // A new reference row is added per data source for the new document version. Rows
                 // for earlier versions are not touched here.
@@ -580,7 +582,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
                 FennetixQueryParameter parameter = null;
                 try
                 {
-                    parameter = await FennetixQueryParameterHelper.CreateQueryParameterAsync(user, documentSession, dataModel, userContextFilterCheck: true, parameterValues);
+                    parameter = await FennetixQueryParameterHelper.CreateQueryParameterAsync(user, documentSession, dataModel, true, parameterValues);
                     FennetixQueryParameterHelper.DatasetModelConverterWithDisplayName(parameter, true);
                 }
                 catch (ParameterFormatException ex)

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Grapecity.Enterprise.Server.Dataset.Model;
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager;
+using static GrapeCity.Enterprise.Data.DatasetManager.DatasetModelValidators;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
 using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
 using Grapecity.Enterprise.Server.Dataset;
@@ -189,7 +190,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
                 var datasourceName = string.Empty;
                 try
                 {
-                    dsDocEnvelope = await executeSession.GetAsync<Document>(dsId);
+                    dsDocEnvelope = await executeSession.GetAsync<Document>(dsId, null);
                     datasourceName = dsDocEnvelope.Value.Title;
                 }
                 catch (InvalidOperationException ex)

@@ -70,18 +70,18 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
 
                         result = await _monetDbClusterClient.TransportFiles(localFiles, node).ConfigureAwait(false);
 
-                        var copyFilesSql = PushDatasetSqlBuilder.CopyBinaryFilesIntoTable(tempTableName, result.RemoteFilePaths);
+                        var copyFilesSql = PushDatasetSqlBuilder.CopyBinaryFilesIntoTable(tempTableName, result.RemoteFilePaths, false);
                         sb.AppendLine(copyFilesSql);
                         sb.AppendLine(PushDatasetSqlBuilder.RenameTable(tempTableName, tableName));
                         sb.AppendLine(PushDatasetSqlBuilder.CommitTransaction());
 
-                        await _monetDbClusterClient.RunWriteCommandAsync(sb.ToString(), node, "cyravex_push_dataset", tableName);
+                        await _monetDbClusterClient.RunWriteCommandAsync(sb.ToString(), node, "cyravex_push_dataset", tableName, true);
                     }
                     finally
                     {
                         safePurgeFile?.Invoke();
 
-                        if (result != null && result.TransportStatus == TransportStatus.Remote)
+                        if (result != null && result.TransportStatus == TransportStatus.RemoteCopy)
                         {
                             await _monetDbClusterClient.CleanupTransportFiles((string)result.TransportID, node).ConfigureAwait(false);
                         }
@@ -101,14 +101,14 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
 
                     result = await _monetDbClusterClient.TransportFiles(localFiles, node).ConfigureAwait(false);
 
-                    var copyFilesSql = PushDatasetSqlBuilder.CopyBinaryFilesIntoTable(tableName, result.RemoteFilePaths);
-                    await _monetDbClusterClient.RunWriteCommandAsync(copyFilesSql, node, "cyravex_push_dataset", tableName);
+                    var copyFilesSql = PushDatasetSqlBuilder.CopyBinaryFilesIntoTable(tableName, result.RemoteFilePaths, false);
+                    await _monetDbClusterClient.RunWriteCommandAsync(copyFilesSql, node, "cyravex_push_dataset", tableName, true);
                 }
                 finally
                 {
                     safePurgeFile?.Invoke();
 
-                    if (result != null && result.TransportStatus == TransportStatus.Remote)
+                    if (result != null && result.TransportStatus == TransportStatus.RemoteCopy)
                     {
                         await _monetDbClusterClient.CleanupTransportFiles((string)result.TransportID, node).ConfigureAwait(false);
                     }
@@ -136,10 +136,10 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
             var node = await Create("cyravex_push_dataset", tableName);
 
             var createSchemaSql = PushDatasetSqlBuilder.CreateSchema();
-            await _monetDbClusterClient.RunDDLCommandAsync(createSchemaSql, node, ignoreCreateIfExistsError: true);
+            await _monetDbClusterClient.RunDDLCommandAsync(createSchemaSql, node);
 
             var createTableSql = PushDatasetSqlBuilder.CreateTable(tableName, columns);
-            await _monetDbClusterClient.RunDDLCommandAsync(createTableSql, node, ignoreCreateIfExistsError: true);
+            await _monetDbClusterClient.RunDDLCommandAsync(createTableSql, node);
         }
 
         public async Task DropTableAsync(string datasetId)
@@ -148,7 +148,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
             var node = await Get("cyravex_push_dataset", tableName);
 
             var sql = PushDatasetSqlBuilder.DropTableIfExist(tableName);
-            await _monetDbClusterClient.RunDDLCommandAsync(sql, node, ignoreCreateIfExistsError: true);
+            await _monetDbClusterClient.RunDDLCommandAsync(sql, node);
         }
 
         public async Task UpdateTableAsync(string datasetId, IEnumerable<Column> columns)
@@ -157,10 +157,10 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
             var node = await Get("cyravex_push_dataset", tableName);
 
             var sql = PushDatasetSqlBuilder.DropTableIfExist(tableName);
-            await _monetDbClusterClient.RunDDLCommandAsync(sql, node, ignoreCreateIfExistsError: true);
+            await _monetDbClusterClient.RunDDLCommandAsync(sql, node);
 
             var createTableSql = PushDatasetSqlBuilder.CreateTable(tableName, columns);
-            await _monetDbClusterClient.RunDDLCommandAsync(createTableSql, node, ignoreCreateIfExistsError: true);
+            await _monetDbClusterClient.RunDDLCommandAsync(createTableSql, node);
         }
 
         public async Task<(IDbConnection, IDataReader)> ExecuteQuerySqlAsync(string datasetId, string sql, IEnumerable<(string, object, bool)> sqlParameters)
@@ -330,7 +330,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
         private async Task ClearDataImpl(MonetDbNode node, string schemaName, string tableName, string whereClause)
         {
             var sql = PushDatasetSqlBuilder.DeleteInsertedRows(tableName, whereClause);
-            await _monetDbClusterClient.RunWriteCommandAsync(sql, node, schemaName, tableName);
+            await _monetDbClusterClient.RunWriteCommandAsync(sql, node, schemaName, tableName, true);
         }
 
         private async Task<MonetDbNode> Create(string schemaName, string tableName)

@@ -15,16 +15,16 @@ namespace Grapecity.Enterprise.Server.Dataset.Utils
         private static readonly Regex _userContextRegex = new Regex(DataProviderManager.USER_CONTEXT_PATTERN, RegexOptions.Compiled | RegexOptions.IgnoreCase);
         private static readonly Regex _tenantContextRegex = new Regex(DataProviderManager.MULTI_TENANT_PATTERN, RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
-        public static bool HasUserContextTokens(string connectionString)
+        public static bool HasUserContextTokens(this string connectionString)
             => !string.IsNullOrEmpty(connectionString) && _userContextRegex.IsMatch(connectionString);
 
-        public static bool HasTenantContextTokens(string connectionString)
+        public static bool HasTenantContextTokens(this string connectionString)
             => !string.IsNullOrEmpty(connectionString) && _tenantContextRegex.IsMatch(connectionString);
 
         /// <summary>
         /// The distinct organization property names, in their order in the string.
         /// </summary>
-        public static List<string> GetTenantContextTokens(string connectionString)
+        public static List<string> GetTenantContextTokens(this string connectionString)
             => GetTokens(_tenantContextRegex, connectionString);
 
         /// <summary>

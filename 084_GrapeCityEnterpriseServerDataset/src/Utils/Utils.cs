@@ -82,5 +82,31 @@ namespace Grapecity.Enterprise.Server.Dataset.Utils
             }
             return string.Join(";", pairs.Select(p => p.Key + "=" + p.Value));
         }
+
+        /// <summary>
+        /// Puts the parts of a data source document's meta in the order it is written in: the
+        /// DSC_ALLOW_APPEND_DATA part first, then DSC_PROVIDER, then the other parts in the order
+        /// they had.
+        /// </summary>
+        public static void CorrectMetaPartsOrder(List<string> parts)
+        {
+            string[] leadingKeys = { "DSC_ALLOW_APPEND_DATA", "DSC_PROVIDER" };
+            var ordered = leadingKeys
+                .SelectMany(key => parts.Where(p => p.StartsWith(key + "=", StringComparison.Ordinal)))
+                .ToList();
+            ordered.AddRange(parts.Where(p => !ordered.Contains(p)));
+            parts.Clear();
+            parts.AddRange(ordered);
+        }
+
+        /// <summary>
+        /// A table name of a mapping file names a table, so it may not be blank.
+        /// </summary>
+        public static bool IsValidMappingTableName(string name) => !string.IsNullOrWhiteSpace(name);
+
+        /// <summary>
+        /// A field name of a mapping file names a column, so it may not be blank.
+        /// </summary>
+        public static bool IsValidMappingColumnName(string name) => !string.IsNullOrWhiteSpace(name);
     }
 }

@@ -18,6 +18,11 @@ namespace GrapeCity.Enterprise.Server.Semantic.Migration
         /// <summary>
         /// Existing security filters
         /// </summary>
-        ExistingSecurityFilters
+        ExistingSecurityFilters,
+
+        // The names the model editor's attribute-tree route is called with.
+        AttributeTree = AllAttributes,
+        SecurityFilterAttributeTree = SecurityFilterAvailableAttributes,
+        SecurityFilterExistingFilterTree = ExistingSecurityFilters
     }
 }

@@ -65,7 +65,7 @@ namespace Grapecity.Enterprise.Server.Dataset.AnalysisPluginInteraction.Memorydb
             // fails here until one is assigned.
             if(string.IsNullOrEmpty(ConnectionString))
             {
-                throw new GcException(GcErrorCode.E_CONNECT_INFORMATION_NOTSET);
+                throw new GcException(GcErrorCode.ClientConnectionStringNotSet);
             }
             // Authentication is applied on every Open, so a header the provider changes between
             // calls is picked up at the next Open.

@@ -460,7 +460,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
                         entityBuilder.AddAttribute(ExtensionHelper.TrimReservedKeywordsForWaxEngine(attr.Name),
                             attrBuilder => {
                                 attrBuilder.SetAttributeId(Guid.NewGuid().ToString())
-                                    .SetBinding($@"""{attr.Name}""", Abstractions.AttributeBindingType.Table)
+                                    .SetBinding($@"""{attr.Name}""", GrapeCity.Enterprise.Analysis.Modeling.Abstractions.AttributeBindingType.Column)
                                     .SetCLRDataType(attr.GetCLRDataType().FullName)
                                     .SetDataType(attr.ConvertCOTEntryColumnTypeToAttributeLogicalDataType())
                                     .SetDataVizAIHint(attr.ConvertCOTEntryColumnDataVizAIHintToDataVizAIHint())
@@ -479,7 +479,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
                                 entityBuilder.AddAttribute(ExtensionHelper.TrimReservedKeywordsForWaxEngine(attr.Name) + "_sort",
                                     attrBuilder => {
                                         attrBuilder.SetAttributeId(Guid.NewGuid().ToString())
-                                            .SetBinding($@"""{attr.Name}_sort""", Abstractions.AttributeBindingType.Table)
+                                            .SetBinding($@"""{attr.Name}_sort""", GrapeCity.Enterprise.Analysis.Modeling.Abstractions.AttributeBindingType.Column)
                                             .SetCLRDataType(attr.GetCLRDataType().FullName)
                                             .SetDataType(attr.ConvertCOTEntryColumnTypeToAttributeLogicalDataType())
                                             .SetDataVizAIHint(attr.ConvertCOTEntryColumnDataVizAIHintToDataVizAIHint())
@@ -639,7 +639,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
             QueryTable queryTable = daxEngine.Build(queryStatement);
             var temp = executeEngine.BuildQueryModel(queryTable);
             // A raw WAX build has no model id and no post-processing handler.
-            return new BuildResult() { ModelId = String.Empty, SQL = temp.Query, Handler = x => x, Entities = temp.Entities, Parameters = temp.Parameters };
+            return new BuildResult() { ModelId = String.Empty, SQL = temp.Query, Handler = x => x, Entities = temp.Entities?.ToList(), Parameters = temp.Parameters };
         }
 
         private List<BuildResult> BuildWithDAXEngine(IDataAnalysisModel dataModel, AggregationModel queryModel, IReadOnlyDictionary<string, object> extensiveConfigs) {
@@ -664,7 +664,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
                 .Select(x => {
                     this._logger.LogTrace("Dashboard query WAX generated =====> \n {0}", x.ToDaxString());
                     QueryTable queryTable = daxEngine.Build(x.QueryStatement);
-                    if (x.TableType == TableType.Main) {
+                    if (x.TableType == GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine.TableType.Main) {
                         // Main tables fetch one row more than the limit, so the result provider
                         // can tell that data was cut off. With a limit of 10000 the query asks for
                         // 10001 rows; getting all 10001 means the set was truncated.
@@ -673,7 +673,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
 
                     var ret = executeEngine.BuildQueryModel(queryTable);
                     this._logger.LogTrace("Dashboard query SQL generated from WAX =====> \n {0}", ret.Query);
-                    return new BuildResult() { ModelId = x.ModelID, SQL = ret.Query, Handler = x.Handler, Entities = ret.Entities, Parameters = ret.Parameters };
+                    return new BuildResult() { ModelId = x.ModelID, SQL = ret.Query, Handler = x.Handler, Entities = ret.Entities?.ToList(), Parameters = ret.Parameters };
                 }).ToList();
         }
 

@@ -39,7 +39,7 @@ internal static class ParameterValueConverter
                     return z;
                 }
                 break;
-            case DataType.Logical:
+            case DataType.Boolean:
                 if (bool.TryParse(value.ToString(), out var z1))
                 {
                     return z1;

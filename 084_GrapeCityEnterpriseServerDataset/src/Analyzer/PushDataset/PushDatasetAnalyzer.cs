@@ -269,7 +269,7 @@ internal class PushDatasetAnalyzer : IPushDatasetAnalyzer
             }
             var result = executeEngine.BuildQueryModel(sqlcontext);
             _logger.LogTrace("Dashboard query SQL generated from WAX =====> \n {0}", result.Query);
-            return new BuildResult() { ModelId = x.ModelID, SQL = result.Query, Handler = x.Handler, Entities = result.Entities, Parameters = result.Parameters };
+            return new BuildResult() { ModelId = x.ModelID, SQL = result.Query, Handler = x.Handler, Entities = result.Entities?.ToList(), Parameters = result.Parameters };
         }).Where(r => r.ModelId == aggregationModel.GetSingleModelId()).Single();
 
         return results;
@@ -285,8 +285,8 @@ internal class PushDatasetAnalyzer : IPushDatasetAnalyzer
         "datetime" => PushDatasetColumnType.DateTime,
         "boolean" => PushDatasetColumnType.Boolean,
         "date" => PushDatasetColumnType.Date,
-        "string" => PushDatasetColumnType.String,
-        _ => PushDatasetColumnType.String,
+        "string" => PushDatasetColumnType.Text,
+        _ => PushDatasetColumnType.Text,
     };
 
     /// <summary>

@@ -20,11 +20,9 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.Shared
                 case COTEntryColumnType.Boolean:
                     return NULL_BOOL;
                 case COTEntryColumnType.Date:
-                case COTEntryColumnType.Time:
+                case COTEntryColumnType.DateTime:
                     return NULL_DATE;
                 case COTEntryColumnType.Text:
-                case COTEntryColumnType.Category:
-                case COTEntryColumnType.Hierarchy:
                     return NULL_TEXT;
                 case COTEntryColumnType.Number:
                     return NULL_NUMBER;

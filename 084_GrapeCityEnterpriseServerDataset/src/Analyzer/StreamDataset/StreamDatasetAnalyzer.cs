@@ -401,7 +401,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.StreamDataset
           ModelId = x.ModelID,
           SQL = queryResult.Query,
           Handler = x.Handler,
-          Entities = queryResult.Entities,
+          Entities = queryResult.Entities?.ToList(),
           Parameters = queryResult.Parameters
         };
       }).Single(r => r.ModelId == aggregationModel.GetSingleModelId());
@@ -422,9 +422,9 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.StreamDataset
         case "date":
           return StreamingDatasetColumnType.Date;
         case "string":
-          return StreamingDatasetColumnType.String;
+          return StreamingDatasetColumnType.Text;
         default:
-          return StreamingDatasetColumnType.String;
+          return StreamingDatasetColumnType.Text;
       }
     }
 
@@ -453,15 +453,15 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.StreamDataset
       // lowercase type such as "number" falls to string.
       switch (columnType)
       {
-        case nameof(GrapeCity.Enterprise.Server.Storage.StreamingDatasetColumnType.String):
+        case "String":
           return typeof(string).FullName;
-        case nameof(GrapeCity.Enterprise.Server.Storage.StreamingDatasetColumnType.Boolean):
+        case "Boolean":
           return typeof(bool).FullName;
-        case nameof(GrapeCity.Enterprise.Server.Storage.StreamingDatasetColumnType.Number):
+        case "Number":
           return typeof(double).FullName;
-        case nameof(GrapeCity.Enterprise.Server.Storage.StreamingDatasetColumnType.Date):
+        case "Date":
           return typeof(DateTime).FullName;
-        case nameof(GrapeCity.Enterprise.Server.Storage.StreamingDatasetColumnType.DateTime):
+        case "DateTime":
           return typeof(DateTime).FullName;
         default:
           return typeof(string).FullName;

@@ -343,7 +343,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services.Interactions
 
                     return new PreviewResult()
                     {
-                        Columns = resultProvider.GetColumns().Select(c => new ColumnInfo() { Name = c.name, ReaderFieldType = c.type }).ToList(),
+                        Columns = resultProvider.GetColumns().Select(c => new ColumnInfo() { Name = c.ColumnName, ReaderFieldType = c.DataType }).ToList(),
                         Rows = resultProvider.GetRows().ToList()
                     };
                 }
@@ -371,7 +371,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services.Interactions
                     // Every attempt adds its reader to the shared cleanup, so readers from failed
                     // candidates are closed too.
                     DbCommand command = connection.CreateCommand();
-                    command.CommandType = CommandType.Text;
+                    command.CommandType = System.Data.CommandType.Text;
                     command.CommandText = primitiveSql;
                     if (parameters != null && parameters.Count > 0)
                     {
@@ -385,7 +385,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services.Interactions
                         }
                     }
                     var reader = command.ExecuteReader();
-                    sourceTable = SourceTable.InitiateFromReader(reader);
+                    sourceTable = SourceTable.InitiateFromReader(reader, null, null);
                     resourceCleanUp.Add(() =>
                     {
                         if (!reader.IsClosed)
@@ -568,11 +568,11 @@ namespace Grapecity.Enterprise.Server.Dataset.Services.Interactions
             /// </summary>
             private static EntityParameterDataType ConvertEnumType(AnalysisServiceEntityParameterDataType dataType) => dataType switch
             {
-                AnalysisServiceEntityParameterDataType.Integer => EntityParameterDataType.Integer,
+                AnalysisServiceEntityParameterDataType.Number => EntityParameterDataType.Float,
+                AnalysisServiceEntityParameterDataType.Date => EntityParameterDataType.DateTime,
                 AnalysisServiceEntityParameterDataType.DateTime => EntityParameterDataType.DateTime,
-                AnalysisServiceEntityParameterDataType.Float => EntityParameterDataType.Float,
-                AnalysisServiceEntityParameterDataType.Bit => EntityParameterDataType.Bit,
-                AnalysisServiceEntityParameterDataType.String => EntityParameterDataType.String,
+                AnalysisServiceEntityParameterDataType.Boolean => EntityParameterDataType.Bit,
+                AnalysisServiceEntityParameterDataType.Text => EntityParameterDataType.String,
                 _ => throw new InvalidOperationException("Unsupported EntityParameterDataType enumeration value."),
             };
         }

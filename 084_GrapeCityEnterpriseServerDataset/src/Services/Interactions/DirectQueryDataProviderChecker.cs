@@ -15,7 +15,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services.Interactions
             {
                 throw new DataProviderServiceException(
                     93004,
-                    "provider", providerInfo?.ProviderName);
+                    "provider", providerInfo?.ProviderName, null);
             }
         }
     }

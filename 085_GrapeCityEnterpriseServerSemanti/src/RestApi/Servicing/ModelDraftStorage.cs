@@ -61,7 +61,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing
 			// model from a missing one.
 			if (!session.HasPermissions<Document>(modelId, Operations.Update))
 			{
-				throw new EntityNotFoundException("SemanticModelError_EntityNotFound", modelId);
+				throw new GrapeCity.Enterprise.Server.Semantic.Storage.EntityNotFoundException("SemanticModelError_EntityNotFound", modelId);
 			}
 			var key = CreateKey(modelId, session);
 			ModelHashValue hashValue;
@@ -122,7 +122,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing
 		{
 			var envelope = session.Query<Document>().Where(d => d.Id == modelId).FirstOrDefault();
 			if (envelope == null || !session.HasPermissions<Document>(envelope, Operations.Update))
-				throw new EntityNotFoundException("SemanticModelError_EntityNotFound", modelId);
+				throw new GrapeCity.Enterprise.Server.Semantic.Storage.EntityNotFoundException("SemanticModelError_EntityNotFound", modelId);
 			return envelope;
 		}
 

@@ -128,7 +128,7 @@ namespace Grapecity.Enterprise.Server
 
                         if (!string.IsNullOrEmpty(meta))
                         {
-                            var provider = Utils.TryGetMetaValue(meta, "DSC_PROVIDER");
+                            var provider = meta.TryGetMetaValue("DSC_PROVIDER");
                             if (!string.IsNullOrEmpty(provider))
                             {
                                 return provider;
