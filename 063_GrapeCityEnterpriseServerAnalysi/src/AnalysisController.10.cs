@@ -6,6 +6,7 @@ using GrapeCity.Enterprise.Server.AnalysisModel.DataSourceModels;
 using GrapeCity.Enterprise.Server.AnalysisModel.Exceptions;
 using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices;
 using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels;
+using GrapeCity.Enterprise.Server.AnalysisModel.Extensions;
 using Grapecity.Enterprise.Server.Utils;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

@@ -693,6 +693,44 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
             return data.Any(d => d == null);
         }
 
+        /// <summary>
+        /// The select of the given attributes (by id) of an entity bound to a table or custom SQL,
+        /// each under its quoted name; the prefix is the SQL that must run before it (none for these
+        /// bindings). Local entities hold no data here, so they cannot be joined.
+        /// </summary>
+        private static (string, string, string[]) BuildEntityPreviewSqlByViewModel(IDataSourceUtility dsUtil, EntityViewModel entity, List<string> attributeIds)
+        {
+            var attributes = attributeIds.Select(id => entity.Attributes.FirstOrDefault(a => a.Id == id)
+                ?? throw new AnalysisControllerException(ErrorCode.NotFoundResource, "binding", id)).ToList();
+            var columns = attributes.Select(a => dsUtil.QuoteName(a.Name)).ToArray();
+            var outCols = string.Join(", ", attributes.Select((a, i) => a.Binding + " as " + columns[i]));
+            var binding = entity.Binding;
+            switch (entity.BindingType)
+            {
+                case ViewModelEntityBindingType.DatabaseTable:
+                    return ($"select {outCols} from {binding}", string.Empty, columns);
+                case ViewModelEntityBindingType.CustomSQLTable:
+                    if (binding.StartsWith("DP"))
+                    {
+                        binding = DataProtector.TextDecode(binding);
+                    }
+                    return ($"select {outCols} from ({binding}) tmp", string.Empty, columns);
+                default:
+                    throw new InvalidOperationException($"Entity binding type {entity.BindingType} cannot be joined.");
+            }
+        }
+
+        /// <summary>
+        /// Cache tables keep a marker value (one per column) where the source held null; those
+        /// markers become null again. Boolean columns are compared by text, as their marker "2"
+        /// may come back as a number.
+        /// </summary>
+        private static IEnumerable<object[]> TransferDefaultValueToNull(IEnumerable<IEnumerable<object>> rows, object[] nullMarkers, bool[] isBooleanMarkers)
+        {
+            return rows.Select(row => row.Select((value, i) =>
+                (isBooleanMarkers[i] ? Convert.ToString(value) == Convert.ToString(nullMarkers[i]) : Equals(value, nullMarkers[i])) ? null : value).ToArray());
+        }
+
         internal static (string, IList<(string, object, bool)>) BuildPreviewSql(IGeneratePreviewSQLService generatePreviewSQLService, ILocalEntityCompressor compressor, PreviewEntityDataViewModel viewModel)
         {
             StringBuilder textValueBuilder = new StringBuilder();

@@ -29,6 +29,7 @@ using System.Security.Claims;
 using System.Text;
 using System.Text.Unicode;
 using System.Threading.Tasks;
+using ModelType = GrapeCity.Enterprise.Analysis.Modeling.Abstractions.ModelType;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel
 {

@@ -1,3 +1,4 @@
+using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices;
 using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels;
 using Microsoft.AspNetCore.Mvc;
 using NewLife.Caching;
@@ -108,9 +109,9 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                             EntityId = a.a.modelEntity.EntityId,
                             EntityName = a.a.modelEntity.Name,
                             BindingType = ViewModelEntityBindingType.Any,
-                            LastUpdateTime = a.a.cacheEntity.LastUpdate,
+                            LastUpdate = a.a.cacheEntity.LastUpdate,
                             RowCount = a.a.cacheEntity.RowCount ?? 0,
-                            Incremental = incrementalEntity != null
+                            IsSupportedIncrementalUpdate = incrementalEntity != null
                         }).ToArray()
                 };
                 return Json(new ModelingApiResponse

@@ -261,7 +261,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                     Type t = null;
                     if (specifiedType)
                     {
-                        t = validator.GetCLRType(viewModel.AttributeBinding.DataType.Value, out var typeEx);
+                        t = validator.GetCLRType(viewModel.AttributeBinding.DataType.Value.ToModel(), out var typeEx);
                         if (t == null)
                         {
                             throw AnalysisControllerException.ValidateAttributeFailed(typeEx);
@@ -351,7 +351,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                 var specifiedTypeByUser = viewModel.AttributeBinding.DataType.HasValue;
                 if (specifiedTypeByUser)
                 {
-                    targetType = validator.GetCLRType(viewModel.AttributeBinding.DataType.Value, out var typeEx);
+                    targetType = validator.GetCLRType(viewModel.AttributeBinding.DataType.Value.ToModel(), out var typeEx);
                     if (targetType == null)
                     {
                         throw AnalysisControllerException.ValidateAttributeFailed(typeEx);

@@ -5,6 +5,7 @@ using GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping;
 using GrapeCity.Enterprise.Server.AnalysisModel.Exceptions;
 using GrapeCity.Enterprise.Server.AnalysisModel.DataSourceModels;
 using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices;
+using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.CacheMode;
 using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels;
 using GrapeCity.Enterprise.Storage.Facade;
 using System;
@@ -112,7 +113,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                     Title = document.Title,
                     Modified = document.Modified,
                     CreatedBy = document.CreatedBy,
-                    CacheDataStatus = schemaNameSet.Contains(PatchSchemaName(document.Id)) ? CacheDataStatus.Update : CacheDataStatus.UnUpdated
+                    CacheDataStatus = schemaNameSet.Contains(PatchSchemaName(document.Id)) ? CacheDataStatus.VALID : CacheDataStatus.INVALID
                 }).ToList();
                 return Json(new CacheStatusResponseViewModel()
                 {
@@ -133,17 +134,14 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
 
         private static async Task<List<CachedModelDocument>> GetCachedModelDocumentAsync(IStorageSession session)
         {
-            var raqDocuments = await session.SearchDocumentAsync("*", "Cache",
-                    new List<string> { "RAQ/ModelCache" }).ConfigureAwait(false);
+            var cachedModels = await CacheModeManager.GetAllModels(session, session.Query<Grapecity.Enterprise.Server.Storage.Document>()).ConfigureAwait(false);
 
-            return raqDocuments.Select(document => new CachedModelDocument
+            return cachedModels.Select(document => new CachedModelDocument
                 {
                     Id = document.Id,
-                    Created = document.Created.ToString("o"),
                     CreatedBy = document.CreatedBy,
-                    Modified = document.Modified.ToString("o"),
-                    ModifiedBy = document.ModifiedBy,
-                    Title = document.Title
+                    Modified = document.Modified,
+                    Title = document.Value.Title
                 }).ToList();
         }
 

@@ -49,7 +49,6 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
             [FromServices] IHttpContextAccessor httpContextAccessor,
             [FromServices] IBindingValidatorFactory bindingValidatorFactory)
         {
-            Init(configuration);
             IActionResult result;
             if (viewModel == null)
             {
@@ -70,12 +69,12 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                     var convertForeignKeysToRelations = viewModel.Options?.ConvertForeignKeysToRelations ?? false;
                     var limitedTableNames = viewModel.Options?.LimitedTableNames?.Select(n => (n.Schema, n.Table))?.ToArray();
                     //note:大于指定表格数量阈值，直接返回
-                    var tableNameLimit = AnalysisControllerConstants.ValueTableLimitNumPerModel;
+                    var tableNameLimit = GetMaxTableViews(configuration);
                     if (limitedTableNames != null && limitedTableNames.Length > tableNameLimit)
                     {
                         return Json(BuildResultOnException(
                                     AnalysisControllerException.CreateModelFailed(
-                                        new AnalysisControllerException(ExceptionCode.LimitedTablesCountError, "limit", tableNameLimit.ToString()))));
+                                        new AnalysisControllerException(AnalysisControllerException.ControllerErrorCodes.TooManyTableAndViews, "limit", tableNameLimit.ToString()))));
                     }
                     var findRelatedTables = viewModel.Options?.FindRelatedTables ?? false;
                     var embeddedDataSource = new EmbeddedDataSource
@@ -104,7 +103,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
 
                         var parameterMapper = new DataSourceParameterMapper(entityParameters);
                         var modelMapper = ModelBuilderFactory.GetAutoModelBuilder(schemaResolver, characterResolver, nameMapper, parameterMapper);
-                        var dataModel = modelMapper.MapToModel(viewModel.DataSourceInfo.Id, embeddedDataSource, viewModel.Options.NotFilterUnsupported, viewModel.ModelType);
+                        var dataModel = modelMapper.MapToModel(viewModel.DataSourceInfo.Id, embeddedDataSource, viewModel.Options.NotFilterUnsupported, viewModel.ModelType.ToModel());
                         //directquery不支持的数据类型是否保留
                         var response = new AutoCreateModelResponseViewModel
                         {

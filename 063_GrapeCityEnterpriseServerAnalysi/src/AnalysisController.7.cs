@@ -235,7 +235,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
             [FromBody] ValidateLocalEntityDataRequestViewModel viewModel,
             [FromServices] IDataSourceBridgeFactory datasourceBridgeFactory)
         {
-            var entity = CopyEntity<ValidateLocalEntityDataResponseViewModel>(viewModel.Entity);
+            var entity = ToValidateLocalEntityDataResponse(viewModel.Entity);
             var data = viewModel.DataPacket.Data;
             var utility = datasourceBridgeFactory.GetUtility(viewModel!.DataSourceInfo.Provider);
             IDataSourceCharacter dataSourceCharacter = new DataSourceCharacterResolver(utility, viewModel.DataSourceInfo.Provider).Resolve();
@@ -263,8 +263,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                     {
                         entity.Attributes[colIndex].CLRDataTypeName = dataType.FullName;
                         entity.Attributes[colIndex].Binding = dataSourceCharacter.GetFullyQualifiedName(entity.Attributes[colIndex].Name);
-                        entity.Attributes[colIndex].IsUnique = ColumnDataIsUnique(colArray, dataType);
-                        entity.Attributes[colIndex].IsNullable = ColumnDataIsNullable(colArray);
+                        entity.Attributes[colIndex].IsUnique = AreValuesDistinct(colArray, dataType);
+                        entity.Attributes[colIndex].IsNullable = ContainsNullValue(colArray);
                     }
                 }
             }
@@ -351,7 +351,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
 
             try
             {
-                (string sql, IList<(string columnBinding, object filterValue, bool isFact)> simpleFilters) = GenerateSql(
+                (string sql, IList<(string columnBinding, object filterValue, bool isFact)> simpleFilters) = BuildPreviewSql(
                     generatePreviewSQLService,
                     compressor,
                     viewModel);

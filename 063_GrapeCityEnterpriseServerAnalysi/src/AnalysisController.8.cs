@@ -25,7 +25,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
             [FromBody] ValidateModelRequestViewModel viewModel,
             [FromServices] IDataSourceBridge datasourceBridge,
             [FromServices] IDataSourceBridgeFactory datasourceBridgeFactory,
-            [FromServices] IStorageSession storageSession)
+            [FromServices] IStorageSession storageSession,
+            [FromServices] ILocalEntityCompressor compressor)
         {
             if (viewModel == null || viewModel.Model == null)
                 return Json(BuildResultOnException(AnalysisControllerException.BadRequestBody));
@@ -33,7 +34,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
             IDataAnalysisModel model;
             try
             {
-                var modelObject = GetDataSourceModelObject(viewModel.ModelType, viewModel.DataSourceInfos, viewModel.Model, null, viewModel.IncrementalEntities, viewModel.CalculatedExpressions);
+                var modelObject = GetDataSourceModelObject(viewModel.ModelType, viewModel.DataSourceInfos, viewModel.Model, null, viewModel.IncrementalEntities, viewModel.CalculatedExpressions, compressor);
                 model = DataAnalysisModelSerializer.FromJObject(modelObject);
                 model.ValidateIntegrity();
             }

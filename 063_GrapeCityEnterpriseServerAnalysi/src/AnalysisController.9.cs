@@ -262,7 +262,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                 if (env is null)
                     return Json(BuildResultOnException(new AnalysisControllerException(98004)));
 
-                if (!await storageSession.HasPermissionsAsync(env, Operations.Write))
+                if (!await storageSession.HasPermissionsAsync(env, Operations.Update))
                     return Json(BuildResultOnException(new AnalysisControllerException(98005)));
 
                 var jObj = GetDataSourceModelObject(viewModel.ModelType, viewModel.DataSourceInfos, viewModel.Model, viewModel.DataPackets, viewModel.IncrementalEntities, viewModel.CalculatedExpressions, compressor);

@@ -21,6 +21,7 @@ using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities;
 using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Models;
 using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Servicing;
 using System.Security.Claims;
+using ModelType = GrapeCity.Enterprise.Analysis.Modeling.Abstractions.ModelType;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel
 {
@@ -55,11 +56,12 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
             {
                 dsMap.TryAdd(ds.Id, index++);
             }
-            // Every entity needs a name, and every attribute needs a name, expression, data type
-            // and data source id. The data source id is lowercased before it is looked up in
-            // dsMap, so it must match one of the listed ids in lowercase form.
+            // Every entity needs a name and a data source id, and every attribute needs a name and
+            // a binding. The data source id is lowercased before it is looked up in dsMap, so it
+            // must match one of the listed ids in lowercase form.
             if (viewModel.Entities.Any(entity => string.IsNullOrEmpty(entity.Name)
-                || entity.Attributes.Any(att => string.IsNullOrEmpty(att.Name) || string.IsNullOrEmpty(att.ExpressionText) || string.IsNullOrEmpty(att.DataType) || att.DataSourceId == null || !dsMap.ContainsKey(att.DataSourceId.ToLower()))))
+                || entity.DataSourceId == null || !dsMap.ContainsKey(entity.DataSourceId.ToLower())
+                || entity.Attributes.Any(att => string.IsNullOrEmpty(att.Name) || string.IsNullOrEmpty(att.Binding))))
             {
                 return Json(BuildResultOnException(AnalysisControllerException.BadRequestBody));
             }
@@ -82,18 +84,16 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                 {
                     modelBuilder.AddEntity(entityViewModel.Name, entityBuilder =>
                     {
+                        entityBuilder.SetEntityId(entityViewModel.Id)
+                            .SetBinding(entityViewModel.Binding, entityViewModel.BindingType.ToModel());
                         foreach (var attViewModel in entityViewModel.Attributes)
                         {
-                            entityBuilder.AddAttribute(attViewModel.Name, new DataType(attViewModel.DataType),
-                                attributeBuilder => attributeBuilder.CalculatedIn(dataSourceBuilder => dataSourceBuilder.UseEmbeddedDataSource(attViewModel.DataSourceId), new ExpressionInfo(attViewModel.ExpressionText, Convert.ToInt32(attViewModel.ExpressionType)), attViewModel.ColumnName == null ? null : new EntityColumnInfo(attViewModel.ColumnName, attViewModel.Hidden)));
-                        }
-                        entityBuilder.IsInput(entityViewModel.IsInput);
-                        if (entityViewModel.ColumnReferences != null)
-                        {
-                            foreach (var columnReference in entityViewModel.ColumnReferences)
-                            {
-                                entityBuilder.AddColumnReference(columnReference.InputAttribute, columnReference.ReferencedEntityId, columnReference.ReferencedAttribute, columnReference.ReferenceName, columnReference.JoinKind, columnReference.CrossFilteringBehavior);
-                            }
+                            entityBuilder.AddAttribute(attViewModel.Name, attributeBuilder => attributeBuilder
+                                .SetAttributeId(attViewModel.Id)
+                                .SetBinding(attViewModel.Binding, attViewModel.BindingType.ToModel())
+                                .SetDataType(attViewModel.DataType.ToModel())
+                                .SetCLRDataType(attViewModel.CLRDataTypeName)
+                                .IsNullable(attViewModel.IsNullable));
                         }
                     });
                 }
@@ -257,8 +257,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                {
                    EntityId = a.table.Name,
                    RowCount = a.table.RowCount,
-                   IsSupportIncrementalUpdate = incrementalEntity != null,
-                   AttributeId = incrementalEntity?.AttributeId,
+                   IsSupportedIncrementalUpdate = incrementalEntity != null,
+                   IncrementalAttributeId = incrementalEntity?.AttributeId,
                })
         .ToArray()
    };

@@ -315,8 +315,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
 				// LockTaken is false and the request fails at once. The TTL is twice the store's
 				// default timeout.
 				var result = await monetDbClusterClient.TryGetExclusiveLock(schemaName, node,
-					timeout: TimeSpan.Zero, ttl: LockStore.LockDefaultTimeout * 2d,
-					cancellationToken: HttpContext.RequestAborted);
+					timeout: TimeSpan.Zero, expireTime: LockStore.LockDefaultTimeout * 2d,
+					token: HttpContext.RequestAborted);
 				if (result.LockTaken)
 				{
 					// When this model already has a registered service, that service is reused in

@@ -328,8 +328,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                 // The stamp is DateTime.Now in ticks as a decimal string, so it is local time, not
                 // UTC.
                 doc.Value.Meta = Utils.AddOrUpdateDocumentMeta(doc.Value.Meta, "ANALYSIS_MODEL_LAST_REFRESH", DateTime.Now.Ticks.ToString());
-                // 不修改最后访问时间和最后修改时间
-                await session.SilentUpdateAsync(documentId, doc.Value, doc.AttachmentId, doc.Comment);
+                // 不修改最后访问时间和最后修改时间; a null comment keeps the revision's comment
+                await session.SilentUpdateAsync(documentId, doc.Value, doc.AttachmentId, null);
                 // to save the change
                 await session.ApplyChangesAsync();
             }
@@ -381,20 +381,23 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
 				{
 					modelBuilder.AddEntity(entityViewModel.Name, (entityBuilder)=>
 					{
+						entityBuilder.SetEntityId(entityViewModel.Id)
+							.SetBinding(entityViewModel.Binding, entityViewModel.BindingType.ToModel());
 						foreach (var attributeViewModel in entityViewModel.Attributes)
 						{
-							// Only EDMSimple attributes are copied into the cache; other kinds are
-							// skipped, so an entity may end up with fewer columns than the request
-							// listed.
-							if(attributeViewModel.Kind != AttributeKind.EDMSimple)
+							// Only column attributes are copied into the cache; expression
+							// attributes are skipped, so an entity may end up with fewer columns
+							// than the request listed.
+							if(attributeViewModel.BindingType != ViewModelAttributeBindingType.DatabaseTableColumn)
 							{
 								continue;
 							}
-							entityBuilder.AddAttributeForCopy(
-                                attributeViewModel.AttributeName,
-                                attributeViewModel.DataMemberGroup,
-								((EDMSimpleAttributeInfo)attributeViewModel.DesignTimeInfo).DatabaseTypeInfo?.RuntimeType,
-                                attributeViewModel.IsNullable);
+							entityBuilder.AddAttribute(attributeViewModel.Name, attributeBuilder => attributeBuilder
+								.SetAttributeId(attributeViewModel.Id)
+								.SetBinding(attributeViewModel.Binding, AttributeBindingType.Native)
+								.SetDataType(attributeViewModel.DataType.ToModel())
+								.SetCLRDataType(attributeViewModel.CLRDataTypeName)
+								.IsNullable(attributeViewModel.IsNullable));
 						}
 					});
 				}
@@ -423,8 +426,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                     null,
 					cancellationToken: default,
 					new[] { new GetDataProgressRecorderProvider(ref taskInfo, entities) },
-                    null,
-                    shouldDeleteObsoletedCacheTable: true).ContinueWith(
+                    null).ContinueWith(
 					(task) => {
 						var r = task.Result;
 						// The continuation only runs when the load task neither faulted nor was
@@ -436,15 +438,11 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                         // stop the notification below or change the result returned by the
                         // continuation.
                         _ = UpdateLastModified(sessionFactory, viewModel.DocumentId);
-                        sessionFactory.Notify(viewModel.Receiver, 
-							new GrapeCity.Enterprise.Server.Services.Message(notify.Channel, "ModelLoaded", new DataLoadRequestInfo()
+                        notify.Trigger("ModelLoaded", new DataLoadRequestInfo()
 							{
 								success = success,
 								DocId = viewModel.DocumentId,
 								LockNo = viewModel.LockNo
-							})
-							{
-								Source = Common.Consts.NOTIFY_NAMESPACE
 							});
 						return r;
 					},

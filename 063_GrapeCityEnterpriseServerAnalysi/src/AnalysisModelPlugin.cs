@@ -171,7 +171,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                     .Config<Document>(env => env.Value.DocumentType == Constants.SEMANTIC_DATA_SOURCE_DOC_TYPE
                     && env.Value.FileExt.TrimStart('.') == Constants.ANALYSIS_DATA_MODEL_DOC_EXT
                     && Utils.GetMetaValue(env.Value.Meta, "ANALYSIS_MODEL_TYPE") == "CacheMode",
-                      VersionUpdateOptions.RequireAll);
+                      VersionUpdateOptions.AlwaysKeepVersion);
         }
     }
 }

@@ -1,6 +1,7 @@
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping;
 using System.Collections.Generic;
+using GrapeCity.Enterprise.Server.AnalysisModel.Extensions;
 using ProviderEntityParameter = GrapeCity.Enterprise.AnalysisModel.Provider.Facade.IEntityParameter;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel
@@ -33,7 +34,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                     {
                         LiteralValue = item.LiteralValue,
                         ParameterName = item.ParameterName,
-                        ValueType = item.ValueType,
+                        ValueType = item.ValueType.ToLogicalDataType(),
                         IsMultivalued = item.IsMultivalued
                     });
                 }

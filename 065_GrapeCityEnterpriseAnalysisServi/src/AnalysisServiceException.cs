@@ -10,6 +10,14 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
     {
         public int ErrorCode { set; get; }
 
+        /// <summary>
+        /// Codes set in ErrorCode; they follow the 79xxx analysis execution codes of the plug-in.
+        /// </summary>
+        public static class ErrorTable
+        {
+            public const int ans_ReturnedRowsExceedQueryRowsLimit = 79008;
+        }
+
         public AnalysisServiceException(string message) : base(message)
         {
         }

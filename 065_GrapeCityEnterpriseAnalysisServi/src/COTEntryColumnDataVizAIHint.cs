@@ -11,6 +11,12 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         ImageBinary,
         GeoRegion,
         GeoLatitude,
-        GeoLongitude
+        GeoLongitude,
+        Location,
+        Ratio,
+        YearSeries,
+        QuarterSeries,
+        MonthSeries,
+        DaySeries
     }
 }

@@ -11,6 +11,9 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         Date,
         Boolean,
         GUID,
-        Binary
+        Binary,
+        Bool,
+        Datetimeoffset,
+        Guid
     }
 }

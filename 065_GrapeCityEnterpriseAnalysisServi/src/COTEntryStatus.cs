@@ -12,6 +12,12 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         BeingOverwritten,
         Expired,
         Invalid,
-        Deleted
+        Deleted,
+        Standby,
+        Absent,
+        Updating,
+        Creating,
+        Refreshing,
+        Failed
     }
 }

@@ -33,7 +33,7 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities
         /// </summary>
         public int ErrorCode => (int)Data["_errorCode"]!;
 
-        public ClusterFunctionalitiesException(int errorCode, string message, Exception? innerException) : base(message, innerException)
+        public ClusterFunctionalitiesException(int errorCode, string message, Exception? innerException = null) : base(message, innerException)
         {
             this.Data.Add("_errorCode", errorCode);
         }

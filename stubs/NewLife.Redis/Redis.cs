@@ -45,7 +45,7 @@ namespace NewLife.Caching
         /// <summary>Default expiry in seconds for Set without one; zero or less keeps keys forever.</summary>
         public int Expire { get; set; }
 
-        private IDatabase Database => _connection.Value.GetDatabase(_db);
+        internal IDatabase Database => _connection.Value.GetDatabase(_db);
 
         /// <summary>Clients for commands that hold a connection, such as SUBSCRIBE.</summary>
         public RedisPool Pool => new RedisPool(_connection.Value, _db);

@@ -29,6 +29,9 @@ namespace Cot.Tests;
 /// <summary>Server side of the "cot" task, as the dataset plug-in registers it.</summary>
 public sealed class CotTaskProcessor : IWorkerTaskProcessor
 {
+    /// <summary>Registries are kept process-wide by identity: one for every fixture of this run.</summary>
+    public static readonly TaskProcessorRegistry Registry = TaskProcessorRegistry.RegisterWorkerProcessor<CotTaskProcessor>("cot", DatasetRefresh.Instance);
+
     public bool NeedValidation => false;
 
     public Task<IReadResultDirective> ReadResultFromStream(TaskResponseMessage result, Stream stream, CancellationToken token, Action<string> progress)
@@ -145,7 +148,7 @@ public sealed class CotWorkerFixture : IAsyncLifetime
         services.AddSingleton<IConfiguration>(scheduleConfig);
         services.AddLogging();
         services.AddScheduleService(scheduleConfig);
-        services.RegisterScheduleTaskProcessor(TaskProcessorRegistry.RegisterWorkerProcessor<CotTaskProcessor>("cot", DatasetRefresh.Instance));
+        services.RegisterScheduleTaskProcessor(CotTaskProcessor.Registry);
         _schedule = services.BuildServiceProvider();
         Schedule = _schedule.GetRequiredService<IScheduleService>();
         Schedule.RegisterStop(_stop.Token);

@@ -15,6 +15,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
         Guid,
         Blob,
         TypeNotSupported,
+        CommandParameterOrNotSupported,
+        Bool,
+        Datetimeoffset,
+        Uid,
+        Binary,
 
         Unidentified = Unknown,
         Undefined = Unknown,
@@ -117,8 +122,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
     {
         Live,
         CacheMode,
+        Summarized,
+        RawTool,
+        Universe,
+        ModelItem,
+        Workbook,
 
-        EmbeddedMode = CacheMode
+        EmbeddedMode = Live,
+        Resident = CacheMode
     }
 
     /// <summary>
@@ -131,7 +142,15 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
 
         Reference = Referenced,
         ReferenceDataSource = Referenced,
-        DataSourceDocument = Referenced
+        DataSourceDocument = Referenced,
+        DataEntity = Referenced,
+        Shared = Referenced,
+
+        Database = Embedded,
+        RealDataSource = Embedded,
+        SqlDataSource = Embedded,
+        LocalDataBase = Embedded,
+        BuiltinDataSource = Embedded
     }
 
     /// <summary>
@@ -156,6 +175,12 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
         ImageBinary,
         GeoRegion,
         GeoLatitude,
-        GeoLongitude
+        GeoLongitude,
+        Location,
+        Ratio,
+        YearSeries,
+        QuarterSeries,
+        MonthSeries,
+        DaySeries
     }
 }

@@ -99,5 +99,20 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
         {
             return DataAnalysisModelSerializer.ToJObject(dataAnalysisModel, needValidate);
         }
+
+        /// <summary>
+        /// A copy of the model whose referenced data source is replaced by the embedded source that
+        /// resolve gives for it; a model without one is returned as it is.
+        /// </summary>
+        public static IDataAnalysisModel ParseReferencedDataSource(this IDataAnalysisModel dataAnalysisModel, Func<IReferencedDatasource, IEmbeddedDataSource> resolve)
+        {
+            if (dataAnalysisModel?.DataSource is not IReferencedDatasource referenced)
+            {
+                return dataAnalysisModel;
+            }
+            var copy = (Internal.DataAnalysisModel)DataAnalysisModelSerializer.DeepClone(dataAnalysisModel);
+            copy.DataSource = resolve(referenced);
+            return copy;
+        }
     }
 }

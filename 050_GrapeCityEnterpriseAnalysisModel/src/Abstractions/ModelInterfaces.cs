@@ -66,6 +66,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
 
         IDataSource OwnerDataSource { get; }
 
+        IEntityParameterCollection EntityParameterCollection => null;
+
+        /// <summary>
+        /// The name the entity is stored under in a cache database, when it has one.
+        /// </summary>
+        string GeneratedName => null;
+
         IAttribute FindAttributeByName(string name) => Attributes?.FirstOrDefault(a => a.Name == name);
 
         IAttribute FindAttributeById(string id) => Attributes?.FirstOrDefault(a => a.Id == id);
@@ -92,6 +99,23 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
         bool IsDate { get; }
 
         DataVizAIHint DataVizAIHint { get; }
+
+        /// <summary>
+        /// The name the attribute is stored under in a cache database, when it has one.
+        /// </summary>
+        string GeneratedName => null;
+
+        /// <summary>
+        /// The column name in the data source, when the attribute was renamed.
+        /// </summary>
+        string OriginName => null;
+
+        bool? IsContainTimeZone => null;
+
+        /// <summary>
+        /// True when the data source's column type cannot be queried in direct mode.
+        /// </summary>
+        bool? IsUnsupported => null;
     }
 
     /// <summary>

@@ -56,5 +56,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder
         IAttributeBuilder SetIsDate(bool isDate);
 
         IAttributeBuilder SetDataVizAIHint(DataVizAIHint hint);
+
+        /// <summary>
+        /// Sets the column name in the data source of a renamed attribute.
+        /// </summary>
+        IAttributeBuilder SetOriginName(string originName);
+
+        /// <param name="flag">Date-time values carry a time zone -> true; they don't -> false; unknown -> null</param>
+        IAttributeBuilder IsContainTimeZone(bool? flag);
     }
 }

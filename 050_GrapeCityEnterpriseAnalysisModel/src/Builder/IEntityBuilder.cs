@@ -30,5 +30,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder
         IEntityBuilder Hide();
 
         IEntityBuilder SetEntityId(string id);
+
+        /// <summary>
+        /// Sets the kind of data source the entity reads. A model of this version has one data
+        /// source, which every entity reads, so this only has to name the kind the model uses.
+        /// </summary>
+        IEntityBuilder SetDataSource(DataSourceType dataSourceType);
+
+        IEntityBuilder SetEntityParameterCollection(IEntityParameterCollection entityParameterCollection);
     }
 }

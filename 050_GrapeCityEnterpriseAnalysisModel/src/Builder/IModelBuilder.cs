@@ -44,5 +44,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder
         /// </summary>
         /// <returns>Instance of a new data analysis model.</returns>
         IDataAnalysisModel Build();
+
+        /// <summary>
+        /// Marks an entity as loaded incrementally, by the values of one of its attributes.
+        /// </summary>
+        IModelBuilder AddIncrementalEntity(string entityId, string attributeId);
     }
 }

@@ -24,6 +24,12 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder
             return new AutoModelBuilder(schemaResolver, characterResolver);
         }
 
+        public static IAutoModelBuilder GetAutoModelBuilder(IDataSourceSchemaResolver schemaResolver, IDataSourceCharacterResolver characterResolver,
+            IDataSourceNameMapper nameMapper, IDataSourceParameterMapper parameterMapper)
+        {
+            return new AutoModelBuilder(schemaResolver, characterResolver, nameMapper, parameterMapper);
+        }
+
         /// <summary>
         /// Wraps one attribute that is created up front with its binding equal to its name, a
         /// native binding, an unidentified data type, and all flags false; each setter changes that
@@ -180,6 +186,18 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder
                 _attribute.DataVizAIHint = hint;
                 return this;
             }
+
+            public IAttributeBuilder SetOriginName(string originName)
+            {
+                _attribute.OriginName = originName;
+                return this;
+            }
+
+            public IAttributeBuilder IsContainTimeZone(bool? flag)
+            {
+                _attribute.IsContainTimeZone = flag;
+                return this;
+            }
         }
 
         /// <summary>
@@ -235,6 +253,17 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder
                 _entity.Id = id;
                 return this;
             }
+
+            public IEntityBuilder SetDataSource(DataSourceType dataSourceType)
+            {
+                return this;
+            }
+
+            public IEntityBuilder SetEntityParameterCollection(IEntityParameterCollection entityParameterCollection)
+            {
+                _entity.EntityParameterCollection = entityParameterCollection;
+                return this;
+            }
         }
 
         /// <summary>
@@ -246,6 +275,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder
             private readonly List<Action<Model>> _addEntityActions = new  List<Action<Model>>();
             private readonly List<Action<Model>>  _addRelationActions = new List<Action<Model>>();
             private Action<DataAnalysisModel> _setDatasourceAction;
+            private readonly List<IIncrementalEntity> _incrementalEntities = new List<IIncrementalEntity>();
+
+            public IModelBuilder AddIncrementalEntity(string entityId, string attributeId)
+            {
+                _incrementalEntities.Add(new IncrementalEntity { EntityId = entityId, AttributeId = attributeId });
+                return this;
+            }
 
             public IModelBuilder AddEntity(string entityName, Action<IEntityBuilder> entityBuilder)
             {
@@ -286,7 +322,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder
 
             public IDataAnalysisModel Build()
             {
-                var analysis = new DataAnalysisModel();
+                var analysis = new DataAnalysisModel { IncrementalEntities = _incrementalEntities.ToList() };
                 // The data source is set before any entity or relation is added; with neither Use
                 // method called it stays unset.
                 _setDatasourceAction?.Invoke(analysis);

@@ -38,6 +38,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Internal
         public bool IsDate { get; set; }
 
         public DataVizAIHint DataVizAIHint { get; set; }
+
+        public string GeneratedName { get; set; }
+
+        public string OriginName { get; set; }
+
+        public bool? IsContainTimeZone { get; set; }
+
+        public bool? IsUnsupported { get; set; }
     }
 
     /// <summary>
@@ -68,6 +76,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Internal
         /// null when the JSON had no data source.
         /// </summary>
         public ITypedDataSource DataSource { get; set; }
+
+        public ModelType Type { get; set; }
+
+        public IReadOnlyList<IIncrementalEntity> IncrementalEntities { get; set; }
     }
 
     internal sealed class EmbeddedDataSource : IEmbeddedDataSource
@@ -105,6 +117,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Internal
         public string Binding { get; set; }
 
         public EntityBindingType BindingType { get; set; }
+
+        public IEntityParameterCollection EntityParameterCollection { get; set; } = new EntityParameterCollection();
+
+        public string GeneratedName { get; set; }
     }
 
     internal sealed class Model : IModel

@@ -28,6 +28,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
             return jsonText;
         }
 
+        /// <summary>
+        /// A copy of the model that shares no objects with it, made by a round trip through JSON.
+        /// </summary>
+        public static IDataAnalysisModel DeepClone(IDataAnalysisModel dataAnalysisModel)
+        {
+            return dataAnalysisModel == null ? null : FromJObject(ToJObject(dataAnalysisModel));
+        }
+
         public static IDataAnalysisModel Deserialize(string jsonText)
         {
             var shadowModel = JsonConvert.DeserializeObject<SerializationModel>(jsonText);
@@ -86,6 +94,17 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                         Binding = e.Binding,
                         BindingType = e.BindingType,
                         IsHidden = e.IsHidden,
+                        GeneratedName = e.GeneratedName,
+                        EntityParameterCollection = e.EntityParameterCollection == null ? null : new SerializationModel.EntityParameterCollection
+                        {
+                            EntityParameters = e.EntityParameterCollection.EntityParameters?.Select(p => new EntityParameter
+                            {
+                                ParameterName = p.ParameterName,
+                                LiteralValue = p.LiteralValue,
+                                ValueType = p.ValueType,
+                                IsMultivalued = p.IsMultivalued
+                            }).ToList()
+                        },
                         Attributes = e.Attributes.Select(a => new SerializationModel.Attribute
                         {
                             Id = a.Id,
@@ -98,7 +117,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                             CLRDataTypeName = a.CLRDataTypeName,
                             IsHidden = a.IsHidden,
                             IsDate = a.IsDate,
-                            DataVizAIHint = a.DataVizAIHint
+                            DataVizAIHint = a.DataVizAIHint,
+                            GeneratedName = a.GeneratedName,
+                            OriginName = a.OriginName,
+                            IsContainTimeZone = a.IsContainTimeZone,
+                            IsUnsupported = a.IsUnsupported
                         }).ToList()
                     }).ToList(),
                     Relations = dataAnalysisModel.Model.Relations.SafeEnumerate().Select(r => new SerializationModel.Relation
@@ -121,7 +144,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                         ContextType = f.ContextType
                     }).ToList(),
                 },
-                DataSource = JObject.FromObject(dataAnalysisModel.DataSource)
+                DataSource = JObject.FromObject(dataAnalysisModel.DataSource),
+                Type = dataAnalysisModel.Type
             };
 
             return model;
@@ -129,7 +153,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
 
         private static IDataAnalysisModel ConvertFromShadowModel(SerializationModel shadowModel)
         {
-            var ret = new DataAnalysisModel();
+            var ret = new DataAnalysisModel { Type = shadowModel.Type };
 
             var model = new Model
             {
@@ -151,8 +175,16 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                     BindingType = se.BindingType,
                     OwnerModel = model,
                     IsHidden = se.IsHidden,
+                    GeneratedName = se.GeneratedName,
                     Attributes = new List<IAttribute>()
                 };
+                if (se.EntityParameterCollection?.EntityParameters != null)
+                {
+                    e.EntityParameterCollection = new EntityParameterCollection
+                    {
+                        EntityParameters = se.EntityParameterCollection.EntityParameters.Cast<IEntityParameter>().ToList()
+                    };
+                }
                 model.Entities.Add(e);
 
                 foreach (var sa in se.Attributes.SafeEnumerate())
@@ -170,7 +202,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                         CLRDataTypeName = sa.CLRDataTypeName,
                         IsHidden = sa.IsHidden,
                         IsDate = sa.IsDate,
-                        DataVizAIHint = sa.DataVizAIHint
+                        DataVizAIHint = sa.DataVizAIHint,
+                        GeneratedName = sa.GeneratedName,
+                        OriginName = sa.OriginName,
+                        IsContainTimeZone = sa.IsContainTimeZone,
+                        IsUnsupported = sa.IsUnsupported
                     };
                     e.Attributes.Add(a);
                 }
@@ -264,6 +300,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
 
             public JObject DataSource { get; set; }
 
+            public ModelType Type { get; set; }
+
             public class SModel
             {
                 public List<Entity> Entities { get; set; }
@@ -302,6 +340,15 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                 public List<Attribute> Attributes { get; set; }
 
                 public bool IsHidden { get; set; }
+
+                public string GeneratedName { get; set; }
+
+                public EntityParameterCollection EntityParameterCollection { get; set; }
+            }
+
+            public class EntityParameterCollection
+            {
+                public List<EntityParameter> EntityParameters { get; set; }
             }
 
             public class Attribute
@@ -331,6 +378,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                 public bool IsDate { get; set; }
 
                 public DataVizAIHint DataVizAIHint { get; set; }
+
+                public string GeneratedName { get; set; }
+
+                public string OriginName { get; set; }
+
+                public bool? IsContainTimeZone { get; set; }
+
+                public bool? IsUnsupported { get; set; }
             }
 
 

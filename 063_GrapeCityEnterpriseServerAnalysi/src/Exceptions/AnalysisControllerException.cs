@@ -104,6 +104,11 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.Exceptions
     /// Wraps a single name/value pair as the message parameter set; the name is the placeholder
     /// text without braces.
     /// </summary>
+    internal AnalysisControllerException(int errorCode, string name1, string value1) :
+      this(errorCode, name1, value1, null)
+    {
+    }
+
     internal AnalysisControllerException(int errorCode, string name1, string value1, Exception innerException) :
       this(errorCode, new Dictionary<string, string> { { name1, value1 } }, innerException)
     {
@@ -122,7 +127,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.Exceptions
     /// All other constructors funnel here; the message is resolved from the code table before the
     /// base class stores it.
     /// </summary>
-    internal AnalysisControllerException(int errorCode, IReadOnlyDictionary<string, string>? paramValues, Exception? innerException) :
+    internal AnalysisControllerException(int errorCode, IReadOnlyDictionary<string, string>? paramValues, Exception? innerException = null) :
       base(FormatMessage(errorCode, paramValues), innerException)
     {
       ErrorCode = errorCode;

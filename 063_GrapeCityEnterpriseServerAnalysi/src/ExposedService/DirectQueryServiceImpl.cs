@@ -242,7 +242,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ExposedService
                     var dbCommand = conn.CreateCommand();
                     dbCommand.CommandText = sql;
                     _logger.LogDebug("SQL is: {0}", dbCommand.CommandText);
-                    SetParameters(dbCommand, connectionParam.Item4, syntaxProvider);
+                    SetParameters(dbCommand, connectionParam.Item4, syntaxProvider, sourceDataSource.Provider);
                     // The reader is disposed at the end of each iteration, before the next command
                     // executes. This keeps only one open reader on the shared connection at a
                     // time.
@@ -310,7 +310,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ExposedService
             }
         }
 
-        private void SetParameters(DbCommand cmd, IEnumerable<IQueryParameter> Parameters, SyntaxProvider syntaxProvider)
+        private void SetParameters(DbCommand cmd, IEnumerable<IQueryParameter> Parameters, SyntaxProvider syntaxProvider, string provider)
         {
             foreach (var para in Parameters)
             {
@@ -319,8 +319,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ExposedService
                 // A parameter whose type is plain object is converted using only its data type.
                 // Any other type is converted using both the type and the data type.
                 cmdPara.Value = para.TypeName == typeof(object) ?
-                    ParameterValueConverter.ConvertParameterValue(para.DataType, para.Value) :
-                    ParameterValueConverter.ConvertParameterValue(para.TypeName, para.DataType, para.Value);
+                    ParameterValueConverter.ConvertParameterValue(para.DataType, para.Value, provider) :
+                    ParameterValueConverter.ConvertParameterValue(para.TypeName, para.DataType, para.Value, provider);
                 cmd.Parameters.Add(cmdPara);
                 _logger.LogDebug("OriginalParameter:  PName {0}, DataType {1}, TypeCode {2}, PValue {3}", cmdPara.ParameterName, para.DataType, para.TypeName, para.Value);
                 // This assumes the converted value is never null; a null Value would throw here

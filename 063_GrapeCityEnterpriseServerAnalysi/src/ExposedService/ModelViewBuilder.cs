@@ -1,3 +1,4 @@
+using GrapeCity.Enterprise.Server.AnalysisModel.ViewModels;
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.AnalysisService.Facade;
 using IEntityParameter = GrapeCity.Enterprise.AnalysisService.Facade.IEntityParameter;
@@ -75,7 +76,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ExposedService
             {
                 Id = attribute.Id;
                 Name = attribute.Name;
-                DataType = attribute.DataType;
+                DataType = attribute.DataType.ToView();
                 CLRDataTypeName = attribute.CLRDataTypeName;
                 IsHidden = attribute.IsHidden;
                 DataVizAIHint = (AttributeViewDataVizAIHint)attribute.DataVizAIHint;
@@ -95,7 +96,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ExposedService
         {
             public RelationView(IRelation relation, IReadOnlyList<IEntityView> entities)
             { 
-                Type = relation.Type;
+                Type = relation.Type.ToView();
                 BidirectionCrossFiltering = relation.BidirectionCrossFiltering;
                 IsInactive = relation.IsInactive;
                 // Only the first source and first target endpoint are used. An empty Sources or
@@ -117,9 +118,9 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ExposedService
             { 
                 EntityId = expression.EntityId;
                 Name = expression.Name;
-                DataType = expression.DataType;
+                DataType = expression.DataType.ToView();
                 Expression = expression.Expression;
-                Type = expression.Type;
+                Type = expression.Type.ToView();
                 IsHidden = expression.IsHidden;
                 IsError = expression.IsError;
             }

@@ -84,5 +84,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices
         {
             return new DataSourceCharacter(_dsUtil, _provider);
         }
+
+        public IDataSourceCharacter Resolve(IDataSource datasource) => Resolve();
     }
 }

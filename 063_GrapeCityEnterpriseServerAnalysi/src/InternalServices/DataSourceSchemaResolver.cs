@@ -48,6 +48,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices
             return AggresiveResolveImpl(datasource);
         }
 
+        public IDatasourceSchema Resolve(IDataSource datasource) => Resolve(datasource.Read<IEmbeddedDataSource>());
+
         private IDatasourceSchema AggresiveResolveImpl(IEmbeddedDataSource ds)
         {
             var schemaRoot = new DataSourceSchema { Provider = ds.Provider };

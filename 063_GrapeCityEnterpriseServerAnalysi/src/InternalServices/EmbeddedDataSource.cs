@@ -20,7 +20,7 @@ using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
     {
         public string Binding { get; }
         public bool IsCustomSQL { get; }
-        public BindingStruct(string binding, bool isCustomSQL)
+        public BindingStruct(string binding, bool isCustomSQL = false)
         {
             Binding = binding;
             IsCustomSQL = isCustomSQL;

@@ -121,9 +121,9 @@ internal class GeneratePreviewSQLServiceImpl : IGeneratePreviewSQLService
                 }
                 else
                 {
-                  attBuilder.SetBinding(attr.Binding, attr.BindingType);
+                  attBuilder.SetBinding(attr.Binding, attr.BindingType.ToModel());
                 }
-                attBuilder.SetDataType(attr.DataType).SetCLRDataType(attr.CLRDataTypeName).SetIsDate(attr.IsDate);
+                attBuilder.SetDataType(attr.DataType.ToModel()).SetCLRDataType(attr.CLRDataTypeName).SetIsDate(attr.IsDate);
 
                 // Filters are matched on the attribute name even in cache mode, where the
                 // attribute itself is keyed by id.
@@ -134,7 +134,7 @@ internal class GeneratePreviewSQLServiceImpl : IGeneratePreviewSQLService
                   {
                     // The context property name here is the patched context_{i}, so it lines up
                     // with the index built in PreviewContextValueProvider.
-                    attBuilder.AddSecurityFilter(securityFilter.Operator, securityFilter.ContextType, securityFilter.ContextPropertyName);
+                    attBuilder.AddSecurityFilter(securityFilter.Operator.ToModel(), securityFilter.ContextType.ToModel(), securityFilter.ContextPropertyName);
                   }
                 }
               });
@@ -151,7 +151,7 @@ internal class GeneratePreviewSQLServiceImpl : IGeneratePreviewSQLService
              {
                  // Cache mode reads from a MonetDB table whose schema is "N" followed by the
                  // document id and whose table is the entity binding id.
-                 var entityBuilder = cacheMode ? b.SetBinding(_datasourceBridgeFactory.GetUtility("MonetDB").GetFullyQualifiedName("N" + viewModel.DocumentId, viewModel.PreviewEntity.EntityBinding.Id, null), EntityBindingType.Table) : b.SetBinding(viewModel.PreviewEntity.EntityBinding.Binding, viewModel.PreviewEntity.EntityBinding.BindingType);
+                 var entityBuilder = cacheMode ? b.SetBinding(_datasourceBridgeFactory.GetUtility("MonetDB").GetFullyQualifiedName("N" + viewModel.DocumentId, viewModel.PreviewEntity.EntityBinding.Id, null), EntityBindingType.Table) : b.SetBinding(viewModel.PreviewEntity.EntityBinding.Binding, viewModel.PreviewEntity.EntityBinding.BindingType.ToModel());
                  AddAttributesAndFilters(viewModel, cacheMode)(entityBuilder);
             })
             .Build();

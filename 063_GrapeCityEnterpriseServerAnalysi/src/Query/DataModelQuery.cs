@@ -29,6 +29,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Newtonsoft.Json;
 using static GrapeCity.Enterprise.Server.AnalysisModel.ExposedService.MemorydbQueryModel;
+using ModelType = GrapeCity.Enterprise.Analysis.Modeling.Abstractions.ModelType;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel.Query
 {
@@ -59,13 +60,11 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.Query
         /// </summary>
         public async Task<IQueryResult> DAXQueryAsync(string accessToken, string documentId, string query, int? rowLimit, Dictionary<string, string[]> runtimeParameters, bool throwOnMissParameter, IEnumerable<Claim> userClaims, CancellationToken cancellationToken)
         {
-            var modelXAnalyzer = await _modelXAnalyzerFactory.CreateForDocumentAsync(accessToken, documentId, cancellationToken);
+            var modelXAnalyzer = (ModelXAnalyzer)_modelXAnalyzerFactory.Create(userClaims, accessToken);
 
-            using var session = modelXAnalyzer.StorageContext.CreateExecuteSession();
+            using var session = modelXAnalyzer.OpenExecuteSession();
 
-            var doc = await session.ReadDocumentAsync(documentId);
-
-            var dataModel = await doc.Envelope.Content.DeserializeAsync<IDataAnalysisModel>();
+            var dataModel = await session.GetAttachmentContentAsync<Document, IDataAnalysisModel>(documentId);
 
             var (connection, dataReader) = await ProcessQuery(modelXAnalyzer, documentId, query, accessToken, runtimeParameters, throwOnMissParameter, userClaims, dataModel);
 
@@ -127,9 +126,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.Query
         private BuildResult BuildWithDAXEngine(string query, IDataAnalysisModel dataModel, IEnumerable<Claim> claims)
         {
             var pathFinder = ModelHelper.CreatePathFinder(dataModel.Model);
-            var modelContext = new AnalysisModelContext(
-                _entityCompressor.DecompressLocalEntityData,
-                dataModel, pathFinder, _loggerFactory);
+            var modelContext = new AnalysisModelContext(dataModel, pathFinder, _loggerFactory);
 
             var securityFilterBuilder = new SecurityFilterBuilder(modelContext);
             var securityFilter = securityFilterBuilder.Build(dataModel.Model.SecurityFilters, new GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.ContextValueProvider(claims));
@@ -145,7 +142,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.Query
             return new BuildResult()
             {
                 SQL = result.Query,
-                Entities = result.Entities,
+                Entities = result.Entities.ToList(),
                 Parameters = result.Parameters,
             };
         }

@@ -25,7 +25,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ViewModels
             {
                 Id = relation.Id,
                 Name = relation.Name,
-                Type = relation.Type,
+                Type = relation.Type.ToViewModel(),
                 SourceAttributes = relation.Sources.Select(a => a.Id).ToList(),
                 TargetAttributes = relation.Targets.Select(a => a.Id).ToList(),
                 BidirectionCrossFiltering = relation.BidirectionCrossFiltering,

@@ -17,5 +17,12 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ViewModels
         /// 本地表
         /// </summary>
         LocalEntity,
+        /// <summary>
+        /// 任意（缓存模式中的实体不区分绑定方式）
+        /// </summary>
+        Any,
+
+        PhysicalTable = DatabaseTable,
+        TableOrView = DatabaseTable,
     }
 }

@@ -29,7 +29,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ViewModels
         {
             // The binding type is read once so the decryption check and the BindingType field
             // below see the same value.
-            var bindingType = entity.BindingType;
+            var bindingType = entity.BindingType.ToViewModel();
             return new EntityViewModel
             {
                 Id = entity.Id,
@@ -140,8 +140,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ViewModels
                 Binding = attribute.Binding,
                 IsNullable = attribute.IsNullable,
                 IsUnique = attribute.IsUnique,
-                BindingType = attribute.BindingType,
-                DataType = attribute.DataType,
+                BindingType = attribute.BindingType.ToViewModel(),
+                DataType = attribute.DataType.ToViewModel(),
                 DataVizAIHint = attribute.DataVizAIHint,
                 CLRDataTypeName = attribute.CLRDataTypeName,
                 IsHidden = attribute.IsHidden,
@@ -175,9 +175,9 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ViewModels
                 Id = securityFilter.Id,
                 Name = securityFilter.Name,
                 SourceAttributeId = securityFilter.SourceAttribute?.Id,
-                Operator = securityFilter.Operator,
+                Operator = securityFilter.Operator.ToViewModel(),
                 ContextPropertyName = securityFilter.ContextPropertyName,
-                ContextType = securityFilter.ContextType
+                ContextType = securityFilter.ContextType.ToViewModel()
             };
         }
     }

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Helpers;
 
-internal static class ConvertUtil
+public static class ConvertUtil
 {
     /// <summary>
     /// True when the type itself overrides ToString (primitives, strings, dates, Guid...), so the

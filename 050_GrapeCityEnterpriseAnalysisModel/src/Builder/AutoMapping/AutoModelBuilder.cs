@@ -16,6 +16,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping
     {
         private readonly IDataSourceSchemaResolver _schemaResolver;
         private readonly IDataSourceCharacterResolver _characterResolver;
+        private readonly IDataSourceNameMapper _nameMapper;
+        private readonly IDataSourceParameterMapper _parameterMapper;
 
         public AutoModelBuilder(IDataSourceSchemaResolver schemaResolver,
                                 IDataSourceCharacterResolver characterResolver)
@@ -24,7 +26,38 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping
             _characterResolver = characterResolver ?? throw new AutoModelBuilderException(96202);
         }
 
+        /// <summary>
+        /// The name mapper gives entities and attributes their display names; the parameter mapper
+        /// the parameters each entity (by table name) uses. Either may be null.
+        /// </summary>
+        public AutoModelBuilder(IDataSourceSchemaResolver schemaResolver,
+                                IDataSourceCharacterResolver characterResolver,
+                                IDataSourceNameMapper nameMapper,
+                                IDataSourceParameterMapper parameterMapper) : this(schemaResolver, characterResolver)
+        {
+            _nameMapper = nameMapper;
+            _parameterMapper = parameterMapper;
+        }
+
         public IDataAnalysisModel MapToModel(IDataSource datasource)
+        {
+            return MapToModel(datasource, true, ModelType.Live);
+        }
+
+        /// <summary>
+        /// Columns whose type cannot be queried in direct mode are left out unless
+        /// notFilterUnsupported is true; kept ones are flagged IsUnsupported.
+        /// </summary>
+        public IDataAnalysisModel MapToModel(string dataSourceId, IEmbeddedDataSource datasource, bool notFilterUnsupported, ModelType modelType)
+        {
+            if (datasource == null)
+            {
+                throw new AutoModelBuilderException(96203);
+            }
+            return MapToModel(new DataSource { Id = dataSourceId, Type = DataSourceType.Embedded, UnderlyingDataSource = datasource }, notFilterUnsupported, modelType);
+        }
+
+        private IDataAnalysisModel MapToModel(IDataSource datasource, bool notFilterUnsupported, ModelType modelType)
         {
             if (datasource == null)
             {
@@ -36,7 +69,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping
             var analysisModel = new DataAnalysisModel()
             {
                 DataSource = datasource.UnderlyingDataSource,
-                Model = model
+                Model = model,
+                Type = modelType
             };
 
             #region Entities and attributes
@@ -52,21 +86,34 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping
                 var entity = new Entity()
                 {
                     Id = Guid.NewGuid().ToString(),
-                    Name = entityNameResolver.Resolve(table.Name),
+                    Name = entityNameResolver.Resolve(_nameMapper?.MapTableName(table.Schema, table.Name) ?? table.Name),
                     BindingType = EntityBindingType.Native,
                     OwnerModel = model,
                     Binding = character.GetFullyQualifiedSchemaAndTableName(table.Schema, table.Name),
                     IsHidden = !table.Columns.Any()
                 };
+                var parameters = _parameterMapper?.MapUsedParameter(table.Name);
+                if (parameters != null)
+                {
+                    entity.EntityParameterCollection = new EntityParameterCollection { EntityParameters = parameters };
+                }
                 model.Entities.Add(entity);
                 attributeNameResolver.Clear();
                 foreach (var column in table.Columns)
                 {
+                    if (column.IsUnsupported == true && !notFilterUnsupported)
+                    {
+                        continue;
+                    }
                     var logicalDataType = ValidateColumn(character, table, column);
+                    var name = _nameMapper?.MapColumnName(table.Schema, table.Name, column.Name) ?? column.Name;
                     var att = new Attribute()
                     {
                         Id = Guid.NewGuid().ToString(),
-                        Name = attributeNameResolver.Resolve(column.Name),
+                        Name = attributeNameResolver.Resolve(name),
+                        OriginName = name != column.Name ? column.Name : null,
+                        IsContainTimeZone = column.IsContainTimeZone,
+                        IsUnsupported = column.IsUnsupported,
                         BindingType = AttributeBindingType.Native,
                         Binding = character.GetFullyQualifiedName(column.Name),
                         OwnerEntity = entity,

@@ -13,5 +13,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping
         /// </summary>
         public IDataAnalysisModel MapToModel(IDataSource datasource);
 
+        /// <summary>
+        /// Builds a model of the given type over an embedded data source with the given id.
+        /// </summary>
+        public IDataAnalysisModel MapToModel(string dataSourceId, IEmbeddedDataSource datasource, bool notFilterUnsupported, ModelType modelType);
+
     }
 }

@@ -43,7 +43,17 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping
         /// </example>
         /// </summary>
         public string TypeSupplement { get; }
-        
+
+        /// <summary>
+        /// True when date-time values of the column carry a time zone.
+        /// </summary>
+        public bool? IsContainTimeZone => null;
+
+        /// <summary>
+        /// True when the column's type cannot be queried in direct mode.
+        /// </summary>
+        public bool? IsUnsupported => null;
+
     }
 
 }

@@ -38,6 +38,7 @@ using GrapeCity.Enterprise.AnalysisService.Facade;
 using GrapeCity.Enterprise.Server.AnalysisModel.Analyzer.Shared;
 using GrapeCity.Enterprise.Server.AnalysisModel.DataSourceModels;
 using GrapeCity.Enterprise.Server.AnalysisModel.Helper;
+using GrapeCity.Enterprise.Server.AnalysisModel.Extensions;
 using GrapeCity.Enterprise.AnalysisModel.ProviderInfo;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
@@ -54,6 +55,7 @@ using IEntity = GrapeCity.Enterprise.Analysis.Modeling.Abstractions.IEntity;
 using IAttribute = GrapeCity.Enterprise.Analysis.Modeling.Abstractions.IAttribute;
 using ModelType = GrapeCity.Enterprise.Analysis.Modeling.Abstractions.ModelType;
 using FacadeModelType = GrapeCity.Enterprise.AnalysisService.Facade.ModelType;
+using IEntityParameter = GrapeCity.Enterprise.AnalysisModel.Provider.Facade.IEntityParameter;
 
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel.Analyzer.ModelX;
@@ -399,17 +401,17 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
     {
         using var session = OpenStorageSession();
 
-        var query = session.Query<Document>().Where(d => d.Value.Type == DocumentType.Model || d.Value.Type == DocumentType.ModelV2);
+        var query = session.Query<Document>().Where(d => d.Value.DocumentType == DocumentType.Model);
 
         // extract
-        var modelList = (await query.Select(d => new
+        var modelList = (await session.AsAsync(query.Select(d => new
         {
             DocumentId = d.Id,
             DocumentTitle = d.Value.Title,
             LastUpdated = d.Modified,
             d.Value.Meta,
             RefHasBeenRemoved = false
-        })
+        }))
             .ToListAsync())
             .Where(d => (Utils.GetMetaValue(d.Meta, "ANALYSIS_MODEL_TYPE") == "CacheMode" || !d.RefHasBeenRemoved))
             // transform
@@ -684,12 +686,10 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
             //构建result
             var result = results.Single(r => r.ModelId == queryModel.GetSingleModelId());
 
-            // Fixed id passed to LocalEntityGenerator when it generates the local-entity pre-SQL.
-            const string localEntityId = "3AE40EE9-A7C6-47C7-AC82-AC4F24ED93FA";
             var (localEntities, localDataPackets) = GetLocalEntities(dataModel, results);
             var syntaxProvider = SyntaxProviderFactory.GetSyntaxProvider(underlyingDataSource.Provider);
             string? preSQL =
-                new LocalEntityGenerator(syntaxProvider, localEntityId).Generate(localEntities,
+                syntaxProvider.LocalEntityGenerator?.PretreatmentSql(localEntities,
                     localDataPackets);
             return await ExecuteDbCommandAsync(underlyingDataSource, connectionString!, result.SQL,
                 result.Parameters, dataModel.Type == ModelType.CacheMode, preSQL);
@@ -783,7 +783,7 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
         var preprocessor = new CalculatedColumnPreprocessor(_compressor.DecompressLocalEntityData);
         preprocessor.Process(dataModel, pathFinder, queryModel, extensiveConfigs);
 
-        var modelContext = new AnalysisModelContext(_compressor.DecompressLocalEntityData, dataModel, pathFinder,  _loggerFactory);
+        var modelContext = new AnalysisModelContext(dataModel, pathFinder, _loggerFactory);
         var filterBuilder = new SecurityFilterBuilder(modelContext);
         var filters = filterBuilder.Build(dataModel.Model.SecurityFilters, _contextValueProvider);
 
@@ -799,7 +799,7 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
             {
                 _logger.LogTrace("Dashboard query WAX generated =====> \n {0}", x.ToDaxString());
                 GrapeCity.Enterprise.Analysis.Modeling.Query.Model.QueryTable model = daxEngine.Build(x.QueryStatement);
-                if (x.TableType == TableType.FactTable)
+                if (x.TableType == TableType.RawTable)
                 {
                     //获得所有行必须指定Limit，查询有Limit指定的行数加1(在后面SQL执行时判断实际数据量是否超出Limit指定的行数)
                     model.Limit = _maxQueryDataRows + 1;
@@ -814,7 +814,7 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
                 return new BuildResult
                 {
                     ModelId = x.ModelID, SQL = queryResult.Query, Handler = x.Handler,
-                    Entities = queryResult.Entities,
+                    Entities = queryResult.Entities.ToList(),
                     Parameters = queryResult.Parameters
                 };
             }).ToList();
@@ -1061,7 +1061,7 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
                 IsMultivalued = v.IsMultivalued,
                 LiteralValue = v.LiteralValue,
                 ParameterName = v.ParameterName,
-                ValueType = v.ValueType
+                ValueType = v.ValueType.ToServiceDataType()
             }).ToList();
         }
 
@@ -1094,7 +1094,7 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
                 // Names are trimmed of reserved keywords so the WAX engine accepts them. The
                 // relations below find entities and attributes by id, so renaming does not break
                 // them.
-                modelBuilder.AddEntity(entity.Name.TrimReservedKeywordsForWaxEngine(), entityBuilder =>
+                modelBuilder.AddEntity(ExtensionHelper.TrimReservedKeywordsForWaxEngine(entity.Name), entityBuilder =>
                 {
                     entityBuilder.SetEntityId(entity.Id)
                         .SetDataSource(DataSourceType.Embedded)
@@ -1106,7 +1106,7 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
 
                     foreach (var attr in entity.Attributes)
                     {
-                        entityBuilder.AddAttribute(attr.Name.TrimReservedKeywordsForWaxEngine(),
+                        entityBuilder.AddAttribute(ExtensionHelper.TrimReservedKeywordsForWaxEngine(attr.Name),
                             attrBuilder =>
                             {
                                 attrBuilder.SetAttributeId(attr.Id)

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using System.Data.Common;
 using GrapeCity.Enterprise.AnalysisService.Facade;
+using GrapeCity.Enterprise.Server.AnalysisModel.InternalServices;
 
 namespace GrapeCity.Enterprise.Server.AnalysisModel.Analyzer.Shared;
 

@@ -1,4 +1,5 @@
 using Grapecity.Enterprise.MonetDb.Cluster.Client;
+using Grapecity.Enterprise.MonetDb.Cluster.Client.Model;
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.AnalysisModel.Provider.Facade;
 using GrapeCity.Enterprise.Storage.Extension;
@@ -266,7 +267,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.CacheMode
         /// <summary>
         /// Filtering happens in two steps. Type and extension are filtered in the store query, and
         /// the Meta text match runs in memory after loading. Only documents whose Meta contains
-        /// ANALYSIS_MODEL_TYPE=Live are returned, and a null or empty Meta is excluded.
+        /// ANALYSIS_MODEL_TYPE=CacheMode are returned, and a null or empty Meta is excluded.
         /// </summary>
         internal static async Task<IReadOnlyList<Envelope<Document>>> GetAllModels(IStorageSession session, IQueryable<Envelope<Document>> queryable)
         {
@@ -276,7 +277,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.CacheMode
                     .Where(e => e.Value.FileExt == "modelx" || e.Value.FileExt == ".modelx"))
                     .ToListAsync();
             return envelopes
-                .Where(p => !string.IsNullOrEmpty(p.Value.Meta) && p.Value.Meta.Contains($"ANALYSIS_MODEL_TYPE={ModelType.Live}"))
+                .Where(p => !string.IsNullOrEmpty(p.Value.Meta) && p.Value.Meta.Contains($"ANALYSIS_MODEL_TYPE={ModelType.CacheMode}"))
                 .ToList();
         }
 

@@ -35,9 +35,9 @@ internal class RedisCacheModeTaskStore : ICacheModeTaskStore
         {
         }
 
-        protected override Object FromBytes(Packet pk, Type type)
+        protected override Object FromBytes(IPacket pk, Type type)
         {
-            if (type == typeof(Packet)) return pk;
+            if (type == typeof(IPacket)) return pk;
             if (type == typeof(Byte[])) return pk.ToArray();
 
             if (type.As<IAccessor>()) return AccessorHelper.AccessorRead(type, pk);

@@ -1,0 +1,269 @@
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Net.Http.Headers;
+using System.Reflection;
+using Akka.Actor;
+using Belrovan.MonetDb.Cluster.Bootstrap.Host;
+using Belrovan.MonetDb.Cluster.Server;
+using GrapeCity.Enterprise.Data.Streaming.Host;
+using Grapecity.Enterprise.MonetDb.Cluster.Common.Configuration;
+using Grapecity.Enterprise.Scheduler.Facade;
+using Grapecity.Enterprise.Scheduler.Facade.Models;
+using Grapecity.Enterprise.Scheduler.Facade.Models.Schedule;
+using Grapecity.Enterprise.Scheduler.Facade.ServiceRegistration.Schedule;
+using Grapecity.Enterprise.Scheduler.Proxy;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Abstractions;
+using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Options;
+using Newtonsoft.Json.Linq;
+using Npgsql;
+using Server.Tests;
+
+namespace Cot.Tests;
+
+/// <summary>
+/// The COT worker program (068) started as its own process against the running server (096) and the
+/// scheduler service (095), the server in proxy mode. The dataset plug-in (084) that registers the
+/// "cot" task with the schedule service and serves the dataset rows is not in the build: a proxy node
+/// of this process registers the task type, and a loopback front before the server answers
+/// api/dataset/data from a PostgreSQL table and hands every other request on to the server.
+/// </summary>
+public sealed class CotWorkerServerFixture : IAsyncLifetime
+{
+    private static readonly int SeedPort = ServerProcess.FreePort(), ServicePort = ServerProcess.FreePort();
+    private static readonly string Seed = $"akka.tcp://MonetDbCluster@127.0.0.1:{SeedPort}";
+    public const string DatasetId = "sales-dataset";
+    public const string Token = "worker-token";
+    private readonly string _database = "cotserver_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+    private readonly CancellationTokenSource _stop = new();
+    private readonly HttpClient _forward = new();
+    private readonly List<Process> _processes = new();
+    private WebApplication _front;
+    private ServiceProvider _proxy;
+    private ServiceProvider _monetServer;
+    private ActorSystem _bootstrap;
+    private ActorSystem _monet;
+
+    public string ConnectionString { get; private set; }
+    public ServerProcess Server { get; private set; }
+    public HttpClient Admin { get; private set; }
+    public IScheduleService Schedule { get; private set; }
+    public ConcurrentQueue<string> Output { get; } = new();
+
+    private static string Directory(string key) => typeof(CotWorkerServerFixture).Assembly
+        .GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == key).Value;
+
+    private Process Start(string directory, string dll, IEnumerable<string> args, IDictionary<string, string> environment = null)
+    {
+        var start = new ProcessStartInfo("dotnet") { WorkingDirectory = directory, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        start.ArgumentList.Add(dll);
+        foreach (var arg in args) start.ArgumentList.Add(arg);
+        foreach (var pair in environment ?? new Dictionary<string, string>()) start.Environment[pair.Key] = pair.Value;
+        var process = Process.Start(start);
+        process.OutputDataReceived += (_, e) => { if (e.Data != null) Output.Enqueue(e.Data); };
+        process.ErrorDataReceived += (_, e) => { if (e.Data != null) Output.Enqueue(e.Data); };
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
+        _processes.Add(process);
+        return process;
+    }
+
+    public async Task InitializeAsync()
+    {
+        await using (var admin = new NpgsqlConnection(ServerProcess.Admin))
+        {
+            await admin.OpenAsync();
+            await new NpgsqlCommand($"create database {_database}", admin).ExecuteNonQueryAsync();
+        }
+        ConnectionString = ServerProcess.Connection(_database);
+        await using (var db = new NpgsqlConnection(ConnectionString))
+        {
+            await db.OpenAsync();
+            await new NpgsqlCommand("create table sales(city text, amount int); insert into sales values ('Oslo', 7), ('Lima', 12), ('Kyiv', null)", db).ExecuteNonQueryAsync();
+        }
+
+        _bootstrap = BootstrapNode.Start(new ClusterBaseConfig { LogLevel = "WARNING", HostName = "127.0.0.1", Port = SeedPort, SeedNodes = new[] { Seed } }, NullLogger.Instance);
+        var monetConfig = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
+        {
+            ["MonetDbCluster:Server:MonetDbServerConfig:LogLevel"] = "WARNING",
+            ["MonetDbCluster:Server:MonetDbServerConfig:HostName"] = "127.0.0.1",
+            ["MonetDbCluster:Server:MonetDbServerConfig:Port"] = ServerProcess.FreePort().ToString(),
+            ["MonetDbCluster:Server:MonetDbServerConfig:SeedNodes:0"] = Seed,
+            ["MonetDbCluster:Server:MonetDbServerConfig:MonetDbConnectionString"] = ConnectionString,
+        }).Build();
+        _monetServer = new ServiceCollection().AddLogging().AddMonetDbClusterServer(monetConfig).BuildServiceProvider();
+        _monet = MonetDbServerNode.Start(_monetServer, _monetServer.GetRequiredService<IOptions<MonetDbServerConfig>>().Value, NullLogger.Instance);
+
+        Start(Directory("SchedulerServiceDirectory"), "Belrovan.Scheduler.Service.dll", Array.Empty<string>(), new Dictionary<string, string>
+        {
+            ["ScheduleConfig__Port"] = ServicePort.ToString(),
+            ["ScheduleConfig__LogLevel"] = "WARNING",
+            ["Urls"] = "http://127.0.0.1:" + ServerProcess.FreePort(),
+        });
+        Server = await ServerProcess.StartAsync(ProxySettings("ScheduleConfig:"));
+        Admin = await Server.AdminClientAsync();
+
+        // The dataset plug-in's registration of the "cot" task, on a proxy node of its own.
+        var proxyConfig = new ConfigurationBuilder().AddInMemoryCollection(ProxySettings("ScheduleConfig:")).Build();
+        var services = new ServiceCollection();
+        services.AddSingleton<IConfiguration>(proxyConfig);
+        services.AddLogging();
+        services.AddScheduleServiceProxy(proxyConfig);
+        services.RegisterScheduleTaskProcessor(CotTaskProcessor.Registry);
+        _proxy = services.BuildServiceProvider();
+        Schedule = _proxy.GetRequiredService<IScheduleService>();
+        Schedule.RegisterStop(_stop.Token);
+        Schedule.Start();
+
+        var builder = WebApplication.CreateBuilder();
+        builder.WebHost.UseUrls("http://127.0.0.1:0").ConfigureKestrel(o => o.AllowSynchronousIO = true);
+        _front = builder.Build();
+        _front.MapPost("/api/dataset/data", async (HttpContext ctx) =>
+        {
+            var model = JObject.Parse(await new StreamReader(ctx.Request.Body).ReadToEndAsync());
+            if ((string)model["DatasetId"] != DatasetId || ctx.Request.Headers.Authorization != "Bearer " + Token)
+            {
+                ctx.Response.StatusCode = 404;
+                return;
+            }
+            var conn = new NpgsqlConnection(ConnectionString);
+            await conn.OpenAsync();
+            var reader = await new NpgsqlCommand("select city, amount from sales order by city", conn).ExecuteReaderAsync();
+            var columns = Enumerable.Range(0, reader.FieldCount).Select(i => (reader.GetName(i), reader.GetFieldType(i))).ToList();
+            IEnumerable<IEnumerable<object>> Rows()
+            {
+                while (reader.Read())
+                {
+                    var row = new object[reader.FieldCount];
+                    reader.GetValues(row);
+                    yield return row;
+                }
+            }
+            var result = new StreamDataResult(columns, Rows(), () => { reader.Dispose(); conn.Dispose(); });
+            await result.ExecuteResultAsync(new ActionContext(ctx, ctx.GetRouteData(), new ActionDescriptor()));
+        });
+        // Everything else goes to the server as it came.
+        _front.MapFallback(async (HttpContext ctx) =>
+        {
+            using var request = new HttpRequestMessage(new HttpMethod(ctx.Request.Method), Server.Url + ctx.Request.Path + ctx.Request.QueryString);
+            if (ctx.Request.ContentLength > 0 || ctx.Request.Headers.TransferEncoding.Count > 0)
+            {
+                request.Content = new StreamContent(ctx.Request.Body);
+                if (ctx.Request.ContentType != null) request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(ctx.Request.ContentType);
+            }
+            if (ctx.Request.Headers.Authorization.Count > 0)
+            {
+                request.Headers.TryAddWithoutValidation("Authorization", ctx.Request.Headers.Authorization.ToString());
+            }
+            using var response = await _forward.SendAsync(request);
+            ctx.Response.StatusCode = (int)response.StatusCode;
+            await response.Content.CopyToAsync(ctx.Response.Body);
+        });
+        await _front.StartAsync();
+
+        Start(Directory("CotWorkerDirectory"), "Belrovan.CotWorker.dll", new[]
+        {
+            "--urls=http://127.0.0.1:" + ServerProcess.FreePort(),
+            "--Backend:ServerUrl=" + _front.Urls.First(),
+            "--Server:DisplayName=cot-worker-" + _database,
+            "--TempDataFileDirectory=" + Path.Combine(Path.GetTempPath(), _database),
+            "--WorkerConfig:LocalHost=127.0.0.1",
+            "--WorkerConfig:LocalPort=" + ServerProcess.FreePort(),
+            "--WorkerConfig:ServerHost=127.0.0.1",
+            "--WorkerConfig:ServerPort=" + ServicePort,
+            "--WorkerConfig:LogLevel=WARNING",
+            "--MonetDbCluster:Client:MonetDbClientConfig:HostName=127.0.0.1",
+            "--MonetDbCluster:Client:MonetDbClientConfig:Port=" + ServerProcess.FreePort(),
+            "--MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0=" + Seed,
+            "--MonetDbCluster:Client:MonetDbClientConfig:LogLevel=WARNING",
+            "--Serilog:MinimumLevel:Default=Warning",
+        });
+    }
+
+    private static Dictionary<string, string> ProxySettings(string prefix) => new()
+    {
+        [prefix + "Mode"] = "Proxy",
+        [prefix + "LocalHost"] = "127.0.0.1",
+        [prefix + "LocalPort"] = ServerProcess.FreePort().ToString(),
+        [prefix + "ServerHost"] = "127.0.0.1",
+        [prefix + "ServerPort"] = ServicePort.ToString(),
+        [prefix + "LogLevel"] = "WARNING",
+    };
+
+    public async Task DisposeAsync()
+    {
+        _stop.Cancel();
+        foreach (var process in Enumerable.Reverse(_processes))
+        {
+            process.StandardInput.WriteLine("q");
+            if (!process.WaitForExit(15000)) process.Kill(true);
+        }
+        if (Server != null) await Server.DisposeAsync();
+        if (_front != null) await _front.DisposeAsync();
+        if (_proxy != null) await _proxy.DisposeAsync();
+        await Task.WhenAll(_monet.Terminate(), _bootstrap.Terminate());
+        await _monetServer.DisposeAsync();
+        if (System.IO.Directory.Exists(Path.Combine(Path.GetTempPath(), _database))) System.IO.Directory.Delete(Path.Combine(Path.GetTempPath(), _database), true);
+        NpgsqlConnection.ClearAllPools();
+        await using var admin = new NpgsqlConnection(ServerProcess.Admin);
+        await admin.OpenAsync();
+        await new NpgsqlCommand($"drop database if exists {_database} with (force)", admin).ExecuteNonQueryAsync();
+    }
+}
+
+public class CotWorkerServerTests : IClassFixture<CotWorkerServerFixture>
+{
+    private readonly CotWorkerServerFixture _fixture;
+
+    public CotWorkerServerTests(CotWorkerServerFixture fixture)
+    {
+        _fixture = fixture;
+    }
+
+    private string Log() => string.Join("\n", _fixture.Output.TakeLast(30).Concat(_fixture.Server.Output.Where(l => l.Contains("ERR") || l.Contains("WRN")).TakeLast(15)));
+
+    [Fact]
+    public async Task Worker_registers_with_the_server_and_its_schedule_service_and_runs_a_cot_task()
+    {
+        // The server's registry (api/workers) and its schedule service (api/queuestats) both list it.
+        JArray registered = null, stats = null;
+        for (var i = 0; i < 300; i++)
+        {
+            var byRegistry = await _fixture.Admin.GetAsync("/api/workers/cot");
+            registered = byRegistry.IsSuccessStatusCode ? JArray.Parse(await byRegistry.Content.ReadAsStringAsync()) : null;
+            stats = (JArray)JObject.Parse(await _fixture.Admin.GetStringAsync("/api/queuestats"))["workers"];
+            if (registered != null && stats.Any(w => (string)w["id"] != "" && w["specializations"].Any(s => (string)s == "cot")))
+                break;
+            await Task.Delay(200);
+        }
+        Assert.True(registered != null, Log());
+        Assert.StartsWith("cot-worker-", (string)Assert.Single(registered)["displayName"]);
+        Assert.True(stats.Any(w => (string)w["id"] != "" && w["specializations"].Any(s => (string)s == "cot")), stats.ToString() + "\n" + Log());
+
+        var cotKey = Guid.NewGuid().ToString();
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
+        var result = await _fixture.Schedule.Schedule(new ScheduleTask
+        {
+            Type = DatasetRefresh.Instance,
+            DocumentId = CotWorkerServerFixture.DatasetId,
+            Token = CotWorkerServerFixture.Token,
+            Payload = new Dictionary<string, object> { ["CotKey"] = cotKey, ["AppendData"] = false, ["AddSortColumns"] = false, ["RowCount"] = 0 }
+        }, timeout.Token);
+
+        Assert.True(result.Succeeded, string.Join("; ", result.Errors?.Select(e => e.Exception ?? e.Message) ?? []) + "\n" + Log());
+        Assert.Equal(3L, Convert.ToInt64(result.Result["InsertedRows"]));
+        await using var db = new NpgsqlConnection(_fixture.ConnectionString);
+        await db.OpenAsync();
+        await using var reader = await new NpgsqlCommand($"select city, amount from cyravex.\"{cotKey}\" order by _id", db).ExecuteReaderAsync();
+        var rows = new List<(string, double?)>();
+        while (await reader.ReadAsync()) rows.Add((reader.GetString(0), reader.IsDBNull(1) ? null : reader.GetDouble(1)));
+        Assert.Equal(new (string, double?)[] { ("Kyiv", null), ("Lima", 12.0), ("Oslo", 7.0) }, rows);
+    }
+}
