@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -61,6 +62,9 @@ namespace Grapecity.Enterprise.WorkerApp
             await host.StartAsync(token);
             var lifetime = host.Services.GetRequiredService<IHostApplicationLifetime>();
             using var stop = CancellationTokenSource.CreateLinkedTokenSource(token, lifetime.ApplicationStopping);
+            // A service stop (SIGTERM) ends the worker as Ctrl+C ends WebHost.Run; since .NET 10 the
+            // runtime no longer exits on it by itself.
+            using var terminate = PosixSignalRegistration.Create(PosixSignal.SIGTERM, context => { context.Cancel = true; stop.Cancel(); });
             try
             {
                 var workerUrl = WorkerImpl.GetWorkerUrl(host.ServerFeatures.Get<IServerAddressesFeature>()?.Addresses);

@@ -10,6 +10,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Grapecity.Enterprise.LongRunningTask;
 using Npgsql;
+using Server.Tests;
 using Xunit;
 
 namespace Workers.Tests
@@ -79,7 +80,9 @@ namespace Workers.Tests
                 "--Backend:ServerUrl=" + Server.Url,
                 "--IdentityServer:Url=" + Server.Url,
                 "--WorkerConfig:LocalHost=127.0.0.1",
+                "--WorkerConfig:LocalPort=" + ServerProcess.FreePort(),
                 "--WorkerConfig:ServerHost=127.0.0.1",
+                "--WorkerConfig:ServerPort=" + ServerProcess.FreePort(),
             }));
             for (var i = 0; i < 200 && Server.Registrations.IsEmpty; i++) await Task.Delay(100);
             Registration = Server.Registrations.FirstOrDefault();
@@ -121,6 +124,7 @@ namespace Workers.Tests
         }
     }
 
+    [Collection(ReportingWorkerCollection.Name)]
     public class ReportingWorkerTests : IClassFixture<ReportingWorkerFixture>
     {
         private readonly ReportingWorkerFixture _worker;

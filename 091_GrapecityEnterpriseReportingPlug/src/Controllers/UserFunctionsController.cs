@@ -83,7 +83,9 @@ namespace Grapecity.Enterprise.Reporting.Plugin.Controllers
             job.ContentType = "application/json";
             job.WorkerRequirements = "rpt$render";
             job.Uri = $"/api/userfunctions/build";
-            job.Payload = JsonSerializer.Serialize(userFunctions);
+            // keyed by the worker's Language names, as in export payloads
+            job.Payload = JsonSerializer.Serialize(userFunctions.ToDictionary(
+                f => f.Key == Language.CSharp ? global::ReportingPayloads.Worker.Language.C_Sharp : global::ReportingPayloads.Worker.Language.VB, f => f.Value));
             job.JobCreator = storageSession.CurrentUser.FriendlyName;
 
             async Task callback(HttpResponseMessage response, CancellationToken ct)
