@@ -58,9 +58,9 @@ namespace Belrovan.Portal
         public void ConfigureServices(IServiceCollection services)
         {
             // The server as 002 writes it for the portal: Backend:Host (default localhost) and
-            // Backend:Port.
+            // Backend:Port; BackendClient's calls are made under the server's "api" path.
             var backendHost = string.IsNullOrEmpty(Configuration["Backend:Host"]) ? "localhost" : Configuration["Backend:Host"];
-            BackendClient.BackendUrl = $"http://{backendHost}:{Configuration["Backend:Port"]}";
+            BackendClient.BackendUrl = $"http://{backendHost}:{Configuration["Backend:Port"]}/api";
 
             services.AddControllersWithViews();
             services.AddSingleton<IConcurrenceProvider, ConcurrentProvider>();
@@ -94,6 +94,7 @@ namespace Belrovan.Portal
             options.Authority = authority;
             options.RequireHttpsMetadata = authority != null && authority.StartsWith("https:", StringComparison.OrdinalIgnoreCase);
             options.ClientId = "http-portal";
+            options.ClientSecret = GrapeCity.Enterprise.Identity.Services.SecretGenerator.ConstSecret;
             options.ResponseType = "code id_token";
             options.SaveTokens = true;
             options.GetClaimsFromUserInfoEndpoint = true;

@@ -40,16 +40,16 @@ namespace Portal.Tests
                 server.Calls.Enqueue($"{context.Request.Method} {context.Request.Path}{context.Request.QueryString} {context.Request.Headers.Authorization}");
                 await next();
             });
-            app.MapGet("/config/endpoints", () => Results.Text("[{\"Url\":\"/api\",\"AuthorizationRequired\":true},{\"Url\":\"~/PluginAssets\"}]", "application/json"));
-            app.MapGet("/pluginassets", () => Results.Text(
+            app.MapGet("/api/config/endpoints", () => Results.Text("[{\"Url\":\"/api\",\"AuthorizationRequired\":true},{\"Url\":\"~/PluginAssets\"}]", "application/json"));
+            app.MapGet("/api/pluginassets", () => Results.Text(
                 "[{\"PluginKey\":\"dashboard\",\"Licenseable\":true,\"Name\":\"dashboard.js\",\"ContentType\":\"text/javascript\",\"Url\":\"/PluginAssets/dashboard-1.2.3/dashboard.js\"}," +
                 "{\"PluginKey\":\"portal\",\"Name\":\"portal.css\",\"ContentType\":\"text/css\",\"IsThemeCss\":true,\"Url\":\"/PluginAssets/portal-2.0.0/portal.css\"}]", "application/json"));
-            app.MapGet("/config/status", () => Results.Text("{\"ServerInitializing\":false}", "application/json"));
-            app.MapGet("/config/customThemes", () => Results.Text("[]", "application/json"));
-            app.MapGet("/portalinitdata", () => Results.Text(
-                "{\"PortalSetting\":{\"Title\":\"Fake Portal\",\"Language\":\"en\",\"Theme\":\"blue\",\"Favicon\":\"data:image/x-icon;base64,AAABAA==\"},\"CustomThemeSettings\":[]}", "application/json"));
+            app.MapGet("/api/config/status", () => Results.Text("{\"ServerInitializing\":false}", "application/json"));
+            app.MapGet("/api/config/customThemes", () => Results.Text("[]", "application/json"));
+            app.MapGet("/api/portalinitdata", () => Results.Text(
+                "{\"PortalSettings\":{\"Title\":\"Fake Portal\",\"Language\":\"en\",\"Theme\":\"blue\",\"Favicon\":\"data:image/x-icon;base64,AAABAA==\"},\"CustomThemeSettings\":[]}", "application/json"));
             app.MapGet("/api/urlchecker", () => "valid");
-            app.MapPost("/schedule/workerTokens/validate", async (HttpRequest request) =>
+            app.MapPost("/api/schedule/workerTokens/validate", async (HttpRequest request) =>
             {
                 // Worker tokens are the ones the fake scheduler issued: jti "worker-...".
                 var token = System.Text.Json.JsonSerializer.Deserialize<string>(await new System.IO.StreamReader(request.Body).ReadToEndAsync());

@@ -77,6 +77,7 @@ namespace Portal.Tests
         }
     }
 
+    [Collection(PortalStatics.Name)]
     public class PortalTests : IClassFixture<PortalFixture>
     {
         private const string License = "{\"Dashboard\":10,\"Report\":10,\"licenseStatus\":0}";
@@ -99,7 +100,7 @@ namespace Portal.Tests
             Assert.Contains("<title>Fake Portal</title>", page);
             Assert.Contains("/PluginAssets/dashboard-1.2.3/dashboard.js", page);
             Assert.Contains("/api/themefiles/portal.css?theme=blue&amp;version=2.0.0&amp;plugin=portal", page);
-            Assert.Contains(_portal.Server.Calls, c => c.StartsWith("GET /portalinitdata?isAdminPortal=False Bearer tok-home1"));
+            Assert.Contains(_portal.Server.Calls, c => c.StartsWith("GET /api/portalinitdata?isAdminPortal=False Bearer tok-home1"));
 
             var unlicensed = await _portal.SignedIn("home2", License, "1000").GetStringAsync("/Integration/categories");
             Assert.Contains("<title>Fake Portal</title>", unlicensed);
@@ -119,7 +120,7 @@ namespace Portal.Tests
 
             var admin = await _portal.SignedIn("admin1", License, "1000", new Claim("role", "administrator")).GetAsync("/Admin/settings");
             Assert.Equal(HttpStatusCode.OK, admin.StatusCode);
-            Assert.Contains(_portal.Server.Calls, c => c.StartsWith("GET /portalinitdata?isAdminPortal=True Bearer tok-admin1"));
+            Assert.Contains(_portal.Server.Calls, c => c.StartsWith("GET /api/portalinitdata?isAdminPortal=True Bearer tok-admin1"));
 
             // The Swagger document at swagger/portal lists the API to administrators only.
             Assert.DoesNotContain("certificate/upload", await _portal.SignedIn("user1", License, "1000").GetStringAsync("/swagger/portal/pv1/swagger.json"));

@@ -54,6 +54,11 @@ public class ConfigMigrationTests
             var environment = server.GetEnvironments(config).ToDictionary(p => p.Key, p => p.Value);
             Assert.Equal(plain, environment["Storage:ConnectionString"]);
             Assert.Equal("Postgres", environment["Storage:StorageType"]);
+
+            // Writing the file back (as the monitor does when it saves a secret) keeps a server
+            // address that is not the default.
+            server.Urls = "http://10.0.0.5:51980";
+            Assert.Equal(server.Urls, ((V60.SystemConfig)config.Simplize(config)).Services.Server.Urls);
         }
         finally
         {

@@ -77,6 +77,7 @@ namespace ConfigMigration.Configuration.V60
         {
             base.FillObject(root, currentNode);
             var service = (Service)currentNode;
+            service.Urls = string.IsNullOrEmpty(Urls) ? null : Urls;
             service.Arguments = string.IsNullOrEmpty(Arguments) ? null : Arguments;
             service.Disabled = Disabled == DefaultDisabled ? null : Disabled;
             service.DependsOn = DependsOnNeedSerialize() ? DependsOn?.ToList() : null;

@@ -327,6 +327,7 @@ namespace Belrovan.Portal.Backend
 
     public class PortalInitData
     {
+        [JsonProperty("PortalSettings")]
         public PortalSettings PortalSetting { get; set; }
         public List<CustomThemeSetting> CustomThemeSettings { get; set; }
     }

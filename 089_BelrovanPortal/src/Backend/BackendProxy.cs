@@ -39,7 +39,8 @@ namespace Belrovan.Portal.Backend
         private static async Task ForwardAsync(HttpContext context, EndPoint endPoint)
         {
             var request = context.Request;
-            using var message = new HttpRequestMessage(new HttpMethod(request.Method), BackendClient.BackendUrl + request.Path + request.QueryString);
+            // The endpoints are the server's own absolute paths, so they go to its root.
+            using var message = new HttpRequestMessage(new HttpMethod(request.Method), new Uri(new Uri(BackendClient.BackendUrl), request.Path.ToUriComponent() + request.QueryString.ToUriComponent()));
             if (request.ContentLength > 0 || request.Headers.ContainsKey("Transfer-Encoding"))
             {
                 message.Content = new StreamContent(request.Body);

@@ -95,7 +95,7 @@ namespace Belrovan.Portal.Controllers
         {
             try
             {
-                var url = QueryHelpers.AddQueryString(BackendClient.BackendUrl + "/api/urlchecker",
+                var url = QueryHelpers.AddQueryString(BackendClient.BackendUrl + "/urlchecker",
                     new System.Collections.Generic.Dictionary<string, string> { { "portal", portal }, { "path", Request.Path.ToString() } });
                 using (var request = new HttpRequestMessage(HttpMethod.Get, url))
                 {

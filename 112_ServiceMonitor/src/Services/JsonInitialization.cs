@@ -36,11 +36,17 @@ public class JsonInitialization
         }
 
         var server = config.Services?.Server;
-        if (server != null && _nodeDao.GetClientNode() == null)
+        var client = _nodeDao.GetClientNode();
+        if (server != null && client == null)
         {
             var secret = string.IsNullOrEmpty(server.ServerCluster?.Secret) ? Guid.NewGuid().ToString("N") : server.ServerCluster.Secret;
             _nodeDao.Add(new Node { Name = server.Name, Role = "client", Host = server.ServerCluster?.Host, Port = server.ServerCluster?.Port, Secret = secret });
             if (secret != server.ServerCluster?.Secret) SecretSaveEvent.GetSingleton().Raise("client", secret);
+        }
+        else if (server != null && string.IsNullOrEmpty(server.ServerCluster?.Secret))
+        {
+            // A conf without the server's secret (written anew) takes the one the node list holds.
+            SecretSaveEvent.GetSingleton().Raise("client", client.Secret);
         }
     }
 }
