@@ -287,19 +287,11 @@ namespace Grapecity.Enterprise.Server.Dataset
             }
 
             var docEnv = session.Get<Document>(documentId);
-            var audit = new FennetixExecutionAuditInfo
-            {
-                Type = 2,
-                CorrelationId = correlationContextAccessor.CorrelationContext?.CorrelationId ?? "",
-                ModifiedBy = session.CurrentUser,
-                ObjectId = documentId,
-                ObjectKind = "Document",
-                Changeset = ChangesetSerializer.Serialize(docEnv.Revision, correlationContextAccessor.CorrelationContext?.CorrelationId).ToUpdateChangesetString(docEnv, docEnv)
-            };
+            var audit = SaveRefreshAuditLog(correlationContextAccessor, documentId, docEnv, null, auditLogService);
 
             if (datasetExtEnv.Value.IsMultiTenant)
             {
-                var taskTenants = await GetTaskTenants(session);
+                var taskTenants = await tenantService.GetTenantsAsync();
                 //在其他app上cot时，检查app上的cot是否有空闲cot worker
                 if (!await HasCotWorkerAsync(scheduleService))
                 {
@@ -312,8 +304,8 @@ namespace Grapecity.Enterprise.Server.Dataset
                     {
                         try
                         {
-                            //otherService：在其他app上cot，在该app上为数据请求操作的文档创建其他app下的任务（非跨租户共享的文档是错误的）
-                            var taskInfo = await taskMgr.RunCotTaskInWorkerAsync(services, session.CurrentUser, documentId, audit, true, null, overwrite, tenant: taskTenant, otherService: true);
+                            var taskInfo = await taskMgr.RunCotTaskInWorkerAsync(services, session.CurrentUser, documentId, audit, true, taskTenant, overwrite);
+                            await taskMgr.WaitAsync(taskInfo.TaskId, CancellationToken.None);
                             if (taskInfo.Status == DatasetTaskStatus.Finished)
                             {
                                 return (taskTenant.Name, null, taskInfo.ExceptionFullMessage);

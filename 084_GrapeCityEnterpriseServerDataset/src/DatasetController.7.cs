@@ -169,6 +169,9 @@ namespace Grapecity.Enterprise.Server.Dataset
             return Json(result);
         }
 
+        // Another version's list of COTs over SQL nodes (SqlNode, IExecuteSession.CreateQuery,
+        // ITenantService.TenantId), which this version does not have: kept out of the build.
+#if SQL_NODE_COTS
         [HttpGet("cots")]
         public async Task<ActionResult> ListCOTs(
             [FromServices] IExecuteSession session,
@@ -215,6 +218,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 
             return Ok(result);
         }
+#endif
 
         [HttpPost("/api/cot/cudsql")]
         public async Task<ActionResult> ExecuteCotWorkerSQL(
@@ -291,9 +295,9 @@ namespace Grapecity.Enterprise.Server.Dataset
 
         private static async Task<DatasetViewModel> GetNormalDatasetDetailAsync(string param, IStorageSession documentSession)
         {
-            var dataModel = await documentSession.GetAsync(Check.KindOf<Grapecity.Enterprise.Server.Dataset.Dataset>(), param);
+            var dataModel = await documentSession.ReadCacheOrFetchAsync<Grapecity.Enterprise.Server.Dataset.Dataset>("DocId", param);
 
-            IBaseDatasetDocument baseDoc = await documentSession.GetAttachmentContentAsync<Document, IBaseDatasetDocument>(param);
+            object baseDoc = await documentSession.GetAttachmentContentAsync<Document, DataSetDocument>(param);
 
             if (baseDoc == null)
                 throw new Exception("dataset detail: can not find dataset Id");
@@ -310,7 +314,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 baseDatasetresultDatasetViewModel = await GetPushDatasetDetailAsync(param, documentSession);
                 return baseDatasetresultDatasetViewModel;
             }
-            return baseDatasetresultDatasetViewModel;
+            return ((DataSetDocument)baseDoc).ToViewMoel();
         }
 
         private static async Task<IActionResult> GetPreviewData(IResultProvider result, bool executeImmediately, ResourceCleanUp resourceCleanUp, ActionContext actionContext, IActionResultExecutor<JsonResult> executor)

@@ -60,15 +60,12 @@ namespace Grapecity.Enterprise.Server.Dataset
                 commandTimeout = timeout;
             }
 
-            var dataSource = new RelationalDataSource(
-                requestModel.Name,
-                JsProviderToCsProvider(requestModel.Provider),
-                requestModel.ConnectionString);
-            var context = userContextProvider.GetUserContext();
-            foreach (var key in context.Keys)
+            var dataSource = new RelationalDataSource
             {
-                dataSource.UserContext.Add(key, context.GetValue(key));
-            }
+                Name = requestModel.Name,
+                Provider = JsProviderToCsProvider(requestModel.Provider),
+                ConnectionString = requestModel.ConnectionString
+            };
             var dataSourceView = DataSourceViewManager.GenerateDataSourceView(
                     dataSource,
                     commandTimeout,

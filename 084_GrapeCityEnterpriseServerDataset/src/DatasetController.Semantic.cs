@@ -313,7 +313,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                     // Each row gets a new array because yielded records may be kept after the next
                     // Read.
                     var record = new object?[fieldCount];
-                    reader.GetValues(record);
+                    for (var i = 0; i < fieldCount; i++) record[i] = reader.GetValue(i);
                     yield return record;
                 }
             }

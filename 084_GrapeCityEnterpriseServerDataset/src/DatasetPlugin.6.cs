@@ -88,14 +88,6 @@ public partial class DatasetPlugin : ServerPlugin
         }
         # endregion
 
-        # region 更改 Document 中 Id 和 Title 属性,处理自定义数据模型导入的情况
-
-        else if (fileExtension.TrimStart('.') == customModelxExtension)
-        {
-            ConvertCustomModelIdAndTitle();
-        }
-        # endregion
-
         // 处理文件类数据源：保存附件或内嵌数据，将 ConnectionString 中的 URI 指向已上传的附件并抽取数据
         else if (fileExtension.TrimStart('.') == "dsc" &&
             FileDatasourceTypes.Contains(fileContentJson.GetValue("Provider").ToString()))
@@ -267,6 +259,60 @@ public partial class DatasetPlugin : ServerPlugin
         writer.Flush();
         ms.Position = 0;
         return ms;
+
+        // A semantic model from another server names its data source by title: when the document
+        // id it holds is not here, it is pointed at the data source document of that title.
+        Stream HandleSmartdsDatasource(IStorageSession session, Stream stream)
+        {
+            var semanticModel = new GrapeCity.DataModel.SemanticModeling.SemanticModelDefinition(stream);
+            var ds = semanticModel.Model.DataSourceView.DataSources[0];
+            var builder = new System.Data.Common.DbConnectionStringBuilder();
+            try
+            {
+                builder.ConnectionString = ds.UnresolvedConnectionString;
+            }
+            catch
+            {
+            }
+            if (builder.TryGetValue("documentId", out var documentId) && session.Query<Server.Storage.Document>().FirstOrDefault(d => d.Id == documentId.ToString()) == null)
+            {
+                var target = session.Query<Server.Storage.Document>().Where(d => d.Value.Title.ToUpper() == ds.Name.ToUpper() && d.Value.DocumentType == "dsc").FirstOrDefault();
+                if (target != null)
+                {
+                    builder["documentId"] = target.Id;
+                    if (builder.ContainsKey("documentVersion"))
+                    {
+                        builder["documentVersion"] = target.Version;
+                    }
+                    ds.ConnectionString = builder.ConnectionString;
+                }
+            }
+            var result = new MemoryStream();
+            semanticModel.Save(result);
+            result.Position = 0;
+            return result;
+        }
+
+        // An analysis model from another server names its referenced document by title
+        // (DataSource.DocumentName): when the document id it holds is not here, it is pointed at
+        // the data source or dataset document of that title.
+        void ConfigureModelx(IStorageSession session, JObject json)
+        {
+            var dataSource = json["DataAnalysisModel"]?["DataSource"];
+            var documentId = dataSource?.Value<string>("DocumentId");
+            var documentName = dataSource?.Value<string>("DocumentName");
+            if (string.IsNullOrEmpty(documentId) || string.IsNullOrEmpty(documentName) ||
+                session.Query<Server.Storage.Document>().FirstOrDefault(d => d.Id == documentId) != null)
+            {
+                return;
+            }
+            var target = session.Query<Server.Storage.Document>().Where(d => d.Value.Title.ToUpper() == documentName.ToUpper() &&
+                (d.Value.DocumentType == "dsc" || d.Value.DocumentType == DATASET_DOC_TYPE)).FirstOrDefault();
+            if (target != null)
+            {
+                fileContent = fileContent.Replace(documentId, target.Id);
+            }
+        }
     }
 
     /// <summary>

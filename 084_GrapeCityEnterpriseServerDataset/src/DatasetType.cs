@@ -51,7 +51,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                     // once per dataset.
                     IDataLoader<string, IList<string>> loader = accessor.Context.GetOrAddBatchLoader<string, IList<string>>("Batch-fetch referenced datasources of dataset", async (keys, cancellationToken) =>
                     {
-                        var datasetReferenceMap = DatasetPushService.CollectReferenceDataSource();
+                        var datasetReferenceMap = DatasetPushService.CollectReferenceDataSource(queryContext.StorageSession, keys);
                         // Ids absent from the map produce no entry, so the loader yields null for
                         // a dataset with no references. The grouping keys on the record's
                         // DatasetId, which should match the requested id for each key to resolve.

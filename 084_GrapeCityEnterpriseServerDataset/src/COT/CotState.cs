@@ -77,6 +77,22 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
         /// </summary>
         TimeSpan GetExecuteLimit();
 
+        Task<IReadOnlyList<CotUseRecordEntry>> GetCotEntries(CancellationToken token);
+
+        Task RemoveCotEntry(string cotUseRecordId, CotEntry cotEntry);
+    }
+
+    /// <summary>
+    /// A cached table with its last use; LastUsedTime and CotUseRecordId are null when it was never used.
+    /// </summary>
+    internal class CotUseRecordEntry
+    {
+        public string CotUseRecordId { get; set; }
+        public GrapeCity.Enterprise.Storage.Facade.Envelope<CotEntry> CotEntry { get; set; }
+        public DateTime? LastUsedTime { get; set; }
+        public DateTime Created { get; set; }
+        public string TenantContextValue { get; set; }
+        public string DatasetId { get; set; }
     }
 
     /// <summary>

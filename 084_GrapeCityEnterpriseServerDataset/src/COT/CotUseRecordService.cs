@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Extension;
@@ -109,6 +110,40 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
             {
                 _logger.LogWarning("Add or update cot use record failed, cotKey:" + cotKey + ", exception:" + ex.Message);
             }
+        }
+
+        public async Task<IReadOnlyList<CotUseRecordEntry>> GetCotEntries(CancellationToken token)
+        {
+            using var session = _sessionFactory.OpenSession(Users.LocalAdmin);
+            var records = (await session.Query<CotUseRecord>().AsAsync(session).ToListAsync()).ToDictionary(r => r.Value.CotKey);
+            var searchEntries = (await session.Query<CotSearchEntry>().AsAsync(session).ToListAsync())
+                .Where(s => s.Value.CotKey != null).GroupBy(s => s.Value.CotKey).ToDictionary(g => g.Key, g => g.First().Value);
+            return (await session.Query<CotEntry>().AsAsync(session).ToListAsync()).Select(entry =>
+            {
+                records.TryGetValue(entry.Value.CotKey, out var record);
+                searchEntries.TryGetValue(entry.Value.CotKey, out var searchEntry);
+                return new CotUseRecordEntry
+                {
+                    CotUseRecordId = record?.Id,
+                    CotEntry = entry,
+                    LastUsedTime = record?.Modified,
+                    Created = entry.Value.CotCreatedAt.LocalDateTime,
+                    TenantContextValue = searchEntry?.TenantContextValue,
+                    DatasetId = searchEntry?.DatasetId
+                };
+            }).ToList();
+        }
+
+        public async Task RemoveCotEntry(string cotUseRecordId, CotEntry cotEntry)
+        {
+            using var session = _sessionFactory.OpenSession(Users.LocalAdmin);
+            var cotEntryEnv = await session.ReadCacheOrFetchAsync<CotEntry>("CotKey", cotEntry.CotKey);
+            await session.UpdateAsync(cotEntryEnv.Id, cotEntry);
+            if (cotUseRecordId != null)
+            {
+                await session.DeleteAsync<CotUseRecord>(cotUseRecordId);
+            }
+            await session.ApplyChangesAsync();
         }
 
         public TimeSpan GetExecuteLimit()

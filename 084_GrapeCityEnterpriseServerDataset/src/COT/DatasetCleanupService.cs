@@ -72,14 +72,14 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
         {
             _logger.LogInformation("Clean up expired CoT files!");
 
-            using var session = _sessionFactory.WeaklyIsolated();
+            using var session = _sessionFactory.OpenSession(Users.LocalAdmin);
 
             // Stays empty unless the criteria carry a base64 JSON object with a "datasetId" key;
             // an empty id makes validation fail with 417001 before any entry is touched.
             var datasetId = "";
-            if (task.Criteria != null)
+            if (task.Payload != null)
             {
-                var unEncodeString = task.Criteria.GetDetail("unEncodeString");
+                var unEncodeString = task.Payload.GetValueOrDefault("unEncodeString") as string;
                 // The literal two-quote string is treated like an absent value and skipped.
                 if (unEncodeString != null && unEncodeString != "''")
                 {
@@ -107,7 +107,7 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
             var cutoff = DateTime.Now - applicableTimeSpan;
 
             // The same category string is passed as both of the first two arguments.
-            var cotEntries = await _cotUseRecordService.GetCotEntries(LockCategory, LockCategory, token);
+            var cotEntries = await _cotUseRecordService.GetCotEntries(token);
 
             // Entries already expired are skipped so that a rerun does not touch them again. An
             // entry that was never used is aged from its creation time instead.
@@ -118,7 +118,8 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
                 {
                     CotEntry = c.CotEntry,
                     TenantContextValue = c.TenantContextValue,
-                    CotUseRecordId = c.CotUseRecordId
+                    CotUseRecordId = c.CotUseRecordId,
+                    DatasetId = c.DatasetId
                 }).ToList();
 
             // A null tenant shares the empty-string key so it still forms a group and can serve as
@@ -137,10 +138,6 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
 
             foreach (var tenantContextValue in tenantContextValues)
             {
-                // The tenant's content provider is cached before its entries are removed, and this
-                // happens once per tenant group rather than once per entry.
-                _clusterNodeManager.TryCacheTenantContentProvider(ClusterNodeManagerExt.DefaultManagerKey, tenantContextValue);
-
                 foreach (var entry in entriesByTenant[tenantContextValue])
                 {
                     var cotEntry = entry.CotEntry.Value;
@@ -151,18 +148,16 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
                         // leave the in-memory object marked expired while it is counted as an
                         // error.
                         cotEntry.Operation = CotOperation.Expired;
-                        cotEntry.CompletionTimestamp = DateTime.Now;
 
                         await _cotUseRecordService.RemoveCotEntry(entry.CotUseRecordId, cotEntry); 
 
-                        LogUtil.Write(LogCategory.Dataset, LogLevel.Information,
-                            $"Remove CoT files, Dataset Id: {cotEntry.DocId}, Key: {cotEntry.CotKey}");
+                        _logger.LogInformation($"Remove CoT files, Dataset Id: {entry.DatasetId}, Key: {cotEntry.CotKey}");
 
                         successfulEntries.Add(entry.CotUseRecordId);
                     }
                     catch (Exception ex)
                     {
-                        errors.Add($"Dataset {cotEntry.DocId}: {ex.Message}");
+                        errors.Add($"Dataset {entry.DatasetId}: {ex.Message}");
                     }
                 }
             }
@@ -177,8 +172,8 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
 
             _logger.LogInformation(message);
             
-            var response = TaskClientMessageExtensions.CreateCompleteResponse(task, message, default, messageParameters,
-                crtAt: task.DueTime.DateTime);
+            var response = task.CreateSuccessResponse();
+            response.Result = new Dictionary<string, object> { ["Message"] = message, ["MessageParameters"] = messageParameters };
             return response;
         }
 

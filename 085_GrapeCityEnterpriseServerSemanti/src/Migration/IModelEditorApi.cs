@@ -126,5 +126,11 @@ namespace GrapeCity.Enterprise.Server.Semantic.Migration
         IEnumerable<GrapeCity.Enterprise.Server.Semantic.RestApi.Data.ColumnContract> GetEntityColumns(string id, string entityId);
 
         EntityTreeContract GetDatabaseValueForProcedureParameter(string id, string binding, string parameterName, string path);
+
+        IEnumerable<string> GetReferencedReportDocumentNames(string id);
+
+        IEnumerable<RelationEntityDescription> GetRelationEntityDescriptions(string id, Guid entityId);
+
+        IEnumerable<Cardinality> GetAvailableCardinalities(string id, Guid entityId, Guid relationId);
     }
 }

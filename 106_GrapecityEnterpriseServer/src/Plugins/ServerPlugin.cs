@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using GraphQL.Types;
 using Grapecity.Enterprise.Server.Model;
 using Grapecity.Enterprise.Server.Storage;
+using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
 using static Grapecity.Enterprise.Server.Model.DocumentDownload;
 
@@ -126,6 +127,7 @@ namespace Grapecity.Enterprise.Server.Plugins
 
         public virtual void DeleteDocument(IStorageSession session, string documentId)
         {
+            session.HardDelete<Document>(documentId);
         }
 
         public virtual Task<bool> AutoIncreaseVersion(IStorageSession session, Envelope<Document> document, Dictionary<string, object> extraData = null)

@@ -164,16 +164,16 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
                 }
             }
 
-            public GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint ConvertCOTEntryColumnDataVizAIHintToDataVizAIHint() {
+            public GrapeCity.Enterprise.Analysis.Modeling.Abstractions.DataVizAIHint ConvertCOTEntryColumnDataVizAIHintToDataVizAIHint() {
                 switch (this.DataVizAIHint) {
-                case COTEntryColumnDataVizAIHint.Location: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.Location;
-                case COTEntryColumnDataVizAIHint.Ratio: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.Ratio;
-                case COTEntryColumnDataVizAIHint.YearSeries: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.YearSeries;
-                case COTEntryColumnDataVizAIHint.QuarterSeries: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.QuarterSeries;
-                case COTEntryColumnDataVizAIHint.MonthSeries: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.MonthSeries;
-                case COTEntryColumnDataVizAIHint.DaySeries: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.DaySeries;
+                case COTEntryColumnDataVizAIHint.Location: return GrapeCity.Enterprise.Analysis.Modeling.Abstractions.DataVizAIHint.Location;
+                case COTEntryColumnDataVizAIHint.Ratio: return GrapeCity.Enterprise.Analysis.Modeling.Abstractions.DataVizAIHint.Ratio;
+                case COTEntryColumnDataVizAIHint.YearSeries: return GrapeCity.Enterprise.Analysis.Modeling.Abstractions.DataVizAIHint.YearSeries;
+                case COTEntryColumnDataVizAIHint.QuarterSeries: return GrapeCity.Enterprise.Analysis.Modeling.Abstractions.DataVizAIHint.QuarterSeries;
+                case COTEntryColumnDataVizAIHint.MonthSeries: return GrapeCity.Enterprise.Analysis.Modeling.Abstractions.DataVizAIHint.MonthSeries;
+                case COTEntryColumnDataVizAIHint.DaySeries: return GrapeCity.Enterprise.Analysis.Modeling.Abstractions.DataVizAIHint.DaySeries;
                 // Unmapped hints fall back to None.
-                default: return GrapeCity.Enterprise.Data.Abstraction.DataVizAIHint.None;
+                default: return GrapeCity.Enterprise.Analysis.Modeling.Abstractions.DataVizAIHint.None;
                 }
             }
         }
@@ -664,7 +664,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
                 .Select(x => {
                     this._logger.LogTrace("Dashboard query WAX generated =====> \n {0}", x.ToDaxString());
                     QueryTable queryTable = daxEngine.Build(x.QueryStatement);
-                    if (x.TableType == GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine.TableType.Main) {
+                    if (x.TableType == GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine.TableType.RawTable) {
                         // Main tables fetch one row more than the limit, so the result provider
                         // can tell that data was cut off. With a limit of 10000 the query asks for
                         // 10001 rows; getting all 10001 means the set was truncated.

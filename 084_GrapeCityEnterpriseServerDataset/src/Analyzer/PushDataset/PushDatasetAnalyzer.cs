@@ -245,7 +245,7 @@ internal class PushDatasetAnalyzer : IPushDatasetAnalyzer
         var processor = new CalculatedColumnPreprocessor();
         processor.Process(dataModel, pathFinder, aggregationModel, extensiveConfigs);
 
-        AnalysisModelContext analysisModelContext = new(null, dataModel, pathFinder, _loggerFactory);
+        AnalysisModelContext analysisModelContext = new(dataModel, pathFinder, _loggerFactory);
         QueryModelActuator executeEngine = new(analysisModelContext, _loggerFactory);
         // The builder takes an int, so the configured cap must fit in an int here.
         var jsonBuilder = new JsonToDaxBuilder(analysisModelContext, (int)_maxQueryDataRows, _loggerFactory);
@@ -260,7 +260,7 @@ internal class PushDatasetAnalyzer : IPushDatasetAnalyzer
         {
             _logger.LogTrace("Dashboard query WAX generated =====> \n {0}", x.ToDaxString());
             var sqlcontext = daxEngine.Build(x.QueryStatement);
-            if (x.TableType == TableType.Cells)
+            if (x.TableType == TableType.RawTable)
             {
                 // Fetches one row more than the cap so a caller can tell a result of exactly the
                 // maximum from one that goes past it. With the default cap that is 10000 + 1 =

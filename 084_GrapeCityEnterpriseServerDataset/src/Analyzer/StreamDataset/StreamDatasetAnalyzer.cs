@@ -367,10 +367,10 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.StreamDataset
       // CalculatedColumnPreprocessor changes the model it is given, so a clone keeps the shared
       // model unchanged across concurrent tasks.
       var dataModel = DataAnalysisModelSerializer.DeepClone(originaldataModel);
-      var pathFinder = dataModel.Model.CreatePathFinder();
+      var pathFinder = ModelHelper.CreatePathFinder(dataModel.Model);
       CalculatedColumnPreprocessor cac = new CalculatedColumnPreprocessor(null);
       cac.Process(dataModel, pathFinder, aggregationModel, extensiveConfigs);
-      var analysisModelContext = new DataAnalysisModelAdapter.AnalysisModelContext(null, dataModel, pathFinder, _loggerFactory);
+      var analysisModelContext = new GrapeCity.Enterprise.Analysis.Modeling.Query.DataAnalysisModelAdapter.AnalysisModelContext(dataModel, pathFinder, _loggerFactory);
       var executeEngine = new QueryModelActuator(analysisModelContext, _loggerFactory);
       var jsonQueryEngine = new JsonToDaxBuilder(analysisModelContext, (int)_maxQueryDataRows, _loggerFactory);
       var daxEngine = new GcDaxEngine(analysisModelContext);
@@ -385,7 +385,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.StreamDataset
         _logger.LogTrace(
           "Dashboard query WAX generated =====> \n {0}", x.ToDaxString());
         QueryTable table = daxEngine.Build(x.QueryStatement);
-        if (x.TableType == TableType.Value)
+        if (x.TableType == TableType.RawTable)
         {
           // NOTE: 明细数据多查询一行数据。如果查询结果为Row + 1，则可以判断查询的数据明细数据超过Row数。减少解析的性能。
           table.Limit = _maxQueryDataRows + 1;

@@ -20,10 +20,12 @@ namespace Grapecity.Enterprise.Server.Services.LanguagePackageService
     public class CustomLanguagePackageService : ICustomLanguagePackageService
     {
         private readonly IStorageSessionFactory _sessionFactory;
+        private readonly ISupportLanguageService _supportLanguageService;
 
-        public CustomLanguagePackageService(IStorageSessionFactory sessionFactory)
+        public CustomLanguagePackageService(IStorageSessionFactory sessionFactory, ISupportLanguageService supportLanguageService)
         {
             _sessionFactory = sessionFactory;
+            _supportLanguageService = supportLanguageService;
         }
 
         public async Task<string> AddAsync(CustomLanguagePackage pack, MemoryStream stream)
@@ -33,6 +35,7 @@ namespace Grapecity.Enterprise.Server.Services.LanguagePackageService
             var attachmentId = await session.UploadAttachmentAsync<CustomLanguagePackage>(stream);
             var env = session.Add(pack, attachmentId, "Custom language package added");
             await session.ApplyChangesAsync();
+            _supportLanguageService.Clear();
             return env.Id;
         }
 
@@ -59,17 +62,11 @@ namespace Grapecity.Enterprise.Server.Services.LanguagePackageService
         public async Task<Envelope<CustomLanguagePackage>> RemoveAsync(string packageId)
         {
             using var session = _sessionFactory.OpenSession(Users.LocalAdmin);
-            var env = string.IsNullOrEmpty(packageId) ? null : session.Fetch<CustomLanguagePackage>(packageId);
-            if (env == null)
-            {
-                return null;
-            }
+            var env = session.Get<CustomLanguagePackage>(packageId);
+            // Deleting the entry removes its attachment too.
             var removed = session.Delete(env);
-            if (!string.IsNullOrEmpty(env.AttachmentId))
-            {
-                session.DeleteAttachmentById<CustomLanguagePackage>(env.AttachmentId);
-            }
             await session.ApplyChangesAsync();
+            _supportLanguageService.Clear();
             return removed;
         }
 

@@ -149,7 +149,7 @@ namespace Grapecity.Enterprise.Server.Areas.System.Controllers
                             title = r.Value.Document?.Value?.Title ?? docMap[r.Key].Title,
                             documentType = r.Value.Document?.Value?.DocumentType ?? docMap[r.Key].DocumentType,
                             fileExt = r.Value.Document?.Value?.FileExt ?? docMap[r.Key].FileExt,
-                            contentType = r.Value.Document?.Value?.Title ?? docMap[r.Key].ContentType,
+                            contentType = r.Value.Document?.Value?.ContentType ?? docMap[r.Key].ContentType,
                             creatorName = r.Value.Document?.Value?.CreatorName,
                             modifierName = r.Value.Document?.Value?.ModifierName,
                             createdTime = Utils.FixToLocalTime(r.Value.Document?.Created),

@@ -140,7 +140,7 @@ namespace Grapecity.Enterprise.Server.Services
         /// column records (name and .NET type name), then data rows whose fields are named
         /// column_1..column_n. A row that has an errorMessage field aborts the read.
         /// </summary>
-        private static ProxiedDataReader ConvertToProxiedDataReader(Stream stream)
+        internal static ProxiedDataReader ConvertToProxiedDataReader(Stream stream)
         {
             IFileReader<GenericRecord> reader = DataFileReader<GenericRecord>.OpenReader(stream);
             UnionSchema schema = (UnionSchema)reader.GetSchema();
