@@ -173,11 +173,25 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
         /// </summary>
         private QueryResult BuildNested(QueryTable table, List<QueryColumn> columns, Func<QueryColumn, string> alias)
         {
-            if (References(table.FilterContext?.Filter).Any(column => column.Table == table))
-            {
-                throw new NotSupportedException($"A filter over the columns of query table '{table.GetType().Name}' itself is not supported.");
-            }
             var results = new List<QueryResult>();
+            if (References(table.FilterContext?.Filter).Any(column => SameTable(column.Table, table)))
+            {
+                // The filter reads the table's own columns (a row number): the table is read
+                // unfiltered as a sub-query and filtered over it.
+                var inner = CalculatedTable.CloneTable(table);
+                inner.SetFilterContext(new FilterContext());
+                inner.OrderByContext = new OrderByContext();
+                inner.Limit = inner.Offset = null;
+                var outer = TableOver(table.BaseEntity, inner.QueryColumns.Select(column => (column.Name, new ExpressionItem(column, ExpressionType.Column))), table.FilterContext.Filter, results);
+                outer.Distinct = table.Distinct;
+                outer.Limit = table.Limit;
+                outer.Offset = table.Offset;
+                var outerColumns = outer.QueryColumns.ToList();
+                var filtered = Build(outer, column => alias(columns[outerColumns.FindIndex(c => ReferenceEquals(c, column))]));
+                filtered.Entities = results.SelectMany(result => result.Entities).Where(name => _queryContext.GetEntity(name) is not QueryEntity).Distinct().ToList();
+                filtered.Parameters = results.SelectMany(result => result.Parameters).Concat(filtered.Parameters).Distinct().ToList();
+                return filtered;
+            }
             var measures = columns.OfType<CalculatedColumn>().Where(column => column.QueryContext != null).ToList();
             var rowColumns = columns.Where(column => !measures.Contains(column)).ToList();
             var sources = new List<string>();
@@ -245,7 +259,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
         private QueryTable TableOver(string baseEntity, IEnumerable<(string Name, ExpressionItem Item)> items, ExpressionItem filter, List<QueryResult> results)
         {
             var list = items.ToList();
-            var tables = list.SelectMany(item => References(item.Item)).Select(column => column.Table).Distinct().ToList();
+            var tables = new List<QueryTable>();
+            foreach (var referenced in list.SelectMany(item => References(item.Item)).Select(column => column.Table).Where(t => !tables.Any(known => SameTable(known, t))))
+            {
+                tables.Add(referenced);
+            }
             if (tables.Count > 1)
             {
                 throw new NotSupportedException("Columns that read more than one query table are not supported.");
@@ -281,18 +299,28 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             }
             if (item.Value is QueryColumn column)
             {
-                if (entity == null || column.Table != table)
+                if (entity == null || !SameTable(column.Table, table))
                 {
                     return column is CalculatedColumn calculated && calculated.QueryContext != null
                         ? throw new NotSupportedException($"A measure column '{column.Name}' read from another query table is not supported.")
                         : Replace(column.QueryItem, entity, table);
                 }
                 var index = table.QueryColumns.ToList().FindIndex(c => ReferenceEquals(c, column));
-                return new ExpressionItem(entity.Name + ".c" + index, ExpressionType.Attribute);
+                return new ExpressionItem(entity.Name + ".c" + (index < 0 ? table.QueryColumns.ToList().FindIndex(c => c.Equals(column)) : index), ExpressionType.Attribute);
             }
             var copy = new ExpressionItem(item.Value, item.Type, item.Arguments.Select(argument => Replace(argument, entity, table)));
             copy.IsASC = item.IsASC;
             return copy;
+        }
+
+        /// <summary>
+        /// True for one table or a copy of it: a build context reads a copy of its base table
+        /// (CalculatedTable.CloneTable), whose columns equal the table's.
+        /// </summary>
+        private static bool SameTable(QueryTable table, QueryTable other)
+        {
+            return ReferenceEquals(table, other) || table != null && other != null && table.GetType() == other.GetType()
+                && table.BaseEntity == other.BaseEntity && table.QueryColumns.SequenceEqual(other.QueryColumns);
         }
 
         /// <summary>The name a sort item is returned under: that of the column of its name.</summary>
@@ -308,12 +336,19 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             return item == null ? Enumerable.Empty<QueryColumn>() : Flatten(item).Select(node => node.Value).OfType<QueryColumn>();
         }
 
-        /// <summary>The type of a model attribute or of a column read through; a function takes its first argument's type.</summary>
+        /// <summary>
+        /// The type of a model attribute or of a column read through; a row number or rank is a
+        /// count, and another function takes its first argument's type.
+        /// </summary>
         private Type TypeOf(ExpressionItem item)
         {
             if (item.Value is QueryColumn column)
             {
                 return TypeOf(column.QueryItem);
+            }
+            if (item.Type == ExpressionType.Function && item.Value is "RowNumber" or "Rank" or "DenseRank")
+            {
+                return typeof(long);
             }
             if (item.Arguments.Count == 0)
             {

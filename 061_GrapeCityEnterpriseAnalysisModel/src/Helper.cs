@@ -853,7 +853,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         {
             // otherInfo is appended straight to the name with no separator, unlike
             // CreateFullName(Value, ...), which puts "___" in between.
-            var exp = new DaxExpressionItem(Helper.QuoteName(Helper.CreateFullName(column) + otherInfo, DaxWordTable.DoubleQuote), DaxExpressionType.Text);
+            var exp = new DaxExpressionItem(Helper.QuoteName(Helper.CreateFullName(column) + otherInfo, DaxWordTable.DoubleQuote), DaxExpressionType.STRING);
             return new DaxNameElement(JsonDaxNameType.Table_Column_Exact, exp);
         }
 
@@ -889,7 +889,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         /// <returns></returns>
         public static IDaxElement CreateFullValueNameElement(Value value, string otherInfo = null)
         {
-            var exp = new DaxExpressionItem(Helper.QuoteName(Helper.CreateFullName(value, otherInfo), DaxWordTable.DoubleQuote), DaxExpressionType.Text);
+            var exp = new DaxExpressionItem(Helper.QuoteName(Helper.CreateFullName(value, otherInfo), DaxWordTable.DoubleQuote), DaxExpressionType.STRING);
             return new DaxNameElement(JsonDaxNameType.Table_Column_Exact, exp);
         }
 

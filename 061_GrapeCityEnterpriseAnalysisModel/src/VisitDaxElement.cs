@@ -119,8 +119,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
                     return summarizeResult;
                 }
 
-                // Plain names are wrapped as AggregateName, the same type used for constants.
-                return new DaxExpressionItem(daxNameElement.Value, DaxExpressionType.AggregateName);
+                // Plain names are wrapped as constants, as the DAX engine reads a quoted name.
+                return new DaxExpressionItem(daxNameElement.Value, DaxExpressionType.Constant);
             }
             else
             {
@@ -146,8 +146,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
                         {
                             return columnResult;
                         }
-                        // Column references that are not prebuilt are emitted as plain text.
-                        return new DaxExpressionItem(daxExpressionElement.Value, DaxExpressionType.Text);
+                        // Column references that are not prebuilt are emitted as columns.
+                        return new DaxExpressionItem(daxExpressionElement.Value, DaxExpressionType.Column);
 
                     case JsonDaxExpressionType.Function:
                     case JsonDaxExpressionType.FunctionX:
@@ -165,9 +165,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
                         {
                             return constant;
                         }
-                        // Constants are wrapped as AggregateName, matching VisitName and
+                        // Constants are wrapped as constants, matching VisitName and
                         // VisitConstant.
-                        return new DaxExpressionItem(daxExpressionElement.Value, DaxExpressionType.AggregateName);
+                        return new DaxExpressionItem(daxExpressionElement.Value, DaxExpressionType.Constant);
 
                     case JsonDaxExpressionType.Complex:
                         // Value is cast directly. A null Value returns null, and any other type
@@ -219,7 +219,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
                 {
                     return expressionResult;
                 }
-                return new DaxExpressionItem(daxConstantElement.Value, DaxExpressionType.AggregateName);
+                return new DaxExpressionItem(daxConstantElement.Value, DaxExpressionType.Constant);
             }
             throw Exceptions.DaxElementTypeNotSupported();
         }

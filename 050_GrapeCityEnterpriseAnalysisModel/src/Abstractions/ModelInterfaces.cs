@@ -24,7 +24,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
 
         ModelType Type => ModelType.Live;
 
-        IReadOnlyList<IDataPacket> DataPackets => null;
+        IReadOnlyList<IDataPacket> DataPackets => new List<IDataPacket>();
 
         IReadOnlyList<IIncrementalEntity> IncrementalEntities => null;
 
