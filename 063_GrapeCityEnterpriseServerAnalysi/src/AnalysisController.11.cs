@@ -350,12 +350,24 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                 }
             }
 
+            // DataAnalysisModelSerializer reads one "DataSource" (a connection info), "Type", and the
+            // model's own enumerations, some numbered unlike the designer's.
+            var model = JObject.FromObject(viewModel);
+            foreach (var (attribute, view) in model.SelectTokens("Entities[*].Attributes[*]").Zip(viewModel.Entities.SelectMany(e => e.Attributes)))
+            {
+                attribute["DataType"] = (int)view.DataType.ToModel();
+                attribute["BindingType"] = (int)view.BindingType.ToModel();
+            }
+            foreach (var (filter, view) in model.SelectTokens("SecurityFilters[*]").Zip(viewModel.SecurityFilters ?? new List<SecurityFilterViewModel>()))
+            {
+                filter["Operator"] = (int)view.Operator.ToModel();
+            }
             dataModel = JObject.FromObject(new
             {
-                DataSources = dataSourceArray,
-                Model = viewModel,
+                DataSource = dataSourceArray.First()["ConnectionInfo"],
+                Model = model,
                 local_packets = modelType == ViewModelModelType.CacheMode ? new List<DataPacketModel>() : CompressLocalEntityData(dataSources.First().Provider, viewModel.Entities, packetsViewModel, compressor),
-                ModelType = modelType,
+                Type = modelType.ToModel(),
                 IncrementalEntities = IncrementalEntities,
                 CalculatedExpressions = calculatedExpressions
             });

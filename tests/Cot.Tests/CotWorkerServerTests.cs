@@ -5,6 +5,7 @@ using System.Reflection;
 using Akka.Actor;
 using Belrovan.MonetDb.Cluster.Bootstrap.Host;
 using Belrovan.MonetDb.Cluster.Server;
+using GrapeCity.Enterprise.AnalysisService.Facade;
 using GrapeCity.Enterprise.Data.Streaming.Host;
 using Grapecity.Enterprise.MonetDb.Cluster.Common.Configuration;
 using Grapecity.Enterprise.Scheduler.Facade;
@@ -29,11 +30,12 @@ using Server.Tests;
 namespace Cot.Tests;
 
 /// <summary>
-/// The COT worker program (068) started as its own process against the running server (096) and the
-/// scheduler service (095), the server in proxy mode. The dataset plug-in (084) that registers the
-/// "cot" task with the schedule service and serves the dataset rows is not in the build: a proxy node
-/// of this process registers the task type, and a loopback front before the server answers
-/// api/dataset/data from a PostgreSQL table and hands every other request on to the server.
+/// The COT worker program (068) started as its own process against the running server (096) with the
+/// dataset plug-in (084) loaded, and the scheduler service (095), the server in proxy mode. The server
+/// registers the "cot" task itself. A data source for a cached dataset is refused by the licence,
+/// so the rows come from a loopback front before the server that answers api/dataset/data from a
+/// PostgreSQL table and hands every other request on to the server; a proxy node of this process
+/// schedules the task as the plug-in's task manager does.
 /// </summary>
 public sealed class CotWorkerServerFixture : IAsyncLifetime
 {
@@ -86,7 +88,7 @@ public sealed class CotWorkerServerFixture : IAsyncLifetime
         await using (var db = new NpgsqlConnection(ConnectionString))
         {
             await db.OpenAsync();
-            await new NpgsqlCommand("create table sales(city text, amount int); insert into sales values ('Oslo', 7), ('Lima', 12), ('Kyiv', null)", db).ExecuteNonQueryAsync();
+            await new NpgsqlCommand("create table sales(city text, amount int, paid bool); insert into sales values ('Oslo', 7, true), ('Lima', 12, false), ('Kyiv', null, null)", db).ExecuteNonQueryAsync();
         }
 
         _bootstrap = BootstrapNode.Start(new ClusterBaseConfig { LogLevel = "WARNING", HostName = "127.0.0.1", Port = SeedPort, SeedNodes = new[] { Seed } }, NullLogger.Instance);
@@ -107,16 +109,17 @@ public sealed class CotWorkerServerFixture : IAsyncLifetime
             ["ScheduleConfig__LogLevel"] = "WARNING",
             ["Urls"] = "http://127.0.0.1:" + ServerProcess.FreePort(),
         });
-        Server = await ServerProcess.StartAsync(ProxySettings("ScheduleConfig:"));
+        var serverSettings = ProxySettings("ScheduleConfig:");
+        serverSettings["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = Seed;
+        Server = await ServerProcess.StartAsync(serverSettings);
         Admin = await Server.AdminClientAsync();
 
-        // The dataset plug-in's registration of the "cot" task, on a proxy node of its own.
+        // A proxy node that schedules the "cot" task; the server's dataset plug-in registers it.
         var proxyConfig = new ConfigurationBuilder().AddInMemoryCollection(ProxySettings("ScheduleConfig:")).Build();
         var services = new ServiceCollection();
         services.AddSingleton<IConfiguration>(proxyConfig);
         services.AddLogging();
         services.AddScheduleServiceProxy(proxyConfig);
-        services.RegisterScheduleTaskProcessor(CotTaskProcessor.Registry);
         _proxy = services.BuildServiceProvider();
         Schedule = _proxy.GetRequiredService<IScheduleService>();
         Schedule.RegisterStop(_stop.Token);
@@ -135,7 +138,7 @@ public sealed class CotWorkerServerFixture : IAsyncLifetime
             }
             var conn = new NpgsqlConnection(ConnectionString);
             await conn.OpenAsync();
-            var reader = await new NpgsqlCommand("select city, amount from sales order by city", conn).ExecuteReaderAsync();
+            var reader = await new NpgsqlCommand("select city, amount, paid from sales order by city", conn).ExecuteReaderAsync();
             var columns = Enumerable.Range(0, reader.FieldCount).Select(i => (reader.GetName(i), reader.GetFieldType(i))).ToList();
             IEnumerable<IEnumerable<object>> Rows()
             {
@@ -247,6 +250,12 @@ public class CotWorkerServerTests : IClassFixture<CotWorkerServerFixture>
         Assert.StartsWith("cot-worker-", (string)Assert.Single(registered)["displayName"]);
         Assert.True(stats.Any(w => (string)w["id"] != "" && w["specializations"].Any(s => (string)s == "cot")), stats.ToString() + "\n" + Log());
 
+        // The dataset plug-in's own way to a cached dataset starts with a data source, which the
+        // licence refuses.
+        var body = new JObject { ["Name"] = "salesdb", ["Provider"] = "Postgres", ["ConnectionString"] = _fixture.ConnectionString };
+        var refused = JObject.Parse(await (await _fixture.Admin.PostAsync("/api/datasources", new StringContent(body.ToString(), System.Text.Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync());
+        Assert.Equal(100011, (int)refused["errors"][0]["code"]);
+
         var cotKey = Guid.NewGuid().ToString();
         using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
         var result = await _fixture.Schedule.Schedule(new ScheduleTask
@@ -261,9 +270,12 @@ public class CotWorkerServerTests : IClassFixture<CotWorkerServerFixture>
         Assert.Equal(3L, Convert.ToInt64(result.Result["InsertedRows"]));
         await using var db = new NpgsqlConnection(_fixture.ConnectionString);
         await db.OpenAsync();
-        await using var reader = await new NpgsqlCommand($"select city, amount from cyravex.\"{cotKey}\" order by _id", db).ExecuteReaderAsync();
-        var rows = new List<(string, double?)>();
-        while (await reader.ReadAsync()) rows.Add((reader.GetString(0), reader.IsDBNull(1) ? null : reader.GetDouble(1)));
-        Assert.Equal(new (string, double?)[] { ("Kyiv", null), ("Lima", 12.0), ("Oslo", 7.0) }, rows);
+        await using var reader = await new NpgsqlCommand($"select city, amount, paid from cyravex.\"{cotKey}\" order by _id", db).ExecuteReaderAsync();
+        var rows = new List<(string, double?, short?)>();
+        while (await reader.ReadAsync()) rows.Add((reader.GetString(0), reader.IsDBNull(1) ? null : reader.GetDouble(1), reader.IsDBNull(2) ? null : reader.GetInt16(2)));
+        Assert.Equal(new (string, double?, short?)[] { ("Kyiv", null, null), ("Lima", 12.0, 0), ("Oslo", 7.0, 1) }, rows);
+        // The column types the worker reports are the ones the plug-in's COT analyzer reads.
+        var columns = JArray.Parse((string)result.Result["Columns"]).Select(c => ((string)c["ColumnName"], c["DataType"].ToObject<COTEntryColumnType>()));
+        Assert.Equal(new[] { ("city", COTEntryColumnType.Text), ("amount", COTEntryColumnType.Number), ("paid", COTEntryColumnType.Boolean) }, columns);
     }
 }

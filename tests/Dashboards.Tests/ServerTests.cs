@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Npgsql;
 using PdfSharp.Pdf.IO;
 using Server.Tests;
 using Xunit;
@@ -268,6 +269,61 @@ namespace Dashboards.Tests
             finally
             {
                 if (!worker.HasExited) worker.Kill(true);
+            }
+        }
+
+        [Fact]
+        public async Task A_saved_analysis_model_is_offered_to_dashboards_with_its_schema()
+        {
+            var database = "dashboards_sales_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            await using (var admin = new NpgsqlConnection(ServerProcess.Admin))
+            {
+                await admin.OpenAsync();
+                await new NpgsqlCommand($"create database {database}", admin).ExecuteNonQueryAsync();
+            }
+            try
+            {
+                await using (var connection = new NpgsqlConnection(ServerProcess.Connection(database)))
+                {
+                    await connection.OpenAsync();
+                    await new NpgsqlCommand("create table sales (region text, amount numeric(10,2))", connection).ExecuteNonQueryAsync();
+                }
+                // A direct-mode model over the table, made and saved through the analysis plug-in's routes.
+                var created = await _host.PostAsync("api/analysis/autocreate", new
+                {
+                    DataSourceInfo = new { Id = "ds1", Type = 0, Provider = "Postgres", ConnectionString = ServerProcess.Connection(database) },
+                    Options = new { LimitedTableNames = new[] { new { Schema = "public", Table = "sales" } } },
+                    ModelType = 0,
+                });
+                var saved = await _host.PostAsync("api/analysis/save", new
+                {
+                    DataSourceInfos = new[] { created.SelectToken("result.dataSource") },
+                    Model = created.SelectToken("result.model"),
+                    DocumentTitle = "Sales model",
+                    ModelType = 0,
+                });
+                var modelId = (string)saved.SelectToken("result.newDocumentId");
+                Assert.False(string.IsNullOrEmpty(modelId), saved.ToString());
+
+                var datasets = JArray.Parse(await Admin.GetStringAsync("api/pivot/datasets"));
+                var listed = Assert.Single(datasets, d => (string)d["id"] == modelId);
+                Assert.Equal("smdsc", (string)listed["type"]);
+                Assert.Equal("Sales model", (string)listed["name"]);
+
+                var schema = (JObject)(await _host.PostAsync("api/pivot/datasets/schema", new { Ids = new[] { modelId } }))[modelId];
+                Assert.Equal("smdsc", (string)schema["type"]);
+                var entity = Assert.Single((JArray)schema["semanticModel"]);
+                var fields = entity["fields"].ToDictionary(f => (string)f["name"], f => (string)f["type"]);
+                Assert.Equal("Number", fields["amount"]);
+                Assert.Equal($"{entity["name"]}\u001damount", (string)entity["fields"].Single(f => (string)f["name"] == "amount")["id"]);
+                Assert.NotEqual("Number", fields["region"]);
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                await using var admin = new NpgsqlConnection(ServerProcess.Admin);
+                await admin.OpenAsync();
+                await new NpgsqlCommand($"drop database if exists {database} with (force)", admin).ExecuteNonQueryAsync();
             }
         }
     }

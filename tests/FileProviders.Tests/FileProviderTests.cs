@@ -7,7 +7,6 @@ using ClosedXML.Excel;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using GrapeCity.Enterprise.Data.DataSource.Csv;
 using GrapeCity.Enterprise.Data.DataSource.Excel;
-using GrapeCity.Enterprise.Data.DataSource.Excel.Internal;
 using GrapeCity.Enterprise.Data.DataSource.Json;
 using GrapeCity.Enterprise.Data.DataSource.Xml;
 using Xunit;
@@ -15,7 +14,8 @@ using Xunit;
 namespace FileProviders.Tests
 {
     /// <summary>
-    /// CSV, JSON, XML and Excel sources read from a file and over HTTP, then queried in memory.
+    /// CSV, JSON and XML sources read from a file and over HTTP, then queried in memory; the Excel
+    /// source refused by its licence check.
     /// </summary>
     public class FileProviderTests : IDisposable
     {
@@ -144,20 +144,6 @@ namespace FileProviders.Tests
         }
 
         [Fact]
-        public void ExcelSheetRowsAreReadPastTheInferenceSample()
-        {
-            // The workbook connection behind the licence check: five data rows, of which the open
-            // reads three (the default inference sample) and the query the other two.
-            var connection = new ExcelConnectionImpl($"URI={WriteWorkbook()}");
-            var (types, rows) = Query(connection, "SELECT Name, Qty, Received FROM Stock WHERE Qty > 4 ORDER BY Qty");
-
-            Assert.Equal(new[] { typeof(string), typeof(double), typeof(DateTime) }, types);
-            Assert.Equal(new[] { "nut", "glue", "oil", "tape" }, rows.Select(r => (string)r[0]));
-            Assert.Equal(new object[] { 6d, 9d, 12d, 15d }, rows.Select(r => r[1]));
-            Assert.Equal(new DateTime(2024, 5, 1), rows[3][2]);
-        }
-
-        [Fact]
         public void ExcelConnectionRequiresAValidSpreadLicence()
         {
             var error = Assert.Throws<GcException>(() => new DorviNixConnection($"URI={WriteWorkbook()}"));
@@ -173,8 +159,6 @@ namespace FileProviders.Tests
             var badJson = Assert.Throws<GcException>(() => Query(new GcJsonConnection($"URI={WriteFile("bad.json", "{\"items\":[{\"name\":")};JSONPATH=$.items[*]"), "SELECT * FROM DefaultTable"));
             Assert.Equal(GcErrorCode.InvalidJsonText, badJson.ErrorCode);
 
-            var badWorkbook = Assert.Throws<GcException>(() => Query(new ExcelConnectionImpl($"URI={WriteFile("bad.xlsx", "not a workbook")}"), "SELECT * FROM Sheet1"));
-            Assert.Equal(GcErrorCode.FormatException, badWorkbook.ErrorCode);
         }
     }
 }

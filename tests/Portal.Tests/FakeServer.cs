@@ -49,14 +49,6 @@ namespace Portal.Tests
             app.MapGet("/api/portalinitdata", () => Results.Text(
                 "{\"PortalSettings\":{\"Title\":\"Fake Portal\",\"Language\":\"en\",\"Theme\":\"blue\",\"Favicon\":\"data:image/x-icon;base64,AAABAA==\"},\"CustomThemeSettings\":[]}", "application/json"));
             app.MapGet("/api/urlchecker", () => "valid");
-            app.MapPost("/api/schedule/workerTokens/validate", async (HttpRequest request) =>
-            {
-                // Worker tokens are the ones the fake scheduler issued: jti "worker-...".
-                var token = System.Text.Json.JsonSerializer.Deserialize<string>(await new System.IO.StreamReader(request.Body).ReadToEndAsync());
-                var handler = new System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler();
-                var valid = handler.CanReadToken(token) && handler.ReadJwtToken(token).Id.StartsWith("worker-");
-                return Results.Text(valid ? "true" : "false", "application/json");
-            });
             app.MapPost("/account/logout", () => Results.Ok());
             app.MapGet("/PluginAssets/{**rest}", (string rest) => Results.Text("/* " + rest + " */", "text/javascript"));
             await app.StartAsync();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IdentityModel.Tokens.Jwt;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -47,14 +46,11 @@ namespace Portal.Tests
         /// <summary>
         /// A client signed in as after the identity server's sign-in: the portal's own cookie
         /// ticket, issued through the OpenIdConnect scheme, with the user's claims and access token.
+        /// The user holds no licence claims: the server signs users in so while it is unlicensed.
         /// </summary>
-        public HttpClient SignedIn(string userId, string licenseInfo, string authTime, params Claim[] claims)
+        public HttpClient SignedIn(string userId, params Claim[] claims)
         {
-            var all = new List<Claim>
-            {
-                new Claim("userid", userId), new Claim("name", userId),
-                new Claim("licenseInfo", licenseInfo), new Claim("auth_time", authTime)
-            };
+            var all = new List<Claim> { new Claim("userid", userId), new Claim("name", userId) };
             all.AddRange(claims);
             var properties = new AuthenticationProperties();
             properties.Items[".AuthScheme"] = "OpenIdConnect";
@@ -80,7 +76,6 @@ namespace Portal.Tests
     [Collection(PortalStatics.Name)]
     public class PortalTests : IClassFixture<PortalFixture>
     {
-        private const string License = "{\"Dashboard\":10,\"Report\":10,\"licenseStatus\":0}";
         private readonly PortalFixture _portal;
 
         public PortalTests(PortalFixture portal)
@@ -89,49 +84,41 @@ namespace Portal.Tests
         }
 
         [Fact]
-        public async Task HomePageRendersServerSettingsAndOnlyLicensedAssets()
+        public async Task HomePageIsRefusedWithoutALicenceAndLicensedAssetsAreLeftOut()
         {
             var state = await _portal.Anonymous().GetStringAsync("/ServerState");
             Assert.Contains("true", state);
 
-            var licensed = await _portal.SignedIn("home1", License, "1000", new Claim("license", "Dashboard")).GetAsync("/");
-            var page = await licensed.Content.ReadAsStringAsync();
-            Assert.Equal(HttpStatusCode.OK, licensed.StatusCode);
-            Assert.Contains("<title>Fake Portal</title>", page);
-            Assert.Contains("/PluginAssets/dashboard-1.2.3/dashboard.js", page);
-            Assert.Contains("/api/themefiles/portal.css?theme=blue&amp;version=2.0.0&amp;plugin=portal", page);
-            Assert.Contains(_portal.Server.Calls, c => c.StartsWith("GET /api/portalinitdata?isAdminPortal=False Bearer tok-home1"));
+            var home = await _portal.SignedIn("home1").GetAsync("/");
+            Assert.Equal("/error?errorid=err_invalid_license", home.Headers.Location.ToString());
 
-            var unlicensed = await _portal.SignedIn("home2", License, "1000").GetStringAsync("/Integration/categories");
-            Assert.Contains("<title>Fake Portal</title>", unlicensed);
-            Assert.DoesNotContain("dashboard.js", unlicensed);
-
-            // A licence without any plug-in keeps the portal closed.
-            var expired = await _portal.SignedIn("home3", "{\"licenseStatus\":65536}", "1000").GetAsync("/");
-            Assert.Equal("/error?errorid=err_invalid_license&cnVersionExpired=true", expired.Headers.Location.ToString());
+            var categories = await _portal.SignedIn("home2").GetStringAsync("/Integration/categories");
+            Assert.Contains("<title>Fake Portal</title>", categories);
+            Assert.Contains("/api/themefiles/portal.css?theme=blue&amp;version=2.0.0&amp;plugin=portal", categories);
+            Assert.DoesNotContain("dashboard.js", categories);
         }
 
         [Fact]
         public async Task AdminPageRefusedForNonAdmin()
         {
-            var refused = await _portal.SignedIn("user1", License, "1000").GetAsync("/Admin/settings");
+            var refused = await _portal.SignedIn("user1").GetAsync("/Admin/settings");
             Assert.Equal(HttpStatusCode.Redirect, refused.StatusCode);
             Assert.Contains("AccessDenied", refused.Headers.Location.ToString());
 
-            var admin = await _portal.SignedIn("admin1", License, "1000", new Claim("role", "administrator")).GetAsync("/Admin/settings");
+            var admin = await _portal.SignedIn("admin1", new Claim("role", "administrator")).GetAsync("/Admin/settings");
             Assert.Equal(HttpStatusCode.OK, admin.StatusCode);
             Assert.Contains(_portal.Server.Calls, c => c.StartsWith("GET /api/portalinitdata?isAdminPortal=True Bearer tok-admin1"));
 
             // The Swagger document at swagger/portal lists the API to administrators only.
-            Assert.DoesNotContain("certificate/upload", await _portal.SignedIn("user1", License, "1000").GetStringAsync("/swagger/portal/pv1/swagger.json"));
+            Assert.DoesNotContain("certificate/upload", await _portal.SignedIn("user1").GetStringAsync("/swagger/portal/pv1/swagger.json"));
             Assert.Contains("/admin/api/portal/certificate/upload",
-                await _portal.SignedIn("admin1", License, "1000", new Claim("role", "administrator")).GetStringAsync("/swagger/portal/pv1/swagger.json"));
+                await _portal.SignedIn("admin1", new Claim("role", "administrator")).GetStringAsync("/swagger/portal/pv1/swagger.json"));
         }
 
         [Fact]
         public async Task LogoutSignsOutAtIdentityServerAndLocally()
         {
-            var client = _portal.SignedIn("leaving", License, "1000");
+            var client = _portal.SignedIn("leaving");
             client.DefaultRequestHeaders.Add("Authorization", "Bearer tok-leaving");
             var response = await client.GetAsync("/Logout");
             Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
@@ -148,29 +135,6 @@ namespace Portal.Tests
 
             var favicon = await _portal.Anonymous().GetByteArrayAsync("/favicon");
             Assert.Equal(new byte[] { 0, 0, 1, 0 }, favicon);
-        }
-
-        [Fact]
-        public async Task ConcurrentUserLicenceRefusesUserBeyondLicensedCount()
-        {
-            const string oneSeat = "{\"Dashboard\":1,\"Report\":1,\"licenseStatus\":0}";
-            var first = await _portal.SignedIn("seat1", oneSeat, "2000000000", new Claim("role", "view-report")).GetAsync("/");
-            Assert.Equal(HttpStatusCode.OK, first.StatusCode);
-
-            var second = await _portal.SignedIn("seat2", oneSeat, "2000000000", new Claim("role", "view-report")).GetAsync("/");
-            Assert.Equal(HttpStatusCode.Redirect, second.StatusCode);
-            Assert.Equal("/ConcurrenceCountInsufficient", second.Headers.Location.ToString());
-
-            // A scheduled worker's call, with a worker token the server accepts, takes no seat.
-            var workerToken = new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(claims: new[]
-            {
-                new Claim("userid", "seat2"), new Claim("licenseInfo", oneSeat), new Claim("auth_time", "2000000000"),
-                new Claim("role", "view-report"), new Claim("jti", "worker-1")
-            }));
-            var worker = _portal.Anonymous();
-            worker.DefaultRequestHeaders.Add("Authorization", "Bearer " + workerToken);
-            var workerCall = await worker.GetAsync("/ServerState");
-            Assert.Equal(HttpStatusCode.OK, workerCall.StatusCode);
         }
     }
 

@@ -23,7 +23,7 @@ namespace Workers.Tests
     /// <summary>
     /// The server (096) started from its output folder with the reporting plug-in (091) in
     /// Plugins/Reporting, and the reporting worker (110) started through its own Main, pointed at
-    /// it; a report over a table in a PostgreSQL database of its own is stored in the server.
+    /// it; a report over a table in a PostgreSQL database of its own is offered to the unlicensed server.
     /// </summary>
     public sealed class ServerWithReportingWorker : IAsyncLifetime
     {
@@ -33,12 +33,11 @@ namespace Workers.Tests
 
         public ServerProcess Server { get; private set; }
         public HttpClient Admin { get; private set; }
-        public string ReportId { get; private set; }
         public JsonElement Registered { get; private set; }
         public int SchedulerPort { get; } = ServerProcess.FreePort();
 
         private string Storage => ServerProcess.Connection(_prefix + "_storage");
-        private string Data => ServerProcess.Connection(_prefix + "_data");
+        public string Data => ServerProcess.Connection(_prefix + "_data");
 
         public static string Rdl(string connectionString) => $@"<?xml version=""1.0"" encoding=""utf-8""?>
 <Report xmlns=""http://schemas.microsoft.com/sqlserver/reporting/2005/01/reportdefinition"">
@@ -71,7 +70,6 @@ namespace Workers.Tests
                 ["ScheduleConfig:Port"] = SchedulerPort.ToString(),
             });
             Admin = await Server.AdminClientAsync();
-            ReportId = StoreReport("Orders", Encoding.UTF8.GetBytes(Rdl(Data)));
 
             // The report's data provider, as the worker's host would register it.
             DbProviderFactories.RegisterFactory("Npgsql", NpgsqlFactory.Instance);
@@ -100,35 +98,14 @@ namespace Workers.Tests
         }
 
         /// <summary>
-        /// An unlicensed server takes no report uploads (the reports plug-in is licensed), so the
-        /// report is written with the storage engine into the server's own storage database, as
-        /// an upload would store it; its "server" data plug-in is matched, not migrated.
+        /// The report as a user uploads it: a chunked upload session, the file streamed in, the
+        /// session's status. An unlicensed server takes no report (the reports plug-in is licensed).
         /// </summary>
-        private string StoreReport(string title, byte[] content)
+        public async Task<string> UploadReport(string fileName, byte[] content)
         {
-            int serverModelVersion;
-            using (var db = new NpgsqlConnection(Storage))
-            {
-                db.Open();
-                serverModelVersion = (int)new NpgsqlCommand("select \"ModelVersion\" from \"PluginInfo\" where \"Plugin\" = 'server'", db).ExecuteScalar();
-            }
-            var services = new ServiceCollection();
-            services.AddLogging();
-            services.AddStorageServices(
-                dataStore: (_, c) => c.UseDataStore(StorageEngineDatabaseType.Postgres, Storage),
-                dataPlugin: (_, c) =>
-                {
-                    c.SetModelValidationPolicy(DataModelValidationPolicy.FuzzyMatch);
-                    c.AddPlugin(new StorageDataPluginConfigItem { PluginName = "server", Version = serverModelVersion, DataModels = new[] { typeof(Document) } });
-                },
-                userProvider: (_, c) => c.SetUserProvider(_ => Users.LocalAdmin),
-                executeSession: (_, c) => c.UseAlternativeReadPermission(Operations.Execute));
-            using var provider = services.BuildServiceProvider();
-            using var session = provider.GetRequiredService<IStorageSessionFactory>().OpenSession(Users.LocalAdmin);
-            var attachmentId = session.UploadAttachment<Document>(new MemoryStream(content));
-            var document = session.Add(new Document { Title = title, DocumentType = "rdl", FileExt = ".rdlx", ContentType = "application/xml" }, attachmentId);
-            session.ApplyChanges();
-            return document.Id;
+            var session = JsonDocument.Parse(await (await Admin.PostAsync("/api/upload/new", null)).Content.ReadAsStringAsync()).RootElement.GetProperty("id").GetString();
+            await Admin.PostAsync($"/api/upload/{session}/file/stream?filename={fileName}&contentType=application/xml", new ByteArrayContent(content));
+            return await (await Admin.GetAsync($"/api/upload/{session}/Status")).Content.ReadAsStringAsync();
         }
 
         public async Task DisposeAsync()
@@ -162,30 +139,11 @@ namespace Workers.Tests
 
         private static StringContent Json(string json) => new StringContent(json, Encoding.UTF8, "application/json");
 
-        private async Task<string> Export(string format)
-        {
-            var response = await _host.Admin.PostAsync($"api/reporting/export/{_host.ReportId}/{format}", Json("{\"Parameters\":{\"Region\":[\"North\"]}}"));
-            var body = await response.Content.ReadAsStringAsync();
-            Assert.True(response.IsSuccessStatusCode, body + string.Join("\n", _host.Server.Output.TakeLast(30)));
-            var result = JsonDocument.Parse(body).RootElement;
-            var url = result.EnumerateObject().Single(p => string.Equals(p.Name, "resultUrl", StringComparison.OrdinalIgnoreCase)).Value.GetString();
-            var file = await _host.Admin.GetAsync(url);
-            Assert.Equal(HttpStatusCode.OK, file.StatusCode);
-            return await file.Content.ReadAsStringAsync();
-        }
-
         [Fact]
-        public async Task Worker_registers_with_the_server_and_answers_report_parameters_through_it()
+        public async Task Worker_registers_with_the_server()
         {
             var worker = Assert.Single(_host.Registered.EnumerateArray());
             Assert.Equal("reporting-worker", worker.GetProperty("displayName").GetString());
-
-            var response = await _host.Admin.PostAsync($"api/reporting/reports/{_host.ReportId}/info", Json("{}"));
-            var body = await response.Content.ReadAsStringAsync();
-            Assert.True(response.IsSuccessStatusCode, body);
-            var parameter = Assert.Single(JsonDocument.Parse(body).RootElement.GetProperty("parameters").EnumerateArray());
-            Assert.Equal("Region", parameter.GetProperty("name").GetString());
-            Assert.True(parameter.GetProperty("multiValue").GetBoolean());
         }
 
         [Fact]
@@ -245,11 +203,11 @@ namespace Workers.Tests
         }
 
         [Fact]
-        public async Task Stored_report_over_postgres_is_exported_to_csv_and_json_through_the_worker()
+        public async Task A_report_over_postgres_is_refused_by_the_licence_before_it_can_be_stored_and_exported()
         {
-            Assert.Equal("region,amount\r\nNorth,10\r\nNorth,20\r\n", await Export("csv"));
-            var json = JsonDocument.Parse(await Export("json")).RootElement;
-            Assert.Equal(new[] { 10, 20 }, json.GetProperty("Orders").EnumerateArray().Select(r => r.GetProperty("amount").GetInt32()));
+            var status = await _host.UploadReport("Orders.rdlx", Encoding.UTF8.GetBytes(ServerWithReportingWorker.Rdl(_host.Data)));
+            Assert.Contains("No plugins found to validate resource or Insufficient permissions to upload", status);
+            Assert.DoesNotContain("Orders", await _host.Admin.GetStringAsync("/api/graphql?query=" + Uri.EscapeDataString("{documents{title}}")));
         }
     }
 

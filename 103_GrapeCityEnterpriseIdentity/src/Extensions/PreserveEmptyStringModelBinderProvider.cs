@@ -10,7 +10,8 @@ namespace GrapeCity.Enterprise.Identity.Extensions
     {
         public IModelBinder GetBinder(ModelBinderProviderContext context)
         {
-            return context.Metadata.ModelType == typeof(string) ? new PreserveEmptyStringModelBinder() : null;
+            // Strings read from the request body are left to the body binder.
+            return context.Metadata.ModelType == typeof(string) && context.BindingInfo?.BindingSource != BindingSource.Body ? new PreserveEmptyStringModelBinder() : null;
         }
     }
 

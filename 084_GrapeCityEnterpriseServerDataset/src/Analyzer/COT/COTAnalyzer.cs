@@ -121,10 +121,11 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
             public CotColumn Convert() {
                 var colAttr = new CotColumn() { Name = this.Name };
                 switch (this.Type) {
-                case COTEntryColumnType.Bool: colAttr.LogicalDataType = ColumnLogicalDataType.Bool; break;
+                case COTEntryColumnType.Boolean: colAttr.LogicalDataType = ColumnLogicalDataType.Bool; break;
                 case COTEntryColumnType.DateTime: colAttr.LogicalDataType = ColumnLogicalDataType.DateTime; break;
+                case COTEntryColumnType.Date: colAttr.LogicalDataType = ColumnLogicalDataType.Date; break;
                 case COTEntryColumnType.Datetimeoffset: colAttr.LogicalDataType = ColumnLogicalDataType.Datetimeoffset; break;
-                case COTEntryColumnType.Guid: colAttr.LogicalDataType = ColumnLogicalDataType.Guid; break;
+                case COTEntryColumnType.GUID: colAttr.LogicalDataType = ColumnLogicalDataType.Guid; break;
                 case COTEntryColumnType.Number: colAttr.LogicalDataType = ColumnLogicalDataType.Number; break;
                 case COTEntryColumnType.Text: colAttr.LogicalDataType = ColumnLogicalDataType.Text; break;
                 case COTEntryColumnType.Binary: colAttr.LogicalDataType = ColumnLogicalDataType.Binary; break;
@@ -137,12 +138,13 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
 
             public Type GetCLRDataType() {
                 switch (this.Type) {
-                case COTEntryColumnType.Bool: return typeof(bool);
+                case COTEntryColumnType.Boolean: return typeof(bool);
                 case COTEntryColumnType.DateTime: return typeof(DateTime);
+                case COTEntryColumnType.Date: return typeof(DateTime);
                 // Datetimeoffset columns surface as DateTime values; the time-zone flag travels
                 // separately on the attribute.
                 case COTEntryColumnType.Datetimeoffset: return typeof(DateTime);
-                case COTEntryColumnType.Guid: return typeof(Guid);
+                case COTEntryColumnType.GUID: return typeof(Guid);
                 case COTEntryColumnType.Number: return typeof(Double);
                 case COTEntryColumnType.Text: return typeof(string);
                 case COTEntryColumnType.Binary: return typeof(byte);
@@ -152,10 +154,11 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
 
             public AttributeLogicalDataType ConvertCOTEntryColumnTypeToAttributeLogicalDataType() {
                 switch (this.Type) {
-                case COTEntryColumnType.Bool: return AttributeLogicalDataType.Bool;
+                case COTEntryColumnType.Boolean: return AttributeLogicalDataType.Bool;
                 case COTEntryColumnType.DateTime: return AttributeLogicalDataType.DateTime;
+                case COTEntryColumnType.Date: return AttributeLogicalDataType.Date;
                 case COTEntryColumnType.Datetimeoffset: return AttributeLogicalDataType.Datetimeoffset;
-                case COTEntryColumnType.Guid: return AttributeLogicalDataType.Uid;
+                case COTEntryColumnType.GUID: return AttributeLogicalDataType.Uid;
                 case COTEntryColumnType.Number: return AttributeLogicalDataType.Number;
                 case COTEntryColumnType.Text: return AttributeLogicalDataType.Text;
                 case COTEntryColumnType.Binary: return AttributeLogicalDataType.Binary;

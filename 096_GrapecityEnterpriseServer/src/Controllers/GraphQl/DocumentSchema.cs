@@ -30,7 +30,13 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                             target.AddField(field);
                     }
 
-                    RegisterType(graphType);
+                    // A plug-in type that other fields also name by class is registered by class, so
+                    // the schema holds one instance of it; types built around an argument stay
+                    // registered as the instance given.
+                    if (target == null && graphType.GetType().GetConstructor(System.Type.EmptyTypes) != null)
+                        RegisterType(graphType.GetType());
+                    else
+                        RegisterType(graphType);
                 }
 
             // DocumentType is not reachable from the root fields alone, so it is registered
