@@ -231,6 +231,11 @@ namespace Grapecity.Enterprise.Server.Dataset
                     .AddPushDatasetAnalyzer()
                     .AddPushDatasetAnalysisResultCache();
 
+            // The analysis service the dashboards' worker export asks for, on the cluster's first node.
+            services.AddAnalysisCache()
+                    .AddAnalysisDbInfoProvider(svc => svc.GetRequiredService<Belrovan.CotManager.Facade.IMonetDbClusterAdapter>().GetAll().GetAwaiter().GetResult().First())
+                    .AddScoped<GrapeCity.Enterprise.AnalysisService.Facade.IAnalysisService, AnalysisService>();
+
             services.AddQueryEndpoint();
 			services.AddSingleton<IActionContextAccessor, ActionContextAccessor>();
             services.AddSingleton<IFullRedisClientFactory, FullRedisClientFactory>();

@@ -7,6 +7,14 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using Akka.Actor;
+using Belrovan.MonetDb.Cluster.Bootstrap.Host;
+using Belrovan.MonetDb.Cluster.Server;
+using Grapecity.Enterprise.MonetDb.Cluster.Common.Configuration;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;
@@ -27,12 +35,28 @@ namespace Dashboards.Tests
         public HttpClient Admin { get; private set; }
         public LoopbackServer Viewer { get; private set; }
         public int SchedulerPort { get; } = ServerProcess.FreePort();
+        private ActorSystem _bootstrap, _monet;
+        private ServiceProvider _monetServer;
 
         public async Task InitializeAsync()
         {
             Viewer = new LoopbackServer("#40a040");
+            // The MonetDB cluster (a seed and one database node over PostgreSQL) the dataset plug-in asks for its analysis database.
+            var seedPort = ServerProcess.FreePort();
+            var seed = $"akka.tcp://MonetDbCluster@127.0.0.1:{seedPort}";
+            _bootstrap = BootstrapNode.Start(new ClusterBaseConfig { LogLevel = "WARNING", HostName = "127.0.0.1", Port = seedPort, SeedNodes = new[] { seed } }, NullLogger.Instance);
+            _monetServer = new ServiceCollection().AddLogging().AddMonetDbClusterServer(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
+            {
+                ["MonetDbCluster:Server:MonetDbServerConfig:LogLevel"] = "WARNING",
+                ["MonetDbCluster:Server:MonetDbServerConfig:HostName"] = "127.0.0.1",
+                ["MonetDbCluster:Server:MonetDbServerConfig:Port"] = ServerProcess.FreePort().ToString(),
+                ["MonetDbCluster:Server:MonetDbServerConfig:SeedNodes:0"] = seed,
+                ["MonetDbCluster:Server:MonetDbServerConfig:MonetDbConnectionString"] = ServerProcess.Admin,
+            }).Build()).BuildServiceProvider();
+            _monet = MonetDbServerNode.Start(_monetServer, _monetServer.GetRequiredService<IOptions<MonetDbServerConfig>>().Value, NullLogger.Instance);
             Server = await ServerProcess.StartAsync(new Dictionary<string, string>
             {
+                ["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = seed,
                 ["portal:portal:portalUri"] = Viewer.Url,
                 ["ScheduleConfig:Port"] = SchedulerPort.ToString(),
             });
@@ -75,6 +99,8 @@ namespace Dashboards.Tests
             Admin?.Dispose();
             if (Server != null) await Server.DisposeAsync();
             if (Viewer != null) await Viewer.DisposeAsync();
+            await Task.WhenAll(_monet.Terminate(), _bootstrap.Terminate());
+            await _monetServer.DisposeAsync();
         }
     }
 
@@ -270,6 +296,23 @@ namespace Dashboards.Tests
             {
                 if (!worker.HasExited) worker.Kill(true);
             }
+        }
+
+        [Fact]
+        public async Task Worker_export_of_an_unknown_dashboard_answers_not_found()
+        {
+            // The export asks the dataset plug-in's analysis service for its datasets' data dates.
+            // Until the cluster's database node has reported its meta the service has no database to name.
+            HttpResponseMessage response = null;
+            for (var i = 0; i < 100 && (response == null || response.StatusCode == HttpStatusCode.InternalServerError); i++)
+            {
+                if (response != null) await Task.Delay(200);
+                response = await Admin.PostAsync("api/dashboards/worker/export/nothing", StartedServer.Json(new { Token = "tk1" }));
+            }
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.NotFound, response.StatusCode + body);
+            Assert.Equal(200002, (int)JObject.Parse(body)["errorCode"]);
+            Assert.Equal("nothing", (string)JObject.Parse(body).SelectToken("context.DocumentId"));
         }
 
         [Fact]

@@ -13,8 +13,9 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
     using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator;
     using GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentations;
     using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
-    using GrapeCity.Enterprise.Data.MonetDb.Mapi.Java;
+    using GrapeCity.Enterprise.Data.DataSource.MonetDB.Client;
     using GrapeCity.Enterprise.Storage.Facade;
+    using GrapeCity.Enterprise.Storage.Extension;
     using Microsoft.Extensions.Logging;
 
     using Json = Newtonsoft.Json.JsonConvert;
@@ -140,7 +141,7 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
             var modelIdList = GetSequentialModelIds(queryModel);
             // Fire-and-forget: the query neither waits for the usage time update nor observes its
             // failures.
-            _ = Task.Run(() => _cotUseRecordService.AddOrUpdateLastUsedTime(entry.CotKey));
+            _ = Task.Run(() => _cotUseRecordService.AddOrUpdateLastUsedTimeAsync(entry.CotKey));
             // The tables from the cache are paired by position with the model ids, so both must
             // use the pivots-then-tables order. Each consumer runs on its own task, and WaitAll
             // rethrows any failure as an AggregateException.
@@ -151,6 +152,62 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
                 return Task.Run(() => consumeAction.Invoke(realModelId, reader));
             }).ToArray();
             Task.WaitAll(tasks);
+        }
+        #endregion
+
+        #region Entries
+        public IReadOnlyList<ICOTEntryMeta> ListEntries()
+        {
+            using (var session = _sessionFactory.OpenExecuteSession(_user))
+            {
+                var datasetDocumentIds = session.Query<Grapecity.Enterprise.Server.Storage.Document>()
+                    .Where(d => d.Value.FileExt == "cdst" || d.Value.FileExt == ".cdst")
+                    .Select(d => d.Id).ToList();
+                return datasetDocumentIds.Select(GetEntryMeta).Where(e => e != null).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Null when the dataset or its COT entry is not found.
+        /// </summary>
+        public ICOTEntryMeta GetEntryMeta(string datasetDocumentId)
+        {
+            using (var session = _sessionFactory.OpenExecuteSession(_user))
+            {
+                var datasetDocEnv = session.Fetch<Grapecity.Enterprise.Server.Storage.Document>(datasetDocumentId);
+                var datasetExtEnv = datasetDocEnv == null ? null : session.ReadCacheOrFetch<Dataset>("DocId", datasetDocumentId);
+                if (datasetExtEnv == null)
+                {
+                    return null;
+                }
+                if (datasetExtEnv.Value.IsMultiTenant && string.IsNullOrEmpty(_currentTenantId))
+                {
+                    throw new AnalysisServiceException("Current user must belong to a dedicated organization to access COT data of a multi-tenant dataset.") { ErrorCode = 79001 };
+                }
+                var searchEntryEnv = session.ReadCacheOrFetch<CotSearchEntry>("DatasetIdAndTenantId", datasetDocumentId, datasetExtEnv.Value.IsMultiTenant ? _currentTenantId : null);
+                var cotEntryEnv = searchEntryEnv == null ? null : session.ReadCacheOrFetch<CotEntry>("CotKey", searchEntryEnv.Value.CotKey);
+                if (cotEntryEnv == null)
+                {
+                    return null;
+                }
+                var cot = cotEntryEnv.Value;
+                return new EntryMeta
+                {
+                    CotKey = cot.CotKey,
+                    DatasetDocumentId = datasetDocumentId,
+                    DatasetDocumentTitle = datasetDocEnv.Value.Title,
+                    EntryStatus = GetEntryStatus(cot),
+                    Columns = DecodeColumns(cot.GetColumns()).ToList(),
+                    Created = cot.CotCreatedAt.LocalDateTime,
+                    LastUpdated = cot.LastUpdated.LocalDateTime,
+                    CanRead = searchEntryEnv.Value.CanRead && cot.Operation != CotOperation.Expired,
+                    RowCount = cot.RowCount,
+                    HasContextualFilters = datasetExtEnv.Value.HasContextualFilters,
+                    HasSortColumns = cot.HasSortColumns,
+                    LastErrorCode = cot.LastErrorCode,
+                    LastErrorData = cot.GetLastErrorData(),
+                };
+            }
         }
         #endregion
 
@@ -306,7 +363,7 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
                     // Generator error codes 30012 to 30015 are mapped to service codes 79015 to
                     // 79018, copying the Data keys callers read. Other generator errors propagate
                     // unchanged, and GenerateSQLDictionary wraps them as 79005.
-                    return new ContextualFilterSQLTranslator(datasetModel, cotMeta, _loggerFactory, _httpUser).BuildFilterSQL();
+                    return new ContextualFilterSQLTranslator(datasetModel, _loggerFactory, _httpUser).BuildFilterSQL();
                 }
                 catch (CotSQLGeneratorException ex) when (ex.ErrorCode == 30012)
                 {
@@ -364,9 +421,9 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
             switch (entry.Operation)
             {
                 case CotOperation.Standby: return COTEntryStatus.Standby;
-                case CotOperation.AppendData: return COTEntryStatus.AppendData;
-                case CotOperation.Create: return COTEntryStatus.Create;
-                case CotOperation.Overwrite: return COTEntryStatus.Overwrite;
+                case CotOperation.AppendData: return COTEntryStatus.Updating;
+                case CotOperation.Create: return COTEntryStatus.Creating;
+                case CotOperation.Overwrite: return COTEntryStatus.Refreshing;
                 case CotOperation.Expired: return COTEntryStatus.Expired;
                 default:
                     throw new AnalysisServiceException($"Unrecognized enumeration value CotOperation.{entry.Operation}.") { ErrorCode = 79013 };
@@ -390,7 +447,7 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
 
         private long ExecuteImpl(Action<IDataReader> consumeAction, string sql)
         {
-            using (var conn = new MonetConnection(_monetDbConnectionString, _loggerFactory))
+            using (var conn = new MonetConnection(_monetDbConnectionString))
             {
                 try
                 {
@@ -440,7 +497,7 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
 
         private void ExecuteImpl(Action<string, IDataReader> consumeAction, string modelId, string sql)
         {
-            using (var conn = new MonetConnection(_monetDbConnectionString, _loggerFactory))
+            using (var conn = new MonetConnection(_monetDbConnectionString))
             {
                 try
                 {
@@ -496,7 +553,8 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
             };
             try
             {
-                return sqlGen.GetSql(aggregationModel, cotMeta, GetTableWhereClause(datasetDocumentId, entry, cotMeta), extensionInfo);
+                return sqlGen.GetSql(aggregationModel, cotMeta, GetTableWhereClause(datasetDocumentId, entry, cotMeta),
+                    extensionInfo == null ? null : new Dictionary<string, object> { { "WeekType", extensionInfo.WeekType } });
             }
             catch (AnalysisServiceException)
             {
@@ -605,12 +663,16 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
             public long RowCount { get; set; }
             public bool? HasContextualFilters { get; set; }
             public bool? HasSortColumns { get; set; }
+            public string LastErrorData { get; set; }
+            public int LastErrorCode { get; set; }
         }
 
         private class EntryColumn : ICOTEntryColumn
         {
             public string Name { get; set; }
             public COTEntryColumnType Type { get; set; }
+            public COTEntryColumnDataVizAIHint DataVizAIHint { get; set; }
+            public bool? IsContainTimeZone { get; set; }
 
             /// <summary>
             /// Any column type not listed here throws 79012 while the SQL is being built.
@@ -621,11 +683,12 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
                 switch (Type)
                 {
                     case COTEntryColumnType.DateTime: result.LogicalDataType = ColumnLogicalDataType.DateTime; break;
-                    case COTEntryColumnType.Decimal: result.LogicalDataType = ColumnLogicalDataType.Decimal; break;
-                    case COTEntryColumnType.Integer: result.LogicalDataType = ColumnLogicalDataType.Integer; break;
-                    case COTEntryColumnType.Bool: result.LogicalDataType = ColumnLogicalDataType.Bool; break;
-                    case COTEntryColumnType.String: result.LogicalDataType = ColumnLogicalDataType.String; break;
-                    case COTEntryColumnType.BigInt: result.LogicalDataType = ColumnLogicalDataType.BigInt; break;
+                    case COTEntryColumnType.Number: result.LogicalDataType = ColumnLogicalDataType.Number; break;
+                    case COTEntryColumnType.Bool: case COTEntryColumnType.Boolean: result.LogicalDataType = ColumnLogicalDataType.Bool; break;
+                    case COTEntryColumnType.Text: result.LogicalDataType = ColumnLogicalDataType.Text; break;
+                    case COTEntryColumnType.Datetimeoffset: result.LogicalDataType = ColumnLogicalDataType.Datetimeoffset; break;
+                    case COTEntryColumnType.GUID: case COTEntryColumnType.Guid: result.LogicalDataType = ColumnLogicalDataType.Guid; break;
+                    case COTEntryColumnType.Binary: result.LogicalDataType = ColumnLogicalDataType.Binary; break;
                     case COTEntryColumnType.Date: result.LogicalDataType = ColumnLogicalDataType.Date; break;
                     default:
                         throw new AnalysisServiceException($"Unrecognized enumeration value COTEntryColumnType.{Type}.") { ErrorCode = 79012 };
