@@ -10,8 +10,6 @@ namespace Dm
     {
         public override DbType DbType { get; set; }
 
-        public DmDbType DmSqlType { get; set; }
-
         public override ParameterDirection Direction { get; set; } = ParameterDirection.Input;
 
         public override bool IsNullable { get; set; }

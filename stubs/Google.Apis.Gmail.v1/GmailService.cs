@@ -108,12 +108,6 @@ namespace Google.Apis.Gmail.v1.Data
     /// <summary>An email message; only the raw RFC 2822 form is sent.</summary>
     public class Message : IDirectResponseSchema
     {
-        [Newtonsoft.Json.JsonProperty("id")]
-        public virtual string Id { get; set; }
-
-        [Newtonsoft.Json.JsonProperty("threadId")]
-        public virtual string ThreadId { get; set; }
-
         /// <summary>The whole message, base64url encoded.</summary>
         [Newtonsoft.Json.JsonProperty("raw")]
         public virtual string Raw { get; set; }

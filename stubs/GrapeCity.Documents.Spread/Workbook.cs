@@ -20,7 +20,8 @@ namespace GrapeCity.Documents.Spread
         Data
     }
 
-    /// <summary>Takes the library's own licence key; ClosedXML needs none, so it is not used.</summary>
+    /// <summary>Takes the library's own licence key. The stand-in cannot check one, so the key is neither
+    /// accepted nor kept and unlocks nothing: the stand-in has no licensed mode.</summary>
     public static class LicenseManager
     {
         public static void SetLicense(string key)

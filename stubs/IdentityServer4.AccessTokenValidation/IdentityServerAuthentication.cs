@@ -1,9 +1,8 @@
 // Stand-in for IdentityServer4.AccessTokenValidation (not served by NuGet): the options and the
 // registration the identity service calls. JWT access tokens are checked against the authority's
-// discovery document and keys by the framework's JwtBearer handler; with no ApiName, the audience is
-// not checked, as in the original.
+// discovery document and keys by the framework's JwtBearer handler; the callers set no ApiName, so,
+// as in the original without one, the audience is not checked.
 using System;
-using System.Net.Http;
 using IdentityServer4.AccessTokenValidation;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
@@ -17,17 +16,11 @@ namespace IdentityServer4.AccessTokenValidation
 
         public bool RequireHttpsMetadata { get; set; } = true;
 
-        /// <summary>Name of the API; when set, tokens must carry it as audience.</summary>
-        public string ApiName { get; set; }
-
         public string NameClaimType { get; set; } = "name";
 
         public string RoleClaimType { get; set; } = "role";
 
         public bool SaveToken { get; set; } = true;
-
-        /// <summary>Handler for the requests to the token server (discovery document and keys).</summary>
-        public HttpMessageHandler JwtBackChannelHandler { get; set; }
     }
 }
 
@@ -47,13 +40,8 @@ namespace Microsoft.Extensions.DependencyInjection
                 jwt.MapInboundClaims = false;
                 jwt.TokenValidationParameters.NameClaimType = options.NameClaimType;
                 jwt.TokenValidationParameters.RoleClaimType = options.RoleClaimType;
-                jwt.TokenValidationParameters.ValidateAudience = !string.IsNullOrEmpty(options.ApiName);
-                jwt.TokenValidationParameters.ValidAudience = options.ApiName;
+                jwt.TokenValidationParameters.ValidateAudience = false;
                 jwt.TokenValidationParameters.ValidTypes = new[] { "at+jwt", "JWT" };
-                if (options.JwtBackChannelHandler != null)
-                {
-                    jwt.BackchannelHttpHandler = options.JwtBackChannelHandler;
-                }
             });
         }
 

@@ -28,8 +28,14 @@ app.MapPost("/api/streaming/table", async (HttpRequest http) =>
 
 app.MapDelete("/api/streaming/table/{tableName}", (string tableName) => Execute($"DROP TABLE IF EXISTS {Quote(tableName)}"));
 
-// Rows older than a table's expiration time are already left out by the plug-in's queries.
-app.MapPut("/api/streaming/table/expirationtime", () => Results.Json(new { success = true }));
+// The plug-in's queries leave out rows older than the residence time (milliseconds); the rows already
+// older than the new one are dropped here.
+app.MapPut("/api/streaming/table/expirationtime", async (HttpRequest http) =>
+{
+    var request = await ReadAsync(http);
+    var cutoff = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - (long)request["expirationTime"];
+    return Execute($"DELETE FROM {Quote((string)request["tableName"])} WHERE insert_time <= ?", new object[] { cutoff });
+});
 
 app.MapPost("/api/streaming/sqlcommand/execute", async (HttpRequest http) => Execute((string)(await ReadAsync(http))["sql"]));
 
@@ -98,13 +104,13 @@ static string SqlType(string type) => type switch
     _ => "VARCHAR",
 };
 
-IResult Execute(string sql)
+IResult Execute(string sql, IEnumerable<object> values = null)
 {
     try
     {
         lock (gate)
         {
-            Run(sql, null);
+            Run(sql, values);
         }
         return Results.Json(new { success = true });
     }

@@ -61,7 +61,11 @@ namespace NewLife.Caching
             if (settings.TryGetValue("password", out var password) && password.Length > 0)
                 options.Password = password;
             _db = settings.TryGetValue("db", out var db) && int.TryParse(db, out var n) ? n : 0;
-            _connection = new Lazy<ConnectionMultiplexer>(() => ConnectionMultiplexer.Connect(options));
+            _connection = new Lazy<ConnectionMultiplexer>(() =>
+            {
+                options.ConnectRetry = Math.Max(Retry, 1);
+                return ConnectionMultiplexer.Connect(options);
+            });
         }
 
         public IDictionary<string, T> GetDictionary<T>(string key)

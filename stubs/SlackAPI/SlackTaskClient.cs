@@ -88,8 +88,6 @@ namespace SlackAPI
         public string id { get; set; }
         public string name { get; set; }
         public string real_name { get; set; }
-        public bool deleted { get; set; }
-        public bool is_bot { get; set; }
     }
 
     public class Channel
@@ -121,8 +119,6 @@ namespace SlackAPI
 
     public class PostMessageResponse : Response
     {
-        public string ts { get; set; }
-        public string channel { get; set; }
     }
 
     public class SlackConnectionException : Exception

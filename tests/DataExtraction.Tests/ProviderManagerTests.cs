@@ -31,6 +31,8 @@ namespace DataExtraction.Tests
             Assert.Contains(sources, p => p.ProviderName == "SqlServer" && p.DisplayName == "SQL Server" && p.Category == "RDBMS");
             Assert.Contains(sources, p => p.ProviderName == "MariaDB" && p.Category == "RDBMS");
             Assert.Contains(sources, p => p.ProviderName == "Kingbase" && p.IsProxied);
+            // the dependent Hana provider, found by name beside the manager with its vendor DLL
+            Assert.Contains(sources, p => p.ConnectionType.Name == "GcHanaConnection");
             Assert.DoesNotContain(sources, p => p.Category == "Adapter");
             Assert.Contains(manager.GetLoadedProviders(true), p => p.ProviderName == "PostgresAdapter");
         }

@@ -17,8 +17,6 @@ namespace GrapeCity.DataModel.SemanticModeling.Serialization
 			_writer = writer;
 		}
 
-		public XmlWriter GetCoreWriter() { return _writer; }
-
 		public XmlWriter XmlWriter { get { return _writer; } }
 
 		public void WriteStartElement(XmlNamespace xmlNamespace, string elementName)
