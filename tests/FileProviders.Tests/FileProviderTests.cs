@@ -7,6 +7,7 @@ using ClosedXML.Excel;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using GrapeCity.Enterprise.Data.DataSource.Csv;
 using GrapeCity.Enterprise.Data.DataSource.Excel;
+using GrapeCity.Enterprise.Data.DataSource.Excel.Internal;
 using GrapeCity.Enterprise.Data.DataSource.Json;
 using GrapeCity.Enterprise.Data.DataSource.Xml;
 using Xunit;
@@ -14,8 +15,8 @@ using Xunit;
 namespace FileProviders.Tests
 {
     /// <summary>
-    /// CSV, JSON and XML sources read from a file and over HTTP, then queried in memory; the Excel
-    /// source refused by its licence check.
+    /// CSV, JSON, XML and Excel sources read from a file and over HTTP, then queried in memory; the
+    /// licensed Excel connection refused by its licence check.
     /// </summary>
     public class FileProviderTests : IDisposable
     {
@@ -141,6 +142,19 @@ namespace FileProviders.Tests
             }
             workbook.SaveAs(path);
             return path;
+        }
+
+        [Fact]
+        public void ExcelSheetRowsAreReadPastTheInferenceSample()
+        {
+            // The workbook connection behind the licence check: five data rows, of which the open
+            // reads three (the default inference sample) and the query the other two.
+            var (types, rows) = Query(new ExcelConnectionImpl($"URI={WriteWorkbook()}"), "SELECT Name, Qty, Received FROM Stock WHERE Qty > 4 ORDER BY Qty");
+
+            Assert.Equal(new[] { typeof(string), typeof(double), typeof(DateTime) }, types);
+            Assert.Equal(new[] { "nut", "glue", "oil", "tape" }, rows.Select(r => (string)r[0]));
+            Assert.Equal(new object[] { 6d, 9d, 12d, 15d }, rows.Select(r => r[1]));
+            Assert.Equal(new DateTime(2024, 5, 1), rows[3][2]);
         }
 
         [Fact]
