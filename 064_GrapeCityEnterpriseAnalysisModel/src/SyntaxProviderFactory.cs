@@ -44,6 +44,10 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo
             {
                 return new Hive.HiveSyntaxProvider();
             }
+            if (providerName.Equals("Json", StringComparison.OrdinalIgnoreCase))
+            {
+                return new WebJson.WebJsonSyntaxProvider();
+            }
             throw new NotSupportedException($"SyntaxProvider on provider {providerName} was not found.");
         }
     }

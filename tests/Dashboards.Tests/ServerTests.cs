@@ -29,7 +29,7 @@ namespace Dashboards.Tests
     /// built in and the dashboards plug-in (070, with 069) in Plugins/Dashboard; its portal
     /// address points at a loopback dashboard viewer page.
     /// </summary>
-    public sealed class StartedServer : IAsyncLifetime
+    public class StartedServer : IAsyncLifetime
     {
         public ServerProcess Server { get; private set; }
         public HttpClient Admin { get; private set; }
@@ -54,13 +54,48 @@ namespace Dashboards.Tests
                 ["MonetDbCluster:Server:MonetDbServerConfig:MonetDbConnectionString"] = ServerProcess.Admin,
             }).Build()).BuildServiceProvider();
             _monet = MonetDbServerNode.Start(_monetServer, _monetServer.GetRequiredService<IOptions<MonetDbServerConfig>>().Value, NullLogger.Instance);
-            Server = await ServerProcess.StartAsync(new Dictionary<string, string>
+            Server = await StartServerAsync(new Dictionary<string, string>
             {
                 ["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = seed,
                 ["portal:portal:portalUri"] = Viewer.Url,
                 ["ScheduleConfig:Port"] = SchedulerPort.ToString(),
             });
             Admin = await Server.AdminClientAsync();
+        }
+
+        protected virtual Task<ServerProcess> StartServerAsync(Dictionary<string, string> settings) => ServerProcess.StartAsync(settings);
+
+        protected virtual Task StopServerAsync() => Server.DisposeAsync().AsTask();
+
+        /// <summary>
+        /// The dashboard worker (071) started from its output folder against this server, once the
+        /// server lists it for dashboard exports (or it has exited).
+        /// </summary>
+        public async Task<Process> StartWorkerAsync(StringBuilder output)
+        {
+            var configuration = Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/')));
+            var start = new ProcessStartInfo("dotnet")
+            {
+                WorkingDirectory = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../071_Belrovan/bin", configuration, "net10.0")),
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            foreach (var arg in new[] { "Belrovan.Dashboards.Worker.dll", "--urls=http://127.0.0.1:0", "--Backend:ServerUrl=" + Server.Url + "/",
+                "--IdentityServer:Url=" + Server.Url, "--WorkerConfig:LocalPort=" + ServerProcess.FreePort(), "--WorkerConfig:ServerPort=" + SchedulerPort })
+            {
+                start.ArgumentList.Add(arg);
+            }
+            var worker = Process.Start(start);
+            worker.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+            worker.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+            worker.BeginOutputReadLine();
+            worker.BeginErrorReadLine();
+            for (var i = 0; i < 300 && !worker.HasExited && !(await Admin.GetAsync("api/workers/dbd$export")).IsSuccessStatusCode; i++)
+            {
+                await Task.Delay(100);
+            }
+            return worker;
         }
 
         public static StringContent Json(object value) =>
@@ -97,7 +132,7 @@ namespace Dashboards.Tests
         public async Task DisposeAsync()
         {
             Admin?.Dispose();
-            if (Server != null) await Server.DisposeAsync();
+            if (Server != null) await StopServerAsync();
             if (Viewer != null) await Viewer.DisposeAsync();
             await Task.WhenAll(_monet.Terminate(), _bootstrap.Terminate());
             await _monetServer.DisposeAsync();
@@ -234,34 +269,11 @@ namespace Dashboards.Tests
         [Fact]
         public async Task Worker_registers_with_the_server_and_exports_a_dashboard_to_pdf_through_it()
         {
-            var configuration = Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/')));
-            var start = new ProcessStartInfo("dotnet")
-            {
-                WorkingDirectory = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../071_Belrovan/bin", configuration, "net10.0")),
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            foreach (var arg in new[] { "Belrovan.Dashboards.Worker.dll", "--urls=http://127.0.0.1:0", "--Backend:ServerUrl=" + _host.Server.Url + "/",
-                "--IdentityServer:Url=" + _host.Server.Url, "--WorkerConfig:LocalPort=" + ServerProcess.FreePort(), "--WorkerConfig:ServerPort=" + _host.SchedulerPort })
-            {
-                start.ArgumentList.Add(arg);
-            }
-            using var worker = Process.Start(start);
             var output = new StringBuilder();
-            worker.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
-            worker.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
-            worker.BeginOutputReadLine();
-            worker.BeginErrorReadLine();
+            using var worker = await _host.StartWorkerAsync(output);
             try
             {
-                HttpResponseMessage listed = null;
-                for (var i = 0; i < 300 && !worker.HasExited; i++)
-                {
-                    listed = await Admin.GetAsync("api/workers/dbd$export");
-                    if (listed.IsSuccessStatusCode) break;
-                    await Task.Delay(100);
-                }
+                var listed = await Admin.GetAsync("api/workers/dbd$export");
                 Assert.True(listed.IsSuccessStatusCode, output.ToString());
                 var registered = Assert.Single(JArray.Parse(await listed.Content.ReadAsStringAsync()));
                 Assert.Equal("dashboard-worker", (string)registered["displayName"]);

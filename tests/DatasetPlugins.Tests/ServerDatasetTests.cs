@@ -20,7 +20,7 @@ namespace DatasetPlugins.Tests
     /// holding a sales table, and the MemoryDB stand-in for streaming datasets. The server runs
     /// unlicensed (the licence stand-in refuses).
     /// </summary>
-    public sealed class ServerWithSalesDb : IAsyncLifetime
+    public class ServerWithSalesDb : IAsyncLifetime
     {
         public string SalesDatabase { get; } = "dataset_sales_" + Guid.NewGuid().ToString("N").Substring(0, 12);
         public string SalesConnection => ServerProcess.Connection(SalesDatabase);
@@ -58,10 +58,14 @@ namespace DatasetPlugins.Tests
             _memoryDb.ErrorDataReceived += (_, _) => { };
             _memoryDb.BeginOutputReadLine();
             _memoryDb.BeginErrorReadLine();
-            Server = await ServerProcess.StartAsync(new Dictionary<string, string> { ["MemoryDBService:Urls"] = memoryDbUrl });
+            Server = await StartServerAsync(new Dictionary<string, string> { ["MemoryDBService:Urls"] = memoryDbUrl });
             Admin = await Server.AdminClientAsync();
             Token = Admin.DefaultRequestHeaders.Authorization.Parameter;
         }
+
+        protected virtual Task<ServerProcess> StartServerAsync(Dictionary<string, string> settings) => ServerProcess.StartAsync(settings);
+
+        protected virtual Task StopServerAsync() => Server.DisposeAsync().AsTask();
 
         public async Task<JToken> PostAsync(string path, object body)
         {
@@ -74,7 +78,7 @@ namespace DatasetPlugins.Tests
         public async Task DisposeAsync()
         {
             Admin?.Dispose();
-            if (Server != null) await Server.DisposeAsync();
+            if (Server != null) await StopServerAsync();
             if (_memoryDb != null)
             {
                 _memoryDb.Kill(true);

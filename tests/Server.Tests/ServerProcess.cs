@@ -31,7 +31,7 @@ namespace Server.Tests
         public HttpClient Client { get; }
         public ConcurrentQueue<string> Output { get; } = new();
 
-        private ServerProcess(Process process, string url, string[] databases)
+        internal ServerProcess(Process process, string url, string[] databases)
         {
             Process = process;
             Url = url;
@@ -136,7 +136,7 @@ namespace Server.Tests
 
         public async ValueTask DisposeAsync()
         {
-            if (!Process.HasExited)
+            if (Process?.HasExited == false)
             {
                 Process.Kill(true);
                 Process.WaitForExit();

@@ -164,6 +164,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.SqlBuilder
         {
             switch (field)
             {
+                case SqlColumn { Column: IQueryAttribute queryAttribute } column:
+                    // A custom SQL attribute has no column name; its query text is the expression.
+                    return new SqlExpressionDescriptor(queryAttribute.QueryText, column.DataType, column.IsNullable);
                 case SqlColumn column:
                     return new SqlExpressionDescriptor($"{_tableAliases[column]}.{_syntaxProvider.Format(column.DbColumnName)}", column.DataType, column.IsNullable);
                 case SqlFunction function:

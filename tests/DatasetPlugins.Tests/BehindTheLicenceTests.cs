@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using CorrelationId.Abstractions;
+using GrapeCity.Enterprise.Data.Abstraction;
+using Grapecity.Enterprise.Scheduler.Facade;
+using Grapecity.Enterprise.Scheduler.Facade.Models.Schedule;
+using GrapeCity.Enterprise.Storage.Facade;
+using Grapecity.Enterprise.Server.Dataset.Services;
+using GrapeCity.Enterprise.Server.DataMonitoring.Models;
+using GrapeCity.Enterprise.Server.DataMonitoring.Services;
+using Microsoft.AspNetCore.Authentication;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Server.Tests;
+using Xunit;
+
+namespace DatasetPlugins.Tests
+{
+    /// <summary>
+    /// The sales database and the MemoryDB stand-in beside the server program run in this process,
+    /// unlicensed, its e-mail going to a loopback SMTP listener.
+    /// </summary>
+    public sealed class InProcessServerWithSalesDb : ServerWithSalesDb
+    {
+        public ServerInProcess InProcess { get; private set; }
+        public SmtpSink Smtp { get; } = new SmtpSink();
+
+        protected override async Task<ServerProcess> StartServerAsync(Dictionary<string, string> settings)
+        {
+            settings["portal:portal:portalUri"] = "http://portal.example.test/";
+            settings["server:smtp:ServerAddress"] = "127.0.0.1";
+            settings["server:smtp:ServerPort"] = Smtp.Port.ToString();
+            settings["server:smtp:EnableSsl"] = "false";
+            settings["server:smtp:senderName"] = "Report Server";
+            settings["server:smtp:senderEmail"] = "noreply@example.test";
+            InProcess = await ServerInProcess.StartAsync(settings);
+            return InProcess.Server;
+        }
+
+        protected override async Task StopServerAsync()
+        {
+            await InProcess.DisposeAsync();
+            Smtp.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Jobs the licence refuses on a fresh server, each begun just behind its check through the
+    /// class the program calls once the check has passed, taken from the program's own services.
+    /// </summary>
+    public class BehindTheLicenceTests : IClassFixture<InProcessServerWithSalesDb>
+    {
+        private readonly InProcessServerWithSalesDb _host;
+
+        public BehindTheLicenceTests(InProcessServerWithSalesDb host) => _host = host;
+
+        [Fact]
+        public async Task A_data_source_added_behind_the_licence_check_lists_its_tables_and_previews_one()
+        {
+            // What DataSourceAPIService.AddDataSourceAsync does once the licence count allows it.
+            var services = _host.InProcess.Services;
+            string id;
+            using (var session = services.GetRequiredService<IStorageSessionFactory>().OpenSession(Users.LocalAdmin))
+            {
+                id = (await services.GetRequiredService<IOperativeDataSourceService>().AddDataSourceAsync(session, "Sales db",
+                    new DataSourceDocument { Provider = "Postgres", ConnectionString = _host.SalesConnection }, false)).Id;
+                await session.ApplyChangesAsync();
+            }
+
+            var schemas = JObject.Parse(await _host.Admin.GetStringAsync($"api/datasource/schemas?ids={id}"));
+            Assert.Equal("sales", (string)schemas.SelectToken("result[0].tables[0].originName"));
+            var preview = await _host.PostAsync("api/datasetmanagement/tablePreview", new { DatasourceId = id, SchemaName = "public", TableName = "sales", RowLimit = 10 });
+            Assert.Equal(new[] { "id", "region", "amount" }, preview["header"].Select(h => (string)h["Name"]));
+            Assert.Equal(new[] { "North", "South", "North" }, preview["rows"].Select(r => (string)r[1]));
+            Assert.Equal(120m, preview["rows"].Sum(r => (decimal)r[2]));
+        }
+
+        [Fact]
+        public async Task A_monitoring_rule_added_behind_the_licence_check_is_evaluated_on_its_schedule_and_mails_its_alert()
+        {
+            // A streaming dataset (creating one is not licence-checked) holding two pushed rows.
+            var created = await _host.PostAsync("api/streamingdatasets", new
+            {
+                Name = "Shop",
+                Columns = new[] { new { Name = "region", DbColumnName = "c1", Type = "Text" }, new { Name = "amount", DbColumnName = "c2", Type = "Number" } },
+                ResidenceTime = 3600000,
+                PushDataToken = "t1",
+            });
+            var datasetId = (string)created["newDatasetId"];
+            await _host.PostAsync($"api/streamingdatasets/{datasetId}/data?pushDataToken=t1", new { Columns = new[] { "region", "amount" }, Rows = new[] { new object[] { "North", 40 }, new object[] { "South", 50 } } });
+
+            // What DataMonitoringController.AddDataMonitoring does, within the admin's request, once
+            // the licence count allows it: a rule over the sum of the amounts, mailing once an hour.
+            var rule = JObject.FromObject(new
+            {
+                Name = "Big sales",
+                DashboardId = "board1",
+                Query = new { DocumentId = datasetId, Field = "amount", AggregateModels = "[{\"pivots\":[{\"id\":\"p1\",\"values\":[{\"column\":{\"tableName\":\"Shop\",\"columnId\":\"amount\"}}]}]}]" },
+                Condition = new { Operator = ">", Threshold = "80" },
+                Notifications = new[] { new { Channel = "Email", Content = "{datamonitorname}: {field} is {value} {condition} {threshold}", Contacts = new[] { new { Address = "boss@example.test" } } } },
+                NotificationStrategy = new { Type = "Notification_On_A_Period_Of_Time_Trigger", Definition = new { Within = "1", TimeUnit = "Hour" } },
+                ExecutionPlan = new { Pattern = "0 0 3 * * ?", TimezoneId = "UTC" },
+            }).ToObject<DataMonitoringRequestModel>();
+            var services = _host.InProcess.Services;
+            var request = services.GetRequiredService<IHttpContextFactory>().Create(new DefaultHttpContext().Features);
+            request.Connection.LocalIpAddress = request.Connection.RemoteIpAddress = IPAddress.Loopback;
+            request.Request.Headers.Authorization = "Bearer " + _host.Token;
+            request.User = (await request.AuthenticateAsync("Bearer")).Principal;
+            services.GetRequiredService<ICorrelationContextFactory>().Create(Guid.NewGuid().ToString(), "X-Correlation-ID");
+            var session = request.RequestServices.GetRequiredService<IStorageSession>();
+            await request.RequestServices.GetRequiredService<IDataMonitoringService>().AddDataMonitoring(session, rule);
+            var ruleId = session.Query<DataMonitoring>().Single(d => d.Value.Name == "Big sales").Id;
+
+            // The evaluation its schedule runs: the job the plug-in scheduled, run by the server's
+            // scheduler as the rule's user.
+            var job = Assert.Single(await services.GetRequiredService<IQuartzScheduler>().GetQuartzTaskListAsync(ruleId));
+            var result = await services.GetRequiredService<IScheduleService>().Schedule(new ScheduleTask
+            {
+                Type = DataMonitoringExecution.Instance,
+                DocumentId = ruleId,
+                Payload = JsonConvert.DeserializeObject<Dictionary<string, object>>((string)job.TaskInfo.SelectToken("Task.Payload")),
+                Token = _host.Token,
+                Claims = request.User.Claims,
+            });
+            Assert.True(result.Succeeded, string.Join("; ", result.Errors?.Select(e => e.Message) ?? new string[0]));
+            Assert.True(_host.Smtp.Messages.TryTake(out var mail, TimeSpan.FromSeconds(30)));
+            Assert.Contains("To: boss@example.test", mail);
+            Assert.Contains("Subject: Big sales", mail);
+            Assert.Contains("Big sales: amount is 90 > 80", mail);
+        }
+    }
+}
