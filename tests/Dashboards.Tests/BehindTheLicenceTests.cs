@@ -10,6 +10,7 @@ using Grapecity.Enterprise.Server.Plugins;
 using Grapecity.Enterprise.Server.Storage;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
 using PdfSharp.Pdf.IO;
 using Server.Tests;
 using Xunit;
@@ -63,7 +64,7 @@ namespace Dashboards.Tests
             try
             {
                 // 070's export endpoint hands the job to the worker, which prints the viewer's page.
-                var exported = await _host.PostAsync($"api/dashboards/worker/export/{id}", new { Token = "tk1" });
+                var exported = JObject.Parse(await (await _host.ExportAsync(id)).Content.ReadAsStringAsync());
                 Assert.True(exported["ResultUrl"] != null, exported + output.ToString());
                 var result = await _host.Admin.GetAsync((string)exported["ResultUrl"]);
                 Assert.Equal("application/pdf", result.Content.Headers.ContentType?.MediaType);

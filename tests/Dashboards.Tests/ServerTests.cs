@@ -98,6 +98,22 @@ namespace Dashboards.Tests
             return worker;
         }
 
+        /// <summary>
+        /// The dashboards plug-in's export of a dashboard. The export asks the dataset plug-in's
+        /// analysis service for its datasets' data dates; until the cluster's database node has
+        /// reported its meta the service has no database to name.
+        /// </summary>
+        public async Task<HttpResponseMessage> ExportAsync(string dashboardId)
+        {
+            HttpResponseMessage response = null;
+            for (var i = 0; i < 100 && (response == null || response.StatusCode == HttpStatusCode.InternalServerError); i++)
+            {
+                if (response != null) await Task.Delay(200);
+                response = await Admin.PostAsync($"api/dashboards/worker/export/{dashboardId}", Json(new { Token = "tk1" }));
+            }
+            return response;
+        }
+
         public static StringContent Json(object value) =>
             new StringContent(JsonConvert.SerializeObject(value), Encoding.UTF8, "application/json");
 
@@ -313,14 +329,7 @@ namespace Dashboards.Tests
         [Fact]
         public async Task Worker_export_of_an_unknown_dashboard_answers_not_found()
         {
-            // The export asks the dataset plug-in's analysis service for its datasets' data dates.
-            // Until the cluster's database node has reported its meta the service has no database to name.
-            HttpResponseMessage response = null;
-            for (var i = 0; i < 100 && (response == null || response.StatusCode == HttpStatusCode.InternalServerError); i++)
-            {
-                if (response != null) await Task.Delay(200);
-                response = await Admin.PostAsync("api/dashboards/worker/export/nothing", StartedServer.Json(new { Token = "tk1" }));
-            }
+            var response = await _host.ExportAsync("nothing");
             var body = await response.Content.ReadAsStringAsync();
             Assert.True(response.StatusCode == HttpStatusCode.NotFound, response.StatusCode + body);
             Assert.Equal(200002, (int)JObject.Parse(body)["errorCode"]);
