@@ -45,7 +45,8 @@ namespace Dashboards.Tests
         public async Task A_dashboard_stored_behind_the_upload_licence_check_is_exported_to_pdf_through_the_worker()
         {
             // What the upload session (the plug-in's validation) and UploadController (the storage
-            // add) do with a dashboard file once the licence count allows it.
+            // add) do with a dashboard file once the licence count allows it; the plug-in as the
+            // server loaded it (the licensed list leaves it out of an unlicensed server's).
             var services = _host.InProcess.Services;
             var plugin = services.GetRequiredService<PluginRepository>().Modules.Single(p => p.Key == DashboardPlugin.DASHBOARDS_PLUGIN_KEY);
             var content = Encoding.UTF8.GetBytes("{\"pages\":[]}");
