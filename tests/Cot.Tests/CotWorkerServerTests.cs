@@ -64,15 +64,7 @@ public sealed class CotWorkerServerFixture : IAsyncLifetime
 
     private Process Start(string directory, string dll, IEnumerable<string> args, IDictionary<string, string> environment = null)
     {
-        var start = new ProcessStartInfo("dotnet") { WorkingDirectory = directory, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-        start.ArgumentList.Add(dll);
-        foreach (var arg in args) start.ArgumentList.Add(arg);
-        foreach (var pair in environment ?? new Dictionary<string, string>()) start.Environment[pair.Key] = pair.Value;
-        var process = Process.Start(start);
-        process.OutputDataReceived += (_, e) => { if (e.Data != null) Output.Enqueue(e.Data); };
-        process.ErrorDataReceived += (_, e) => { if (e.Data != null) Output.Enqueue(e.Data); };
-        process.BeginOutputReadLine();
-        process.BeginErrorReadLine();
+        var process = ServerProcess.StartProgram(directory, dll, args, Output, environment);
         _processes.Add(process);
         return process;
     }

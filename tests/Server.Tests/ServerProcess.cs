@@ -51,6 +51,21 @@ namespace Server.Tests
         public static string Connection(string database) =>
             new NpgsqlConnectionStringBuilder(Admin) { Database = database }.ConnectionString;
 
+        /// <summary>A program started with dotnet from its output folder; its output lines go to output.</summary>
+        public static Process StartProgram(string directory, string dll, IEnumerable<string> args, ConcurrentQueue<string> output, IDictionary<string, string> environment = null)
+        {
+            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = directory, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            start.ArgumentList.Add(dll);
+            foreach (var arg in args) start.ArgumentList.Add(arg);
+            foreach (var pair in environment ?? new Dictionary<string, string>()) start.Environment[pair.Key] = pair.Value;
+            var process = Process.Start(start);
+            process.OutputDataReceived += (_, e) => { if (e.Data != null) output.Enqueue(e.Data); };
+            process.ErrorDataReceived += (_, e) => { if (e.Data != null) output.Enqueue(e.Data); };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            return process;
+        }
+
         /// <summary>Starts the server and waits until it answers its health check.</summary>
         public static async Task<ServerProcess> StartAsync(IDictionary<string, string> extraSettings = null)
         {

@@ -1,14 +1,11 @@
 using System;
-using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
-using Grapecity.Enterprise.LongRunningTask;
 using Npgsql;
 using Server.Tests;
 using Xunit;
@@ -69,9 +66,6 @@ namespace Workers.Tests
                 await db.OpenAsync();
                 await new NpgsqlCommand("create table orders(region text, amount int); insert into orders values ('North', 20), ('South', 5), ('North', 10)", db).ExecuteNonQueryAsync();
             }
-            // The report's data provider, as the worker's host would register it.
-            DbProviderFactories.RegisterFactory("Npgsql", NpgsqlFactory.Instance);
-
             Server = new FakeServer(Encoding.UTF8.GetBytes(Rdl(connectionString)));
             Console.SetIn(_input);
             _main = Task.Run(() => Grapecity.Enterprise.ReportingWorker.Program.Main(new[]
@@ -150,27 +144,6 @@ namespace Workers.Tests
             Assert.True(parameters[0].GetProperty("multiValue").GetBoolean());
             // City's default refers to Region, so it is listed as depending on it.
             Assert.Equal("Region", parameters[1].GetProperty("dependsOn")[0].GetString());
-        }
-
-        private async Task<string> Export(string format)
-        {
-            using var client = new HttpClient();
-            var request = new HttpRequestMessage(HttpMethod.Post, new Uri(new Uri(_worker.Registration.Url), $"api/Export/doc1/{format}"))
-            {
-                Content = new StringContent("{\"Parameters\":{\"Region\":[\"North\"]}}", Encoding.UTF8, "application/json")
-            };
-            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", _worker.Server.IssueToken());
-            var result = await LRTClientImpl.GetLRTResponse(client, request, null, CancellationToken.None);
-            Assert.True(result.Response.IsSuccessStatusCode, await result.Response.Content.ReadAsStringAsync());
-            return await result.Response.Content.ReadAsStringAsync();
-        }
-
-        [Fact]
-        public async Task Worker_exports_a_report_over_postgres_data_to_csv_and_json()
-        {
-            Assert.Equal("region,amount\r\nNorth,10\r\nNorth,20\r\n", await Export("csv"));
-            var json = JsonDocument.Parse(await Export("json")).RootElement;
-            Assert.Equal(new[] { 10, 20 }, json.GetProperty("Orders").EnumerateArray().Select(r => r.GetProperty("amount").GetInt32()));
         }
     }
 }

@@ -1,18 +1,21 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
+using Grapecity.Enterprise.Reporting.Plugin;
+using Grapecity.Enterprise.Server;
+using Grapecity.Enterprise.Server.Plugins;
 using Grapecity.Enterprise.Server.Storage;
-using GrapeCity.Enterprise.Storage;
-using GrapeCity.Enterprise.Storage.Configuration;
 using GrapeCity.Enterprise.Storage.Facade;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Npgsql;
 using Server.Tests;
@@ -21,20 +24,24 @@ using Xunit;
 namespace Workers.Tests
 {
     /// <summary>
-    /// The server (096) started from its output folder with the reporting plug-in (091) in
-    /// Plugins/Reporting, and the reporting worker (110) started through its own Main, pointed at
-    /// it; a report over a table in a PostgreSQL database of its own is offered to the unlicensed server.
+    /// The scheduler service (095), the server (096) joined to it, with the reporting plug-in (091)
+    /// in Plugins/Reporting, and the reporting worker (110), each started as its own process from
+    /// its output folder as the README says; reports read a table in a PostgreSQL database of
+    /// their own. The unlicensed server refuses to take a report, so reports are stored the way
+    /// the upload does once its licence check has passed.
     /// </summary>
     public sealed class ServerWithReportingWorker : IAsyncLifetime
     {
         private readonly string _prefix = "rptsrv_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-        private readonly ReportingWorkerFixture.ConsoleInput _input = new ReportingWorkerFixture.ConsoleInput();
-        private Task<int> _main;
+        private readonly List<Process> _processes = new List<Process>();
+        private ServiceProvider _storage;
 
         public ServerProcess Server { get; private set; }
         public HttpClient Admin { get; private set; }
         public JsonElement Registered { get; private set; }
         public int SchedulerPort { get; } = ServerProcess.FreePort();
+        public ConcurrentQueue<string> Output { get; } = new ConcurrentQueue<string>();
+        private IConfiguration Settings { get; set; }
 
         private string Storage => ServerProcess.Connection(_prefix + "_storage");
         public string Data => ServerProcess.Connection(_prefix + "_data");
@@ -52,6 +59,21 @@ namespace Workers.Tests
   </ReportParameters>
 </Report>";
 
+        private static string Directory(string key) => typeof(ServerWithReportingWorker).Assembly
+            .GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == key).Value;
+
+        private Process Start(string directory, string dll, params string[] args)
+        {
+            var process = ServerProcess.StartProgram(directory, dll, args, Output);
+            _processes.Add(process);
+            return process;
+        }
+
+        /// <summary>The reporting worker started from its output folder, pointed at the server and the scheduler service.</summary>
+        public Process StartWorker(string displayName) => Start(Directory("ReportingWorkerDirectory"), "ReportingWorker.dll",
+            "--urls=http://127.0.0.1:0", "--Backend:ServerUrl=" + Server.Url, "--IdentityServer:Url=" + Server.Url,
+            "--Server:DisplayName=" + displayName, "--WorkerConfig:LocalPort=" + ServerProcess.FreePort(), "--WorkerConfig:ServerPort=" + SchedulerPort);
+
         public async Task InitializeAsync()
         {
             await using (var admin = new NpgsqlConnection(ServerProcess.Admin))
@@ -64,28 +86,32 @@ namespace Workers.Tests
                 await db.OpenAsync();
                 await new NpgsqlCommand("create table orders(region text, amount int); insert into orders values ('North', 20), ('South', 5), ('North', 10)", db).ExecuteNonQueryAsync();
             }
+            Start(Directory("SchedulerServiceDirectory"), "Belrovan.Scheduler.Service.dll",
+                "--ScheduleConfig:Port=" + SchedulerPort, "--Urls=http://127.0.0.1:" + ServerProcess.FreePort());
             Server = await ServerProcess.StartAsync(new Dictionary<string, string>
             {
                 ["Storage:ConnectionString"] = Storage,
-                ["ScheduleConfig:Port"] = SchedulerPort.ToString(),
+                ["ScheduleConfig:Mode"] = "Proxy",
+                ["ScheduleConfig:LocalHost"] = "127.0.0.1",
+                ["ScheduleConfig:LocalPort"] = ServerProcess.FreePort().ToString(),
+                ["ScheduleConfig:ServerHost"] = "127.0.0.1",
+                ["ScheduleConfig:ServerPort"] = SchedulerPort.ToString(),
             });
             Admin = await Server.AdminClientAsync();
 
-            // The report's data provider, as the worker's host would register it.
-            DbProviderFactories.RegisterFactory("Npgsql", NpgsqlFactory.Instance);
-            Console.SetIn(_input);
-            _main = Task.Run(() => Grapecity.Enterprise.ReportingWorker.Program.Main(new[]
+            // The server's storage as the server registers it, with its built-in plug-in and the reporting plug-in.
+            Settings = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
             {
-                "--urls=http://127.0.0.1:0",
-                "--Backend:ServerUrl=" + Server.Url,
-                "--IdentityServer:Url=" + Server.Url,
-                "--Server:DisplayName=reporting-worker",
-                "--WorkerConfig:LocalHost=127.0.0.1",
-                "--WorkerConfig:LocalPort=" + ServerProcess.FreePort(),
-                "--WorkerConfig:ServerHost=127.0.0.1",
-                "--WorkerConfig:ServerPort=" + SchedulerPort,
-            }));
-            for (var i = 0; i < 300 && !_main.IsCompleted; i++)
+                ["Storage:StorageType"] = "Postgres",
+                ["Storage:ConnectionString"] = Storage,
+            }).Build();
+            var services = new ServiceCollection().AddLogging().AddSingleton(Settings)
+                .AddSingleton(new PluginRepository { new PluginInfo(new ServerAsPlugin()), new PluginInfo(new ReportingPlugin()) });
+            StorageServicesConfiguration.AddStorage(services, Settings);
+            _storage = services.BuildServiceProvider();
+
+            var worker = StartWorker("reporting-worker");
+            for (var i = 0; i < 300 && !worker.HasExited; i++)
             {
                 var listed = await Admin.GetAsync("api/workers/rpt$render;rpt$param");
                 if (listed.IsSuccessStatusCode)
@@ -108,15 +134,44 @@ namespace Workers.Tests
             return await (await Admin.GetAsync($"/api/upload/{session}/Status")).Content.ReadAsStringAsync();
         }
 
+        /// <summary>
+        /// A report stored as the upload stores it once the licence check has passed: the reporting
+        /// plug-in validates the file (UploadSession), then the document is added and its content
+        /// attached (UploadController), in the server's storage.
+        /// </summary>
+        public async Task<string> StoreReport(string fileName, byte[] content)
+        {
+            var plugin = new ReportingPlugin();
+            var validated = Assert.IsType<ValidationResult.ValidatedFile>(await plugin.ValidateDocumentAsync(Settings,
+                new ValidationContext("application/xml", Path.GetExtension(fileName)), new MemoryStream(content)));
+            using var session = _storage.GetRequiredService<IStorageSessionFactory>().OpenSession(Users.LocalAdmin);
+            var ext = Path.GetExtension(fileName).ToLower().TrimEnd('.');
+            var document = session.Add(new Document { Title = Path.GetFileNameWithoutExtension(fileName), FileExt = ext, DocumentType = validated.DocumentType, ContentType = validated.ContentType });
+            using (var stream = plugin.UpdateFileContent(session, new MemoryStream(content), ext))
+            {
+                session.Update(document, session.UploadAttachment<Document>(stream), null, false);
+            }
+            session.ApplyChanges();
+            return document.Id;
+        }
+
+        /// <summary>An export through the server's reporting API, read from the worker's result.</summary>
+        public async Task<HttpResponseMessage> Export(string reportId, string format, string region)
+        {
+            var started = await Admin.PostAsync($"api/reporting/export/{reportId}/{format}",
+                new StringContent($"{{\"Parameters\":{{\"Region\":[\"{region}\"]}}}}", Encoding.UTF8, "application/json"));
+            if (!started.IsSuccessStatusCode) return started;
+            var result = JsonDocument.Parse(await started.Content.ReadAsStringAsync()).RootElement.EnumerateObject()
+                .Single(p => string.Equals(p.Name, "resultUrl", StringComparison.OrdinalIgnoreCase)).Value.GetString();
+            return await Admin.GetAsync(result);
+        }
+
         public async Task DisposeAsync()
         {
-            if (_main != null && !_main.IsCompleted)
-            {
-                _input.Send("q");
-                await _main;
-            }
+            foreach (var process in _processes.Where(p => !p.HasExited)) process.Kill(true);
             Admin?.Dispose();
             if (Server != null) await Server.DisposeAsync();
+            if (_storage != null) await _storage.DisposeAsync();
             NpgsqlConnection.ClearAllPools();
             await using var admin = new NpgsqlConnection(ServerProcess.Admin);
             await admin.OpenAsync();
@@ -164,42 +219,16 @@ namespace Workers.Tests
         [Fact]
         public async Task Worker_process_started_from_its_folder_leaves_the_server_on_a_service_stop()
         {
-            var configuration = Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/')));
-            var start = new ProcessStartInfo("dotnet")
-            {
-                WorkingDirectory = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../110_GrapecityEnterpriseReportingWork/bin", configuration, "net10.0")),
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            foreach (var arg in new[] { "ReportingWorker.dll", "--urls=http://127.0.0.1:0", "--Backend:ServerUrl=" + _host.Server.Url,
-                "--IdentityServer:Url=" + _host.Server.Url, "--Server:DisplayName=service-worker",
-                "--WorkerConfig:LocalPort=" + ServerProcess.FreePort(), "--WorkerConfig:ServerPort=" + _host.SchedulerPort })
-            {
-                start.ArgumentList.Add(arg);
-            }
-            using var worker = Process.Start(start);
-            var output = new StringBuilder();
-            worker.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
-            worker.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
-            worker.BeginOutputReadLine();
-            worker.BeginErrorReadLine();
+            var worker = _host.StartWorker("service-worker");
             // A service has no console input.
             worker.StandardInput.Close();
             async Task<bool> Listed() => (await _host.Admin.GetStringAsync("api/workers/rpt$render")).Contains("service-worker");
-            try
-            {
-                for (var i = 0; i < 300 && !worker.HasExited && !await Listed(); i++) await Task.Delay(100);
-                Assert.True(await Listed(), output.ToString());
+            for (var i = 0; i < 300 && !worker.HasExited && !await Listed(); i++) await Task.Delay(100);
+            Assert.True(await Listed(), string.Join("\n", _host.Output));
 
-                using (var kill = Process.Start("kill", new[] { "-TERM", worker.Id.ToString() })) kill.WaitForExit();
-                Assert.True(worker.WaitForExit(30000), output.ToString());
-                Assert.False(await Listed());
-            }
-            finally
-            {
-                if (!worker.HasExited) worker.Kill(true);
-            }
+            using (var kill = Process.Start("kill", new[] { "-TERM", worker.Id.ToString() })) kill.WaitForExit();
+            Assert.True(worker.WaitForExit(30000), string.Join("\n", _host.Output));
+            Assert.False(await Listed());
         }
 
         [Fact]
@@ -208,6 +237,30 @@ namespace Workers.Tests
             var status = await _host.UploadReport("Orders.rdlx", Encoding.UTF8.GetBytes(ServerWithReportingWorker.Rdl(_host.Data)));
             Assert.Contains("No plugins found to validate resource or Insufficient permissions to upload", status);
             Assert.DoesNotContain("Orders", await _host.Admin.GetStringAsync("/api/graphql?query=" + Uri.EscapeDataString("{documents{title}}")));
+        }
+
+        [Fact]
+        public async Task A_report_stored_behind_the_licence_check_is_a_server_document_the_worker_exports()
+        {
+            var id = await _host.StoreReport("Stored sales.rdlx", Encoding.UTF8.GetBytes(ServerWithReportingWorker.Rdl(_host.Data)));
+
+            var resolved = JsonDocument.Parse(await _host.Admin.GetStringAsync("api/reporting/resolve/" + Uri.EscapeDataString("Stored sales.rdlx"))).RootElement;
+            Assert.Equal(id, resolved.GetProperty("id").GetString());
+            Assert.Equal("rdl", resolved.GetProperty("documentType").GetString());
+            var exported = await _host.Export(id, "csv", "North");
+            Assert.Equal("region,amount\r\nNorth,10\r\nNorth,20\r\n", await exported.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task Worker_process_exports_a_postgres_report_by_its_parameter_and_a_missing_report_is_refused()
+        {
+            var id = await _host.StoreReport("Sales by region.rdlx", Encoding.UTF8.GetBytes(ServerWithReportingWorker.Rdl(_host.Data)));
+
+            var south = await _host.Export(id, "csv", "South");
+            Assert.Equal("region,amount\r\nSouth,5\r\n", await south.Content.ReadAsStringAsync());
+            var north = JsonDocument.Parse(await (await _host.Export(id, "json", "North")).Content.ReadAsStringAsync()).RootElement;
+            Assert.Equal(new[] { 10, 20 }, north.GetProperty("Orders").EnumerateArray().Select(r => r.GetProperty("amount").GetInt32()));
+            Assert.Equal(HttpStatusCode.BadRequest, (await _host.Export(Guid.NewGuid().ToString("N"), "csv", "North")).StatusCode);
         }
     }
 

@@ -1,5 +1,8 @@
 // Stand-in for GrapeCity.BI.Data.DataProviders (the maker's report data-provider layer, not
-// served): provider names resolve to ADO.NET factories registered with DbProviderFactories.
+// served): provider names resolve to the ADO.NET providers this code base builds against, or to
+// factories registered with DbProviderFactories.
+using System;
+using System.Collections.Generic;
 using System.Data.Common;
 
 namespace GrapeCity.BI.Data.DataProviders
@@ -24,12 +27,24 @@ namespace GrapeCity.BI.Data.DataProviders
 
     public class DataProvidersFactory
     {
+        private static readonly Dictionary<string, DbProviderFactory> KnownProviders = new(StringComparer.OrdinalIgnoreCase)
+        {
+            ["Npgsql"] = Npgsql.NpgsqlFactory.Instance,
+            ["MySqlConnector"] = MySqlConnector.MySqlConnectorFactory.Instance,
+            ["Microsoft.Data.SqlClient"] = Microsoft.Data.SqlClient.SqlClientFactory.Instance,
+            ["Oracle.ManagedDataAccess.Client"] = Oracle.ManagedDataAccess.Client.OracleClientFactory.Instance,
+            ["System.Data.SQLite"] = System.Data.SQLite.SQLiteFactory.Instance,
+            ["System.Data.Odbc"] = System.Data.Odbc.OdbcFactory.Instance,
+        };
+
         /// <summary>
-        /// A provider registered with DbProviderFactories under that invariant name, else null.
+        /// A provider this code base builds against, or one registered with DbProviderFactories,
+        /// under that invariant name; else null.
         /// </summary>
         public virtual DbProviderFactory GetFactory(string dataProviderName)
         {
-            return DbProviderFactories.TryGetFactory(dataProviderName, out var factory) ? factory : null;
+            return KnownProviders.TryGetValue(dataProviderName, out var factory)
+                || DbProviderFactories.TryGetFactory(dataProviderName, out factory) ? factory : null;
         }
 
         /// <summary>
