@@ -75,7 +75,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 
             var semanticModel = SemanticModelManager.Generate(
                 dataSourceView,
-                x => { x.Add(new ManyToManyTableFinder()); });
+                x => { x.Add(new ManyToManyTableFinder()); }, null);
             semanticModel.SetCommandTimeout(commandTimeout);
             var def = new SemanticModelDefinition(semanticModel);
             using (var ms = new MemoryStream())

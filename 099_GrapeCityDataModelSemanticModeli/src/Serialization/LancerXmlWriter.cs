@@ -50,13 +50,16 @@ namespace GrapeCity.DataModel.SemanticModeling.Serialization
 
 		/// <summary>
 		/// Writes an attribute of the given namespace whose value is a name qualified by another
-		/// namespace (such as xsi:type="xsd:string").
+		/// namespace (such as xsi:type="xsd:string"), as the element's first attribute and with the
+		/// value namespace's own prefix, declared after it where no ancestor declares it: the way
+		/// LancerXmlReader.ReadAnotherNamespaceStringValue reads it.
 		/// </summary>
 		public void WriteAttributeWithAnotherNamespaceValue(XmlNamespace xmlNamespace, string name, XmlNamespace valueXmlNamespace, string value)
 		{
-			var prefix = _writer.LookupPrefix(valueXmlNamespace.Uri) ?? valueXmlNamespace.Prefix;
-			_writer.WriteAttributeString(xmlNamespace.Prefix, name, xmlNamespace.Uri,
-				string.IsNullOrEmpty(prefix) ? value : prefix + ":" + value);
+			var declared = _writer.LookupPrefix(valueXmlNamespace.Uri) == valueXmlNamespace.Prefix;
+			_writer.WriteAttributeString(xmlNamespace.Prefix, name, xmlNamespace.Uri, valueXmlNamespace.Prefix + ":" + value);
+			if (!declared)
+				WriteNamespace(valueXmlNamespace);
 		}
 
 		public void WriteGuidStartsWithGAttribute(XmlNamespace xmlNamespace, string name, Guid value)
