@@ -67,6 +67,28 @@ public class ConfigMigrationTests
     }
 
     [Fact]
+    public void Migrating_a_5_1_file_keeps_a_custom_cot_worker_address()
+    {
+        var path = Path.Combine(Path.GetTempPath(), $"Cyravex_{Guid.NewGuid():N}.conf");
+        File.WriteAllText(path, @"<?xml version=""1.0"" encoding=""utf-8""?>
+<SystemConfig xmlns=""clr-namespace:ConfigMigration.Configuration.V51;assembly=ConfigMigration"">
+  <Cluster><Host>127.0.0.1</Host><Port>51986</Port><Role>primary</Role></Cluster>
+  <Services><CotWorker><Urls>http://127.0.0.1:52083</Urls></CotWorker></Services>
+</SystemConfig>");
+        try
+        {
+            new ConfigMigrator(path, "6.0").Migrate();
+
+            var config = (V60.SystemConfig)new V60.ConfigManager().LoadConfig(path);
+            Assert.Equal("http://127.0.0.1:52083", new ServiceMonitor.Utils.ServiceProcessStartInfo(config.Services.CotWorker, config).Urls);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
     public void Refuses_a_target_release_it_does_not_know()
     {
         var path = Path.GetTempFileName();

@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Headers;
 using System.Reflection;
@@ -16,10 +17,10 @@ public class MonitorStartsServerTests
     /// <summary>
     /// The monitor started from (a copy of) its output folder, as the README starts it, with a conf
     /// whose Server entry points at 096's output: it starts the server with the conf's storage on
-    /// local PostgreSQL, and the server's node API reaches the monitor over Akka.
+    /// local PostgreSQL, and the server's node API reaches the monitor over Akka, its log zip too.
     /// </summary>
     [Fact]
-    public async Task Starts_the_server_from_its_conf_and_serves_its_node_api()
+    public async Task Starts_the_server_from_its_conf_and_serves_its_node_api_and_logs()
     {
         string Metadata(string key) => typeof(MonitorStartsServerTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == key).Value;
         var source = Metadata("MonitorDirectory");
@@ -104,6 +105,14 @@ public class MonitorStartsServerTests
             var server = Assert.Single(primary.GetProperty("services").EnumerateArray());
             Assert.Equal("Server", server.GetProperty("name").GetString());
             Assert.Equal("Running", server.GetProperty("status").GetString());
+
+            // The monitor's logs come through the server whole: a zip holding the node's zip.
+            var logs = await client.GetAsync("/api/node/download/logs");
+            Assert.True(logs.IsSuccessStatusCode, logs.StatusCode + "\n" + string.Join("\n", output.TakeLast(60)));
+            using var archive = new ZipArchive(await logs.Content.ReadAsStreamAsync());
+            using var node = new ZipArchive(Assert.Single(archive.Entries).Open());
+            using var log = new StreamReader(node.Entries.First(e => e.FullName.StartsWith("logs/system/monitor-")).Open());
+            Assert.NotEmpty(log.ReadToEnd());
         }
         finally
         {

@@ -1,17 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
-using System.Text;
-using System.Xml;
-using GrapeCity.Enterprise.Monitor.Common.Utils;
+using System.Linq;
 using StartCyravexServices;
 using Xunit;
+using V60 = ConfigMigration.Configuration.V60;
 
 public class StartCyravexServicesTests : IDisposable
 {
-    private const string Conf = "<?xml version=\"1.0\" encoding=\"utf-8\"?><SystemConfig><Version>6.0</Version>" +
-                                "<GlobalSettings><EnableEncryptedConnectionString>false</EnableEncryptedConnectionString></GlobalSettings>" +
-                                "<Services><Server><Urls>http://*:51980</Urls><Storage /></Server></Services></SystemConfig>";
-
     private readonly string _installPath = Path.Combine(Path.GetTempPath(), Tool.UniqueName("cyravex_"));
 
     private string ConfPath => Path.Combine(_installPath, "Monitor", "conf", "Cyravex.conf");
@@ -19,36 +15,43 @@ public class StartCyravexServicesTests : IDisposable
     public StartCyravexServicesTests()
     {
         Directory.CreateDirectory(Path.GetDirectoryName(ConfPath));
-        File.WriteAllText(ConfPath, Conf);
+        // A 6.0 file as the monitor writes it.
+        var config = new V60.SystemConfig { Services = new V60.Services { Server = new V60.Server() } };
+        new V60.ConfigManager().SaveConfig(config.Simplize(config), ConfPath);
     }
 
     public void Dispose() => Directory.Delete(_installPath, true);
 
-    [Fact]
-    public void FilledConfHoldsEncryptedConnectionStringsTheMonitorDecodes()
+    /// <summary>The settings the monitor hands the server it starts from the filled file.</summary>
+    private Dictionary<string, string> ServerEnvironment()
     {
+        Assert.DoesNotContain("Port=", File.ReadAllText(ConfPath)); // stored encrypted
+        var config = (V60.SystemConfig)new V60.ConfigManager().LoadConfig(ConfPath);
+        Assert.True(config.GlobalSettings.EnableEncryptedConnectionString);
+        return config.Services.Server.GetEnvironments(config).ToDictionary(p => p.Key, p => p.Value);
+    }
+
+    [Fact]
+    public void FilledConfHandsTheMonitorPlainConnectionStrings()
+    {
+        // The fill of -d/-c; the program itself restores its backup here, where no service starts.
         Util.FillCyravexConf(ConfPath, "Postgres", Tool.Pg, false, false, true);
 
-        var doc = new XmlDocument();
-        doc.Load(ConfPath);
-        Assert.Equal("true", doc.SelectSingleNode("/SystemConfig/GlobalSettings/EnableEncryptedConnectionString").InnerText);
-        Assert.Single(doc.SelectNodes("/SystemConfig/Services/Server/Storage"));
-        Assert.Equal("Database=wynserverdata;" + Tool.Pg, DecryptionUtils.Decode(doc.SelectSingleNode("//Server/Storage/ConnectionString").InnerText));
-        Assert.Equal("Database=wyndatacache;" + Tool.Pg, DecryptionUtils.Decode(doc.SelectSingleNode("//Server/DataExtraction/ConnectionString").InnerText));
-        Assert.Equal("Database=wynis;" + Tool.Pg, DecryptionUtils.Decode(doc.SelectSingleNode("//Server/IdentityServer/ConnectionString").InnerText));
+        var environment = ServerEnvironment();
+        Assert.Equal("Database=wynserverdata;" + Tool.Pg, environment["Storage:ConnectionString"]);
+        Assert.Equal("Database=wyndatacache;" + Tool.Pg, environment["DataExtraction:ConnectionString"]);
+        Assert.Equal("Database=wynis;" + Tool.Pg, environment["IdentityServer:ConnectionString"]);
     }
 
     [Fact]
     public void InstallerRunFillsTheBuiltInDatabaseThenStopsWhereNoBundledPostgresIs()
     {
-        var (exit, output) = Tool.Run("StartCyravexServices", "-p", _installPath, "-w");
+        var (exit, output) = Tool.Run("StartCyravexServices", "-p", _installPath, "-w", "-e");
 
         Assert.Equal(301, exit); // no bundled PostgreSQL zip (ErrorType.UnzipPostgresZipFailed)
         Assert.Contains("INSTALL FAILED. Exit code is " + exit, output);
-        var doc = new XmlDocument();
-        doc.Load(ConfPath);
         Assert.Equal("Host=localhost;Port=5444;UserName=cyravex-enterprise;Password=YOUR_DB_PASSWORD;Database=wynis;",
-                     doc.SelectSingleNode("//Server/IdentityServer/ConnectionString").InnerText);
+                     ServerEnvironment()["IdentityServer:ConnectionString"]);
     }
 
     [Fact]

@@ -559,9 +559,11 @@ namespace ConfigMigration.Configuration.V60
     /// </summary>
     public class SystemConfig : IConfigNode
     {
-        public GlobalSettings GlobalSettings { get; set; } = new GlobalSettings();
-
+        // The installer (113) finds GlobalSettings and Services as the root's second and third
+        // elements, so the members keep this order.
         public Cluster Cluster { get; set; } = new Cluster();
+
+        public GlobalSettings GlobalSettings { get; set; } = new GlobalSettings();
 
         public Services Services { get; set; } = new Services();
 
@@ -894,8 +896,7 @@ namespace ConfigMigration.Configuration.V60
             {
                 base.MigrateFromPrevious(prev, root);
                 Name = prev.Name;
-                // The address is now built from the cluster host and UrlPort.
-                Urls = null;
+                Urls = prev.Urls;
                 WorkingDirectory = prev.WorkingDirectory;
                 Assembly = prev.Assembly;
                 DisplayName = prev.DisplayName;

@@ -396,6 +396,8 @@ namespace Grapecity.Enterprise.Server.Services
                     }
                 }
 
+                // The central directory is written when the archive is disposed.
+                archive.Dispose();
                 outStream.Seek(0, SeekOrigin.Begin);
                 outStream.Position = 0;
                 return new Result<byte[]>()

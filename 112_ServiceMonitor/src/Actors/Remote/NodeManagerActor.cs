@@ -52,6 +52,8 @@ namespace ServiceMonitor.Actors.Remote
             {
                 var node = msg.NodeData?.Id == null ? null : _nodeDao.GetById(msg.NodeData.Id);
                 if (node == null || IsLocal(node)) LogPackage.Reply(msg, Sender, Context);
+                // The server's client node runs no monitor to pack logs; the asker leaves it out.
+                else if (node.Role == "client") Sender.Tell(Error<Pushed<Akka.Streams.ISourceRef<Akka.IO.ByteString>>>(AgentManageMentErrorCode.Source_Is_Not_Avaliable));
                 else Context.ActorSelection(RemotePath(node, ServiceControlActor.Path)).Tell(msg, Sender);
             });
         }
