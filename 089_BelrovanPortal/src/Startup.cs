@@ -167,6 +167,7 @@ namespace Belrovan.Portal
         {
             var identityRegion = Configuration["ProductEdition"] == "EN" ? IdentityRegion.US : IdentityRegion.CN;
             services.AddIdentityService(HostEnvironment, Configuration, identityRegion);
+            services.AddSingleton<GrapeCity.Enterprise.Identity.Services.IIdentityCustomLanguageService, IdentityCustomLanguageService>();
         }
 
         private void UseHostedIdentityService(IApplicationBuilder app)

@@ -28,6 +28,8 @@ public class IdentityHost : IAsyncLifetime
 
     protected virtual string StorageType => "Postgres";
 
+    protected virtual IdentityRegion Region => IdentityRegion.US;
+
     protected virtual string ConnectionString => $"{Server};Database={_database}";
 
     protected virtual Task CreateDatabaseAsync() => Task.CompletedTask;
@@ -83,7 +85,7 @@ public class IdentityHost : IAsyncLifetime
                 .UseTestServer()
                 .ConfigureServices((context, services) =>
                 {
-                    services.AddIdentityService(context.HostingEnvironment, context.Configuration, IdentityRegion.US);
+                    services.AddIdentityService(context.HostingEnvironment, context.Configuration, Region);
                     // A web SDK host finds the service's controllers from its references; this test host names them.
                     // The server reads and writes JSON with Newtonsoft.
                     services.AddMvcCore().AddApplicationPart(typeof(IdentityServiceExtensions).Assembly).AddNewtonsoftJson();

@@ -172,7 +172,12 @@ public partial class IdentityServiceTests : IClassFixture<IdentityHost>
         var html = await page.Content.ReadAsStringAsync();
         var antiforgery = System.Text.RegularExpressions.Regex.Match(html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
         var cookies = string.Join("; ", page.Headers.GetValues("Set-Cookie").Select(c => c.Split(';')[0]));
+        await SignsInAndRefusesAWrongPasswordAsync(_host, antiforgery, cookies);
+    }
 
+    /// <summary>The login form posted as the page posts it: a wrong password, then the right one.</summary>
+    internal static async Task SignsInAndRefusesAWrongPasswordAsync(IdentityHost host, string antiforgery, string cookies)
+    {
         Task<HttpResponseMessage> PostLogin(string password)
         {
             // The page posts the password as 'x' + base64[0] + 'x' + base64[1..].
@@ -188,7 +193,7 @@ public partial class IdentityServiceTests : IClassFixture<IdentityHost>
                 })
             };
             request.Headers.Add("Cookie", cookies);
-            return _host.Client.SendAsync(request);
+            return host.Client.SendAsync(request);
         }
 
         var refused = await PostLogin("wrong-password");

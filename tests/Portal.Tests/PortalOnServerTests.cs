@@ -90,6 +90,14 @@ namespace Portal.Tests
                 Assert.StartsWith(_running.Server.Url + "/Account/Login?ReturnUrl=%2Fconnect%2Fauthorize%2Fcallback", login.ToString());
                 var register = (await client.GetAsync(login)).Headers.Location;
                 Assert.StartsWith("/LicenseRegister?ReturnUrl=/connect/authorize/callback", register.OriginalString);
+
+                // The licence page opens. The key it posts is handed out as a request for the licensing
+                // service, and the reply posted back is refused.
+                Assert.Contains("api/v1/license/", await client.GetStringAsync(_running.Server.Url + register.OriginalString));
+                async Task<string> Post(string action, string text) => await (await client.PostAsync($"{_running.Server.Url}/api/v1/license/{action}",
+                    new StringContent(JsonSerializer.Serialize(text), System.Text.Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+                Assert.Contains("\"generatedInfo\":\"", await Post("active", "NEW-LICENCE-KEY"));
+                Assert.Contains("The activation response cannot be verified.", await Post("offlineactive", "a reply"));
             }
             finally
             {

@@ -205,7 +205,8 @@ namespace Portal.Tests
             var connection = $"Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database={database}";
             try
             {
-                await RunPortal($"--Backend:Port {FreePort()} --IdentityServer:Provider Portal --IdentityServer:Url http://127.0.0.1:{{port}} " +
+                // The CN edition, as the portal's own settings leave it (the server's settings file, EN, lands beside the tests).
+                await RunPortal($"--Backend:Port {FreePort()} --ProductEdition ZH --IdentityServer:Provider Portal --IdentityServer:Url http://127.0.0.1:{{port}} " +
                     $"--IdentityServer:StorageType postgres \"--IdentityServer:ConnectionString={connection}\"", async (client, state) =>
                 {
                     Assert.NotNull(state);
@@ -214,6 +215,10 @@ namespace Portal.Tests
                     var home = await client.GetAsync("/");
                     Assert.Equal(HttpStatusCode.Redirect, home.StatusCode);
                     Assert.StartsWith(client.BaseAddress + "connect/authorize?client_id=http-portal", home.Headers.Location.ToString());
+                    // The hosted login page answers; with no licence it sends the user to the licence page.
+                    var login = await client.GetAsync("/Account/Login?ReturnUrl=%2F");
+                    Assert.StartsWith("/LicenseRegister?ReturnUrl=/", login.Headers.Location?.OriginalString);
+                    Assert.Contains("Licence key", await client.GetStringAsync(login.Headers.Location));
                 });
             }
             finally

@@ -302,16 +302,16 @@ namespace Server.Tests
 
             (string, string)[] Package(string edition) => new[]
             {
-                ("manifest.txt", JsonSerializer.Serialize(new { Edition = edition, LanguageCode = "de-DE", Name = "Api Lang", Version = "1.0.0.0" })),
-                ("portal/language-resources.json", "{\"resources\":[{\"lng\":\"de-DE\",\"files\":[{\"name\":\"./portal.json\"}]}]}"),
+                ("manifest.txt", JsonSerializer.Serialize(new { Edition = edition, LanguageCode = "de-DE", ReferenceLanguage = "en", Name = "Api Lang", Version = "1.0.0.0" })),
+                ("portal/language-resources.json", "{\"resources\":[{\"lng\":\"en\",\"files\":[{\"name\":\"./portal.json\",\"targetKeys\":\"portal\"}]}]}"),
                 ("portal/portal.json", "{\"hello\":\"hallo\"}"),
             };
             var languageSession = (await Ok(await _f.Admin.PostAsync("/admin/api/CustomLanguagePackage/upload", Zip(Package("cn")))))
                 .GetProperty("sessionId").GetString();
             var package = (await Ok(await _f.Admin.PostAsync($"/admin/api/CustomLanguagePackage/commit/Deutsch/{languageSession}", null))).GetProperty("id").GetString();
             Assert.Contains((await Ok(await _f.Admin.GetAsync("/admin/api/CustomLanguagePackage"))).EnumerateArray(), p => p.GetProperty("displayName").GetString() == "Deutsch");
-            // the supported languages follow the packages at once
-            Assert.Equal(HttpStatusCode.OK, (await _f.Admin.GetAsync("/language-resources/de-DE/portal")).StatusCode);
+            // the supported languages follow the packages at once, and the package's texts are served
+            Assert.Contains("hallo", await _f.Admin.GetStringAsync("/language-resources/de-DE/portal"));
             Assert.True((await Ok(await _f.Admin.DeleteAsync($"/admin/api/CustomLanguagePackage/{package}"))).GetProperty("success").GetBoolean());
             Assert.Equal(HttpStatusCode.NotFound, (await _f.Admin.GetAsync("/language-resources/de-DE/portal")).StatusCode);
             Assert.Equal(100002, (await Ok(await _f.Admin.DeleteAsync($"/admin/api/CustomLanguagePackage/{package}"))).GetProperty("error").GetProperty("code").GetInt32());

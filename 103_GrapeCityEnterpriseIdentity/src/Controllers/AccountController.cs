@@ -1457,6 +1457,15 @@ namespace GrapeCity.Enterprise.Identity.Controllers
             return this.Redirect(sb.ToString());
         }
 
+        /// <summary>
+        /// Licence registration page, where Login sends a CN server that has no licence.
+        /// </summary>
+        [HttpGet("/LicenseRegister")]
+        public IActionResult LicenseRegister()
+        {
+            return View();
+        }
+
         [HttpGet]
         public async Task<IActionResult> SSOCallback(string scheme, string returnUrl, [FromQuery(Name = "lng")] string language = "")
         {

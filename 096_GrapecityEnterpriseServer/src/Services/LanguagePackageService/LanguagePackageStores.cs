@@ -21,11 +21,13 @@ namespace Grapecity.Enterprise.Server.Services.LanguagePackageService
     {
         private readonly IStorageSessionFactory _sessionFactory;
         private readonly ISupportLanguageService _supportLanguageService;
+        private readonly ICustomLanguagePackageContentService _contentService;
 
-        public CustomLanguagePackageService(IStorageSessionFactory sessionFactory, ISupportLanguageService supportLanguageService)
+        public CustomLanguagePackageService(IStorageSessionFactory sessionFactory, ISupportLanguageService supportLanguageService, ICustomLanguagePackageContentService contentService)
         {
             _sessionFactory = sessionFactory;
             _supportLanguageService = supportLanguageService;
+            _contentService = contentService;
         }
 
         public async Task<string> AddAsync(CustomLanguagePackage pack, MemoryStream stream)
@@ -35,6 +37,9 @@ namespace Grapecity.Enterprise.Server.Services.LanguagePackageService
             var attachmentId = await session.UploadAttachmentAsync<CustomLanguagePackage>(stream);
             var env = session.Add(pack, attachmentId, "Custom language package added");
             await session.ApplyChangesAsync();
+            // The package's texts, read from the files its reference language lists, stored per target.
+            stream.Position = 0;
+            await _contentService.AddPackageLocaleAsync(env.Id, pack.LanguageCode, pack.ReferenceLanguage, stream);
             _supportLanguageService.Clear();
             return env.Id;
         }
