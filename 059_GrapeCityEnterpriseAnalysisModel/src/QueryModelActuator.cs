@@ -211,8 +211,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
                 {
                     throw new NotSupportedException("A query context with filter tables is not supported.");
                 }
-                var groups = context.GroupByContext.Columns.ToList();
-                var items = groups.Select((column, i) => ("g" + i, column.Table == context.BaseTable ? new ExpressionItem(column, ExpressionType.Column) : column.QueryItem))
+                // A measure that reads its base table's columns reads its groups there too; one read row
+                // by row (a window) with no groups is matched to the rows by the base table's columns.
+                var reads = References(measures[m].QueryItem).Any();
+                var groups = (reads && !measures[m].IsAggregate() && context.GroupByContext.IsEmpty() ? context.BaseTable.QueryColumns : context.GroupByContext.Columns).ToList();
+                var items = groups.Select((column, i) => ("g" + i, (column.Table == context.BaseTable ? column : reads ? context.BaseTable.GetColumn(column) : null) is { } own ? new ExpressionItem(own, ExpressionType.Column) : column.QueryItem))
                     .Append(("v", measures[m].QueryItem)).ToList();
                 var filter = context.FilterContext?.Filter;
                 if (!items.Any(item => References(item.Item2).Any()))

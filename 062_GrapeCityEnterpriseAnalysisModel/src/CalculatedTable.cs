@@ -35,8 +35,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Model
 
         /// <summary>
         /// A copy of the table that can be changed without changing the table: a table of the
-        /// same kind over the same base, with copies of its columns and its filter, order, group
-        /// filter, filter tables and paging.
+        /// same kind over the same base, with copies of its columns (a measure column is shared) and
+        /// its filter, order, group filter, filter tables and paging.
         /// </summary>
         public static QueryTable CloneTable(QueryTable table)
         {

@@ -102,10 +102,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Model
             }
         }
 
-        /// <summary>Copies the filter, order, group filter, filter tables and paging of this table to the given one.</summary>
+        /// <summary>
+        /// Copies the columns, filter, order, group filter, filter tables and paging of this table to the
+        /// given one; a column bound to a query context cannot be copied and is handed on as it is.
+        /// </summary>
         internal void CopyStateTo(QueryTable table)
         {
-            table.AddColumns(QueryColumns.Select(column => column.CloneColumn()));
+            table.AddColumns(QueryColumns.Select(column => column is CalculatedColumn { QueryContext: not null } ? column : column.CloneColumn()));
             table._filterContext = new FilterContext(FilterContext.Expressions);
             table.OrderByContext = new OrderByContext();
             table.OrderByContext.Merge(OrderByContext.Columns);

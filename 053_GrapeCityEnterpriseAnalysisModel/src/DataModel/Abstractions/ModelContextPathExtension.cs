@@ -11,25 +11,37 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions
     {
         /// <summary>
         /// The path joining the two entities and the entity it starts from: the path from the
-        /// first to the second when there is one, else the path from the second to the first;
-        /// (null, null) when neither reaches the other.
+        /// first to the second when its relations lead on from the first, else the path from the
+        /// second to the first when they lead on from the second; a path that goes through an
+        /// entity reaching both (a fact between two dimensions) has no start entity; (null, null)
+        /// when nothing joins them.
         /// </summary>
         public static (IEntity endEntity, IReadOnlyList<IRelation> paths) GetPaths(this IModelContext model, string baseEntityName, string targetEntityName)
         {
             var paths = model.GetPath(baseEntityName, targetEntityName);
-            if (paths != null)
+            if (paths == null || Leads(paths, baseEntityName))
             {
-                return (model.GetEntity(baseEntityName), paths);
+                return (paths == null ? null : model.GetEntity(baseEntityName), paths);
             }
-            paths = model.GetPath(targetEntityName, baseEntityName);
-            if (paths != null)
-            {
-                return (model.GetEntity(targetEntityName), paths);
-            }
-            return (null, null);
+            var back = model.GetPath(targetEntityName, baseEntityName);
+            return back != null && Leads(back, targetEntityName) ? (model.GetEntity(targetEntityName), back) : (null, paths);
         }
 
-        /// <summary>True when one of the two entities reaches the other, or both are the same.</summary>
+        /// <summary>True when each relation of the path starts at the entity the one before it ends at.</summary>
+        private static bool Leads(IEnumerable<IRelation> paths, string entityName)
+        {
+            foreach (var relation in paths)
+            {
+                if (!string.Equals(relation.SourceEntity?.Name, entityName, StringComparison.OrdinalIgnoreCase))
+                {
+                    return false;
+                }
+                entityName = relation.TargetEntity?.Name;
+            }
+            return true;
+        }
+
+        /// <summary>True when a path joins the two entities, or both are the same.</summary>
         public static bool HasConsistentPath(this IModelContext model, string baseEntityName, string targetEntityName)
         {
             return string.Equals(baseEntityName, targetEntityName, StringComparison.OrdinalIgnoreCase)
@@ -39,7 +51,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions
         /// <summary>Adds the names of the entities along the path, from its start, that the list lacks.</summary>
         public static void GetPathEntitys(this IModelContext model, IEntity endEntity, IEnumerable<IRelation> paths, ICollection<string> entities)
         {
-            var names = new[] { endEntity?.Name }.Concat(paths.Select(relation => relation.TargetEntity?.Name));
+            var names = new[] { endEntity?.Name }.Concat(paths.SelectMany(relation => new[] { relation.SourceEntity?.Name, relation.TargetEntity?.Name }));
             foreach (var name in names.Where(name => name != null))
             {
                 if (!entities.Contains(name))
@@ -67,11 +79,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions
             {
                 return 0;
             }
-            if (model.GetPath(x, y) != null)
-            {
-                return -1;
-            }
-            return model.GetPath(y, x) != null ? 1 : 0;
+            var start = model.GetPaths(x, y).endEntity?.Name;
+            return string.Equals(start, x, StringComparison.OrdinalIgnoreCase) ? -1 : string.Equals(start, y, StringComparison.OrdinalIgnoreCase) ? 1 : 0;
         }
     }
 }
