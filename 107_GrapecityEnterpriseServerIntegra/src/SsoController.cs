@@ -129,7 +129,7 @@ namespace Grapecity.Enterprise.Server.Integration
                         {
                             Address = identityUrl + "/connect/token",
                             ClientId = "integration",
-                            ClientSecret = "YOUR_CLIENT_SECRET",
+                            ClientSecret = GrapeCity.Enterprise.Identity.Services.SecretGenerator.ConstSecret,
                             UserName = loginid ?? "",
                             Password = password
                         }).Result;

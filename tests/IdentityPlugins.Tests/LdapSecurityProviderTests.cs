@@ -1,3 +1,7 @@
+using System.IdentityModel.Tokens.Jwt;
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
 using GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider;
 using GrapeCity.Enterprise.Identity.ExternalIdentityProvider.Configuration;
 using GrapeCity.Enterprise.Identity.SecurityProvider;
@@ -67,6 +71,29 @@ public class LdapSecurityProviderTests
         Assert.Null(await provider.GenerateTokenAsync("alice", "wrong"));
         Assert.Null(await provider.GenerateTokenAsync("nobody", "alice-pw"));
         Assert.False(await provider.ValidateTokenAsync("not a ticket"));
+    }
+
+    [Fact]
+    public async Task ServerLoadsTheProvider_DirectoryUserGetsATokenWithRolesAndMail_WrongPasswordIsRefused()
+    {
+        await using var server = await Server.Tests.ServerProcess.StartAsync();
+        using var admin = await server.AdminClientAsync();
+        const string name = "Open LDAP Security Provider";
+        Assert.Equal(HttpStatusCode.OK, (await admin.PutAsJsonAsync("/api/v1/securityproviders/" + Uri.EscapeDataString(name), new { ProviderName = name, Settings = Settings() })).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await admin.PostAsJsonAsync("/api/v1/securityproviders/enable", new { ProviderNames = new[] { name }, Enable = true })).StatusCode);
+        // The directory's mail reaches the token through a user property of that name.
+        Assert.Equal(HttpStatusCode.OK, (await admin.PostAsJsonAsync("/api/v1/customizeproperties", new { Name = "mail" })).StatusCode);
+
+        var response = await server.RequestTokenAsync("alice", "alice-pw");
+
+        var body = await response.Content.ReadAsStringAsync();
+        Assert.True(response.IsSuccessStatusCode, body + string.Join("\n", server.Output.TakeLast(20)));
+        var claims = new JwtSecurityTokenHandler().ReadJwtToken(JsonDocument.Parse(body).RootElement.GetProperty("access_token").GetString()).Claims.ToList();
+        Assert.Equal("Alice Smith", claims.Single(c => c.Type == "name").Value);
+        Assert.Equal(name, claims.Single(c => c.Type == "idp").Value);
+        Assert.Contains(claims, c => c.Type == "role" && c.Value == "administrator");
+        Assert.Equal("alice@example.test", claims.Single(c => c.Type == "mail").Value);
+        Assert.Equal(HttpStatusCode.BadRequest, (await server.RequestTokenAsync("alice", "wrong")).StatusCode);
     }
 
     [Fact]

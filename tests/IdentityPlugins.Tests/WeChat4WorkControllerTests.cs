@@ -1,103 +1,85 @@
 using System.Net;
-using System.Text;
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using CloudLoginApiStandIn;
-using GrapeCity.Enterprise.Identity.ExternalLoginProvider;
-using GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Hosting.Server;
-using Microsoft.AspNetCore.Hosting.Server.Features;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.WebUtilities;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Logging.Abstractions;
+using Server.Tests;
 
 namespace IdentityPlugins.Tests;
 
 /// <summary>
-/// The /wechat4work routes, hosted the way the identity service adds them (application part), with
-/// the WeChat Work API on the loopback stand-in. The identity service's own
-/// /account/externalusercredential answer is played by a small endpoint here.
+/// The started server with the WeChat Work provider it loads from ExternalLoginProviders/, set up and
+/// synced through the admin API against the loopback WeChat Work API stand-in.
 /// </summary>
-// The provider keeps its API address and token store in statics, so WeChat Work tests run one at a time.
-[Collection("WeChat4Work")]
-public sealed class WeChat4WorkControllerTests : IAsyncLifetime
+public sealed class WeChat4WorkServer : IAsyncLifetime
 {
-    private readonly WeChat4WorkStandIn _api = new(StandInData.Directory());
-    private WebApplication _app;
-    private HttpClient _client;
-
-    private sealed class LoadService(ITmpDataStore store, string apiBaseAddress) : IExternalLoginProviderLoadService
-    {
-        public IEnumerable<string> AvailableProviders => new[] { "WeChat4Work" };
-
-        public Task LoadProvidersAsync(bool forceReload = false) => Task.CompletedTask;
-
-        public Task<IExternalLoginProvider> GetProviderAsync(string providerName)
-        {
-            var factory = new WeChat4WorkProviderFactory();
-            var settings = factory.SupportedSettings.ToList();
-            void Set(string name, object value) => settings.First(s => s.Name == name).Value = value;
-            Set("CorpId", "app-key");
-            Set("Secret", "app-secret");
-            Set("AgentId", "1001");
-            Set("ApiBaseAddress", apiBaseAddress);
-            return factory.CreateAsync(settings, NullLogger.Instance, store);
-        }
-    }
+    public WeChat4WorkStandIn Api { get; } = new(StandInData.Directory());
+    public ServerProcess Server { get; private set; }
 
     public async Task InitializeAsync()
     {
-        var builder = WebApplication.CreateBuilder();
-        builder.WebHost.UseUrls("http://127.0.0.1:0");
-        builder.Logging.ClearProviders();
-        var store = new MemoryTmpDataStore();
-        builder.Services.AddSingleton<ITmpDataStore>(store);
-        builder.Services.AddSingleton<IExternalLoginProviderLoadService>(new LoadService(store, _api.BaseAddress));
-        builder.Services.AddHttpClient();
-        builder.Services.AddControllers().AddApplicationPart(typeof(WeChat4WorkAuthenticationController).Assembly);
-        _app = builder.Build();
-        _app.MapControllers();
-        _app.MapPost("/account/externalusercredential", async (HttpRequest request) =>
+        Server = await ServerProcess.StartAsync();
+        using var admin = await Server.AdminClientAsync();
+        var provider = JsonNode.Parse(await admin.GetStringAsync("/api/v1/externalloginproviders")).AsArray()
+            .Single(p => (string)p["providerName"] == "WeChat4Work");
+        var values = new Dictionary<string, string> { ["CorpId"] = "app-key", ["Secret"] = "app-secret", ["AgentId"] = "1001", ["ApiBaseAddress"] = Api.BaseAddress };
+        foreach (var setting in provider["settings"].AsArray().Where(s => values.ContainsKey((string)s["name"])))
         {
-            var form = await request.ReadFormAsync();
-            return Results.Json(new { success = true, code = $"{form["Provider"]}:{form["UserId"]}" });
-        });
-        await _app.StartAsync();
-        var address = _app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
-        _client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri(address) };
+            setting["value"] = values[(string)setting["name"]];
+        }
+        (await admin.PutAsJsonAsync("/api/v1/externalloginproviders/WeChat4Work", provider)).EnsureSuccessStatusCode();
+        // The identity service signs in only the users it has synced.
+        (await admin.PostAsync("/api/v1/externalloginproviders/WeChat4Work/sync", null)).EnsureSuccessStatusCode();
     }
 
     public async Task DisposeAsync()
     {
-        _client.Dispose();
-        await _app.DisposeAsync();
-        _api.Dispose();
+        await Server.DisposeAsync();
+        Api.Dispose();
     }
+}
 
-    [Fact]
-    public async Task SsoRedirectsToWeChat_ThenCallbackLogsUserInFromAuthCode()
+/// <summary>The /wechat4work routes of the started server, handing on to its own /account endpoints.</summary>
+public sealed class WeChat4WorkControllerTests(WeChat4WorkServer fixture) : IClassFixture<WeChat4WorkServer>
+{
+    private readonly HttpClient _client = new(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri(fixture.Server.Url) };
+
+    private async Task<string> NewStateAsync(string redirectUri)
     {
-        var home = new Uri(_client.BaseAddress, "/home").ToString();
-
-        var sso = await _client.GetAsync("/wechat4work/sso?redirectUri=" + Uri.EscapeDataString(home));
-
+        var sso = await _client.GetAsync("/wechat4work/sso?redirectUri=" + Uri.EscapeDataString(redirectUri));
         Assert.Equal(HttpStatusCode.Redirect, sso.StatusCode);
         var authorize = QueryHelpers.ParseQuery(sso.Headers.Location.Query);
         Assert.Equal("app-key", authorize["appid"]);
         Assert.Equal("1001", authorize["agentid"]);
+        return authorize["state"];
+    }
 
-        var callback = await _client.GetAsync($"/wechat4work/sso-callback?code=code-of-alice&state={authorize["state"]}");
+    [Fact]
+    public async Task SsoRedirectsToWeChat_ThenCallbackSignsTheUserInThroughTheIdentityService()
+    {
+        var home = fixture.Server.Url + "/home";
+        var state = await NewStateAsync(home);
+
+        var callback = await _client.GetAsync($"/wechat4work/sso-callback?code=code-of-alice&state={state}");
 
         Assert.Equal(HttpStatusCode.Redirect, callback.StatusCode);
-        var login = QueryHelpers.ParseQuery(new Uri(_client.BaseAddress, callback.Headers.Location).Query);
-        Assert.Equal("/account/externaluserssocallback", callback.Headers.Location.OriginalString.Split('?')[0]);
-        Assert.Equal("alice", login["userId"]);
-        Assert.Equal("WeChat4Work:alice", Encoding.UTF8.GetString(Convert.FromBase64String(login["code"])));
-        Assert.Equal(home, login["redirectUri"]);
+        Assert.StartsWith("/account/externaluserssocallback?", callback.Headers.Location.OriginalString);
+        var signIn = await _client.GetAsync(callback.Headers.Location);
+        // The synced user belongs to the directory's organizations: the identity service asks which one.
+        var page = await signIn.Content.ReadAsStringAsync();
+        Assert.Contains("value=\"WeChat4Work:2\" /> Sales", page);
+        var form = Regex.Matches(page, "name=\"(SCode|ReturnUrl|RememberLogin|__RequestVerificationToken)\" (?:type=\"hidden\" )?value=\"([^\"]*)\"")
+            .ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
+        form["TenantId"] = "WeChat4Work:2";
+        var chosen = await _client.PostAsync("/Account/LoginToTenant", new FormUrlEncodedContent(form));
+        Assert.Equal(HttpStatusCode.Redirect, chosen.StatusCode);
+        Assert.Equal(home, chosen.Headers.Location.ToString());
+        // Signed in: a second sign-in goes straight back to the page.
+        var again = await _client.GetAsync("/wechat4work/sso?redirectUri=" + Uri.EscapeDataString(home));
+        Assert.Equal(home, again.Headers.Location.ToString());
 
-        var badCode = await _client.GetAsync($"/wechat4work/sso-callback?code=bad-code&state={authorize["state"]}");
+        var badCode = await _client.GetAsync($"/wechat4work/sso-callback?code=bad-code&state={state}");
         Assert.Equal(HttpStatusCode.InternalServerError, badCode.StatusCode);
     }
 
@@ -107,8 +89,7 @@ public sealed class WeChat4WorkControllerTests : IAsyncLifetime
         var sso = await _client.GetAsync("/wechat4work/sso?redirectUri=" + Uri.EscapeDataString("http://elsewhere.test/home"));
         Assert.Equal(HttpStatusCode.BadRequest, sso.StatusCode);
 
-        var state = await new WeChat4WorkStateManager(_app.Services.GetRequiredService<ITmpDataStore>()).NewStateAsync();
-        var qr = await _client.GetAsync($"/wechat4work/qr-callback?code=code-of-alice&state={state}");
+        var qr = await _client.GetAsync($"/wechat4work/qr-callback?code=code-of-alice&state={await NewStateAsync(fixture.Server.Url + "/home")}");
         Assert.Equal(HttpStatusCode.BadRequest, qr.StatusCode);
     }
 

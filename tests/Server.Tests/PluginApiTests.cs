@@ -1,10 +1,9 @@
+using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Text;
+using System.Net.Http.Headers;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Grapecity.Enterprise.Server.Plugins;
@@ -12,9 +11,7 @@ using Grapecity.Enterprise.Server.Portal;
 using Grapecity.Enterprise.Server.Services;
 using Grapecity.Enterprise.Server.Storage;
 using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Mvc.ApplicationParts;
-using Microsoft.AspNetCore.TestHost;
+using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -24,56 +21,22 @@ namespace Server.Tests
     public class PluginApiTests
     {
         [Fact]
-        public async Task SsoPluginLoadedFromFolderGetsPasswordTokenAndRedirects()
+        public async Task SsoPluginOfTheStartedServerGetsAPasswordTokenAndRedirectsWithIt()
         {
-            var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
-            {
-                ["Plugins:Directories:0"] = Path.Combine(AppContext.BaseDirectory, "plugins")
-            }).Build();
-            var plugin = Assert.Single(PluginsImpl.LoadPlugins(config));
-            Assert.Equal("sso-integration", plugin.Module.Name);
-            Assert.Equal("/api/integration/sso", Assert.Single(plugin.Module.EndPoints).Url);
+            await using var server = await ServerProcess.StartAsync();
+            using var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri(server.Url) };
 
-            int port;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            using var identity = new HttpListener();
-            identity.Prefixes.Add($"http://127.0.0.1:{port}/");
-            identity.Start();
-            var tokenRequest = Task.Run(async () =>
-            {
-                var ctx = await identity.GetContextAsync();
-                var body = await new StreamReader(ctx.Request.InputStream).ReadToEndAsync();
-                var answer = Encoding.UTF8.GetBytes("{\"access_token\":\"tok123\",\"token_type\":\"Bearer\",\"expires_in\":3600}");
-                ctx.Response.ContentType = "application/json";
-                await ctx.Response.OutputStream.WriteAsync(answer);
-                ctx.Response.Close();
-                return (ctx.Request.Url.AbsolutePath, body);
-            });
+            var response = await client.PostAsync("/api/integration/sso?type=dashboards&docid=d1",
+                new FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = "admin", ["password"] = "admin" }));
 
-            var builder = WebApplication.CreateBuilder();
-            builder.WebHost.UseTestServer();
-            builder.Configuration.AddInMemoryCollection(new Dictionary<string, string> { ["IdentityServer:Url"] = $"http://127.0.0.1:{port}" });
-            builder.Services.AddControllers()
-                .ConfigureApplicationPartManager(apm => apm.ApplicationParts.Add(new AssemblyPart(plugin.Assembly)));
-            await using var app = builder.Build();
-            app.MapControllers();
-            await app.StartAsync();
-
-            var response = await app.GetTestClient().PostAsync("/api/integration/sso?type=dashboards&docid=d1",
-                new FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = "alice", ["password"] = "secret" }));
-
-            var (path, body) = await tokenRequest;
-            Assert.Equal("/connect/token", path);
-            Assert.Contains("grant_type=password", body);
-            Assert.Contains("username=alice", body);
-            Assert.Contains("password=secret", body);
             Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
-            var location = response.Headers.Location.ToString();
-            Assert.StartsWith($"http://127.0.0.1:{port}/dashboards/view/d1?", location);
-            Assert.Contains("token=tok123", location);
+            var location = new Uri(client.BaseAddress, response.Headers.Location);
+            Assert.Equal("/dashboards/view/d1", location.AbsolutePath);
+            var token = QueryHelpers.ParseQuery(location.Query)["token"].ToString();
+            // The token is the identity service's own: it opens the admin's API.
+            using var admin = new HttpClient { BaseAddress = new Uri(server.Url) };
+            admin.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync("/api/v1/users")).StatusCode);
         }
 
         [Fact]

@@ -66,7 +66,9 @@ namespace GrapeCity.Enterprise.Identity.Services
                 ClientSecret = SecretGenerator.ConstSecret,
                 Scope = string.Join(' ', ClientScopeConsts.DefaultClientScopes.Append("offline_access")),
                 UserName = context.UserName,
-                Password = context.Password ?? string.Empty,
+                // The token endpoint refuses a password grant without a password; a sign-in by token
+                // sends its token in its place (ResourceOwnerValidator then reads the token).
+                Password = context.Password ?? context.ExtToken ?? context.JwtToken,
                 Parameters = parameters
             });
 

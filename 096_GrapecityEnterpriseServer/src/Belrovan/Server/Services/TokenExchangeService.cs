@@ -51,6 +51,7 @@ namespace Belrovan.Server.Services
                     Address = _tokenEndpoint,
                     GrantType = "delegation",
                     ClientId = DelegationClientId,
+                    ClientSecret = GrapeCity.Enterprise.Identity.Services.SecretGenerator.ConstSecret,
                     Parameters = { { "token", referenceToken } }
                 });
                 if (response.IsError)

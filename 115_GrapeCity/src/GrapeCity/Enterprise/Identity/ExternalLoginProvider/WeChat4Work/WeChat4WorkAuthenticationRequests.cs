@@ -600,12 +600,12 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.WeChat4Work
             }
 
             var jsonObj = JsonConvert.DeserializeObject<JObject>(content);
-            // A missing "success" reads as false, so the error branch is taken and "err" may be
+            // A missing "success" reads as false, so the error branch is taken and "error" may be
             // null.
             var success = jsonObj.Value<bool>("success");
             // The second value is the code on success and the error text on failure, so callers
             // must check success first.
-            return (success, success ? jsonObj.Value<string>("code") : jsonObj.Value<string>("err"));
+            return (success, success ? jsonObj.Value<string>("data") : jsonObj.Value<string>("error"));
         }
     }
 }
