@@ -169,7 +169,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
         /// <summary>
         /// The rows of the table's plain columns, each measure column joined to them from a
         /// sub-query that evaluates it over its context's base table, grouped by the context's
-        /// group-by columns and matched to the row columns of the same name.
+        /// group-by columns and matched to the row columns that read the same.
         /// </summary>
         private QueryResult BuildNested(QueryTable table, List<QueryColumn> columns, Func<QueryColumn, string> alias)
         {
@@ -224,7 +224,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
                     filter = new FilterContext(new[] { context.BaseTable.FilterContext?.Filter, filter }.Where(item => item != null)).Filter;
                 }
                 results.Add(Build(TableOver(context.BaseTable.BaseEntity, items, filter, results), column => column.Name));
-                var keys = groups.Select((column, i) => (row: rowColumns.FindIndex(row => row.Name == column.Name), i)).Where(key => key.row >= 0)
+                var keys = groups.Select((column, i) => (row: rowColumns.FindIndex(row => Read(row.QueryItem).ExprEquals(Read(column.QueryItem))), i)).Where(key => key.row >= 0)
                     .Select(key => $"({Field("r", "r" + key.row)} = {Field("a" + m, "g" + key.i)} OR ({Field("r", "r" + key.row)} IS NULL AND {Field("a" + m, "g" + key.i)} IS NULL))");
                 sources.Add(sources.Count == 0 ? $"({results.Last().Query}) a{m}" : $"LEFT OUTER JOIN ({results.Last().Query}) a{m} ON {string.Join(" AND ", keys.DefaultIfEmpty("1 = 1"))}");
             }
@@ -253,6 +253,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             };
 
             string Field(string source, string name) => source + "." + syntax.Format(name);
+
+            // What a column reads under any name: the model column or expression of the column it renames.
+            static ExpressionItem Read(ExpressionItem item) => item.Value is QueryColumn read ? Read(read.QueryItem) : item;
         }
 
         /// <summary>

@@ -145,6 +145,12 @@ namespace Analysis.Tests
             var table = new GcDaxEngine(_context).Build(DaxParser.ParseQueryStatement("EVALUATE SUMMARIZECOLUMNS('shops'[city], \"total\", SUM('sales'[amount])) ORDER BY 'shops'[city]"));
             result = new QueryModelActuator(_context).BuildQueryModel(table);
             Assert.Equal(new[] { ("Bergen", 13m), ("Oslo", 18m) }, Query(result.Query).Select(r => ((string)r[0], Convert.ToDecimal(r[1]))));
+
+            // A measure by context transition is joined to the row of the column it groups by, renamed or not.
+            table = new GcDaxEngine(_context).Build(DaxParser.ParseQueryStatement("EVALUATE SELECTCOLUMNS('sales', \"id\", [id], \"total\", CALCULATE(SUM('sales'[amount])))"));
+            result = new QueryModelActuator(_context).BuildQueryModel(table);
+            Assert.Equal(Query("SELECT id, amount FROM sales ORDER BY id").Select(r => (Convert.ToDecimal(r[0]), Convert.ToDecimal(r[1]))),
+                Query(result.Query).Select(r => (Convert.ToDecimal(r[0]), Convert.ToDecimal(r[1]))).OrderBy(r => r.Item1));
         }
 
         private sealed class EmbeddedDataSource : IEmbeddedDataSource
