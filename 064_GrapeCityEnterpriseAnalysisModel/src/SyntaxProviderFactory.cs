@@ -44,6 +44,10 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo
             {
                 return new Hive.HiveSyntaxProvider();
             }
+            if (providerName.Equals("MonetDB", StringComparison.OrdinalIgnoreCase))
+            {
+                return new MonetDB.MonetDBSyntaxProvider();
+            }
             throw new NotSupportedException($"SyntaxProvider on provider {providerName} was not found.");
         }
     }

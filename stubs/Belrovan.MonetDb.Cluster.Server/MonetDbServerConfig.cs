@@ -10,5 +10,10 @@ namespace Belrovan.MonetDb.Cluster.Server
         /// Connection string of the database this node drives; in this stand-in a PostgreSQL one.
         /// </summary>
         public string MonetDbConnectionString { get; set; }
+
+        /// <summary>
+        /// Port on HostName where the node answers MonetDB's MAPI protocol (MapiServer); 0 takes a free one.
+        /// </summary>
+        public int MapiPort { get; set; }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the MonetDB cluster server node: joins the cluster with the "monetdb-server" role
-// and hosts the bus actor; file transfers land here through the streaming receiver of part 013.
+// and hosts the bus actor and the MAPI listener; file transfers land here through the streaming receiver of part 013.
 using System;
 using Akka.Actor;
 using Akka.Actor.Setup;
@@ -47,7 +47,9 @@ akka.cluster {
             var system = ActorSystem.Create(ClusterConstants.DefaultClusterName,
                 ActorSystemSetup.Create(BootstrapSetup.Create().WithConfig(focusBootstrapRoleConfig.WithFallback(clusterConfig)))
                     .And(ServiceProviderSetup.Create(serviceProvider)));
-            system.ActorOf(ServerBusActor.Props(new MonetDbStore(config.MonetDbConnectionString), new ExclusiveLocks()), "bus");
+            var mapi = new MapiServer(config.MonetDbConnectionString, config.HostName, config.MapiPort);
+            system.RegisterOnTermination(mapi.Dispose);
+            system.ActorOf(ServerBusActor.Props(new MonetDbStore(config.MonetDbConnectionString, mapi.ConnectionString), new ExclusiveLocks()), "bus");
             return system;
         }
     }

@@ -13,12 +13,16 @@ namespace Belrovan.MonetDb.Cluster.Server
     {
         private readonly string _connectionString;
 
-        public MonetDbStore(string connectionString)
+        public MonetDbStore(string connectionString, string mapiConnectionString)
         {
             _connectionString = connectionString;
+            ConnectionString = mapiConnectionString;
         }
 
-        public string ConnectionString => _connectionString;
+        /// <summary>
+        /// The MonetDB connection string the node announces: its MAPI listener (MapiServer).
+        /// </summary>
+        public string ConnectionString { get; }
 
         public async Task ExecuteAsync(string command, CancellationToken token)
         {
@@ -83,7 +87,7 @@ ORDER BY s.schema_name, t.table_name", conn);
             {
                 result.Add(new MonetDbSchemaMeta { Name = pair.Key, Tables = pair.Value.ToArray() });
             }
-            return new MonetDbMeta { ConnectionString = _connectionString, Schemas = result.ToArray() };
+            return new MonetDbMeta { ConnectionString = ConnectionString, Schemas = result.ToArray() };
         }
     }
 }

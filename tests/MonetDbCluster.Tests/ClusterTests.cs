@@ -1,3 +1,5 @@
+using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
+using GrapeCity.Enterprise.Data.DataSource.MonetDB;
 using Grapecity.Enterprise.MonetDb.Cluster.Client.Exceptions;
 using Grapecity.Enterprise.MonetDb.Cluster.Client.Model;
 
@@ -23,6 +25,32 @@ public class ClusterTests : IClassFixture<ClusterFixture>
         Assert.Equal(_cluster.Node.NodeID, found.NodeID);
         var missing = await Assert.ThrowsAsync<MonetDbClusterException>(() => _cluster.Client.FindMonetDbNodeAsync("sales", "returns"));
         Assert.Equal(100000003, missing.ErrorCode);
+    }
+
+    [Fact]
+    public async Task MonetDbProvider_OpensTheNodeConnectionString_AndReadsRowsPastOneReplyBlock()
+    {
+        await _cluster.Client.RunDDLCommandAsync("CREATE SCHEMA \"shop\"", _cluster.Node);
+        await _cluster.Client.RunDDLCommandAsync("CREATE TABLE \"shop\".\"items\" (\"name\" clob, \"price\" double, \"n\" BIGINT)", _cluster.Node);
+        await _cluster.Client.RunWriteCommandAsync("INSERT INTO \"shop\".\"items\" SELECT 'item ' || i, i * 0.5, i FROM generate_series(1, 300) i", _cluster.Node, "shop", "items", false);
+
+        // The MonetDB provider (030) on the connection string the node announces.
+        using var connection = new GcMonetDBConnection(_cluster.Node.ConnectionString);
+        connection.Open();
+        using var command = connection.CreateCommand();
+        command.CommandText = "select \"name\", \"price\", \"n\" from \"shop\".\"items\" where \"name\" <> @skip order by \"n\"";
+        command.Parameters.Add(new GCDbParameter("@skip", "item 2"));
+        using var reader = command.ExecuteReader();
+
+        Assert.Equal(typeof(double), reader.GetFieldType(1));
+        var rows = new List<(object, object, object)>();
+        while (reader.Read())
+        {
+            rows.Add((reader.GetValue(0), reader.GetValue(1), reader.GetValue(2)));
+        }
+        Assert.Equal(299, rows.Count);
+        Assert.Equal<(object, object, object)>(("item 1", 0.5d, 1L), rows[0]);
+        Assert.Equal<(object, object, object)>(("item 300", 150d, 300L), rows[^1]);
     }
 
     [Fact]
