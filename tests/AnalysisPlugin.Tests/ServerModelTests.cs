@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using MonetDbCluster.Tests;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;
@@ -15,7 +16,8 @@ namespace AnalysisPlugin.Tests
     /// <summary>
     /// The server (096) started from its output folder with the dataset plug-in (084) in
     /// Plugins/Dataset and the analysis plug-in (063) in Plugins/AnalysisModel, beside a local
-    /// PostgreSQL database holding a sales table.
+    /// PostgreSQL database holding a sales table, and the MonetDB cluster stand-ins (a seed and one
+    /// node over that database) for cache-mode models.
     /// </summary>
     public sealed class ServerWithSales : IAsyncLifetime
     {
@@ -23,6 +25,7 @@ namespace AnalysisPlugin.Tests
         public string SalesConnection => ServerProcess.Connection(SalesDatabase);
         public ServerProcess Server { get; private set; }
         public HttpClient Admin { get; private set; }
+        private ClusterStandIns _cluster;
 
         public async Task InitializeAsync()
         {
@@ -37,7 +40,8 @@ namespace AnalysisPlugin.Tests
                 await new NpgsqlCommand("create table sales (region text, amount numeric(10,2));" +
                     "insert into sales values ('North', 10.5), ('South', 7), ('North', 4.5), ('West', 1.25)", connection).ExecuteNonQueryAsync();
             }
-            Server = await ServerProcess.StartAsync();
+            _cluster = new ClusterStandIns(SalesConnection, ServerProcess.FreePort(), ServerProcess.FreePort());
+            Server = await ServerProcess.StartAsync(new Dictionary<string, string> { ["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = _cluster.Seed });
             Admin = await Server.AdminClientAsync();
         }
 
@@ -53,6 +57,7 @@ namespace AnalysisPlugin.Tests
         {
             Admin?.Dispose();
             if (Server != null) await Server.DisposeAsync();
+            if (_cluster != null) await _cluster.DisposeAsync();
             NpgsqlConnection.ClearAllPools();
             await using var admin = new NpgsqlConnection(ServerProcess.Admin);
             await admin.OpenAsync();
@@ -66,6 +71,44 @@ namespace AnalysisPlugin.Tests
 
         public ServerModelTests(ServerWithSales host) => _host = host;
 
+        /// <summary>
+        /// A model auto-mapped from the sales table and saved as the designer saves it, with the
+        /// save's answer.
+        /// </summary>
+        private async Task<(JObject Created, JObject Saved)> SaveModelAsync(int modelType)
+        {
+            var created = await _host.PostAsync("api/analysis/autocreate", new
+            {
+                DataSourceInfo = new { Id = "ds1", Type = 0, Provider = "Postgres", ConnectionString = _host.SalesConnection },
+                Options = new { LimitedTableNames = new[] { new { Schema = "public", Table = "sales" } } },
+                ModelType = modelType,
+            });
+            Assert.True((bool)created["succeeded"], created.ToString());
+            var saved = await _host.PostAsync("api/analysis/save", new
+            {
+                DataSourceInfos = new[] { created.SelectToken("result.dataSource") },
+                Model = created.SelectToken("result.model"),
+                DocumentTitle = "Sales model " + modelType,
+                ModelType = modelType,
+            });
+            Assert.True((bool)saved["succeeded"], saved.ToString());
+            return (created, saved);
+        }
+
+        /// <summary>
+        /// Total amount by region, by a DAX query through the server's data-model query endpoint.
+        /// </summary>
+        private async Task<(string, decimal)[]> QueryTotalsAsync(string modelId, JObject entity)
+        {
+            var entityName = (string)entity["name"];
+            var query = $"EVALUATE SUMMARIZECOLUMNS('{entityName}'[region], \"total\", SUM('{entityName}'[amount])) ORDER BY '{entityName}'[region]";
+            var response = await _host.Admin.PostAsync($"api/v1/datamodel/{modelId}/query",
+                new StringContent(JsonConvert.SerializeObject(new { query, queryType = "WAX", format = "Json" }), Encoding.UTF8, "application/json"));
+            var text = await response.Content.ReadAsStringAsync();
+            Assert.True(response.IsSuccessStatusCode, text + string.Join("\n", _host.Server.Output.TakeLast(30)));
+            return JArray.Parse(text).Select(r => ((JObject)r).Properties().Select(p => p.Value).ToArray()).Select(v => ((string)v[0], (decimal)v[1])).ToArray();
+        }
+
         [Fact]
         public async Task A_model_made_over_a_PostgreSQL_table_answers_a_direct_mode_query_through_the_server()
         {
@@ -74,38 +117,51 @@ namespace AnalysisPlugin.Tests
             var dataSource = await _host.PostAsync("api/datasources", new { Name = "Sales db", Provider = "Postgres", ConnectionString = _host.SalesConnection });
             Assert.Equal(100011, (int)dataSource.SelectToken("errors[0].code"));
 
-            // So the model holds its data source (the designer's database connection), auto-mapped
-            // from the table and saved as the designer saves it.
-            var created = await _host.PostAsync("api/analysis/autocreate", new
-            {
-                DataSourceInfo = new { Id = "ds1", Type = 0, Provider = "Postgres", ConnectionString = _host.SalesConnection },
-                Options = new { LimitedTableNames = new[] { new { Schema = "public", Table = "sales" } } },
-                ModelType = 0,
-            });
-            Assert.True((bool)created["succeeded"], created.ToString());
+            // So the model holds its data source (the designer's database connection).
+            var (created, saved) = await SaveModelAsync(0);
             var entity = (JObject)Assert.Single((JArray)created.SelectToken("result.model.entities"));
-            var saved = await _host.PostAsync("api/analysis/save", new
-            {
-                DataSourceInfos = new[] { created.SelectToken("result.dataSource") },
-                Model = created.SelectToken("result.model"),
-                DocumentTitle = "Sales model",
-                ModelType = 0,
-            });
-            Assert.True((bool)saved["succeeded"], saved.ToString());
-            var modelId = (string)saved.SelectToken("result.newDocumentId");
+            Assert.Equal(new[] { "amount", "region" }, entity["attributes"].Select(a => (string)a["name"]).OrderBy(a => a));
 
-            // A DAX query through the server's data-model query endpoint, answered by the model in
-            // direct mode from the table.
-            var entityName = (string)entity["name"];
-            var attributes = entity["attributes"].Select(a => (string)a["name"]).ToArray();
-            Assert.Equal(new[] { "amount", "region" }, attributes.OrderBy(a => a));
-            var query = $"EVALUATE SUMMARIZECOLUMNS('{entityName}'[region], \"total\", SUM('{entityName}'[amount])) ORDER BY '{entityName}'[region]";
-            var response = await _host.Admin.PostAsync($"api/v1/datamodel/{modelId}/query",
-                new StringContent(JsonConvert.SerializeObject(new { query, queryType = "WAX", format = "Json" }), Encoding.UTF8, "application/json"));
-            var text = await response.Content.ReadAsStringAsync();
-            Assert.True(response.IsSuccessStatusCode, text + string.Join("\n", _host.Server.Output.TakeLast(30)));
-            var rows = JArray.Parse(text).Select(r => ((JObject)r).Properties().Select(p => p.Value).ToArray()).Select(v => ((string)v[0], (decimal)v[1]));
+            // Answered by the model in direct mode from the table.
+            var rows = await QueryTotalsAsync((string)saved.SelectToken("result.newDocumentId"), entity);
             Assert.Equal(new[] { ("North", 15m), ("South", 7m), ("West", 1.25m) }, rows);
+        }
+
+        [Fact]
+        public async Task A_model_saved_in_cache_mode_loads_its_table_into_the_MonetDB_cluster_and_answers_a_query_from_there()
+        {
+            var (created, saved) = await SaveModelAsync(1);
+            var modelId = (string)saved.SelectToken("result.newDocumentId");
+            var entity = (JObject)Assert.Single((JArray)created.SelectToken("result.model.entities"));
+
+            // The designer loads the entities' rows into the cluster under the lock the save took.
+            var load = await _host.PostAsync("api/analysis/cachemode/getdata", new
+            {
+                DocumentId = modelId,
+                LockNo = (string)saved.SelectToken("result.lockNo"),
+                DataSourceInfo = created.SelectToken("result.dataSource"),
+                Entities = created.SelectToken("result.model.entities"),
+            });
+            Assert.True((bool)load["succeeded"], load.ToString());
+            // Polled as the designer does, until its entity is done.
+            JObject state = null;
+            for (var i = 0; i < 300 && (bool?)state?.SelectToken("result.entityProcesses[0].completed") != true && (bool?)state?["succeeded"] != false; i++)
+            {
+                await Task.Delay(200);
+                state = JObject.Parse(await _host.Admin.GetStringAsync($"api/analysis/cachemode/getdata/query/{load.SelectToken("result.queryId")}"));
+            }
+            var loaded = Assert.Single((JArray)state.SelectToken("result.entityProcesses"));
+            Assert.True((bool)loaded["succeeded"], state + string.Join("\n", _host.Server.Output.TakeLast(30)));
+
+            // The model queried in cache mode gives the totals SQL gives on the source table.
+            var expected = new List<(string, decimal)>();
+            await using (var connection = new NpgsqlConnection(_host.SalesConnection))
+            {
+                await connection.OpenAsync();
+                await using var reader = await new NpgsqlCommand("select region, sum(amount) from sales group by region order by region", connection).ExecuteReaderAsync();
+                while (await reader.ReadAsync()) expected.Add((reader.GetString(0), reader.GetDecimal(1)));
+            }
+            Assert.Equal(expected, await QueryTotalsAsync(modelId, entity));
         }
     }
 }

@@ -7,14 +7,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
-using Akka.Actor;
-using Belrovan.MonetDb.Cluster.Bootstrap.Host;
-using Belrovan.MonetDb.Cluster.Server;
-using Grapecity.Enterprise.MonetDb.Cluster.Common.Configuration;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging.Abstractions;
-using Microsoft.Extensions.Options;
+using MonetDbCluster.Tests;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;
@@ -35,28 +28,16 @@ namespace Dashboards.Tests
         public HttpClient Admin { get; private set; }
         public LoopbackServer Viewer { get; private set; }
         public int SchedulerPort { get; } = ServerProcess.FreePort();
-        private ActorSystem _bootstrap, _monet;
-        private ServiceProvider _monetServer;
+        private ClusterStandIns _cluster;
 
         public async Task InitializeAsync()
         {
             Viewer = new LoopbackServer("#40a040");
             // The MonetDB cluster (a seed and one database node over PostgreSQL) the dataset plug-in asks for its analysis database.
-            var seedPort = ServerProcess.FreePort();
-            var seed = $"akka.tcp://MonetDbCluster@127.0.0.1:{seedPort}";
-            _bootstrap = BootstrapNode.Start(new ClusterBaseConfig { LogLevel = "WARNING", HostName = "127.0.0.1", Port = seedPort, SeedNodes = new[] { seed } }, NullLogger.Instance);
-            _monetServer = new ServiceCollection().AddLogging().AddMonetDbClusterServer(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
-            {
-                ["MonetDbCluster:Server:MonetDbServerConfig:LogLevel"] = "WARNING",
-                ["MonetDbCluster:Server:MonetDbServerConfig:HostName"] = "127.0.0.1",
-                ["MonetDbCluster:Server:MonetDbServerConfig:Port"] = ServerProcess.FreePort().ToString(),
-                ["MonetDbCluster:Server:MonetDbServerConfig:SeedNodes:0"] = seed,
-                ["MonetDbCluster:Server:MonetDbServerConfig:MonetDbConnectionString"] = ServerProcess.Admin,
-            }).Build()).BuildServiceProvider();
-            _monet = MonetDbServerNode.Start(_monetServer, _monetServer.GetRequiredService<IOptions<MonetDbServerConfig>>().Value, NullLogger.Instance);
+            _cluster = new ClusterStandIns(ServerProcess.Admin, ServerProcess.FreePort(), ServerProcess.FreePort());
             Server = await ServerProcess.StartAsync(new Dictionary<string, string>
             {
-                ["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = seed,
+                ["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = _cluster.Seed,
                 ["portal:portal:portalUri"] = Viewer.Url,
                 ["ScheduleConfig:Port"] = SchedulerPort.ToString(),
             });
@@ -99,8 +80,7 @@ namespace Dashboards.Tests
             Admin?.Dispose();
             if (Server != null) await Server.DisposeAsync();
             if (Viewer != null) await Viewer.DisposeAsync();
-            await Task.WhenAll(_monet.Terminate(), _bootstrap.Terminate());
-            await _monetServer.DisposeAsync();
+            await _cluster.DisposeAsync();
         }
     }
 

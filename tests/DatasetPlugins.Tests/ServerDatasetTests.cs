@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.Data.Streaming.Client;
+using MonetDbCluster.Tests;
 using Newtonsoft.Json.Linq;
 using Npgsql;
 using Server.Tests;
@@ -17,8 +18,9 @@ namespace DatasetPlugins.Tests
     /// <summary>
     /// The server (096) started from its output folder, the dataset plug-in (084) and the data
     /// monitoring plug-in (082) loaded from its Plugins folder, beside a local PostgreSQL database
-    /// holding a sales table, and the MemoryDB stand-in for streaming datasets. The server runs
-    /// unlicensed (the licence stand-in refuses).
+    /// holding a sales table, the MemoryDB stand-in for streaming datasets and the MonetDB cluster
+    /// stand-ins (a seed and one node over PostgreSQL) for push datasets. The server runs unlicensed
+    /// (the licence stand-in refuses).
     /// </summary>
     public sealed class ServerWithSalesDb : IAsyncLifetime
     {
@@ -28,6 +30,7 @@ namespace DatasetPlugins.Tests
         public HttpClient Admin { get; private set; }
         public string Token { get; private set; }
         private Process _memoryDb;
+        private ClusterStandIns _cluster;
 
         public async Task InitializeAsync()
         {
@@ -58,7 +61,12 @@ namespace DatasetPlugins.Tests
             _memoryDb.ErrorDataReceived += (_, _) => { };
             _memoryDb.BeginOutputReadLine();
             _memoryDb.BeginErrorReadLine();
-            Server = await ServerProcess.StartAsync(new Dictionary<string, string> { ["MemoryDBService:Urls"] = memoryDbUrl });
+            _cluster = new ClusterStandIns(SalesConnection, ServerProcess.FreePort(), ServerProcess.FreePort());
+            Server = await ServerProcess.StartAsync(new Dictionary<string, string>
+            {
+                ["MemoryDBService:Urls"] = memoryDbUrl,
+                ["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = _cluster.Seed,
+            });
             Admin = await Server.AdminClientAsync();
             Token = Admin.DefaultRequestHeaders.Authorization.Parameter;
         }
@@ -71,6 +79,25 @@ namespace DatasetPlugins.Tests
             return JToken.Parse(text);
         }
 
+        /// <summary>
+        /// A dataset's rows as the reporting worker's dataset client (081) reads the server's row
+        /// stream, with the second column's name and type.
+        /// </summary>
+        public (string, Type, List<(object, object)>) ReadDataset(string id)
+        {
+            using var connection = new DatasetConnection($"Host={Server.Url};AccessToken={Token}");
+            connection.Open();
+            using var command = connection.CreateCommand();
+            command.CommandText = $"DatasetId={id}";
+            using var reader = command.ExecuteReader();
+            var read = new List<(object, object)>();
+            while (reader.Read())
+            {
+                read.Add((reader.GetValue(0), reader.GetValue(1)));
+            }
+            return (reader.GetName(1), reader.GetFieldType(1), read.OrderBy(r => (string)r.Item1).ToList());
+        }
+
         public async Task DisposeAsync()
         {
             Admin?.Dispose();
@@ -80,6 +107,7 @@ namespace DatasetPlugins.Tests
                 _memoryDb.Kill(true);
                 _memoryDb.WaitForExit();
             }
+            if (_cluster != null) await _cluster.DisposeAsync();
             NpgsqlConnection.ClearAllPools();
             await using var admin = new NpgsqlConnection(ServerProcess.Admin);
             await admin.OpenAsync();
@@ -151,18 +179,31 @@ namespace DatasetPlugins.Tests
             Assert.True((bool)pushed["success"], pushed.ToString());
 
             // The reporting worker's dataset client (081) reads the server's row stream (014 over 080).
-            using var connection = new DatasetConnection($"Host={_host.Server.Url};AccessToken={_host.Token}");
-            connection.Open();
-            using var command = connection.CreateCommand();
-            command.CommandText = $"DatasetId={id}";
-            using var reader = command.ExecuteReader();
-            Assert.Equal(("amount", typeof(double)), (reader.GetName(1), reader.GetFieldType(1)));
-            var read = new List<(object, object)>();
-            while (reader.Read())
+            var (name, type, read) = _host.ReadDataset(id);
+            Assert.Equal(("amount", typeof(double)), (name, type));
+            Assert.Equal(new (object, object)[] { ("North", 40d), ("South", 50.5d) }, read);
+        }
+
+        [Fact]
+        public async Task A_push_dataset_takes_pushed_rows_into_the_MonetDB_cluster_and_reads_them_back()
+        {
+            var created = await _host.PostAsync("api/pushdatasets", new
             {
-                read.Add((reader.GetValue(0), reader.GetValue(1)));
-            }
-            Assert.Equal(new (object, object)[] { ("North", 40d), ("South", 50.5d) }, read.OrderBy(r => (string)r.Item1));
+                Name = "Pushed sales",
+                Columns = new[] { new { Name = "region", DbColumnName = "c1", Type = "String" }, new { Name = "amount", DbColumnName = "c2", Type = "Number" } },
+                PushDataToken = "push123",
+            });
+            Assert.True((bool)created["success"], created.ToString());
+            var id = (string)created["newDatasetId"];
+
+            var rows = new { Columns = new[] { "region", "amount" }, Rows = new object[][] { new object[] { "North", 40 }, new object[] { "South", 50.5 } } };
+            var pushed = await _host.PostAsync($"api/pushdatasets/{id}/data?pushDataToken=push123", rows);
+            Assert.True((bool)pushed["success"], pushed.ToString());
+
+            // Read back through the server's row stream, which queries the cluster node over MonetDB's protocol.
+            var (name, type, read) = _host.ReadDataset(id);
+            Assert.Equal(("amount", typeof(double)), (name, type));
+            Assert.Equal(new (object, object)[] { ("North", 40d), ("South", 50.5d) }, read);
         }
 
         [Fact]
