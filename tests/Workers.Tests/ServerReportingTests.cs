@@ -11,6 +11,8 @@ using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Grapecity.Enterprise.Reporting.Plugin;
+using CachingInterval = Grapecity.Enterprise.ReportingPayloads.Plugin.Payloads.Caching.CachingInterval;
+using CachingType = Grapecity.Enterprise.ReportingPayloads.Plugin.Payloads.Caching.CachingType;
 using Grapecity.Enterprise.Server;
 using Grapecity.Enterprise.Server.Plugins;
 using Grapecity.Enterprise.Server.Storage;
@@ -56,7 +58,10 @@ namespace Workers.Tests
   <ReportParameters>
     <ReportParameter Name=""Region""><DataType>String</DataType><MultiValue>true</MultiValue>
       <DefaultValue><Values><Value>North</Value></Values></DefaultValue></ReportParameter>
+    <ReportParameter Name=""City""><DataType>String</DataType>
+      <DefaultValue><Values><Value>=Parameters!Region.Value</Value></Values></DefaultValue></ReportParameter>
   </ReportParameters>
+  <CustomProperties><CustomProperty><Name>DisplayType</Name><Value>Page</Value></CustomProperty></CustomProperties>
 </Report>";
 
         private static string Directory(string key) => typeof(ServerWithReportingWorker).Assembly
@@ -96,6 +101,8 @@ namespace Workers.Tests
                 ["ScheduleConfig:LocalPort"] = ServerProcess.FreePort().ToString(),
                 ["ScheduleConfig:ServerHost"] = "127.0.0.1",
                 ["ScheduleConfig:ServerPort"] = SchedulerPort.ToString(),
+                // Users may change a report's cache expiry, not its type.
+                ["reports:reporting:cachingSettings"] = "{\"Enabled\":true,\"AllowUserToChangeExpiry\":true,\"AllowUserToChangeType\":false,\"Type\":\"Full\",\"Interval\":\"Week\",\"Value\":1}",
             });
             Admin = await Server.AdminClientAsync();
 
@@ -182,7 +189,6 @@ namespace Workers.Tests
         }
     }
 
-    [Collection(ReportingWorkerCollection.Name)]
     public class ServerReportingTests : IClassFixture<ServerWithReportingWorker>
     {
         private readonly ServerWithReportingWorker _host;
@@ -204,6 +210,9 @@ namespace Workers.Tests
         [Fact]
         public async Task User_functions_are_built_on_the_worker_with_the_compilers_errors()
         {
+            // The plug-in seeds one user-function document per language.
+            var seeded = JsonDocument.Parse(await _host.Admin.GetStringAsync("api/reporting/userfunctions")).RootElement;
+            Assert.Equal(new[] { "CSharp", "VisualBasic" }, seeded.EnumerateArray().Select(f => f.GetProperty("language").GetString()).OrderBy(l => l));
             var built = await _host.Admin.PostAsync("api/reporting/userfunctions/build", Json("{\"CSharp\":\"public int Twice(int x) { return 2 * x; }\"}"));
             var body = await built.Content.ReadAsStringAsync();
             Assert.True(built.IsSuccessStatusCode, body);
@@ -247,6 +256,7 @@ namespace Workers.Tests
             var resolved = JsonDocument.Parse(await _host.Admin.GetStringAsync("api/reporting/resolve/" + Uri.EscapeDataString("Stored sales.rdlx"))).RootElement;
             Assert.Equal(id, resolved.GetProperty("id").GetString());
             Assert.Equal("rdl", resolved.GetProperty("documentType").GetString());
+            Assert.Equal(HttpStatusCode.NotFound, (await _host.Admin.GetAsync("api/reporting/resolve/nothing")).StatusCode);
             var exported = await _host.Export(id, "csv", "North");
             Assert.Equal("region,amount\r\nNorth,10\r\nNorth,20\r\n", await exported.Content.ReadAsStringAsync());
         }
@@ -261,16 +271,44 @@ namespace Workers.Tests
             var north = JsonDocument.Parse(await (await _host.Export(id, "json", "North")).Content.ReadAsStringAsync()).RootElement;
             Assert.Equal(new[] { 10, 20 }, north.GetProperty("Orders").EnumerateArray().Select(r => r.GetProperty("amount").GetInt32()));
             Assert.Equal(HttpStatusCode.BadRequest, (await _host.Export(Guid.NewGuid().ToString("N"), "csv", "North")).StatusCode);
+            // The worker's refusal of a format it does not know comes back as the export's error.
+            var unknown = await _host.Export(id, "xyz", "North");
+            Assert.Equal(HttpStatusCode.BadRequest, unknown.StatusCode);
+            Assert.Contains("xyz", await unknown.Content.ReadAsStringAsync());
         }
-    }
 
-    /// <summary>
-    /// The worker's Main reads the process-wide console, so the classes that start it run one
-    /// after another.
-    /// </summary>
-    [CollectionDefinition(Name)]
-    public class ReportingWorkerCollection
-    {
-        public const string Name = "reporting worker";
+        [Fact]
+        public async Task Report_info_is_read_by_the_worker_with_its_parameters_and_their_dependencies()
+        {
+            var id = await _host.StoreReport("Sales info.rdlx", Encoding.UTF8.GetBytes(ServerWithReportingWorker.Rdl(_host.Data)));
+
+            var response = await _host.Admin.PostAsync($"api/reporting/reports/{id}/info", Json("{}"));
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.IsSuccessStatusCode, body);
+            var info = JsonDocument.Parse(body).RootElement;
+            Assert.Equal("Page", info.GetProperty("displayType").GetString());
+            var parameters = info.GetProperty("parameters").EnumerateArray().ToArray();
+            Assert.Equal(new[] { "Region", "City" }, parameters.Select(p => p.GetProperty("name").GetString()));
+            Assert.True(parameters[0].GetProperty("multiValue").GetBoolean());
+            // City's default refers to Region, so it is listed as depending on it.
+            Assert.Equal("Region", parameters[1].GetProperty("dependsOn")[0].GetString());
+            Assert.Equal(HttpStatusCode.NotFound, (await _host.Admin.PostAsync("api/reporting/reports/nothing/info", Json("{}"))).StatusCode);
+        }
+
+        [Fact]
+        public async Task Caching_settings_are_saved_within_what_the_system_allows()
+        {
+            var id = await _host.StoreReport("Cached.rdlx", Encoding.UTF8.GetBytes(ServerWithReportingWorker.Rdl(_host.Data)));
+
+            var defaults = JsonDocument.Parse(await _host.Admin.GetStringAsync($"api/reporting/caching/settings/{id}")).RootElement;
+            Assert.False(defaults.GetProperty("reportCacheEnabled").GetBoolean());
+            Assert.Equal((int)CachingInterval.Week, defaults.GetProperty("interval").GetInt32());
+
+            var saved = await _host.Admin.PostAsync($"api/reporting/caching/settings/{id}", Json("{\"ReportCacheEnabled\":true,\"Value\":3,\"Interval\":\"Day\",\"Type\":\"All\"}"));
+            Assert.True(saved.IsSuccessStatusCode, await saved.Content.ReadAsStringAsync());
+            var read = JsonDocument.Parse(await _host.Admin.GetStringAsync($"api/reporting/caching/settings/{id}")).RootElement;
+            Assert.Equal((true, 3, CachingInterval.Day, CachingType.Full), (read.GetProperty("reportCacheEnabled").GetBoolean(), read.GetProperty("value").GetInt32(),
+                (CachingInterval)read.GetProperty("interval").GetInt32(), (CachingType)read.GetProperty("type").GetInt32()));
+        }
     }
 }
