@@ -1,24 +1,16 @@
 using System.Collections.Concurrent;
 using System.Diagnostics;
-using System.Net.Http.Headers;
 using System.Reflection;
 using Akka.Actor;
 using Belrovan.MonetDb.Cluster.Bootstrap.Host;
 using Belrovan.MonetDb.Cluster.Server;
 using GrapeCity.Enterprise.AnalysisService.Facade;
-using GrapeCity.Enterprise.Data.Streaming.Host;
 using Grapecity.Enterprise.MonetDb.Cluster.Common.Configuration;
 using Grapecity.Enterprise.Scheduler.Facade;
 using Grapecity.Enterprise.Scheduler.Facade.Models;
 using Grapecity.Enterprise.Scheduler.Facade.Models.Schedule;
 using Grapecity.Enterprise.Scheduler.Facade.ServiceRegistration.Schedule;
 using Grapecity.Enterprise.Scheduler.Proxy;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.Mvc;
-using Microsoft.AspNetCore.Mvc.Abstractions;
-using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -33,21 +25,18 @@ namespace Cot.Tests;
 /// The COT worker program (068) started as its own process against the running server (096) with the
 /// dataset plug-in (084) loaded, and the scheduler service (095), the server in proxy mode. The server
 /// registers the "cot" task itself. A data source for a cached dataset is refused by the licence,
-/// so the rows come from a loopback front before the server that answers api/dataset/data from a
-/// PostgreSQL table and hands every other request on to the server; a proxy node of this process
-/// schedules the task as the plug-in's task manager does.
+/// so the rows are those of a streaming dataset (not licence-checked, kept in the MemoryDB
+/// stand-in), which the server's api/dataset/data serves; a proxy node of this process schedules
+/// the task as the plug-in's task manager does.
 /// </summary>
 public sealed class CotWorkerServerFixture : IAsyncLifetime
 {
     private static readonly int SeedPort = ServerProcess.FreePort(), ServicePort = ServerProcess.FreePort();
     private static readonly string Seed = $"akka.tcp://MonetDbCluster@127.0.0.1:{SeedPort}";
-    public const string DatasetId = "sales-dataset";
-    public const string Token = "worker-token";
     private readonly string _database = "cotserver_" + Guid.NewGuid().ToString("N").Substring(0, 12);
     private readonly CancellationTokenSource _stop = new();
-    private readonly HttpClient _forward = new();
     private readonly List<Process> _processes = new();
-    private WebApplication _front;
+    private Process _memoryDb;
     private ServiceProvider _proxy;
     private ServiceProvider _monetServer;
     private ActorSystem _bootstrap;
@@ -56,6 +45,7 @@ public sealed class CotWorkerServerFixture : IAsyncLifetime
     public string ConnectionString { get; private set; }
     public ServerProcess Server { get; private set; }
     public HttpClient Admin { get; private set; }
+    public string DatasetId { get; private set; }
     public IScheduleService Schedule { get; private set; }
     public ConcurrentQueue<string> Output { get; } = new();
 
@@ -77,11 +67,6 @@ public sealed class CotWorkerServerFixture : IAsyncLifetime
             await new NpgsqlCommand($"create database {_database}", admin).ExecuteNonQueryAsync();
         }
         ConnectionString = ServerProcess.Connection(_database);
-        await using (var db = new NpgsqlConnection(ConnectionString))
-        {
-            await db.OpenAsync();
-            await new NpgsqlCommand("create table sales(city text, amount int, paid bool); insert into sales values ('Oslo', 7, true), ('Lima', 12, false), ('Kyiv', null, null)", db).ExecuteNonQueryAsync();
-        }
 
         _bootstrap = BootstrapNode.Start(new ClusterBaseConfig { LogLevel = "WARNING", HostName = "127.0.0.1", Port = SeedPort, SeedNodes = new[] { Seed } }, NullLogger.Instance);
         var monetConfig = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
@@ -101,10 +86,25 @@ public sealed class CotWorkerServerFixture : IAsyncLifetime
             ["ScheduleConfig__LogLevel"] = "WARNING",
             ["Urls"] = "http://127.0.0.1:" + ServerProcess.FreePort(),
         });
+        var memoryDb = $"http://127.0.0.1:{ServerProcess.FreePort()}";
+        _memoryDb = ServerProcess.StartProgram(Directory("MemoryDbDirectory"), "MemoryDBService.dll", new[] { "--Urls=" + memoryDb }, Output);
         var serverSettings = ProxySettings("ScheduleConfig:");
         serverSettings["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = Seed;
+        serverSettings["MemoryDBService:Urls"] = memoryDb;
         Server = await ServerProcess.StartAsync(serverSettings);
         Admin = await Server.AdminClientAsync();
+        DatasetId = (string)await Post("api/streamingdatasets", new
+        {
+            Name = "Sales",
+            Columns = new[] { new { Name = "city", DbColumnName = "c1", Type = "Text" }, new { Name = "amount", DbColumnName = "c2", Type = "Number" }, new { Name = "paid", DbColumnName = "c3", Type = "Boolean" } },
+            ResidenceTime = 3600000,
+            PushDataToken = "cot",
+        }, "newDatasetId");
+        await Post($"api/streamingdatasets/{DatasetId}/data?pushDataToken=cot", new
+        {
+            Columns = new[] { "city", "amount", "paid" },
+            Rows = new object[][] { new object[] { "Kyiv", null, null }, new object[] { "Lima", 12, false }, new object[] { "Oslo", 7, true } },
+        }, "success");
 
         // A proxy node that schedules the "cot" task; the server's dataset plug-in registers it.
         var proxyConfig = new ConfigurationBuilder().AddInMemoryCollection(ProxySettings("ScheduleConfig:")).Build();
@@ -117,56 +117,10 @@ public sealed class CotWorkerServerFixture : IAsyncLifetime
         Schedule.RegisterStop(_stop.Token);
         Schedule.Start();
 
-        var builder = WebApplication.CreateBuilder();
-        builder.WebHost.UseUrls("http://127.0.0.1:0").ConfigureKestrel(o => o.AllowSynchronousIO = true);
-        _front = builder.Build();
-        _front.MapPost("/api/dataset/data", async (HttpContext ctx) =>
-        {
-            var model = JObject.Parse(await new StreamReader(ctx.Request.Body).ReadToEndAsync());
-            if ((string)model["DatasetId"] != DatasetId || ctx.Request.Headers.Authorization != "Bearer " + Token)
-            {
-                ctx.Response.StatusCode = 404;
-                return;
-            }
-            var conn = new NpgsqlConnection(ConnectionString);
-            await conn.OpenAsync();
-            var reader = await new NpgsqlCommand("select city, amount, paid from sales order by city", conn).ExecuteReaderAsync();
-            var columns = Enumerable.Range(0, reader.FieldCount).Select(i => (reader.GetName(i), reader.GetFieldType(i))).ToList();
-            IEnumerable<IEnumerable<object>> Rows()
-            {
-                while (reader.Read())
-                {
-                    var row = new object[reader.FieldCount];
-                    reader.GetValues(row);
-                    yield return row;
-                }
-            }
-            var result = new StreamDataResult(columns, Rows(), () => { reader.Dispose(); conn.Dispose(); });
-            await result.ExecuteResultAsync(new ActionContext(ctx, ctx.GetRouteData(), new ActionDescriptor()));
-        });
-        // Everything else goes to the server as it came.
-        _front.MapFallback(async (HttpContext ctx) =>
-        {
-            using var request = new HttpRequestMessage(new HttpMethod(ctx.Request.Method), Server.Url + ctx.Request.Path + ctx.Request.QueryString);
-            if (ctx.Request.ContentLength > 0 || ctx.Request.Headers.TransferEncoding.Count > 0)
-            {
-                request.Content = new StreamContent(ctx.Request.Body);
-                if (ctx.Request.ContentType != null) request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(ctx.Request.ContentType);
-            }
-            if (ctx.Request.Headers.Authorization.Count > 0)
-            {
-                request.Headers.TryAddWithoutValidation("Authorization", ctx.Request.Headers.Authorization.ToString());
-            }
-            using var response = await _forward.SendAsync(request);
-            ctx.Response.StatusCode = (int)response.StatusCode;
-            await response.Content.CopyToAsync(ctx.Response.Body);
-        });
-        await _front.StartAsync();
-
         Start(Directory("CotWorkerDirectory"), "Belrovan.CotWorker.dll", new[]
         {
             "--urls=http://127.0.0.1:" + ServerProcess.FreePort(),
-            "--Backend:ServerUrl=" + _front.Urls.First(),
+            "--Backend:ServerUrl=" + Server.Url,
             "--Server:DisplayName=cot-worker-" + _database,
             "--TempDataFileDirectory=" + Path.Combine(Path.GetTempPath(), _database),
             "--WorkerConfig:LocalHost=127.0.0.1",
@@ -180,6 +134,12 @@ public sealed class CotWorkerServerFixture : IAsyncLifetime
             "--MonetDbCluster:Client:MonetDbClientConfig:LogLevel=WARNING",
             "--Serilog:MinimumLevel:Default=Warning",
         });
+    }
+
+    private async Task<JToken> Post(string url, object body, string answer)
+    {
+        var text = await (await Admin.PostAsync(url, new StringContent(JToken.FromObject(body).ToString(), System.Text.Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+        return JObject.Parse(text)[answer] ?? throw new InvalidOperationException(text);
     }
 
     private static Dictionary<string, string> ProxySettings(string prefix) => new()
@@ -201,7 +161,7 @@ public sealed class CotWorkerServerFixture : IAsyncLifetime
             if (!process.WaitForExit(15000)) process.Kill(true);
         }
         if (Server != null) await Server.DisposeAsync();
-        if (_front != null) await _front.DisposeAsync();
+        _memoryDb?.Kill(true);
         if (_proxy != null) await _proxy.DisposeAsync();
         await Task.WhenAll(_monet.Terminate(), _bootstrap.Terminate());
         await _monetServer.DisposeAsync();
@@ -249,14 +209,7 @@ public class CotWorkerServerTests : IClassFixture<CotWorkerServerFixture>
         Assert.Equal(100011, (int)refused["errors"][0]["code"]);
 
         var cotKey = Guid.NewGuid().ToString();
-        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
-        var result = await _fixture.Schedule.Schedule(new ScheduleTask
-        {
-            Type = DatasetRefresh.Instance,
-            DocumentId = CotWorkerServerFixture.DatasetId,
-            Token = CotWorkerServerFixture.Token,
-            Payload = new Dictionary<string, object> { ["CotKey"] = cotKey, ["AppendData"] = false, ["AddSortColumns"] = false, ["RowCount"] = 0 }
-        }, timeout.Token);
+        var result = await RunCotTask(_fixture.DatasetId, cotKey);
 
         Assert.True(result.Succeeded, string.Join("; ", result.Errors?.Select(e => e.Exception ?? e.Message) ?? []) + "\n" + Log());
         Assert.Equal(3L, Convert.ToInt64(result.Result["InsertedRows"]));
@@ -269,5 +222,22 @@ public class CotWorkerServerTests : IClassFixture<CotWorkerServerFixture>
         // The column types the worker reports are the ones the plug-in's COT analyzer reads.
         var columns = JArray.Parse((string)result.Result["Columns"]).Select(c => ((string)c["ColumnName"], c["DataType"].ToObject<COTEntryColumnType>()));
         Assert.Equal(new[] { ("city", COTEntryColumnType.Text), ("amount", COTEntryColumnType.Number), ("paid", COTEntryColumnType.Boolean) }, columns);
+
+        // A dataset the server does not hold fails the task with the server's message.
+        var unknown = await RunCotTask("no-such-dataset", Guid.NewGuid().ToString());
+        Assert.False(unknown.Succeeded);
+        Assert.Contains("not found", unknown.Errors.Single().Message, StringComparison.OrdinalIgnoreCase);
+    }
+
+    private async Task<TaskResult> RunCotTask(string datasetId, string cotKey)
+    {
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(60));
+        return await _fixture.Schedule.Schedule(new ScheduleTask
+        {
+            Type = DatasetRefresh.Instance,
+            DocumentId = datasetId,
+            Token = _fixture.Admin.DefaultRequestHeaders.Authorization.Parameter,
+            Payload = new Dictionary<string, object> { ["CotKey"] = cotKey, ["AppendData"] = false, ["AddSortColumns"] = false, ["RowCount"] = 0 }
+        }, timeout.Token);
     }
 }
