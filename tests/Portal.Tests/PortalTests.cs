@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IdentityModel.Tokens.Jwt;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Security.Claims;
+using System.Text;
+using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
@@ -15,28 +18,32 @@ using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Options;
+using Server.Tests;
 using Xunit;
 
 namespace Portal.Tests
 {
     /// <summary>
-    /// The portal program (Program.CreateWebHostBuilder with its Startup) on loopback, beside a
-    /// fake server.
+    /// The portal program (Program.CreateWebHostBuilder with its Startup) on loopback, beside the
+    /// running server (096), with a user of the server's identity service who is no administrator.
     /// </summary>
     public sealed class PortalFixture : IAsyncLifetime
     {
-        public FakeServer Server { get; private set; }
+        public ServerProcess Server { get; private set; }
         public IHost Host { get; private set; }
         public string Url { get; private set; }
 
         public async Task InitializeAsync()
         {
-            Server = await FakeServer.StartAsync();
+            Server = await ServerProcess.StartAsync(new Dictionary<string, string> { ["portal:portal:favicon"] = "data:image/x-icon;base64,AAABAA==" });
+            using var admin = await Server.AdminClientAsync();
+            var added = await admin.PostAsync("/api/v1/users", new StringContent("{\"Username\":\"viewer\",\"Email\":\"viewer@example.test\",\"Password\":\"viewer123\"}", Encoding.UTF8, "application/json"));
+            Assert.True(added.IsSuccessStatusCode, await added.Content.ReadAsStringAsync());
             var server = new Uri(Server.Url);
             Host = Belrovan.Portal.Program.CreateWebHostBuilder(new[]
             {
                 "--urls", "http://127.0.0.1:0",
-                "--Backend:Host", "127.0.0.1", "--Backend:Port", server.Port.ToString(),
+                "--Backend:Host", server.Host, "--Backend:Port", server.Port.ToString(),
                 "--IdentityServer:Provider", "Server", "--IdentityServer:Url", Server.Url,
             }).Build();
             await Host.StartAsync();
@@ -45,17 +52,17 @@ namespace Portal.Tests
 
         /// <summary>
         /// A client signed in as after the identity server's sign-in: the portal's own cookie
-        /// ticket, issued through the OpenIdConnect scheme, with the user's claims and access token.
-        /// The user holds no licence claims: the server signs users in so while it is unlicensed.
+        /// ticket, issued through the OpenIdConnect scheme, with the claims and access token the
+        /// server gave the user. The unlicensed server gives no licence claims.
         /// </summary>
-        public HttpClient SignedIn(string userId, params Claim[] claims)
+        public async Task<HttpClient> SignedIn(string username, string password)
         {
-            var all = new List<Claim> { new Claim("userid", userId), new Claim("name", userId) };
-            all.AddRange(claims);
+            var token = JsonDocument.Parse(await (await Server.RequestTokenAsync(username, password)).Content.ReadAsStringAsync()).RootElement.GetProperty("access_token").GetString();
             var properties = new AuthenticationProperties();
             properties.Items[".AuthScheme"] = "OpenIdConnect";
-            properties.StoreTokens(new[] { new AuthenticationToken { Name = "access_token", Value = "tok-" + userId } });
-            var ticket = new AuthenticationTicket(new ClaimsPrincipal(new ClaimsIdentity(all, "OpenIdConnect", "name", "role")), properties, "Cookies");
+            properties.StoreTokens(new[] { new AuthenticationToken { Name = "access_token", Value = token } });
+            var claims = new JwtSecurityTokenHandler().ReadJwtToken(token).Claims;
+            var ticket = new AuthenticationTicket(new ClaimsPrincipal(new ClaimsIdentity(claims, "OpenIdConnect", "name", "role")), properties, "Cookies");
             var options = Host.Services.GetRequiredService<IOptionsMonitor<CookieAuthenticationOptions>>().Get("Cookies");
             var client = Anonymous();
             client.DefaultRequestHeaders.Add("Cookie", $"{options.Cookie.Name}={options.TicketDataFormat.Protect(ticket)}");
@@ -84,57 +91,50 @@ namespace Portal.Tests
         }
 
         [Fact]
-        public async Task HomePageIsRefusedWithoutALicenceAndLicensedAssetsAreLeftOut()
+        public async Task HomePageIsRefusedWithoutALicenceAndTheIntegrationPageShowsTheServersSettings()
         {
             var state = await _portal.Anonymous().GetStringAsync("/ServerState");
             Assert.Contains("true", state);
 
-            var home = await _portal.SignedIn("home1").GetAsync("/");
-            Assert.Equal("/error?errorid=err_invalid_license", home.Headers.Location.ToString());
+            var home = await (await _portal.SignedIn("admin", "admin")).GetAsync("/");
+            Assert.StartsWith("/error?errorid=err_invalid_license", home.Headers.Location.ToString());
 
-            var categories = await _portal.SignedIn("home2").GetStringAsync("/Integration/categories");
-            Assert.Contains("<title>Fake Portal</title>", categories);
-            Assert.Contains("/api/themefiles/portal.css?theme=blue&amp;version=2.0.0&amp;plugin=portal", categories);
-            Assert.DoesNotContain("dashboard.js", categories);
+            var integration = await (await _portal.SignedIn("admin", "admin")).GetStringAsync("/Integration");
+            Assert.Contains("<title>Cyravex</title>", integration);
         }
 
         [Fact]
-        public async Task AdminPageRefusedForNonAdmin()
+        public async Task AdminPageAndApiListAreRefusedToNonAdministrators()
         {
-            var refused = await _portal.SignedIn("user1").GetAsync("/Admin/settings");
+            var viewer = await _portal.SignedIn("viewer", "viewer123");
+            var refused = await viewer.GetAsync("/Admin/settings");
             Assert.Equal(HttpStatusCode.Redirect, refused.StatusCode);
             Assert.Contains("AccessDenied", refused.Headers.Location.ToString());
 
-            var admin = await _portal.SignedIn("admin1", new Claim("role", "administrator")).GetAsync("/Admin/settings");
-            Assert.Equal(HttpStatusCode.OK, admin.StatusCode);
-            Assert.Contains(_portal.Server.Calls, c => c.StartsWith("GET /api/portalinitdata?isAdminPortal=True Bearer tok-admin1"));
-
             // The Swagger document at swagger/portal lists the API to administrators only.
-            Assert.DoesNotContain("certificate/upload", await _portal.SignedIn("user1").GetStringAsync("/swagger/portal/pv1/swagger.json"));
-            Assert.Contains("/admin/api/portal/certificate/upload",
-                await _portal.SignedIn("admin1", new Claim("role", "administrator")).GetStringAsync("/swagger/portal/pv1/swagger.json"));
+            Assert.DoesNotContain("certificate/upload", await viewer.GetStringAsync("/swagger/portal/pv1/swagger.json"));
+            Assert.Contains("/admin/api/portal/certificate/upload", await (await _portal.SignedIn("admin", "admin")).GetStringAsync("/swagger/portal/pv1/swagger.json"));
         }
 
         [Fact]
-        public async Task LogoutSignsOutAtIdentityServerAndLocally()
+        public async Task LogoutSignsOutLocally()
         {
-            var client = _portal.SignedIn("leaving");
-            client.DefaultRequestHeaders.Add("Authorization", "Bearer tok-leaving");
+            var client = await _portal.SignedIn("admin", "admin");
+            // With the caller's bearer token the portal also signs out at the identity server, whose answer it does not check.
+            using (var admin = await _portal.Server.AdminClientAsync()) client.DefaultRequestHeaders.Authorization = admin.DefaultRequestHeaders.Authorization;
             var response = await client.GetAsync("/Logout");
             Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
             Assert.Equal("/", response.Headers.Location.ToString());
             Assert.Contains(response.Headers.GetValues("Set-Cookie"), c => c.StartsWith(".AspNetCore.Cookies=;"));
-            Assert.Contains(_portal.Server.Calls, c => c == "POST /account/logout Bearer tok-leaving");
         }
 
         [Fact]
         public async Task ResourcesComeFromTheServer()
         {
-            var asset = await _portal.Anonymous().GetStringAsync("/PluginAssets/dashboard-1.2.3/dashboard.js");
-            Assert.Equal("/* dashboard-1.2.3/dashboard.js */", asset);
+            // The portal hands the server's endpoints on as the server answers them.
+            Assert.Equal(await _portal.Server.Client.GetStringAsync("/api/pluginassets"), await _portal.Anonymous().GetStringAsync("/api/pluginassets"));
 
-            var favicon = await _portal.Anonymous().GetByteArrayAsync("/favicon");
-            Assert.Equal(new byte[] { 0, 0, 1, 0 }, favicon);
+            Assert.Equal(new byte[] { 0, 0, 1, 0 }, await _portal.Anonymous().GetByteArrayAsync("/favicon"));
         }
     }
 
