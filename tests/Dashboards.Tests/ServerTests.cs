@@ -135,6 +135,13 @@ namespace Dashboards.Tests
             var image = await Admin.GetAsync($"api/dashboardResources/image/{id}");
             Assert.Equal("image/png", image.Content.Headers.ContentType.MediaType);
             Assert.Equal(png, await image.Content.ReadAsByteArrayAsync());
+            // Asked again with the date it was last sent, it is not sent again; a missing one is reported.
+            var again = new HttpRequestMessage(HttpMethod.Get, $"api/dashboardResources/image/{id}");
+            again.Headers.IfModifiedSince = image.Content.Headers.LastModified;
+            Assert.Equal(HttpStatusCode.NotModified, (await Admin.SendAsync(again)).StatusCode);
+            var missing = await Admin.GetAsync("api/dashboardResources/image/nothing");
+            Assert.Equal(HttpStatusCode.NotFound, missing.StatusCode);
+            Assert.Equal("nothing", (string)JObject.Parse(await missing.Content.ReadAsStringAsync()).SelectToken("context.DocumentId"));
         }
 
         [Fact]
@@ -265,6 +272,11 @@ namespace Dashboards.Tests
                 Assert.True(listed.IsSuccessStatusCode, output.ToString());
                 var registered = Assert.Single(JArray.Parse(await listed.Content.ReadAsStringAsync()));
                 Assert.Equal("dashboard-worker", (string)registered["displayName"]);
+                // The worker's own export API asks for a signed-in user.
+                using (var anonymous = new HttpClient())
+                {
+                    Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.PostAsync(new Uri(new Uri((string)registered["url"]), "api/export/dbd1"), StartedServer.Json(new { }))).StatusCode);
+                }
 
                 // The export job the dashboards plug-in hands to its worker, run through the server's
                 // worker jobs with the signed-in user's token.

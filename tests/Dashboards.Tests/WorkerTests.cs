@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Text;
-using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using Grapecity.Enterprise.DashboardWorker.Services;
@@ -27,15 +24,14 @@ using Xunit;
 namespace Dashboards.Tests
 {
     /// <summary>
-    /// A loopback web app for the tests: the server's api/workers registration endpoints and a
-    /// dashboard viewer page whose dashboard has the given pages.
+    /// A loopback dashboard viewer page whose dashboard has the given pages: it stands for the
+    /// viewer's page and scripts, which are not in the tree (the plug-in's own dashboards/view
+    /// renders Views/Viewer.cshtml, absent here, and only when licensed).
     /// </summary>
     public sealed class LoopbackServer : IAsyncDisposable
     {
         private readonly WebApplication _app;
 
-        public ConcurrentQueue<JsonElement> Registrations { get; } = new ConcurrentQueue<JsonElement>();
-        public ConcurrentQueue<string> Leaves { get; } = new ConcurrentQueue<string>();
         public ConcurrentQueue<string> ViewRequests { get; } = new ConcurrentQueue<string>();
         public string Url { get; }
 
@@ -69,16 +65,6 @@ window._viewerLiteAppInstance = { dashboard: { dashboard } };
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls("http://127.0.0.1:0");
             _app = builder.Build();
-            _app.MapPost("/api/workers", async (HttpContext ctx) =>
-            {
-                Registrations.Enqueue(await System.Text.Json.JsonSerializer.DeserializeAsync<JsonElement>(ctx.Request.Body));
-                return Results.Ok();
-            });
-            _app.MapPost("/api/workers/leave", async (HttpContext ctx) =>
-            {
-                Leaves.Enqueue(await System.Text.Json.JsonSerializer.DeserializeAsync<string>(ctx.Request.Body));
-                return Results.Ok();
-            });
             _app.MapGet("/dashboards/view/{id}", (HttpContext ctx, string id) =>
             {
                 ViewRequests.Enqueue($"{id}{ctx.Request.QueryString} token={ctx.Request.Headers["Reference-Token"]}");
@@ -116,55 +102,6 @@ window._viewerLiteAppInstance = { dashboard: { dashboard } };
             using var pdf = new MemoryStream();
             await runner.ResponseTo(pdf, CancellationToken.None);
             return (response, pdf.ToArray());
-        }
-
-        [Fact]
-        public async Task Worker_starts_from_its_dll_registers_for_dashboard_export_and_leaves_on_quit()
-        {
-            await using var server = new LoopbackServer();
-            var configuration = Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/')));
-            var workerDir = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../071_Belrovan/bin", configuration, "net10.0"));
-            var start = new ProcessStartInfo("dotnet")
-            {
-                WorkingDirectory = workerDir,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            foreach (var arg in new[] { "Belrovan.Dashboards.Worker.dll", "--urls=http://127.0.0.1:0", "--Backend:ServerUrl=" + server.Url,
-                "--IdentityServer:Url=" + server.Url, "--WorkerConfig:LocalPort=0", "--WorkerConfig:ServerPort=1" })
-            {
-                start.ArgumentList.Add(arg);
-            }
-            using var worker = Process.Start(start);
-            var output = new StringBuilder();
-            worker.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
-            worker.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
-            worker.BeginOutputReadLine();
-            worker.BeginErrorReadLine();
-            try
-            {
-                for (var i = 0; i < 300 && server.Registrations.IsEmpty && !worker.HasExited; i++) await Task.Delay(100);
-                Assert.True(server.Registrations.TryPeek(out var registration), output.ToString());
-                Assert.Equal("dbd$export", registration.GetProperty("Specs").GetString());
-                var workerUrl = registration.GetProperty("Url").GetString();
-                Assert.StartsWith("http://127.0.0.1:", workerUrl);
-
-                using var client = new HttpClient { BaseAddress = new Uri(workerUrl) };
-                Assert.True((await client.GetAsync("api/healthcheck")).IsSuccessStatusCode);
-                // The export API asks for a signed-in user.
-                Assert.Equal(401, (int)(await client.PostAsync("api/export/dbd1", new StringContent("{}", Encoding.UTF8, "application/json"))).StatusCode);
-
-                await worker.StandardInput.WriteLineAsync("q");
-                await worker.StandardInput.FlushAsync();
-                Assert.True(worker.WaitForExit(30000), output.ToString());
-                Assert.Equal(0, worker.ExitCode);
-                Assert.Contains(workerUrl, server.Leaves);
-            }
-            finally
-            {
-                if (!worker.HasExited) worker.Kill(true);
-            }
         }
 
         [Fact]
