@@ -282,7 +282,7 @@ namespace Workers.Tests
         {
             var id = await _host.StoreReport("Sales info.rdlx", Encoding.UTF8.GetBytes(ServerWithReportingWorker.Rdl(_host.Data)));
 
-            var response = await _host.Admin.PostAsync($"api/reporting/reports/{id}/info", Json("{}"));
+            var response = await _host.Admin.GetAsync($"api/reporting/reports/{id}/info");
             var body = await response.Content.ReadAsStringAsync();
             Assert.True(response.IsSuccessStatusCode, body);
             var info = JsonDocument.Parse(body).RootElement;
@@ -292,7 +292,7 @@ namespace Workers.Tests
             Assert.True(parameters[0].GetProperty("multiValue").GetBoolean());
             // City's default refers to Region, so it is listed as depending on it.
             Assert.Equal("Region", parameters[1].GetProperty("dependsOn")[0].GetString());
-            Assert.Equal(HttpStatusCode.NotFound, (await _host.Admin.PostAsync("api/reporting/reports/nothing/info", Json("{}"))).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await _host.Admin.GetAsync("api/reporting/reports/nothing/info")).StatusCode);
         }
 
         [Fact]

@@ -54,11 +54,12 @@ namespace Belrovan.Portal.Controllers
         }
 
         /// <summary>
-        /// The favicon is served by HomeController.Favicon from the portal settings.
+        /// The default favicon keeps its own path, as the server's pages keep it; a custom one (a data
+        /// URI in the portal settings) is served by HomeController.Favicon.
         /// </summary>
         protected void SetFavicon(PortalSettings portalSettings)
         {
-            ViewBag.Favicon = _pathBase + "/favicon";
+            ViewBag.Favicon = _pathBase + (portalSettings?.Favicon == "/favicon-white.ico" ? portalSettings.Favicon : "/favicon");
         }
 
         protected void SetLogos(PortalSettings portalSettings)

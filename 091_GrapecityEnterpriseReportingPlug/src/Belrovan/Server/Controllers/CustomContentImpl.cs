@@ -12,12 +12,17 @@ namespace Belrovan.Server.Controllers
         /// <summary>
         /// Adds the stored user functions to a worker payload as "UserFunctions" (one source per
         /// language, keyed by the worker's Language names), the shape the worker's export and
-        /// render payloads read. An empty payload or no user function service leaves the payload
-        /// as it is.
+        /// render payloads read. An empty payload is sent as an empty object; with no user function
+        /// service the payload is otherwise left as it is.
         /// </summary>
         public static Task<string> InjectCustomContentAsync(IConfiguration settings, IMemoryCache memoryCache, string authToken, string payload, IUserFunctionService userFunctionService)
         {
-            if (string.IsNullOrWhiteSpace(payload) || userFunctionService == null)
+            // The worker reads every job's payload as a JSON object.
+            if (string.IsNullOrWhiteSpace(payload))
+            {
+                payload = "{}";
+            }
+            if (userFunctionService == null)
             {
                 return Task.FromResult(payload);
             }
