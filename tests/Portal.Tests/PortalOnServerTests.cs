@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
+using System.Reflection;
 using System.Net;
 using System.Net.Http;
 using System.Security.Claims;
@@ -61,7 +62,7 @@ namespace Portal.Tests
         [Fact]
         public async Task StartedBesideTheServerSendsSignInToTheServersIdentity()
         {
-            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true, RedirectStandardError = true };
+            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = PortalStatics.Directory, RedirectStandardOutput = true, RedirectStandardError = true };
             start.ArgumentList.Add("Belrovan.Portal.dll");
             foreach (var argument in Arguments(_running.PortalUrl))
             {
@@ -146,5 +147,9 @@ namespace Portal.Tests
     public class PortalStatics
     {
         public const string Name = "Portal statics";
+
+        /// <summary>The portal's output folder, with its own settings file.</summary>
+        public static string Directory { get; } = typeof(PortalStatics).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>()
+            .Single(a => a.Key == "PortalDirectory").Value;
     }
 }

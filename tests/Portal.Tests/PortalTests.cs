@@ -42,7 +42,7 @@ namespace Portal.Tests
             var server = new Uri(Server.Url);
             Host = Belrovan.Portal.Program.CreateWebHostBuilder(new[]
             {
-                "--urls", "http://127.0.0.1:0",
+                "--contentRoot", PortalStatics.Directory, "--urls", "http://127.0.0.1:0",
                 "--Backend:Host", server.Host, "--Backend:Port", server.Port.ToString(),
                 "--IdentityServer:Provider", "Server", "--IdentityServer:Url", Server.Url,
             }).Build();
@@ -155,10 +155,10 @@ namespace Portal.Tests
         private static async Task RunPortal(string arguments, Func<HttpClient, string, Task> check)
         {
             var port = FreePort();
-            var portalDll = Path.Combine(AppContext.BaseDirectory, "Belrovan.Portal.dll");
+            var portalDll = Path.Combine(PortalStatics.Directory, "Belrovan.Portal.dll");
             var start = new ProcessStartInfo("dotnet", $"\"{portalDll}\" --urls http://127.0.0.1:{port} {arguments.Replace("{port}", port.ToString())}")
             {
-                WorkingDirectory = AppContext.BaseDirectory,
+                WorkingDirectory = PortalStatics.Directory,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };
@@ -205,8 +205,7 @@ namespace Portal.Tests
             var connection = $"Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database={database}";
             try
             {
-                // The CN edition, as the portal's own settings leave it (the server's settings file, EN, lands beside the tests).
-                await RunPortal($"--Backend:Port {FreePort()} --ProductEdition ZH --IdentityServer:Provider Portal --IdentityServer:Url http://127.0.0.1:{{port}} " +
+                await RunPortal($"--Backend:Port {FreePort()} --IdentityServer:Provider Portal --IdentityServer:Url http://127.0.0.1:{{port}} " +
                     $"--IdentityServer:StorageType postgres \"--IdentityServer:ConnectionString={connection}\"", async (client, state) =>
                 {
                     Assert.NotNull(state);
