@@ -49,7 +49,9 @@ akka.cluster {
                     .And(ServiceProviderSetup.Create(serviceProvider)));
             var mapi = new MapiServer(config.MonetDbConnectionString, config.HostName, config.MapiPort);
             system.RegisterOnTermination(mapi.Dispose);
-            system.ActorOf(ServerBusActor.Props(new MonetDbStore(config.MonetDbConnectionString, mapi.ConnectionString), new ExclusiveLocks()), "bus");
+            var store = new MonetDbStore(config.MonetDbConnectionString, mapi.ConnectionString);
+            store.CreateCatalog();
+            system.ActorOf(ServerBusActor.Props(store, new ExclusiveLocks()), "bus");
             return system;
         }
     }

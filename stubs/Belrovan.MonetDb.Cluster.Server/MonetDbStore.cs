@@ -1,6 +1,7 @@
 // Stand-in for the MonetDB database a cluster server node drives: every command is handed on to
 // PostgreSQL through Npgsql (MonetDB column types and COPY BINARY INTO through MonetDbBinaryCopy),
-// and the schema/table meta is read from its information_schema.
+// and the schema/table meta is read from its information_schema. MonetDB's own catalog
+// (sys.schemas, sys.tables, sys.columns) is given as views over PostgreSQL's (CreateCatalog).
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
@@ -23,6 +24,24 @@ namespace Belrovan.MonetDb.Cluster.Server
         /// The MonetDB connection string the node announces: its MAPI listener (MapiServer).
         /// </summary>
         public string ConnectionString { get; }
+
+        /// <summary>
+        /// MonetDB's catalog tables, as views over PostgreSQL's catalog with the columns the
+        /// program's MonetDB SQL reads (names, ids and the system flag), so that SQL, which reads
+        /// them over MAPI on a node, runs unchanged; PostgreSQL has no sys schema of its own.
+        /// </summary>
+        public void CreateCatalog()
+        {
+            using var conn = new NpgsqlConnection(_connectionString);
+            conn.Open();
+            using var cmd = new NpgsqlCommand(@"create schema if not exists sys;
+create or replace view sys.schemas as select oid::bigint as id, nspname::text as name from pg_namespace;
+create or replace view sys.tables as select c.oid::bigint as id, c.relname::text as name, c.relnamespace::bigint as schema_id,
+  n.nspname in ('pg_catalog', 'information_schema', 'sys') as system
+  from pg_class c join pg_namespace n on n.oid = c.relnamespace where c.relkind in ('r', 'p', 'v');
+create or replace view sys.columns as select attname::text as name, attrelid::bigint as table_id from pg_attribute where attnum > 0 and not attisdropped;", conn);
+            cmd.ExecuteNonQuery();
+        }
 
         public async Task ExecuteAsync(string command, CancellationToken token)
         {
@@ -53,7 +72,7 @@ namespace Belrovan.MonetDb.Cluster.Server
         }
 
         /// <summary>
-        /// User schemas (system and default schemas left out) with their base tables.
+        /// User schemas (system and default schemas, and the catalog's sys, left out) with their base tables.
         /// </summary>
         public async Task<MonetDbMeta> LoadMetaAsync(CancellationToken token)
         {
@@ -62,7 +81,7 @@ namespace Belrovan.MonetDb.Cluster.Server
             await using var cmd = new NpgsqlCommand(@"SELECT s.schema_name, t.table_name
 FROM information_schema.schemata s
 LEFT JOIN information_schema.tables t ON t.table_schema = s.schema_name AND t.table_type = 'BASE TABLE'
-WHERE s.schema_name NOT LIKE 'pg\_%' AND s.schema_name NOT IN ('information_schema', 'public')
+WHERE s.schema_name NOT LIKE 'pg\_%' AND s.schema_name NOT IN ('information_schema', 'public', 'sys')
 ORDER BY s.schema_name, t.table_name", conn);
             var schemas = new Dictionary<string, List<MonetDbTableMeta>>();
             await using (var reader = await cmd.ExecuteReaderAsync(token).ConfigureAwait(false))

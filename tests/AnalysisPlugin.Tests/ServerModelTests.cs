@@ -78,6 +78,29 @@ namespace AnalysisPlugin.Tests
             return (created, saved);
         }
 
+        /// <summary>A cache-mode model's entities loaded into the cluster as the designer loads them after the save.</summary>
+        public async Task LoadIntoClusterAsync(JObject created, JObject saved)
+        {
+            // The designer loads the entities' rows into the cluster under the lock the save took.
+            var load = await PostAsync("api/analysis/cachemode/getdata", new
+            {
+                DocumentId = (string)saved.SelectToken("result.newDocumentId"),
+                LockNo = (string)saved.SelectToken("result.lockNo"),
+                DataSourceInfo = created.SelectToken("result.dataSource"),
+                Entities = created.SelectToken("result.model.entities"),
+            });
+            Assert.True((bool)load["succeeded"], load.ToString());
+            // Polled as the designer does, until its entity is done.
+            JObject state = null;
+            for (var i = 0; i < 300 && (bool?)state?.SelectToken("result.entityProcesses[0].completed") != true && (bool?)state?["succeeded"] != false; i++)
+            {
+                await Task.Delay(200);
+                state = JObject.Parse(await Admin.GetStringAsync($"api/analysis/cachemode/getdata/query/{load.SelectToken("result.queryId")}"));
+            }
+            var loaded = Assert.Single((JArray)state.SelectToken("result.entityProcesses"));
+            Assert.True((bool)loaded["succeeded"], state + string.Join("\n", Server.Output.TakeLast(30)));
+        }
+
         /// <summary>The rows a DAX query answers through the server's data-model query endpoint.</summary>
         public async Task<JArray> QueryAsync(string modelId, string query)
         {
@@ -172,24 +195,7 @@ namespace AnalysisPlugin.Tests
             var modelId = (string)saved.SelectToken("result.newDocumentId");
             var entity = (JObject)Assert.Single((JArray)created.SelectToken("result.model.entities"));
 
-            // The designer loads the entities' rows into the cluster under the lock the save took.
-            var load = await _host.PostAsync("api/analysis/cachemode/getdata", new
-            {
-                DocumentId = modelId,
-                LockNo = (string)saved.SelectToken("result.lockNo"),
-                DataSourceInfo = created.SelectToken("result.dataSource"),
-                Entities = created.SelectToken("result.model.entities"),
-            });
-            Assert.True((bool)load["succeeded"], load.ToString());
-            // Polled as the designer does, until its entity is done.
-            JObject state = null;
-            for (var i = 0; i < 300 && (bool?)state?.SelectToken("result.entityProcesses[0].completed") != true && (bool?)state?["succeeded"] != false; i++)
-            {
-                await Task.Delay(200);
-                state = JObject.Parse(await _host.Admin.GetStringAsync($"api/analysis/cachemode/getdata/query/{load.SelectToken("result.queryId")}"));
-            }
-            var loaded = Assert.Single((JArray)state.SelectToken("result.entityProcesses"));
-            Assert.True((bool)loaded["succeeded"], state + string.Join("\n", _host.Server.Output.TakeLast(30)));
+            await _host.LoadIntoClusterAsync(created, saved);
 
             // The model queried in cache mode gives the totals SQL gives on the source table.
             var expected = new List<(string, decimal)>();
@@ -200,6 +206,48 @@ namespace AnalysisPlugin.Tests
                 while (await reader.ReadAsync()) expected.Add((reader.GetString(0), reader.GetDecimal(1)));
             }
             Assert.Equal(expected, await QueryTotalsAsync(modelId, entity));
+        }
+
+        /// <summary>The cached tables and columns of a model's schema on the cluster node.</summary>
+        private async Task<List<string>> CachedColumnsAsync(string modelId)
+        {
+            await using var connection = new NpgsqlConnection(_host.SalesConnection);
+            await connection.OpenAsync();
+            var command = new NpgsqlCommand("select table_name || '.' || column_name from information_schema.columns where table_schema = @schema order by 1", connection);
+            command.Parameters.AddWithValue("schema", "N" + modelId);
+            var columns = new List<string>();
+            await using var reader = await command.ExecuteReaderAsync();
+            while (await reader.ReadAsync()) columns.Add(reader.GetString(0));
+            return columns;
+        }
+
+        [Fact]
+        public async Task Closing_a_cache_mode_model_drops_the_cached_tables_and_columns_its_model_no_longer_has_and_keeps_the_rest()
+        {
+            var (created, saved) = await _host.SaveModelAsync(1, "sales");
+            var modelId = (string)saved.SelectToken("result.newDocumentId");
+            await _host.LoadIntoClusterAsync(created, saved);
+            var cached = await CachedColumnsAsync(modelId);
+            var entityId = (string)created.SelectToken("result.model.entities[0].id");
+            Assert.Contains($"{entityId}.{created.SelectToken("result.model.entities[0].attributes[0].id")}", cached);
+
+            // An entity and an attribute of the model's earlier design, still in its cache.
+            await using (var connection = new NpgsqlConnection(_host.SalesConnection))
+            {
+                await connection.OpenAsync();
+                await new NpgsqlCommand($"create table \"N{modelId}\".dropped_entity (a int); alter table \"N{modelId}\".\"{entityId}\" add column dropped_attribute int", connection).ExecuteNonQueryAsync();
+            }
+
+            // The designer closes the model: its lock is released and the cache compared with the saved model.
+            var closed = await _host.PostAsync("api/analysis/cachemode/close", new { ModelDocId = modelId, LockNo = (string)saved.SelectToken("result.lockNo") });
+            Assert.True((bool)closed.SelectToken("result.releaseLock"), closed.ToString());
+            var left = await CachedColumnsAsync(modelId);
+            for (var i = 0; i < 100 && !left.SequenceEqual(cached); i++)
+            {
+                await Task.Delay(200);
+                left = await CachedColumnsAsync(modelId);
+            }
+            Assert.Equal(cached, left);
         }
     }
 }

@@ -26,6 +26,8 @@ namespace DatasetPlugins.Tests
     {
         public string SalesDatabase { get; } = "dataset_sales_" + Guid.NewGuid().ToString("N").Substring(0, 12);
         public string SalesConnection => ServerProcess.Connection(SalesDatabase);
+        /// <summary>A dataset cache table (COT) on the cluster node that no search entry reads, there before the server starts.</summary>
+        public string AgedCotKey { get; } = Guid.NewGuid().ToString();
         public ServerProcess Server { get; private set; }
         public HttpClient Admin { get; private set; }
         public string Token { get; private set; }
@@ -43,7 +45,8 @@ namespace DatasetPlugins.Tests
             {
                 await connection.OpenAsync();
                 await new NpgsqlCommand("create table sales (id int primary key, region text, amount numeric(10,2));" +
-                    "insert into sales values (1, 'North', 40), (2, 'South', 50), (3, 'North', 30)", connection).ExecuteNonQueryAsync();
+                    "insert into sales values (1, 'North', 40), (2, 'South', 50), (3, 'North', 30);" +
+                    $"create schema cyravex; create table cyravex.\"{AgedCotKey}\" (_id bigint)", connection).ExecuteNonQueryAsync();
             }
             // The MemoryDB stand-in, built beside this project, from its own folder on a free port.
             var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
@@ -204,6 +207,20 @@ namespace DatasetPlugins.Tests
             var (name, type, read) = _host.ReadDataset(id);
             Assert.Equal(("amount", typeof(double)), (name, type));
             Assert.Equal(new (object, object)[] { ("North", 40d), ("South", 50.5d) }, read);
+        }
+
+        [Fact]
+        public async Task An_aged_dataset_cache_table_is_dropped_from_the_cluster_by_the_COT_cleanup_the_server_starts()
+        {
+            await using var connection = new NpgsqlConnection(_host.SalesConnection);
+            await connection.OpenAsync();
+            var exists = new NpgsqlCommand("select count(*) from information_schema.tables where table_schema = 'cyravex' and table_name = @key", connection);
+            exists.Parameters.AddWithValue("key", _host.AgedCotKey);
+            for (var i = 0; i < 150 && (long)await exists.ExecuteScalarAsync() > 0; i++)
+            {
+                await Task.Delay(200);
+            }
+            Assert.Equal(0L, (long)await exists.ExecuteScalarAsync());
         }
 
         [Fact]
