@@ -169,7 +169,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
         /// <summary>
         /// The rows of the table's plain columns, each measure column joined to them from a
         /// sub-query that evaluates it over its context's base table, grouped by the context's
-        /// group-by columns and matched to the row columns of the same name.
+        /// group-by columns and matched to the row columns that read the same.
         /// </summary>
         private QueryResult BuildNested(QueryTable table, List<QueryColumn> columns, Func<QueryColumn, string> alias)
         {
@@ -211,8 +211,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
                 {
                     throw new NotSupportedException("A query context with filter tables is not supported.");
                 }
-                var groups = context.GroupByContext.Columns.ToList();
-                var items = groups.Select((column, i) => ("g" + i, column.Table == context.BaseTable ? new ExpressionItem(column, ExpressionType.Column) : column.QueryItem))
+                // A measure that reads its base table's columns reads its groups there too; one read row
+                // by row (a window) with no groups is matched to the rows by the base table's columns.
+                var reads = References(measures[m].QueryItem).Any();
+                var groups = (reads && !measures[m].IsAggregate() && context.GroupByContext.IsEmpty() ? context.BaseTable.QueryColumns : context.GroupByContext.Columns).ToList();
+                var items = groups.Select((column, i) => ("g" + i, (column.Table == context.BaseTable ? column : reads ? context.BaseTable.GetColumn(column) : null) is { } own ? new ExpressionItem(own, ExpressionType.Column) : column.QueryItem))
                     .Append(("v", measures[m].QueryItem)).ToList();
                 var filter = context.FilterContext?.Filter;
                 if (!items.Any(item => References(item.Item2).Any()))
@@ -221,7 +224,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
                     filter = new FilterContext(new[] { context.BaseTable.FilterContext?.Filter, filter }.Where(item => item != null)).Filter;
                 }
                 results.Add(Build(TableOver(context.BaseTable.BaseEntity, items, filter, results), column => column.Name));
-                var keys = groups.Select((column, i) => (row: rowColumns.FindIndex(row => row.Name == column.Name), i)).Where(key => key.row >= 0)
+                var keys = groups.Select((column, i) => (row: rowColumns.FindIndex(row => Read(row.QueryItem).ExprEquals(Read(column.QueryItem))), i)).Where(key => key.row >= 0)
                     .Select(key => $"({Field("r", "r" + key.row)} = {Field("a" + m, "g" + key.i)} OR ({Field("r", "r" + key.row)} IS NULL AND {Field("a" + m, "g" + key.i)} IS NULL))");
                 sources.Add(sources.Count == 0 ? $"({results.Last().Query}) a{m}" : $"LEFT OUTER JOIN ({results.Last().Query}) a{m} ON {string.Join(" AND ", keys.DefaultIfEmpty("1 = 1"))}");
             }
@@ -250,6 +253,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             };
 
             string Field(string source, string name) => source + "." + syntax.Format(name);
+
+            // What a column reads under any name: the model column or expression of the column it renames.
+            static ExpressionItem Read(ExpressionItem item) => item.Value is QueryColumn read ? Read(read.QueryItem) : item;
         }
 
         /// <summary>

@@ -48,6 +48,10 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo
             {
                 return new WebJson.WebJsonSyntaxProvider();
             }
+            if (providerName.Equals("MonetDB", StringComparison.OrdinalIgnoreCase))
+            {
+                return new MonetDB.MonetDBSyntaxProvider();
+            }
             throw new NotSupportedException($"SyntaxProvider on provider {providerName} was not found.");
         }
     }

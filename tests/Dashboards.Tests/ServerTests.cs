@@ -7,14 +7,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
-using Akka.Actor;
-using Belrovan.MonetDb.Cluster.Bootstrap.Host;
-using Belrovan.MonetDb.Cluster.Server;
-using Grapecity.Enterprise.MonetDb.Cluster.Common.Configuration;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging.Abstractions;
-using Microsoft.Extensions.Options;
+using MonetDbCluster.Tests;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;
@@ -35,28 +28,16 @@ namespace Dashboards.Tests
         public HttpClient Admin { get; private set; }
         public LoopbackServer Viewer { get; private set; }
         public int SchedulerPort { get; } = ServerProcess.FreePort();
-        private ActorSystem _bootstrap, _monet;
-        private ServiceProvider _monetServer;
+        private ClusterStandIns _cluster;
 
         public async Task InitializeAsync()
         {
             Viewer = new LoopbackServer("#40a040");
             // The MonetDB cluster (a seed and one database node over PostgreSQL) the dataset plug-in asks for its analysis database.
-            var seedPort = ServerProcess.FreePort();
-            var seed = $"akka.tcp://MonetDbCluster@127.0.0.1:{seedPort}";
-            _bootstrap = BootstrapNode.Start(new ClusterBaseConfig { LogLevel = "WARNING", HostName = "127.0.0.1", Port = seedPort, SeedNodes = new[] { seed } }, NullLogger.Instance);
-            _monetServer = new ServiceCollection().AddLogging().AddMonetDbClusterServer(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
-            {
-                ["MonetDbCluster:Server:MonetDbServerConfig:LogLevel"] = "WARNING",
-                ["MonetDbCluster:Server:MonetDbServerConfig:HostName"] = "127.0.0.1",
-                ["MonetDbCluster:Server:MonetDbServerConfig:Port"] = ServerProcess.FreePort().ToString(),
-                ["MonetDbCluster:Server:MonetDbServerConfig:SeedNodes:0"] = seed,
-                ["MonetDbCluster:Server:MonetDbServerConfig:MonetDbConnectionString"] = ServerProcess.Admin,
-            }).Build()).BuildServiceProvider();
-            _monet = MonetDbServerNode.Start(_monetServer, _monetServer.GetRequiredService<IOptions<MonetDbServerConfig>>().Value, NullLogger.Instance);
+            _cluster = new ClusterStandIns(ServerProcess.Admin, ServerProcess.FreePort(), ServerProcess.FreePort());
             Server = await StartServerAsync(new Dictionary<string, string>
             {
-                ["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = seed,
+                ["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = _cluster.Seed,
                 ["portal:portal:portalUri"] = Viewer.Url,
                 ["ScheduleConfig:Port"] = SchedulerPort.ToString(),
             });
@@ -150,8 +131,7 @@ namespace Dashboards.Tests
             Admin?.Dispose();
             if (Server != null) await StopServerAsync();
             if (Viewer != null) await Viewer.DisposeAsync();
-            await Task.WhenAll(_monet.Terminate(), _bootstrap.Terminate());
-            await _monetServer.DisposeAsync();
+            await _cluster.DisposeAsync();
         }
     }
 
@@ -186,6 +166,13 @@ namespace Dashboards.Tests
             var image = await Admin.GetAsync($"api/dashboardResources/image/{id}");
             Assert.Equal("image/png", image.Content.Headers.ContentType.MediaType);
             Assert.Equal(png, await image.Content.ReadAsByteArrayAsync());
+            // Asked again with the date it was last sent, it is not sent again; a missing one is reported.
+            var again = new HttpRequestMessage(HttpMethod.Get, $"api/dashboardResources/image/{id}");
+            again.Headers.IfModifiedSince = image.Content.Headers.LastModified;
+            Assert.Equal(HttpStatusCode.NotModified, (await Admin.SendAsync(again)).StatusCode);
+            var missing = await Admin.GetAsync("api/dashboardResources/image/nothing");
+            Assert.Equal(HttpStatusCode.NotFound, missing.StatusCode);
+            Assert.Equal("nothing", (string)JObject.Parse(await missing.Content.ReadAsStringAsync()).SelectToken("context.DocumentId"));
         }
 
         [Fact]
@@ -293,6 +280,11 @@ namespace Dashboards.Tests
                 Assert.True(listed.IsSuccessStatusCode, output.ToString());
                 var registered = Assert.Single(JArray.Parse(await listed.Content.ReadAsStringAsync()));
                 Assert.Equal("dashboard-worker", (string)registered["displayName"]);
+                // The worker's own export API asks for a signed-in user.
+                using (var anonymous = new HttpClient())
+                {
+                    Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.PostAsync(new Uri(new Uri((string)registered["url"]), "api/export/dbd1"), StartedServer.Json(new { }))).StatusCode);
+                }
 
                 // The export job the dashboards plug-in hands to its worker, run through the server's
                 // worker jobs with the signed-in user's token.

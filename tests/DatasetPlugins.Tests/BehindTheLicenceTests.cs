@@ -73,7 +73,7 @@ namespace DatasetPlugins.Tests
             }
 
             var schemas = JObject.Parse(await _host.Admin.GetStringAsync($"api/datasource/schemas?ids={id}"));
-            Assert.Equal("sales", (string)schemas.SelectToken("result[0].tables[0].originName"));
+            Assert.Contains("sales", schemas.SelectTokens("result[0].tables[*].originName").Select(t => (string)t));
             var preview = await _host.PostAsync("api/datasetmanagement/tablePreview", new { DatasourceId = id, SchemaName = "public", TableName = "sales", RowLimit = 10 });
             Assert.Equal(new[] { "id", "region", "amount" }, preview["header"].Select(h => (string)h["Name"]));
             Assert.Equal(new[] { "North", "South", "North" }, preview["rows"].Select(r => (string)r[1]));

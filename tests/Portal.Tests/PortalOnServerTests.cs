@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
+using System.Reflection;
 using System.Net;
 using System.Net.Http;
 using System.Security.Claims;
@@ -61,7 +62,7 @@ namespace Portal.Tests
         [Fact]
         public async Task StartedBesideTheServerSendsSignInToTheServersIdentity()
         {
-            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true, RedirectStandardError = true };
+            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = PortalStatics.Directory, RedirectStandardOutput = true, RedirectStandardError = true };
             start.ArgumentList.Add("Belrovan.Portal.dll");
             foreach (var argument in Arguments(_running.PortalUrl))
             {
@@ -90,6 +91,14 @@ namespace Portal.Tests
                 Assert.StartsWith(_running.Server.Url + "/Account/Login?ReturnUrl=%2Fconnect%2Fauthorize%2Fcallback", login.ToString());
                 var register = (await client.GetAsync(login)).Headers.Location;
                 Assert.StartsWith("/LicenseRegister?ReturnUrl=/connect/authorize/callback", register.OriginalString);
+
+                // The licence page opens. The key it posts is handed out as a request for the licensing
+                // service, and the reply posted back is refused.
+                Assert.Contains("api/v1/license/", await client.GetStringAsync(_running.Server.Url + register.OriginalString));
+                async Task<string> Post(string action, string text) => await (await client.PostAsync($"{_running.Server.Url}/api/v1/license/{action}",
+                    new StringContent(JsonSerializer.Serialize(text), System.Text.Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+                Assert.Contains("\"generatedInfo\":\"", await Post("active", "NEW-LICENCE-KEY"));
+                Assert.Contains("The activation response cannot be verified.", await Post("offlineactive", "a reply"));
             }
             finally
             {
@@ -138,5 +147,9 @@ namespace Portal.Tests
     public class PortalStatics
     {
         public const string Name = "Portal statics";
+
+        /// <summary>The portal's output folder, with its own settings file.</summary>
+        public static string Directory { get; } = typeof(PortalStatics).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>()
+            .Single(a => a.Key == "PortalDirectory").Value;
     }
 }
