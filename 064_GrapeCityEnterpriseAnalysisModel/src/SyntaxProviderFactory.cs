@@ -44,6 +44,10 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo
             {
                 return new Hive.HiveSyntaxProvider();
             }
+            if (providerName.Equals("Json", StringComparison.OrdinalIgnoreCase))
+            {
+                return new WebJson.WebJsonSyntaxProvider();
+            }
             if (providerName.Equals("MonetDB", StringComparison.OrdinalIgnoreCase))
             {
                 return new MonetDB.MonetDBSyntaxProvider();

@@ -22,7 +22,7 @@ namespace Dashboards.Tests
     /// built in and the dashboards plug-in (070, with 069) in Plugins/Dashboard; its portal
     /// address points at a loopback dashboard viewer page.
     /// </summary>
-    public sealed class StartedServer : IAsyncLifetime
+    public class StartedServer : IAsyncLifetime
     {
         public ServerProcess Server { get; private set; }
         public HttpClient Admin { get; private set; }
@@ -35,13 +35,64 @@ namespace Dashboards.Tests
             Viewer = new LoopbackServer("#40a040");
             // The MonetDB cluster (a seed and one database node over PostgreSQL) the dataset plug-in asks for its analysis database.
             _cluster = new ClusterStandIns(ServerProcess.Admin, ServerProcess.FreePort(), ServerProcess.FreePort());
-            Server = await ServerProcess.StartAsync(new Dictionary<string, string>
+            Server = await StartServerAsync(new Dictionary<string, string>
             {
                 ["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = _cluster.Seed,
                 ["portal:portal:portalUri"] = Viewer.Url,
                 ["ScheduleConfig:Port"] = SchedulerPort.ToString(),
             });
             Admin = await Server.AdminClientAsync();
+        }
+
+        protected virtual Task<ServerProcess> StartServerAsync(Dictionary<string, string> settings) => ServerProcess.StartAsync(settings);
+
+        protected virtual Task StopServerAsync() => Server.DisposeAsync().AsTask();
+
+        /// <summary>
+        /// The dashboard worker (071) started from its output folder against this server, once the
+        /// server lists it for dashboard exports (or it has exited).
+        /// </summary>
+        public async Task<Process> StartWorkerAsync(StringBuilder output)
+        {
+            var configuration = Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/')));
+            var start = new ProcessStartInfo("dotnet")
+            {
+                WorkingDirectory = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../071_Belrovan/bin", configuration, "net10.0")),
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            foreach (var arg in new[] { "Belrovan.Dashboards.Worker.dll", "--urls=http://127.0.0.1:0", "--Backend:ServerUrl=" + Server.Url + "/",
+                "--IdentityServer:Url=" + Server.Url, "--WorkerConfig:LocalPort=" + ServerProcess.FreePort(), "--WorkerConfig:ServerPort=" + SchedulerPort })
+            {
+                start.ArgumentList.Add(arg);
+            }
+            var worker = Process.Start(start);
+            worker.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+            worker.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+            worker.BeginOutputReadLine();
+            worker.BeginErrorReadLine();
+            for (var i = 0; i < 300 && !worker.HasExited && !(await Admin.GetAsync("api/workers/dbd$export")).IsSuccessStatusCode; i++)
+            {
+                await Task.Delay(100);
+            }
+            return worker;
+        }
+
+        /// <summary>
+        /// The dashboards plug-in's export of a dashboard. The export asks the dataset plug-in's
+        /// analysis service for its datasets' data dates; until the cluster's database node has
+        /// reported its meta the service has no database to name.
+        /// </summary>
+        public async Task<HttpResponseMessage> ExportAsync(string dashboardId)
+        {
+            HttpResponseMessage response = null;
+            for (var i = 0; i < 100 && (response == null || response.StatusCode == HttpStatusCode.InternalServerError); i++)
+            {
+                if (response != null) await Task.Delay(200);
+                response = await Admin.PostAsync($"api/dashboards/worker/export/{dashboardId}", Json(new { Token = "tk1" }));
+            }
+            return response;
         }
 
         public static StringContent Json(object value) =>
@@ -78,7 +129,7 @@ namespace Dashboards.Tests
         public async Task DisposeAsync()
         {
             Admin?.Dispose();
-            if (Server != null) await Server.DisposeAsync();
+            if (Server != null) await StopServerAsync();
             if (Viewer != null) await Viewer.DisposeAsync();
             await _cluster.DisposeAsync();
         }
@@ -221,34 +272,11 @@ namespace Dashboards.Tests
         [Fact]
         public async Task Worker_registers_with_the_server_and_exports_a_dashboard_to_pdf_through_it()
         {
-            var configuration = Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/')));
-            var start = new ProcessStartInfo("dotnet")
-            {
-                WorkingDirectory = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../071_Belrovan/bin", configuration, "net10.0")),
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            foreach (var arg in new[] { "Belrovan.Dashboards.Worker.dll", "--urls=http://127.0.0.1:0", "--Backend:ServerUrl=" + _host.Server.Url + "/",
-                "--IdentityServer:Url=" + _host.Server.Url, "--WorkerConfig:LocalPort=" + ServerProcess.FreePort(), "--WorkerConfig:ServerPort=" + _host.SchedulerPort })
-            {
-                start.ArgumentList.Add(arg);
-            }
-            using var worker = Process.Start(start);
             var output = new StringBuilder();
-            worker.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
-            worker.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
-            worker.BeginOutputReadLine();
-            worker.BeginErrorReadLine();
+            using var worker = await _host.StartWorkerAsync(output);
             try
             {
-                HttpResponseMessage listed = null;
-                for (var i = 0; i < 300 && !worker.HasExited; i++)
-                {
-                    listed = await Admin.GetAsync("api/workers/dbd$export");
-                    if (listed.IsSuccessStatusCode) break;
-                    await Task.Delay(100);
-                }
+                var listed = await Admin.GetAsync("api/workers/dbd$export");
                 Assert.True(listed.IsSuccessStatusCode, output.ToString());
                 var registered = Assert.Single(JArray.Parse(await listed.Content.ReadAsStringAsync()));
                 Assert.Equal("dashboard-worker", (string)registered["displayName"]);
@@ -293,14 +321,7 @@ namespace Dashboards.Tests
         [Fact]
         public async Task Worker_export_of_an_unknown_dashboard_answers_not_found()
         {
-            // The export asks the dataset plug-in's analysis service for its datasets' data dates.
-            // Until the cluster's database node has reported its meta the service has no database to name.
-            HttpResponseMessage response = null;
-            for (var i = 0; i < 100 && (response == null || response.StatusCode == HttpStatusCode.InternalServerError); i++)
-            {
-                if (response != null) await Task.Delay(200);
-                response = await Admin.PostAsync("api/dashboards/worker/export/nothing", StartedServer.Json(new { Token = "tk1" }));
-            }
+            var response = await _host.ExportAsync("nothing");
             var body = await response.Content.ReadAsStringAsync();
             Assert.True(response.StatusCode == HttpStatusCode.NotFound, response.StatusCode + body);
             Assert.Equal(200002, (int)JObject.Parse(body)["errorCode"]);

@@ -22,7 +22,7 @@ namespace DatasetPlugins.Tests
     /// stand-ins (a seed and one node over PostgreSQL) for push datasets. The server runs unlicensed
     /// (the licence stand-in refuses).
     /// </summary>
-    public sealed class ServerWithSalesDb : IAsyncLifetime
+    public class ServerWithSalesDb : IAsyncLifetime
     {
         public string SalesDatabase { get; } = "dataset_sales_" + Guid.NewGuid().ToString("N").Substring(0, 12);
         public string SalesConnection => ServerProcess.Connection(SalesDatabase);
@@ -65,7 +65,7 @@ namespace DatasetPlugins.Tests
             _memoryDb.BeginOutputReadLine();
             _memoryDb.BeginErrorReadLine();
             _cluster = new ClusterStandIns(SalesConnection, ServerProcess.FreePort(), ServerProcess.FreePort());
-            Server = await ServerProcess.StartAsync(new Dictionary<string, string>
+            Server = await StartServerAsync(new Dictionary<string, string>
             {
                 ["MemoryDBService:Urls"] = memoryDbUrl,
                 ["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = _cluster.Seed,
@@ -73,6 +73,10 @@ namespace DatasetPlugins.Tests
             Admin = await Server.AdminClientAsync();
             Token = Admin.DefaultRequestHeaders.Authorization.Parameter;
         }
+
+        protected virtual Task<ServerProcess> StartServerAsync(Dictionary<string, string> settings) => ServerProcess.StartAsync(settings);
+
+        protected virtual Task StopServerAsync() => Server.DisposeAsync().AsTask();
 
         public async Task<JToken> PostAsync(string path, object body)
         {
@@ -104,7 +108,7 @@ namespace DatasetPlugins.Tests
         public async Task DisposeAsync()
         {
             Admin?.Dispose();
-            if (Server != null) await Server.DisposeAsync();
+            if (Server != null) await StopServerAsync();
             if (_memoryDb != null)
             {
                 _memoryDb.Kill(true);
