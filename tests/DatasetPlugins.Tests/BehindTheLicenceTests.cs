@@ -5,16 +5,16 @@ using System.Net;
 using System.Threading.Tasks;
 using CorrelationId.Abstractions;
 using GrapeCity.Enterprise.Data.Abstraction;
-using Grapecity.Enterprise.Scheduler.Facade;
-using Grapecity.Enterprise.Scheduler.Facade.Models.Schedule;
+using GrapeCity.Enterprise.Identity.Controllers.Account;
 using GrapeCity.Enterprise.Storage.Facade;
 using Grapecity.Enterprise.Server.Dataset.Services;
+using GrapeCity.Enterprise.Server.DataMonitoring.Helper;
 using GrapeCity.Enterprise.Server.DataMonitoring.Models;
 using GrapeCity.Enterprise.Server.DataMonitoring.Services;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
-using Newtonsoft.Json;
+using Microsoft.Extensions.Logging.Abstractions;
 using Newtonsoft.Json.Linq;
 using Server.Tests;
 using Xunit;
@@ -81,7 +81,7 @@ namespace DatasetPlugins.Tests
         }
 
         [Fact]
-        public async Task A_monitoring_rule_added_behind_the_licence_check_is_evaluated_on_its_schedule_and_mails_its_alert()
+        public async Task A_monitoring_rule_added_behind_the_licence_check_fires_on_its_schedule_and_mails_its_alert()
         {
             // A streaming dataset (creating one is not licence-checked) holding two pushed rows.
             var created = await _host.PostAsync("api/streamingdatasets", new
@@ -94,8 +94,20 @@ namespace DatasetPlugins.Tests
             var datasetId = (string)created["newDatasetId"];
             await _host.PostAsync($"api/streamingdatasets/{datasetId}/data?pushDataToken=t1", new { Columns = new[] { "region", "amount" }, Rows = new[] { new object[] { "North", 40 }, new object[] { "South", 50 } } });
 
-            // What DataMonitoringController.AddDataMonitoring does, within the admin's request, once
-            // the licence count allows it: a rule over the sum of the amounts, mailing once an hour.
+            // The admin signed in as the login form signs a user in (AccountHelper); the request carries
+            // that sign-in's cookie, which the server's cookie validation turns into the user's token.
+            var services = _host.InProcess.Services;
+            var signIn = services.GetRequiredService<IHttpContextFactory>().Create(new DefaultHttpContext().Features);
+            await ActivatorUtilities.CreateInstance<AccountHelper>(signIn.RequestServices, NullLogger.Instance).SignInAsync(signIn,
+                new UserSignInContext { Context = new TokenGenerationContext { ProviderName = "local", UserName = "admin", Password = "admin" } });
+            var request = services.GetRequiredService<IHttpContextFactory>().Create(new DefaultHttpContext().Features);
+            request.Connection.LocalIpAddress = request.Connection.RemoteIpAddress = IPAddress.Loopback;
+            request.Request.Headers.Cookie = string.Join("; ", signIn.Response.Headers.SetCookie.Select(c => c.Split(';')[0]));
+            request.User = (await request.AuthenticateAsync()).Principal;
+            services.GetRequiredService<ICorrelationContextFactory>().Create(Guid.NewGuid().ToString(), "X-Correlation-ID");
+
+            // What DataMonitoringController.AddDataMonitoring does once the licence count allows it:
+            // a rule over the sum of the amounts, evaluated every two seconds, mailing once an hour.
             var rule = JObject.FromObject(new
             {
                 Name = "Big sales",
@@ -104,31 +116,14 @@ namespace DatasetPlugins.Tests
                 Condition = new { Operator = ">", Threshold = "80" },
                 Notifications = new[] { new { Channel = "Email", Content = "{datamonitorname}: {field} is {value} {condition} {threshold}", Contacts = new[] { new { Address = "boss@example.test" } } } },
                 NotificationStrategy = new { Type = "Notification_On_A_Period_Of_Time_Trigger", Definition = new { Within = "1", TimeUnit = "Hour" } },
-                ExecutionPlan = new { Pattern = "0 0 3 * * ?", TimezoneId = "UTC" },
+                ExecutionPlan = new { Pattern = "0/2 * * * * ?", TimezoneId = "UTC" },
             }).ToObject<DataMonitoringRequestModel>();
-            var services = _host.InProcess.Services;
-            var request = services.GetRequiredService<IHttpContextFactory>().Create(new DefaultHttpContext().Features);
-            request.Connection.LocalIpAddress = request.Connection.RemoteIpAddress = IPAddress.Loopback;
-            request.Request.Headers.Authorization = "Bearer " + _host.Token;
-            request.User = (await request.AuthenticateAsync("Bearer")).Principal;
-            services.GetRequiredService<ICorrelationContextFactory>().Create(Guid.NewGuid().ToString(), "X-Correlation-ID");
-            var session = request.RequestServices.GetRequiredService<IStorageSession>();
-            await request.RequestServices.GetRequiredService<IDataMonitoringService>().AddDataMonitoring(session, rule);
-            var ruleId = session.Query<DataMonitoring>().Single(d => d.Value.Name == "Big sales").Id;
+            rule.Query.EncryptReferenceToken = TokenHelper.ExtractAndEncryptRefreshToken(request);
+            rule.Query.CreatedByIntegration = TokenHelper.ExtractIsIntegration(request);
+            await request.RequestServices.GetRequiredService<IDataMonitoringService>().AddDataMonitoring(request.RequestServices.GetRequiredService<IStorageSession>(), rule);
 
-            // The evaluation its schedule runs: the job the plug-in scheduled, run by the server's
-            // scheduler as the rule's user.
-            var job = Assert.Single(await services.GetRequiredService<IQuartzScheduler>().GetQuartzTaskListAsync(ruleId));
-            var result = await services.GetRequiredService<IScheduleService>().Schedule(new ScheduleTask
-            {
-                Type = DataMonitoringExecution.Instance,
-                DocumentId = ruleId,
-                Payload = JsonConvert.DeserializeObject<Dictionary<string, object>>((string)job.TaskInfo.SelectToken("Task.Payload")),
-                Token = _host.Token,
-                Claims = request.User.Claims,
-            });
-            Assert.True(result.Succeeded, string.Join("; ", result.Errors?.Select(e => e.Message) ?? new string[0]));
-            Assert.True(_host.Smtp.Messages.TryTake(out var mail, TimeSpan.FromSeconds(30)));
+            // The server's scheduler fires the rule's job and runs it as the rule's user.
+            Assert.True(_host.Smtp.Messages.TryTake(out var mail, TimeSpan.FromSeconds(60)));
             Assert.Contains("To: boss@example.test", mail);
             Assert.Contains("Subject: Big sales", mail);
             Assert.Contains("Big sales: amount is 90 > 80", mail);

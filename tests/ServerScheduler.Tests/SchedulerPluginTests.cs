@@ -18,6 +18,7 @@ using Grapecity.Enterprise.Server.Scheduler.Entities;
 using Grapecity.Enterprise.Server.Scheduler.Execution;
 using Grapecity.Enterprise.Server.Scheduler.Schedule;
 using Grapecity.Enterprise.Server.Scheduler.Utilities;
+using Microsoft.AspNetCore.DataProtection;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -84,6 +85,7 @@ namespace ServerScheduler.Tests
             var services = new ServiceCollection();
             services.AddSingleton<IConfiguration>(configuration);
             services.AddLogging();
+            services.AddDataProtection();
             services.AddStorageServices(
                 dataStore: (_, c) => c.UseDataStore(StorageEngineDatabaseType.Postgres, connectionString),
                 dataPlugin: (_, c) => c.AddPlugin(new StorageDataPluginConfigItem { PluginName = plugin.Key, Version = 1, DataModels = plugin.StorageCollections.ToArray() }),

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Security.Claims;
 using System.Threading.Tasks;
+using GrapeCity.Enterprise.Identity.Services;
 using Grapecity.Enterprise.Scheduler.Facade;
 using Grapecity.Enterprise.Scheduler.Facade.Models.Quartz;
 using Grapecity.Enterprise.Scheduler.Facade.Models.Schedule;
@@ -12,6 +15,9 @@ using Grapecity.Enterprise.Server.Scheduler.Contracts;
 using Grapecity.Enterprise.Server.Scheduler.Entities;
 using Grapecity.Enterprise.Server.Scheduler.Schedule;
 using GrapeCity.Enterprise.Storage.Facade;
+using IdentityModel.Client;
+using Microsoft.AspNetCore.DataProtection;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -27,19 +33,26 @@ namespace Grapecity.Enterprise.Server.Scheduler.Execution
     {
         private static TaskExecutionService _current;
         private static readonly ConcurrentDictionary<string, FacadeTaskType> _taskTypes = new ConcurrentDictionary<string, FacadeTaskType>();
+        private static readonly HttpClient Http = new HttpClient();
 
         private readonly IQuartzScheduler _quartzScheduler;
         private readonly IScheduleService _scheduleService;
         private readonly IStorageSessionFactory _sessionFactory;
         private readonly ILogger _logger;
+        private readonly IConfiguration _configuration;
+        private readonly IDataProtector _tokenProtector;
 
         public TaskExecutionService(IQuartzScheduler quartzScheduler, IScheduleService scheduleService,
-            IStorageSessionFactory sessionFactory, ILogger<TaskExecutionService> logger)
+            IStorageSessionFactory sessionFactory, ILogger<TaskExecutionService> logger,
+            IConfiguration configuration, IDataProtectionProvider dataProtection)
         {
             _quartzScheduler = quartzScheduler ?? throw new ArgumentNullException(nameof(quartzScheduler));
             _scheduleService = scheduleService ?? throw new ArgumentNullException(nameof(scheduleService));
             _sessionFactory = sessionFactory ?? throw new ArgumentNullException(nameof(sessionFactory));
             _logger = logger;
+            _configuration = configuration;
+            // The purpose the data-monitoring plug-in protects its rules' tokens under (its TokenHelper).
+            _tokenProtector = dataProtection.CreateProtector("DataMonitoring.RefreshToken");
             _current = this;
         }
 
@@ -233,7 +246,7 @@ namespace Grapecity.Enterprise.Server.Scheduler.Execution
             var claims = new List<Claim>();
             if (!string.IsNullOrEmpty(user?.Id))
             {
-                claims.Add(new Claim("sub", user.Id));
+                claims.Add(new Claim("userid", user.Id));
             }
             if (!string.IsNullOrEmpty(user?.Name))
             {
@@ -256,6 +269,13 @@ namespace Grapecity.Enterprise.Server.Scheduler.Execution
             TaskHistoryDTO history;
             try
             {
+                // A task that keeps its user's token runs with the access token it is redeemed for,
+                // as the user (and roles) that token names.
+                if (!string.IsNullOrEmpty(user?.EncryptedRefreshToken))
+                {
+                    scheduleTask.Token = await RedeemTokenAsync(user).ConfigureAwait(false);
+                    scheduleTask.Claims = new JwtSecurityTokenHandler().ReadJwtToken(scheduleTask.Token).Claims;
+                }
                 var result = await _scheduleService.Schedule(scheduleTask).ConfigureAwait(false);
                 history = new TaskHistoryDTO
                 {
@@ -278,6 +298,25 @@ namespace Grapecity.Enterprise.Server.Scheduler.Execution
                 session.Add(entity);
                 session.ApplyChanges();
             }
+        }
+
+        /// <summary>
+        /// An access token from the identity service for a task's stored token: a reference token kept
+        /// from an integration request through the "delegation" grant, a sign-in's refresh token
+        /// through the refresh grant of the portal client it was issued to.
+        /// </summary>
+        private async Task<string> RedeemTokenAsync(UserDetailsDTO user)
+        {
+            var integration = user.CreatedByIntegration == true;
+            var response = await Http.RequestTokenAsync(new TokenRequest
+            {
+                Address = (_configuration["IdentityServer:Url"] ?? _configuration["IDENTSERVER_URL"]).TrimEnd('/') + "/connect/token",
+                GrantType = integration ? "delegation" : "refresh_token",
+                ClientId = integration ? "delegation" : "http-portal",
+                ClientSecret = SecretGenerator.ConstSecret,
+                Parameters = { { integration ? "token" : "refresh_token", _tokenProtector.Unprotect(user.EncryptedRefreshToken) } }
+            }).ConfigureAwait(false);
+            return response.IsError ? throw new InvalidOperationException($"The task's user token was refused: {response.Error}") : response.AccessToken;
         }
 
         /// <summary>
