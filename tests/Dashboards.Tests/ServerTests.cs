@@ -29,12 +29,15 @@ namespace Dashboards.Tests
         public LoopbackServer Viewer { get; private set; }
         public int SchedulerPort { get; } = ServerProcess.FreePort();
         private ClusterStandIns _cluster;
+        private readonly string _clusterDatabase = "dashboards_cluster_" + Guid.NewGuid().ToString("N").Substring(0, 12);
 
         public async Task InitializeAsync()
         {
             Viewer = new LoopbackServer("#40a040");
-            // The MonetDB cluster (a seed and one database node over PostgreSQL) the dataset plug-in asks for its analysis database.
-            _cluster = new ClusterStandIns(ServerProcess.Admin, ServerProcess.FreePort(), ServerProcess.FreePort());
+            // The MonetDB cluster (a seed and one database node over a fresh PostgreSQL database of
+            // this fixture's own) the dataset plug-in asks for its analysis database.
+            await AdminCommandAsync($"create database {_clusterDatabase}");
+            _cluster = new ClusterStandIns(ServerProcess.Connection(_clusterDatabase), ServerProcess.FreePort(), ServerProcess.FreePort());
             Server = await StartServerAsync(new Dictionary<string, string>
             {
                 ["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"] = _cluster.Seed,
@@ -132,6 +135,14 @@ namespace Dashboards.Tests
             if (Server != null) await StopServerAsync();
             if (Viewer != null) await Viewer.DisposeAsync();
             await _cluster.DisposeAsync();
+            await AdminCommandAsync($"drop database if exists {_clusterDatabase} with (force)");
+        }
+
+        private static async Task AdminCommandAsync(string sql)
+        {
+            await using var admin = new NpgsqlConnection(ServerProcess.Admin);
+            await admin.OpenAsync();
+            await new NpgsqlCommand(sql, admin).ExecuteNonQueryAsync();
         }
     }
 
