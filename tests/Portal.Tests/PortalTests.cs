@@ -217,7 +217,11 @@ namespace Portal.Tests
                     // The hosted login page answers; with no licence it sends the user to the licence page.
                     var login = await client.GetAsync("/Account/Login?ReturnUrl=%2F");
                     Assert.StartsWith("/LicenseRegister?ReturnUrl=/", login.Headers.Location?.OriginalString);
-                    Assert.Contains("Licence key", await client.GetStringAsync(login.Headers.Location));
+                    // The licence page (103's own document) comes alone, not inside the portal's layout.
+                    var licence = await client.GetStringAsync(login.Headers.Location);
+                    Assert.Contains("Licence key", licence);
+                    Assert.Single(licence.Split("<!DOCTYPE html>")[1..]);
+                    Assert.Contains("<title>Licence registration</title>", licence);
                 });
             }
             finally
