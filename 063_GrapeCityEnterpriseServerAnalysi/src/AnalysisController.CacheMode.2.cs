@@ -126,7 +126,17 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                         ModelDocumentId = viewModel.DocumentId,
                         FixedModelDocumentId = PatchSchemaName(viewModel.DocumentId)
                     }, entities, incrementalEntities, default, new[] { new GetDataProgressRecorderProvider(ref taskInfo, entities) })
-                    .ContinueWith(reloadTask => reloadTask.Result, TaskContinuationOptions.OnlyOnRanToCompletion | TaskContinuationOptions.ExecuteSynchronously);
+                    .ContinueWith(reloadTask =>
+                    {
+                        if (reloadTask.IsCompletedSuccessfully)
+                        {
+                            task.LogSuccess();
+                        }
+                        else if (reloadTask.IsFaulted)
+                        {
+                            task.LogFail(reloadTask.Exception);
+                        }
+                    }, TaskContinuationOptions.ExecuteSynchronously);
                 return Json(new ModelingApiResponse
                 {
                     Succeeded = true,

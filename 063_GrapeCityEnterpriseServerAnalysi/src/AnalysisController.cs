@@ -427,13 +427,19 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
 					cancellationToken: default,
 					new[] { new GetDataProgressRecorderProvider(ref taskInfo, entities) },
                     null).ContinueWith(
-					(task) => {
-						var r = task.Result;
-						// The continuation only runs when the load task neither faulted nor was
-						// cancelled, so success is true whenever it runs; on failure no
-						// last-refresh meta is written and no "ModelLoaded" message is sent, and
-						// the client must learn of the failure by polling QueryGetDataState.
-						bool success = task.IsCompleted & !task.IsCanceled & task.Status == TaskStatus.RanToCompletion;
+					(t) => {
+						if (t.IsFaulted)
+						{
+							task.LogFail(t.Exception);
+							return null;
+						}
+						task.LogSuccess();
+						var r = t.Result;
+						// The continuation does not run when the load task was cancelled, and a
+						// faulted load only marks the task above, so success is true whenever this
+						// runs; on failure no last-refresh meta is written and no "ModelLoaded"
+						// message is sent, and QueryGetDataState reports the failure.
+						bool success = t.IsCompleted & !t.IsCanceled & t.Status == TaskStatus.RanToCompletion;
                         // The refresh stamp is written fire-and-forget; a failure in it does not
                         // stop the notification below or change the result returned by the
                         // continuation.
@@ -446,7 +452,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
 							});
 						return r;
 					},
-					TaskContinuationOptions.NotOnFaulted | TaskContinuationOptions.NotOnCanceled | TaskContinuationOptions.ExecuteSynchronously);
+					TaskContinuationOptions.NotOnCanceled | TaskContinuationOptions.ExecuteSynchronously);
 
 				return Json(new ModelingApiResponse()
 				{

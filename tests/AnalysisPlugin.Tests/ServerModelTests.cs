@@ -90,15 +90,22 @@ namespace AnalysisPlugin.Tests
                 Entities = created.SelectToken("result.model.entities"),
             });
             Assert.True((bool)load["succeeded"], load.ToString());
-            // Polled as the designer does, until its entity is done.
-            JObject state = null;
-            for (var i = 0; i < 300 && (bool?)state?.SelectToken("result.entityProcesses[0].completed") != true && (bool?)state?["succeeded"] != false; i++)
-            {
-                await Task.Delay(200);
-                state = JObject.Parse(await Admin.GetStringAsync($"api/analysis/cachemode/getdata/query/{load.SelectToken("result.queryId")}"));
-            }
+            var state = await PollCompletedAsync($"api/analysis/cachemode/getdata/query/{load.SelectToken("result.queryId")}");
             var loaded = Assert.Single((JArray)state.SelectToken("result.entityProcesses"));
             Assert.True((bool)loaded["succeeded"], state + string.Join("\n", Server.Output.TakeLast(30)));
+        }
+
+        /// <summary>A cache-mode load's or reload's state, polled as the designer does until the answer says it is completed.</summary>
+        public async Task<JObject> PollCompletedAsync(string url)
+        {
+            JObject state = null;
+            for (var i = 0; i < 300 && (bool?)state?.SelectToken("result.completed") != true && (bool?)state?["succeeded"] != false; i++)
+            {
+                await Task.Delay(200);
+                state = JObject.Parse(await Admin.GetStringAsync(url));
+            }
+            Assert.True((bool?)state.SelectToken("result.completed"), state + string.Join("\n", Server.Output.TakeLast(30)));
+            return state;
         }
 
         /// <summary>The rows a DAX query answers through the server's data-model query endpoint.</summary>
@@ -196,6 +203,19 @@ namespace AnalysisPlugin.Tests
             var entity = (JObject)Assert.Single((JArray)created.SelectToken("result.model.entities"));
 
             await _host.LoadIntoClusterAsync(created, saved);
+
+            // The designer reloads the model's entities under the same lock and polls the reload until it is completed.
+            var reload = await _host.PostAsync("api/analysis/cachemode/reload", new
+            {
+                DocumentId = modelId,
+                LockNo = (string)saved.SelectToken("result.lockNo"),
+                DataSourceInfos = new[] { created.SelectToken("result.dataSource") },
+                // Each entity names its data source, as the designer's entities do.
+                Entities = created.SelectToken("result.model.entities").Select(e => new JObject((JObject)e) { ["dataSourceId"] = created.SelectToken("result.dataSource.id") }),
+            });
+            Assert.True((bool)reload["succeeded"], reload.ToString());
+            // Only completed is checked: the cluster stand-in runs no COPY BINARY INTO inside the reload's transaction script.
+            await _host.PollCompletedAsync($"api/analysis/cachemode/reload/query/{reload.SelectToken("result.queryId")}");
 
             // The model queried in cache mode gives the totals SQL gives on the source table.
             var expected = new List<(string, decimal)>();
