@@ -18,8 +18,9 @@ namespace Belrovan.MonetDb.Cluster.Server
     {
         private static readonly Regex ColumnType = new Regex(@"(""\s+)(clob|double|tinyint)(?=\s*[,)])", RegexOptions.IgnoreCase);
 
-        private static readonly Regex CopyBinary = new Regex(
-            @"^\s*copy\s+binary\s+into\s+""((?:[^""]|"""")*)""\.""((?:[^""]|"""")*)""\s+from\s*\((.*)\)\s*;?\s*$",
+        /// <summary>One COPY BINARY INTO statement, alone or inside a script (the reload's transaction).</summary>
+        public static readonly Regex CopyBinary = new Regex(
+            @"copy\s+binary\s+into\s+""((?:[^""]|"""")*)""\.""((?:[^""]|"""")*)""\s+from\s*\(((?:'(?:[^']|'')*'|[^')])*)\)\s*;?",
             RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         private static readonly Regex FileLiteral = new Regex("'((?:[^']|'')*)'");
@@ -38,21 +39,13 @@ namespace Belrovan.MonetDb.Cluster.Server
             }));
         }
 
-        public static bool TryParse(string sql, out string schema, out string table, out string[] files)
+        public static void Parse(Match match, out string schema, out string table, out string[] files)
         {
-            var match = CopyBinary.Match(sql);
-            if (!match.Success)
-            {
-                schema = table = null;
-                files = null;
-                return false;
-            }
             schema = match.Groups[1].Value.Replace("\"\"", "\"");
             table = match.Groups[2].Value.Replace("\"\"", "\"");
             files = FileLiteral.Matches(match.Groups[3].Value)
                 .Select(m => m.Groups[1].Value.Replace("''", "'").Replace("\\\\", "\\"))
                 .ToArray();
-            return true;
         }
 
         public static async Task LoadAsync(NpgsqlConnection conn, string schema, string table, string[] files, CancellationToken token)

@@ -3,6 +3,7 @@
 // and the schema/table meta is read from its information_schema. MonetDB's own catalog
 // (sys.schemas, sys.tables, sys.columns) is given as views over PostgreSQL's (CreateCatalog).
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Grapecity.Enterprise.MonetDb.Cluster.Common.Model;
@@ -47,12 +48,26 @@ create or replace view sys.columns as select attname::text as name, attrelid::bi
         {
             await using var conn = new NpgsqlConnection(_connectionString);
             await conn.OpenAsync(token).ConfigureAwait(false);
-            if (MonetDbBinaryCopy.TryParse(command, out var schema, out var table, out var files))
+            // The SQL around each COPY BINARY INTO runs as it stands, on the same connection, so a
+            // script's transaction holds the copy too.
+            var at = 0;
+            foreach (Match copy in MonetDbBinaryCopy.CopyBinary.Matches(command))
             {
+                await RunAsync(conn, command.Substring(at, copy.Index - at), token).ConfigureAwait(false);
+                MonetDbBinaryCopy.Parse(copy, out var schema, out var table, out var files);
                 await MonetDbBinaryCopy.LoadAsync(conn, schema, table, files, token).ConfigureAwait(false);
+                at = copy.Index + copy.Length;
+            }
+            await RunAsync(conn, command.Substring(at), token).ConfigureAwait(false);
+        }
+
+        private static async Task RunAsync(NpgsqlConnection conn, string sql, CancellationToken token)
+        {
+            if (string.IsNullOrWhiteSpace(sql))
+            {
                 return;
             }
-            await using var cmd = new NpgsqlCommand(MonetDbBinaryCopy.TranslateColumnTypes(command), conn);
+            await using var cmd = new NpgsqlCommand(MonetDbBinaryCopy.TranslateColumnTypes(sql), conn);
             await cmd.ExecuteNonQueryAsync(token).ConfigureAwait(false);
         }
 

@@ -214,8 +214,8 @@ namespace AnalysisPlugin.Tests
                 Entities = created.SelectToken("result.model.entities").Select(e => new JObject((JObject)e) { ["dataSourceId"] = created.SelectToken("result.dataSource.id") }),
             });
             Assert.True((bool)reload["succeeded"], reload.ToString());
-            // Only completed is checked: the cluster stand-in runs no COPY BINARY INTO inside the reload's transaction script.
-            await _host.PollCompletedAsync($"api/analysis/cachemode/reload/query/{reload.SelectToken("result.queryId")}");
+            var reloaded = await _host.PollCompletedAsync($"api/analysis/cachemode/reload/query/{reload.SelectToken("result.queryId")}");
+            Assert.True((bool)Assert.Single((JArray)reloaded.SelectToken("result.entityProcesses"))["succeeded"], reloaded.ToString());
 
             // The model queried in cache mode gives the totals SQL gives on the source table.
             var expected = new List<(string, decimal)>();
