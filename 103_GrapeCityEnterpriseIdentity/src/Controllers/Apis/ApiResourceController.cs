@@ -124,7 +124,9 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
 
             try
             {
-                await _apiResourceService.UpdateAsync(model.FillApiResourceModel(resource));
+                // The stored claims and secrets are not loaded: the resource is stored anew with the model's.
+                await _apiResourceService.DeleteAsync(name);
+                await _apiResourceService.AddAsync(model.FillApiResourceModel(resource));
 
                 // update api resource scopes
                 await _apiResourceScopeService.UpdateApiResourceScopesAsync(name, model.Scopes);
@@ -186,7 +188,7 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
 
             var scopes = await _apiResourceScopeService.GetApiResourceScopesAsync(name);
 
-            return Ok(new ModelListResponse<ApiScopeModel> { Models = scopes });
+            return Ok(new ModelListResponse<ApiScopeBizModel> { Models = scopes.Select(s => s.ToBizModel()) });
         }
 
         [HttpPut("{name}/scopes")]

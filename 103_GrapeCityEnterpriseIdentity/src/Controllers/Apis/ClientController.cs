@@ -163,7 +163,7 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
                 // disabled client is refused at once.
                 client.Enabled = enable;
                 await _clientService.UpdateAsync(client);
-                await _cache.SetAsync(id, client.ToIdentity4Client(), IdentityCacheHelper.DefaultExpiration);
+                await _cache.SetAsync(id, (await _clientService.FindBizModelAsync(id)).ToIdentity4Client(), IdentityCacheHelper.DefaultExpiration);
                 return Ok();
             }
             catch (Exception ex)
@@ -191,7 +191,7 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
                 var secret = Services.SecretGenerator.RandomSecret(32);
                 client.ClientSecret = secret;
                 await _clientService.UpdateAsync(client);
-                await _cache.SetAsync(id, client.ToIdentity4Client(), IdentityCacheHelper.DefaultExpiration);
+                await _cache.SetAsync(id, (await _clientService.FindBizModelAsync(id)).ToIdentity4Client(), IdentityCacheHelper.DefaultExpiration);
                 // This response is the only place the plain secret is returned; it cannot be read
                 // back later.
                 return Ok(new SingleModelResponse<object> { Model = new { secret } });

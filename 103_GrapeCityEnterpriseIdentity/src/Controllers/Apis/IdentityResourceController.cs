@@ -125,7 +125,9 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
 
                 if (name.Equals(model.Name, StringComparison.OrdinalIgnoreCase))
                 {
-                    await _identityResourceService.UpdateAsync(irModel);
+                    // The stored resource is tracked and its claims are not loaded: it is stored anew.
+                    await _identityResourceService.DeleteAsync(name);
+                    await _identityResourceService.AddAsync(irModel);
                 }
                 else
                 {

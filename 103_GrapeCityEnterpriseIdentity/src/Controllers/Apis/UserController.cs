@@ -260,7 +260,7 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
         {
             if (customizePropertyInfo != null)
             {
-                var allProps = (await _propService.GetAllAsync()).ToList();
+                var allProps = (await _propService.GetAllBizModelsAsync()).ToList();
                 foreach (var item in customizePropertyInfo)
                 {
                     var property = allProps.FirstOrDefault(p => p.Name.ToUpper() == item.Key.ToUpper());
@@ -276,7 +276,7 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
                     if (!property.AvailableValues.IsNullOrEmpty() && !item.Value.IsNullOrEmpty())
                     {
                         var errorValue = item.Value.Where(v => !string.IsNullOrEmpty(v))
-                            .FirstOrDefault(v => !property.AvailableValues.Any(av => av.Value == v));
+                            .FirstOrDefault(v => !property.AvailableValues.Contains(v));
                         if (errorValue != null)
                         {
                             return new ErrorMessage

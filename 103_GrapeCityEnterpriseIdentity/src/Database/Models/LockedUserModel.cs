@@ -13,11 +13,14 @@ namespace GrapeCity.Enterprise.Identity.Database.Models
 
         public LockedUserModel(LoginLogModel log)
         {
+            Id = log.Id;
             Username = log.Username;
             ProviderId = log.ProviderId;
             ErrorCount = log.ErrorCount;
             LastTryTimeUTC = log.LastTryTimeUTC;
         }
+
+        public string Id { get; set; }
 
         public string Username { get; set; }
 

@@ -60,6 +60,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Models
 
         public string OrganizationIdPath { get; set; }
 
+        [Newtonsoft.Json.JsonIgnore]
         public string PasswordHash { get; set; }
 
         public string ProviderId { get; set; }

@@ -451,7 +451,7 @@ public class ClientManagementService : ModelManagementServiceBase<string, Client
             var removeRange = DbContext.ClientClaims.Where(c => c.ClientId == clientId && !claims.Keys.Contains(c.Type));
             // A claim whose type is kept but whose value differs is updated in place rather than
             // removed and added again.
-            var updateRange = DbContext.ClientClaims.Where(c => c.ClientId == clientId && claims.Keys.Contains(c.Type) && claims[c.Type] != c.Value);
+            var updateRange = DbContext.ClientClaims.Where(c => c.ClientId == clientId && claims.Keys.Contains(c.Type)).AsEnumerable().Where(c => claims[c.Type] != c.Value).ToList();
             // A claim is appended only when no row of that type is stored for the client yet.
             var appendRange = claims.Where(c => !DbContext.ClientClaims.Any(cc => cc.ClientId == clientId && cc.Type == c.Key))
                                       .Select(c => new ClientClaimModel(clientId, c.Key, c.Value));

@@ -44,7 +44,7 @@ public partial class TenantManagementService : ModelManagementServiceBase<string
 		var tenantPath = await DbContext.Tenants.Where(t => t.Id == tenantId).Select(t => t.Path).FirstOrDefaultAsync();
 		return await DbContext.Roles.AsNoTracking()
 			.Include(r => r.Tenant)
-			.Where(r => r.Tenant!.Path!.StartsWith(tenantPath!))
+			.Where(r => r.Tenant!.Path == tenantPath || r.Tenant!.Path!.StartsWith(tenantPath + "/"))
 			.Select(r => r.ToBizModel())
 			.ToListAsync();
 	}
