@@ -270,7 +270,7 @@ namespace Grapecity.Enterprise.Server.Dataset
            
             var session = sessionFactory.OpenSession(GrapeCity.Enterprise.Storage.Facade.Users.LocalAdmin);
 
-            if (!await session.HasPermissionsAsync<Document>(documentId, GrapeCity.Enterprise.Storage.Facade.Operations.Administrator))
+            if (!await session.HasPermissionsAsync<Document>(documentId, GrapeCity.Enterprise.Storage.Facade.Operations.FullControl))
             {
                 //"417002", "datasetschedule.cotTask.noPermisson.toCotdataset"
                 return Json(new { errorCode = 417002 });
