@@ -494,6 +494,15 @@ public class AttributeReference
 			AttributeId = value == null ? Guid.Empty : value.Id;
 		}
 	}
+
+	/// <summary>
+	/// The path as the model editor reads it back: the role ids, then the attribute id, joined by
+	/// "/" (only the attribute id for a direct attribute).
+	/// </summary>
+	public override string ToString()
+	{
+		return string.Join("/", Path.Select(p => p.RoleId.ToString()).Append(AttributeId.ToString()));
+	}
 }
 
 public class AttributeReferencePath : ExpressionPath
