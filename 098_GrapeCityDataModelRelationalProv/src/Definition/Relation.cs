@@ -166,8 +166,13 @@ namespace GrapeCity.DataModel.RelationalProvider.Definition
             base.InsertItem(index, item);
         }
 
+        /// <summary>
+        /// The foreign key the relation stands for goes with it, so that its tables can be removed.
+        /// </summary>
         protected override void RemoveItem(int index)
         {
+            var constraint = Items[index].SourceConstraint;
+            constraint?.Table.Constraints.Remove(constraint);
             _dataSourceView.DataSet.Relations.Remove(Items[index].DataRelation);
             base.RemoveItem(index);
         }
