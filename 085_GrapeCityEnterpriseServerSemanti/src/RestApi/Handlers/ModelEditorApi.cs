@@ -307,7 +307,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
             var semanticModel = this._modelDraftStorage.GetSemanticModel(id, this._session);
             var userContext = this._serviceProvider.GetSvc<IUserContextProvider>();
 
-            using (var reader = ColumnsDataSource.GetColumnData(semanticModel, entityId.ToString(), isBinding: false, resultKey: "Expression", expression: expression, getDataIncludeData: GetDataBehavior.SchemaOnly, userContextProvider: userContext))
+            using (var reader = ColumnsDataSource.GetColumnData(semanticModel, entityId.ToString(), isBinding: false, resultKey: "Expression", expression: expression, getDataIncludeData: GetDataBehavior.Preview, userContextProvider: userContext))
             {
                 var columns = reader.GetSchema().OfType<RelationalDefinition.Column>().ToArray();
                 var headRow = new ExpressionResultsetSchemaHeadRow
