@@ -4,9 +4,10 @@ using GrapeCity.Enterprise.Data.Expressions.Evaluation;
 namespace GrapeCity.Enterprise.Data.DataEngine.Aggregates
 {
     /// <summary>
-    /// An aggregated value; the row stream reserves a type code for it.
+    /// An aggregated value; the row stream reserves a type code for it. It converts as its value, so
+    /// the row stream writes it under its column's declared type.
     /// </summary>
-    public abstract class Aggregate
+    public abstract class Aggregate : IConvertible
     {
         protected Aggregate(AggregateFunction function)
         {
@@ -56,6 +57,24 @@ namespace GrapeCity.Enterprise.Data.DataEngine.Aggregates
         }
 
         public override string ToString() => Value?.ToString() ?? string.Empty;
+
+        TypeCode IConvertible.GetTypeCode() => Convert.GetTypeCode(Value);
+        bool IConvertible.ToBoolean(IFormatProvider provider) => Convert.ToBoolean(Value, provider);
+        byte IConvertible.ToByte(IFormatProvider provider) => Convert.ToByte(Value, provider);
+        char IConvertible.ToChar(IFormatProvider provider) => Convert.ToChar(Value, provider);
+        DateTime IConvertible.ToDateTime(IFormatProvider provider) => Convert.ToDateTime(Value, provider);
+        decimal IConvertible.ToDecimal(IFormatProvider provider) => Convert.ToDecimal(Value, provider);
+        double IConvertible.ToDouble(IFormatProvider provider) => Convert.ToDouble(Value, provider);
+        short IConvertible.ToInt16(IFormatProvider provider) => Convert.ToInt16(Value, provider);
+        int IConvertible.ToInt32(IFormatProvider provider) => Convert.ToInt32(Value, provider);
+        long IConvertible.ToInt64(IFormatProvider provider) => Convert.ToInt64(Value, provider);
+        sbyte IConvertible.ToSByte(IFormatProvider provider) => Convert.ToSByte(Value, provider);
+        float IConvertible.ToSingle(IFormatProvider provider) => Convert.ToSingle(Value, provider);
+        string IConvertible.ToString(IFormatProvider provider) => Convert.ToString(Value, provider);
+        object IConvertible.ToType(Type conversionType, IFormatProvider provider) => Convert.ChangeType(Value, conversionType, provider);
+        ushort IConvertible.ToUInt16(IFormatProvider provider) => Convert.ToUInt16(Value, provider);
+        uint IConvertible.ToUInt32(IFormatProvider provider) => Convert.ToUInt32(Value, provider);
+        ulong IConvertible.ToUInt64(IFormatProvider provider) => Convert.ToUInt64(Value, provider);
 
         private sealed class SingleStateAggregate : Aggregate
         {
