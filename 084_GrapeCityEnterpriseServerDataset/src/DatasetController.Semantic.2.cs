@@ -55,7 +55,8 @@ namespace Grapecity.Enterprise.Server.Dataset
 
         /// <summary>
         /// An aggregate attribute's function is the function its expression applies (Sum, Count…);
-        /// fields are matched to attributes by name, the last part of a dotted field name.
+        /// fields are matched to attributes by name, the last part of a dotted field name without its
+        /// brackets.
         /// </summary>
         private static IAggregateDataProvider GetAggregateDataProvider(IStorageSession session, string attachmentId)
         {
@@ -79,7 +80,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             public AttributeAggregateDataProvider(Dictionary<string, AggregateFunction> functions) => _functions = functions;
 
             public AggregateFunction GetAggregateFunction(string fieldName) =>
-                fieldName != null && _functions.TryGetValue(fieldName.Split('.').Last(), out var function) ? function : AggregateFunction.None;
+                fieldName != null && _functions.TryGetValue(fieldName.Split('.').Last().Trim('[', ']'), out var function) ? function : AggregateFunction.None;
         }
 
         /// <summary>
