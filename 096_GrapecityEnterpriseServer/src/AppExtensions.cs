@@ -489,9 +489,10 @@ namespace Grapecity.Enterprise.Server
                             sb.Append(context.Request.PathBase);
                             sb.Append(context.Request.Path);
                             // Removes the authToken pair from the query so the redirected URL can
-                            // be bookmarked. Example: "?a=1&authToken=x" becomes "?a=1", and
-                            // "?authToken=x" becomes "", which Length > 1 leaves off.
-                            var queryOtherThanAuthToken = context.Request.QueryString.Value.Replace($"?authToken={authToken}", "", StringComparison.CurrentCultureIgnoreCase).Replace($"&authToken={authToken}", "", StringComparison.CurrentCultureIgnoreCase);
+                            // be bookmarked. Example: "?a=1&authToken=x" becomes "?a=1",
+                            // "?authToken=x&a=1" becomes "?a=1", and "?authToken=x" becomes "",
+                            // which Length > 1 leaves off.
+                            var queryOtherThanAuthToken = context.Request.QueryString.Value.Replace($"?authToken={authToken}&", "?", StringComparison.CurrentCultureIgnoreCase).Replace($"?authToken={authToken}", "", StringComparison.CurrentCultureIgnoreCase).Replace($"&authToken={authToken}", "", StringComparison.CurrentCultureIgnoreCase);
                             if (queryOtherThanAuthToken.Length > 1)
                             {
                                 sb.Append(queryOtherThanAuthToken);

@@ -16,7 +16,7 @@ namespace Grapecity.Enterprise.Server.Services
     /// (User-Language header or "lng" query), the user's own language (UserInfo.UserLanguage,
     /// when personal information may be edited), the portal's default language
     /// (portal:portal:defaultLanguageResource, per organisation through IConfigurationService).
-    /// A code counts only if it is an enabled supported language; the result is in the supported
+    /// A code counts only if it is a supported language; the result is in the supported
     /// language's standard form, or empty when nothing applies (the culture default then applies).
     /// Written for the build from the callers.
     /// </summary>
@@ -57,7 +57,7 @@ namespace Grapecity.Enterprise.Server.Services
                     {
                         return null;
                     }
-                    return languages.TryGetValue(code, out var language) && language != null && language.Enabled
+                    return languages.TryGetValue(code, out var language) && language != null
                         ? languages.FormatLanguageCode(language.LanguageCode ?? code)
                         : null;
                 }

@@ -876,7 +876,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 
                     // The permission check runs even when the document was not found, so a missing
                     // id can report both errors.
-                    if (!session.HasPermissions<Document>(documentId, Operations.Modify))
+                    if (!session.HasPermissions<Document>(documentId, Operations.Update))
                     {
                         context.Errors.Add(new CustomGraphQLExecutionError(
                             20301,
@@ -1067,7 +1067,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 return result;
             }
 
-            if (!await session.HasPermissionsAsync<Document>(documentId, Operations.Modify))
+            if (!await session.HasPermissionsAsync<Document>(documentId, Operations.Update))
             {
                 result.Success = false;
                 result.Error = new CustomGraphQLExecutionError(

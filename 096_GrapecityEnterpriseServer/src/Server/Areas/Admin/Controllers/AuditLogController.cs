@@ -244,19 +244,20 @@ namespace Server.Areas.Admin.Controllers
             }
 
             // The settings are saved through a loopback call to the portal settings endpoint
-            // rather than written directly. The retention period is sent in the databaseName
-            // field.
+            // rather than written directly, in the form that endpoint takes ({data,
+            // useParentSettings}) with the "auditlog" group's own field names.
             using var requestMessage = new HttpRequestMessage(HttpMethod.Post, "admin/api/settings/portal/auditlog")
             {
                 Content = new StringContent(JsonConvert.SerializeObject(new
                 {
-                    auditLog = new
+                    useParentSettings = false,
+                    data = new
                     {
-                        enable = true,
-                        databaseName = model.DataRetentionPeriod,
-                        dbtype = model.DbType,
-                        noConnCfg = true,
-                        dbconnectionString = model.DbConnectionString
+                        turnOnAuditing = true,
+                        storeDays = model.DataRetentionPeriod,
+                        provider = model.DbType,
+                        openAdvancedOption = true,
+                        connectionString = model.DbConnectionString
                     }
                 }), Encoding.UTF8, "application/json")
             };
@@ -714,24 +715,26 @@ namespace Server.Areas.Admin.Controllers
                     // Group By YEAR(UTCTime), MONTH(UTCTime), DAY(UTCTime)
                     // Group By YEAR(UTCTime), MONTH(UTCTime), DAY(UTCTime), HOUR(UTCTime)
                     // Group By YEAR(UTCTime), MONTH(UTCTime), DAY(UTCTime), HOUR(UTCTime), MINUTE(UTCTime)
-                    IQueryable<IGrouping<Tuple<string, string>, RequestInfoEntity>> queryResult = null;
+                    // The rows of the range are grouped here, as the EF Core the code was written for
+                    // did: the build's one translates neither this key nor the distinct count over it.
+                    IEnumerable<IGrouping<Tuple<string, string>, RequestInfoEntity>> queryResult = null;
                     // The bucket size follows the width of the range. Example: 5 days is grouped
                     // by day, 10 hours by hour, and 2 hours by minute. The casts truncate, so 3.9
                     // days still counts as 3 and falls through to hourly buckets.
                     if ((int)dateRange.TotalDays > 3)
                     {
-                        queryResult = queryData.GroupBy(item =>
+                        queryResult = queryData.AsEnumerable().GroupBy(item =>
                             new Tuple<string, string>(item.Info.DocumentType, item.UTCTime.Year + "-" + item.UTCTime.Month + "-" + item.UTCTime.Day));
                     }
                     else if ((int)dateRange.TotalHours > 3)
                     {
-                        queryResult = queryData.GroupBy(item =>
+                        queryResult = queryData.AsEnumerable().GroupBy(item =>
                             new Tuple<string, string>(item.Info.DocumentType, item.UTCTime.Year + "-" + item.UTCTime.Month +
                                                                               "-" + item.UTCTime.Day + " " + item.UTCTime.Hour));
                     }
                     else
                     {
-                        queryResult = queryData.GroupBy(item =>
+                        queryResult = queryData.AsEnumerable().GroupBy(item =>
                             new Tuple<string, string>(item.Info.DocumentType, item.UTCTime.Year + "-" + item.UTCTime.Month +
                                                                               "-" + item.UTCTime.Day + " " + item.UTCTime.Hour + ":" + item.UTCTime.Minute));
                     }
