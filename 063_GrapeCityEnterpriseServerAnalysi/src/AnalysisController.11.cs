@@ -120,11 +120,11 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                                   {
                                       subtype = dr["TypeSupplement"]?.ToString();
                                   }
-                                  // Nullability counts only when the provider exposes either
-                                  // nullable column. Otherwise every column is reported as not
-                                  // nullable.
-                                  var iscolumnNullable = listColumns.Columns.Contains("IsNullable") || listColumns.Columns.Contains("IS_NULLABLE");
-                                  var isnullable = listColumns.Columns.Contains("IsNullable") ? dr["IsNullable"] : dr["IS_NULLABLE"];
+                                  // Nullability counts only when the provider exposes a nullable
+                                  // column (or the unified schema's NotNull). Otherwise every column
+                                  // is reported as not nullable.
+                                  var iscolumnNullable = listColumns.Columns.Contains("IsNullable") || listColumns.Columns.Contains("IS_NULLABLE") || listColumns.Columns.Contains("NotNull");
+                                  var isnullable = listColumns.Columns.Contains("IsNullable") ? dr["IsNullable"] : listColumns.Columns.Contains("IS_NULLABLE") ? dr["IS_NULLABLE"] : iscolumnNullable ? !(dr["NotNull"] as bool? ?? false) : null;
                                   return new ColumnInfo
                                   {
                                       ColumnName = dr["ColumnName"].ToString(),
@@ -133,7 +133,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                                       TableName = dr["TableName"].ToString(),
                                       TableSchema = dr["TableSchema"].ToString(),
                                       IsNullable = iscolumnNullable && (isnullable == null ? true : isnullable.ToString().ToLower() == "yes" || isnullable.ToString() == "1" || bool.Parse(isnullable.ToString()) == true),
-                                      IsUnique = listColumns.Columns.Contains("IsUnique") ? ((bool)dr["IsUnique"]) : false, //only sqlserver provider have IsUnique column .it will get false on other database provider
+                                      IsUnique = listColumns.Columns.Contains("IsUnique") ? dr["IsUnique"] is true : false, //only sqlserver provider have IsUnique column .it will get false on other database provider
                                   };
                               });
             // The sequence is lazy, so rows are mapped only when the caller enumerates them.
@@ -350,8 +350,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                 }
             }
 
-            // DataAnalysisModelSerializer reads one "DataSource" (a connection info), "Type", and the
-            // model's own enumerations, some numbered unlike the designer's.
+            // DataAnalysisModelSerializer reads "Type" and the model's own enumerations, some numbered
+            // unlike the designer's.
             var model = JObject.FromObject(viewModel);
             foreach (var (attribute, view) in model.SelectTokens("Entities[*].Attributes[*]").Zip(viewModel.Entities.SelectMany(e => e.Attributes)))
             {
@@ -364,7 +364,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
             }
             dataModel = JObject.FromObject(new
             {
-                DataSource = dataSourceArray.First()["ConnectionInfo"],
+                DataSources = dataSourceArray,
                 Model = model,
                 local_packets = modelType == ViewModelModelType.CacheMode ? new List<DataPacketModel>() : CompressLocalEntityData(dataSources.First().Provider, viewModel.Entities, packetsViewModel, compressor),
                 Type = modelType.ToModel(),

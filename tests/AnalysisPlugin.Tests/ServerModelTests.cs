@@ -130,7 +130,7 @@ namespace AnalysisPlugin.Tests
         }
     }
 
-    public class ServerModelTests : IClassFixture<ServerWithSales>
+    public partial class ServerModelTests : IClassFixture<ServerWithSales>
     {
         private readonly ServerWithSales _host;
 
@@ -210,8 +210,8 @@ namespace AnalysisPlugin.Tests
                 DocumentId = modelId,
                 LockNo = (string)saved.SelectToken("result.lockNo"),
                 DataSourceInfos = new[] { created.SelectToken("result.dataSource") },
-                // Each entity names its data source, as the designer's entities do.
-                Entities = created.SelectToken("result.model.entities").Select(e => new JObject((JObject)e) { ["dataSourceId"] = created.SelectToken("result.dataSource.id") }),
+                // autocreate's entities as they are: each names its data source.
+                Entities = created.SelectToken("result.model.entities"),
             });
             Assert.True((bool)reload["succeeded"], reload.ToString());
             var reloaded = await _host.PollCompletedAsync($"api/analysis/cachemode/reload/query/{reload.SelectToken("result.queryId")}");

@@ -145,10 +145,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
         DataSourceDocument = Referenced,
         DataEntity = Referenced,
         Shared = Referenced,
+        SqlDataSource = Referenced,
 
         Database = Embedded,
         RealDataSource = Embedded,
-        SqlDataSource = Embedded,
         LocalDataBase = Embedded,
         BuiltinDataSource = Embedded
     }

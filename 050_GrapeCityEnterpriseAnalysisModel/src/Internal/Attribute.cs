@@ -72,14 +72,28 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Internal
         IModel IDataAnalysisModel.Model => Model;
    
         /// <summary>
-        /// This holds either a ReferencedDataSource or an EmbeddedDataSource after loading. It is
-        /// null when the JSON had no data source.
+        /// The model's data sources, each with its id; each holds either a ReferencedDataSource or
+        /// an EmbeddedDataSource after loading.
         /// </summary>
-        public ITypedDataSource DataSource { get; set; }
+        public IReadOnlyList<IDataSource> DataSources { get; set; } = new List<IDataSource>();
+
+        /// <summary>
+        /// The first data source's own source; set, it becomes the model's one data source, under
+        /// the first one's id.
+        /// </summary>
+        public ITypedDataSource DataSource
+        {
+            get => DataSources.FirstOrDefault()?.UnderlyingDataSource;
+            set => DataSources = new List<IDataSource> { new DataSource { Id = DataSources.FirstOrDefault()?.Id, Type = value is IReferencedDatasource ? DataSourceType.Referenced : DataSourceType.Embedded, UnderlyingDataSource = value } };
+        }
 
         public ModelType Type { get; set; }
 
+        public IReadOnlyList<IDataPacket> DataPackets { get; set; } = new List<IDataPacket>();
+
         public IReadOnlyList<IIncrementalEntity> IncrementalEntities { get; set; }
+
+        public IReadOnlyList<ICalculatedExpression> CalculatedExpressions { get; set; }
     }
 
     internal sealed class EmbeddedDataSource : IEmbeddedDataSource

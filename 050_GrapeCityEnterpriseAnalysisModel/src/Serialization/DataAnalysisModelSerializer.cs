@@ -144,16 +144,21 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                         ContextType = f.ContextType
                     }).ToList(),
                 },
-                DataSource = JObject.FromObject(dataAnalysisModel.DataSource),
+                DataSources = dataAnalysisModel.DataSources.Select(ds => new SerializationModel.DataSource { Id = ds.Id, Type = ds.Type, UnderlyingDataSource = JObject.FromObject(ds.UnderlyingDataSource) }).ToList(),
+                DataPackets = Copy<DataPacket>(dataAnalysisModel.DataPackets),
+                IncrementalEntities = Copy<IncrementalEntity>(dataAnalysisModel.IncrementalEntities),
+                CalculatedExpressions = Copy<CalculatedExpression>(dataAnalysisModel.CalculatedExpressions),
                 Type = dataAnalysisModel.Type
             };
 
             return model;
         }
 
+        private static List<T> Copy<T>(IEnumerable<object> items) => items == null ? null : JArray.FromObject(items).ToObject<List<T>>();
+
         private static IDataAnalysisModel ConvertFromShadowModel(SerializationModel shadowModel)
         {
-            var ret = new DataAnalysisModel { Type = shadowModel.Type };
+            var ret = new DataAnalysisModel { Type = shadowModel.Type, DataPackets = shadowModel.DataPackets ?? new List<DataPacket>(), IncrementalEntities = shadowModel.IncrementalEntities ?? new List<IncrementalEntity>(), CalculatedExpressions = shadowModel.CalculatedExpressions };
 
             var model = new Model
             {
@@ -256,17 +261,21 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
             }
 
             ret.Model = model;
+            ret.DataSources = shadowModel.DataSources.SafeEnumerate().Select(ds => new DataSource { Id = ds.Id, Type = ds.Type, UnderlyingDataSource = ReadDataSource(ds.UnderlyingDataSource) }).ToList();
 
-            var sds = shadowModel.DataSource;
+            return ret;
+        }
 
+        private static ITypedDataSource ReadDataSource(JObject sds)
+        {
             if (sds != null)
             {
                 // A JSON object that has a DocumentId counts as a referenced source even when it
                 // also has a ConnectionString. An object with neither key is rejected with 96030.
-                // A null DataSource skips this block, so the result keeps no data source.
+                // A null source skips this block, so the data source keeps no source of its own.
                 if (sds["DocumentId"] is { } deferenced)
                 {
-                    ret.DataSource = new ReferencedDataSource
+                    return new ReferencedDataSource
                     {
                         DocumentId = deferenced.Value<string>(),
                         DocumentVersion = sds["DocumentVersion"]?.Value<int>()
@@ -274,7 +283,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                 }
                 else if (sds["ConnectionString"] is { } _)
                 {
-                    ret.DataSource = new EmbeddedDataSource
+                    return new EmbeddedDataSource
                     {
                         ConnectionString = sds["ConnectionString"]?.Value<string>(),
                         DatabaseVersion = sds["DatabaseVersion"]?.Value<string>(),
@@ -287,7 +296,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                 }
             }
 
-            return ret;
+            return null;
         }
 
         /// <summary>
@@ -298,9 +307,36 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
         {
             public SModel Model { get; set; }
 
-            public JObject DataSource { get; set; }
+            public List<DataSource> DataSources { get; set; }
+
+            public List<DataPacket> DataPackets { get; set; }
+
+            /// <summary>
+            /// The name the designer's model (063) gives DataPackets; read, never written.
+            /// </summary>
+            [JsonProperty("local_packets")]
+            private List<DataPacket> LocalPackets { set => DataPackets ??= value; }
+
+            public List<IncrementalEntity> IncrementalEntities { get; set; }
+
+            public List<CalculatedExpression> CalculatedExpressions { get; set; }
 
             public ModelType Type { get; set; }
+
+            public class DataSource
+            {
+                public string Id { get; set; }
+
+                public DataSourceType Type { get; set; }
+
+                public JObject UnderlyingDataSource { get; set; }
+
+                /// <summary>
+                /// The name the designer's model (063) gives UnderlyingDataSource; read, never written.
+                /// </summary>
+                [JsonProperty]
+                private JObject ConnectionInfo { set => UnderlyingDataSource ??= value; }
+            }
 
             public class SModel
             {

@@ -68,7 +68,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Builder.AutoMapping
             var model = new Model();
             var analysisModel = new DataAnalysisModel()
             {
-                DataSource = datasource.UnderlyingDataSource,
+                DataSources = new List<IDataSource> { datasource },
                 Model = model,
                 Type = modelType
             };
