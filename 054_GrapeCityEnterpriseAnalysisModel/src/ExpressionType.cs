@@ -56,12 +56,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Common
         ConstantFalse,
 
         /// <summary>
-        /// A name still to be resolved (identifier, property path, reference, variable).
+        /// A name still to be resolved (identifier, property path, reference).
         /// </summary>
         Ident,
         Property,
         Reference,
-        Variable,
 
         /// <summary>
         /// A value, a list of values, or a nested expression.
@@ -84,6 +83,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Common
         Literal = Constant,
         Func = Function,
         Param = Parameter,
+        Variable = Parameter,
         Binary = BinaryOperator,
         Unary = UnaryOperator,
         SingleOperate = UnaryOperator

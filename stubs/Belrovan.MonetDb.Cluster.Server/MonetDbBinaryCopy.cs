@@ -27,7 +27,7 @@ namespace Belrovan.MonetDb.Cluster.Server
 
         /// <summary>
         /// clob, double and tinyint column types as PostgreSQL knows them; the others (bigint,
-        /// timestamp, date, varchar) are the same in both.
+        /// boolean, timestamp, date, varchar) are the same in both.
         /// </summary>
         public static string TranslateColumnTypes(string sql)
         {
@@ -104,6 +104,7 @@ namespace Belrovan.MonetDb.Cluster.Server
             "bigint" => NpgsqlDbType.Bigint,
             "double precision" => NpgsqlDbType.Double,
             "smallint" => NpgsqlDbType.Smallint,
+            "boolean" => NpgsqlDbType.Boolean,
             "text" => NpgsqlDbType.Text,
             "character varying" => NpgsqlDbType.Varchar,
             "date" => NpgsqlDbType.Date,
@@ -113,7 +114,8 @@ namespace Belrovan.MonetDb.Cluster.Server
 
         /// <summary>
         /// One value in MonetDB's binary column layout, null for MonetDB's nil: NaN for double,
-        /// 0x80 for tinyint, the string "\x80", a date or timestamp with no valid month.
+        /// 0x80 for tinyint and boolean (one byte, 0 false, 1 true), the string "\x80", a date or
+        /// timestamp with no valid month.
         /// </summary>
         private static object Read(BinaryReader reader, NpgsqlDbType type)
         {
@@ -127,6 +129,9 @@ namespace Belrovan.MonetDb.Cluster.Server
                 case NpgsqlDbType.Smallint:
                     var tiny = reader.ReadSByte();
                     return tiny == sbyte.MinValue ? null : (short)tiny;
+                case NpgsqlDbType.Boolean:
+                    var flag = reader.ReadByte();
+                    return flag == 0x80 ? null : flag == 1;
                 case NpgsqlDbType.Date:
                     return ReadDate(reader, TimeSpan.Zero);
                 case NpgsqlDbType.Timestamp:

@@ -37,8 +37,8 @@ namespace AnalysisPlugin.Tests
             await using (var connection = new NpgsqlConnection(SalesConnection))
             {
                 await connection.OpenAsync();
-                await new NpgsqlCommand("create table sales (region text, amount numeric(10,2));" +
-                    "insert into sales values ('North', 10.5), ('South', 7), ('North', 4.5), ('West', 1.25);" +
+                await new NpgsqlCommand("create table sales (region text, amount numeric(10,2), in_stock boolean);" +
+                    "insert into sales values ('North', 10.5, true), ('South', 7, false), ('North', 4.5, null), ('West', 1.25, true);" +
                     "create table stores (id int primary key, region text); create table products (id int primary key, category text);" +
                     "create table orders (store_id int references stores, product_id int references products, amount numeric(10,2));" +
                     "insert into stores values (1, 'North'), (2, 'South'), (3, 'North'); insert into products values (1, 'Tea'), (2, 'Cake');" +
@@ -130,6 +130,9 @@ namespace AnalysisPlugin.Tests
         }
     }
 
+    // The classes over this fixture run one after another: each server's cluster client clears the
+    // data files of the machine's temp folder when it starts loading, those of a load running beside it too.
+    [Collection(nameof(ServerWithSales))]
     public class ServerModelTests : IClassFixture<ServerWithSales>
     {
         private readonly ServerWithSales _host;
@@ -157,7 +160,7 @@ namespace AnalysisPlugin.Tests
             // So the model holds its data source (the designer's database connection).
             var (created, saved) = await _host.SaveModelAsync(0, "sales");
             var entity = (JObject)Assert.Single((JArray)created.SelectToken("result.model.entities"));
-            Assert.Equal(new[] { "amount", "region" }, entity["attributes"].Select(a => (string)a["name"]).OrderBy(a => a));
+            Assert.Equal(new[] { "amount", "in_stock", "region" }, entity["attributes"].Select(a => (string)a["name"]).OrderBy(a => a));
 
             // Answered by the model in direct mode from the table.
             var rows = await QueryTotalsAsync((string)saved.SelectToken("result.newDocumentId"), entity);
@@ -226,6 +229,10 @@ namespace AnalysisPlugin.Tests
                 while (await reader.ReadAsync()) expected.Add((reader.GetString(0), reader.GetDecimal(1)));
             }
             Assert.Equal(expected, await QueryTotalsAsync(modelId, entity));
+
+            // By the boolean column too, its nil read as null.
+            var byStock = await _host.QueryAsync(modelId, "EVALUATE SUMMARIZECOLUMNS('sales'[in_stock], \"total\", SUM('sales'[amount]))");
+            Assert.Equal(new (bool?, decimal)[] { (null, 4.5m), (false, 7m), (true, 11.75m) }, byStock.Select(r => ((JObject)r).PropertyValues().ToArray()).Select(v => ((bool?)v[0], (decimal)v[1])).OrderBy(r => r));
         }
 
         /// <summary>The cached tables and columns of a model's schema on the cluster node.</summary>

@@ -34,20 +34,21 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
     }
 
     /// <summary>
-    /// What an attribute's Binding names: a column of the entity (Native, Column, StorageColumn),
-    /// a member of an embedded data packet (Embedded, DataMember), or a SQL expression.
+    /// What an attribute's Binding names: a column of the entity (Native, Column, StorageColumn;
+    /// Embedded, a column of the entity's cached copy), a member of an embedded data packet
+    /// (DataMember), or a SQL expression.
     /// </summary>
     public enum AttributeBindingType
     {
         Native,
         DataMember,
-        Embedded,
         Expression,
 
         Column = Native,
         StorageColumn = Native,
         NativeAttribute = Native,
-        Database = Native
+        Database = Native,
+        Embedded = Native
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ using Grapecity.Enterprise.Scheduler.Facade.Servicing.Schedule;
 using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
 using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities;
 using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Models;
+using GrapeCity.Enterprise.Server.AnalysisModel.Exceptions;
 using GrapeCity.Enterprise.Storage.Facade;
 using Microsoft.Extensions.Logging;
 using Document = Grapecity.Enterprise.Server.Storage.Document;
@@ -67,7 +68,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.CacheMode
                     dataModel = await session.GetAttachmentContentAsync<Document, IDataAnalysisModel>(doc);
                 }
 
-                await _cacheFactory.ReloadData(
+                var reloaded = await _cacheFactory.ReloadData(
                     new ModelId
                     {
                         ModelDocumentId = modelDocId,
@@ -79,7 +80,19 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.CacheMode
                     users: task.Claims,
                     rebuild: task.Options.GetValue("rebuild", false));
                 _logger?.LogInformation("Reloaded the cache of data model '{id}'.", modelDocId);
-                return task.CreateSuccessResponse();
+                // Each entity's result under its id, as the batch rebuild reads them: its row count, or
+                // a TaskError with the code its exception carries (ReloadDataFailed when it has none).
+                var response = task.CreateSuccessResponse();
+                foreach (var entity in reloaded.EntityResults)
+                {
+                    response.Result[entity.Entity.Id] = entity.IsCompletedSuccessfully ? (object)entity.RowCount : new TaskError
+                    {
+                        ErrorCode = entity.Exception?.Data["_errorCode"] as int? ?? AnalysisControllerException.ControllerErrorCodes.ReloadDataFailed,
+                        Message = entity.Exception?.Message,
+                        Exception = entity.Exception?.ToString()
+                    };
+                }
+                return response;
             }
             catch (OperationCanceledException)
             {
