@@ -53,7 +53,7 @@ namespace DatasetPlugins.Tests
     /// Jobs the licence refuses on a fresh server, each begun just behind its check through the
     /// class the program calls once the check has passed, taken from the program's own services.
     /// </summary>
-    public class BehindTheLicenceTests : IClassFixture<InProcessServerWithSalesDb>
+    public partial class BehindTheLicenceTests : IClassFixture<InProcessServerWithSalesDb>
     {
         private readonly InProcessServerWithSalesDb _host;
 
