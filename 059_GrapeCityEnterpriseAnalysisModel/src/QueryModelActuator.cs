@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Common;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.DQL;
@@ -305,14 +306,21 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             }
             if (item.Value is QueryColumn column)
             {
+                ExpressionItem read;
                 if (entity == null || !SameTable(column.Table, table))
                 {
-                    return column is CalculatedColumn calculated && calculated.QueryContext != null
+                    read = column is CalculatedColumn calculated && calculated.QueryContext != null
                         ? throw new NotSupportedException($"A measure column '{column.Name}' read from another query table is not supported.")
                         : Replace(column.QueryItem, entity, table);
                 }
-                var index = table.QueryColumns.ToList().FindIndex(c => ReferenceEquals(c, column));
-                return new ExpressionItem(entity.Name + ".c" + (index < 0 ? table.QueryColumns.ToList().FindIndex(c => c.Equals(column)) : index), ExpressionType.Attribute);
+                else
+                {
+                    var index = table.QueryColumns.ToList().FindIndex(c => ReferenceEquals(c, column));
+                    read = new ExpressionItem(entity.Name + ".c" + (index < 0 ? table.QueryColumns.ToList().FindIndex(c => c.Equals(column)) : index), ExpressionType.Attribute);
+                }
+                // A sort key (a window function's order argument) keeps its direction.
+                read.IsASC = item.IsASC;
+                return read;
             }
             var copy = new ExpressionItem(item.Value, item.Type, item.Arguments.Select(argument => Replace(argument, entity, table)));
             copy.IsASC = item.IsASC;
@@ -358,7 +366,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             }
             if (item.Arguments.Count == 0)
             {
-                return _modelContext.GetEntity(item.GetEntityName())?.GetAttribute(item.Value?.ToString().LastName())?.TypeName ?? typeof(object);
+                // A calculated column of a model entity (a date part) has no CLR type; its data type names one.
+                var attribute = _modelContext.GetEntity(item.GetEntityName())?.GetAttribute(item.Value?.ToString().LastName());
+                return attribute?.TypeName is { } type && type != typeof(object) ? type
+                    : attribute == null || attribute.DataType == DataType.Unidentified ? typeof(object) : attribute.DataType.ToSystemType() ?? typeof(object);
             }
             return item.Arguments.Select(TypeOf).FirstOrDefault(type => type != typeof(object)) ?? typeof(object);
         }

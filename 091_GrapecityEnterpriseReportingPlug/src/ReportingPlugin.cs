@@ -52,6 +52,23 @@ namespace Grapecity.Enterprise.Reporting.Plugin
                 typeof(Collections.ExportSettingTemplateEntity),
                 typeof(Collections.UserFunctionEntity),
             };
+            // The keys the plug-in reads as "reports:reporting:<key>" (Utils, the export, report list and
+            // designer); the caching settings are the SystemCachingSettings JSON, off until an admin sets them.
+            Settings = new[]
+            {
+                new SettingsGroup
+                {
+                    Key = "reporting",
+                    Name = "Reporting Settings",
+                    Properties = new[]
+                    {
+                        new PropertyDescriptor("Caching Settings", "string", "cachingSettings") { DefaultValue = System.Text.Json.JsonSerializer.Serialize(new SystemCachingSettings()) },
+                        new PropertyDescriptor("Hide Blank Page Report", "bool", "hideBlankPageReport") { DefaultValue = false },
+                        new PropertyDescriptor("Hide Blank RDL Report", "bool", "hideBlankRDLReport") { DefaultValue = false },
+                        new PropertyDescriptor("Enable Chart Wizard", "bool", "enableChartWizard") { DefaultValue = false },
+                    }
+                },
+            };
         }
 
         public void ConfigureServices(IServiceCollection services, IConfiguration configuration)

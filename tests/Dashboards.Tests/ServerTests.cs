@@ -138,7 +138,7 @@ namespace Dashboards.Tests
             await AdminCommandAsync($"drop database if exists {_clusterDatabase} with (force)");
         }
 
-        private static async Task AdminCommandAsync(string sql)
+        protected static async Task AdminCommandAsync(string sql)
         {
             await using var admin = new NpgsqlConnection(ServerProcess.Admin);
             await admin.OpenAsync();
@@ -163,11 +163,11 @@ namespace Dashboards.Tests
             var png = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 7, 7 };
             var (id, document) = (await _host.UploadAsync(("logo.png", "image/png", png)))["logo"];
 
-            Assert.Equal("image", (string)document["documentType"]);
+            Assert.Equal("image/png", (string)document["documentType"]);
             Assert.Equal("image/png", (string)document["contentType"]);
             Assert.True((bool)document["isResource"]);
 
-            var listed = await _host.GraphQlAsync("{ documents(types: \"image\") { id } resources { name documents(filterbytype: \"image\") { id } } }");
+            var listed = await _host.GraphQlAsync("{ documents(types: \"image/png\") { id } resources { name documents(filterbytype: \"image/png\") { id } } }");
             Assert.Contains(id, listed.SelectTokens("data.documents[*].id").Select(t => (string)t));
             var resources = Assert.Single((JArray)listed.SelectToken("data.resources"));
             Assert.Equal("sharedResources", (string)resources["name"]);

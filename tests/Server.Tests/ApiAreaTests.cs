@@ -191,7 +191,7 @@ namespace Server.Tests
         [Fact]
         public async Task GraphQlQueriesAndMutationsWorkOnTheUploadedDocumentsAndADuplicateTagIsRefused()
         {
-            var root = await GraphQl(_f.Admin, "{ me { name } plugins { key } documents(types:\"image\") { id } searchDocuments(name:\"BLU\") { id } "
+            var root = await GraphQl(_f.Admin, "{ me { name } plugins { key } documents(types:\"image/png\") { id } searchDocuments(name:\"BLU\") { id } "
                 + $"document(id:\"{_f.Red}\") {{ title }} roles(all:true) {{ name }} resources {{ name }} languages {{ languageCode }} "
                 + $"systemStatistics {{ documents {{ key count }} }} validatePermission(documentId:\"{_f.Red}\", role:\"Everyone\") {{ documentId }} }}");
             var data = root.GetProperty("data");
@@ -227,12 +227,12 @@ namespace Server.Tests
             // soft delete, restore, then delete for good
             string Deleted(JsonElement r) => string.Join(",", r.GetProperty("data").GetProperty("documents").EnumerateArray().Select(d => d.GetProperty("id").GetString()));
             await GraphQl(_f.Admin, $"mutation {{ deleteDocument(documentId:\"{copy}\") {{ deleted_id }} }}");
-            Assert.Contains(copy, Deleted(await GraphQl(_f.Admin, "{ documents(types:\"image\", deleted:true) { id } }")));
+            Assert.Contains(copy, Deleted(await GraphQl(_f.Admin, "{ documents(types:\"image/png\", deleted:true) { id } }")));
             await GraphQl(_f.Admin, $"mutation {{ restoreDocument(documentId:\"{copy}\") {{ restored_id }} }}");
-            Assert.Contains(copy, Deleted(await GraphQl(_f.Admin, "{ documents(types:\"image\") { id } }")));
+            Assert.Contains(copy, Deleted(await GraphQl(_f.Admin, "{ documents(types:\"image/png\") { id } }")));
             await GraphQl(_f.Admin, $"mutation {{ a: deleteDocument(documentId:\"{copy}\") {{ deleted_id }} }}");
             await GraphQl(_f.Admin, $"mutation {{ b: deleteDocument(documentId:\"{copy}\", permanent:true) {{ deleted_id }} }}");
-            Assert.DoesNotContain(copy, Deleted(await GraphQl(_f.Admin, "{ documents(types:\"image\", deleted:true) { id } }")));
+            Assert.DoesNotContain(copy, Deleted(await GraphQl(_f.Admin, "{ documents(types:\"image/png\", deleted:true) { id } }")));
 
             // publish, approve and reject name what they cannot find
             var publish = await GraphQl(_f.Admin, "mutation { publish(draftId:\"nope\") doReject(publishRequestId:\"nope\", commit:\"no\") }");
@@ -277,7 +277,7 @@ namespace Server.Tests
             var systemPackage = await system.Content.ReadAsByteArrayAsync();
             var imported = await Ok(await _f.FreshAdmin.PostAsync("/system/api/import?docSuffix=_sys", new ByteArrayContent(systemPackage)));
             Assert.EndsWith("_sys", imported.GetProperty("data")[0].GetProperty("doc").GetProperty("title").GetString());
-            var fresh = await GraphQl(_f.FreshAdmin, "{ documents(types:\"image\") { id } }");
+            var fresh = await GraphQl(_f.FreshAdmin, "{ documents(types:\"image/png\") { id } }");
             Assert.Equal(3, fresh.GetProperty("data").GetProperty("documents").GetArrayLength());
 
             var wrongName = new ByteArrayContent(package);

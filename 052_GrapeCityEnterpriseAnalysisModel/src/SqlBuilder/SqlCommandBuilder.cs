@@ -181,7 +181,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.SqlBuilder
                 case SqlCustomColumn custom:
                     return Describe(custom.UnderlayingField);
                 case SqlSortExpression sort:
-                    return Describe(sort.Expression);
+                    // A sort key of a window function's ORDER BY, with its direction.
+                    var key = Describe(sort.Expression);
+                    key.SqlExpression += sort.Direction == SortDirection.Descending ? " DESC" : string.Empty;
+                    return key;
                 case SqlNull _:
                     return new SqlExpressionDescriptor("NULL", field.DataType, true);
                 default:

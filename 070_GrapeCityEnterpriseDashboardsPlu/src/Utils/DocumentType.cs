@@ -32,7 +32,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Utils
                 case "cdst":
                 case "sdst":
                 case "pdst":
-                case "modelx":
+                case "smdsc":
                     return DocumentType.Dataset;
                 case "geoJson":
                     return DocumentType.GeoJson;

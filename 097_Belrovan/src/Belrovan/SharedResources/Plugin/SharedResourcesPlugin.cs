@@ -20,12 +20,16 @@ namespace Belrovan.SharedResources.Plugin
     public class SharedResourcesPlugin : ServerPlugin
     {
         public static readonly DocumentType ThemeDocType = new DocumentType("theme", "Theme", "Report and dashboard theme", "mdi mdi-palette", new[] { "rdlx-theme" }, containsResource: true);
-        public static readonly DocumentType ImageDocType = new DocumentType("image", "Image", "Image", "mdi mdi-image", new[] { "png", "jpg", "jpeg", "gif", "bmp", "svg" }, containsResource: true);
+        // Images and fonts are stored under their media type ("image/png", "font/ttf"), as the font route,
+        // the URL checker, audit log and permission code read them.
+        public static readonly DocumentType[] ImageDocTypes = new[] { ("png", new[] { "png" }), ("jpeg", new[] { "jpg", "jpeg" }), ("gif", new[] { "gif" }), ("bmp", new[] { "bmp" }), ("svg", new[] { "svg" }) }
+            .Select(t => new DocumentType("image/" + t.Item1, "Image", "Image", "mdi mdi-image", t.Item2, containsResource: true)).ToArray();
         public static readonly DocumentType VisualDocType = new DocumentType("visual", "Custom Visualization", "Custom visual", "mdi mdi-chart-bubble", containsResource: true);
         public static readonly DocumentType GeoJsonDocType = new DocumentType("geoJson", "Map Data", "GeoJSON map data", "mdi mdi-map", new[] { "geojson" }, containsResource: true);
         public static readonly DocumentType HierarchyDocType = new DocumentType("hierarchy", "Hierarchy", "Map hierarchy", "mdi mdi-file-tree", containsResource: true);
         public static readonly DocumentType FloorPlanDocType = new DocumentType("floorPlan", "Floor Plan", "Floor plan", "mdi mdi-floor-plan", new[] { "floorPlan" }, containsResource: true);
-        public static readonly DocumentType FontDocType = new DocumentType("font", "Font", "Font", "mdi mdi-format-font", new[] { "ttf", "otf", "woff", "woff2", "eot", "svg", "webfont" }, containsResource: true);
+        public static readonly DocumentType[] FontDocTypes = new[] { "ttf", "otf", "woff", "woff2", "eot", "svg", "webfont" }
+            .Select(ext => new DocumentType("font/" + ext, "Font", "Font", "mdi mdi-format-font", new[] { ext }, containsResource: true)).ToArray();
         public static readonly DocumentType LanguageResourceType = new DocumentType("lr", "Language Resource", "Language resource", "mdi mdi-translate", new[] { "csv" }, containsResource: true);
         public static readonly DocumentType WebPageDocType = new DocumentType("wbp", "Web Page", "Web page", "mdi mdi-web");
 
@@ -33,11 +37,8 @@ namespace Belrovan.SharedResources.Plugin
         {
             Description = "Shared resources: themes, images, custom visuals, map data, floor plans, fonts, language resources and web pages";
             IconCssClass = "mdi mdi-folder-multiple-image";
-            DocumentTypes = new[]
-            {
-                ThemeDocType, ImageDocType, VisualDocType, GeoJsonDocType, HierarchyDocType,
-                FloorPlanDocType, FontDocType, LanguageResourceType, WebPageDocType
-            };
+            DocumentTypes = new[] { ThemeDocType }.Concat(ImageDocTypes).Concat(new[] { VisualDocType, GeoJsonDocType, HierarchyDocType, FloorPlanDocType })
+                .Concat(FontDocTypes).Concat(new[] { LanguageResourceType, WebPageDocType }).ToArray();
             StorageCollections = new[] { typeof(Visual), typeof(Image), typeof(GeoJson) };
             // The server marks uploaded documents of these types as resources (Document.IsResource).
             ResourceCollections = new[] { new ResourceDescriptor(Key, DocumentTypes.Where(t => t.ContainsResource).Select(t => t.Key).ToList()) { IconCssClass = IconCssClass } };
@@ -46,6 +47,7 @@ namespace Belrovan.SharedResources.Plugin
         public void ConfigureServices(IServiceCollection services, IConfiguration configuration)
         {
             services.AddScoped<ILanguageResourceService, LanguageResourceService>();
+            services.AddSingleton<ICustomVisualService, CustomVisualService>();
         }
 
         /// <summary>
