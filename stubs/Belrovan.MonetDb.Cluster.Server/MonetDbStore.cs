@@ -2,6 +2,8 @@
 // PostgreSQL through Npgsql (MonetDB column types and COPY BINARY INTO through MonetDbBinaryCopy),
 // and the schema/table meta is read from its information_schema. MonetDB's own catalog
 // (sys.schemas, sys.tables, sys.columns) is given as views over PostgreSQL's (CreateCatalog).
+using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -87,13 +89,22 @@ create or replace view sys.columns as select attname::text as name, attrelid::bi
         }
 
         /// <summary>
-        /// User schemas (system and default schemas, and the catalog's sys, left out) with their base tables.
+        /// When each table (by schema and name) was first seen with its current oid and row count:
+        /// a load or reload (which renames its new table into place) changes one of them.
+        /// </summary>
+        private readonly ConcurrentDictionary<(string, string), (long Oid, long Rows, DateTime Time)> _lastUpdates = new();
+
+        /// <summary>
+        /// User schemas (system and default schemas, and the catalog's sys, left out) with their base
+        /// tables, each with its row count and last update.
         /// </summary>
         public async Task<MonetDbMeta> LoadMetaAsync(CancellationToken token)
         {
             await using var conn = new NpgsqlConnection(_connectionString);
             await conn.OpenAsync(token).ConfigureAwait(false);
-            await using var cmd = new NpgsqlCommand(@"SELECT s.schema_name, t.table_name
+            await using var cmd = new NpgsqlCommand(@"SELECT s.schema_name, t.table_name, CASE WHEN t.table_name IS NOT NULL THEN
+  (xpath('/row/c/text()', query_to_xml(format('SELECT count(*) AS c FROM %I.%I', s.schema_name, t.table_name), false, true, '')))[1]::text::bigint END,
+  CASE WHEN t.table_name IS NOT NULL THEN format('%I.%I', s.schema_name, t.table_name)::regclass::oid::bigint END
 FROM information_schema.schemata s
 LEFT JOIN information_schema.tables t ON t.table_schema = s.schema_name AND t.table_type = 'BASE TABLE'
 WHERE s.schema_name NOT LIKE 'pg\_%' AND s.schema_name NOT IN ('information_schema', 'public', 'sys')
@@ -111,7 +122,12 @@ ORDER BY s.schema_name, t.table_name", conn);
                     }
                     if (!reader.IsDBNull(1))
                     {
-                        tables.Add(new MonetDbTableMeta { Name = reader.GetString(1) });
+                        var (name, rows, oid) = (reader.GetString(1), reader.GetInt64(2), reader.GetInt64(3));
+                        if (!_lastUpdates.TryGetValue((schema, name), out var last) || last.Oid != oid || last.Rows != rows)
+                        {
+                            _lastUpdates[(schema, name)] = last = (oid, rows, DateTime.UtcNow);
+                        }
+                        tables.Add(new MonetDbTableMeta { Name = name, RowCount = rows, LastUpdate = last.Time });
                     }
                 }
             }

@@ -14,6 +14,7 @@ using Grapecity.Enterprise.MonetDb.Cluster.Common.Confirms;
 using Grapecity.Enterprise.MonetDb.Cluster.Common.Errors;
 using Grapecity.Enterprise.MonetDb.Cluster.Common.Messages;
 using Grapecity.Enterprise.MonetDb.Cluster.Common.Model;
+using Npgsql;
 
 namespace Belrovan.MonetDb.Cluster.Server
 {
@@ -24,6 +25,7 @@ namespace Belrovan.MonetDb.Cluster.Server
 
         private readonly ILoggingAdapter _logger;
         private readonly MonetDbStore _store;
+        private readonly IActorRef _self;
         private readonly ExclusiveLocks _locks;
         private readonly ScheduleAcks _acks;
         /// <summary>
@@ -56,6 +58,7 @@ namespace Belrovan.MonetDb.Cluster.Server
         {
             _logger = Context.GetLogger();
             _store = store;
+            _self = Self;
             _locks = locks;
             _acks = new ScheduleAcks();
             _running = new ConcurrentDictionary<string, CancellationTokenSource>();
@@ -80,10 +83,13 @@ namespace Belrovan.MonetDb.Cluster.Server
 
             Receive<AckMessage>(ack => _acks.Complete(ack.ID));
 
+            // A node reports its changed tables (and their row counts) to the client after each
+            // DDL or write command, as the client keeps the meta it is sent.
             Receive<Server_DDLCommandMessage>(msg =>
                 Run(msg, async token =>
                 {
                     await _store.ExecuteAsync(msg.Command, token).ConfigureAwait(false);
+                    await PushMetaAsync(msg.Caller, token).ConfigureAwait(false);
                     return msg.CreateSuccessResult<Server_DDLCommandResultMessage>();
                 }));
 
@@ -91,6 +97,7 @@ namespace Belrovan.MonetDb.Cluster.Server
                 Run(msg, async token =>
                 {
                     await _store.ExecuteAsync(msg.Command, token).ConfigureAwait(false);
+                    await PushMetaAsync(msg.Caller, token).ConfigureAwait(false);
                     return msg.CreateSuccessResult<Server_WriteCommandResultMessage>();
                 }));
 
@@ -122,19 +129,11 @@ namespace Belrovan.MonetDb.Cluster.Server
                 }));
 
             Receive<Server_NeedReloadMetaCommandMessage>(msg =>
-            {
-                var self = Self;
-                var target = msg.ForceReloadOn ?? msg.Caller;
                 Run(msg, async token =>
                 {
-                    var meta = await _store.LoadMetaAsync(token).ConfigureAwait(false);
-                    if (target != null)
-                    {
-                        self.Tell(new PushMetaMessage { Target = target, Meta = meta });
-                    }
+                    await PushMetaAsync(msg.ForceReloadOn ?? msg.Caller, token).ConfigureAwait(false);
                     return msg.CreateSuccessResult<Server_NeedReloadMetaCommandResultMessage>();
-                });
-            });
+                }));
 
             Receive<PushMetaMessage>(push =>
             {
@@ -219,6 +218,26 @@ namespace Belrovan.MonetDb.Cluster.Server
         {
             public IActorRef Target { get; set; }
             public MonetDbMeta Meta { get; set; }
+        }
+
+        /// <summary>
+        /// Loads the node's meta and sends it to the target (through this actor, which waits for its ack).
+        /// Meta that cannot be read now (a table dropped while it is counted) is sent after the next command.
+        /// </summary>
+        private async Task PushMetaAsync(IActorRef target, CancellationToken token)
+        {
+            try
+            {
+                var meta = await _store.LoadMetaAsync(token).ConfigureAwait(false);
+                if (target != null)
+                {
+                    _self.Tell(new PushMetaMessage { Target = target, Meta = meta });
+                }
+            }
+            catch (PostgresException e)
+            {
+                _logger.Warning("meta not reported: {cause}", e.Message);
+            }
         }
 
         private void TryLock(RetryLockMessage retry)

@@ -222,13 +222,22 @@ namespace AnalysisPlugin.Tests
 
             // The model queried in cache mode gives the totals SQL gives on the source table.
             var expected = new List<(string, decimal)>();
+            long count;
             await using (var connection = new NpgsqlConnection(_host.SalesConnection))
             {
                 await connection.OpenAsync();
+                count = (long)await new NpgsqlCommand("select count(*) from sales", connection).ExecuteScalarAsync();
                 await using var reader = await new NpgsqlCommand("select region, sum(amount) from sales group by region order by region", connection).ExecuteReaderAsync();
                 while (await reader.ReadAsync()) expected.Add((reader.GetString(0), reader.GetDecimal(1)));
             }
             Assert.Equal(expected, await QueryTotalsAsync(modelId, entity));
+
+            // The designer's list of the cached entities: the loaded entity with the source table's row count.
+            var infos = JObject.Parse(await _host.Admin.GetStringAsync($"api/analysis/cachemode/{modelId}/entities"));
+            var info = Assert.Single((JArray)infos.SelectToken("result.infos") ?? new JArray(), i => (string)i["entityId"] == (string)entity["id"]);
+            Assert.Equal(((string)entity["name"], count, true), ((string)info["entityName"], (long)info["rowCount"], (DateTime?)info["lastUpdate"] != null));
+            var used = JObject.Parse(await _host.Admin.GetStringAsync($"api/analysis/cachemode/getUsedEntities/{modelId}"));
+            Assert.Equal((string)entity["id"], (string)used.SelectToken("result.usedEntities[0].id"));
 
             // By the boolean column too, its nil read as null.
             var byStock = await _host.QueryAsync(modelId, "EVALUATE SUMMARIZECOLUMNS('sales'[in_stock], \"total\", SUM('sales'[amount]))");
