@@ -71,12 +71,12 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         /// </summary>
         [EnumMember(Value = "var")]
         VAR,
+        UserDefinedMeasure,
 
         Measure = measure,
         CalculatedColumn = calculatedColumn,
         // The kind an attribute has when the JSON names none.
         Default = measure,
-        UserDefinedMeasure = measure,
         Column = calculatedColumn
     }
 
