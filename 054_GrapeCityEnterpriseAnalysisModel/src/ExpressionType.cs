@@ -71,7 +71,6 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Common
         FUNCTION,
         WHERE_FILTER,
         NUMBER,
-        ATTRIBUTE_WHERE,
         PARAMETER,
         STRING,
         BOOLEAN,
@@ -79,6 +78,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Common
         // Other spellings of the same kinds.
         Column = Attribute,
         COLUMN = Attribute,
+        ATTRIBUTE_WHERE = Attribute,
         Const = Constant,
         Literal = Constant,
         Func = Function,

@@ -8,7 +8,7 @@ using Xunit;
 namespace AnalysisPlugin.Tests
 {
     [Collection(nameof(ServerWithSales))]
-    public class FilterAndRebuildTests : IClassFixture<ServerWithSales>
+    public partial class FilterAndRebuildTests : IClassFixture<ServerWithSales>
     {
         private readonly ServerWithSales _host;
 

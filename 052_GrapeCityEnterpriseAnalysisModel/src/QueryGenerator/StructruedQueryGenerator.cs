@@ -366,6 +366,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.QueryGenerator
                     return Convert.ToDateTime(value, CultureInfo.InvariantCulture);
                 case DataType.Double:
                     return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+                case DataType.Number:
                 case DataType.Decimal:
                     return Convert.ToDecimal(value, CultureInfo.InvariantCulture);
                 case DataType.Long:
@@ -484,7 +485,6 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.QueryGenerator
                     return expression;
 
                 case ExpressionType.ATTRIBUTE_WHERE:
-                case ExpressionType.Attribute:
                 case ExpressionType.Property:
                 case ExpressionType.Reference:
                     var (_, attrExpr) = this.CtrateAttributeExpression(entity, expressionItem);
