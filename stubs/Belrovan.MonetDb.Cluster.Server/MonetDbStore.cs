@@ -32,6 +32,9 @@ namespace Belrovan.MonetDb.Cluster.Server
         /// MonetDB's catalog tables, as views over PostgreSQL's catalog with the columns the
         /// program's MonetDB SQL reads (names, ids and the system flag), so that SQL, which reads
         /// them over MAPI on a node, runs unchanged; PostgreSQL has no sys schema of its own.
+        /// With them MonetDB's date-part functions that the MonetDB formatter (064) writes for a
+        /// model's date parts (a date argument is cast to timestamp; second keeps its fraction, as in
+        /// MonetDB).
         /// </summary>
         public void CreateCatalog()
         {
@@ -42,7 +45,14 @@ create or replace view sys.schemas as select oid::bigint as id, nspname::text as
 create or replace view sys.tables as select c.oid::bigint as id, c.relname::text as name, c.relnamespace::bigint as schema_id,
   n.nspname in ('pg_catalog', 'information_schema', 'sys') as system
   from pg_class c join pg_namespace n on n.oid = c.relnamespace where c.relkind in ('r', 'p', 'v');
-create or replace view sys.columns as select attname::text as name, attrelid::bigint as table_id from pg_attribute where attnum > 0 and not attisdropped;", conn);
+create or replace view sys.columns as select attname::text as name, attrelid::bigint as table_id from pg_attribute where attnum > 0 and not attisdropped;
+create or replace function ""year""(timestamp) returns int language sql immutable as 'select extract(year from $1)::int';
+create or replace function quarter(timestamp) returns int language sql immutable as 'select extract(quarter from $1)::int';
+create or replace function ""month""(timestamp) returns int language sql immutable as 'select extract(month from $1)::int';
+create or replace function ""day""(timestamp) returns int language sql immutable as 'select extract(day from $1)::int';
+create or replace function ""hour""(timestamp) returns int language sql immutable as 'select extract(hour from $1)::int';
+create or replace function ""minute""(timestamp) returns int language sql immutable as 'select extract(minute from $1)::int';
+create or replace function ""second""(timestamp) returns decimal(9,6) language sql immutable as 'select extract(second from $1)::decimal(9,6)';", conn);
             cmd.ExecuteNonQuery();
         }
 
