@@ -24,6 +24,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataAnalysisModelAdapter
         private IDataAnalysisModel _dataModeldefine;
         private EntityPathManager _pathManager;
         SyntaxProvider _syntaxProvider;
+        Func<string, IEnumerable<IEnumerable<string>>> _decompress;
 
         /// <summary>
         /// 构造。
@@ -49,6 +50,18 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataAnalysisModelAdapter
             _pathManager = new EntityPathManager(this, this._pathFinder);
             // Must run after _dataSource is set, because Provider reads it.
             _syntaxProvider = SyntaxProviderFactory.GetSyntaxProvider(Provider);
+        }
+
+        /// <summary>
+        /// 构造。
+        /// </summary>
+        /// <param name="decompress">本地实体数据解压</param>
+        /// <param name="dataModel">分析模型</param>
+        /// <param name="pathFinder">路径查找器</param>
+        /// <param name="loggerFactory">loggerFactory</param>
+        public AnalysisModelContext(Func<string, IEnumerable<IEnumerable<string>>> decompress, IDataAnalysisModel dataModel, IPathFinder pathFinder, ILoggerFactory loggerFactory = null) : this(dataModel, pathFinder, loggerFactory)
+        {
+            _decompress = decompress;
         }
 
         /// <inheritdoc />
@@ -113,10 +126,16 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataAnalysisModelAdapter
             }
 
             IEntity entity = null;
-            // Anything not bound to a table is treated as custom SQL.
+            // Anything not bound to a table is treated as custom SQL; a local entity's SQL reads the
+            // table its data is put in (or, where the database has none, the data itself).
             if (tblRes.BindingType == EntityBindingType.Table)
             {
                 entity = new Entity(enityName, tblRes, _syntaxProvider);
+            }
+            else if (tblRes.BindingType == EntityBindingType.LocalCache && _syntaxProvider.LocalEntityGenerator is { } generator)
+            {
+                var dataPacket = _decompress == null ? null : _dataModeldefine.DataPackets.FirstOrDefault(p => p.Id == tblRes.Binding)?.ConvertToLocalDataPacket(_decompress);
+                entity = new CustomSqlEntity(enityName, tblRes, _syntaxProvider, generator.QueryTextSql(tblRes.ConvertToLocalEntity(), dataPacket));
             }
             else // CustomSql
             {

@@ -6,8 +6,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataAnalysisModelAdapter
 {
     class CustomSqlEntity : Entity, IQueryEntity
     {
-        internal CustomSqlEntity(string entityName, GrapeCity.Enterprise.Analysis.Modeling.Abstractions.IEntity entity, SyntaxProvider syntaxProvider) : base(entityName, entity, syntaxProvider)
+        private readonly string _queryText;
+
+        internal CustomSqlEntity(string entityName, GrapeCity.Enterprise.Analysis.Modeling.Abstractions.IEntity entity, SyntaxProvider syntaxProvider, string queryText = null) : base(entityName, entity, syntaxProvider)
         {
+            _queryText = queryText;
         }
 
         /// <summary>
@@ -17,8 +20,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataAnalysisModelAdapter
         public override string DbTableName => Name;
 
         /// <summary>
-        /// The SQL comes from the model entity's binding.
+        /// The SQL given, or else the model entity's binding.
         /// </summary>
-        public string QueryText { get => _entity.Binding; }
+        public string QueryText { get => _queryText ?? _entity.Binding; }
     }
 }

@@ -53,7 +53,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
 
     /// <summary>
     /// What an entity's Binding names: a database table (Native, Table), a SQL query, a member of
-    /// an embedded data packet, a calculated table, a local (uploaded) table or an incremental one.
+    /// an embedded data packet (a local, uploaded, table), a calculated table or an incremental one.
     /// </summary>
     public enum EntityBindingType
     {
@@ -61,14 +61,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
         Query,
         DataMember,
         Calculated,
-        LocalCache,
         Incremental,
 
         Table = Native,
         DatabaseTable = Native,
         Database = Native,
         Sql = Query,
-        Embedded = DataMember
+        Embedded = DataMember,
+        LocalCache = DataMember
     }
 
     /// <summary>

@@ -126,7 +126,9 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.Query
         private BuildResult BuildWithDAXEngine(string query, IDataAnalysisModel dataModel, IEnumerable<Claim> claims)
         {
             var pathFinder = ModelHelper.CreatePathFinder(dataModel.Model);
-            var modelContext = new AnalysisModelContext(dataModel, pathFinder, _loggerFactory);
+            var modelContext = new AnalysisModelContext(
+                _entityCompressor.DecompressLocalEntityData,
+                dataModel, pathFinder, _loggerFactory);
 
             var securityFilterBuilder = new SecurityFilterBuilder(modelContext);
             var securityFilter = securityFilterBuilder.Build(dataModel.Model.SecurityFilters, new GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.ContextValueProvider(claims));

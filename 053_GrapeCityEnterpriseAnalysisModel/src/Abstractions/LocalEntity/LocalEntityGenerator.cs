@@ -147,8 +147,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions.LocalEntity
                 $"{GetTemporaryTableName(entity.Id)}");
             sb.AppendLine("( ");
             // Every column is nullable, and an attribute type missing from _typeMapping throws
-            // KeyNotFoundException.
-            var attrs = entity.Attributes.Select(a => IdentifiersFormat(a.Binding) + " " + GetDatabaseType(a.CLRDataTypeName) + " NULL");
+            // KeyNotFoundException. An attribute's binding is its column name already quoted.
+            var attrs = entity.Attributes.Select(a => a.Binding + " " + GetDatabaseType(a.CLRDataTypeName) + " NULL");
             sb.AppendLine(String.Join(',', attrs));
             sb.AppendLine(" ); ");
             return sb.ToString();

@@ -783,7 +783,7 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
         var preprocessor = new CalculatedColumnPreprocessor(_compressor.DecompressLocalEntityData);
         preprocessor.Process(dataModel, pathFinder, queryModel, extensiveConfigs);
 
-        var modelContext = new AnalysisModelContext(dataModel, pathFinder, _loggerFactory);
+        var modelContext = new AnalysisModelContext(_compressor.DecompressLocalEntityData, dataModel, pathFinder,  _loggerFactory);
         var filterBuilder = new SecurityFilterBuilder(modelContext);
         var filters = filterBuilder.Build(dataModel.Model.SecurityFilters, _contextValueProvider);
 
