@@ -64,6 +64,11 @@ namespace Grapecity.Enterprise.WorkerApp
                     _logger.LogWarning("Failed to register at {ServerUrl}: {Message}. Retrying.", serverUrl, ex.Message);
                     registered = false;
                 }
+                catch (OperationCanceledException)
+                {
+                    // Stopped while the post was on its way: the server may have registered the worker.
+                    registered = true;
+                }
                 try
                 {
                     await Task.Delay(registered ? RegistrationInterval : RetryInterval, token);
