@@ -95,13 +95,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Builders
 
         /// <summary>
         /// Changes the given descriptor in place and returns the same instance. The literal text
-        /// "NULL" is left alone, and so is a non-nullable argument.
+        /// "NULL" is left alone, and so is a non-nullable argument, and a condition: a NULL
+        /// condition is false in CASE WHEN and WHERE on every database.
         /// </summary>
         internal static SqlExpressionDescriptor WrapNullable(SqlExpressionDescriptor argument)
         {
-            if (argument.IsNullable && argument.SqlExpression != "NULL")
+            if (argument.IsNullable && argument.SqlExpression != "NULL" && argument.ExpressionReturnType != DataType.Boolean)
             {
-                argument.SqlExpression = $"(ISNULL({argument.SqlExpression}, {DefaultValue(argument.ExpressionReturnType)}))";
+                argument.SqlExpression = $"(COALESCE({argument.SqlExpression}, {DefaultValue(argument.ExpressionReturnType)}))";
             }
             return argument;
         }
