@@ -28,7 +28,6 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
         AllCols,
         Empty,
         Error,
-        IDT,
         Text,
         AggregateName,
         Identity,
@@ -39,6 +38,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
         EntityName = TableName,
         Table = TableName,
         TableExpression = TableName,
+        // The parser gives a bare identifier (an interval such as DAY) as a table name.
+        IDT = TableName,
         FunctionName = Function,
         Unknown = Function,
         Operator = BinaryOperator,
