@@ -48,20 +48,20 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.PostgreSql
                 case "WEEK":
                     // Whole units come from seconds between the dates: 10 days is 864000 s /
                     // 604800, cast to INT.
-                    return string.Format("(CAST(EXTRACT(EPOCH FROM {0} - {1}) / (7 * 24 * 60 * 60) AS INT))", endDate, startDate);
+                    return string.Format("(CAST((EXTRACT(EPOCH FROM {0}) - EXTRACT(EPOCH FROM {1})) / (7 * 24 * 60 * 60) AS INT))", endDate, startDate);
                 case "DAYOFYEAR":
                 case "WEEKDAY":
                 case "DAY":
-                    return string.Format("(CAST(EXTRACT(EPOCH FROM {0} - {1}) / (24 * 60 * 60) AS INT))", endDate, startDate);
+                    return string.Format("(CAST((EXTRACT(EPOCH FROM {0}) - EXTRACT(EPOCH FROM {1})) / (24 * 60 * 60) AS INT))", endDate, startDate);
                 case "HOUR":
-                    return string.Format("(CAST(EXTRACT(EPOCH FROM {0} - {1}) / (60 * 60) AS INT))", endDate, startDate);
+                    return string.Format("(CAST((EXTRACT(EPOCH FROM {0}) - EXTRACT(EPOCH FROM {1})) / (60 * 60) AS INT))", endDate, startDate);
                 case "MINUTE":
-                    return string.Format("(CAST(EXTRACT(EPOCH FROM {0} - {1}) / 60 AS INT))", endDate, startDate);
+                    return string.Format("(CAST((EXTRACT(EPOCH FROM {0}) - EXTRACT(EPOCH FROM {1})) / 60 AS INT))", endDate, startDate);
                 case "SECOND":
                     // Returns seconds with any fraction; the finer results are not cast to INT.
-                    return string.Format("(EXTRACT(EPOCH FROM {0} - {1}))", endDate, startDate);
+                    return string.Format("((EXTRACT(EPOCH FROM {0}) - EXTRACT(EPOCH FROM {1})))", endDate, startDate);
                 case "MILLISECOND":
-                    return string.Format("(EXTRACT(EPOCH FROM {0} - {1}) * 1000)", endDate, startDate);
+                    return string.Format("((EXTRACT(EPOCH FROM {0}) - EXTRACT(EPOCH FROM {1})) * 1000)", endDate, startDate);
             }
             throw new NotSupportedException(interval);
         }
