@@ -62,6 +62,15 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
         private QueryResult Build(QueryTable table, Func<QueryColumn, string> alias)
         {
             var columns = table.QueryColumns.ToList();
+            if (columns.Count == 0 && !(table is CombinationTable) && _modelContext.GetEntity(table.BaseEntity) is { } entity)
+            {
+                // A bare table ('entity', FILTER('entity', …)) answers each attribute of its entity by name.
+                columns.AddRange(entity.Attributes.Select(attribute => new AttributeColumn(table.BaseEntity + "." + attribute.Name, attribute.Name)));
+            }
+            if (table is UnionTable union && union.BaseTable != null && !union.FilterTables.Any() && union.FilterContext?.Filter == null)
+            {
+                return BuildUnion(union, columns, alias);
+            }
             if (table is CombinationTable || table.FilterTables.Any() || columns.Any(column => !(column is AttributeColumn) && !(column is CalculatedColumn)))
             {
                 throw new NotSupportedException($"Query table '{table.GetType().Name}' is not supported.");
@@ -109,6 +118,35 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
                 PrimaryKeys = table.GetPrimaryKeyFromModel(_modelContext).ToList(),
                 Entities = entities,
                 Parameters = parameters
+            };
+        }
+
+        /// <summary>The rows of each of the union's tables, their columns named by position as the union's.</summary>
+        private QueryResult BuildUnion(UnionTable union, List<QueryColumn> columns, Func<QueryColumn, string> alias)
+        {
+            var parts = union.UnionTables.Prepend(union.BaseTable).Select(part =>
+            {
+                var own = part.QueryColumns.ToList();
+                return Build(part, column => own.FindIndex(c => ReferenceEquals(c, column)) is var i && i >= 0 && i < columns.Count ? alias(columns[i]) : column.Name);
+            }).ToList();
+            var syntax = SyntaxProviderFactory.GetSyntaxProvider(_modelContext.Provider);
+            var info = new QueryInfo(string.Join(Environment.NewLine + (union.UnionAll ? "UNION ALL" : "UNION") + Environment.NewLine, parts.Select(part => part.Query)), parts[0].DataFields);
+            var sort = union.OrderByContext.Columns.Select(item => new SortDataField(SortName(columns, item, alias), item.IsASC)).ToList();
+            if (union.Limit.HasValue || union.Offset.HasValue)
+            {
+                info = syntax.LimitOffset(info, sort, union.Limit, union.Offset);
+            }
+            else if (sort.Any())
+            {
+                info = new QueryInfo(info.Query + " ORDER BY " + string.Join(", ", sort.Select(field => syntax.Format(field.Name) + (field.Ascending ? " ASC" : " DESC"))), info.DataFields);
+            }
+            return new QueryResult
+            {
+                Query = info.Query,
+                DataFields = info.DataFields,
+                PrimaryKeys = new List<string>(),
+                Entities = parts.SelectMany(part => part.Entities).Distinct().ToList(),
+                Parameters = parts.SelectMany(part => part.Parameters).Distinct().ToList()
             };
         }
 
