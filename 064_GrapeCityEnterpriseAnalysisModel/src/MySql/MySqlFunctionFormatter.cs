@@ -40,6 +40,9 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.MySql
 
         public override string FormatDayOfYear(string date) => string.Format("(DAYOFYEAR({0}))", date);
 
+        /// <summary>Mode 3 is the ISO 8601 week: weeks start on Monday, week 1 holds the year's first Thursday.</summary>
+        protected override string FormatISOWeek(string date) => string.Format("(WEEK({0}, 3))", date);
+
         public override string FormatQuarter(string date) => string.Format("(QUARTER({0}))", date);
 
         public override string FormatHour(string date) => string.Format("(HOUR({0}))", date);
@@ -68,9 +71,12 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.MySql
 
         /// <summary>
         /// An empty substring yields 0 here instead of whatever INSTR would return; otherwise INSTR
-        /// gives a 1-based position, or 0 when not found.
+        /// gives a 1-based position, or 0 when not found. The binary collation makes it case-sensitive.
         /// </summary>
-        public override string FormatFind(string value, string substring) => string.Format("(CASE WHEN (LENGTH({0}) = 0) THEN 0 ELSE INSTR({1}, {0}) END)", substring, value);
+        public override string FormatFind(string value, string substring) => string.Format("(CASE WHEN (LENGTH({0}) = 0) THEN 0 ELSE INSTR(CONVERT({1} USING utf8mb4) COLLATE utf8mb4_bin, CONVERT({0} USING utf8mb4)) END)", substring, value);
+
+        /// <summary>LENGTH counts bytes; CHAR_LENGTH counts characters.</summary>
+        public override string FormatLength(string value) => string.Format("(CHAR_LENGTH({0}))", value);
 
         public override string FormatStDev(string aggregate) => string.Format("(STDDEV_SAMP({0}))", aggregate);
 
