@@ -67,17 +67,17 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.SqLite
 
         public override string FormatDay(string date)
         {
-            return string.Format("(STRFTIME('%d', {0}))", date);
+            return string.Format("(CAST(STRFTIME('%d', {0}) AS INTEGER))", date);
         }
 
         public override string FormatMonth(string date)
         {
-            return string.Format("(STRFTIME('%m', {0}))", date);
+            return string.Format("(CAST(STRFTIME('%m', {0}) AS INTEGER))", date);
         }
 
         public override string FormatYear(string date)
         {
-            return string.Format("(STRFTIME('%Y', {0}))", date);
+            return string.Format("(CAST(STRFTIME('%Y', {0}) AS INTEGER))", date);
         }
 
         public override string FormatDayOfWeek(string date)
@@ -92,11 +92,12 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.SqLite
             return string.Format("(STRFTIME('%w', {0}))", date);
         }
 
-        protected override string FormatISOWeek(string date) => string.Format("(STRFTIME('%w', {0}))",date);
+        /// <summary>The ISO week: the day of the year of the week's Thursday, in sevens, rounded up.</summary>
+        protected override string FormatISOWeek(string date) => string.Format("((CAST(STRFTIME('%j', DATE({0}, '-3 days', 'weekday 4')) AS INTEGER) + 6) / 7)", date);
 
         public override string FormatDayOfYear(string date)
         {
-            return string.Format("(STRFTIME('%j', {0}))", date);
+            return string.Format("(CAST(STRFTIME('%j', {0}) AS INTEGER))", date);
         }
 
         public override string FormatQuarter(string date)
@@ -107,17 +108,17 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.SqLite
 
         public override string FormatHour(string date)
         {
-            return string.Format("(STRFTIME('%H', {0}))", date);
+            return string.Format("(CAST(STRFTIME('%H', {0}) AS INTEGER))", date);
         }
 
         public override string FormatMinute(string date)
         {
-            return string.Format("(STRFTIME('%M', {0}))", date);
+            return string.Format("(CAST(STRFTIME('%M', {0}) AS INTEGER))", date);
         }
 
         public override string FormatSecond(string date)
         {
-            return string.Format("(STRFTIME('%S', {0}))", date);
+            return string.Format("(CAST(STRFTIME('%S', {0}) AS INTEGER))", date);
         }
 
         public override string FormatDateOnly(string date)

@@ -3,8 +3,8 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
 namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.SqLite
 {
     /// <summary>
-    /// SQLite dialect: bracket-quoted identifiers; limits, constants and parameters use the base
-    /// behavior.
+    /// SQLite dialect: bracket-quoted identifiers and LIMIT paging; constants and parameters use
+    /// the base behavior.
     /// </summary>
     internal sealed class SqLiteSyntaxProvider : SyntaxProvider
     {
@@ -36,6 +36,15 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.SqLite
         public override string DelimitedIdentifierFormat
         {
             get { return "[{0}]"; }
+        }
+
+        /// <summary>
+        /// SQLite pages with LIMIT and OFFSET, not OFFSET ... FETCH; a negative LIMIT takes every row.
+        /// </summary>
+        public override QueryInfo LimitOffset(QueryInfo query, IEnumerable<SortDataField> sortColumns, long? limit, long? offset)
+        {
+            var orderBy = string.Join(",", sortColumns.Select(field => " " + Format(field.Name) + " " + (field.Ascending ? "ASC" : "DESC")));
+            return new QueryInfo(query.Query + (orderBy.Length > 0 ? Environment.NewLine + " ORDER BY " + orderBy : "") + $"{Environment.NewLine} LIMIT {limit ?? -1} OFFSET {offset ?? 0}", query.DataFields);
         }
     }
 }
