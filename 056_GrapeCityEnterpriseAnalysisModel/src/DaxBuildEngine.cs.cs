@@ -79,6 +79,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine
                     return new CompileNode(expr.ToExpression(), DataType.String);
                 case DaxExpressionType.StringConstant:
                 case DaxExpressionType.NumberConstant:
+                case DaxExpressionType.Null:
                     {
                         ExpressionItem item = expr.ToExpression();
                         // For constants, the data type is inferred from the literal's value.

@@ -66,6 +66,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine
                     return Common.ExpressionType.Operator;
                 case DaxExpressionType.Integer:
                     return Common.ExpressionType.Integer;
+                case DaxExpressionType.Null:
+                    return Common.ExpressionType.Null;
                 default:
                     // Variable and any other kind not listed fall through to here, so a tree that
                     // still holds a variable cannot be converted.

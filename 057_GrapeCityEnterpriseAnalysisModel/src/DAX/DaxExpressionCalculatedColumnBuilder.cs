@@ -33,9 +33,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
         AggregateName,
         Identity,
         Long,
-        PlaceHolder,
 
         // Other spellings of the same kinds.
+        PlaceHolder = Null,
         EntityName = TableName,
         Table = TableName,
         TableExpression = TableName,
