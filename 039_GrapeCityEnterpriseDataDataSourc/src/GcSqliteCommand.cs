@@ -64,8 +64,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.SQLite
         #region Reader
 
         /// <summary>
-        /// Each column's type is read once up front; a column reporting DBNull as its type gets no
-        /// target type, and its values pass through unconverted.
+        /// Each column's type is read once up front as the reader's field type; each value is
+        /// converted to the type the inner reader reports in its own row (a column with no declared
+        /// type, such as a SUM, takes each row's value type), and one reporting DBNull passes through.
         /// </summary>
         protected override DbDataReader ConvertDbDataReader(DbDataReader innercommandDataReader)
         {
@@ -82,9 +83,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.SQLite
                 // cannot turn DBNull into a value type.
                 if (value == null || value == DBNull.Value)
                     return DBNull.Value;
-                // A stored value whose type differs from the column's reported type is coerced to
+                // A stored value whose type differs from the column's declared type is coerced to
                 // it; a value that cannot convert throws here.
-                return clrTypes[ordinal] == null ? value : Convert.ChangeType(value, clrTypes[ordinal]);
+                var type = (innerReader as DbDataReader).GetFieldType(ordinal);
+                return type == typeof(DBNull) ? value : Convert.ChangeType(value, type);
             })).ToArray();
             return new DbDataReaderConverter.ReaderWrap<SQLiteDataReader>(innercommandDataReader as SQLiteDataReader, accessors, clrTypes);
         }
