@@ -25,7 +25,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
 
             // The numerator is wrapped in a Float node so whole-number division gives a fraction,
             // e.g. 7/2 gives 3.5, not 3.
-            var exItem = new ExpressionItem("Float", ExpressionType.Constant);
+            var exItem = new ExpressionItem("Float", ExpressionType.Function);
             var constNode = BuildNode(exItem);
             constNode.AddChild(children[0]);
             node.AddChild(constNode);

@@ -31,9 +31,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
                     ErrorLevel.Error, arguments[0], ErrorMessages.ArgumentTypesDiffers));
             }
 
-            // The types must match exactly, so a Null literal in one branch counts as a mismatch.
+            // The types must match exactly; a Null literal in one branch takes the other's type.
             // The error is reported on the third argument.
-            if (arg1Result.DataType != arg2Result.DataType)
+            if (arg1Result.DataType != arg2Result.DataType && arg1Result.DataType != DataType.Null && arg2Result.DataType != DataType.Null)
             {
                 compilationErrorList.Add(new ExpressionError(
                     ErrorLevel.Error, arguments[2], ErrorMessages.IfArgumentsDataTypesDiffers));
@@ -51,9 +51,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
                 CalculateIsAggregate(compiledArguments));
 
         /// <summary>
-        /// Using whenTrue's type works because CheckArguments requires both branches to agree.
+        /// Using whenTrue's type works because CheckArguments requires both branches to agree,
+        /// unless whenTrue is a Null literal.
         /// </summary>
         private static DataType CalculateReturnType(ExpressionCompilationResult[] compiledArguments)
-            => compiledArguments[1].DataType;
+            => compiledArguments[1].DataType == DataType.Null ? compiledArguments[2].DataType : compiledArguments[1].DataType;
     }
 }
