@@ -31,11 +31,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
         IDT,
         Text,
         AggregateName,
-        Identity,
-        Long,
 
         // Other spellings of the same kinds.
         PlaceHolder = Null,
+        Identity = Constant,
+        Long = Integer,
         EntityName = TableName,
         Table = TableName,
         TableExpression = TableName,
