@@ -31,6 +31,10 @@ namespace GrapeCity.DataModel.DataProviders.PostgreSQL
         public override string FormatDateDiff(string interval, string startDate, string endDate)
         {
             interval = interval.Replace("'", String.Empty);
+            // In PostgreSQL date - date is an integer, not an interval, so both ends are taken as
+            // timestamps.
+            startDate = $"CAST({startDate} AS TIMESTAMP)";
+            endDate = $"CAST({endDate} AS TIMESTAMP)";
 
             switch (interval.ToUpper())
             {

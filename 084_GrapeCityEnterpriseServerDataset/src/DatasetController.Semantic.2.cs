@@ -66,7 +66,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 semanticModel = new SemanticModelDefinition(stream).Model;
             }
             var functions = new Dictionary<string, AggregateFunction>();
-            foreach (var attribute in semanticModel.Entities.SelectMany(e => e.Attributes).Where(a => a.IsAggregate && a.Name != null))
+            foreach (var attribute in semanticModel.Entities.SelectMany(e => e.Attributes).SelectMany(a => a.Variations.Prepend(a)).Where(a => a.IsAggregate && a.Name != null))
             {
                 functions.TryAdd(attribute.Name, AggregateFunctions.Parse((attribute.Expression?.Node as FunctionNode)?.FunctionName));
             }

@@ -321,9 +321,8 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation
         }
 
         /// <summary>
-        /// Maps a literal's semantic type to the CLR types a function parameter may have. Number
-        /// accepts Decimal and UInt64, while Integer accepts every integral type, so UInt64 fits
-        /// both. A semantic type not listed here throws.
+        /// Maps a literal's semantic type to the CLR types a function parameter may have. Integer
+        /// (also named Number) accepts every integral type. A semantic type not listed here throws.
         /// </summary>
         private static bool IsConsistentParameterType(DataType semanticType, Type dsvType)
         {
@@ -344,9 +343,6 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation
                             return true;
                     }
                     return false;
-
-                case DataType.Number:
-                    return type == TypeCode.Decimal || type == TypeCode.UInt64;
 
                 case DataType.Float:
                     return type == TypeCode.Single || type == TypeCode.Double;

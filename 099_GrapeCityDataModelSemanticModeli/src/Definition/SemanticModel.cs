@@ -476,8 +476,6 @@ public class Role : Field
 				case Cardinality.OptionalMany:
 				case Cardinality.ZeroOrMany:
 				case Cardinality.OneToMany:
-				case Cardinality.Multiple:
-				case Cardinality.MultipleChoice:
 				case Cardinality.MultipleStrict:
 					return entity.CollectionName ?? entity.Name;
 				default:

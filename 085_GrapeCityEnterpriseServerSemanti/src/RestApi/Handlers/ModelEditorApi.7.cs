@@ -154,7 +154,6 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
                 {
                     case DataType.Integer:
                     case DataType.Long:
-                    case DataType.Number:
                         yield return _mappings.General;
                         yield return _mappings.Number;
                         yield return _mappings.CurrencyUSD;

@@ -71,13 +71,10 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.SemanticModelTools
 
             switch (attribute.DataType)
             {
-                // Float and Number share one score.
+                // Float and Number (Integer, as integer columns are typed) share one score.
                 case SemanticModeling.Definition.DataType.Float:
                 case SemanticModeling.Definition.DataType.Number:
                     return _numericScore;
-
-                case SemanticModeling.Definition.DataType.Integer:
-                    return _integerScore;
 
                 case SemanticModeling.Definition.DataType.Text:
                     // A size below zero or above 1000 counts as a blob; for example, a size of -1

@@ -80,10 +80,13 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.Aggre
 		}
 
 		/// <summary>
-		/// The result keeps the argument type, so Avg or StDev over an Int column reports Int.
+		/// The result keeps the argument type, but Avg over whole numbers reports Double, as its
+		/// value has a fraction; StDev over an Int column reports Int.
 		/// </summary>
 		protected override SqlDataType OnCalculateReturnDataType(SqlExpressionDescriptor[] arguments)
 		{
+			if (_functionName == "Avg" && (arguments[0].ExpressionReturnType & (SqlDataType.Short | SqlDataType.Integer | SqlDataType.Long)) != 0)
+				return SqlDataType.Double;
 			return arguments[0].ExpressionReturnType;
 		}
 

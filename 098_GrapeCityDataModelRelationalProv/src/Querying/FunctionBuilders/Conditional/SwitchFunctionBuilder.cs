@@ -49,9 +49,9 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.Condi
 			string[] pairs = new string[conditions.Length];
 			for (int i = 0; i < conditions.Length; i++)
 			{
-				if (conditions[i].ExpressionReturnType == SqlDataType.Bool)
+				if (conditions[i].ExpressionReturnType == SqlDataType.Bit)
 				{
-					// A Bool expression is compared with 1 so the WHEN clause gets a predicate
+					// A Bit expression is compared with 1 so the WHEN clause gets a predicate
 					// rather than a bare value.
 					conditions[i].SqlExpression = "1 = " + conditions[i].SqlExpression;
 				}
