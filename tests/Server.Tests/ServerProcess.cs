@@ -67,7 +67,7 @@ namespace Server.Tests
         }
 
         /// <summary>Starts the server and waits until it answers its health check.</summary>
-        public static async Task<ServerProcess> StartAsync(IDictionary<string, string> extraSettings = null)
+        public static async Task<ServerProcess> StartAsync(IDictionary<string, string> extraSettings = null, IDictionary<string, string> environment = null)
         {
             var serverDir = typeof(ServerProcess).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>()
                 .Single(a => a.Key == "ServerDirectory").Value;
@@ -97,6 +97,7 @@ namespace Server.Tests
                 RedirectStandardError = true,
             };
             start.ArgumentList.Add("Belrovan.Server.dll");
+            foreach (var pair in environment ?? new Dictionary<string, string>()) start.Environment[pair.Key] = pair.Value;
             foreach (var setting in settings)
             {
                 start.ArgumentList.Add($"--{setting.Key}={setting.Value}");

@@ -59,6 +59,10 @@ namespace Grapecity.Enterprise.Server.Controllers
                 {
                     throw new ArgumentNullException("id");
                 }
+                if (rev != null)
+                {
+                    parsedId = new StorageDocumentId(parsedId.DocId, rev);
+                }
 
                 Revision<Document> docRev;
                 if (parsedId.Revision.HasValue)

@@ -108,7 +108,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 
                                     select new DocEnvWrapper()
                                     {
-                                        TagId = "",
+                                        TagId = untagTagId,
                                         Env = document
                                     };
                                 OrderAndPaging(tagDocQuery);
@@ -248,7 +248,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                                     document.CreatedBy.Equals(session.CurrentUser.Key) ||
                                     session.CurrentUser.IsSuperUser())
                                 select document.Version).Count();
-                            dict.Add("", count);
+                            dict.Add(untagTagId, count);
                         }
 
                         return Task.FromResult<IDictionary<string, int>>(dict);

@@ -568,30 +568,15 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                 if (hasLink)
                 {
                     msgDetail = msgDetail.Replace("<a href=", "<");
-                    int left = msgDetail.IndexOf("<", 0);
-                    int right = msgDetail.IndexOf(">", left);
-                    string text;
-                    // Each pass takes the first <...> span, trims the text back to its last double
-                    // quote three times, cuts out what follows "href=", trims three more times,
-                    // and replaces every copy of the span with the result. The loop ends only when
-                    // no '<' remains in the text, so every bracketed span, <br> included, goes
-                    // through this path.
+                    int left = msgDetail.IndexOf("<\"", 0);
+                    // Each pass takes the first <"URL">text</a> span and replaces every copy of it
+                    // with the URL between its quotes.
                     while (left >= 0)
                     {
-                        string url = msgDetail.Substring(left + 1, right - left - 1);
-                        for (int i = 0; i < 3; i++)
-                        {
-                            url = url.Substring(0, url.LastIndexOf("\""));
-                        }
-                        int idx = url.IndexOf("href=");
-                        url = url.Substring(idx + "href=".Length + 1, url.Length - idx - "href=".Length - 1);
-                        for (int i = 0; i < 3; i++)
-                        {
-                            url = url.Substring(0, url.LastIndexOf("\""));
-                        }
+                        int right = msgDetail.IndexOf("</a>", left) + "</a>".Length - 1;
+                        string url = msgDetail.Substring(left + 2, msgDetail.IndexOf("\"", left + 2) - left - 2);
                         msgDetail = msgDetail.Replace(msgDetail.Substring(left, right - left + 1), url);
-                        left = msgDetail.IndexOf("<", 0);
-                        right = msgDetail.IndexOf(">", left);
+                        left = msgDetail.IndexOf("<\"", 0);
                     }
                 }
 
