@@ -868,6 +868,7 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
             {
                 userRoles.Add(id, roles);
             }
+            colIdx++;
 
             var creationTime = DateTime.UtcNow;
             bool enabled = true;
