@@ -319,6 +319,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Services
                 Name = dataMonitoring.Value.Name,
                 Description = dataMonitoring.Value.Description,
                 DashboardId = dataMonitoring.Value.DashboardId,
+                Enable = dataMonitoring.Value.Enabled,
                 Query = dataMonitoringInfo.Query,
                 Condition = dataMonitoringInfo.Condition,
                 Notifications = dataMonitoringInfo.Notifications,
