@@ -1,7 +1,7 @@
 // Stand-in for GrapeCity.ActiveReports.Core.Rendering.ReportParameters (the maker's reporting
 // engine): run-time report parameters built from the definition's ReportParameters. Values and
-// valid values given as constants in the definition are taken; those from data sets need the
-// engine's query run and stay empty.
+// valid values given as constants in the definition are taken, typed by the parameter's data type;
+// valid values from a data set are that data set's rows, its query run with the parameters' values.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -35,10 +35,12 @@ namespace GrapeCity.ActiveReports.Core.Rendering.ReportParameters
     public class Parameter
     {
         private readonly ReportParameter _definition;
+        private readonly ParametersManager _manager;
 
-        internal Parameter(ReportParameter definition)
+        internal Parameter(ReportParameter definition, ParametersManager manager)
         {
             _definition = definition;
+            _manager = manager;
             Name = definition.Name;
             DataType = (ParameterType)(int)definition.DataType;
             AllowBlank = definition.AllowBlank;
@@ -47,9 +49,8 @@ namespace GrapeCity.ActiveReports.Core.Rendering.ReportParameters
             Prompt = definition.Prompt;
             foreach (var value in definition.DefaultValue?.Values ?? new List<ExpressionInfo>())
             {
-                Values.Add(new ParameterValue { Value = value.EvalConst() });
+                Values.Add(new ParameterValue { Value = Typed(value.EvalConst()) });
             }
-            RefreshParameterValues();
         }
 
         public string Name { get; }
@@ -90,13 +91,45 @@ namespace GrapeCity.ActiveReports.Core.Rendering.ReportParameters
             }
         }
 
+        /// <summary>
+        /// The data set's rows the valid values were taken from (null for constant valid values).
+        /// </summary>
+        internal DataSetResult ValidValuesData { get; private set; }
+
         public void RefreshParameterValues()
         {
             ValidValues.Clear();
             foreach (var value in _definition.ValidValues?.ParameterValues ?? new List<ParameterValueDefinition>())
             {
-                var v = value.Value?.EvalConst();
+                var v = Typed(value.Value?.EvalConst());
                 ValidValues.Add(new ParameterValue { Value = v, Label = Convert.ToString(value.Label?.EvalConst() ?? v, CultureInfo.InvariantCulture) });
+            }
+            var reference = _definition.ValidValues?.DataSetReference;
+            ValidValuesData = string.IsNullOrEmpty(reference?.DataSetName) ? null : _manager.RunDataSet(reference.DataSetName);
+            if (ValidValuesData != null)
+            {
+                var value = ValidValuesData.Column(reference.ValueField);
+                var label = string.IsNullOrEmpty(reference.LabelField) ? value : ValidValuesData.Column(reference.LabelField);
+                foreach (var row in ValidValuesData.Rows)
+                {
+                    ValidValues.Add(new ParameterValue { Value = row[value], Label = Convert.ToString(row[label], CultureInfo.InvariantCulture) });
+                }
+            }
+        }
+
+        /// <summary>
+        /// A constant as a value of the parameter's data type (left as it is when it is not one).
+        /// </summary>
+        private object Typed(object value)
+        {
+            var text = Convert.ToString(value, CultureInfo.InvariantCulture);
+            switch (DataType)
+            {
+                case ParameterType.DateTime when DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date): return date;
+                case ParameterType.Integer when long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out var integer): return integer;
+                case ParameterType.Float when double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var number): return number;
+                case ParameterType.Boolean when bool.TryParse(text, out var boolean): return boolean;
+                default: return value;
             }
         }
 
@@ -128,11 +161,16 @@ namespace GrapeCity.ActiveReports.Core.Rendering.ReportParameters
 
     public class ParametersManager
     {
-        internal ParametersManager(Report report)
+        private readonly Report _report;
+        private readonly DataTreeBuilderConfig _config;
+
+        internal ParametersManager(Report report, DataTreeBuilderConfig config, bool skipValidValues = false)
         {
+            _report = report;
+            _config = config;
             foreach (var definition in report.ReportParameters)
             {
-                Parameters.Add(new Parameter(definition));
+                Parameters.Add(new Parameter(definition, this));
             }
             // A parameter whose definition refers to Parameters!X is a dependent of X.
             foreach (var parameter in Parameters)
@@ -143,16 +181,38 @@ namespace GrapeCity.ActiveReports.Core.Rendering.ReportParameters
                 }
             }
             CheckCycles();
+            if (!skipValidValues)
+            {
+                Parameters.ForEach(p => p.RefreshParameterValues());
+            }
         }
 
         public ParameterCollection Parameters { get; } = new ParameterCollection();
 
         /// <summary>
-        /// Field values of a data-set driven parameter: they come from the engine's query run.
+        /// The fields (=Fields!Name.Value) of each row the parameter's valid values were taken from,
+        /// one row per valid value (no fields for constant valid values).
         /// </summary>
         public IEnumerable<object[]> GetData(Parameter parameter, ExpressionInfo[] fields)
         {
-            throw StandIn.NotAvailable("Parameter data query");
+            var data = parameter.ValidValuesData;
+            if (data == null)
+            {
+                return parameter.ValidValues.Select(_ => new object[fields.Length]);
+            }
+            var columns = fields.Select(f => data.Column(Regex.Match(f.Expression, @"Fields!(\w+)").Groups[1].Value)).ToArray();
+            return data.Rows.Select(row => columns.Select(c => row[c]).ToArray());
+        }
+
+        /// <summary>
+        /// The rows of the report's data set, its query run with the parameters' current values.
+        /// </summary>
+        internal DataSetResult RunDataSet(string name)
+        {
+            var dataSet = _report.DataSets.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase))
+                ?? throw new DataBuilderException(DataBuilderException.ErrorCodes.NoDataSet, $"Data set '{name}' is not defined.");
+            var values = Parameters.Select(p => new GrapeCity.ActiveReports.Core.Rendering.Data.DataParameter(p.Name, p.CurrentValue)).ToArray();
+            return GrapeCity.ActiveReports.Core.Rendering.Data.DataTreeBuilder.RunDataSet(_report, dataSet, _config, values, System.Threading.CancellationToken.None);
         }
 
         private void CheckCycles()
@@ -177,7 +237,7 @@ namespace GrapeCity.ActiveReports.Core.Rendering.ReportParameters
     {
         public static ParametersManager CreateForReport(Report report, DataTreeBuilderConfig config, IReadOnlyDictionary<string, Func<CustomContextArgs, object>> customContext, bool skipValidValues = false)
         {
-            return new ParametersManager(report);
+            return new ParametersManager(report, config, skipValidValues);
         }
     }
 }

@@ -84,7 +84,7 @@ namespace GrapeCity.ActiveReports.Rendering
     {
         public ReportProcessor(Report report, ResourceLocator resourceLocator, DataTreeBuilderConfig config, IReadOnlyDictionary<string, Func<CustomContextArgs, object>> customContext, object interactivity, object services = null)
         {
-            Parameters = new GrapeCity.ActiveReports.Core.Rendering.ReportParameters.ParametersManager(report).Parameters;
+            Parameters = new GrapeCity.ActiveReports.Core.Rendering.ReportParameters.ParametersManager(report, config).Parameters;
         }
 
         public GrapeCity.ActiveReports.Core.Rendering.ReportParameters.ParameterCollection Parameters { get; }
@@ -135,6 +135,18 @@ namespace GrapeCity.ActiveReports.Rendering
         public IReadOnlyList<string> Columns { get; }
 
         public IReadOnlyList<object[]> Rows { get; }
+
+        /// <summary>
+        /// The index of a column by its name (case-insensitive).
+        /// </summary>
+        internal int Column(string name)
+        {
+            for (var i = 0; i < Columns.Count; i++)
+            {
+                if (string.Equals(Columns[i], name, StringComparison.OrdinalIgnoreCase)) return i;
+            }
+            throw new DataBuilderException(DataBuilderException.ErrorCodes.Unknown, $"Data set '{Name}' has no field '{name}'.");
+        }
     }
 
     /// <summary>
@@ -254,45 +266,53 @@ namespace GrapeCity.ActiveReports.Core.Rendering.Data
             var results = new List<DataSetResult>();
             foreach (var dataSet in report.DataSets)
             {
-                cancel.ThrowIfCancellationRequested();
-                var dataSource = report.DataSources.FirstOrDefault(d => string.Equals(d.Name, dataSet.Query.DataSourceName, StringComparison.OrdinalIgnoreCase))
-                    ?? throw new DataBuilderException(DataBuilderException.ErrorCodes.NoDataSet, $"Data source '{dataSet.Query.DataSourceName}' of data set '{dataSet.Name}' is not defined.");
-                var provider = dataSource.ConnectionProperties.DataProvider;
-                var factory = config.DataProviders?.GetFactory(provider)
-                    ?? throw new DataBuilderException(DataBuilderException.ErrorCodes.Unknown, $"Data provider '{provider}' is not available.");
-                var adapter = config.DataProviders.GetAdapter(provider);
-                using var connection = factory.CreateConnection();
-                var connectionString = dataSource.ConnectionProperties.ConnectString.EvalConstString();
-                if (adapter != null && adapter.IsSetConnectionStringSupported)
-                    adapter.SetConnectionString(connection, connectionString);
-                else
-                    connection.ConnectionString = connectionString;
-                var credentials = config.ResolveCredentials?.Invoke(dataSource, report.Name);
-                if (adapter != null && adapter.IsCredentialsSupported && !string.IsNullOrEmpty(credentials?.Login))
-                    adapter.SetCredentials(connection, credentials.Login, credentials.Password);
-                connection.Open();
-                using var command = connection.CreateCommand();
-                command.CommandText = dataSet.Query.CommandText.EvalConstString();
-                foreach (var queryParameter in dataSet.Query.QueryParameters)
-                {
-                    var p = command.CreateParameter();
-                    p.ParameterName = queryParameter.Name;
-                    p.Value = ParameterValue(queryParameter.Value, parameters) ?? DBNull.Value;
-                    command.Parameters.Add(p);
-                }
-                using var reader = command.ExecuteReader();
-                var columns = Enumerable.Range(0, reader.FieldCount).Select(reader.GetName).ToList();
-                var rows = new List<object[]>();
-                while (reader.Read())
-                {
-                    cancel.ThrowIfCancellationRequested();
-                    var row = new object[reader.FieldCount];
-                    reader.GetValues(row);
-                    rows.Add(row.Select(v => v is DBNull ? null : v).ToArray());
-                }
-                results.Add(new DataSetResult(dataSet.Name, columns, rows));
+                results.Add(RunDataSet(report, dataSet, config, parameters, cancel));
             }
             return new ReportDataSnapshot(results, null, null);
+        }
+
+        /// <summary>
+        /// Runs one data set's query (as BuildData does for each) and gives its rows.
+        /// </summary>
+        internal static DataSetResult RunDataSet(Report report, DataSet dataSet, DataTreeBuilderConfig config, DataParameter[] parameters, CancellationToken cancel)
+        {
+            cancel.ThrowIfCancellationRequested();
+            var dataSource = report.DataSources.FirstOrDefault(d => string.Equals(d.Name, dataSet.Query.DataSourceName, StringComparison.OrdinalIgnoreCase))
+                ?? throw new DataBuilderException(DataBuilderException.ErrorCodes.NoDataSet, $"Data source '{dataSet.Query.DataSourceName}' of data set '{dataSet.Name}' is not defined.");
+            var provider = dataSource.ConnectionProperties.DataProvider;
+            var factory = config.DataProviders?.GetFactory(provider)
+                ?? throw new DataBuilderException(DataBuilderException.ErrorCodes.Unknown, $"Data provider '{provider}' is not available.");
+            var adapter = config.DataProviders.GetAdapter(provider);
+            using var connection = factory.CreateConnection();
+            var connectionString = dataSource.ConnectionProperties.ConnectString.EvalConstString();
+            if (adapter != null && adapter.IsSetConnectionStringSupported)
+                adapter.SetConnectionString(connection, connectionString);
+            else
+                connection.ConnectionString = connectionString;
+            var credentials = config.ResolveCredentials?.Invoke(dataSource, report.Name);
+            if (adapter != null && adapter.IsCredentialsSupported && !string.IsNullOrEmpty(credentials?.Login))
+                adapter.SetCredentials(connection, credentials.Login, credentials.Password);
+            connection.Open();
+            using var command = connection.CreateCommand();
+            command.CommandText = dataSet.Query.CommandText.EvalConstString();
+            foreach (var queryParameter in dataSet.Query.QueryParameters)
+            {
+                var p = command.CreateParameter();
+                p.ParameterName = queryParameter.Name;
+                p.Value = ParameterValue(queryParameter.Value, parameters) ?? DBNull.Value;
+                command.Parameters.Add(p);
+            }
+            using var reader = command.ExecuteReader();
+            var columns = Enumerable.Range(0, reader.FieldCount).Select(reader.GetName).ToList();
+            var rows = new List<object[]>();
+            while (reader.Read())
+            {
+                cancel.ThrowIfCancellationRequested();
+                var row = new object[reader.FieldCount];
+                reader.GetValues(row);
+                rows.Add(row.Select(v => v is DBNull ? null : v).ToArray());
+            }
+            return new DataSetResult(dataSet.Name, columns, rows);
         }
 
         private static object ParameterValue(ExpressionInfo expression, DataParameter[] parameters)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -69,7 +70,9 @@ namespace Grapecity.Enterprise.ReportingPayloads.Common.Payloads
 
         public override void Write(Utf8JsonWriter writer, Dictionary<string, object[]> value, JsonSerializerOptions options)
         {
-            JsonSerializer.Serialize(writer, value, options);
+            // Values read by Newtonsoft (a JObject such as the select-all marker) are written as their own JSON.
+            JsonSerializer.Serialize(writer, value?.ToDictionary(p => p.Key, p => p.Value?.Select(v => v is Newtonsoft.Json.Linq.JToken token
+                ? JsonDocument.Parse(token.ToString(Newtonsoft.Json.Formatting.None)).RootElement : v).ToArray()), options);
         }
     }
 }
