@@ -46,7 +46,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
                     expression = Helper.CreateDateAddFunExpression(
                                     new DaxExpressionItem(Helper.CreateTableColumnNameWithoutSubTypeExpressionText(column), DaxExpressionType.Column, null),
                                     column.TimezoneOffset,
-                                    SubColumnTypeEnum.DATE.ToString(),
+                                    SubColumnTypeEnum.Hour.ToString(),
                                     column.SubColumnType, extensionInfo);
                 }
                 this._logger.LogTrace($"Preprocessor GetDateVariantColumns: TableName:{column.TableName}  columnName:{column.ColumnId}  subtype:{column.SubColumnType}" +

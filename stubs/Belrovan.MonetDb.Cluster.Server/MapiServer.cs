@@ -235,7 +235,7 @@ namespace Belrovan.MonetDb.Cluster.Server
             private async Task<string> QueryAsync(string sql, CancellationToken token)
             {
                 var answer = new StringBuilder();
-                await using var cmd = new NpgsqlCommand(MonetDbBinaryCopy.TranslateColumnTypes(sql), Connection);
+                await using var cmd = new NpgsqlCommand(MonetDbStore.TranslateFunctions(MonetDbBinaryCopy.TranslateColumnTypes(sql)), Connection);
                 await using var reader = await cmd.ExecuteReaderAsync(token).ConfigureAwait(false);
                 var any = false;
                 do

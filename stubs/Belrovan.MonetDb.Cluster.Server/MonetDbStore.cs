@@ -34,7 +34,10 @@ namespace Belrovan.MonetDb.Cluster.Server
         /// them over MAPI on a node, runs unchanged; PostgreSQL has no sys schema of its own.
         /// With them MonetDB's date-part functions that the MonetDB formatter (064) writes for a
         /// model's date parts (a date argument is cast to timestamp; second keeps its fraction, as in
-        /// MonetDB).
+        /// MonetDB; dayofweek counts from Monday as 1, weekofyear is the ISO week), and the others it
+        /// writes: sql_add/sql_sub, day of an interval (whole days), charindex (1-based, 0 when not
+        /// found), str_to_date (its %Y, %m, %d), round and sys.ms_trunc of a double, and % on
+        /// doubles (the remainder with the dividend's sign).
         /// </summary>
         public void CreateCatalog()
         {
@@ -52,8 +55,39 @@ create or replace function ""month""(timestamp) returns int language sql immutab
 create or replace function ""day""(timestamp) returns int language sql immutable as 'select extract(day from $1)::int';
 create or replace function ""hour""(timestamp) returns int language sql immutable as 'select extract(hour from $1)::int';
 create or replace function ""minute""(timestamp) returns int language sql immutable as 'select extract(minute from $1)::int';
-create or replace function ""second""(timestamp) returns decimal(9,6) language sql immutable as 'select extract(second from $1)::decimal(9,6)';", conn);
+create or replace function ""second""(timestamp) returns decimal(9,6) language sql immutable as 'select extract(second from $1)::decimal(9,6)';
+create or replace function weekofyear(timestamp) returns int language sql immutable as 'select extract(week from $1)::int';
+create or replace function dayofweek(timestamp) returns int language sql immutable as 'select extract(isodow from $1)::int';
+create or replace function dayofyear(timestamp) returns int language sql immutable as 'select extract(doy from $1)::int';
+create or replace function sql_add(timestamp, interval) returns timestamp language sql immutable as 'select $1 + $2';
+create or replace function sql_sub(timestamp, timestamp) returns interval language sql immutable as 'select $1 - $2';
+create or replace function ""day""(interval) returns bigint language sql immutable as 'select trunc(extract(epoch from $1) / 86400)::bigint';
+create or replace function charindex(text, text) returns int language sql immutable as 'select strpos($2, $1)';
+create or replace function str_to_date(text, text) returns date language sql immutable as
+  'select to_date($1, replace(replace(replace($2, ''%Y'', ''YYYY''), ''%m'', ''MM''), ''%d'', ''DD''))';
+create or replace function round(double precision, int) returns double precision language sql immutable as 'select round($1::numeric, $2)::double precision';
+create or replace function sys.ms_trunc(double precision, int) returns double precision language sql immutable as 'select trunc($1::numeric, $2)::double precision';
+create or replace function sys.fmod(double precision, double precision) returns double precision language sql immutable as 'select mod($1::numeric, $2::numeric)::double precision';
+do $$ begin create operator % (leftarg = double precision, rightarg = double precision, function = sys.fmod);
+  exception when duplicate_function then null; end $$;", conn);
             cmd.ExecuteNonQuery();
+        }
+
+        private static readonly Regex IntervalCast = new Regex(
+            @"cast\(\s*cast\(\s*(?<n>(?:[^()]|(?<d>\()|(?<-d>\)))*?)(?(d)(?!))\s+as\s+string\s*\)\s+as\s+interval\s+(?<part>\w+)\s*\)",
+            RegexOptions.IgnoreCase);
+
+        private static readonly Regex CurrentCall = new Regex(@"\b(current_date|current_timestamp)\s*\(\s*\)", RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// MonetDB SQL that PostgreSQL's parser does not take, rewritten to what computes the same:
+        /// the interval cast of a number's text (cast(cast(n as string) as interval Year), n units
+        /// of the part) and CURRENT_DATE() / CURRENT_TIMESTAMP() called with parentheses.
+        /// </summary>
+        public static string TranslateFunctions(string sql)
+        {
+            sql = IntervalCast.Replace(sql, m => $"(({m.Groups["n"].Value}) * interval '1 {m.Groups["part"].Value}')");
+            return CurrentCall.Replace(sql, "$1");
         }
 
         public async Task ExecuteAsync(string command, CancellationToken token)

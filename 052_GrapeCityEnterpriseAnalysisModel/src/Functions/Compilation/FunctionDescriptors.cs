@@ -211,7 +211,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
         public static readonly FunctionDescriptor Week = new FunctionDescriptor(
             FunctionNames.Week, FunctionDescriptions.Week, FunctionCategories.DateTime, false,
                 new ArgumentDescriptor(DataType.Integer, true, false),
-                new ArgumentDescriptor(DataType.DateTime, true, false));
+                new ArgumentDescriptor(DataType.DateTime, true, false),
+                new ArgumentDescriptor(DataType.Integer, true, false));
 
         public static readonly FunctionDescriptor Year = new FunctionDescriptor(
             FunctionNames.Year, FunctionDescriptions.Year, FunctionCategories.DateTime, false,

@@ -85,7 +85,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
             AddFunctionCompiler(new FunctionCompiler(this, FunctionDescriptors.Month));
             AddFunctionCompiler(new FunctionCompiler(this, FunctionDescriptors.Quarter));
             AddFunctionCompiler(new FunctionCompiler(this, FunctionDescriptors.Second));
-            AddFunctionCompiler(new FunctionCompiler(this, FunctionDescriptors.Week));
+            AddFunctionCompiler(new VariableArgumentsFunctionCompiler(this, FunctionDescriptors.Week));
             AddFunctionCompiler(new FunctionCompiler(this, FunctionDescriptors.Year));
 
             //Logical

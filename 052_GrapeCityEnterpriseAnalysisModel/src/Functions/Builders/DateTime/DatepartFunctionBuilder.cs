@@ -53,13 +53,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Builders.DateTi
                 case "Second":
                     return _formatter.FormatSecond(arguments[0].SqlExpression);
                 case "Week":
-                    // A second argument must be SQL text that parses as an integer, read as a
-                    // DayOfWeek (0 is Sunday, 1 is Monday); non-numeric text throws a
-                    // FormatException.
-                    var firstDayOfWeek = arguments.Length > 1
-                        ? (System.DayOfWeek) Convert.ToInt32(arguments[1].SqlExpression)
-                        : _culture.DateTimeFormat.FirstDayOfWeek;
-                    return _formatter.FormatWeek(arguments[0].SqlExpression, firstDayOfWeek);
+                    // A second argument is the first day of the week as the dialect writes the
+                    // integer literal (0 is Sunday, 1 is Monday), read by the formatter.
+                    return arguments.Length > 1
+                        ? _formatter.FormatWeek(arguments[0].SqlExpression, arguments[1].SqlExpression)
+                        : _formatter.FormatWeek(arguments[0].SqlExpression, _culture.DateTimeFormat.FirstDayOfWeek);
                 case "Year":
                     return _formatter.FormatYear(arguments[0].SqlExpression);
             }
