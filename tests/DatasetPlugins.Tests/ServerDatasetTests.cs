@@ -122,7 +122,7 @@ namespace DatasetPlugins.Tests
         }
     }
 
-    public class ServerDatasetTests : IClassFixture<ServerWithSalesDb>
+    public partial class ServerDatasetTests : IClassFixture<ServerWithSalesDb>
     {
         private readonly ServerWithSalesDb _host;
 

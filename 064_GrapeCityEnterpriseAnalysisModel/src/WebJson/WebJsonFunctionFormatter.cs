@@ -164,15 +164,15 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.WebJson
                 string cast = CreateSuplementText("/", "10", length);
                 if (length > 0)
                 {
-                    // Positive digits scale up, cut by the integer cast and scale back: 3.456 with
-                    // 2 digits gives cast(345.6 as INTEGER) = 345, then 3.45.
-                    return " (" + CreateCastText(CreateCastText($"{number}*{share}", "INTEGER"), "DOUBLE") + $"/{cast}) ";
+                    // Positive digits scale up, cut by trunc (DuckDB's integer cast rounds) and
+                    // scale back: 3.456 with 2 digits gives trunc(345.6) = 345, then 3.45.
+                    return " (" + CreateCastText(CreateCastText($"trunc({number}*{share})", "INTEGER"), "DOUBLE") + $"/{cast}) ";
                 }
                 else
                 {
-                    // Zero or negative digits divide first, cast, then multiply: 1234 with -2
-                    // gives 1234/10/10 = 12.34, cast to 12, times 100 gives 1200.
-                    return " (" + CreateCastText(CreateCastText($"{number}", "DOUBLE") + $"/{cast}", "INTEGER") + $" * {share}) ";
+                    // Zero or negative digits divide first, cut by trunc, then multiply: 1234 with
+                    // -2 gives 1234/10/10 = 12.34, cut to 12, times 100 gives 1200.
+                    return " (" + CreateCastText("trunc(" + CreateCastText($"{number}", "DOUBLE") + $"/{cast})", "INTEGER") + $" * {share}) ";
                 }
             }
             else
