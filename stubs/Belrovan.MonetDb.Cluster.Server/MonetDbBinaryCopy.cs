@@ -31,7 +31,7 @@ namespace Belrovan.MonetDb.Cluster.Server
         /// </summary>
         public static string TranslateColumnTypes(string sql)
         {
-            return ColumnType.Replace(sql, m => m.Groups[1].Value + (m.Groups[2].Value.ToLowerInvariant() switch
+            return ColumnType.Replace(MonetDbDateLiterals.Translate(sql), m => m.Groups[1].Value + (m.Groups[2].Value.ToLowerInvariant() switch
             {
                 "clob" => "text",
                 "double" => "double precision",

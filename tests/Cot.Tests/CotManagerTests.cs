@@ -78,8 +78,8 @@ public class CotManagerTests
 
         Assert.Equal(3, sql.Sql.Count);
         Assert.Equal("create schema if not exists \"cyravex\";", sql.Sql[0]);
-        Assert.Equal($"create table \"cyravex\".\"{key}\"(\"_id\" bigint, \"region\" clob, \"amount\" double, \"paid\" tinyint, \"region_sort\" clob);", sql.Sql[1]);
-        Assert.StartsWith($"copy binary into \"cyravex\".\"{key}\" from ('", sql.Sql[2]);
+        Assert.Equal($"create table \"cyravex\".\"{key:n}\"(\"_id\" bigint, \"region\" clob, \"amount\" double, \"paid\" tinyint, \"region_sort\" clob);", sql.Sql[1]);
+        Assert.StartsWith($"copy binary into \"cyravex\".\"{key:n}\" from ('", sql.Sql[2]);
         // Row ids, then one file per column, then the sort copy of the text column.
         Assert.Equal(5, files.Files.Count);
         Assert.Equal(BitConverter.GetBytes(0L).Concat(BitConverter.GetBytes(1L)), files.Files[0]);

@@ -5,13 +5,16 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.CotManager.Abstractions;
+using GrapeCity.Enterprise.Data.Abstraction;
+using GrapeCity.Enterprise.Data.DatasetManager;
 using GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor;
-using GrapeCity.Enterprise.Data.Streaming.Client;
+using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
 using Grapecity.Enterprise.Scheduler.Facade.Extensions;
 using Grapecity.Enterprise.Scheduler.Facade.Models;
 using Grapecity.Enterprise.Scheduler.Facade.Servicing.Worker;
 using Grapecity.Enterprise.WorkerApp;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 
@@ -29,20 +32,24 @@ namespace Grapecity.Enterprise.CotWorker.Services
     }
 
     /// <summary>
-    /// Runs a "cot" task: reads the rows of the task's dataset from the server's dataset data
-    /// endpoint, converts each column to its COT type and creates (or appends to) the COT table.
+    /// Runs a "cot" task: reads the rows of the task's dataset from its data sources, converts
+    /// each column to its COT type and creates (or appends to) the COT table.
     /// The result carries what the plug-in keeps of it: CotKey, Columns, InsertedRows.
     /// </summary>
     public class CotWorkerTaskRunner : IWorkerTaskRunner, IPayloadBinding<CotWorkerPayload>
     {
         private readonly ICotDbManager _cotDbManager;
         private readonly IConfiguration _configuration;
+        private readonly IServiceScopeFactory _scopeFactory;
+        private readonly ILoggerFactory _loggerFactory;
         private readonly ILogger<CotWorkerTaskRunner> _logger;
 
-        public CotWorkerTaskRunner(ICotDbManager cotDbManager, IConfiguration configuration, ILogger<CotWorkerTaskRunner> logger)
+        public CotWorkerTaskRunner(ICotDbManager cotDbManager, IConfiguration configuration, IServiceScopeFactory scopeFactory, ILoggerFactory loggerFactory, ILogger<CotWorkerTaskRunner> logger)
         {
             _cotDbManager = cotDbManager;
             _configuration = configuration;
+            _scopeFactory = scopeFactory;
+            _loggerFactory = loggerFactory;
             _logger = logger;
         }
 
@@ -51,14 +58,13 @@ namespace Grapecity.Enterprise.CotWorker.Services
         public async Task<TaskResponseMessage> RunAsync(TaskSimpleRequestMessage task, CancellationToken token)
         {
             _logger.LogInformation("Building COT {cotKey} of dataset {datasetId}.", Payload?.CotKey, task.DocumentId);
+            ResourceCleanUp cleanUp = null;
             try
             {
                 var cotKey = Guid.Parse(Payload.CotKey);
-                await using var connection = new DatasetConnection($"Host={_configuration["Backend:ServerUrl"]};AccessToken={task.Token}");
-                connection.Open();
-                await using var command = connection.CreateCommand();
-                command.CommandText = "DatasetId=" + task.DocumentId;
-                await using var reader = await command.ExecuteReaderAsync(token);
+                IResultProvider result;
+                (result, cleanUp) = await QuerySourceAsync(task);
+                await using var reader = result.ToDbDataReader();
 
                 var converters = Enumerable.Range(0, reader.FieldCount)
                     .Select(i => CotDataTypeConversion.MakeValueConverter(reader.GetFieldType(i), GetClientDataType(reader.GetFieldType(i))))
@@ -89,6 +95,39 @@ namespace Grapecity.Enterprise.CotWorker.Services
                 _logger.LogError(ex, "COT task of dataset {datasetId} failed.", task.DocumentId);
                 return task.CreateFailResponse(new TaskError { Message = ex.Message, Exception = ex.ToString() });
             }
+            finally
+            {
+                cleanUp?.Release();
+            }
+        }
+
+        /// <summary>
+        /// The dataset's rows from its data sources (not its cache), as the server reads a dataset's
+        /// rows: its document and its data sources' are read from the server as the task's user, and
+        /// the server's data extraction store (DataExtraction) serves extracted sources.
+        /// </summary>
+        private async Task<(IResultProvider, ResourceCleanUp)> QuerySourceAsync(TaskSimpleRequestMessage task)
+        {
+            using var scope = _scopeFactory.CreateScope();
+            scope.ServiceProvider.GetRequiredService<ITokenCache>().SetToken(task.Token);
+            var server = scope.ServiceProvider.GetRequiredService<IBackendServer>();
+            var dataset = await ReadDocumentAsync<DataSetDocument>(server, task.DocumentId);
+            var sources = new List<DataSourceInfo>();
+            foreach (var ds in dataset.Query.DataSources)
+            {
+                var source = await ReadDocumentAsync<DataSourceDocument>(server, ds.Id);
+                sources.Add(new DataSourceInfo { Id = ds.Id, Provider = source.Provider, Name = source.Name, ConnectionString = source.ConnectionString, MappingConfigs = source.MappingConfigs });
+            }
+            var extraction = new DataExtractionConfig();
+            _configuration.Bind("DataExtraction", extraction);
+            var providers = new DataProviderManager(new DataProviderManagerFactory(new ProvidersConfig(), new ProxyProvider(), _loggerFactory), extraction);
+            return new DatasetManager(providers).QueryDataInIndexedMode(new FennetixQueryParameter { DataSetDocument = dataset, DataSourceInfos = sources, Parameters = new Dictionary<string, object>() });
+        }
+
+        private static async Task<T> ReadDocumentAsync<T>(IBackendServer server, string documentId)
+        {
+            using var response = await server.ReadDocument(documentId);
+            return JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
         }
 
         /// <summary>

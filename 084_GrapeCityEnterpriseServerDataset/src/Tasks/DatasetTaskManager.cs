@@ -156,7 +156,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Tasks
             var taskId = Guid.NewGuid().ToString();
             return Task.FromResult(CreateTask(async token =>
             {
-                var cotStateManager = globalServices.GetRequiredService<ICotStateManager>();
+                var cotStateManager = _services.GetRequiredService<ICotStateManager>();
                 var payload = await cotStateManager.BeginTaskAsync(datasetDocId, overwriteTenant, forceUpdate, forceOverwriteForIncrementalUpdate, token);
                 if (payload.NoNeed)
                 {
@@ -170,7 +170,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Tasks
                 var response = new CotWorkerResponseDetail { CotKey = payload.CotKey };
                 try
                 {
-                    var result = await globalServices.GetRequiredService<IScheduleService>().Schedule(new ScheduleTask
+                    var result = await _services.GetRequiredService<IScheduleService>().Schedule(new ScheduleTask
                     {
                         Type = DatasetRefresh.Instance,
                         DocumentId = datasetDocId,

@@ -45,7 +45,7 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Servicing
         {
             try
             {
-                var key = newCotKey.ToString();
+                var key = newCotKey.ToString("n");
                 var dbInfo = await _adapter.Create(MonetDbSqlBuilder.SchemaName, key);
                 await Run(dbInfo, _sqlBuilder.CreateSchema());
                 await Run(dbInfo, _sqlBuilder.CreateTable(key, data?.Columns?.Select(c => (c.columnName, c.dataType)).ToList() ?? throw Exceptions.InvalidRowBasedData(), addSortColumns));
@@ -61,7 +61,7 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Servicing
         {
             try
             {
-                var key = cotKey.ToString();
+                var key = cotKey.ToString("n");
                 var dbInfo = await _adapter.Get(MonetDbSqlBuilder.SchemaName, key);
                 await Write(dbInfo, key, data, inclusiveStartRowId, addSortColumns);
             }
@@ -73,7 +73,7 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Servicing
 
         public async Task DeleteIfExists(Guid cotKey)
         {
-            var key = cotKey.ToString();
+            var key = cotKey.ToString("n");
             AnalysisDbInfo dbInfo;
             try
             {
@@ -89,7 +89,7 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Servicing
 
         public async Task DeleteRows(Guid cotKey, long exclusiveStartRowId)
         {
-            var key = cotKey.ToString();
+            var key = cotKey.ToString("n");
             try
             {
                 var dbInfo = await _adapter.Get(MonetDbSqlBuilder.SchemaName, key);
@@ -103,7 +103,7 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Servicing
 
         public async Task RemoveNullValueMarkers(Guid cotKey, IReadOnlyList<(string columnName, CotColumnLogicalDataType dataType)> columns)
         {
-            var key = cotKey.ToString();
+            var key = cotKey.ToString("n");
             var dbInfo = await _adapter.Get(MonetDbSqlBuilder.SchemaName, key);
             foreach (var (columnName, dataType) in columns)
             {

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using GrapeCity.Enterprise.Data.Abstraction;
+using GrapeCity.Enterprise.Storage.Facade;
+using Grapecity.Enterprise.Server.Dataset.Services;
+using Grapecity.Enterprise.Server.Dataset.Tasks;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Npgsql;
+using Server.Tests;
+using Xunit;
+
+namespace DatasetPlugins.Tests
+{
+    public partial class BehindTheLicenceTests
+    {
+        [Fact]
+        public async Task A_cached_dataset_added_through_its_route_is_cached_by_the_COT_worker_and_pivots_by_a_date_part_as_SQL_does()
+        {
+            var expected = new List<(int, decimal)>();
+            await using (var connection = new NpgsqlConnection(_host.SalesConnection))
+            {
+                await connection.OpenAsync();
+                await new NpgsqlCommand("create table cot_sales (id int, region text, sale_date date, amount numeric(10,2)); insert into cot_sales values " +
+                    "(1, 'East', '2023-01-15', 40), (2, 'West', '2023-05-02', 30.25), (3, 'East', '2023-08-30', 21.5), (4, 'North', '2024-02-29', 12), " +
+                    "(5, 'North', '2024-03-01', 8.75), (6, 'West', '2024-11-11', 59)", connection).ExecuteNonQueryAsync();
+                await using var reader = await new NpgsqlCommand("select extract(quarter from sale_date)::int, sum(amount) from cot_sales group by 1 order by 1", connection).ExecuteReaderAsync();
+                while (await reader.ReadAsync()) expected.Add((reader.GetInt32(0), reader.GetDecimal(1)));
+            }
+            // What DataSourceAPIService.AddDataSourceAsync does once the licence count allows it.
+            var services = _host.InProcess.Services;
+            string source;
+            using (var session = services.GetRequiredService<IStorageSessionFactory>().OpenSession(Users.LocalAdmin))
+            {
+                source = (await services.GetRequiredService<IOperativeDataSourceService>().AddDataSourceAsync(session, "Cot db",
+                    new DataSourceDocument { Provider = "Postgres", ConnectionString = _host.SalesConnection }, false)).Id;
+                await session.ApplyChangesAsync();
+            }
+
+            // The COT worker joined to the server's schedule service and its MonetDB cluster.
+            var configuration = services.GetRequiredService<IConfiguration>();
+            var output = new ConcurrentQueue<string>();
+            var temp = Path.Combine(Path.GetTempPath(), "cotworker_" + Guid.NewGuid().ToString("N"));
+            using var worker = ServerProcess.StartProgram(typeof(BehindTheLicenceTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "CotWorkerDirectory").Value,
+                "Belrovan.CotWorker.dll", new[]
+                {
+                    "--urls=http://127.0.0.1:" + ServerProcess.FreePort(), "--Backend:ServerUrl=" + _host.Server.Url, "--TempDataFileDirectory=" + temp,
+                    "--WorkerConfig:LocalHost=127.0.0.1", "--WorkerConfig:LocalPort=" + ServerProcess.FreePort(), "--WorkerConfig:ServerHost=127.0.0.1",
+                    "--WorkerConfig:ServerPort=" + configuration["ScheduleConfig:Port"], "--WorkerConfig:LogLevel=WARNING",
+                    "--MonetDbCluster:Client:MonetDbClientConfig:HostName=127.0.0.1", "--MonetDbCluster:Client:MonetDbClientConfig:Port=" + ServerProcess.FreePort(),
+                    "--MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0=" + configuration["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"],
+                    "--MonetDbCluster:Client:MonetDbClientConfig:LogLevel=WARNING", "--Serilog:MinimumLevel:Default=Warning",
+                    "--DataExtraction:ConnectionString=" + configuration["DataExtraction:ConnectionString"],
+                }, output);
+            try
+            {
+                for (var i = 0; i < 300 && !(await _host.Admin.GetAsync("api/workers/cot")).IsSuccessStatusCode; i++) await Task.Delay(200);
+
+                var table = $"[public].[cot_sales]({source})";
+                var added = await _host.PostAsync("api/datasetmanagement/addDataset", new
+                {
+                    Name = "Cot sales",
+                    Indexed = true,
+                    Query = new
+                    {
+                        CommandType = "Model",
+                        DataSources = new[] { new { Id = source, Name = "Cot db" } },
+                        CommandModel = new
+                        {
+                            FirstTable = new { Id = "0", TableType = "NativeTable", TableName = table, DataSourceId = source, Filters = new object[0], SQlExpressions = new object[0], Tables = new object[0] },
+                            JoinRelations = new object[0],
+                        },
+                    },
+                    Fields = new[] { "id", "region", "sale_date", "amount" }.Select(c => new { Table = table, Column = c, FieldType = "Normal" }),
+                    FilterConditions = new { ConditionType = "AndGroup" },
+                });
+                var id = (string)added["id"];
+
+                // The cache task addDataset starts ends when the worker has built the cache.
+                var tasks = services.GetRequiredService<IDatasetTaskManager>();
+                using (var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(120)))
+                {
+                    foreach (var task in tasks.GetTaskInfoList()) await tasks.WaitAsync(task.TaskId, timeout.Token);
+                }
+                var faults = string.Join("\n", tasks.GetTaskInfoList().Where(t => t.Status != DatasetTaskStatus.Finished).Select(t => $"{t.Status}: {t.ExceptionFullMessage}"));
+                Assert.True(faults == "", faults + "\n" + string.Join("\n", output.TakeLast(20)));
+
+                // Rows: the quarter of sale_date; value: the sum of amount.
+                var pivot = JsonConvert.SerializeObject(new[] { new { tables = new object[0], pivots = new[] { new { id = "p1",
+                    dimensions = new[] { new { column = new { tableName = "Cot sales", columnId = "sale_date", subColumnType = "Quarter" } } },
+                    values = new[] { new { aggregationType = "sum", column = new { tableName = "Cot sales", columnId = "amount" } } } } } } });
+                var response = await _host.Admin.PostAsync($"api/pivot?datasetId={id}", new StringContent(JsonConvert.SerializeObject(pivot), Encoding.UTF8, "application/json"));
+                var text = await response.Content.ReadAsStringAsync();
+                Assert.True(response.IsSuccessStatusCode, $"{(int)response.StatusCode} {text}");
+                var answer = JToken.Parse(text);
+                var columns = (answer.SelectToken("pivot.p1") as JArray)?.Select(c => c.ToArray()).ToArray();
+                Assert.True(columns != null, answer.ToString());
+                Assert.Equal(expected, columns[0].Select((quarter, i) => ((int)quarter, (decimal)columns[2][i])).OrderBy(r => r));
+            }
+            finally
+            {
+                worker.StandardInput.WriteLine("q");
+                if (!worker.WaitForExit(15000)) worker.Kill(true);
+                if (Directory.Exists(temp)) Directory.Delete(temp, true);
+            }
+        }
+    }
+}
