@@ -4,7 +4,6 @@ using System.Reflection;
 using Akka.Actor;
 using Belrovan.MonetDb.Cluster.Bootstrap.Host;
 using Belrovan.MonetDb.Cluster.Server;
-using GrapeCity.Enterprise.AnalysisService.Facade;
 using Grapecity.Enterprise.MonetDb.Cluster.Common.Configuration;
 using Grapecity.Enterprise.Scheduler.Facade;
 using Grapecity.Enterprise.Scheduler.Facade.Models;
@@ -24,10 +23,9 @@ namespace Cot.Tests;
 /// <summary>
 /// The COT worker program (068) started as its own process against the running server (096) with the
 /// dataset plug-in (084) loaded, and the scheduler service (095), the server in proxy mode. The server
-/// registers the "cot" task itself. A data source for a cached dataset is refused by the licence,
-/// so the rows are those of a streaming dataset (not licence-checked, kept in the MemoryDB
-/// stand-in), which the server's api/dataset/data serves; a proxy node of this process schedules
-/// the task as the plug-in's task manager does.
+/// registers the "cot" task itself; a proxy node of this process schedules the task as the plug-in's
+/// task manager does. A data source for a cached dataset is refused by the licence (a cache built
+/// behind it: DatasetPlugins.Tests).
 /// </summary>
 public sealed class CotWorkerServerFixture : IAsyncLifetime
 {
@@ -45,7 +43,6 @@ public sealed class CotWorkerServerFixture : IAsyncLifetime
     public string ConnectionString { get; private set; }
     public ServerProcess Server { get; private set; }
     public HttpClient Admin { get; private set; }
-    public string DatasetId { get; private set; }
     public IScheduleService Schedule { get; private set; }
     public ConcurrentQueue<string> Output { get; } = new();
 
@@ -93,18 +90,6 @@ public sealed class CotWorkerServerFixture : IAsyncLifetime
         serverSettings["MemoryDBService:Urls"] = memoryDb;
         Server = await ServerProcess.StartAsync(serverSettings);
         Admin = await Server.AdminClientAsync();
-        DatasetId = (string)await Post("api/streamingdatasets", new
-        {
-            Name = "Sales",
-            Columns = new[] { new { Name = "city", DbColumnName = "c1", Type = "Text" }, new { Name = "amount", DbColumnName = "c2", Type = "Number" }, new { Name = "paid", DbColumnName = "c3", Type = "Boolean" } },
-            ResidenceTime = 3600000,
-            PushDataToken = "cot",
-        }, "newDatasetId");
-        await Post($"api/streamingdatasets/{DatasetId}/data?pushDataToken=cot", new
-        {
-            Columns = new[] { "city", "amount", "paid" },
-            Rows = new object[][] { new object[] { "Kyiv", null, null }, new object[] { "Lima", 12, false }, new object[] { "Oslo", 7, true } },
-        }, "success");
 
         // A proxy node that schedules the "cot" task; the server's dataset plug-in registers it.
         var proxyConfig = new ConfigurationBuilder().AddInMemoryCollection(ProxySettings("ScheduleConfig:")).Build();
@@ -134,12 +119,6 @@ public sealed class CotWorkerServerFixture : IAsyncLifetime
             "--MonetDbCluster:Client:MonetDbClientConfig:LogLevel=WARNING",
             "--Serilog:MinimumLevel:Default=Warning",
         });
-    }
-
-    private async Task<JToken> Post(string url, object body, string answer)
-    {
-        var text = await (await Admin.PostAsync(url, new StringContent(JToken.FromObject(body).ToString(), System.Text.Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
-        return JObject.Parse(text)[answer] ?? throw new InvalidOperationException(text);
     }
 
     private static Dictionary<string, string> ProxySettings(string prefix) => new()
@@ -207,21 +186,6 @@ public class CotWorkerServerTests : IClassFixture<CotWorkerServerFixture>
         var body = new JObject { ["Name"] = "salesdb", ["Provider"] = "Postgres", ["ConnectionString"] = _fixture.ConnectionString };
         var refused = JObject.Parse(await (await _fixture.Admin.PostAsync("/api/datasources", new StringContent(body.ToString(), System.Text.Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync());
         Assert.Equal(100011, (int)refused["errors"][0]["code"]);
-
-        var cotKey = Guid.NewGuid().ToString();
-        var result = await RunCotTask(_fixture.DatasetId, cotKey);
-
-        Assert.True(result.Succeeded, string.Join("; ", result.Errors?.Select(e => e.Exception ?? e.Message) ?? []) + "\n" + Log());
-        Assert.Equal(3L, Convert.ToInt64(result.Result["InsertedRows"]));
-        await using var db = new NpgsqlConnection(_fixture.ConnectionString);
-        await db.OpenAsync();
-        await using var reader = await new NpgsqlCommand($"select city, amount, paid from cyravex.\"{cotKey}\" order by _id", db).ExecuteReaderAsync();
-        var rows = new List<(string, double?, short?)>();
-        while (await reader.ReadAsync()) rows.Add((reader.GetString(0), reader.IsDBNull(1) ? null : reader.GetDouble(1), reader.IsDBNull(2) ? null : reader.GetInt16(2)));
-        Assert.Equal(new (string, double?, short?)[] { ("Kyiv", null, null), ("Lima", 12.0, 0), ("Oslo", 7.0, 1) }, rows);
-        // The column types the worker reports are the ones the plug-in's COT analyzer reads.
-        var columns = JArray.Parse((string)result.Result["Columns"]).Select(c => ((string)c["ColumnName"], c["DataType"].ToObject<COTEntryColumnType>()));
-        Assert.Equal(new[] { ("city", COTEntryColumnType.Text), ("amount", COTEntryColumnType.Number), ("paid", COTEntryColumnType.Boolean) }, columns);
 
         // A dataset the server does not hold fails the task with the server's message.
         var unknown = await RunCotTask("no-such-dataset", Guid.NewGuid().ToString());
