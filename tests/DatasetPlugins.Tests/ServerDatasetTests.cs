@@ -27,7 +27,7 @@ namespace DatasetPlugins.Tests
         public string SalesDatabase { get; } = "dataset_sales_" + Guid.NewGuid().ToString("N").Substring(0, 12);
         public string SalesConnection => ServerProcess.Connection(SalesDatabase);
         /// <summary>A dataset cache table (COT) on the cluster node that no search entry reads, there before the server starts.</summary>
-        public string AgedCotKey { get; } = Guid.NewGuid().ToString();
+        public string AgedCotKey { get; } = Guid.NewGuid().ToString("n");
         public ServerProcess Server { get; private set; }
         public HttpClient Admin { get; private set; }
         public string Token { get; private set; }
