@@ -3,9 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.Data.Abstraction;
@@ -99,10 +97,7 @@ namespace DatasetPlugins.Tests
                 var pivot = JsonConvert.SerializeObject(new[] { new { tables = new object[0], pivots = new[] { new { id = "p1",
                     dimensions = new[] { new { column = new { tableName = "Cot sales", columnId = "sale_date", subColumnType = "Quarter" } } },
                     values = new[] { new { aggregationType = "sum", column = new { tableName = "Cot sales", columnId = "amount" } } } } } } });
-                var response = await _host.Admin.PostAsync($"api/pivot?datasetId={id}", new StringContent(JsonConvert.SerializeObject(pivot), Encoding.UTF8, "application/json"));
-                var text = await response.Content.ReadAsStringAsync();
-                Assert.True(response.IsSuccessStatusCode, $"{(int)response.StatusCode} {text}");
-                var answer = JToken.Parse(text);
+                var answer = await _host.PostAsync($"api/pivot?datasetId={id}", JsonConvert.SerializeObject(pivot));
                 var columns = (answer.SelectToken("pivot.p1") as JArray)?.Select(c => c.ToArray()).ToArray();
                 Assert.True(columns != null, answer.ToString());
                 Assert.Equal(expected, columns[0].Select((quarter, i) => ((int)quarter, (decimal)columns[2][i])).OrderBy(r => r));
