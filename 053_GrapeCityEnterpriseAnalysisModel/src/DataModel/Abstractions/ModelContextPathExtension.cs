@@ -41,11 +41,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataModel.Abstractions
             return true;
         }
 
-        /// <summary>True when a path joins the two entities, or both are the same.</summary>
+        /// <summary>True when the path from the first entity leads on to the second, or both are the same.</summary>
         public static bool HasConsistentPath(this IModelContext model, string baseEntityName, string targetEntityName)
         {
             return string.Equals(baseEntityName, targetEntityName, StringComparison.OrdinalIgnoreCase)
-                || model.GetPaths(baseEntityName, targetEntityName).paths != null;
+                || string.Equals(model.GetPaths(baseEntityName, targetEntityName).endEntity?.Name, baseEntityName, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>Adds the names of the entities along the path, from its start, that the list lacks.</summary>

@@ -691,8 +691,9 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
             string? preSQL =
                 syntaxProvider.LocalEntityGenerator?.PretreatmentSql(localEntities,
                     localDataPackets);
-            return await ExecuteDbCommandAsync(underlyingDataSource, connectionString!, result.SQL,
+            var (connection, reader) = await ExecuteDbCommandAsync(underlyingDataSource, connectionString!, result.SQL,
                 result.Parameters, dataModel.Type == ModelType.CacheMode, preSQL);
+            return (connection, result.Handler?.Invoke(reader) ?? reader);
         };
     }
 
