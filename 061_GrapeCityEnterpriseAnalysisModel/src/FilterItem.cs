@@ -75,7 +75,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             if (wheres.Count != 1)
             {
                 return wheres.Aggregate((DaxExpressionItem expr1, DaxExpressionItem expr2) => new DaxExpressionItem(condition
-                    , DaxExpressionType.Constant
+                    , DaxExpressionType.Function
                     , new[] { expr1, expr2 }));
             }
             return wheres[0];

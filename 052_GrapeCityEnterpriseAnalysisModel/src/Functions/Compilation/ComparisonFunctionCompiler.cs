@@ -24,6 +24,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
                 break;
             }
 
+            // A parameter compared with an expression other than an attribute was typed Null (see
+            // StructruedQueryGenerator); it takes the type it is compared with, so it is not read as NULL.
+            foreach (var argument in arguments)
+            {
+                if (argument.Node is ParameterReferenceNode { Parameter: { DataType: DataType.Null } parameter })
+                    parameter.DataType = dataType;
+            }
+
             // Arguments are checked only against the numeric-or-null category, so different
             // numeric types may be compared.
             if (IsNumericOrNull(dataType))

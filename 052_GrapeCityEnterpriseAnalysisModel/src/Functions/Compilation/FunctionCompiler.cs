@@ -290,6 +290,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
             {
                 case DataType.Unidentified:
                 case DataType.Number:
+                case DataType.Integer:
+                case DataType.Float:
+                case DataType.Decimal:
                 case DataType.String:
                 case DataType.Time:
                 case DataType.DateTime:
