@@ -5,8 +5,8 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.Definition;
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
 {
     /// <summary>
-    /// Compiles switch(condition, result, condition, result, ...). The result takes the type of the
-    /// first result argument.
+    /// Compiles switch(condition, result, condition, result, ...[, else]). The result takes the type
+    /// of the first result argument.
     /// </summary>
     internal class SwitchFunctionCompiler : FunctionCompiler
     {
@@ -35,19 +35,6 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
                     2,
                     functionNode.Arguments.Count));
             }
-            else if (functionNode.Arguments.Count % 2 != 0)
-            {
-                // An odd count is an error unless CheckFilter accepts the node. A count below 2
-                // never reaches this test.
-                if (!CheckFilter(functionNode))
-                {
-                    compilationErrorList.Add(new ExpressionError(
-                        ErrorLevel.Error,
-                        functionNode.ParentExpr,
-                        ErrorMessages.NotEvenArgumentNumber,
-                        FunctionName));
-                }
-            }
         }
 
         protected override void CheckArguments(ArgumentCollection arguments, ExpressionCompilationResult[] agrumentCompilationResults,
@@ -63,9 +50,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
                 var eachResult = agrumentCompilationResults[i];
                 // Even positions are conditions and must be Bool. Odd positions are results. In
                 // switch(c1, "a", c2, "b"), positions 0 and 2 must be Bool, and 1 and 3 must be
-                // String. If CheckFilter allows an odd count, the last argument is at an even
-                // position and is checked as Bool.
-                if (i % 2 == 0)
+                // String. With an odd count the last argument is the else value, checked as a result.
+                if (i % 2 == 0 && i != agrumentCompilationResults.Length - 1)
                 {
                     // check
                     if (eachResult.DataType != DataType.Bool)

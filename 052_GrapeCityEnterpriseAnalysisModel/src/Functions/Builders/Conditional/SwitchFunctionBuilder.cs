@@ -4,8 +4,8 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.SqlBuilder;
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Builders.Conditional
 {
     /// <summary>
-    /// Builds a searched CASE from alternating condition and result arguments; there is no ELSE, so
-    /// a row matching no condition gives NULL.
+    /// Builds a searched CASE from alternating condition and result arguments; an odd trailing
+    /// argument is the ELSE, without it a row matching no condition gives NULL.
     /// </summary>
     internal class SwitchFunctionBuilder : FunctionBuilder
     {
@@ -13,12 +13,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Builders.Condit
 
         protected override string OnFormatValue(SqlExpressionDescriptor[] arguments)
         {
-            // Arguments come in pairs, so an odd trailing argument is dropped by the integer
-            // division; with 5 arguments only 2 pairs are kept.
+            // Arguments come in pairs; with 5 arguments 2 pairs are kept and the last is the ELSE.
             var conditions = new SqlExpressionDescriptor[arguments.Length / 2];
             var whenExpressions = new SqlExpressionDescriptor[arguments.Length / 2];
 
-            for (int ii = 0; ii < arguments.Length; ii++)
+            for (int ii = 0; ii < conditions.Length * 2; ii++)
             {
                 // Even positions are conditions and odd positions the results paired with them:
                 // arguments 2 and 3 form pair 1.
@@ -38,7 +37,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Builders.Condit
                 whenClauses[ii] = $"WHEN ({conditions[ii].SqlExpression}) THEN ({whenExpressions[ii].SqlExpression})";
             }
 
-            return $"(CASE {string.Join(" ", whenClauses)} END)";
+            var elseClause = arguments.Length % 2 == 1 ? $" ELSE ({arguments[^1].SqlExpression})" : "";
+            return $"(CASE {string.Join(" ", whenClauses)}{elseClause} END)";
         }
 
         protected override string FormatString => null;
