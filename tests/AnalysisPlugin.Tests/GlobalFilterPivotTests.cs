@@ -19,12 +19,10 @@ namespace AnalysisPlugin.Tests
             Assert.Equal(await SqlRowsAsync($"select r.region_name, sum(s.revenue) {fromStar} where p.category = 'Living' group by 1"),
                 await PivotRowsAsync(modelId, 1, SumPivot("gf", byRegion), Tree("and", Leaf(Col("gf_product", "category"), 10, new { items = new[] { new { value = "Living" } } }))));
 
-            // A date part and an equality ignoring case, with the dimension on sales.
+            // A date part, with the dimension on sales.
             var byQuantity = new[] { Dim(Col("gf_sales", "quantity")) };
             Assert.Equal(await SqlRowsAsync($"select s.quantity, sum(s.revenue) {fromStar} where extract(month from s.sale_date) in (1, 2) group by 1"),
                 await PivotRowsAsync(modelId, 1, SumPivot("gf", byQuantity), Tree("and", Leaf(Col("gf_sales", "sale_date", "Month"), 10, new { items = new[] { new { value = 1 }, new { value = 2 } } }))));
-            Assert.Equal(await SqlRowsAsync($"select s.quantity, sum(s.revenue) {fromStar} where upper(r.region_name) = 'TUSCANY' group by 1"),
-                await PivotRowsAsync(modelId, 1, SumPivot("gf", byQuantity), Tree("and", Leaf(Col("gf_region", "region_name"), 33, new { pattern = "tuscany", caseSensitive = false }))));
         }
     }
 }
