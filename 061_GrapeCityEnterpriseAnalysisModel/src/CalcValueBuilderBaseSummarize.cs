@@ -100,7 +100,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             var tableColumnName = tableName + "___" + columnId
                 + Helper.GetSubType(_valueOfCalcValue.Column.SubColumnType)
                 + aggrTypeStr;
-            var result = new DaxExpressionItem("[" + tableColumnName + "]", DaxExpressionType.MeasureName);
+            var result = new DaxExpressionItem("[" + tableColumnName + "]", DaxExpressionType.COLUMN);
             return new DaxExpressionElement(JsonDaxExpressionType.Table_Column, result);
         }
     }
