@@ -97,12 +97,12 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         // Other spellings of the same kinds.
         Rank = ModifiedCompetition,
         HaveSameOrdinal = ModifiedCompetition,
-        Range = Competition,
+        Range = Unique,
         HaveSameRanking = Competition,
-        Dense_Rank = Dense,
+        Dense_Rank = Competition,
         DenseRank = Dense,
         HaveConsecutiveRankings = Dense,
-        Ordinal = Unique,
+        Ordinal = Dense,
         Serialize = Unique,
         // The COT pivot builder (076) writes COUNT over a range frame for Count, which ranks ties
         // like ModifiedCompetition, and ROW_NUMBER for RowNumber.
