@@ -487,33 +487,35 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions
 
         public virtual String FormatRows(String[] values)
         {
-            return "ROWS " + String.Join(" ", values);
+            return "ROWS " + FormatFrameExtent(values);
         }
 
         public virtual String FormatRange(String[] values)
         {
-            return "RANGE " + String.Join(" ", values);
+            return "RANGE " + FormatFrameExtent(values);
+        }
+
+        /// <summary>A frame of one bound (its start), or of two: BETWEEN the start AND the end.</summary>
+        private static String FormatFrameExtent(String[] values)
+        {
+            return values.Length == 2 ? String.Format(@"BETWEEN {0} AND {1}", values[0], values[1]) : String.Join(" ", values);
         }
 
         /// <summary>
-        /// The frame from values[0] to values[1], each an offset from the current row: negative
-        /// is PRECEDING, positive FOLLOWING, 0 the current row, empty or NULL unbounded.
+        /// One bound of a frame: values[0] its kind (0 the current row, 1 UNBOUNDED PRECEDING,
+        /// 2 UNBOUNDED FOLLOWING, 3 n PRECEDING, 4 n FOLLOWING), values[1] the n.
         /// </summary>
         public virtual String FormatWinowFrame(String[] values)
         {
-            return String.Format(@"BETWEEN {0} AND {1}", FormatFrameBound(values.ElementAtOrDefault(0), "PRECEDING"), FormatFrameBound(values.ElementAtOrDefault(1), "FOLLOWING"));
-        }
-
-        private static String FormatFrameBound(String value, String unbounded)
-        {
-            value = value?.Trim().Trim('(', ')');
-            if (string.IsNullOrEmpty(value) || value.Equals("NULL", StringComparison.OrdinalIgnoreCase))
-                return "UNBOUNDED " + unbounded;
-            if (!long.TryParse(value, out var offset))
-                return value;
-            if (offset == 0)
-                return "CURRENT ROW";
-            return offset < 0 ? (-offset) + " PRECEDING" : offset + " FOLLOWING";
+            switch (values[0]?.Trim().Trim('(', ')'))
+            {
+                case "0": return "CURRENT ROW";
+                case "1": return "UNBOUNDED PRECEDING";
+                case "2": return "UNBOUNDED FOLLOWING";
+                case "3": return values[1] + " PRECEDING";
+                case "4": return values[1] + " FOLLOWING";
+            }
+            return String.Join(" ", values);
         }
         #endregion
 
