@@ -59,12 +59,16 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
         }
 
         /// <summary>Each column of the table is returned under the name the alias function gives it.</summary>
-        private QueryResult Build(QueryTable table, Func<QueryColumn, string> alias)
+        private QueryResult Build(QueryTable table, Func<QueryColumn, string> alias, bool readFilterTables = true)
         {
             var columns = table.QueryColumns.ToList();
-            if (table is CombinationTable || table.FilterTables.Any() || columns.Any(column => !(column is AttributeColumn) && !(column is CalculatedColumn)))
+            if (table is CombinationTable || columns.Any(column => !(column is AttributeColumn) && !(column is CalculatedColumn)))
             {
                 throw new NotSupportedException($"Query table '{table.GetType().Name}' is not supported.");
+            }
+            if (readFilterTables && !_filtering && table.FilterTables.Any())
+            {
+                return BuildFiltered(table, columns, alias);
             }
             if (columns.Any(column => column is CalculatedColumn calculated && calculated.QueryContext != null)
                 || columns.Select(column => column.QueryItem).Append(table.FilterContext?.Filter).Any(item => References(item).Any()))
@@ -208,10 +212,6 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             for (var m = 0; m < measures.Count; m++)
             {
                 var context = measures[m].QueryContext;
-                if (context.FilterTables.Any())
-                {
-                    throw new NotSupportedException("A query context with filter tables is not supported.");
-                }
                 // A measure that reads its base table's columns reads its groups there too; one read row
                 // by row (a window) with no groups is matched to the rows by the base table's columns.
                 var reads = References(measures[m].QueryItem).Any();
@@ -254,9 +254,51 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             };
 
             string Field(string source, string name) => source + "." + syntax.Format(name);
+        }
 
-            // What a column reads under any name: the model column or expression of the column it renames.
-            static ExpressionItem Read(ExpressionItem item) => item.Value is QueryColumn read ? Read(read.QueryItem) : item;
+        /// <summary>What a column reads under any name: the model column or expression of the column it renames.</summary>
+        private static ExpressionItem Read(ExpressionItem item) => item.Value is QueryColumn read ? Read(read.QueryItem) : item;
+
+        /// <summary>
+        /// The rows of the table that each of its filter tables keeps: those whose columns read as
+        /// a filter table's columns (not its measures) meet one of its rows.
+        /// </summary>
+        private bool _filtering;
+
+        private QueryResult BuildFiltered(QueryTable table, List<QueryColumn> columns, Func<QueryColumn, string> alias)
+        {
+            // The tables that the rows and the filter tables read hold the same filter tables: the rows are filtered here once.
+            _filtering = true;
+            try
+            {
+                var syntax = SyntaxProviderFactory.GetSyntaxProvider(_modelContext.Provider);
+                var rows = Build(table, alias, false);
+                var results = new List<QueryResult> { rows };
+                var conditions = new List<string>();
+                foreach (var filterTable in table.FilterTables)
+                {
+                    var filterColumns = filterTable.QueryColumns.ToList();
+                    Func<QueryColumn, string> name = column => "c" + filterColumns.FindIndex(c => ReferenceEquals(c, column));
+                    results.Add(Build(filterTable, name));
+                    var f = "f" + conditions.Count;
+                    var keys = columns.Select(column => (column, key: filterColumns.FirstOrDefault(c => c is not CalculatedColumn { QueryContext: not null } && Read(c.QueryItem).ExprEquals(Read(column.QueryItem)))))
+                        .Where(pair => pair.key != null)
+                        .Select(pair => $"(t.{syntax.Format(alias(pair.column))} = {f}.{syntax.Format(name(pair.key))} OR (t.{syntax.Format(alias(pair.column))} IS NULL AND {f}.{syntax.Format(name(pair.key))} IS NULL))");
+                    conditions.Add($"EXISTS (SELECT 1 FROM ({results.Last().Query}) {f} WHERE {string.Join(" AND ", keys.DefaultIfEmpty("1 = 1"))})");
+                }
+                return new QueryResult
+                {
+                    Query = $"SELECT * FROM ({rows.Query}) t WHERE {string.Join(" AND ", conditions)}",
+                    DataFields = rows.DataFields,
+                    PrimaryKeys = rows.PrimaryKeys,
+                    Entities = results.SelectMany(result => result.Entities).Distinct().ToList(),
+                    Parameters = results.SelectMany(result => result.Parameters).Distinct().ToList()
+                };
+            }
+            finally
+            {
+                _filtering = false;
+            }
         }
 
         /// <summary>
@@ -351,8 +393,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
         }
 
         /// <summary>
-        /// The type of a model attribute or of a column read through; a row number or rank is a
-        /// count, and another function takes its first argument's type.
+        /// The type of a model attribute or of a column read through; a row number, rank or count
+        /// is a count, and another function takes its first argument's type.
         /// </summary>
         private Type TypeOf(ExpressionItem item)
         {
@@ -360,7 +402,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             {
                 return TypeOf(column.QueryItem);
             }
-            if (item.Type == ExpressionType.Function && item.Value is "RowNumber" or "Rank" or "DenseRank")
+            if (item.Type == ExpressionType.Function && item.Value is "RowNumber" or "Rank" or "DenseRank" or "Count")
             {
                 return typeof(long);
             }
