@@ -54,7 +54,7 @@ namespace AnalysisPlugin.Tests
         /// The pivot's rows (its dimensions, the sum of revenue and the calculated values) on the live and on the
         /// cache-mode model, each equal to the SQL's rows; `unique` names a column of row numbers, compared as the set of each sum's.
         /// </summary>
-        private async Task AssertCalcPivotAsync(object[] dimensions, object[] calcValues, string sql, int unique = -1)
+        private async Task AssertCalcPivotAsync(object[] dimensions, object[] calcValues, string sql, int unique = -1, object[] calcFilters = null)
         {
             var models = new[] { await CalcModelAsync(0), await CalcModelAsync(1) };
             var expected = new List<string[]>();
@@ -67,7 +67,7 @@ namespace AnalysisPlugin.Tests
             foreach (var mode in new[] { 0, 1 })
             {
                 var pivot = JsonConvert.SerializeObject(new[] { new { tables = new object[0], pivots = new[] { new { id = "p1",
-                    dimensions = dimensions.Select(column => new { column }), values = new[] { Revenue }, calcValues } } } });
+                    dimensions = dimensions.Select(column => new { column }), values = new[] { Revenue }, calcValues, calcFilters = calcFilters ?? new object[0] } } } });
                 var answer = await _host.PostAsync($"api/pivot?datasetId={models[mode]}", pivot);
                 // Columns: each dimension and its order, the sum, the calculated values.
                 var columns = (answer.SelectToken("pivot.p1") as JArray)?.Select(c => c.ToArray()).Where((_, i) => i >= 2 * dimensions.Length || i % 2 == 0).ToArray();
@@ -110,6 +110,18 @@ namespace AnalysisPlugin.Tests
                 .Select(treatDuplicateAs => Calc("rank", "partition", new object[0], new { order = "descending", treatDuplicateAs })).ToArray(),
                 ByRegion + "select name, category, s, rank() over w, count(*) over (w range between unbounded preceding and current row), dense_rank() over w, row_number() over w from m window w as (order by s desc)",
                 unique: 6);
+        }
+
+        [Fact]
+        public async Task Calculated_filters_keep_the_top_ranked_regions_and_those_whose_sum_lies_in_a_range_as_SQL_does()
+        {
+            const string byName = "with m as (select r.name, sum(revenue) s from cv_sales f join cv_region r on r.id = f.region_id group by 1) ";
+            var range = new { min = 60, max = 75, minIncluded = true, maxIncluded = true };
+            await AssertCalcPivotAsync(new[] { Region }, new object[0], byName + "select name, s from (select *, rank() over (order by s desc) k from m) x where k <= 2",
+                calcFilters: new[] { new { type = "rank", value = Revenue, divideBy = new { type = "partition", columns = new object[0] },
+                    filterBy = new { type = 20, range = new { min = 1, max = 2, minIncluded = true, maxIncluded = true } }, options = new { order = "descending", treatDuplicateAs = "Competition" } } });
+            await AssertCalcPivotAsync(new[] { Region }, new object[0], byName + "select name, s from m where s between 60 and 75",
+                calcFilters: new[] { new { type = "identity", value = Revenue, divideBy = new { type = "partition", columns = new object[0] }, filterBy = new { type = 20, range } } });
         }
     }
 }
