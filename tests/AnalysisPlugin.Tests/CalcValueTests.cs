@@ -104,6 +104,13 @@ namespace AnalysisPlugin.Tests
         }
 
         [Fact]
+        public async Task Identity_divided_by_a_year_group_gives_each_years_total_as_SQL_does()
+        {
+            await AssertCalcPivotAsync(new[] { Year, Month }, new[] { Calc("identity", "group", new[] { Year }, new { }) },
+                ByMonth + "select y, mo, s, sum(s) over (partition by y) from m");
+        }
+
+        [Fact]
         public async Task Ranks_treat_ties_as_rank_count_dense_rank_and_row_number_do_in_SQL()
         {
             await AssertCalcPivotAsync(new[] { Region, Category }, new[] { "Competition", "ModifiedCompetition", "Dense", "Unique" }

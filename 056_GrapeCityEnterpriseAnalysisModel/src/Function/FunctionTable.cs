@@ -32,10 +32,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
             resTable = resTable ?? new CalculatedTable(newBuildContext.BaseTable?.BaseEntity);
             newBuildContext = this.ChangeBuildContext(buildContext, true, false, false);
             var index = 0;
-            // When the first argument is a table reference rather than a function call, it names
-            // the table and is skipped; when it is a function call, it is also read as the first
-            // column to remove.
-            if (arguments.FirstOrDefault().Type != DaxExpressionType.Function)
+            // When the first argument is a table reference rather than a column or a function call,
+            // it names the table and is skipped; a column or a function call is also read as the
+            // first column to remove.
+            if (arguments.FirstOrDefault().Type != DaxExpressionType.Function && arguments.FirstOrDefault().Type != DaxExpressionType.Attribute)
             {
                 index = 1;
             }
