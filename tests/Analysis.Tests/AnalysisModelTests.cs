@@ -190,7 +190,7 @@ namespace Analysis.Tests
         {
             var f = SyntaxProviderFactory.GetSyntaxProvider("Postgres").FunctionFormatter;
             var months = f.FormatDateDiff("'MONTH'", "MIN(ordered_at)", "MAX(ordered_at)");
-            var running = f.FormatOver(new[] { f.FormatSum("amount"), f.FormatOrderBy(new[] { "id" }), f.FormatRows(new[] { f.FormatWinowFrame(new[] { "NULL", "0" }) }) });
+            var running = f.FormatOver(new[] { f.FormatSum("amount"), f.FormatOrderBy(new[] { "id" }), f.FormatRows(new[] { f.FormatWinowFrame(new[] { "1" }), f.FormatWinowFrame(new[] { "0" }) }) });
 
             var rows = Query($"SELECT {months} FROM orders");
             Assert.Equal(2m, Convert.ToDecimal(rows.Single()[0]));
