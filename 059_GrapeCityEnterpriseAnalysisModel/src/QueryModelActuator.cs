@@ -259,12 +259,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
         /// <summary>What a column reads under any name: the model column or expression of the column it renames.</summary>
         private static ExpressionItem Read(ExpressionItem item) => item.Value is QueryColumn read ? Read(read.QueryItem) : item;
 
+        /// <summary>True while BuildFiltered builds a table's rows and filter tables.</summary>
+        private bool _filtering;
+
         /// <summary>
         /// The rows of the table that each of its filter tables keeps: those whose columns read as
         /// a filter table's columns (not its measures) meet one of its rows.
         /// </summary>
-        private bool _filtering;
-
         private QueryResult BuildFiltered(QueryTable table, List<QueryColumn> columns, Func<QueryColumn, string> alias)
         {
             // The tables that the rows and the filter tables read hold the same filter tables: the rows are filtered here once.
