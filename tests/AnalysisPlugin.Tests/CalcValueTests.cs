@@ -48,7 +48,7 @@ namespace AnalysisPlugin.Tests
             return (string)saved.SelectToken("result.newDocumentId");
         });
 
-        private static string Cell(object value) => value is string text ? text : Math.Round(Convert.ToDecimal(value), 4).ToString("0.####");
+        private static string RoundedCell(object value) => value is string text ? text : Math.Round(Convert.ToDecimal(value), 4).ToString("0.####");
 
         /// <summary>
         /// The pivot's rows (its dimensions, the sum of revenue and the calculated values) on the live and on the
@@ -62,7 +62,7 @@ namespace AnalysisPlugin.Tests
             {
                 await connection.OpenAsync();
                 await using var reader = await new NpgsqlCommand(sql, connection).ExecuteReaderAsync();
-                while (await reader.ReadAsync()) expected.Add(Enumerable.Range(0, reader.FieldCount).Select(i => Cell(reader.GetValue(i))).ToArray());
+                while (await reader.ReadAsync()) expected.Add(Enumerable.Range(0, reader.FieldCount).Select(i => RoundedCell(reader.GetValue(i))).ToArray());
             }
             foreach (var mode in new[] { 0, 1 })
             {
@@ -72,7 +72,7 @@ namespace AnalysisPlugin.Tests
                 // Columns: each dimension and its order, the sum, the calculated values.
                 var columns = (answer.SelectToken("pivot.p1") as JArray)?.Select(c => c.ToArray()).Where((_, i) => i >= 2 * dimensions.Length || i % 2 == 0).ToArray();
                 Assert.True(columns != null, $"mode {mode}: {answer}");
-                var rows = columns[0].Select((_, r) => columns.Select(c => Cell(((JValue)c[r]).Value)).ToArray()).ToList();
+                var rows = columns[0].Select((_, r) => columns.Select(c => RoundedCell(((JValue)c[r]).Value)).ToArray()).ToList();
                 Assert.Equal(Sorted(expected, dimensions.Length, unique), Sorted(rows, dimensions.Length, unique));
             }
         }

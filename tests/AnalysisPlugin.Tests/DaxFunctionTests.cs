@@ -11,7 +11,7 @@ namespace AnalysisPlugin.Tests
     public partial class ServerModelTests
     {
         /// <summary>Each row a query gives, its values as text in column order.</summary>
-        private async Task<List<string>> SqlRowsAsync(string sql)
+        private async Task<List<string>> SqlTextRowsAsync(string sql)
         {
             var rows = new List<string>();
             await using var connection = new NpgsqlConnection(_host.SalesConnection);
@@ -36,12 +36,12 @@ namespace AnalysisPlugin.Tests
             var (_, saved) = await _host.SaveModelAsync(0, "dax_region", "dax_product", "dax_sale");
             var modelId = (string)saved.SelectToken("result.newDocumentId");
 
-            Assert.Equal(await SqlRowsAsync("select product_id, case when unit_price > 50 then 'dear' else 'cheap' end from dax_product"),
+            Assert.Equal(await SqlTextRowsAsync("select product_id, case when unit_price > 50 then 'dear' else 'cheap' end from dax_product"),
                 Rows(await _host.QueryAsync(modelId, "EVALUATE SELECTCOLUMNS('dax_product', \"i\", [product_id], \"p\", IF([unit_price] > 50, \"dear\", \"cheap\"))")));
-            Assert.Equal(await SqlRowsAsync("select sale_id, date '2024-03-15' - sale_date, ship_date - sale_date, (sale_date + interval '1 month')::date from dax_sale"),
+            Assert.Equal(await SqlTextRowsAsync("select sale_id, date '2024-03-15' - sale_date, ship_date - sale_date, (sale_date + interval '1 month')::date from dax_sale"),
                 Rows(await _host.QueryAsync(modelId, "EVALUATE SELECTCOLUMNS('dax_sale', \"i\", [sale_id], \"a\", DATEDIFF([sale_date], DATE(2024,3,15), DAY), " +
                     "\"b\", DATEDIFF([sale_date], [ship_date], \"day\"), \"c\", DATEADD([sale_date], 1, MONTH))")));
-            Assert.Equal(await SqlRowsAsync("select country from dax_region union all select category from dax_product"),
+            Assert.Equal(await SqlTextRowsAsync("select country from dax_region union all select category from dax_product"),
                 Rows(await _host.QueryAsync(modelId, "EVALUATE UNION(SELECTCOLUMNS('dax_region', \"c\", [country]), SELECTCOLUMNS('dax_product', \"c\", [category]))")));
         }
 
@@ -49,7 +49,7 @@ namespace AnalysisPlugin.Tests
         public async Task A_whole_table_answers_its_attributes_by_name_on_a_live_and_a_cache_mode_model()
         {
             await ExecuteAsync("create table whole_product (product_id int primary key, name text, unit_price numeric(10,2)); insert into whole_product values (1, 'Tea', 12.5), (2, 'Kettle', 80)");
-            var expected = (await SqlRowsAsync("select product_id, name, unit_price::float8 from whole_product where unit_price > 50")).Select(r => "product_id|title|unit_price=" + r).ToList();
+            var expected = (await SqlTextRowsAsync("select product_id, name, unit_price::float8 from whole_product where unit_price > 50")).Select(r => "product_id|title|unit_price=" + r).ToList();
             foreach (var modelType in new[] { 0, 1 })
             {
                 var created = await _host.PostAsync("api/analysis/autocreate", new

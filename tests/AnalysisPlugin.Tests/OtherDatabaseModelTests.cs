@@ -15,7 +15,6 @@ namespace AnalysisPlugin.Tests
     /// <summary>DAX and dashboard pivots on models over a MariaDB database and a SQLite file, against SQL on the same tables.</summary>
     public partial class ServerModelTests
     {
-        private const string MariaDb = "Server=127.0.0.1;Port=3306;User ID=root;Password=root";
 
         /// <summary>A live model auto-mapped from one table of the data source and saved, by its id.</summary>
         private async Task<string> SaveModelAsync(string provider, string connectionString, string schema, string table)
