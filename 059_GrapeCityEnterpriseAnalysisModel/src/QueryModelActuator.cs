@@ -262,7 +262,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
                     // Nothing reads the base table's columns: the measure is evaluated on the model.
                     filter = new FilterContext(new[] { context.BaseTable.FilterContext?.Filter, filter }.Where(item => item != null)).Filter;
                 }
-                results.Add(Build(TableOver(context.BaseTable.BaseEntity, items, filter, results), column => column.Name));
+                // A measure read row by row (not aggregated) has one value for each of its groups.
+                var over = TableOver(context.BaseTable.BaseEntity, items, filter, results, context.BaseTable);
+                over.Distinct = !measures[m].IsAggregate();
+                results.Add(Build(over, column => column.Name));
                 var keys = groups.Select((column, i) => (row: rowColumns.FindIndex(row => Read(row.QueryItem).ExprEquals(Read(column.QueryItem))), i)).Where(key => key.row >= 0)
                     .Select(key => $"({Field("r", "r" + key.row)} = {Field("a" + m, "g" + key.i)} OR ({Field("r", "r" + key.row)} IS NULL AND {Field("a" + m, "g" + key.i)} IS NULL))");
                 sources.Add(sources.Count == 0 ? $"({results.Last().Query}) a{m}" : $"LEFT OUTER JOIN ({results.Last().Query}) a{m} ON {string.Join(" AND ", keys.DefaultIfEmpty("1 = 1"))}");
@@ -342,13 +345,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
 
         /// <summary>
         /// A table of the named columns over the model entity, or, when the items read the columns
-        /// of a query table, over the query entity of that table.
+        /// of a query table, over the query entity of that table. A column that the own table holds
+        /// is read from it, though another table holding the same column object became its parent.
         /// </summary>
-        private QueryTable TableOver(string baseEntity, IEnumerable<(string Name, ExpressionItem Item)> items, ExpressionItem filter, List<QueryResult> results)
+        private QueryTable TableOver(string baseEntity, IEnumerable<(string Name, ExpressionItem Item)> items, ExpressionItem filter, List<QueryResult> results, QueryTable own = null)
         {
             var list = items.ToList();
             var tables = new List<QueryTable>();
-            foreach (var referenced in list.SelectMany(item => References(item.Item)).Select(column => column.Table).Where(t => !tables.Any(known => SameTable(known, t))))
+            foreach (var referenced in list.SelectMany(item => References(item.Item)).Select(column => Holds(own, column) ? own : column.Table).Where(t => !tables.Any(known => SameTable(known, t))))
             {
                 tables.Add(referenced);
             }
@@ -388,7 +392,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             if (item.Value is QueryColumn column)
             {
                 ExpressionItem read;
-                if (entity == null || !SameTable(column.Table, table))
+                if (entity == null || !SameTable(column.Table, table) && !Holds(table, column))
                 {
                     read = column is CalculatedColumn calculated && calculated.QueryContext != null
                         ? throw new NotSupportedException($"A measure column '{column.Name}' read from another query table is not supported.")
@@ -407,6 +411,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             copy.IsASC = item.IsASC;
             return copy;
         }
+
+        /// <summary>True when the table lists the very column object.</summary>
+        private static bool Holds(QueryTable table, QueryColumn column) => table != null && table.QueryColumns.Any(c => ReferenceEquals(c, column));
 
         /// <summary>
         /// True for one table or a copy of it: a build context reads a copy of its base table

@@ -1,0 +1,27 @@
+using System.Threading.Tasks;
+using Xunit;
+
+namespace AnalysisPlugin.Tests
+{
+    /// <summary>Calculated values whose window reads the pivot's sums under another measure (percentages), against SQL's window functions.</summary>
+    public partial class ServerModelTests
+    {
+        [Fact]
+        public async Task Percentages_of_the_total_a_partition_and_a_parent_give_what_SQL_windows_give()
+        {
+            await AssertCalcPivotAsync(new[] { Year, Month }, new[] {
+                Calc("percentage", "group", new object[0], new { }), Calc("percentage", "partition", new[] { Year }, new { }) },
+                ByMonth + "select y, mo, s, s / sum(s) over (), s / sum(s) over (partition by y) from m");
+            await AssertCalcPivotAsync(new[] { Region, Category }, new[] { Calc("percentage", "partition", new[] { Region }, new { }) },
+                ByRegion + "select name, category, s, s / sum(s) over (partition by name) from m");
+        }
+
+        [Fact]
+        public async Task A_moving_window_that_includes_the_current_month_gives_what_SQL_rows_frames_give()
+        {
+            await AssertCalcPivotAsync(new[] { Year, Month }, new[] {
+                Calc("accumulation", "partition", new object[0], new { accumulationType = "sum", previous = 1, next = 0, include = true }) },
+                ByMonth + "select y, mo, s, coalesce(case count(*) over w when 2 then sum(s) over w end, 0) from m window w as (order by y, mo rows between 1 preceding and current row)");
+        }
+    }
+}
