@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AnalysisPlugin.Tests
 {
-    /// <summary>Calculated values whose window reads the pivot's sums under another measure (percentages), against SQL's window functions.</summary>
+    /// <summary>Percentages and a moving window: calculated values whose window reads the pivot's sums, against SQL's window functions.</summary>
     public partial class ServerModelTests
     {
         [Fact]
