@@ -132,13 +132,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             else
             {
                 var column2 = new DaxExpressionElement(JsonDaxExpressionType.Table_Column, Helper.CreateTableColumnUnderSubTypeText(dateOffset.Options.Subdate));
-                if (useExtraColumn)
-                {
-                    return column2;
-                }
-                else if (Helper.ColumnEqual(column, dateOffset.Options.Subdate))
+                if (Helper.ColumnEqual(column, dateOffset.Options.Subdate))
                 {
                     return Helper.GetDateOffsetValueExpressionElement(column.TimezoneOffset, column.SubColumnType, ExtensionInfo, dateOffset);
+                }
+                else if (useExtraColumn)
+                {
+                    return column2;
                 }
                 else
                 {
@@ -509,7 +509,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
                     var targetColumn = GetDateOffsetTargetColumn();
                     if (targetColumn != null)
                     {
-                        addColumnCalls.Add((dimensionBuilder.GetName(targetColumn), dimensionBuilder.GetExpression(targetColumn, dateOffset)));
+                        // Named as the rows' group column ('t'[c___Year] is t.c___Year), which filters it to the row's period.
+                        var name = Helper.QuoteName(targetColumn.TableName + "." + targetColumn.ColumnId + Helper.GetSubType(targetColumn.SubColumnType), DaxWordTable.DoubleQuote);
+                        addColumnCalls.Add((new DaxNameElement(JsonDaxNameType.Table_Column_Exact, new DAX.DaxExpressionItem(name, DAX.DaxExpressionType.STRING)), dimensionBuilder.GetExpression(targetColumn, dateOffset)));
                     }
                 }
                 return addColumnCalls;
