@@ -1,0 +1,16 @@
+using System.Threading.Tasks;
+using Xunit;
+
+namespace AnalysisPlugin.Tests
+{
+    /// <summary>A dashboard pivot's previous-year value (a date offset), live and cache-mode, against SQL's lag.</summary>
+    public partial class ServerModelTests
+    {
+        [Fact]
+        public async Task Date_offset_value_gives_the_previous_years_sum_as_lag_does_in_SQL()
+        {
+            await AssertCalcPivotAsync(new[] { Year }, new[] { Calc("dateTimeOffset", "partition", new object[0], new { offset = -1, subdate = Year, method = "value" }) },
+                "with m as (select extract(year from sale_date)::int y, sum(revenue) s from cv_sales group by 1) select y, s, coalesce(lag(s) over (order by y), 0) from m");
+        }
+    }
+}
