@@ -51,6 +51,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Model
                 case AttributeQueryTable _:
                     clone = new AttributeQueryTable(table.BaseEntity);
                     break;
+                case UnionTable union:
+                    clone = new UnionTable(union.UnionTables.Prepend(union.BaseTable).Select(CloneTable), union.UnionAll);
+                    break;
                 default:
                     throw new System.NotSupportedException($"A {table.GetType().Name} cannot be cloned.");
             }

@@ -17,11 +17,13 @@ namespace AnalysisPlugin.Tests
         }
 
         [Fact]
-        public async Task A_moving_window_that_includes_the_current_month_gives_what_SQL_rows_frames_give()
+        public async Task Moving_windows_with_and_without_the_current_month_give_what_SQL_rows_frames_give()
         {
             await AssertCalcPivotAsync(new[] { Year, Month }, new[] {
-                Calc("accumulation", "partition", new object[0], new { accumulationType = "sum", previous = 1, next = 0, include = true }) },
-                ByMonth + "select y, mo, s, coalesce(case count(*) over w when 2 then sum(s) over w end, 0) from m window w as (order by y, mo rows between 1 preceding and current row)");
+                Calc("accumulation", "partition", new object[0], new { accumulationType = "sum", previous = 1, next = 0, include = true }),
+                Calc("accumulation", "partition", new object[0], new { accumulationType = "sum", previous = 1, next = 1, include = false }) },
+                ByMonth + "select y, mo, s, coalesce(case count(*) over w when 2 then sum(s) over w end, 0), coalesce(case count(*) over v when 3 then sum(s) over v - s end, 0) from m" +
+                " window w as (order by y, mo rows between 1 preceding and current row), v as (order by y, mo rows between 1 preceding and 1 following)");
         }
     }
 }
