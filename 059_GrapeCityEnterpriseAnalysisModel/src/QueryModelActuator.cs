@@ -266,8 +266,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
                 var over = TableOver(context.BaseTable.BaseEntity, items, filter, results, context.BaseTable);
                 over.Distinct = !measures[m].IsAggregate();
                 results.Add(Build(over, column => column.Name));
-                // A group the measure's table computes under a row column's name (a shifted date part) is matched to that row column.
-                var keys = groups.Select((column, i) => (row: rowColumns.FindIndex(row => Read(row.QueryItem).ExprEquals(Read(column.QueryItem)) || column is CalculatedColumn && row.Name.IEquals(column.Name)), i)).Where(key => key.row >= 0)
+                // A group and a row column of one name, either computed (a shifted date part), are matched.
+                var keys = groups.Select((column, i) => (row: rowColumns.FindIndex(row => Read(row.QueryItem).ExprEquals(Read(column.QueryItem)) || (column is CalculatedColumn || row is CalculatedColumn) && row.Name.IEquals(column.Name)), i)).Where(key => key.row >= 0)
                     .Select(key => $"({Field("r", "r" + key.row)} = {Field("a" + m, "g" + key.i)} OR ({Field("r", "r" + key.row)} IS NULL AND {Field("a" + m, "g" + key.i)} IS NULL))");
                 sources.Add(sources.Count == 0 ? $"({results.Last().Query}) a{m}" : $"LEFT OUTER JOIN ({results.Last().Query}) a{m} ON {string.Join(" AND ", keys.DefaultIfEmpty("1 = 1"))}");
             }

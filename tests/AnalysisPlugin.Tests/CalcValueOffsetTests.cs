@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -9,8 +10,10 @@ namespace AnalysisPlugin.Tests
         [Fact]
         public async Task Date_offset_value_gives_the_previous_years_sum_as_lag_does_in_SQL()
         {
-            await AssertCalcPivotAsync(new[] { Year }, new[] { Calc("dateTimeOffset", "partition", new object[0], new { offset = -1, subdate = Year, method = "value" }) },
-                "with m as (select extract(year from sale_date)::int y, sum(revenue) s from cv_sales group by 1) select y, s, coalesce(lag(s) over (order by y), 0) from m");
+            await AssertCalcPivotAsync(new[] { Year }, new[] { "value", "difference", "ratio", "percentDifference" }
+                .Select(method => Calc("dateTimeOffset", "partition", new object[0], new { offset = -1, subdate = Year, method })).ToArray(),
+                "with m as (select extract(year from sale_date)::int y, sum(revenue) s from cv_sales group by 1)" +
+                " select y, s, coalesce(p, 0), coalesce(s - p, 0), coalesce(s / p, 0), coalesce((s - p) / p, 0) from (select *, lag(s) over (order by y) p from m) l");
         }
     }
 }
