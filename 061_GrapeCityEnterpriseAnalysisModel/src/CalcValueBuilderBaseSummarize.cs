@@ -48,7 +48,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             var innerTable = GetTable_GetInnerTable(divideByGroupColumns, filterExpression, calcFilters);
             var groupByColumns = GetTable_GetInnerGroupByColumns(divideByGroupColumns);
             var valueName = GetTable_GetInnerValueName(aggrTypeStr);
-            var valueRange = GetTable_GetInnerValueExpression(filterExpression, calcFilters, aggrTypeStr);
+            var valueRange = GetTable_GetInnerValueExpression(filterExpression, calcFilters, aggrTypeStr, GetTable_GetInnerRemoveFilters(divideByGroupColumns));
             // Argument order matters for SUMMARIZE: the source table first, then the group-by
             // columns, then the name and expression pair of the added value.
             Helper.AddRelationAndElements(result, innerTable);
@@ -69,6 +69,22 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         private IEnumerable<IDaxElement> GetTable_GetInnerGroupByColumns(Column[] divideByGroupColumns)
         {
             return new DimensionDaxBuilderSummarize(Model, CustomAttributes, GlobalFilter, ExtensionInfo, LoggerFactory, ModelContext).GetAllGroupByColumns(divideByGroupColumns);
+        }
+
+        /// <summary>
+        /// A table grouped by the divide-by columns holds each group's value: the filters of the
+        /// other dimensions are removed from it, as an identity value divided by a group does.
+        /// </summary>
+        private IDaxElement GetTable_GetInnerRemoveFilters(Column[] divideByGroupColumns)
+        {
+            var otherColumns = divideByGroupColumns?.Any() == true ? Model.Dimensions.Select(x => x.Column).Where(x => !divideByGroupColumns.Any(y => Helper.ColumnExactEqual(x, y))).ToArray() : new Column[0];
+            if (!otherColumns.Any())
+            {
+                return null;
+            }
+            var removeFiltersFun = new DaxExpressionElement(JsonDaxExpressionType.Function, "REMOVEFILTERS", null);
+            Helper.AddRelationAndElements(removeFiltersFun, otherColumns.Select(column => new DaxExpressionElement(JsonDaxExpressionType.Column, ExtraInfoHandler.ColumnHandleExtraInfoText(column), null)).ToArray());
+            return removeFiltersFun;
         }
 
         private IDaxElement GetTable_GetInnerValueName(string aggrTypeStr)
