@@ -82,8 +82,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         // and other split types pass null.
         var extraHandleColumns = calcFilter.Type == CalculationTypeEnum.Rank ? calcFilter.DivideBy.Type == DivideTypeEnum.Column ? calcFilter.DivideBy.Columns : null : null;
         var calculateTable = Helper.CreateCalculateTable(ExtraInfoHandler.CreateAddColumnsOrSelectAttributes(null, null, null, extraHandleColumns), filterConditionElement, null);
-        // Partition columns from DivideBy are added to the group-by so the calculation can be
-        // evaluated per partition.
+        // A group DivideBy (Column) with columns groups by those columns alone, so the calculation
+        // is evaluated per group; otherwise all the dimensions are the group-by.
         var groupByColumns = new DimensionDaxBuilderSummarize(Model, CustomAttributes, GlobalFilter, ExtensionInfo, LoggerFactory, ModelContext).GetAllGroupByColumns(calcFilter.DivideBy.Type == DivideTypeEnum.Column ? calcFilter.DivideBy.Columns : null);
         var summarizeTable = new DaxTableElement(JsonTableType.Expression, "SUMMARIZE");
         // Argument order follows SUMMARIZE: source table, group-by columns, then name/expression

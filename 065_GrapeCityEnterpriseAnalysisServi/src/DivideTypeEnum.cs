@@ -22,7 +22,7 @@ namespace GrapeCity.Enterprise.AnalysisService.Facade
         DIVIDE_NONE = Group,
         ALL = Group,
         DIVIDE_TABLE = Partition,
-        Column = Partition,
+        Column = Group,
         // The names the COT pivot SQL builder (076) uses. Partition values are computed as windows
         // over the context table, where their base aggregates are added (stage "First"); group
         // values get their own grouped tables.

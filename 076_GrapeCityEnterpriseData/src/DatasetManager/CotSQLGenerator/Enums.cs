@@ -41,29 +41,30 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
         Order,
         OrderDST,
 
-        // The names the window builders tag their columns with. "WithDivideColumn", "OverSeries"
-        // and "TotalRows" are the partition kinds, the others the group kinds; the "Average" forms
-        // are the count parts of an average of averages.
+        // The names the window builders tag their columns with. "WithoutDivideColumn", "OverSeries"
+        // and "TotalRows" are the partition kinds, the others the group kinds ("WithDivideColumn" is
+        // picked for DivideTypeEnum.Column, a group); the "Average" forms are the count parts of an
+        // average of averages.
         AggregationOverSeries = AggregationValue_Partition,
         AggregationOverXAxis = AggregationValue_Group,
-        AggregationAvgOnAvgWithDivideColumn = AggregationValue_Partition_SumForAvgOnAvg,
-        AggregationAvgOnAvgWithoutDivideColumn = AggregationValue_Group_SumForAvgOnAvg,
+        AggregationAvgOnAvgWithDivideColumn = AggregationValue_Group_SumForAvgOnAvg,
+        AggregationAvgOnAvgWithoutDivideColumn = AggregationValue_Partition_SumForAvgOnAvg,
         CountForAvgOnAvg = AggregationValue_Partition_CountForAvgOnAvg,
         CountForAvgOnAvgOverXAxis = AggregationValue_Group_CountForAvgOnAvg,
-        AccumulationWithDivideColumn = AccumulationValue_Running_Partition,
-        AccumulationWithoutDivideColumn = AccumulationValue_Running_Group,
-        AccumulationAvgOnAvgWithDivideColumn = AccumulationValue_Running_Partition_SumForAvgOnAvg,
-        AccumulationAvgOnAvgWithoutDivideColumn = AccumulationValue_Running_Group_SumForAvgOnAvg,
-        AccumulationAvgOnAvgWithDivideColumnAverage = AccumulationValue_Running_Partition_CountForAvgOnAvg,
-        AccumulationAvgOnAvgWithoutDivideColumnAverage = AccumulationValue_Running_Group_CountForAvgOnAvg,
+        AccumulationWithDivideColumn = AccumulationValue_Running_Group,
+        AccumulationWithoutDivideColumn = AccumulationValue_Running_Partition,
+        AccumulationAvgOnAvgWithDivideColumn = AccumulationValue_Running_Group_SumForAvgOnAvg,
+        AccumulationAvgOnAvgWithoutDivideColumn = AccumulationValue_Running_Partition_SumForAvgOnAvg,
+        AccumulationAvgOnAvgWithDivideColumnAverage = AccumulationValue_Running_Group_CountForAvgOnAvg,
+        AccumulationAvgOnAvgWithoutDivideColumnAverage = AccumulationValue_Running_Partition_CountForAvgOnAvg,
         SumTotalRows = AccumulationValue_Moving_Partition,
         SumTotalColumns = AccumulationValue_Moving_Group,
-        MovingAccumulationAvgWithDivideColumn = AccumulationValue_Moving_Partition,
-        MovingAccumulationAvgWithoutDivideColumn = AccumulationValue_Moving_Group,
-        MovingAvgOnAvgWithDivideColumn = AccumulationValue_Moving_Partition_SumForAvgOnAvg,
-        MovingAvgOnAvgWithoutDivideColumn = AccumulationValue_Moving_Group_SumForAvgOnAvg,
-        MovingAvgOnAvgWithDivideColumnAverage = AccumulationValue_Moving_Partition_CountForAvgOnAvg,
-        MovingAvgOnAvgWithoutDivideColumnAverage = AccumulationValue_Moving_Group_CountForAvgOnAvg,
+        MovingAccumulationAvgWithDivideColumn = AccumulationValue_Moving_Group,
+        MovingAccumulationAvgWithoutDivideColumn = AccumulationValue_Moving_Partition,
+        MovingAvgOnAvgWithDivideColumn = AccumulationValue_Moving_Group_SumForAvgOnAvg,
+        MovingAvgOnAvgWithoutDivideColumn = AccumulationValue_Moving_Partition_SumForAvgOnAvg,
+        MovingAvgOnAvgWithDivideColumnAverage = AccumulationValue_Moving_Group_CountForAvgOnAvg,
+        MovingAvgOnAvgWithoutDivideColumnAverage = AccumulationValue_Moving_Partition_CountForAvgOnAvg,
         RankTotalRows = RankValue_Partition,
         RankTotalColumns = RankValue_Group,
         RankAfterFiltersTotalRows = RankValue_Partition_Filter,
