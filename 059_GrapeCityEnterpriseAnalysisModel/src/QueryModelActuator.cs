@@ -250,9 +250,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             for (var m = 0; m < measures.Count; m++)
             {
                 var context = measures[m].QueryContext;
-                // A measure that reads its base table's columns reads its groups there too; one read row
-                // by row (a window) with no groups is matched to the rows by the base table's columns.
-                var reads = References(measures[m].QueryItem).Any();
+                // A measure that reads its base table's columns, or a window over its rows (COUNTW(table, 1)), reads its groups
+                // there too; one read row by row (a window) with no groups is matched to the rows by the base table's columns.
+                var reads = References(measures[m].QueryItem).Any() || Flatten(measures[m].QueryItem).Any(node => node.Type == ExpressionType.Function && "Over".Equals(node.Value));
                 var groups = (reads && !measures[m].IsAggregate() && context.GroupByContext.IsEmpty() ? context.BaseTable.QueryColumns : context.GroupByContext.Columns).ToList();
                 var items = groups.Select((column, i) => ("g" + i, (column.Table == context.BaseTable ? column : reads ? context.BaseTable.GetColumn(column) : null) is { } own ? new ExpressionItem(own, ExpressionType.Column) : column.QueryItem))
                     .Append(("v", measures[m].QueryItem)).ToList();
@@ -441,7 +441,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
 
         /// <summary>
         /// The type of a model attribute or of a column read through; a row number, rank or count
-        /// is a count, and another function takes its first argument's type.
+        /// is a count, a cast to float a double, an IF its branches' type, and another function
+        /// takes its first argument's type.
         /// </summary>
         private Type TypeOf(ExpressionItem item)
         {
@@ -453,6 +454,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             {
                 return typeof(long);
             }
+            if (item.Type == ExpressionType.Function && item.Value is "Float")
+            {
+                return typeof(double);
+            }
             if (item.Arguments.Count == 0)
             {
                 // A calculated column of a model entity (a date part) has no CLR type; its data type names one.
@@ -460,7 +465,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
                 return attribute?.TypeName is { } type && type != typeof(object) ? type
                     : attribute == null || attribute.DataType == DataType.Unidentified ? typeof(object) : attribute.DataType.ToSystemType() ?? typeof(object);
             }
-            return item.Arguments.Select(TypeOf).FirstOrDefault(type => type != typeof(object)) ?? typeof(object);
+            return (item.Value is "If" ? item.Arguments.Skip(1) : item.Arguments).Select(TypeOf).FirstOrDefault(type => type != typeof(object)) ?? typeof(object);
         }
 
         /// <summary>True when joining one of the entities to the base entity can repeat base rows.</summary>
