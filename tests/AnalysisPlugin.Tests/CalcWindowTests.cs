@@ -25,5 +25,15 @@ namespace AnalysisPlugin.Tests
                 ByMonth + "select y, mo, s, coalesce(case count(*) over w when 2 then sum(s) over w end, 0), coalesce(case count(*) over v when 3 then sum(s) over v - s end, 0) from m" +
                 " window w as (order by y, mo rows between 1 preceding and current row), v as (order by y, mo rows between 1 preceding and 1 following)");
         }
+
+        [Fact]
+        public async Task The_running_average_of_averages_gives_the_average_of_the_sales_so_far_as_SQL_does()
+        {
+            var average = new { type = "accumulation", value = new { aggregationType = "avg", column = new { tableName = "cv_sales", columnId = "revenue" } },
+                divideBy = new { type = "partition", columns = new object[0] }, options = new { accumulationType = "AVGION_AVG" } };
+            await AssertCalcPivotAsync(new[] { Year, Month }, new object[] { average },
+                "with m as (select extract(year from sale_date)::int y, extract(month from sale_date)::int mo, sum(revenue) s, count(revenue) c from cv_sales group by 1, 2) " +
+                "select y, mo, s, sum(s) over r / sum(c) over r from m window r as (order by y, mo)");
+        }
     }
 }
