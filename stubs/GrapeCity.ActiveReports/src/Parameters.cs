@@ -133,9 +133,10 @@ namespace GrapeCity.ActiveReports.Core.Rendering.ReportParameters
             }
         }
 
-        internal IEnumerable<string> ReferencedParameters()
+        internal IEnumerable<string> ReferencedParameters(IEnumerable<DataSet> dataSets)
         {
-            var text = _definition.Element.ToString();
+            var reference = _definition.ValidValues?.DataSetReference?.DataSetName;
+            var text = _definition.Element.ToString() + string.Concat(dataSets.Where(d => string.Equals(d.Name, reference, StringComparison.OrdinalIgnoreCase)).Select(d => d.Element));
             return Regex.Matches(text, @"Parameters!(\w+)").Select(m => m.Groups[1].Value).Distinct();
         }
     }
@@ -172,10 +173,10 @@ namespace GrapeCity.ActiveReports.Core.Rendering.ReportParameters
             {
                 Parameters.Add(new Parameter(definition, this));
             }
-            // A parameter whose definition refers to Parameters!X is a dependent of X.
+            // A parameter whose definition or valid-values data set refers to Parameters!X is a dependent of X.
             foreach (var parameter in Parameters)
             {
-                foreach (var name in parameter.ReferencedParameters().Where(n => n != parameter.Name))
+                foreach (var name in parameter.ReferencedParameters(report.DataSets).Where(n => n != parameter.Name))
                 {
                     Parameters.FirstOrDefault(p => p.Name == name)?.DependentParameters.Add(parameter);
                 }
