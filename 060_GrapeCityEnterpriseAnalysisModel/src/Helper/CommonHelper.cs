@@ -613,14 +613,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Helper
                 case SubColumnTypeEnum.Hour:
                 case SubColumnTypeEnum.Minute:
                 case SubColumnTypeEnum.Second:
-                    return new ExpressionItem(column.SubColumnType.ToString(), ExpressionType.Function, new[] { left })
+                    return new ExpressionItem(System.Globalization.CultureInfo.InvariantCulture.TextInfo.ToTitleCase(column.SubColumnType.ToString().ToLowerInvariant()), ExpressionType.Function, new[] { left })
                     {
                         IsASC = isASC
                     };
                 case SubColumnTypeEnum.Week:
                     var right = this.CreateConstantExp(this.GetFirstDayNumberOfWeek(column.SubColumnType));
 
-                    return new ExpressionItem(column.SubColumnType.ToString(), ExpressionType.Function, new[] { left, right })
+                    return new ExpressionItem(nameof(SubColumnTypeEnum.Week), ExpressionType.Function, new[] { left, right })
                     {
                         IsASC = isASC
                     };
