@@ -155,6 +155,11 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.PostgreSql
             return string.Format("(TRUNC((CAST ({0} AS DECIMAL)), {1}))", number, digits);
         }
 
+        public override string FormatRound(string number, string digits)
+        {
+            return string.Format("(ROUND((CAST ({0} AS DECIMAL)), {1}))", number, digits);
+        }
+
         public override string FormatSubstring(string source, string start, string length)
         {
 
