@@ -327,6 +327,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
             var paraIndex = 1;
 
             var fTable = new AttributeQueryTable(tableNode.QueryTable.BaseEntity);
+            // The groups of a table on the data model are read by name from its entity, under its filters.
+            if (tableNode.QueryTable.IsOnDataModel())
+                fTable.FilterContext.Merge(tableNode.QueryTable.FilterContext);
             List<CompileNode> attributeDimension = new List<CompileNode>();
 
             //解析所有属性列
