@@ -390,6 +390,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             {
                 return null;
             }
+            if (entity != null && item.Value is string && item.Arguments.Count == 0 && table.QueryColumns.FirstOrDefault(c => Read(c.QueryItem).ExprEquals(item)) is { } same)
+            {
+                // A model attribute that a column of the table reads (TOPN's order over a whole table) is read as that column.
+                item = new ExpressionItem(same, ExpressionType.Column) { IsASC = item.IsASC };
+            }
             if (item.Value is QueryColumn column)
             {
                 ExpressionItem read;

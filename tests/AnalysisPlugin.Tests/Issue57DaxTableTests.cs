@@ -23,5 +23,13 @@ namespace AnalysisPlugin.Tests
             Assert.Equal(await SqlTextRowsAsync("select p.category, sum(s.revenue)::float8 from ct_sale s join ct_product p using (product_id) join ct_region r using (region_id) where r.country = 'Finland' group by p.category"),
                 Rows(await _host.QueryAsync(modelId, "EVALUATE CALCULATETABLE(SUMMARIZE('ct_sale', 'ct_product'[category], \"rev\", SUM('ct_sale'[revenue])), 'ct_region'[country] = \"Finland\")")));
         }
+
+        [Fact]
+        public async Task TOPN_over_a_whole_table_answers_its_first_rows_by_the_order()
+        {
+            var modelId = await TableFormModelAsync("tn");
+            Assert.Equal(await SqlTextRowsAsync("select sale_id, region_id, product_id, revenue::float8, quantity from tn_sale order by revenue desc limit 2"),
+                Rows(await _host.QueryAsync(modelId, "EVALUATE TOPN(2, 'tn_sale', 'tn_sale'[revenue], DESC)")));
+        }
     }
 }
