@@ -327,8 +327,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
             var paraIndex = 1;
 
             var fTable = new AttributeQueryTable(tableNode.QueryTable.BaseEntity);
-            // The groups of a table on the data model are read by name from its entity, under its filters.
-            if (tableNode.QueryTable.IsOnDataModel())
+            // The groups of a bare table (an entity, FILTER over one) are read by name from its entity, under its filters.
+            if (!tableNode.QueryTable.QueryColumns.Any())
                 fTable.FilterContext.Merge(tableNode.QueryTable.FilterContext);
             List<CompileNode> attributeDimension = new List<CompileNode>();
 
