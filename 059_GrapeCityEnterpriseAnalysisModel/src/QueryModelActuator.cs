@@ -440,9 +440,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
         }
 
         /// <summary>
-        /// The type of a model attribute or of a column read through; a row number, rank or count
-        /// is a count, a cast to float a double, an IF its branches' type, and another function
-        /// takes its first argument's type.
+        /// The type of a model attribute or of a column read through; a row number, rank, count
+        /// or date part is a long, a cast to float a double, an IF its branches' type, and another
+        /// function takes its first argument's type.
         /// </summary>
         private Type TypeOf(ExpressionItem item)
         {
@@ -450,7 +450,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             {
                 return TypeOf(column.QueryItem);
             }
-            if (item.Type == ExpressionType.Function && item.Value is "RowNumber" or "Rank" or "DenseRank" or "Count")
+            if (item.Type == ExpressionType.Function && item.Value is "RowNumber" or "Rank" or "DenseRank" or "Count"
+                or "Year" or "Quarter" or "Month" or "Week" or "Day" or "DayOfWeek" or "DayOfYear" or "Hour" or "Minute" or "Second")
             {
                 return typeof(long);
             }
