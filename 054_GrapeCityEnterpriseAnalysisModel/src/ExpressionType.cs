@@ -48,7 +48,6 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Common
         /// <summary>
         /// Typed constants.
         /// </summary>
-        String,
         Integer,
         DateTime,
         Boolean,
@@ -80,6 +79,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Common
         COLUMN = Attribute,
         ATTRIBUTE_WHERE = Attribute,
         Const = Constant,
+        String = Constant,
         Literal = Constant,
         Func = Function,
         Param = Parameter,

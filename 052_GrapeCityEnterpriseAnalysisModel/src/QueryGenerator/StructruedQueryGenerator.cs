@@ -507,7 +507,6 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.QueryGenerator
                 case ExpressionType.BOOLEAN:
                 case ExpressionType.STRING:
                 case ExpressionType.Constant:
-                case ExpressionType.String:
                 case ExpressionType.Integer:
                 case ExpressionType.Boolean:
                 case ExpressionType.DateTime:
