@@ -205,6 +205,17 @@ internal class ModelBuilderProvider : IModelBuilderProvider
 
                 FixOracleAndDMBlob(property.PropertyDataType, ownedModelBuilder.Property(property.PropertyName));
             }
+
+            // Index columns are column names; "Id" is the envelope's key, which the owned Value shares.
+            foreach (var compositeIndex in model.CompositeIndexes)
+            {
+                var keyName = ownedModelBuilder.OwnedEntityType.FindPrimaryKey().Properties[0].Name;
+                ownedModelBuilder.HasIndex(compositeIndex.IndexColumns.Select(column => column == nameof(Envelope<object>.Id)
+                        ? keyName
+                        : model.Properties.First(p => p.MapToColumn == column).PropertyName).ToArray())
+                    .IsUnique(compositeIndex.IsUnique)
+                    .HasDatabaseName($"IX_{_rnd.Next(0, int.MaxValue)}");
+            }
         });
 
         if (model.IsVersioned)

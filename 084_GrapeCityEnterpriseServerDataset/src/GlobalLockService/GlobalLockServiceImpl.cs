@@ -39,15 +39,15 @@ namespace Grapecity.Enterprise.Server.Dataset.GlobalLockService
                 session.Delete<GlobalLock>(held.Id);
             }
 
-            session.Add(new GlobalLock
-            {
-                Category = category,
-                LockObjectHash = lockObjectHash,
-                NodeId = nodeId,
-                ExpiresAt = DateTime.UtcNow.Add(duration)
-            });
             try
             {
+                session.Add(new GlobalLock
+                {
+                    Category = category,
+                    LockObjectHash = lockObjectHash,
+                    NodeId = nodeId,
+                    ExpiresAt = DateTime.UtcNow.Add(duration)
+                });
                 session.ApplyChanges();
                 return true;
             }
