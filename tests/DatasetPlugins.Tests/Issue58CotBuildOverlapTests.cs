@@ -10,6 +10,7 @@ using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Storage.Facade;
 using Grapecity.Enterprise.Server.Dataset.Services;
 using Grapecity.Enterprise.Server.Dataset.Tasks;
+using Grapecity.Enterprise.Scheduler.Facade;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
@@ -64,7 +65,9 @@ namespace DatasetPlugins.Tests
                 }, output);
             try
             {
-                for (var i = 0; i < 300 && !(await _host.Admin.GetAsync("api/workers/cot")).IsSuccessStatusCode; i++) await Task.Delay(200);
+                // refreshCot asks the schedule service for a COT worker.
+                var schedule = services.GetRequiredService<IScheduleService>();
+                for (var i = 0; i < 300 && (await schedule.QueryOneTypeWorker("cot")).Length == 0; i++) await Task.Delay(200);
                 var before = await CotTablesAsync();
 
                 var table = $"[public].[overlap_sales]({source})";
