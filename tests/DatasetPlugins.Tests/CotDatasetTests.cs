@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -10,6 +11,7 @@ using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Storage.Facade;
 using Grapecity.Enterprise.Server.Dataset.Services;
 using Grapecity.Enterprise.Server.Dataset.Tasks;
+using Grapecity.Enterprise.Scheduler.Facade;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
@@ -35,62 +37,17 @@ namespace DatasetPlugins.Tests
                 await using var reader = await new NpgsqlCommand("select extract(quarter from sale_date)::int, sum(amount) from cot_sales group by 1 order by 1", connection).ExecuteReaderAsync();
                 while (await reader.ReadAsync()) expected.Add((reader.GetInt32(0), reader.GetDecimal(1)));
             }
-            // What DataSourceAPIService.AddDataSourceAsync does once the licence count allows it.
-            var services = _host.InProcess.Services;
-            string source;
-            using (var session = services.GetRequiredService<IStorageSessionFactory>().OpenSession(Users.LocalAdmin))
-            {
-                source = (await services.GetRequiredService<IOperativeDataSourceService>().AddDataSourceAsync(session, "Cot db",
-                    new DataSourceDocument { Provider = "Postgres", ConnectionString = _host.SalesConnection }, false)).Id;
-                await session.ApplyChangesAsync();
-            }
-
-            // The COT worker joined to the server's schedule service and its MonetDB cluster.
-            var configuration = services.GetRequiredService<IConfiguration>();
+            var source = await AddSourceAsync("Cot db");
             var output = new ConcurrentQueue<string>();
             var temp = Path.Combine(Path.GetTempPath(), "cotworker_" + Guid.NewGuid().ToString("N"));
-            using var worker = ServerProcess.StartProgram(typeof(BehindTheLicenceTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "CotWorkerDirectory").Value,
-                "Belrovan.CotWorker.dll", new[]
-                {
-                    "--urls=http://127.0.0.1:" + ServerProcess.FreePort(), "--Backend:ServerUrl=" + _host.Server.Url, "--TempDataFileDirectory=" + temp,
-                    "--WorkerConfig:LocalHost=127.0.0.1", "--WorkerConfig:LocalPort=" + ServerProcess.FreePort(), "--WorkerConfig:ServerHost=127.0.0.1",
-                    "--WorkerConfig:ServerPort=" + configuration["ScheduleConfig:Port"], "--WorkerConfig:LogLevel=WARNING",
-                    "--MonetDbCluster:Client:MonetDbClientConfig:HostName=127.0.0.1", "--MonetDbCluster:Client:MonetDbClientConfig:Port=" + ServerProcess.FreePort(),
-                    "--MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0=" + configuration["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"],
-                    "--MonetDbCluster:Client:MonetDbClientConfig:LogLevel=WARNING", "--Serilog:MinimumLevel:Default=Warning",
-                    "--DataExtraction:ConnectionString=" + configuration["DataExtraction:ConnectionString"],
-                }, output);
+            using var worker = await StartCotWorkerAsync(temp, output);
             try
             {
-                for (var i = 0; i < 300 && !(await _host.Admin.GetAsync("api/workers/cot")).IsSuccessStatusCode; i++) await Task.Delay(200);
-
-                var table = $"[public].[cot_sales]({source})";
-                var added = await _host.PostAsync("api/datasetmanagement/addDataset", new
-                {
-                    Name = "Cot sales",
-                    Indexed = true,
-                    Query = new
-                    {
-                        CommandType = "Model",
-                        DataSources = new[] { new { Id = source, Name = "Cot db" } },
-                        CommandModel = new
-                        {
-                            FirstTable = new { Id = "0", TableType = "NativeTable", TableName = table, DataSourceId = source, Filters = new object[0], SQlExpressions = new object[0], Tables = new object[0] },
-                            JoinRelations = new object[0],
-                        },
-                    },
-                    Fields = new[] { "id", "region", "sale_date", "amount" }.Select(c => new { Table = table, Column = c, FieldType = "Normal" }),
-                    FilterConditions = new { ConditionType = "AndGroup" },
-                });
+                var added = await AddCachedDatasetAsync("Cot sales", "Cot db", source, "cot_sales", "id", "region", "sale_date", "amount");
                 var id = (string)added["id"];
 
                 // The cache task addDataset starts ends when the worker has built the cache.
-                var tasks = services.GetRequiredService<IDatasetTaskManager>();
-                using (var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(120)))
-                {
-                    foreach (var task in tasks.GetTaskInfoList()) await tasks.WaitAsync(task.TaskId, timeout.Token);
-                }
-                var faults = string.Join("\n", tasks.GetTaskInfoList().Where(t => t.Status != DatasetTaskStatus.Finished).Select(t => $"{t.Status}: {t.ExceptionFullMessage}"));
+                var faults = await TaskFaultsAsync();
                 Assert.True(faults == "", faults + "\n" + string.Join("\n", output.TakeLast(20)));
 
                 // Rows: the quarter of sale_date; value: the sum of amount.
@@ -108,6 +65,70 @@ namespace DatasetPlugins.Tests
                 if (!worker.WaitForExit(15000)) worker.Kill(true);
                 if (Directory.Exists(temp)) Directory.Delete(temp, true);
             }
+        }
+
+        // What DataSourceAPIService.AddDataSourceAsync does once the licence count allows it.
+        private async Task<string> AddSourceAsync(string name)
+        {
+            var services = _host.InProcess.Services;
+            using var session = services.GetRequiredService<IStorageSessionFactory>().OpenSession(Users.LocalAdmin);
+            var source = (await services.GetRequiredService<IOperativeDataSourceService>().AddDataSourceAsync(session, name,
+                new DataSourceDocument { Provider = "Postgres", ConnectionString = _host.SalesConnection }, false)).Id;
+            await session.ApplyChangesAsync();
+            return source;
+        }
+
+        // The COT worker joined to the server's schedule service and its MonetDB cluster; refreshCot asks the schedule service for it.
+        private async Task<Process> StartCotWorkerAsync(string temp, ConcurrentQueue<string> output)
+        {
+            var configuration = _host.InProcess.Services.GetRequiredService<IConfiguration>();
+            var worker = ServerProcess.StartProgram(typeof(BehindTheLicenceTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "CotWorkerDirectory").Value,
+                "Belrovan.CotWorker.dll", new[]
+                {
+                    "--urls=http://127.0.0.1:" + ServerProcess.FreePort(), "--Backend:ServerUrl=" + _host.Server.Url, "--TempDataFileDirectory=" + temp,
+                    "--WorkerConfig:LocalHost=127.0.0.1", "--WorkerConfig:LocalPort=" + ServerProcess.FreePort(), "--WorkerConfig:ServerHost=127.0.0.1",
+                    "--WorkerConfig:ServerPort=" + configuration["ScheduleConfig:Port"], "--WorkerConfig:LogLevel=WARNING",
+                    "--MonetDbCluster:Client:MonetDbClientConfig:HostName=127.0.0.1", "--MonetDbCluster:Client:MonetDbClientConfig:Port=" + ServerProcess.FreePort(),
+                    "--MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0=" + configuration["MonetDbCluster:Client:MonetDbClientConfig:SeedNodes:0"],
+                    "--MonetDbCluster:Client:MonetDbClientConfig:LogLevel=WARNING", "--Serilog:MinimumLevel:Default=Warning",
+                    "--DataExtraction:ConnectionString=" + configuration["DataExtraction:ConnectionString"],
+                }, output);
+            var schedule = _host.InProcess.Services.GetRequiredService<IScheduleService>();
+            for (var i = 0; i < 300 && (await schedule.QueryOneTypeWorker("cot")).Length == 0; i++) await Task.Delay(200);
+            return worker;
+        }
+
+        private Task<JToken> AddCachedDatasetAsync(string name, string sourceName, string source, string tableName, params string[] columns)
+        {
+            var table = $"[public].[{tableName}]({source})";
+            return _host.PostAsync("api/datasetmanagement/addDataset", new
+            {
+                Name = name,
+                Indexed = true,
+                Query = new
+                {
+                    CommandType = "Model",
+                    DataSources = new[] { new { Id = source, Name = sourceName } },
+                    CommandModel = new
+                    {
+                        FirstTable = new { Id = "0", TableType = "NativeTable", TableName = table, DataSourceId = source, Filters = new object[0], SQlExpressions = new object[0], Tables = new object[0] },
+                        JoinRelations = new object[0],
+                    },
+                },
+                Fields = columns.Select(c => new { Table = table, Column = c, FieldType = "Normal" }),
+                FilterConditions = new { ConditionType = "AndGroup" },
+            });
+        }
+
+        // Waits for every dataset task and lists those that did not finish.
+        private async Task<string> TaskFaultsAsync()
+        {
+            var tasks = _host.InProcess.Services.GetRequiredService<IDatasetTaskManager>();
+            using (var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(120)))
+            {
+                foreach (var task in tasks.GetTaskInfoList()) await tasks.WaitAsync(task.TaskId, timeout.Token);
+            }
+            return string.Join("\n", tasks.GetTaskInfoList().Where(t => t.Status != DatasetTaskStatus.Finished).Select(t => $"{t.Status}: {t.ExceptionFullMessage}"));
         }
     }
 }

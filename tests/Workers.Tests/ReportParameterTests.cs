@@ -81,5 +81,43 @@ namespace Workers.Tests
             Assert.Equal(expected.Select(r => $"{r[0]}:{r[1]}"), exported.GetProperty("Shipped").EnumerateArray()
                 .Select(r => $"{r.GetProperty("region").GetString()}:{r.GetProperty("amount").GetInt32()}"));
         }
+
+        // A report whose Colony parameter takes its valid values from a data set filtered by the
+        // Region parameter, exported with Region set and Colony select-all.
+        private string CascadingRdl() => $@"<?xml version=""1.0"" encoding=""utf-8""?>
+<Report xmlns=""http://schemas.microsoft.com/sqlserver/reporting/2005/01/reportdefinition"">
+  <DataSources><DataSource Name=""Farms""><ConnectionProperties><DataProvider>Npgsql</DataProvider><ConnectString>{_host.Data}</ConnectString></ConnectionProperties></DataSource></DataSources>
+  <DataSets>
+    <DataSet Name=""Colonies""><Query><DataSourceName>Farms</DataSourceName>
+      <CommandText>select distinct colony from hives where region = @region order by colony</CommandText>
+      <QueryParameters><QueryParameter Name=""region""><Value>=Parameters!Region.Value</Value></QueryParameter></QueryParameters></Query></DataSet>
+    <DataSet Name=""Hives""><Query><DataSourceName>Farms</DataSourceName>
+      <CommandText>select colony, bees from hives where colony = any(@colonies) order by bees</CommandText>
+      <QueryParameters><QueryParameter Name=""colonies""><Value>=Parameters!Colony.Value</Value></QueryParameter></QueryParameters></Query></DataSet>
+  </DataSets>
+  <ReportParameters>
+    <ReportParameter Name=""Region""><DataType>String</DataType><DefaultValue><Values><Value>North</Value></Values></DefaultValue></ReportParameter>
+    <ReportParameter Name=""Colony""><DataType>String</DataType><MultiValue>true</MultiValue>
+      <ValidValues><DataSetReference><DataSetName>Colonies</DataSetName><ValueField>colony</ValueField></DataSetReference></ValidValues></ReportParameter>
+  </ReportParameters>
+</Report>";
+
+        [Fact]
+        public async Task Select_all_of_a_parameter_whose_valid_values_are_filtered_by_another_exports_the_rows_sql_gives()
+        {
+            await using (var db = new NpgsqlConnection(_host.Data))
+            {
+                await db.OpenAsync();
+                await new NpgsqlCommand("create table hives(region text, colony text, bees int); insert into hives values " +
+                    "('North', 'Ash', 40), ('North', 'Birch', 15), ('West', 'Cedar', 30), ('West', 'Dune', 10), ('West', 'Cedar', 25)", db).ExecuteNonQueryAsync();
+            }
+            var id = await _host.StoreReport("Hives.rdlx", Encoding.UTF8.GetBytes(CascadingRdl()));
+
+            var started = await Post($"api/reporting/export/{id}/json", "{\"Parameters\":{\"Region\":[\"West\"],\"Colony\":[{\"selectAll\":\"$selectAll\"}]}}");
+            var exported = JsonDocument.Parse(await _host.Admin.GetStringAsync(started.EnumerateObject().Single(p => p.Name.Equals("resultUrl", StringComparison.OrdinalIgnoreCase)).Value.GetString())).RootElement;
+            var expected = await Sql("select colony, bees from hives where region = 'West' order by bees");
+            Assert.Equal(expected.Select(r => $"{r[0]}:{r[1]}"), exported.GetProperty("Hives").EnumerateArray()
+                .Select(r => $"{r.GetProperty("colony").GetString()}:{r.GetProperty("bees").GetInt32()}"));
+        }
     }
 }
