@@ -59,18 +59,21 @@ namespace DatasetPlugins.Tests
 
         public BehindTheLicenceTests(InProcessServerWithSalesDb host) => _host = host;
 
+        // What DataSourceAPIService.AddDataSourceAsync does once the licence count allows it.
+        private async Task<string> AddSourceAsync(string name)
+        {
+            var services = _host.InProcess.Services;
+            using var session = services.GetRequiredService<IStorageSessionFactory>().OpenSession(Users.LocalAdmin);
+            var source = (await services.GetRequiredService<IOperativeDataSourceService>().AddDataSourceAsync(session, name,
+                new DataSourceDocument { Provider = "Postgres", ConnectionString = _host.SalesConnection }, false)).Id;
+            await session.ApplyChangesAsync();
+            return source;
+        }
+
         [Fact]
         public async Task A_data_source_added_behind_the_licence_check_lists_its_tables_and_previews_one()
         {
-            // What DataSourceAPIService.AddDataSourceAsync does once the licence count allows it.
-            var services = _host.InProcess.Services;
-            string id;
-            using (var session = services.GetRequiredService<IStorageSessionFactory>().OpenSession(Users.LocalAdmin))
-            {
-                id = (await services.GetRequiredService<IOperativeDataSourceService>().AddDataSourceAsync(session, "Sales db",
-                    new DataSourceDocument { Provider = "Postgres", ConnectionString = _host.SalesConnection }, false)).Id;
-                await session.ApplyChangesAsync();
-            }
+            var id = await AddSourceAsync("Sales db");
 
             var schemas = JObject.Parse(await _host.Admin.GetStringAsync($"api/datasource/schemas?ids={id}"));
             Assert.Contains("sales", schemas.SelectTokens("result[0].tables[*].originName").Select(t => (string)t));

@@ -67,17 +67,6 @@ namespace DatasetPlugins.Tests
             }
         }
 
-        // What DataSourceAPIService.AddDataSourceAsync does once the licence count allows it.
-        private async Task<string> AddSourceAsync(string name)
-        {
-            var services = _host.InProcess.Services;
-            using var session = services.GetRequiredService<IStorageSessionFactory>().OpenSession(Users.LocalAdmin);
-            var source = (await services.GetRequiredService<IOperativeDataSourceService>().AddDataSourceAsync(session, name,
-                new DataSourceDocument { Provider = "Postgres", ConnectionString = _host.SalesConnection }, false)).Id;
-            await session.ApplyChangesAsync();
-            return source;
-        }
-
         // The COT worker joined to the server's schedule service and its MonetDB cluster; refreshCot asks the schedule service for it.
         private async Task<Process> StartCotWorkerAsync(string temp, ConcurrentQueue<string> output)
         {

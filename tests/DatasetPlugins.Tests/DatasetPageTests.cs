@@ -14,11 +14,7 @@ namespace DatasetPlugins.Tests
         public async Task The_dataset_plugins_designer_and_preview_pages_answer_with_the_values_their_actions_set()
         {
             // A data source as added once the licence count allows it, a streaming dataset and a semantic model (neither licence-checked).
-            var services = _host.InProcess.Services;
-            using var session = services.GetRequiredService<IStorageSessionFactory>().OpenSession(Users.LocalAdmin);
-            var source = (await services.GetRequiredService<IOperativeDataSourceService>().AddDataSourceAsync(session, "Page db",
-                new DataSourceDocument { Provider = "Postgres", ConnectionString = _host.SalesConnection }, false)).Id;
-            await session.ApplyChangesAsync();
+            var source = await AddSourceAsync("Page db");
             var dataset = (string)(await _host.PostAsync("api/streamingdatasets", new
             {
                 Name = "Page stream",
