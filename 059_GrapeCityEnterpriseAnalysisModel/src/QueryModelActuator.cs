@@ -448,8 +448,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
 
         /// <summary>
         /// The type of a model attribute or of a column read through; a row number, rank, count
-        /// or date part is a long, a cast to float a double, an IF its branches' type, and another
-        /// function takes its first argument's type.
+        /// or date part is a long, a cast to float a double, a literal its value's type, an IF or
+        /// SWITCH its results' type, and another function takes its first argument's type, a
+        /// literal's only when no other argument has one.
         /// </summary>
         private Type TypeOf(ExpressionItem item)
         {
@@ -466,6 +467,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             {
                 return typeof(double);
             }
+            if (item.Arguments.Count == 0 && item.Type == ExpressionType.Constant)
+            {
+                return item.Value.GetDataType().ToSystemType();
+            }
             if (item.Arguments.Count == 0)
             {
                 // A calculated column of a model entity (a date part) has no CLR type; its data type names one.
@@ -473,7 +478,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
                 return attribute?.TypeName is { } type && type != typeof(object) ? type
                     : attribute == null || attribute.DataType == DataType.Unidentified ? typeof(object) : attribute.DataType.ToSystemType() ?? typeof(object);
             }
-            return (item.Value is "If" ? item.Arguments.Skip(1) : item.Arguments).Select(TypeOf).FirstOrDefault(type => type != typeof(object)) ?? typeof(object);
+            // A SWITCH's arguments are condition and result pairs, then maybe an else result.
+            var results = item.Value is "If" ? item.Arguments.Skip(1) : item.Value is "Switch" ? item.Arguments.Where((_, i) => i % 2 == 1 || i == item.Arguments.Count - 1) : item.Arguments;
+            return results.OrderBy(argument => argument.Type == ExpressionType.Constant).Select(TypeOf).FirstOrDefault(type => type != typeof(object)) ?? typeof(object);
         }
 
         /// <summary>True when joining one of the entities to the base entity can repeat base rows.</summary>
