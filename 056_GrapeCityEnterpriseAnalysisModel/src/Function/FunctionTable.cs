@@ -329,7 +329,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
             var fTable = new AttributeQueryTable(tableNode.QueryTable.BaseEntity);
             // The groups of a bare table (an entity, FILTER over one) are read by name from its entity, under its filters.
             if (!tableNode.QueryTable.QueryColumns.Any())
+            {
                 fTable.FilterContext.Merge(tableNode.QueryTable.FilterContext);
+                // The extension columns are evaluated under the same filters.
+                newBuildContext.AddFilter(tableNode.QueryTable);
+            }
             List<CompileNode> attributeDimension = new List<CompileNode>();
 
             //解析所有属性列
