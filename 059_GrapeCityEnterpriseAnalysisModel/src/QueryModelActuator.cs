@@ -348,8 +348,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
         /// A table of the named columns over the model entity, or, when the items read the columns
         /// of a query table, over the query entity of that table. A column that the own table holds
         /// is read from it, though another table holding the same column object became its parent.
-        /// Beside an item that reads the model's attributes alone, the query table's columns are
-        /// read as what they stand for: a query entity has no path to the model's entities.
+        /// Beside an item that reads a model attribute alone that no column of the query table reads,
+        /// the query table's columns are read as what they stand for: a query entity has no path to the model's entities.
         /// </summary>
         private QueryTable TableOver(string baseEntity, IEnumerable<(string Name, ExpressionItem Item)> items, ExpressionItem filter, List<QueryResult> results, QueryTable own = null)
         {
@@ -363,7 +363,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             {
                 throw new NotSupportedException("Columns that read more than one query table are not supported.");
             }
-            var entity = tables.Count == 1 && !list.Any(item => !References(item.Item).Any() && Flatten(item.Item).Any(node => IsAttribute(node.Type))) ? Wrap(tables[0], results) : null;
+            var entity = tables.Count == 1 && !list.Any(item => !References(item.Item).Any() && Flatten(item.Item).Any(node => IsAttribute(node.Type) && !tables[0].QueryColumns.Any(c => Read(c.QueryItem).ExprEquals(node)))) ? Wrap(tables[0], results) : null;
             var table = new AttributeQueryTable(entity?.Name ?? baseEntity);
             table.AddColumns(list.Select(item => new CalculatedColumn(Replace(item.Item, entity, tables.FirstOrDefault()), null, item.Name)));
             table.SetFilterContext(new FilterContext(Replace(filter, entity, tables.FirstOrDefault())));
