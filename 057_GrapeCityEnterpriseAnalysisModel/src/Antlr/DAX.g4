@@ -169,8 +169,6 @@ variable_name
 
 function_name
  : IDENTIFIER
- | K_TRUE
- | K_FALSE
  | K_AND
  | K_ROW
  ;
@@ -197,7 +195,7 @@ K_CURRENT : C U R R E N T ;
 K_DEFINE : D E F I N E ;
 K_DESC : D E S C ;
 K_EVALUATE : E V A L U A T E ;
-K_FALSE : F A L S E ;
+K_FALSE : F A L S E ( [ \u000B\t\r\n]* '(' [ \u000B\t\r\n]* ')' )? ;
 K_FOLLOWING : F O L L O W I N G ;
 K_NULL : N U L L ;
 K_ORDER : O R D E R ;
@@ -209,7 +207,7 @@ K_RETURN : R E T U R N ;
 K_ROW : R O W ;
 K_ROWS : R O W S ;
 K_START : S T A R T ;
-K_TRUE : T R U E ;
+K_TRUE : T R U E ( [ \u000B\t\r\n]* '(' [ \u000B\t\r\n]* ')' )? ;
 K_UNBOUNDED : U N B O U N D E D ;
 K_VAR : V A R ;
 

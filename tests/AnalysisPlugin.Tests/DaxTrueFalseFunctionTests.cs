@@ -1,0 +1,19 @@
+using System.Threading.Tasks;
+using Xunit;
+
+namespace AnalysisPlugin.Tests
+{
+    /// <summary>Issue 61 item 3: TRUE() and FALSE() answer as the bare TRUE and FALSE do, on a live model against SQL.</summary>
+    public partial class ServerModelTests
+    {
+        [Fact]
+        public async Task TRUE_and_FALSE_written_as_functions_answer_what_SQL_answers()
+        {
+            var modelId = await TableFormModelAsync("tf");
+            Assert.Equal(await SqlTextRowsAsync("select sale_id, case when revenue > 8 then 'high' else 'low' end from tf_sale"),
+                Rows(await _host.QueryAsync(modelId, "EVALUATE SELECTCOLUMNS('tf_sale', \"i\", [sale_id], \"s\", SWITCH(TRUE(), [revenue] > 8, \"high\", \"low\"))")));
+            Assert.Equal(await SqlTextRowsAsync("select sale_id, region_id, product_id, revenue::float8, quantity from tf_sale where (quantity > 1) = false"),
+                Rows(await _host.QueryAsync(modelId, "EVALUATE FILTER('tf_sale', ([quantity] > 1) = FALSE())")));
+        }
+    }
+}
