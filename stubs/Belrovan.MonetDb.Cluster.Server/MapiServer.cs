@@ -29,7 +29,7 @@ namespace Belrovan.MonetDb.Cluster.Server
 
         public MapiServer(string postgresConnectionString, string host, int port)
         {
-            _postgres = new NpgsqlConnectionStringBuilder(postgresConnectionString);
+            _postgres = new NpgsqlConnectionStringBuilder(postgresConnectionString) { SearchPath = "\"$user\", public, sys" };
             _listener = new TcpListener(Dns.GetHostAddresses(host)[0], port);
             _listener.Start();
             var bound = ((IPEndPoint)_listener.LocalEndpoint).Port;

@@ -37,7 +37,8 @@ namespace Belrovan.MonetDb.Cluster.Server
         /// MonetDB; dayofweek counts from Monday as 1, weekofyear is the ISO week), and the others it
         /// writes: sql_add/sql_sub, day of an interval (whole days), charindex (1-based, 0 when not
         /// found), str_to_date (its %Y, %m, %d), round and sys.ms_trunc of a double, and % on
-        /// doubles (the remainder with the dividend's sign).
+        /// doubles (the remainder with the dividend's sign); and a boolean compared with a number, as
+        /// MonetDB does, in sys, which only the MAPI listener's connections search (MapiServer).
         /// </summary>
         public void CreateCatalog()
         {
@@ -69,6 +70,9 @@ create or replace function round(double precision, int) returns double precision
 create or replace function sys.ms_trunc(double precision, int) returns double precision language sql immutable as 'select trunc($1::numeric, $2)::double precision';
 create or replace function sys.fmod(double precision, double precision) returns double precision language sql immutable as 'select mod($1::numeric, $2::numeric)::double precision';
 do $$ begin create operator % (leftarg = double precision, rightarg = double precision, function = sys.fmod);
+  exception when duplicate_function then null; end $$;
+create or replace function sys.bool_ne(boolean, int) returns boolean language sql immutable as 'select $1 <> $2::boolean';
+do $$ begin create operator sys.<> (leftarg = boolean, rightarg = int, function = sys.bool_ne);
   exception when duplicate_function then null; end $$;", conn);
             cmd.ExecuteNonQuery();
         }

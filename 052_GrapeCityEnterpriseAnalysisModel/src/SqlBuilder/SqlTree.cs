@@ -12,7 +12,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.SqlBuilder
     /// </summary>
     internal class SqlTree
     {
-        SqlFunction _filter;
+        SqlExpression _filter;
         readonly SqlSortFieldCollection _sortFields;
         SqlNode _root;
 		Dictionary<Expression, SqlNode> _functionsToProcess;
@@ -30,7 +30,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.SqlBuilder
             get { return _root; }
 			internal set { _root = value; }
 		}
-		public SqlFunction Filter
+		public SqlExpression Filter
         {
             get { return _filter; }
             internal set { _filter = value; }
@@ -78,8 +78,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.SqlBuilder
 				// Functions inside the filter must not become sort fields, so sort lookup is off
 				// while the filter is built.
 				result._suppressSortFieldProcessing = true;
-                // The cast requires the filter's top expression to be a function.
-                result._filter = (SqlFunction)ProcessExpression(result, result._root, queryTree.Filter, queryTree);
+                result._filter = ProcessExpression(result, result._root, queryTree.Filter, queryTree);
 				result._suppressSortFieldProcessing = false;
 			}
 

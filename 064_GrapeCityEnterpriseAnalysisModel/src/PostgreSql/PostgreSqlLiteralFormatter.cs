@@ -4,7 +4,7 @@ using GrapeCity.Enterprise.Analysis.Modeling.Query.DataProvider.Abstractions;
 namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.PostgreSql
 {
     /// <summary>
-    /// PostgreSQL literals: quotes doubled in strings and typed TIMESTAMP constants.
+    /// PostgreSQL literals: quotes doubled in strings, TRUE and FALSE booleans and typed TIMESTAMP constants.
     /// </summary>
     internal class PostgreSqlLiteralFormatter : LiteralFormatter
     {
@@ -16,6 +16,10 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.PostgreSql
         {
             return string.Format("'{0}'", value.Replace("'", "''"));
         }
+
+        protected override string TrueConstant => "TRUE";
+
+        protected override string FalseConstant => "FALSE";
 
         /// <summary>
         /// Converts the date and time value to a literal.
