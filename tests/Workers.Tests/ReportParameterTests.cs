@@ -14,7 +14,7 @@ namespace Workers.Tests
     /// A report whose multi-value parameter takes its valid values from a data set and whose Date
     /// parameter has a default, through the server, the reporting plug-in and the worker.
     /// </summary>
-    public class ReportParameterTests : IClassFixture<ServerWithReportingWorker>
+    public partial class ReportParameterTests : IClassFixture<ServerWithReportingWorker>
     {
         private readonly ServerWithReportingWorker _host;
 
