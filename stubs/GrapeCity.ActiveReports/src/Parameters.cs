@@ -184,7 +184,9 @@ namespace GrapeCity.ActiveReports.Core.Rendering.ReportParameters
             CheckCycles();
             if (!skipValidValues)
             {
-                Parameters.ForEach(p => p.RefreshParameterValues());
+                // A parameter that depends on one with no value yet (no default) takes its valid values
+                // once the request's values are applied.
+                Parameters.Where(p => !Parameters.Any(q => q.State != 0 && q.DependentParameters.Contains(p))).ToList().ForEach(p => p.RefreshParameterValues());
             }
         }
 
