@@ -44,8 +44,7 @@ namespace Workers.Tests
             }
             var id = await _host.StoreReport("Apiaries.rdlx", Encoding.UTF8.GetBytes(CascadingRdlWithoutDefault()));
 
-            var started = await Post($"api/reporting/export/{id}/json", "{\"Parameters\":{\"Region\":[\"West\"],\"Colony\":[{\"selectAll\":\"$selectAll\"}]}}");
-            var exported = JsonDocument.Parse(await _host.Admin.GetStringAsync(started.EnumerateObject().Single(p => p.Name.Equals("resultUrl", StringComparison.OrdinalIgnoreCase)).Value.GetString())).RootElement;
+            var exported = await ExportJson(id, "{\"Region\":[\"West\"],\"Colony\":[{\"selectAll\":\"$selectAll\"}]}");
             var expected = await Sql("select colony, bees from apiaries where colony in (select colony from apiaries where region = 'West') order by bees");
             Assert.Equal(expected.Select(r => $"{r[0]}:{r[1]}"), exported.GetProperty("Apiaries").EnumerateArray()
                 .Select(r => $"{r.GetProperty("colony").GetString()}:{r.GetProperty("bees").GetInt32()}"));

@@ -47,6 +47,13 @@ namespace Workers.Tests
             return JsonDocument.Parse(text).RootElement;
         }
 
+        // Exports the report as JSON with the parameters and reads the exported data sets.
+        private async Task<JsonElement> ExportJson(string id, string parameters)
+        {
+            var started = await Post($"api/reporting/export/{id}/json", "{\"Parameters\":" + parameters + "}");
+            return JsonDocument.Parse(await _host.Admin.GetStringAsync(started.EnumerateObject().Single(p => p.Name.Equals("resultUrl", StringComparison.OrdinalIgnoreCase)).Value.GetString())).RootElement;
+        }
+
         private async Task<List<object[]>> Sql(string sql)
         {
             await using var db = new NpgsqlConnection(_host.Data);
@@ -75,8 +82,7 @@ namespace Workers.Tests
             Assert.Equal(regions.Select(r => $"{r[0]}:{r[1]}"), fields.GetProperty("validValues").EnumerateArray()
                 .Select(v => $"{v.GetProperty("fields")[0].GetString()}:{v.GetProperty("fields")[1].GetInt64()}"));
 
-            var started = await Post($"api/reporting/export/{id}/json", "{\"Parameters\":{\"Region\":[{\"selectAll\":\"$selectAll\"}]}}");
-            var exported = JsonDocument.Parse(await _host.Admin.GetStringAsync(started.EnumerateObject().Single(p => p.Name.Equals("resultUrl", StringComparison.OrdinalIgnoreCase)).Value.GetString())).RootElement;
+            var exported = await ExportJson(id, "{\"Region\":[{\"selectAll\":\"$selectAll\"}]}");
             var expected = await Sql("select region, amount from shipments where day >= date '2024-02-01' order by amount");
             Assert.Equal(expected.Select(r => $"{r[0]}:{r[1]}"), exported.GetProperty("Shipped").EnumerateArray()
                 .Select(r => $"{r.GetProperty("region").GetString()}:{r.GetProperty("amount").GetInt32()}"));
@@ -113,8 +119,7 @@ namespace Workers.Tests
             }
             var id = await _host.StoreReport("Hives.rdlx", Encoding.UTF8.GetBytes(CascadingRdl()));
 
-            var started = await Post($"api/reporting/export/{id}/json", "{\"Parameters\":{\"Region\":[\"West\"],\"Colony\":[{\"selectAll\":\"$selectAll\"}]}}");
-            var exported = JsonDocument.Parse(await _host.Admin.GetStringAsync(started.EnumerateObject().Single(p => p.Name.Equals("resultUrl", StringComparison.OrdinalIgnoreCase)).Value.GetString())).RootElement;
+            var exported = await ExportJson(id, "{\"Region\":[\"West\"],\"Colony\":[{\"selectAll\":\"$selectAll\"}]}");
             var expected = await Sql("select colony, bees from hives where region = 'West' order by bees");
             Assert.Equal(expected.Select(r => $"{r[0]}:{r[1]}"), exported.GetProperty("Hives").EnumerateArray()
                 .Select(r => $"{r.GetProperty("colony").GetString()}:{r.GetProperty("bees").GetInt32()}"));
