@@ -33,7 +33,7 @@ namespace Grapecity.Enterprise.Server.Services
             {
                 Address = _identityServerUrl + "/connect/token",
                 ClientId = "worker",
-                ClientSecret = "<client-secret>"
+                ClientSecret = GrapeCity.Enterprise.Identity.Services.SecretGenerator.ConstSecret
             });
         }
 
