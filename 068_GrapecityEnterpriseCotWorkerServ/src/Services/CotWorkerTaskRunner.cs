@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
+using System.Security.Claims;
 using System.Threading;
 using System.Threading.Tasks;
 using GrapeCity.Enterprise.CotManager.Abstractions;
@@ -29,6 +30,25 @@ namespace Grapecity.Enterprise.CotWorker.Services
         public string CotKey { get; set; }
         public bool AddSortColumns { get; set; }
         public long RowCount { get; set; }
+        /// <summary>The organization a multi-tenant dataset's cache is built for (null for others).</summary>
+        public CotWorkerTenant Tenant { get; set; }
+    }
+
+    /// <summary>
+    /// The organization of the payload, as the identity service lists it (its id, name, path and property values).
+    /// </summary>
+    public class CotWorkerTenant
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Path { get; set; }
+        public List<CotWorkerTenantProp> Props { get; set; }
+    }
+
+    public class CotWorkerTenantProp
+    {
+        public string Name { get; set; }
+        public List<string> Values { get; set; }
     }
 
     /// <summary>
@@ -120,7 +140,11 @@ namespace Grapecity.Enterprise.CotWorker.Services
             }
             var extraction = new DataExtractionConfig();
             _configuration.Bind("DataExtraction", extraction);
-            var providers = new DataProviderManager(new DataProviderManagerFactory(new ProvidersConfig(), new ProxyProvider(), _loggerFactory), extraction);
+            // A multi-tenant dataset's sources take the organization's values ("#{name}") from its "tenant$" claims, as the identity service makes them.
+            var tenant = Payload.Tenant;
+            var tenantClaims = tenant == null ? null : new UserContextProvider(new[] { new Claim("tenant$id", tenant.Id), new Claim("tenant$name", tenant.Name ?? ""), new Claim("tenant$path", tenant.Path ?? "") }
+                .Concat((tenant.Props ?? new()).SelectMany(p => (p.Values?.Count > 0 ? p.Values : new List<string> { "" }).Select(v => new Claim("tenant$" + p.Name, v ?? "")))));
+            var providers = new DataProviderManager(new DataProviderManagerFactory(new ProvidersConfig(), new ProxyProvider(), _loggerFactory), extraction, tenantClaims);
             return new DatasetManager(providers).QueryDataInIndexedMode(new FennetixQueryParameter { DataSetDocument = dataset, DataSourceInfos = sources, Parameters = new Dictionary<string, object>() });
         }
 
