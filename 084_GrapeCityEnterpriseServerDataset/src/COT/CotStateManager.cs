@@ -487,15 +487,19 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
         private static string GetTenantContextValues(string tenantContextProperties, TenantBizModel tenant)
         {
             // This yields one "name=value" pair per property in declared order, joined with ';'.
-            // For example, "org;role" with org=A gives "org=A;role=". A missing or multivalued
-            // property contributes an empty value. A null tenantContextProperties throws here.
+            // For example, "org;role" with org=A gives "org=A;role=". The built-in id, name and
+            // path are the tenant's own fields, which its listed property values do not hold. Any
+            // other missing or a multivalued property contributes an empty value. A null
+            // tenantContextProperties throws here.
             var properties = tenantContextProperties.Split(';');
             return string.Join(";", properties.Select(prop =>
             {
                 var propValue = tenant.Props.FirstOrDefault(model => model.Name.Equals(prop, StringComparison.OrdinalIgnoreCase));
                 if (propValue == null)
                 {
-                    return prop + "=";
+                    return prop + "=" + (prop.Equals("id", StringComparison.OrdinalIgnoreCase) ? tenant.Id
+                        : prop.Equals("name", StringComparison.OrdinalIgnoreCase) ? tenant.Name
+                        : prop.Equals("path", StringComparison.OrdinalIgnoreCase) ? tenant.Path : null);
                 }
 
                 return propValue.Multivalued
