@@ -60,12 +60,12 @@ namespace DatasetPlugins.Tests
         public BehindTheLicenceTests(InProcessServerWithSalesDb host) => _host = host;
 
         // What DataSourceAPIService.AddDataSourceAsync does once the licence count allows it.
-        private async Task<string> AddSourceAsync(string name)
+        private async Task<string> AddSourceAsync(string name, string connectionString = null)
         {
             var services = _host.InProcess.Services;
             using var session = services.GetRequiredService<IStorageSessionFactory>().OpenSession(Users.LocalAdmin);
             var source = (await services.GetRequiredService<IOperativeDataSourceService>().AddDataSourceAsync(session, name,
-                new DataSourceDocument { Provider = "Postgres", ConnectionString = _host.SalesConnection }, false)).Id;
+                new DataSourceDocument { Provider = "Postgres", ConnectionString = connectionString ?? _host.SalesConnection }, false)).Id;
             await session.ApplyChangesAsync();
             return source;
         }

@@ -109,7 +109,8 @@ namespace DatasetPlugins.Tests
             });
         }
 
-        // Waits for every dataset task and lists those that did not finish.
+        // Waits for every dataset task and lists those that did not finish, but the tenant-less build addDataset
+        // starts for a multi-tenant dataset, whose caches are built by organization (MultiTenantCotRefreshTests).
         private async Task<string> TaskFaultsAsync()
         {
             var tasks = _host.InProcess.Services.GetRequiredService<IDatasetTaskManager>();
@@ -117,7 +118,7 @@ namespace DatasetPlugins.Tests
             {
                 foreach (var task in tasks.GetTaskInfoList()) await tasks.WaitAsync(task.TaskId, timeout.Token);
             }
-            return string.Join("\n", tasks.GetTaskInfoList().Where(t => t.Status != DatasetTaskStatus.Finished).Select(t => $"{t.Status}: {t.ExceptionFullMessage}"));
+            return string.Join("\n", tasks.GetTaskInfoList().Where(t => t.Status != DatasetTaskStatus.Finished && t.ErrorMessageKey != "err_CotTenantIsNull").Select(t => $"{t.Status}: {t.ExceptionFullMessage}"));
         }
     }
 }
