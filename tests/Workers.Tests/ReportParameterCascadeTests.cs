@@ -1,9 +1,4 @@
-using System;
-using System.Linq;
-using System.Text;
-using System.Text.Json;
 using System.Threading.Tasks;
-using Npgsql;
 using Xunit;
 
 namespace Workers.Tests
@@ -34,20 +29,7 @@ namespace Workers.Tests
 </Report>";
 
         [Fact]
-        public async Task Select_all_of_a_parameter_filtered_by_another_that_has_no_default_exports_the_rows_sql_gives()
-        {
-            await using (var db = new NpgsqlConnection(_host.Data))
-            {
-                await db.OpenAsync();
-                await new NpgsqlCommand("create table apiaries(region text, colony text, bees int); insert into apiaries values " +
-                    "('North', 'ale', 40), ('West', 'rum', 30), ('West', 'gin', 10), ('West', 'rum', 25), ('South', 'tea', 5)", db).ExecuteNonQueryAsync();
-            }
-            var id = await _host.StoreReport("Apiaries.rdlx", Encoding.UTF8.GetBytes(CascadingRdlWithoutDefault()));
-
-            var exported = await ExportJson(id, "{\"Region\":[\"West\"],\"Colony\":[{\"selectAll\":\"$selectAll\"}]}");
-            var expected = await Sql("select colony, bees from apiaries where colony in (select colony from apiaries where region = 'West') order by bees");
-            Assert.Equal(expected.Select(r => $"{r[0]}:{r[1]}"), exported.GetProperty("Apiaries").EnumerateArray()
-                .Select(r => $"{r.GetProperty("colony").GetString()}:{r.GetProperty("bees").GetInt32()}"));
-        }
+        public Task Select_all_of_a_parameter_filtered_by_another_that_has_no_default_exports_the_rows_sql_gives()
+            => WestColoniesExportAsync("apiaries", CascadingRdlWithoutDefault(), "Apiaries");
     }
 }

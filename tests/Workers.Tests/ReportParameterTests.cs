@@ -109,19 +109,24 @@ namespace Workers.Tests
 </Report>";
 
         [Fact]
-        public async Task Select_all_of_a_parameter_whose_valid_values_are_filtered_by_another_exports_the_rows_sql_gives()
+        public Task Select_all_of_a_parameter_whose_valid_values_are_filtered_by_another_exports_the_rows_sql_gives()
+            => WestColoniesExportAsync("hives", CascadingRdl(), "Hives");
+
+        // Stores a cascading report over a table of colonies, exports it with Region West and Colony
+        // select-all, and compares the rows of its data set with SQL.
+        private async Task WestColoniesExportAsync(string table, string rdl, string dataSet)
         {
             await using (var db = new NpgsqlConnection(_host.Data))
             {
                 await db.OpenAsync();
-                await new NpgsqlCommand("create table hives(region text, colony text, bees int); insert into hives values " +
+                await new NpgsqlCommand($"create table {table}(region text, colony text, bees int); insert into {table} values " +
                     "('North', 'Ash', 40), ('North', 'Birch', 15), ('West', 'Cedar', 30), ('West', 'Dune', 10), ('West', 'Cedar', 25)", db).ExecuteNonQueryAsync();
             }
-            var id = await _host.StoreReport("Hives.rdlx", Encoding.UTF8.GetBytes(CascadingRdl()));
+            var id = await _host.StoreReport(dataSet + ".rdlx", Encoding.UTF8.GetBytes(rdl));
 
             var exported = await ExportJson(id, "{\"Region\":[\"West\"],\"Colony\":[{\"selectAll\":\"$selectAll\"}]}");
-            var expected = await Sql("select colony, bees from hives where region = 'West' order by bees");
-            Assert.Equal(expected.Select(r => $"{r[0]}:{r[1]}"), exported.GetProperty("Hives").EnumerateArray()
+            var expected = await Sql($"select colony, bees from {table} where region = 'West' order by bees");
+            Assert.Equal(expected.Select(r => $"{r[0]}:{r[1]}"), exported.GetProperty(dataSet).EnumerateArray()
                 .Select(r => $"{r.GetProperty("colony").GetString()}:{r.GetProperty("bees").GetInt32()}"));
         }
     }
