@@ -219,13 +219,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
             var results = new List<QueryResult>();
             if (References(table.FilterContext?.Filter).Any(column => SameTable(column.Table, table)))
             {
-                // The filter reads the table's own columns (a row number): the table is read
-                // unfiltered as a sub-query and filtered over it.
+                // The filter reads the table's own columns (a row number): the table is read as a sub-query
+                // under the conditions that read only model attributes, and filtered over it by the others.
+                var own = table.FilterContext.Expressions.Where(item => References(item).Any(column => SameTable(column.Table, table))).ToList();
                 var inner = CalculatedTable.CloneTable(table);
-                inner.SetFilterContext(new FilterContext());
+                inner.SetFilterContext(new FilterContext(table.FilterContext.Expressions.Except(own)));
                 inner.OrderByContext = new OrderByContext();
                 inner.Limit = inner.Offset = null;
-                var outer = TableOver(table.BaseEntity, inner.QueryColumns.Select(column => (column.Name, new ExpressionItem(column, ExpressionType.Column))), table.FilterContext.Filter, results);
+                var outer = TableOver(table.BaseEntity, inner.QueryColumns.Select(column => (column.Name, new ExpressionItem(column, ExpressionType.Column))), new FilterContext(own).Filter, results);
                 outer.Distinct = table.Distinct;
                 outer.Limit = table.Limit;
                 outer.Offset = table.Offset;
