@@ -120,9 +120,11 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider.Ldap
                 return null;
             }
 
+            ILdapConnection connection = null;
+
             try
             {
-                var connection = _factory.Create(_searchFacility.Settings.UseSSL);
+                connection = _factory.Create(_searchFacility.Settings.UseSSL);
                 connection.Connect(Host, Port);
                 connection.Bind(username, password);
 
@@ -133,6 +135,7 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider.Ldap
                 var message = "Unable to bind to server '" + Host + "' with supplied credentials.";
 
                 Logger.Exception(ex, message);
+                Release(connection);
             }
 
             return null;
@@ -140,7 +143,19 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider.Ldap
 
         private bool CanBind(string username, string password)
         {
-            return Bind(username, password) != null;
+            var connection = Bind(username, password);
+            Release(connection);
+
+            return connection != null;
+        }
+
+        private static void Release(ILdapConnection connection)
+        {
+            var disposable = connection as IDisposable;
+            if (disposable != null)
+            {
+                disposable.Dispose();
+            }
         }
 
         internal SearchResponse Search(SearchRequest request)
