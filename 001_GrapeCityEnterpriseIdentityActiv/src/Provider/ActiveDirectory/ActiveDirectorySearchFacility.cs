@@ -203,9 +203,10 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider.Provider
             if (string.IsNullOrEmpty(objectCategory))
                 return false;
 
-            // Substring test ignoring case. An objectCategory DN whose text contains "group"
+            // Compared ignoring case. An objectCategory DN whose first component is CN=Group
             // counts.
-            return !(objectCategory.IndexOf("group", StringComparison.OrdinalIgnoreCase) < 0);
+            return string.Equals(objectCategory, "group", StringComparison.OrdinalIgnoreCase) ||
+                   objectCategory.StartsWith("CN=Group,", StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
@@ -299,18 +300,23 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider.Provider
         /// </summary>
         private static IEnumerable<GroupInfo> GetGroupsByDn(IDictionary<string, GroupInfo> groupByDn, IEnumerable<string> memberof)
         {
+            return GetGroupsByDn(groupByDn, memberof, new HashSet<string>(StringComparer.InvariantCultureIgnoreCase));
+        }
+
+        private static IEnumerable<GroupInfo> GetGroupsByDn(IDictionary<string, GroupInfo> groupByDn, IEnumerable<string> memberof, HashSet<string> visited)
+        {
             if (memberof == null)
                 yield break;
 
             foreach (var dn in memberof)
             {
                 GroupInfo group;
-                if (!groupByDn.TryGetValue(dn, out group))
+                if (!groupByDn.TryGetValue(dn, out group) || !visited.Add(dn))
                     continue;
 
                 yield return group;
 
-                foreach (var g in GetGroupsByDn(groupByDn, group.MemberOf))
+                foreach (var g in GetGroupsByDn(groupByDn, group.MemberOf, visited))
                     yield return g;
             }
         }
