@@ -278,15 +278,28 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider.Provider
             if (memberof == null)
                 yield break;
 
+            var visited = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
+            foreach (var g in WalkGroupsByDn(groupByDn, memberof, visited))
+                yield return g;
+        }
+
+        /// <summary>
+        /// Depth-first walk that yields each group at most once.
+        /// </summary>
+        private static IEnumerable<GroupInfo> WalkGroupsByDn(IDictionary<string, GroupInfo> groupByDn, IEnumerable<string> memberof, HashSet<string> visited)
+        {
+            if (memberof == null)
+                yield break;
+
             foreach (var dn in memberof)
             {
                 GroupInfo group;
-                if (!groupByDn.TryGetValue(dn, out group))
+                if (!groupByDn.TryGetValue(dn, out group) || !visited.Add(group.Dn))
                     continue;
 
                 yield return group;
 
-                foreach (var g in GetGroupsByDn(groupByDn, group.MemberOf))
+                foreach (var g in WalkGroupsByDn(groupByDn, group.MemberOf, visited))
                     yield return g;
             }
         }
