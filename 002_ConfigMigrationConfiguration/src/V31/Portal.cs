@@ -191,11 +191,11 @@ namespace ConfigMigration.Configuration.V31
             // An explicit backend port takes precedence over the server's own port.
             _environmentVariables["Backend:Port"] = string.IsNullOrEmpty(Backend.Port) ? serverPort.ToString() : Backend.Port;
 
-            _environmentVariables["Cookie:SameSite"] = Cookie.SameSite;
-            _environmentVariables["Cookie:ShareCookie"] = $"{Cookie.ShareCookie}";
+            _environmentVariables["Cookie:SameSite"] = Cookie?.SameSite;
+            _environmentVariables["Cookie:ShareCookie"] = $"{Cookie?.ShareCookie}";
             // The name, domain and protection key are only emitted when cookie sharing is on, so
             // when it is off the portal's own cookie defaults apply.
-            if (Cookie.ShareCookie == true)
+            if (Cookie?.ShareCookie == true)
             {
                 _environmentVariables["Cookie:CookieName"] = Cookie.CookieName;
                 _environmentVariables["Cookie:CookieDomain"] = Cookie.CookieDomain;
