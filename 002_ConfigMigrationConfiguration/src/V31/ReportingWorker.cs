@@ -62,7 +62,7 @@ namespace ConfigMigration.Configuration.V31
             reportingWorker.DependsOn = !DependsOnNeedSerialize() ? null
                     : DependsOn?.Where(d => !string.IsNullOrEmpty(d))
                         .Select(d => d).ToList();
-            reportingWorker.WorkerBackend = WorkerBackend.NeedSerialize(root) ? WorkerBackend.Simplize(root) as WorkerBackend : null;
+            reportingWorker.WorkerBackend = WorkerBackend != null && WorkerBackend.NeedSerialize(root) ? WorkerBackend.Simplize(root) as WorkerBackend : null;
             return reportingWorker;
         }
 
@@ -98,7 +98,7 @@ namespace ConfigMigration.Configuration.V31
                 || !string.Equals(Assembly, DefaultAssembly)
                 || !string.Equals(DisplayName, DefaultDisplayName)
                 || DependsOnNeedSerialize()
-                || WorkerBackend.NeedSerialize(root);
+                || (WorkerBackend != null && WorkerBackend.NeedSerialize(root));
         }
 
         protected override void MakeEnvironments(IConfigNode root)
