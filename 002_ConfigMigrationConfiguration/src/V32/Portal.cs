@@ -168,9 +168,11 @@ namespace ConfigMigration.Configuration.V32
                 && RequireHttps == false
                 && string.Equals(StorageProvider, DefaultStorageProvider)
                 && string.Equals(ConnectionString, DefaultConnectionString)
+                && ShowSysConfig == DefaultShowSysConfig
+                && EnableSwagger == DefaultEnableSwagger
                 && !DependsOnNeedSerialize()
                 && !AuthorizedUrlsNeedSerialize()
-                && !Cookie.NeedSerialize(root)
+                && (Cookie == null || !Cookie.NeedSerialize(root))
                 && (Authentication == null || !Authentication.NeedSerialize(root))
                 && !Backend.NeedSerialize(root)
                 && !Cors.NeedSerialize(root)
