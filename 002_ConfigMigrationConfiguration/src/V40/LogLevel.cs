@@ -25,7 +25,7 @@ namespace ConfigMigration.Configuration.V40
                 var service = prevNode as V32.BasicServiceSettings;
                 // An empty or missing old default falls back to "Information".
                 Default = string.IsNullOrEmpty(service.LogLevel?.Default) ? DefaultLogLevel : service.LogLevel.Default;
-                Override = service.LogLevel?.Override == null ? DefaultOverride : service.LogLevel.Override;
+                Override = service.LogLevel?.Override == null ? DefaultOverride : new Dictionary<string, string>(service.LogLevel.Override, service.LogLevel.Override.Comparer);
                 // Migrated overrides always end up with an IdentityServer4 entry. An existing
                 // value is kept.
                 if (!Override.TryGetValue("IdentityServer4", out _))
