@@ -159,7 +159,7 @@ namespace ConfigMigration.Configuration.V40
                 DependsOnNeedSerialize() ||
                 AuthorizedUrlsNeedSerialize() ||
                 Cookie.NeedSerialize(root) ||
-                Authentication.NeedSerialize(root) ||
+                (Authentication != null && Authentication.NeedSerialize(root)) ||
                 Backend.NeedSerialize(root) ||
                 Cors.NeedSerialize(root))
             {
