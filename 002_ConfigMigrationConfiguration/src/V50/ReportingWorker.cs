@@ -97,7 +97,11 @@ namespace ConfigMigration.Configuration.V50
             var mainBackendPort = 51981.ToString();
             var server = ((SystemConfig) root).Services.Server;
             if (server != null)
-                mainBackendPort = server.Urls.Split(',')[0].Split(':')[2];
+            {
+                var urlParts = server.Urls.Split(',')[0].Split(':');
+                if (urlParts.Length > 2)
+                    mainBackendPort = urlParts[2];
+            }
             if (WorkerBackend != null)
             {
                 _environmentVariables["Backend:ServerUrl"] =
