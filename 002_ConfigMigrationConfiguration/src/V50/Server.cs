@@ -534,12 +534,13 @@ namespace ConfigMigration.Configuration.V50
         }
 
         /// <summary>
-        /// Only Culture is compared, so a changed SupportedCultures alone does not make the node be
-        /// written, even though Simplize would keep it.
+        /// Culture and SupportedCultures are both compared, so a change to either makes the node be
+        /// written.
         /// </summary>
         public bool NeedSerialize(IConfigNode root)
         {
-            return !string.Equals(Culture, DefaultCulture, StringComparison.OrdinalIgnoreCase);
+            return !string.Equals(Culture, DefaultCulture, StringComparison.OrdinalIgnoreCase)
+                || !string.Equals(SupportedCultures, DefaultSupportedCultures, StringComparison.OrdinalIgnoreCase);
         }
 
         public IConfigNode Simplize(IConfigNode root)
@@ -553,8 +554,8 @@ namespace ConfigMigration.Configuration.V50
     }
 
     /// <summary>
-    /// A node with a host and port, written in the order Host then Port. Simplize always returns
-    /// the defaults, not the current values, and NeedSerialize always returns true.
+    /// A node with a host and port, written in the order Host then Port. Simplize returns the
+    /// current values, and NeedSerialize always returns true.
     /// </summary>
     public class ServerNode : IConfigNode
     {
@@ -582,8 +583,8 @@ namespace ConfigMigration.Configuration.V50
         {
             return new ServerNode()
             {
-                Host = DefaultHost,
-                Port = DefaultPort
+                Host = Host,
+                Port = Port
             };
         }
     }
