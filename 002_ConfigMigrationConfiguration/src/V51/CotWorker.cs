@@ -126,7 +126,8 @@ namespace ConfigMigration.Configuration.V51
         protected override void MakeEnvironments(IConfigNode root)
         {
             base.MakeEnvironments(root);
-            // Fallback port, used when the server entry is missing from the configuration.
+            // Fallback port, used when the server entry is missing from the configuration or its
+            // first URL has no explicit port.
             var serverPort = 51980.ToString();
             
             var globalSettings = ((SystemConfig)root).GlobalSettings;
@@ -161,7 +162,9 @@ namespace ConfigMigration.Configuration.V51
             }
             if (server != null)
             {
-                serverPort = server.Urls.Split(',')[0].Split(':')[2];
+                var urlParts = server.Urls.Split(',')[0].Split(':');
+                if (urlParts.Length > 2)
+                    serverPort = urlParts[2];
             }
             if (WorkerBackend != null)
                 _environmentVariables["Backend:ServerUrl"] = string.IsNullOrEmpty(WorkerBackend.ServerUrl) ? $"http://localhost:{serverPort}" : WorkerBackend.ServerUrl;
