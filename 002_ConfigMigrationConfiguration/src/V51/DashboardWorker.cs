@@ -139,9 +139,13 @@ namespace ConfigMigration.Configuration.V51
             var serverPort = 51980.ToString();
 
             var server = ((SystemConfig)root).Services.Server;
-            if (server != null)
+            if (server != null && !string.IsNullOrEmpty(server.Urls))
             {
-                serverPort = server.Urls.Split(',')[0].Split(':')[2];
+                var urlParts = server.Urls.Split(',')[0].Split(':');
+                if (urlParts.Length > 2)
+                {
+                    serverPort = urlParts[2];
+                }
             }
 
             if (WorkerBackend != null)
