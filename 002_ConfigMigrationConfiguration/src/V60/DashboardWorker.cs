@@ -131,6 +131,7 @@ namespace ConfigMigration.Configuration.V60
 
             if (!string.Equals(this.Name, DefaultName) ||
                 !string.IsNullOrEmpty(this.Urls) ||
+                !string.Equals(this.UrlPort, DefaultPort) ||
                 !string.Equals(this.WorkingDirectory, DefaultWorkingDirectory) ||
                 !string.Equals(this.Assembly, DefaultAssembly) ||
                 !string.Equals(this.DisplayName, DefaultDisplayName)
