@@ -67,7 +67,7 @@ namespace ConfigMigration.Configuration.V60
             return Override != null && (Override.Count != DefaultOverride.Count ||
                                         DefaultOverride.Any(pair =>
                                             !Override.Keys.Contains(pair.Key, System.StringComparer.OrdinalIgnoreCase) ||
-                                            !string.Equals(pair.Value, Override[pair.Key],
+                                            !string.Equals(pair.Value, Override.First(o => string.Equals(o.Key, pair.Key, System.StringComparison.OrdinalIgnoreCase)).Value,
                                                 System.StringComparison.OrdinalIgnoreCase)));
         }
         /// <summary>
