@@ -246,8 +246,8 @@ namespace ConfigMigration.Configuration.V60
         public override bool NeedSerialize(IConfigNode root)
         {
             GlobalSettings globalSettings = ((SystemConfig)root).GlobalSettings;
-            // The AuthUserName, AuthPassword, Command, Arguments and UrlPort fields are not
-            // checked here, but Simplize still clears them when they are default.
+            // The AuthUserName, AuthPassword, Command, Arguments and UrlPort fields are checked
+            // here too, and Simplize clears them when they are default.
             return base.NeedSerialize(root) ||
                    !string.Equals(Name, DefaultName) ||
                    !string.IsNullOrEmpty(Urls) ||
@@ -262,7 +262,12 @@ namespace ConfigMigration.Configuration.V60
                    UserPassword != DefaultPassword ||
                    !string.Equals(ServerUrl, DefaultServerUrl) &&
                        !string.Equals(ServerUrl, globalSettings.WorkerBackendConfig?.ServerUrl) ||
-                   LogPath != DefaultLogPath;
+                   LogPath != DefaultLogPath ||
+                   !string.Equals(Command, DefaultCommand) ||
+                   !string.Equals(Arguments, DefaultArguments) ||
+                   !string.Equals(AuthUserName, DefaultAuthUserName) ||
+                   !string.Equals(AuthPassword, DefaultAuthPassword) ||
+                   !string.Equals(UrlPort, DefaultPort);
         }
 
         /// <summary>
