@@ -169,7 +169,7 @@ namespace ConfigMigration.Configuration.V60
                     AnalysisDBConfig.Arguments;
                 _environmentVariables["MonetDbCluster:Server:MonetDbServerConfig:MonetDbConnectionString"] =
                     !string.Equals(AnalysisDBConfig.ConnectionString, MonetDbConfig.DefaultConnString)
-                    && string.Equals(AnalysisDBConfig.ConnectionString, defaultConnectionString)
+                    && !string.IsNullOrEmpty(AnalysisDBConfig.ConnectionString)
                         ? AnalysisDBConfig.ConnectionString
                         : defaultConnectionString;
                 if (AnalysisDBConfig.MaintenanceConfig != null)
