@@ -162,7 +162,7 @@ namespace ConfigMigration.Configuration.V60
                    || (WorkerBackend != null && WorkerBackend.NeedSerialize(root))
                    || Culture.NeedSerialize(root)
                    || SchedulerConfig != null && SchedulerConfig.NeedSerialize(root)
-                   || FontsFactorySettings.NeedSerialize(root)
+                   || (FontsFactorySettings != null && FontsFactorySettings.NeedSerialize(root))
                    || (UserFunctionsReferences != null && UserFunctionsReferences.NeedSerialize(root));
         }
         /// <summary>
