@@ -599,7 +599,7 @@ namespace ConfigMigration.Configuration.V60
                 || EnableMultipleServers == true
                 || Cache?.NeedSerialize(root) == true
                 || SchedulerConfig?.NeedSerialize(root) == true
-                || SchedulerConfig.LocalPort != Server.DefaultServerSchedulerPort
+                || (SchedulerConfig != null && SchedulerConfig.LocalPort != Server.DefaultServerSchedulerPort)
                 || AnalysisDBClientConfig?.NeedSerialize(root) == true
                 || EnableCreateSemanticModel == true
                 || !string.Equals(LoopbackUrl, DefaultLoopbackUrl)
