@@ -85,7 +85,7 @@ namespace ConfigMigration.Configuration.V60
                 LocalPort = @base.LocalPort,
                 AkkaHeartbeat = @base.AkkaHeartbeat,
                 //other
-                Identities = IdentitiesNeedSerialize() ? new List<String>(Identities) : null,
+                Identities = IdentitiesNeedSerialize() && Identities != null ? new List<String>(Identities) : null,
             };
             return node;
         }
