@@ -222,10 +222,10 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
                         var roles = await DingTalkAuthenticationRequests.GetAllRolesAsync(
                             DingTalkHttpClients.DefaultHttpClient, accessToken, 80, 0);
 
-                        _roles = roles.ToList();
+                        var roleList = roles.ToList();
 
                         var requests = new TasksThrottle<long, (long roleId, IEnumerable<string> userIds)>(
-                            _roles.Select(r => r.RoleId),
+                            roleList.Select(r => r.RoleId),
                             (id) =>
                             {
                                 return DingTalkAuthenticationRequests.GetRoleMembersAsync(
@@ -240,13 +240,14 @@ namespace GrapeCity.Enterprise.Identity.ExternalLoginProvider.DingTalk
                         foreach (var roleUsers in data)
                         {
                             // First is safe here because every member result comes from an id
-                            // taken from _roles.
-                            var role = _roles.First(r => r.RoleId == roleUsers.roleId);
+                            // taken from roleList.
+                            var role = roleList.First(r => r.RoleId == roleUsers.roleId);
                             // Intersect drops role members outside the visible users and repeats
                             // of the same id.
                             var newUserIds = userIds.Intersect(roleUsers.userIds);
                             role.AddUsers(newUserIds.ToList());
                         }
+                        _roles = roleList;
                         _logger?.LogDebug($"Get all roles return: {JsonConvert.SerializeObject(_roles)}");
                     }
                 }
