@@ -54,7 +54,7 @@ namespace StartCyravexServices
             // Ordinal, case-sensitive comparison. When both paths are the same, oldPath is kept.
             if (!oldPath.Equals(installPath))
             {
-                webConfigPath = Path.Combine(oldPath, "web.config");
+                webConfigPath = Path.Combine(binPath, "web.config");
                 File.Move(webConfigPath, Path.Combine(installPath, "web.config"), true);
                 RecursiveDelete(new DirectoryInfo(oldPath));
             }
