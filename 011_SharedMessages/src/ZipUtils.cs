@@ -106,9 +106,9 @@ public static class ZipUtils
             {
                 foreach (FileInfo file in files)
                 {
-                    // The + 1 skips the separator after the base directory. With base "C:\a" and
+                    // The name is taken relative to the base directory. With base "C:\a" and
                     // file "C:\a\b\c.txt" the result is "b\c.txt".
-                    string fullname = file.FullName.Substring(baseDir.Length + 1);
+                    string fullname = Path.GetRelativePath(baseDir, file.FullName);
                     if (fullname.Contains('\\'))
                     {
                         // Zip entry names use '/' as the separator, so backslashes from Windows
