@@ -6,6 +6,7 @@ using Akka.Util;
 using Akka.Util.Internal;
 using System;
 using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -191,9 +192,9 @@ internal static class DeathWatches
                 }
                 else // outer exception
                 {
-                    // Rethrows the AggregateException as it stands, so callers see it wrapped
-                    // rather than the WatchTimeoutException directly.
-                    throw t.Exception;
+                    // Rethrows the inner exception, so callers see the WatchTimeoutException
+                    // directly rather than wrapped in an AggregateException.
+                    ExceptionDispatchInfo.Capture(t.Exception.InnerException).Throw();
                 }
             }
         }, TaskContinuationOptions.ExecuteSynchronously);
