@@ -79,7 +79,7 @@ internal class StreamingReceiverImpl : IStreamingReceiverScope, IStreamingReceiv
     {
         CheckIfClosed();
         // Waits for the previous transfer to finish before reusing the pipe.
-        if (_ioCompletionSource != null) await _ioCompletionSource.Task; //wait streaming task complete
+        if (_ioCompletionSource != null) await _ioCompletionSource.Task.ContinueWith(_ => { }, TaskScheduler.Default); //wait streaming task complete
         try
         {
             // Pipe.Reset throws InvalidOperationException if either side is not yet completed;
