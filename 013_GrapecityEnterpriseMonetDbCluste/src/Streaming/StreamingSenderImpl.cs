@@ -90,7 +90,7 @@ namespace Grapecity.Enterprise.MonetDb.Cluster.Common.Streaming
             CheckIfClosed();
 
             if (_ioCompletionSource != null)
-                await _ioCompletionSource.Task;
+                await Task.WhenAny(_ioCompletionSource.Task);
 
             try
             {
