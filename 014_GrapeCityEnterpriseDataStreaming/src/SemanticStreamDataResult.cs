@@ -34,6 +34,8 @@ namespace GrapeCity.Enterprise.Data.Streaming.Host
         }
         catch (Exception)
         {
+          httpContext.HttpContext.Abort();
+          throw;
         }
         finally
         {
