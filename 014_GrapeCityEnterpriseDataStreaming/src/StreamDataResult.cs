@@ -33,6 +33,8 @@ namespace GrapeCity.Enterprise.Data.Streaming.Host
         }
         catch (Exception)
         {
+          httpContext.HttpContext.Abort();
+          throw;
         }
         finally
         {
