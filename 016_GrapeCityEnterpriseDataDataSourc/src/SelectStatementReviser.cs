@@ -182,9 +182,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlReviser
                 }
                 else
                 {
-                    // Table matching for star expansion uses exact, case-sensitive comparison,
-                    // unlike FindObject.
-                    var scope = useScopes.Where(s => s.TableIdentifier.Table == table).ToList();
+                    // Table matching for star expansion ignores case, like FindObject.
+                    var scope = useScopes.Where(s => StringEqual(s.TableIdentifier.Table, table)).ToList();
                     if (scope.Count > 1)
                     {
                         throw new Exception($"Can't expand column (Table={table},Column=*) because multiple schema/table match.");
@@ -204,7 +203,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlReviser
             }
             else
             {
-                var scope = useScopes.Where(s => s.TableIdentifier.Schema == schema && s.TableIdentifier.Table == table).ToList();
+                var scope = useScopes.Where(s => StringEqual(s.TableIdentifier.Schema, schema) && StringEqual(s.TableIdentifier.Table, table)).ToList();
                 if (scope.Count > 1)
                 {
                     throw new Exception($"Can't expand column (Table={table},Column=*) because multiple schema/table match.");
@@ -262,7 +261,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlReviser
                     // The entry is keyed by the identifier the resolver returns, not by the
                     // requested pair, so a later lookup only hits when the query spells the name
                     // exactly as the resolver reports it.
-                    _tableInfoCache2.Add((result.TableIdentifier.Schema, result.TableIdentifier.Table), result);
+                    _tableInfoCache2[(result.TableIdentifier.Schema, result.TableIdentifier.Table)] = result;
                     return result;
                 }
                 else
