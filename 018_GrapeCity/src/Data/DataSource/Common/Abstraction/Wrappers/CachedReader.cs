@@ -116,7 +116,7 @@ namespace GrapeCity.Data.DataSource.Common.Abstraction.Wrappers
 				}
 				// A finished task with no new rows and no end flag means loading failed, so its
 				// error is passed on to the caller.
-				if (_task.IsCompleted)
+				if (_task.IsCompleted && Volatile.Read(ref _finishLoad) == 0)
 				{
 					throw _task.Exception?.InnerException ?? new GcException(GcErrorCode.E_60028).AddInfo("message", "cache reader loads task completion failed.");
 				}
@@ -158,6 +158,16 @@ namespace GrapeCity.Data.DataSource.Common.Abstraction.Wrappers
 		{
 			if (disposing)
 			{
+				// The loader is stopped before its buffer goes back to the pool.
+				_cancelSource.Cancel();
+				try
+				{
+					_task.Wait();
+				}
+				catch (AggregateException)
+				{
+					// Load failures are reported by Read or Close.
+				}
 				try
 				{
 					// The slots are cleared on return so pooled arrays do not keep row values
