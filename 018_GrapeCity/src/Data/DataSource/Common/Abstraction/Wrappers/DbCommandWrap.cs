@@ -50,6 +50,7 @@ namespace GrapeCity.Data.DataSource.Common.Abstraction.Wrappers
 
 		protected DbCommandWrap(DbConnectionWrap<TInnerConnection, TInnerCommand, TInnerParameter> connection)
 		{
+			ParentConnection = connection;
 			UnderlyingCommand = CreateInnerCommand(connection.UnderlyingConnection);
 			Logger?.Debug($"'{_commandTypeName}' command created.");
 		}
@@ -59,12 +60,9 @@ namespace GrapeCity.Data.DataSource.Common.Abstraction.Wrappers
 			get { return _topCommandText; }
 			set
 			{
-				// Only the first non-empty text is kept as the visible CommandText, so the rewrite
-				// done by ConvertArrayParameter does not replace what callers read back.
-				if (string.IsNullOrEmpty(_topCommandText))
-				{
-					_topCommandText = value;
-				}
+				// The caller's text is kept as the visible CommandText; the rewrite done by
+				// ConvertArrayParameter is applied to the inner command only.
+				_topCommandText = value;
 				UnderlyingCommand.CommandText = value != null ? PatchCommandText(value) : null;
 				Logger?.Debug($"CommandText set to '{value}'.");
 			}
@@ -137,7 +135,7 @@ namespace GrapeCity.Data.DataSource.Common.Abstraction.Wrappers
 			Logger?.Debug("Invoking ExecuteDbDataReader method...");
 			ConvertArrayParameter();
 
-			var dbDataReader = ConvertDbDataReader(UnderlyingCommand.ExecuteReader());
+			var dbDataReader = ConvertDbDataReader(UnderlyingCommand.ExecuteReader(behavior));
 			// Rows are buffered through CachedReader only when caching is on and a positive row
 			// count is set.
 			if (ParentConnection.EnableReaderCache && ParentConnection.OverallReaderCachedRows != null && ParentConnection.OverallReaderCachedRows > 0)
@@ -319,10 +317,10 @@ namespace GrapeCity.Data.DataSource.Common.Abstraction.Wrappers
 
 			if (replaces.Any())
 			{
-				// The rewritten text goes through the CommandText setter, so PatchCommandText is
-				// applied and the first text stays visible to callers.
-				CommandText = ReplaceParameter(CommandText, replaces);
-				Logger?.Debug($"Command parameter names updated. CommandText changed to '{CommandText}'.");
+				// The rewritten text is patched and set on the inner command only, so the caller's
+				// text stays visible to callers.
+				UnderlyingCommand.CommandText = PatchCommandText(ReplaceParameter(CommandText, replaces));
+				Logger?.Debug($"Command parameter names updated. CommandText changed to '{UnderlyingCommand.CommandText}'.");
 			}
 		}
 
