@@ -51,7 +51,16 @@ namespace GrapeCity.Data.DataSource.Common.Abstraction.Wrappers
     }
 
     /// <inheritdoc />
-    public override sealed string ConnectionString { get => this._connectionString; set => _connectionString = value; }
+    public override sealed string ConnectionString
+    {
+      get => this._connectionString;
+      set
+      {
+        _connectionString = value;
+        if (_underlyingConnection != null)
+          _underlyingConnection.ConnectionString = value;
+      }
+    }
 
     protected override sealed DbCommand CreateDbCommand() => this.UnderlyingConnection.CreateCommand();
 
