@@ -220,15 +220,11 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Parameter
                 return;
             }
 
-            // The index is clamped to [0, Count].
-            index = index < 0 ? 0 : index > Count ? Count : index;
-
-            var needCopy = array.Cast<GCDbParameter>();
-            // Inserting in reverse at a fixed index keeps the array's order, e.g. [a, b] at 0
-            // gives a, b, then the existing items.
-            for (int i = needCopy.Count() - 1; i >= 0; i--)
+            // Items are written in order starting at the index, e.g. [a, b] at 0 fills slots 0
+            // and 1.
+            for (int i = 0; i < _parameters.Count; i++)
             {
-                _parameters.Insert(index, needCopy.ElementAt(i));
+                array.SetValue(_parameters[i], index + i);
             }
         }
 
