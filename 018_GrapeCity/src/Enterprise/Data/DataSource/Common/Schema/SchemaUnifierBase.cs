@@ -228,9 +228,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Schema
                 for (var j = 0; j < target.Rows.Count; j++)
                 {
                     var row = target.Rows[j];
-                    // The direct string casts throw if a target key cell holds anything but a
-                    // string or DBNull; the check turns DBNull into null.
-                    if (schemaName == (string)row["TableSchema"] && tableName == (string)row["TableName"] && columnName == (string)row["ColumnName"])
+                    // A target key cell holding anything but a string, DBNull included, compares
+                    // as null.
+                    if (schemaName == row["TableSchema"] as string && tableName == row["TableName"] as string && columnName == row["ColumnName"] as string)
                     {
                         row["Description"] = description;
                         break;
