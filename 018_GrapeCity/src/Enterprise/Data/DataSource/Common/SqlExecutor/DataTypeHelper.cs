@@ -93,7 +93,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
                     // FormatException.
                     return new ValueTuple<object, Type>(Convert.ToBoolean(literal.Value), typeof(bool));
                 case LiteralValueType.Number:
-                    // The narrowest type is tried first, and parsing uses the current culture. For
+                    // The narrowest type is tried first, and fractional numbers are parsed with the
+                    // invariant culture. For
                     // example, "42" gives int, "3000000000" gives long and "1.5" gives double.
                     // Decimal is reached only when double parsing fails.
                     if (Int32.TryParse(literal.Value, out var intValue))
@@ -104,11 +105,11 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
                     {
                         return new ValueTuple<object, Type>(longValue, typeof(long));
                     }
-                    else if (double.TryParse(literal.Value, out var doubleValue))
+                    else if (double.TryParse(literal.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var doubleValue))
                     {
                         return new ValueTuple<object, Type>(doubleValue, typeof(double));
                     }
-                    else if (Decimal.TryParse(literal.Value, out var decimalValue))
+                    else if (Decimal.TryParse(literal.Value, NumberStyles.Number, CultureInfo.InvariantCulture, out var decimalValue))
                     {
                         return new ValueTuple<object, Type>(decimalValue, typeof(decimal));
                     }
@@ -268,7 +269,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
 
         public static System.Type GetAggregationFunctionReturnType(DataColumnCollection columns, FunctionExpression funcExpr)
         {
-            switch (funcExpr.FunctionName.ToUpper())
+            switch (funcExpr.FunctionName.ToUpperInvariant())
             {
                 case "COUNT":
                     // COUNT is always int, whatever its argument.
@@ -289,7 +290,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
 
         public static System.Type GetMathematicsFunctionReturnType(DataColumnCollection columns, FunctionExpression funcExpr)
         {
-            switch (funcExpr.FunctionName.ToUpper())
+            switch (funcExpr.FunctionName.ToUpperInvariant())
             {
                 case "ABS":
                 case "POWER":
@@ -304,7 +305,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
 
         public static System.Type GetStringFunctionReturnType(DataColumnCollection columns, FunctionExpression funcExpr)
         {
-            switch (funcExpr.FunctionName.ToUpper())
+            switch (funcExpr.FunctionName.ToUpperInvariant())
             {
                 case "INDEXOF":
                 case "LEN":
@@ -319,7 +320,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
 
         public static System.Type GetDateTimeFunctionReturnType(FunctionExpression funcExpr)
         {
-            switch (funcExpr.FunctionName.ToUpper())
+            switch (funcExpr.FunctionName.ToUpperInvariant())
             {
                 case "DATEDIFF":
                     return typeof(double);
