@@ -240,13 +240,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.AdoBase
         }
 
         /// <summary>
-        /// Worked out once per command and kept, so parameters or text changed afterwards do not
-        /// change it.
+        /// Worked out again on each use, so it follows the current parameters and text.
         /// </summary>
         protected virtual string Key
         {
             get
             {
+                _key = null;
                 if (_key == null)
                 {
                     var connection = this.Connection as GCConnectionBase;
