@@ -42,7 +42,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Network
                     using (var requestStream = request.GetRequestStream())
                     {
                         var payload = httpRequestSettings.Payload;
-                        if (httpHeaders["Content-Type"].ToLower() == "application/x-www-form-urlencoded")
+                        if (httpHeaders != null && httpHeaders.ContainsKey("Content-Type") && httpHeaders["Content-Type"]?.ToLower() == "application/x-www-form-urlencoded")
                         {
                             var content = new FormUrlEncodedContent(JsonConvert.DeserializeObject<ParameterTuple[]>
                     (httpRequestSettings.Payload).ToDictionary(s => s.Key, s => s.Value));
@@ -91,20 +91,20 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Network
     }
     public static class HttpClientExtension
     {
-        public static Task<HttpResponseMessage> GCGetAsync(this HttpClient client, string url, int tryCounts = 3)
+        public static async Task<HttpResponseMessage> GCGetAsync(this HttpClient client, string url, int tryCounts = 3)
         {
             var cnt = 1;
-            try
+            while (cnt++ <= tryCounts)
             {
-                while (cnt++ <= tryCounts)
+                try
                 {
-                    return client.GetAsync(url);
+                    return await client.GetAsync(url);
                 }
-            }
-            catch
-            {
-                if (cnt >= tryCounts)
-                    throw;
+                catch
+                {
+                    if (cnt > tryCounts)
+                        throw;
+                }
             }
 
             throw new GcException(GcErrorCode.NetworkOverTryCount).AddInfo("URI", client.BaseAddress.ToString());
