@@ -87,8 +87,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Network
                     var payload = httpRequestSettings.Payload;
                     if (!string.IsNullOrEmpty(httpRequestSettings.Payload))
                     {
-                        var contentType = httpHeaders["Content-Type"];
-                        if (contentType.ToLower() == "application/x-www-form-urlencoded")
+                        string contentType = null;
+                        httpHeaders?.TryGetValue("Content-Type", out contentType);
+                        if (contentType?.ToLower() == "application/x-www-form-urlencoded")
                         {
                             var content = new FormUrlEncodedContent
                                 (JsonConvert.DeserializeObject<ParameterTuple[]>(httpRequestSettings.Payload).ToDictionary(s => s.Key, s => s.Value));
@@ -97,7 +98,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Network
                         else
                         {
                             var content = new StringContent(payload);
-                            content.Headers.ContentType = new MediaTypeHeaderValue(contentType);
+                            if (contentType != null)
+                                content.Headers.ContentType = new MediaTypeHeaderValue(contentType);
                             return respMessage(content, false);
                         }
                     }
