@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -459,15 +460,15 @@ namespace GrapeCity.Enterprise.Data.DataSource.Extension
                                 case "integer":
                                 case "int":
                                     // A missing DataType or an unparsable item is reported as an
-                                    // array type failure. int.Parse and float.Parse use the
-                                    // current culture.
+                                    // array type failure. int.Parse uses the current culture,
+                                    // and float values use the invariant culture.
                                     defaultValue = string.Join(",", defaultValue.Split(',', StringSplitOptions.None).Select(p => int.Parse(p)));
                                     break;
                                 case "string":
                                     defaultValue = string.Join(",", defaultValue.Split(',', StringSplitOptions.None).Select(p => "\"" + p + "\""));
                                     break;
                                 case "float":
-                                    defaultValue = string.Join(",", defaultValue.Split(',', StringSplitOptions.None).Select(p => float.Parse(p)));
+                                    defaultValue = string.Join(",", defaultValue.Split(',', StringSplitOptions.None).Select(p => float.Parse(p, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture)));
                                     break;
                             }
                         }
