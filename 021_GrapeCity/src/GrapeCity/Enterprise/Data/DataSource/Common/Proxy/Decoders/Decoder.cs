@@ -19,10 +19,6 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Proxy.Decoders
 		/// date.
 		/// </summary>
 		private static long _ticks_1970 = new DateTime(1970, 1, 1).Ticks;
-		/// <summary>
-		/// Shared scratch buffer used to pad short unsigned 64-bit payloads to eight bytes.
-		/// </summary>
-		private static byte[] _dtBuf = new byte[8];
 
 		/// <summary>
 		/// Returns a converter from the value read off the Avro stream to the given CLR type. An
@@ -145,7 +141,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Proxy.Decoders
 					if (origin == null) return _null;
 					byte[] bytesOrigin = (byte[])origin;
 					if (bytesOrigin.Length == 0) return _null;
-					if (bytesOrigin.Length == 5) return 0;
+					if (bytesOrigin.Length == 5) return 0m;
 
 					var integerDigitsBuffer = bytesOrigin.AsSpan().Slice(0, 4);
 					integerDigitsBuffer.Reverse();
@@ -168,7 +164,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Proxy.Decoders
 					if (origin == null) return _null;
 					byte[] bytesOrigin = (byte[])origin;
 					if (bytesOrigin.Length == 0) return _null;
-					if (bytesOrigin.Length == 5) return 0;
+					if (bytesOrigin.Length == 5) return 0m;
 
 					var integerDigits = BitConverter.ToInt32(bytesOrigin.AsSpan().Slice(0, 4));
 					var isNeg = bytesOrigin[4] == 255;
@@ -208,7 +204,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Proxy.Decoders
 					Array.Reverse(dataBytes);
 					if (dataBytes.Length < 8)
 					{
-						var tmpbuf = (Span<byte>)_dtBuf;
+						var tmpbuf = (Span<byte>)new byte[8];
 						tmpbuf.Fill(0);
 						dataBytes.AsSpan().CopyTo(tmpbuf);
 						dataBytes = tmpbuf.ToArray();
@@ -225,7 +221,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Proxy.Decoders
 
 					if (dataBytes.Length < 8)
 					{
-						var tmpbuf = (Span<byte>)_dtBuf;
+						var tmpbuf = (Span<byte>)new byte[8];
 						tmpbuf.Fill(0);
 						for (int i = dataBytes.Length - 1; i >= 0; i--)
 							tmpbuf[8 - dataBytes.Length + i] = dataBytes[i];
@@ -411,7 +407,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Proxy.Decoders
 				if (origin == null) return _null;
 				byte[] dataBytes = (byte[])origin;
 				if (dataBytes.Length == 0) return _null;
-				if (dataBytes.Length == 1) return 0;
+				if (dataBytes.Length == 1) return System.Numerics.BigInteger.Zero;
 
 				var isNeg = dataBytes[0] == 255;
 				var dataBuf = dataBytes.AsSpan().Slice(1, dataBytes.Length - 1);
