@@ -7,9 +7,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
     {
         private static System.Collections.Generic.List<System.Func<Tin, object>> GetFieldExtractors<Tin>(System.Linq.Expressions.LambdaExpression lambda)
         {
-            // The compiled lambdas take this new parameter, not the one in lambda.Body, so any
-            // sub-field expression still referring to the original parameter fails at Compile.
-            var parameter = System.Linq.Expressions.Expression.Parameter(typeof(Tin), null);
+            // The compiled lambdas reuse the parameter of lambda, so sub-field expressions
+            // taken from lambda.Body stay bound to it at Compile.
+            var parameter = lambda.Parameters[0];
             var extractors = OfflineQuery.Utility
                 .TupleUtility
                 .EnumerateTupleSubFieldsExpressions(lambda.Body)
