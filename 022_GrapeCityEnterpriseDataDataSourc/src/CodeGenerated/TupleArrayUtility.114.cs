@@ -29,7 +29,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
             if (args.Count == 0) return r => new object[0];
 
             // fast path with cache
-            if (cache.TryGetValue((typeof(Tin), args.Count), out var del)) return (Func<Tin, object[]>) del;
+            lock (cache) if (cache.TryGetValue((typeof(Tin), args.Count), out var del)) return (Func<Tin, object[]>) del;
 
             // 构造array generator
             Func<Tin, object[]> gen;
@@ -475,7 +475,7 @@ case 593: gen = r => new[] {args[0](r), args[1](r), args[2](r), args[3](r), args
             }
 
             // try cache generator
-            cache.Add((typeof(Tin), args.Count), gen);
+            lock (cache) cache[(typeof(Tin), args.Count)] = gen;
 
             // After a miss, this call's own delegate is returned. The same delegate instance is
             // now in the cache, so later hits with this type and count get the same reference.
