@@ -9,7 +9,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
     /// holds the result of the i-th picking function, so callers must supply the functions in
     /// column order.
     /// </summary>
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         /// <summary>
         /// This is one shared array of 619 nulls, handed to every caller. The readonly modifier
