@@ -6,7 +6,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
     /// <summary>
     /// This class has no fields or state, so ToObjetArray can be called from any thread.
     /// </summary>
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         /// <summary>
         /// Builds a delegate that turns one Tin value into an object array with exactly 640 slots.
