@@ -8,7 +8,7 @@ using JLinq = Newtonsoft.Json.Linq;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
 {
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         /// <summary>
         /// Evaluates eagerly, so each getter runs once per record here.
