@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
 {
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         public static Func<T1, object[]> ConvertToObjectArray<T1>(List<Func<T1, object>> funcList)
         {
