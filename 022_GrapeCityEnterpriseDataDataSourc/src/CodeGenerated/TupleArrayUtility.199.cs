@@ -7,7 +7,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
     /// <summary>
     /// 将大元组（如 TupleClass&lt;T1, ..., Tn&gt; ）转换为数组的 Converter 工具类。
     /// </summary>
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         /// <summary>
         /// 获得将大元组（如 TupleClass&lt;T1, ..., Tn&gt; ）转换为数组的 Converter 。
