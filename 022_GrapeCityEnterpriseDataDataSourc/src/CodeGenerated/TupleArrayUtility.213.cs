@@ -8,7 +8,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
     /// <summary>
     /// Flattens one record into an object array, one slot per extraction function.
     /// </summary>
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         public static object[] ToArray<Tin>(this Tin input, List<Func<Tin, object>> funcs)
         {
