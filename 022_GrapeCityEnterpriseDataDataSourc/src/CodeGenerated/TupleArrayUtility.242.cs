@@ -29,8 +29,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
             // a fixed run of delegate calls with no loop and no count check per row. The cost is
             // that the array length belongs to the branch, not to the list, so a branch for n
             // fields must read exactly the indices 0 to n-1. Indexing happens inside the per-row
-            // lambda. An index past the end of result therefore throws ArgumentOutOfRangeException
-            // when the first row is read, not when the mapping is built.
+            // lambda. Any other count takes the default branch, which loops over the whole list.
             switch (result.Count)
             {
                 // With one field, each row still gets its own freshly allocated one-element array.
@@ -256,6 +255,16 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
                                                             result[800](tuple), result[801](tuple), result[802](tuple), result[803](tuple), result[804](tuple), result[805](tuple), result[806](tuple), result[807](tuple), result[808](tuple)
                                                         });
                 default:
+                    return tuples => NewMethod(tuples, tuple =>
+                                                        {
+                                                            object[] values = new object[result.Count];
+                                                            for (int i = 0; i < values.Length; i++)
+                                                            {
+                                                                values[i] = result[i](tuple);
+                                                            }
+                                                            return values;
+                                                        });
+                case 50:
                     return tuples => NewMethod(tuples, tuple => new object[]
                                                         {
                                                             result[0](tuple), result[1](tuple), result[2](tuple),
