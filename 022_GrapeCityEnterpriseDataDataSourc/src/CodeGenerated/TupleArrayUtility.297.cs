@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
 {
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         /// <summary>
         /// Fixed width; extra accessors in list beyond this count are never called.
