@@ -13,7 +13,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
 	/// other methods call the selectors on every record, null or not. The selector sequences are
 	/// enumerated once per record, and ToArray evaluates everything immediately.
 	/// </summary>
-	public static class TupleArrayUtility
+	public static partial class TupleArrayUtility
 	{
 		#region item1 - item927
 
