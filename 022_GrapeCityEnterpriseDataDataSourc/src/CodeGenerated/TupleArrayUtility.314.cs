@@ -6,7 +6,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
     /// <summary>
     /// tuple 数据转换
     /// </summary>
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         /// <summary>
         /// 获取tuple数组转换委托
