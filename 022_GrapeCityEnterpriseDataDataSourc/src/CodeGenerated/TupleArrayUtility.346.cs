@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
 {
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         private sealed class TupleArrayAccessor<Tin>
         {
