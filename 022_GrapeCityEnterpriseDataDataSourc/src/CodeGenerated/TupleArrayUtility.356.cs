@@ -7,7 +7,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
     /// Builds one row's column values as an object array, one slot per getter, in getter order. The
     /// result length always equals getters.Count at the time of the call.
     /// </summary>
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         /// <summary>
         /// Getter i fills slot i, and getters run left to right, so a getter with side effects on
