@@ -3,7 +3,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
     using System;
     using System.Collections.Generic;
 
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         /// <summary>
         /// Each returned function indexes the same list object, not a snapshot, so replacing
