@@ -7,7 +7,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
     /// Combines two to eight per-row selectors into one function that returns every selected value
     /// for a row as an object array, slot i holding the result of selector i.
     /// </summary>
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         /// <summary>
         /// Selectors are captured, not invoked, here; a null selector only fails with
