@@ -5,7 +5,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
     /// selectors. The slot count is fixed at 700 and does not depend on the list length, so callers
     /// must supply selectors for every slot, not just for the columns they use.
     /// </summary>
-    public static class TupleArrayUtility
+    public static partial class TupleArrayUtility
     {
         /// <summary>
         /// Returns an array of exactly 700 values, where element i is f[i](v). For example,
