@@ -18,9 +18,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
             // The list is captured, not copied, so later edits to it affect every call.
             return r =>
             {
-                // Width is fixed at 788: fewer selectors throw ArgumentOutOfRangeException when
-                // called, and extra selectors are ignored.
-                var tuple = new object[788];
+                // Width follows the number of selectors in the list at the time of the call.
+                var tuple = new object[selectorList.Count];
                 for (var i = 0; i < tuple.Length; i++)
                 {
                     tuple[i] = selectorList[i](r);
