@@ -310,7 +310,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     var lower = double.MinValue;
                     // Example: min=0, max=10, step=3 gives the buckets [0,3), [3,6), [6,9), then
                     // [9,10) from the tail check after the loop. A step of zero or less never
-                    // moves upper forward, so the loop only ends on a match.
+                    // moves upper forward, so the loop gives up after its first pass.
                     for (double upper = min; upper < max; upper += step)
                     {
                         if (lower <= value && value < upper)
@@ -322,6 +322,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                                 return string.Empty;
                             }
                             return $"[{lower},{upper})";
+                        }
+                        if (step <= 0)
+                        {
+                            return string.Empty;
                         }
                         lower = upper;
                     }
@@ -348,6 +352,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                                 return string.Empty;
                             }
                             return $"({lower},{upper}]";
+                        }
+                        if (step <= 0)
+                        {
+                            return string.Empty;
                         }
                         lower = upper;
                     }
