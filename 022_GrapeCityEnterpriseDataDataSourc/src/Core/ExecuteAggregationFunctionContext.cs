@@ -128,9 +128,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 }
                 else if (innerCompiledFunc.FunctionInputType == CompiledFunctionInputType.Constant)
                 {
-                    // The constant case reads the literal from this aggregate's own expression,
-                    // not from the inner function.
-                    var (literalValue, resultValueType) = DataTypeHelper.GetLiteralValueAndType(this.Expression as LiteralValueExpression);
+                    // The constant case evaluates the inner function once, when the aggregate
+                    // is built.
+                    var literalValue = innerCompiledFunc.Function(null);
+                    var resultValueType = innerCompiledFunc.ResultValueType;
                     return new CompiledFunc()
                     {
                         Function = (scope) => literalValue,
