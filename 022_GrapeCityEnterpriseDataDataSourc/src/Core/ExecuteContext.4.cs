@@ -334,9 +334,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 }
 
                 // ToUpper() makes the match case-insensitive, so "len", "Len" and "LEN" all reach
-                // the same builder. It uses the current culture, so a name that changes under a
-                // culture's casing rules can miss every case and fall to the default.
-                switch (funcName.ToUpper())
+                // the same builder. It uses the invariant culture, so the match does not depend on
+                // the casing rules of the current culture.
+                switch (funcName.ToUpperInvariant())
                 {
                     case "CONCAT":
                         return MakeStringConcatFunc(innerCompiledFuncs, funcName, inputType);
