@@ -129,10 +129,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                                 : converter(leftValue);
                             rowFunc = row =>
                             {
-                                // In this branch the converter is applied to the right-hand row
-                                // value as well, after the constant left value has already been
-                                // converted.
-                                var rightValue = converter(rightCompiledFunc.Function(row));
+                                // In this branch only the constant left value is converted; the
+                                // right-hand row value is compared as it is.
+                                var rightValue = rightCompiledFunc.Function(row);
                                 // A right side that comes from row data is compared with
                                 // FunctionHelper.Equal as a single value, not searched as a set.
                                 return oppositeFunc(FunctionHelper.Equal(leftValue, rightValue));
