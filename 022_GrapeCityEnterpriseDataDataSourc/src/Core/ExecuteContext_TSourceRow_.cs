@@ -164,9 +164,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     {
                         Function = (scope) =>
                         {
-                            // Rows whose inner value is null still count here as one extra
-                            // distinct value, unlike COUNT, which drops nulls.
-                            var count = ((IEnumerable<TSourceRow>)scope).Distinct(comparer).Count();
+                            // Rows whose inner value is null are dropped before the distinct
+                            // count, as COUNT does.
+                            var count = ((IEnumerable<TSourceRow>)scope).Where(row => innerCompiledFunc.Function(row).IsNotNull()).Distinct(comparer).Count();
                             return count;
                         },
                         FunctionInputType = CompiledFunctionInputType.DataScope,
@@ -353,7 +353,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 {
                     var value = _func.Function(row);
                     // Every null value maps to DBNull.Value, so all null rows collapse into a
-                    // single distinct entry and add one to COUNT DISTINCT.
+                    // single distinct entry.
                     if (value.IsNull())
                     {
                         return DBNull.Value;
