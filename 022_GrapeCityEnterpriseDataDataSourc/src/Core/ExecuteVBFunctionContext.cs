@@ -389,7 +389,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     Signature = signature2,
                     Parameters = new List<ParameterDef>
                     {
-                        new ParameterDef("expression", typeof(int), null,  ParameterType.Required)
+                        new ParameterDef("expression", typeof(char), null,  ParameterType.Required)
                     },
                     Implement = ExpressionCompilationHelper.Signature<char, int>(Conversion.Val),
                     ResultValueType = typeof(int)
@@ -406,7 +406,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     Signature = signature3,
                     Parameters = new List<ParameterDef>
                     {
-                        new ParameterDef("expression", typeof(double), null,  ParameterType.Required)
+                        new ParameterDef("expression", typeof(object), null,  ParameterType.Required)
                     },
                     Implement = ExpressionCompilationHelper.Signature<object, double>(Conversion.Val),
                     ResultValueType = typeof(double)
