@@ -95,6 +95,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
             return DataTypeConverterMatrix.GetConverter(type1, type2) != null;
         }
 
+        private static object NullValueFor(ParameterDef parameterDef)
+        {
+            if (parameterDef.NullValueAsFalse == true) return false;
+            if (parameterDef.AllowNullValue == true && parameterDef.DefaultNullValueIsDBNull != true) return null;
+            return DBNull.Value;
+        }
+
         /// <summary>
         /// Builds the per-row evaluator for one argument. It coerces the argument to convertToType
         /// and maps null or DBNull by the flags: NullValueAsFalse wins, then AllowNullValue with
@@ -188,12 +195,12 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 // compiled rather than per row.
                 if (resultType == typeof(int))
                 {
-                    cellConverter = c => Enum.ToObject(convertToType, (int)c);
+                    cellConverter = c => c == null || c == DBNull.Value ? NullValueFor(parameterDef) : Enum.ToObject(convertToType, (int)c);
                 }
                 else if (resultType == typeof(string))
                 {
                     // Enum.Parse throws at row time for a name that is not a member of the enum.
-                    cellConverter = c => Enum.Parse(convertToType, (string)c, true);
+                    cellConverter = c => c == null || c == DBNull.Value ? NullValueFor(parameterDef) : Enum.Parse(convertToType, (string)c, true);
                 }
                 else
                 {
@@ -355,7 +362,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                                     arr.SetValue(item, j);
                                 }
                                 return arr;
-                            }, false);
+                            }, true);
                         }
                     }
                     else
@@ -471,7 +478,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                                     return true;
                                 }
                                 // 输出是数组， 检查元素是否匹配
-                                if (typeComparer(compiledFunc.ResultValueType.GetElementType(),
+                                if (paramDef.ExpectingType.IsArray && typeComparer(compiledFunc.ResultValueType,
                                         paramDef.ExpectingType.GetElementType()) == true)
                                 {
                                     return true;
