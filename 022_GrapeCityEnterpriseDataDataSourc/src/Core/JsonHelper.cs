@@ -237,13 +237,11 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 case JTokenType.Uri:
                     return jToken.Value<string>();
                 case JTokenType.Integer:
-                    // Integers are read as int, and a value outside the Int32 range makes the
-                    // conversion throw.
-                    return jToken.Value<int>();
+                    // Integers are read as long, so values beyond the Int32 range are kept.
+                    return jToken.Value<long>();
                 case JTokenType.Float:
-                    // Floats are narrowed to single precision, so for example 0.1 comes back as
-                    // about 0.100000001.
-                    return jToken.Value<float>();
+                    // Floats are read at double precision.
+                    return jToken.Value<double>();
                 case JTokenType.Boolean:
                     return jToken.Value<bool>();
                 case JTokenType.Date:
