@@ -105,7 +105,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
         public override bool NextResult()
         {
             // The reader only ever has one result set.
-            throw new GcException(GcErrorCode.DSL_XX_00044);
+            return false;
         }
 
         public override bool Read()
