@@ -63,13 +63,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
             //判断是否使用关联子查询
             foreach (var column in selectStatement.Columns)
             {
-                // The loop returns on the first column: a plain column ends the check as false,
-                // and an expression column decides by its first sub-expression alone, before the
-                // subquery result is used.
-                if (!column.IsExpression) return false;
+                // The loop returns on the first column: a plain column ends the check with the
+                // subquery result, and an expression column decides by its first sub-expression
+                // or the subquery result.
+                if (!column.IsExpression) return requireMultipleLoad;
                 foreach (var subExp in column.SubExpressions)
                 {
-                    return subExp.ContainsAggregationFunc();
+                    return subExp.ContainsAggregationFunc() || requireMultipleLoad;
                 }
             }
 
