@@ -36,13 +36,12 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
         /// <param name="parameters"></param>
         public ParameterContext(Dictionary<string, object> parameters)
         {
-            // Values keep their runtime type as given; a null value would fail on GetType, so
-            // callers must pass non-null values here.
+            // Values keep their runtime type as given; a null value is typed as object.
             if (parameters == null || !parameters.Any())
                 _parameters = new Dictionary<string, (object value, Type type)>(StringComparer.InvariantCultureIgnoreCase);
             else
                 _parameters = parameters.ToDictionary(p => p.Key, p =>
-                (p.Value, p.Value.GetType())
+                (p.Value, p.Value?.GetType() ?? typeof(object))
                 , StringComparer.InvariantCultureIgnoreCase);
         }
 
@@ -63,7 +62,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
                     // A repeated name is rejected rather than overwritten, so the first value is
                     // never silently replaced by a later one.
                     if (!_parameters.ContainsKey(param.ParameterName))
-                        _parameters.Add(param.ParameterName, (param.Value, param.Value.GetType()));
+                        _parameters.Add(param.ParameterName, (param.Value, param.Value?.GetType() ?? typeof(object)));
                     else
                         throw new GcException(GcErrorCode.SQL_ERROR_CUSTOM_PARAMETER_NAME_DUPLICATED)
                             .AddInfo("ParameterName", param.ParameterName);
