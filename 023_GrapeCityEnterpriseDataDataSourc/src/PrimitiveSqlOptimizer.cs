@@ -133,8 +133,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlOptimize
         private OptimizationResult<TOptimizedTable> ProcessJoin(SelectStatement select, ref int dataIndex)
         {
             // When the provider can run the whole join itself, the join is fetched as one table
-            // and no in-memory statement is left. OutputTableName stays null, so the caller relies
-            // on the dictionary key and OutputColumns.
+            // and no in-memory statement is left. OutputTableName is the dictionary key, so the
+            // caller can refer to the fetched table by that name.
             if (_providerCapabilities.SupportJoin(select))
             {
                 try
@@ -142,12 +142,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlOptimize
                     // dataIndex++ is a post-increment. The key uses the current value, and the
                     // next fetch gets the next number.
                     var data = _providerCapabilities.RetrieveData(select);
+                    var dataKey = string.Format("PrimitiveData_{0}", dataIndex++);
                     return new OptimizationResult<TOptimizedTable>
                     {
                         MemoryExecuteSelectStatement = null,
-                        OptimizedTableDataDict = new Dictionary<string, TOptimizedTable> { { string.Format("PrimitiveData_{0}", dataIndex++), data } },
+                        OptimizedTableDataDict = new Dictionary<string, TOptimizedTable> { { dataKey, data } },
                         OutputColumns = _providerCapabilities.RetrieveColumns(data).Select(c => c.Item1).ToArray(),
-                        OutputTableName = null
+                        OutputTableName = dataKey
                     };
                 }
                 catch(Exception e)
@@ -218,7 +219,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlOptimize
                 // A plain table is turned into a small select of just the columns this query
                 // references under that name. The lookup relies on the table being referenced
                 // somewhere in the statement.
-                var parsed = SelectStatementParser.Parse(select.TableOrSubquery.Name, referredTableColumns[select.TableOrSubquery.Name]);
+                var parsed = SelectStatementParser.Parse(select.TableOrSubquery.Name, referredTableColumns[string.IsNullOrEmpty(select.TableOrSubquery.Alias) ? select.TableOrSubquery.Name : select.TableOrSubquery.Alias]);
                 tableOrSubqueryOptimizeResult = OptimizeInner(parsed, ref dataIndex);
             }
 
@@ -279,7 +280,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlOptimize
                 }
                 else
                 {
-                    var parsed = SelectStatementParser.Parse(tableOrSubquery.Table.Name, referredTableColumns[tableOrSubquery.Table.Name]);
+                    var parsed = SelectStatementParser.Parse(tableOrSubquery.Table.Name, referredTableColumns[string.IsNullOrEmpty(tableOrSubquery.Table.Alias) ? tableOrSubquery.Table.Name : tableOrSubquery.Table.Alias]);
                     optimizeResult = OptimizeInner(parsed, ref dataIndex);
                 }
 
@@ -492,10 +493,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlOptimize
                         {
                             col.TableName = map[col.TableName];
                         }
-                        else
+                        else if (string.IsNullOrEmpty(col.TableName))
                         {
-                            // A "*" whose qualifier is not in the map loses its qualifier and
-                            // becomes a plain "*".
+                            // An unqualified "*" stays a plain "*".
                             col.TableName = null; // select *
                         }
                     }
@@ -653,8 +653,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlOptimize
 
         /// <summary>
         /// Collects, per table qualifier, the column names the statement uses in its select list,
-        /// WHERE, ORDER BY, GROUP BY and join parts. Unqualified references are skipped. The sets
-        /// ignore case, so "ID" and "id" count once.
+        /// WHERE, ORDER BY, GROUP BY, HAVING and join parts. Unqualified references are skipped.
+        /// The sets ignore case, so "ID" and "id" count once.
         /// </summary>
         private static Dictionary<string, HashSet<string>> GetReferredTableColumns(SelectStatement select)
         {
@@ -723,6 +723,22 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlOptimize
                         result[col.TableName].Add(col.ColumnName);
                     }
                 }
+
+                if (select.Groupby.Having != null) // having condition
+                {
+                    foreach (var col in GetColumnReferences(select.Groupby.Having, true))
+                    {
+                        if (!string.IsNullOrEmpty(col.TableName))
+                        {
+                            if (!result.ContainsKey(col.TableName))
+                            {
+                                result[col.TableName] = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
+                            }
+
+                            result[col.TableName].Add(col.ColumnName);
+                        }
+                    }
+                }
             }
 
             if (select.IsJoin && select.JoinTables.Any())
@@ -771,8 +787,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlOptimize
 
         /// <summary>
         /// True only when every column reference in the select list, WHERE, ORDER BY, GROUP BY,
-        /// HAVING and function arguments is qualified and is not "*". A single bare or "*"
-        /// reference sends the join down the path that fetches whole tables.
+        /// HAVING, join constraints and function arguments is qualified and is not "*". A single
+        /// bare or "*" reference sends the join down the path that fetches whole tables.
         /// </summary>
         private static bool IsWellFormatted(SelectStatement select)
         {
@@ -806,6 +822,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlOptimize
                     {
                         isWellFormatted = isWellFormatted && t.Table.TableValuedFunctionQuery.FunctionExpression.SubExpressions.All(exp => GetColumnReferences(exp, true).All(c => !c.IsKeywordExpr() && !string.IsNullOrEmpty(c.TableIdentifier())));
                     }
+                    isWellFormatted = isWellFormatted && GetColumnReferences(t.JoinContraints, true).All(c => !c.IsKeywordExpr() && !string.IsNullOrEmpty(c.TableIdentifier()));
                 }
             }
             return isWellFormatted;
