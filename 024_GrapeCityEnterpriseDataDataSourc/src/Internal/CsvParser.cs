@@ -139,7 +139,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Csv.Internal
 						{
 							// For a quote mark of more than one character, enough lookahead is
 							// read to decide whether a doubled quote (an escaped quote) follows.
-							for (var j = 0; j < quoteLength - sbQuoteDistinguish.Length; j++)
+							for (var j = sbQuoteDistinguish.Length; j < quoteLength; j++)
 							{
 								var tmp = streamReader.Read();
 
