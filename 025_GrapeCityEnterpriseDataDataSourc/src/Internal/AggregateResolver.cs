@@ -664,7 +664,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
                 else
                 {
                     IQueryContainer indexMatchNode = query.Bool?.Must?.FirstOrDefault();
-                    if (indexField.Equals(indexMatchNode?.Match.Field.Name))
+                    if (indexField.Equals(indexMatchNode?.Match?.Field.Name))
                     {
                         tableName = indexMatchNode.Match.Query;
                     }
