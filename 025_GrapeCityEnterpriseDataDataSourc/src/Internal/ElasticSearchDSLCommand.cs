@@ -10,6 +10,7 @@ using Nest;
 using System.Linq;
 using System.Collections.Generic;
 using System.Dynamic;
+using System.Globalization;
 using System.Collections;
 using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
 
@@ -291,11 +292,11 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
             }
 
 
-            // Numbers go out unquoted via ToString, which follows the current culture's decimal
+            // Numbers go out unquoted via ToString, which uses the invariant culture's decimal
             // separator.
             if (GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.DataTypeHelper.IsNumericType(p.Value.GetType()))
             {
-                return p.Value.ToString();
+                return Convert.ToString(p.Value, CultureInfo.InvariantCulture);
             }
 
             return string.Format("\"{0}\"", EscapeJsonString(Convert.ToString(p.Value)));
