@@ -513,7 +513,12 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
                 var otherTable = other as ExactResolverFactory.Table;
                 // Columns are matched by position, so both tables are expected to have the same
                 // field layout. Each column is rebuilt with room for the new total row count.
-                _rowCount += otherTable._rowCount;
+                if (otherTable._columnData.All(x => x.Count == 0))
+                {
+                    return;
+                }
+
+                _rowCount = (_columnData.All(x => x.Count == 0) ? 0 : _rowCount) + otherTable._rowCount;
                 for (var i = 0; i < _fields.Count; ++i)
                 {
                     var columnData = _columnData[i];
@@ -3306,7 +3311,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
                             if (first)
                             {
                                 fields.Add(new($"{aggregationContainerName}.hits.hits._source.{parameter.Key}",
-                                    parameter.Value.GetType()));
+                                    parameter.Value?.GetType() ?? typeof(object)));
                             }
 
                             hit.Add(parameter.Value);
@@ -3441,7 +3446,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
 
                         foreach (var item in br.Metrics)
                         {
-                            fields.Add(new($"{aggregationContainerName}.top.metrics.{item.Key}", item.Value.GetType()));
+                            fields.Add(new($"{aggregationContainerName}.top.metrics.{item.Key}", item.Value?.GetType() ?? typeof(object)));
                             row.Add(item.Value);
                         }
 
