@@ -13,7 +13,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
     {
         private static Dictionary<string, Type> mappings = new Dictionary<string, Type>()
         {
-            { "binary", typeof(byte)},
+            { "binary", typeof(string)},
             { "date", typeof(DateTime) },
             { "date_nanos", typeof(DateTime) },
             { "datenanos", typeof(DateTime) },
