@@ -159,14 +159,15 @@ internal class GcNetworkExcelConnection : NetworkDataSourceConnection, IGetUnifi
     }
     else
     {
-      _tableSchemaCache = new();
+      var loadedSchema = new List<(string TableName, IEnumerable<(string ColumnName, Type DataType)> Columns)>();
       // The cast assumes a network loader; this class is chosen only when the loader is one.
       using var stream = (SourceLoaderProvider.GetLoader(this.ConnectionString) as NetSourceLoader).LoadWithParameters(this.ConnectionString, null, RequestTimeout);
       var workbook = DorviNixHelper.LoadExcelData(stream, _excelOptionModel.Password);
       foreach (var temp in DorviNixHelper.LoadExcelFileDataTables(workbook, _excelOptionModel))
       {
-        _tableSchemaCache.Add((temp.TableName, temp.Columns));
+        loadedSchema.Add((temp.TableName, temp.Columns));
       }
+      _tableSchemaCache = loadedSchema;
     }
   }
 
