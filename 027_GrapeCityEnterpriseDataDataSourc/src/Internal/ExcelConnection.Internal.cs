@@ -500,16 +500,16 @@ namespace GrapeCity.Enterprise.Data.DataSource.Excel.Internal
                      */
                     if (brokenCount > 0)
                     {
-                        // A table with any broken column ends up with zero rows but is still
-                        // marked Finished, so the next call returns it empty rather than retrying.
+                        // A table with any broken column ends up with zero rows; the cache is reset
+                        // before the cast error is thrown, so the next call reloads from the file.
                         dataTable.Rows.Clear();
                         var key = columnExt.Where(c => c.IsBroken).Select(c=>c.InvalidColumnInfo).ToList();
                         invalidColumnInfos.AddRange(key);
                     }
                 }
 
-                // Finished is set even when rc is zero or conversion failed; only the ThrowError
-                // paths replace the cache with unfinished empty tables.
+                // Finished is set even when rc is zero or conversion failed; the ThrowError paths
+                // and the cast error below replace the cache with unfinished empty tables.
                 dataTable.Finished = true;
             }
 
@@ -522,6 +522,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Excel.Internal
                         .AddInfo("sheetName",c.SheetName)
                         .AddInfo("columnName",c.ColumnName)
                         .AddInfo("targetType",c.TargetType)).ToList();
+                FileDataCache = CreateEmptyFileCache();
                 throw new GcException(GcErrorCode.ExcelColumnCastInvalid, errorList);
             }
             return FileDataCache;
