@@ -215,8 +215,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Hana.Internal
                     break;
                 case "procedures":
                     {
-                        string procedureSchemaRestriction = revisedRestrictionValues?.Length > 1 ? revisedRestrictionValues[0] : null;
-                        string procedureNameRestriction = revisedRestrictionValues?.Length > 2 ? revisedRestrictionValues[1] : null;
+                        string procedureSchemaRestriction = revisedRestrictionValues?.Length > 0 ? revisedRestrictionValues[0] : null;
+                        string procedureNameRestriction = revisedRestrictionValues?.Length > 1 ? revisedRestrictionValues[1] : null;
 
                         // Empty strings are changed to null so they do not act as filters. The
                         // third restriction limits the results to procedures.
