@@ -735,17 +735,23 @@ internal class GcMultiBaseURINetworkJsonConnection : DbConnection, IGetUnifiedSc
                 }));
             }
 
-            // WaitAll wraps any task failure in an AggregateException, and no state is reset on
-            // that path, so _inExecuting stays true after a failed load.
-            Task.WaitAll(sourceTableLoadingTasks.ToArray());
+            try
+            {
+                // WaitAll wraps any task failure in an AggregateException; _inExecuting is reset
+                // in the finally block on every path.
+                Task.WaitAll(sourceTableLoadingTasks.ToArray());
 
-            // The SQL runs only over the tables loaded in memory above; a table the query names
-            // that matches no endpoint has no source here.
-            var entryPoint = new MemorySqlExecutor(sourceTableLoadingTasks.Select(t => t.Result), false);
-            var dbParamList = Parameters.Cast<DbParameter>().ToList();
-            var result = entryPoint.Execute(_selectStatement, dbParamList);
-            _inExecuting = false;
-            return result.ToDbDataReader();
+                // The SQL runs only over the tables loaded in memory above; a table the query names
+                // that matches no endpoint has no source here.
+                var entryPoint = new MemorySqlExecutor(sourceTableLoadingTasks.Select(t => t.Result), false);
+                var dbParamList = Parameters.Cast<DbParameter>().ToList();
+                var result = entryPoint.Execute(_selectStatement, dbParamList);
+                return result.ToDbDataReader();
+            }
+            finally
+            {
+                _inExecuting = false;
+            }
         }
 
         protected override DbParameterCollection DbParameterCollection => _parameterCollection;
@@ -823,9 +829,11 @@ internal class GcMultiBaseURINetworkJsonConnection : DbConnection, IGetUnifiedSc
         {
             using (var result = ExecuteDbDataReader(CommandBehavior.Default))
             {
-                // The return value of Read is not checked, so an empty result fails when column 0
-                // is read.
-                result.Read();
+                // An empty result returns null.
+                if (!result.Read())
+                {
+                    return null;
+                }
                 // 返回结果集一，第一行，第一列
                 return result[0];
             }
