@@ -170,7 +170,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json
 
             public DbConnection Connection => DbConnection;
 
-            protected override DbConnection DbConnection { get => _parentConnection; set => DbConnection = value; }
+            protected override DbConnection DbConnection { get => _parentConnection; set { } }
 
             public override void Cancel()
             {
@@ -207,10 +207,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json
             {
                 using (var reader = ExecuteDbDataReader(CommandBehavior.Default))
                 {
-                    // Read's result is ignored, so an empty result set fails on reader[0] instead
-                    // of returning null.
-                    reader.Read();
-                    return reader[0];
+                    // An empty result set returns null.
+                    return reader.Read() ? reader[0] : null;
                 }
             }
 
