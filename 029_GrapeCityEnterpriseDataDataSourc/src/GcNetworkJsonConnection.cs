@@ -138,7 +138,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json
                 case SchemaType.JsonPaths:
                     var jTokenRoot = ReadResponseJToken(responseStream);
                     // The cache is filled from this same response when still empty, saving a
-                    // second request before extraction reads it by index.
+                    // second request before extraction reads it.
                     LoadOrInitSchemaTableCache(jTokenRoot);
                     var sourceTables2 = PrepareQuerySourceData_JsonPaths(jTokenRoot);
                     if (sourceTables2 == null)
@@ -387,11 +387,14 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json
             for (int i = 0; i < _cachedColumnSchemaTables.Count; i++)
             {
                 var (tableName, columns) = _cachedColumnSchemaTables[i];
-                // The cache and _jsonPaths are matched by index, so entry i of the cache must
-                // describe the path at entry i; a SchemaDefinition with tables in another order or
-                // count than JSONPATH pairs columns with the wrong path or runs past the end of
-                // _jsonPaths.
-                var jsonPath = _jsonPaths[i].JsonPath;
+                // Each cached table is paired with the JSONPATH entry of the same name; a table whose
+                // name matches no path keeps the path at its own index, and one past the paths is skipped.
+                var pathIndex = _jsonPaths.FindIndex(p => string.Equals(p.Name, tableName, StringComparison.OrdinalIgnoreCase));
+                if (pathIndex < 0 && i < _jsonPaths.Count)
+                    pathIndex = i;
+                if (pathIndex < 0)
+                    continue;
+                var jsonPath = _jsonPaths[pathIndex].JsonPath;
 
                 var jTokens = JsonPathHelper.GetJTokensFromJTokenByJSONPath(jTokenRoot, jsonPath);
                 var extractor = new JsonDataExtractor(columns, jTokens);
