@@ -170,7 +170,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
             {
                 var currentRow = new Dictionary<string, object>();
                 var tmpColumns = ProcessJsonNode(token,currentRow);
-                // The first row's columns keep their own AllowNull; columns first seen in a later
+                // The first row's columns start with their own AllowNull; columns first seen in a later
                 // row become nullable, since earlier rows lacked them.
                 if (rowNum++ == 0)
                 {
@@ -201,6 +201,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
                                 // merged type.
                                 existingCol.DataType = Common.DataType.DataTypeInfer.Refine(existingCol.DataType, col.DataType);
                             }
+                        }
+                    }
+                    foreach (JsonColumnSchema known in columnsList)
+                    {
+                        if (!currentRow.ContainsKey(known.ColumnName))
+                        {
+                            known.AllowNull = true;
                         }
                     }
                 }
