@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.Text;
 
 namespace GrapeCity.Enterprise.Data.DataSource.MonetDB.Client
@@ -551,17 +552,28 @@ namespace GrapeCity.Enterprise.Data.DataSource.MonetDB.Client
                                 if (paramIndex != -1)
                                 {
                                     var objParameter = DbParameterCollection[paramIndex].Value;
-                                    if (DbParameterCollection[paramIndex].DbType == DbType.String)
+                                    var paramDbType = DbParameterCollection[paramIndex].DbType;
+                                    if (objParameter == null || objParameter is DBNull)
                                     {
-                                        // Only String and DateTime get literal formatting; any
-                                        // other DbType is inserted through its ToString(). The
+                                        objParameter = "NULL";
+                                    }
+                                    else if (paramDbType == DbType.String || paramDbType == DbType.AnsiString ||
+                                        paramDbType == DbType.StringFixedLength || paramDbType == DbType.AnsiStringFixedLength)
+                                    {
+                                        // Only text types and DateTime get literal formatting; a
+                                        // null becomes NULL, and any other DbType is inserted
+                                        // through its ToString(), numbers in invariant format. The
                                         // DateTime path casts the Value directly and keeps whole
                                         // seconds only.
                                         objParameter = "'" + ReplaceEscapeCharacters(objParameter.ToString()) + "'";
                                     }
-                                    else if (DbParameterCollection[paramIndex].DbType == DbType.DateTime)
+                                    else if (paramDbType == DbType.DateTime)
                                     {
                                         objParameter = "timestamp '" + ((DateTime)objParameter).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+                                    }
+                                    else if (objParameter is decimal || objParameter is double || objParameter is float)
+                                    {
+                                        objParameter = Convert.ToString(objParameter, CultureInfo.InvariantCulture);
                                     }
                                     int length = Parameter.ToString().Length;
                                     // The name, whose length includes the @, is cut out of the
