@@ -335,6 +335,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.MonetDB.Client
                     // closed before throwing and later calls fail in CheckNotClosed.
                     throw new SQLNonTransientConnectionException("connection timed out", "08M33");
                 }
+                catch (SQLException)
+                {
+                    throw;
+                }
                 catch (Exception e)
                 {
                     throw new SQLNonTransientConnectionException(
