@@ -199,7 +199,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MonetDB.Internal
                 {
                     SqlType = "TIME",
                     ClrType = typeof(TimeSpan),
-                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i)
+                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i).TimeOfDay
                 },
                 new DbDataMap<MonetResultSet>
                 {
@@ -217,7 +217,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MonetDB.Internal
                 {
                     SqlType = "TIMETZ",
                     ClrType = typeof(TimeSpan),
-                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i)
+                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i).TimeOfDay
                 }
             };
             // The key is the SqlType. Two entries whose names differ only in case would collide
