@@ -281,7 +281,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MonetDB.Internal
             {
                 // DISTINCT collapses columns that take part in several keys; rows come from both
                 // tables (0) and views (1).
-                query.Append("SELECT distinct s.name as Schema, t.name as Table, o.name as Column FROM sys.keys k JOIN sys.objects o ON k.id = o.id JOIN sys.tables t ON k.table_id = t.id JOIN sys.schemas s ON t.schema_id = s.id where (t.type = 1 or t.type = 0)");
+                query.Append("SELECT distinct s.name as Schema, t.name as Table, o.name as Column FROM sys.keys k JOIN sys.objects o ON k.id = o.id JOIN sys.tables t ON k.table_id = t.id JOIN sys.schemas s ON t.schema_id = s.id where (t.type = 1 or t.type = 0) and k.type <> 2");
                 if (restrictionValues != null)
                 {
                     var fschema = restrictionValues[1];
