@@ -81,7 +81,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB
         private string BuildNativeQueryString(string nativeQueryCommand, IEnumerable<GCDbParameter> parameters)
         {
             var command = nativeQueryCommand;
-            foreach (var parameter in parameters)
+            foreach (var parameter in parameters.OrderByDescending(p => p.ParameterName?.Length ?? 0))
             {
                 var parameterValue = string.Empty;
 
@@ -93,7 +93,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB
                 {
                     // Each element is escaped but not quoted, so the element text lands in the
                     // array as written, for example values 1 and 2 give "[1,2]".
-                    var values = string.Join(",", ((object[])parameter.Value).Select(v => EscapeJsonText(Convert.ToString(v))));
+                    var values = string.Join(",", ((Array)parameter.Value).Cast<object>().Select(v => EscapeJsonText(Convert.ToString(v))));
                     parameterValue = $"[{values}]";
                 }
                 else
@@ -101,8 +101,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB
                     parameterValue = EscapeJsonText(parameter.Value.ToString());
                 }
 
-                // Replacement is plain text in parameter order, so a name that is a prefix of
-                // another (for example "@p1" and "@p10") also rewrites part of the longer one.
+                // Replacement is plain text, longest name first, so a name that is a prefix of
+                // another (for example "@p1" and "@p10") does not rewrite part of the longer one.
                 command = command.Replace(parameter.ParameterName, parameterValue);
             }
             return command;
