@@ -68,10 +68,14 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Impl
 
         public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length)
         {
-            Array.Copy((byte[])_iter.Current[ordinal], dataOffset, buffer, bufferOffset, length);
-            // Returns the space left in the buffer capped at length, not the number of bytes left
-            // in the field.
-            return Math.Min(buffer.Length - bufferOffset, length);
+            var data = (byte[])_iter.Current[ordinal];
+            if (buffer == null)
+                return data.Length;
+            var count = (int)Math.Max(0, Math.Min(length, data.Length - dataOffset));
+            if (count > 0)
+                Array.Copy(data, dataOffset, buffer, bufferOffset, count);
+            // Returns the number of bytes actually copied from the field.
+            return count;
         }
 
         public override char GetChar(int ordinal)
@@ -81,8 +85,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Impl
 
         public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length)
         {
-            Array.Copy((char[])_iter.Current[ordinal], dataOffset, buffer, bufferOffset, length);
-            return Math.Min(buffer.Length - bufferOffset, length);
+            var data = (char[])_iter.Current[ordinal];
+            if (buffer == null)
+                return data.Length;
+            var count = (int)Math.Max(0, Math.Min(length, data.Length - dataOffset));
+            if (count > 0)
+                Array.Copy(data, dataOffset, buffer, bufferOffset, count);
+            return count;
         }
 
         public override string GetDataTypeName(int ordinal)
