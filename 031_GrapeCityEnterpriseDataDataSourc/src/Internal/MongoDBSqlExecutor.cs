@@ -150,7 +150,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
             // The getMore batch size is taken from the original command's cursor options. When the
             // command has no "cursor" field or no batchSize in it, each getMore is sent without a
             // size.
-            if (bsonCommand["cursor"] is BsonDocument cursor)
+            if (bsonCommand.GetValue("cursor", BsonNull.Value) is BsonDocument cursor)
             {
                 if (cursor.Contains("batchSize"))
                 {
@@ -622,13 +622,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                 var values = new object[allCols.Count];
                 foreach (var col in allCols)
                 {
-                    // Caption is always empty here, so only the first lookup, by column name, can
-                    // match a field.
+                    // Caption is always empty here, so fields are matched by column name, either
+                    // raw or path-joined.
                     var colNameInBson = col.ColumnName.Equals("P_id", StringComparison.OrdinalIgnoreCase) ? "_id" : col.ColumnName;
                     var foundCol =
                         row.Columns.FirstOrDefault(c => c.Name.Equals(colNameInBson, StringComparison.OrdinalIgnoreCase)) ??
                         row.Columns.FirstOrDefault(c => c.Name.Equals(col.Caption, StringComparison.OrdinalIgnoreCase)) ??
-                        row.Columns.FirstOrDefault(c => GetColName(c).Equals(col.Caption, StringComparison.OrdinalIgnoreCase));
+                        row.Columns.FirstOrDefault(c => GetColName(c).Equals(colNameInBson, StringComparison.OrdinalIgnoreCase));
                     if (foundCol != null)
                     {
                         var foundColIdx = row.GetOrdinal(foundCol.Name);
