@@ -177,7 +177,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
 
         public override int GetHashCode()
         {
-            return _versionArray.GetHashCode();
+            // Trailing zero parts are left out, so the hash agrees with any comparison that
+            // treats "3.2" and "3.2.0" as equal.
+            var hash = 17;
+            var length = _versionArray.Length;
+            while (length > 0 && _versionArray[length - 1] == 0) length--;
+            for (var i = 0; i < length; i++) hash = unchecked(hash * 31 + _versionArray[i]);
+            return hash;
         }
 
         public override string ToString()
