@@ -180,6 +180,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                 // Changing the connection string closes the connection, so it must be reopened
                 // before commands can be created.
                 _state = ConnectionState.Closed;
+                _schemaSet = null;
             }
         }
 
