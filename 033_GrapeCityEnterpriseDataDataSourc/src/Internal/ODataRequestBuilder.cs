@@ -142,7 +142,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                     var type = parameter.Value?.GetType();
                     if (DataTypeHelper.NumericTypes.Contains(type))
                     {
-                        return parameter.Value.ToString();
+                        return Convert.ToString(parameter.Value, CultureInfo.InvariantCulture);
                     }
 
                     if (DataTypeHelper.DateTimeTypes.Contains(type))
@@ -889,7 +889,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
         /// </summary>
         private OdataColumnSchema GetOdataColumnSchema(string columnName, string tableName,out string complexTypeName)
         {
-            return ODataHelper.TryToMatchOdataColumnSchema(_schemaSet.Tables.Where(s => string.IsNullOrEmpty(tableName) || string.Equals(s.EntitySetName, tableName, StringComparison.InvariantCulture))
+            return ODataHelper.TryToMatchOdataColumnSchema(_schemaSet.Tables.Where(s => string.IsNullOrEmpty(tableName) || string.Equals(s.EntitySetName, tableName, StringComparison.InvariantCultureIgnoreCase))
                 .SelectMany(s => s.Columns), 
                 columnName, 
                 _expandComplexType, 
