@@ -22,6 +22,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
         const string K_Nullable = "Nullable";
         const string K_Partner = "Partner";
         const string K_ReferencedProperty = "ReferencedProperty";
+        const string K_ReferentialConstraint = "ReferentialConstraint";
         const string K_EntitySet = "EntitySet";
         const string K_EntityType = "EntityType";
         const string K_Path = "Path";
@@ -203,10 +204,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                             Name = valNode.Attributes[K_Name]?.Value,
                             TargetType = valNode.Attributes[K_Type]?.Value,
                             Partner = valNode.Attributes[K_Partner]?.Value,
-                            ReferentialConstraint = valNode.HasChildNodes ? new ReferentialConstraint()
+                            ReferentialConstraint = valNode.ChildNodes.OfType<XmlNode>().FirstOrDefault(c => c.Name == K_ReferentialConstraint) is XmlNode constraintNode ? new ReferentialConstraint()
                             {
-                                PropertyName = valNode.ChildNodes[0].Attributes[K_Property]?.Value,
-                                ReferencedPropertyName = valNode.ChildNodes[0].Attributes[K_ReferencedProperty]?.Value
+                                PropertyName = constraintNode.Attributes[K_Property]?.Value,
+                                ReferencedPropertyName = constraintNode.Attributes[K_ReferencedProperty]?.Value
                             } : null
                         });
                         break;
@@ -259,7 +260,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
             {
                 TypeName = node.Attributes[K_Name]?.Value,
                 BaseType = node.Attributes[K_BaseType]?.Value,
-                Fields = node.ChildNodes.OfType<XmlNode>().ToDictionary(s => s.Attributes[K_Name]?.Value, v => TryParseOdataType(v.Attributes[K_Type]?.Value))
+                Fields = node.ChildNodes.OfType<XmlNode>().Where(s => s.Name == K_Property).ToDictionary(s => s.Attributes[K_Name]?.Value, v => TryParseOdataType(v.Attributes[K_Type]?.Value))
             };
         }
 
@@ -356,11 +357,12 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
 
         private void AddPropertiesForComplexTypeInherit(IEnumerable<ComplexType> allComplexTypes)
         {
-            var currComplexTypes = allComplexTypes.Where(s => !string.IsNullOrEmpty(s.BaseType));
+            var currComplexTypes = allComplexTypes.Where(s => !string.IsNullOrEmpty(s.BaseType)).Select(s => new { Complex = s, BaseFields = GetBaseTypeFields(s, allComplexTypes).ToList() }).ToList();
 
-            foreach (var complex in currComplexTypes)
+            foreach (var item in currComplexTypes)
             {
-                var baseTypeProperties = GetBaseTypeFields(complex, allComplexTypes);
+                var complex = item.Complex;
+                var baseTypeProperties = item.BaseFields;
 
                 if (baseTypeProperties.Any())
                 {
