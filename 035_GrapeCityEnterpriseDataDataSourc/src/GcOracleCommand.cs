@@ -91,7 +91,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Oracle
             // the command runs as a non-query and no reader is returned.
             if (!this.Parameters.Cast<GCDbParameter>().Any(param => param.IsCursor))
             {
-                reader = this.UnderlyingCommand.ExecuteReader();
+                reader = this.UnderlyingCommand.ExecuteReader(behavior);
             }
             else
             {
