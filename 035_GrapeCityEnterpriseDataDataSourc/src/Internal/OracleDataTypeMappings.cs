@@ -138,10 +138,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.Oracle.Internal
             {
                 var x = r.GetOracleDecimal(i);
                 if (x.IsNull) return _null;
-                // Going through double keeps only about 15 to 17 significant digits, so a NUMBER
-                // with more digits loses precision; Convert.ToDecimal also throws
-                // OverflowException for magnitudes beyond the decimal range, such as 1E30.
-                return Convert.ToDecimal(x.ToDouble());
+                // Rounding to 28 significant digits keeps the value within decimal precision;
+                // Value still throws OverflowException for magnitudes beyond the decimal range,
+                // such as 1E30.
+                return OracleDecimal.SetPrecision(x, 28).Value;
             };
 
             _stringReader = (r, i) =>
