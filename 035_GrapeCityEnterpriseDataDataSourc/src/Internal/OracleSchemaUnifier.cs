@@ -32,7 +32,7 @@ INNER JOIN SYS.OBJ$ OBJ ON CCOL.OBJ# = OBJ.OBJ#
 LEFT JOIN SYS.ATTRCOL$ ACOL ON (CCOL.OBJ# = ACOL.OBJ#) AND (CCOL.INTCOL# = ACOL.INTCOL#)
 
 INNER JOIN SYS.CON$ RCONST ON RCONST.CON# = CDEF.RCON#
-INNER JOIN SYS.CCOL$ RCCOL ON RCCOL.CON# = RCONST.CON#
+INNER JOIN SYS.CCOL$ RCCOL ON (RCCOL.CON# = RCONST.CON#) AND (RCCOL.POS# = CCOL.POS#)
 INNER JOIN SYS.COL$ RCOL  ON (RCCOL.OBJ# = RCOL.OBJ#) AND (RCCOL.INTCOL# = RCOL.INTCOL#)
 INNER JOIN SYS.OBJ$ ROBJ ON RCCOL.OBJ# = ROBJ.OBJ#
 LEFT JOIN SYS.ATTRCOL$ RACOL  ON (RCCOL.OBJ# = RACOL.OBJ#) AND (RCCOL.INTCOL# = RACOL.INTCOL#)
@@ -44,7 +44,7 @@ WHERE CONST.OWNER# = userenv('SCHEMAID')
 
 		/// <summary>
 		/// Query for servers reporting major version 11 or lower. It joins constraint columns by
-		/// name only and restricts to referenced keys in the same owner.
+		/// name and position only and restricts to referenced keys in the same owner.
 		/// </summary>
 		private const string _listForeignKeysForLessEqualThan11 = @"
 SELECT
@@ -55,7 +55,7 @@ SELECT
  c.COLUMN_NAME AS REF_COLUMN_NAME
  FROM all_constraints a
 JOIN all_cons_columns b ON a.CONSTRAINT_NAME =b.CONSTRAINT_NAME
-JOIN all_cons_columns c ON a.R_CONSTRAINT_NAME =c.CONSTRAINT_NAME
+JOIN all_cons_columns c ON a.R_CONSTRAINT_NAME =c.CONSTRAINT_NAME AND b.POSITION =c.POSITION
 WHERE a.OWNER= sys_context('userenv','current_schema') AND a.owner=a.R_OWNER
 ";
 
