@@ -94,6 +94,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
                 {
                     string limit = m.Groups["limit"].Value;
                     string offset = m.Groups["offset"].Value;
+                    if (offset.Count(c => c == ')') > offset.Count(c => c == '(')) return simpleSql;
                     // A non-numeric LIMIT (a parameter, an expression, or ALL) or a zero or
                     // negative one falls back to wrapping rather than being rewritten.
                     if (int.TryParse(limit, out int limitNum1) && limitNum1 > 0)
@@ -134,6 +135,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
                 if (m.Success)
                 {
                     string offset = m.Groups["offset"].Value;
+                    // An OFFSET closed by an unmatched parenthesis belongs to a subquery, so the
+                    // whole query is wrapped instead.
+                    if (offset.Count(c => c == ')') > offset.Count(c => c == '(')) return simpleSql;
                     // With only an OFFSET, the row cap is placed before it, so "offset 10" becomes
                     // "limit 100 offset 10" for rowLimit 100.
                     string wh = String.Format("limit {0} offset {1}", rowLimit, offset.Trim());
