@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Globalization;
 using System.Linq;
 using GrapeCity.Data.DataSource.Common.Abstraction.Exceptions;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
@@ -128,7 +129,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
                     //select table.* -> select name,id,xxx
                     foreach (var table in (!String.IsNullOrEmpty(column.TableName) ? tables.Where(s=> IgnoreCaseEquals(s.TableIdentifier,column.TableIdentifier())) : tables))
                     {
-                        realSelectColumns.AddRange(table.ColumnNames.Select(s => new ColumnExpression() { TableName = table.TableName, ColumnName = s, TableAlias = column.TableAlias }));
+                        realSelectColumns.AddRange(table.ColumnNames.Select(s => new ColumnExpression() { TableName = table.TableName, ColumnName = s, TableAlias = table.TableAlias }));
                         // Every expanded column gets the alias of the "*" item, which is usually
                         // null.
                         columnTranslatedNames.AddRange(Enumerable.Repeat(column.Alias, table.ColumnNames.Count()));
@@ -204,15 +205,14 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
                 soql += string.Format(" OFFSET {0}", statement.Offset.Value);
             }
 
-            // The index counts only outer-most columns, yet it is used against lists filled for
-            // every selected column. The positions match only while subquery columns come after
-            // all outer columns in the select list.
+            // The index is each outer-most column's position among all selected columns, which
+            // is how the translated-name and quote lists are filled.
             int index = 0;
             List<(string, string, bool)> columns = new List<(string, string, bool)>();
             foreach (var column in outMostColumns)
             {
+                index = realSelectColumns.IndexOf(column);
                 columns.Add((GetRealColumnName(maps, column), columnTranslatedNames[index], columnRequireQuotedIndexes.Contains(index)));
-                index++;
             }
             foreach (var item in subQueryDict)
             {
@@ -489,12 +489,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
                     Type type = parameter.Value.GetType();
                     if (DataTypeHelper.NumericTypes.Contains(type))
                     {
-                        return parameter.Value.ToString();
+                        return Convert.ToString(parameter.Value, CultureInfo.InvariantCulture);
                     }
                     else if (DataTypeHelper.DateTimeTypes.Contains(type))
                     {
                         //salesforce requires datetime type end with "Z"
-                        return string.Format("{0:s}", parameter.Value) + "Z";
+                        object dateValue = parameter.Value is DateTime dt && dt.Kind == DateTimeKind.Local ? dt.ToUniversalTime() : parameter.Value is DateTimeOffset dto ? dto.UtcDateTime : parameter.Value;
+                        return string.Format("{0:s}", dateValue) + "Z";
                     }
                     else if (DataTypeHelper.StringTypes.Contains(type))
                     {
