@@ -317,7 +317,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
                     var nonSubQueryNodes = allNodes.Except(subQueryNodes);
                     var qryR = ExtractRowNonSubQueryNode(nonSubQueryNodes, recNode.Attributes?["xsi:type"]?.Value, null);
                     var subqueryR =
-                        subQueryNodes.Select(s => s.ChildNodes.OfType<XmlNode>().Where(v => v.Name == "records").Select(v => ExtractRowNonSubQueryNode(v.ChildNodes.OfType<XmlNode>(), v.Attributes?["xsi:type"]?.Value, s.Name.Remove(0, 3))));
+                        subQueryNodes.Select(s => s.ChildNodes.OfType<XmlNode>().Where(v => v.Name == "records").Select(v => ExtractRowNonSubQueryNode(v.ChildNodes.OfType<XmlNode>(), v.Attributes?["xsi:type"]?.Value, s.Name.Remove(0, 3) + ".")));
 
                     // Each child sub-query multiplies the parent row, so one record with 2
                     // contacts and 3 cases yields 6 rows.
