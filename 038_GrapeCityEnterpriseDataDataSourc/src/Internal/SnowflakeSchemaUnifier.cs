@@ -342,8 +342,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Snowflake.Internal
                     SchemaTableMapping(table, schema, schemaMappings, whereClauses);
                     break;
                 }
-                // Restrictions are applied inside GetForeignKeys on the referenced (pk_) side, not
-                // on the referencing (fk_) side.
+                // Restrictions are applied inside GetForeignKeys on the referencing (fk_) side, not
+                // on the referenced (pk_) side.
                 case "foreignkeys":
                 {
                     var table= GetForeignKeys(connection, restrictionValues);
@@ -474,17 +474,17 @@ namespace GrapeCity.Enterprise.Data.DataSource.Snowflake.Internal
                     var sb = new System.Text.StringBuilder();
                     if (!String.IsNullOrEmpty(schemaName))
                     {
-                        sb.Append("pk_schema_name='").Append(schemaName.Replace("'", "''")).Append("'");
+                        sb.Append("fk_schema_name='").Append(schemaName.Replace("'", "''")).Append("'");
                         if (!String.IsNullOrEmpty(tableName))
                         {
                             // No space is written before "and"; the closing quote of the previous
                             // value separates the tokens.
-                            sb.Append("and pk_table_name='").Append(tableName.Replace("'", "''")).Append("'");
+                            sb.Append("and fk_table_name='").Append(tableName.Replace("'", "''")).Append("'");
                         }
                     }
                     else if (!String.IsNullOrEmpty(tableName))
                     {
-                        sb.Append("pk_table_name='").Append(tableName.Replace("'", "''")).Append("'");
+                        sb.Append("fk_table_name='").Append(tableName.Replace("'", "''")).Append("'");
                     }
 
                     whereClause = sb.ToString();
