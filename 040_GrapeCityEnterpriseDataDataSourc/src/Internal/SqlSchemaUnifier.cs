@@ -23,9 +23,9 @@ from sys.tables t
         private const string _listCRMColumns = @"
 SELECT	c.name as COLUMN_NAME,
 		t.name as DATA_TYPE,
-		schema_name(t.schema_id) as TABLE_SCHEMA,
+		schema_name(o.schema_id) as TABLE_SCHEMA,
 		o.name as TABLE_NAME,
-		t.is_nullable as IS_NULLABLE
+		CASE WHEN c.is_nullable = 1 THEN 'YES' ELSE 'NO' END as IS_NULLABLE
 FROM	sys.columns c 
 		JOIN sys.objects o ON o.object_id = c.object_id 
 		JOIN sys.types t ON c.user_type_id = t.user_type_id
@@ -629,11 +629,11 @@ from
                 if (!string.IsNullOrEmpty(schemaName) || !string.IsNullOrEmpty(tableName) || !string.IsNullOrEmpty(columnName))
                 {
                     StringBuilder builder = new StringBuilder(_listCRMColumns);
-                    // schema_name(t.schema_id) reads the schema from sys.types, not from the
-                    // object that owns the column.
+                    // schema_name(o.schema_id) reads the schema from the object that owns the
+                    // column, not from sys.types.
                     if (!string.IsNullOrEmpty(schemaName))
                     {
-                        builder.Append("where schema_name(t.schema_id)='").Append(EscapeLiteral(schemaName)).Append("'");
+                        builder.Append("where schema_name(o.schema_id)='").Append(EscapeLiteral(schemaName)).Append("'");
                         if (!string.IsNullOrEmpty(tableName))
                         {
                             builder.Append(" and o.name='").Append(EscapeLiteral(tableName)).Append("'");
