@@ -112,10 +112,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.Xml.Internal
             if (node.HasChildren)
             {
                 XPathNodeType type = XPathNodeType.All;
-                // Returning true on the second child stops early, so an index of 1 means exactly
-                // one child.
+                // Returning true on the second child stops early and yields a clone, so no clone
+                // with an index of 1 means exactly one child.
                 var r = TraverseChildren(node, 0, (n, i)=> {if (i == 0) type = node.NodeType; return i > 0; });
-                return (r.Item2 == 1) && type == XPathNodeType.Text;
+                return r.Item1 == null && (r.Item2 == 1) && type == XPathNodeType.Text;
             }
             return true;
         }
