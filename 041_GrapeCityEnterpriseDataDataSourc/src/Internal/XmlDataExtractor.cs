@@ -138,6 +138,12 @@ namespace GrapeCity.Enterprise.Data.DataSource.Xml.Internal
 
                 if (XPathHelper.IsLeafNode(n)) // ele without attribute, only has inner text
                 {
+                    int taken = row.Count(r => r.Key == nodeName);
+                    if (taken > 0)
+                    {
+                        nodeName = XmlCustomerFormater.FormatNodeName(nodeName, taken);
+                    }
+
                     row.Add(nodeName, n.TypedValue);
                 }
                 else
