@@ -174,7 +174,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Xml.Internal
         private IEnumerable<DataColumn> ParseSimpleType(XmlSchemaSimpleType simpleType, string parentName)
         {
             // Datatype is filled only once the set has compiled.
-            var dataColumns = new List<DataColumn> { new DataColumn(parentName, simpleType.Datatype.ValueType) };
+            var dataColumns = new List<DataColumn> { new DataColumn(parentName, simpleType.Datatype?.ValueType ?? (simpleType.Content is XmlSchemaSimpleTypeRestriction baseRestriction ? XmlQualifiedNameToDataType(baseRestriction.BaseTypeName) : typeof(System.String))) };
             if (simpleType.Content is XmlSchemaSimpleTypeRestriction restriction)
             {
                 var cols = ParseSimpleTypeRestriction(restriction, parentName);
