@@ -18,11 +18,11 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
     {
       decimal num = Convert.ToDecimal(value, (IFormatProvider) CultureInfo.InvariantCulture);
       string str = Convert.ToString(value, (IFormatProvider) CultureInfo.InvariantCulture);
-      // A value at or beyond the int limits, or one with a decimal point, gets an explicit INT
-      // cast. For example, 3000000000 becomes CAST(3000000000 AS INT) instead of a bare literal.
+      // A value at or beyond the int limits, or one with a decimal point, gets an explicit BIGINT
+      // cast. For example, 3000000000 becomes CAST(3000000000 AS BIGINT) instead of a bare literal.
       // The limits themselves also take this path.
       if (num >= new Decimal(int.MaxValue) || num <= new Decimal(int.MinValue) || str.IndexOf(".", StringComparison.Ordinal) >= 0)
-        return string.Format("CAST({0} AS INT)", (object) str);
+        return string.Format("CAST({0} AS BIGINT)", (object) str);
       return base.FormatInteger(value);
     }
   }
