@@ -276,7 +276,7 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 					IsLargeType = true
 				},
 				
-				new("float", typeof(float), 38, false),
+				new("float", typeof(double), 53, false),
 				
 				new("decimal", typeof(decimal), 38, true),
 				
@@ -788,7 +788,7 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 
 		/// <summary>
 		/// Size is checked before precision, so a type cannot receive both. float has precision but
-		/// no variable scale, so precision 53 gives "float (38)". decimal with precision 18 and
+		/// no variable scale, so precision 53 gives "float (53)". decimal with precision 18 and
 		/// scale 4 gives "decimal (18, 4)".
 		/// </summary>
 		private static string UpdateNativeType(string type, int? size, int? precision, int? scale)
