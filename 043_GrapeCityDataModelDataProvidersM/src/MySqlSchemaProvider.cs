@@ -160,6 +160,7 @@ namespace GrapeCity.DataModel.DataProviders.MySQL
             public bool IsPrimary;
             public bool IsUnique;
             public string ColumnName;
+            public string TableName;
         }
 
         private static class Table
@@ -375,17 +376,18 @@ namespace GrapeCity.DataModel.DataProviders.MySQL
                         Name = name,
                         IsPrimary = isPrimary,
                         IsUnique = isUnique,
-                        ColumnName = columnName
+                        ColumnName = columnName,
+                        TableName = ToString(_constraint[IndexColumn.TableName])
                     });
                 }
             }
 
-            // One IndexDefinition per index name, with primary/unique flags from its first column
-            // row; grouping by name alone merges same-named indexes on different tables, such as
-            // PRIMARY.
-            return constraints.GroupBy(x => x.Name)
+            // One IndexDefinition per index name and table, with primary/unique flags from its
+            // first column row, so same-named indexes on different tables, such as PRIMARY, stay
+            // separate.
+            return constraints.GroupBy(x => new { x.Name, x.TableName })
                 .Select(x => new IndexDefinition(string.Empty
-                    , x.Key
+                    , x.Key.Name
                     , x.First().IsPrimary
                     , x.First().IsUnique
                     , x.Select(y => new IndexedColumn(y.ColumnName))));
@@ -516,7 +518,7 @@ namespace GrapeCity.DataModel.DataProviders.MySQL
 
             // The key is the table name, the values are IndexName to ColumnName lists.
             var tableToIndexColumns = new Dictionary<string, IDictionary<string, IList<string>>>();
-            var indexColumnRows = GetIndexColumns(connection, restrictionValues);
+            var indexColumnRows = GetIndexColumns(connection, restrictionValues?.Select((v, i) => i == 2 ? null : v).ToArray());
             foreach (DataRow row in indexColumnRows.Rows)
             {
                 // Same ":schema:table" shape as the referenced-table key above; the two must stay
