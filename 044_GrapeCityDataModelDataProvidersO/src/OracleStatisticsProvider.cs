@@ -27,7 +27,7 @@ namespace GrapeCity.DataModel.DataProviders.Oracle
             {
                 // num_rows is the estimate stored when statistics were last gathered, not a live
                 // count. It is NULL for tables never analysed.
-                cmd.CommandText = @"SELECT num_rows FROM dba_tables WHERE owner = :SchemaName AND table_name = :TableName";
+                cmd.CommandText = @"SELECT num_rows FROM all_tables WHERE owner = :SchemaName AND table_name = :TableName";
 
                 { var p = cmd.CreateParameter(); p.Name = "SchemaName"; p.Value = tableSchema; cmd.Parameters.Add(p); }
 
