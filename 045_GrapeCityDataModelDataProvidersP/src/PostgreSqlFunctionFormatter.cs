@@ -46,7 +46,7 @@ namespace GrapeCity.DataModel.DataProviders.PostgreSQL
                     // gives 6 / 3 = 2.
                     return $"((((EXTRACT( YEAR FROM {endDate} ) - EXTRACT( YEAR FROM {startDate} )) * 12) + EXTRACT(MONTH FROM {endDate} ) - EXTRACT(MONTH FROM {startDate} )) / 3)";
                 case "MONTH":
-                    return $"((EXTRACT( YEAR FROM {endDate} ) - EXTRACT( YEAR FROM {startDate} )) * 12) + EXTRACT(MONTH FROM {endDate} ) - EXTRACT(MONTH FROM {startDate} )";
+                    return $"(((EXTRACT( YEAR FROM {endDate} ) - EXTRACT( YEAR FROM {startDate} )) * 12) + EXTRACT(MONTH FROM {endDate} ) - EXTRACT(MONTH FROM {startDate} ))";
                 case "WEEK":
                     // Elapsed seconds are divided by 604800 and cast to INT, for example 10 days
                     // (864000 s) gives about 1.43, which casts to 1.
