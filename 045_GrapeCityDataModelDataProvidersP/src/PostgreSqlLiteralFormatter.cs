@@ -15,7 +15,7 @@ namespace GrapeCity.DataModel.DataProviders.PostgreSQL
         {
             // http://www.postgresql.org/docs/9.0/static/sql-expressions.html
             // http://www.postgresql.org/docs/9.0/static/datatype-datetime.html
-            return string.Format("TIMESTAMP '{0}'", value.ToString((value.Millisecond == 0) ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff"));
+            return string.Format("TIMESTAMP '{0}'", value.ToString((value.Millisecond == 0) ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 }
