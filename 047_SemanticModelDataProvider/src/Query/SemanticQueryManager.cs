@@ -203,7 +203,8 @@ namespace SemanticModelDataProvider.Query
             foreach (var fieldName in _fieldNames)
             {
                 if (!_ordinalFields.ContainsKey(fieldName))
-                    _ordinalFields.Add(fieldName, ordinalNumber++);
+                    _ordinalFields.Add(fieldName, ordinalNumber);
+                ordinalNumber++;
             }
 
             var semanticQuery = new SemanticQuery();
