@@ -260,7 +260,7 @@ internal class ModelBuilderProvider : IModelBuilderProvider
 
                     if (property.ForeignKey.HasValue)
                     {
-                        ownedModelBuilder.HasOne(property.ForeignKey.Value.ToEntityType)
+                        ownedModelBuilder.HasOne(typeof(Envelope<>).MakeGenericType(property.ForeignKey.Value.ToEntityType))
                             .WithMany()
                             .HasForeignKey(property.PropertyName)
                             .IsRequired(property.IsRequired)
