@@ -704,7 +704,27 @@ internal class DatabaseBuilder : IDatabaseBuilder
         }, _loggerConfig, _databaseOptionsBuilder);
 
         var databaseCreator = dbContext.GetService<IRelationalDatabaseCreator>();
+        // Tables already left by an earlier run whose migrators failed are reused, not created again.
+        var tables = dbContext.Model.GetEntityTypes().Select(e => (e.GetTableName(), e.GetSchema())).Where(t => t.Item1 != null).Distinct().ToList();
+        if (tables.Any() && tables.All(t => TableExists(dbContext, t.Item1, t.Item2)))
+        {
+            return;
+        }
         databaseCreator.CreateTables();
+    }
+
+    private static bool TableExists(DbContext dbContext, string table, string schema)
+    {
+        try
+        {
+            var name = dbContext.GetService<ISqlGenerationHelper>().DelimitIdentifier(table, schema);
+            dbContext.Database.ExecuteSqlRaw("SELECT 1 FROM " + name + " WHERE 1 = 0");
+            return true;
+        }
+        catch
+        {
+            return false;
+        }
     }
 
     /// <summary>
