@@ -155,6 +155,8 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             private Task _task;
             private readonly CancellationTokenSource _cts = new CancellationTokenSource();
 
+            private readonly DateTimeOffset _concurrencyToken;
+
             public DbLock(DateTimeOffset concurrencyToken, StorageLoggerConfig loggerConfig, IDatabaseOptionsBuilder databaseBuilder, string factoryIdentifier)
             {
                 _logger = loggerConfig.LoggerFactory.CreateLogger<DbLockFactory.DbLock>();
@@ -162,6 +164,8 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 _databaseBuilder = databaseBuilder;
 
                 _factoryIdentifier = factoryIdentifier;
+
+                _concurrencyToken = concurrencyToken;
 
                 StartRefreshTask(concurrencyToken);
             }
@@ -175,9 +179,8 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 {
                     using (var context = new InitStatusDbContext(null /*no log*/, _databaseBuilder))
                     {
-                        // Removes whatever row is first rather than matching Start, assuming only
-                        // the lock row exists in this table.
-                        var rec = context.Set<InitStatus>().First();
+                        // Removes the lock row only while it still carries this holder's Start.
+                        var rec = context.Set<InitStatus>().Where(i => i.Engine == EngineIdentifier && i.Start == _concurrencyToken).First();
                         context.Remove(rec);
                         _ = context.SaveChanges();
                         _logger.LogDebug("SessionFactory {@factoryIdentifier}: DbLock {@released}.", _factoryIdentifier, "released");
@@ -225,13 +228,17 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                                                ctx.SaveChanges();
                                                _logger.LogTrace("SessionFactory {@factoryIdentifier}: DbLock {@refreshed}.", _factoryIdentifier, "refreshed");
                                            }
-                                           catch
+                                           catch (DbUpdateConcurrencyException)
                                            {
                                                _logger.LogError("SessionFactory {@factoryIdentifier}: Failed to refresh obtained DbLock.", _factoryIdentifier);
                                                // Thrown inside the background task, so it ends
                                                // refreshing and is not raised to the caller of
                                                // WaitAndAcquireLock.
                                                throw new StorageInitializationException("Critical error: failed to refresh obtained DbLock");
+                                           }
+                                           catch (Exception)
+                                           {
+                                               _logger.LogWarning("SessionFactory {@factoryIdentifier}: Failed to refresh obtained DbLock. Retrying in the next round.", _factoryIdentifier);
                                            }
                                            await Task.Delay(LOCK_REFRESH_INTERVAL);
 
