@@ -5,7 +5,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
 {
     /// <summary>
     /// Contexts implementing IModelCacheKeyProvider are keyed by their own key plus the design-time
-    /// flag; all others fall back to their CLR type.
+    /// flag; all others fall back to their CLR type plus the design-time flag.
     /// </summary>
     internal class DynamicModelCacheKeyFactory : IModelCacheKeyFactory
     {
@@ -21,7 +21,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // apart.
             return context is IModelCacheKeyProvider contextWithCacheKey
                 ? (contextWithCacheKey.ModelCacheKey, designTime)
-                : context.GetType();
+                : (context.GetType(), designTime);
         }
 
         /// <summary>
