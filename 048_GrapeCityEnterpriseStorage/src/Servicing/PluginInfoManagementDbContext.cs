@@ -6,8 +6,8 @@ using Microsoft.EntityFrameworkCore;
 namespace GrapeCity.Enterprise.Storage.Servicing
 {
     /// <summary>
-    /// Context for the plugin registry table; it has a single fixed model, so its cache key is just
-    /// its type.
+    /// Context for the plugin registry table; its model varies only with the model bytes column
+    /// remapping, so its cache key is its type together with that remapping.
     /// </summary>
     internal class PluginInfoManagementDbContext : DbContext, IModelCacheKeyProvider
     {
@@ -22,7 +22,11 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             _databaseBuilder = databaseBuilder;
         }
 
-        public object ModelCacheKey => typeof(PluginInfoManagementDbContext);
+        public object ModelCacheKey => new
+        {
+            ContextType = typeof(PluginInfoManagementDbContext),
+            ModelBytesColumnType = _databaseBuilder.RemappPluginInfoModelBytesColumnType
+        };
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
