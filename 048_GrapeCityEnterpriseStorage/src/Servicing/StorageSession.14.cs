@@ -132,6 +132,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 // The revision number comes from the envelope, so a missing revision row means the
                 // revision table is behind the envelope.
                 r = _dbContext.Set<Revision<TEntity>>().AsNoTracking().Where(r => r.RefId == id && r.Version == latestVersion).FirstOrDefault();
+                revision = latestVersion;
             }
 
             if (r == null)
@@ -162,6 +163,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 (var createdBy, var latestVersion) = await _GetNoTrackingEntityVersionAndCreatedByAsync<TEntity>(id);
                 await _EnsureEntityRowAclAsync<TEntity>(id, createdBy, Operations.Read);
                 r = await _dbContext.Set<Revision<TEntity>>().AsNoTracking().Where(r => r.RefId == id && r.Version == latestVersion).FirstOrDefaultAsync();
+                revision = latestVersion;
             }
 
             if (r == null)
