@@ -513,6 +513,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // A cached entry is replayed from its start, so it can be handed out more than once.
             if (_attachmentCacheManager.TryGetAttachmentStream(attachmentId, out var output) && output is not null)
             {
+                Attachment_Valid<TEntity>(attachmentId);
                 return output.ReadFromStart();
             }
             var attachmentType = _dataModelProvider.GetPluginAttachmentType<TEntity>();
@@ -577,6 +578,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             }
             if (_attachmentCacheManager.TryGetAttachmentStream(attachmentId, out var output) && output is not null)
             {
+                await Attachment_ValidAsync<TEntity>(attachmentId);
                 return output.ReadFromStart();
             }
             var attachmentType = _dataModelProvider.GetPluginAttachmentType<TEntity>();
