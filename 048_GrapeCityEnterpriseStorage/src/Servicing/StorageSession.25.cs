@@ -34,7 +34,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             where user.LinkedPrincipals.Select(p => p.Id).Contains(org.Id)
             from e in this.GetEnvelopeSource<TEntity>()
             where e.AccessControlList.Any(acl =>
-                            System.Linq.Enumerable.Concat(user.LinkedPrincipals.Select(p => p.Id), System.Linq.Enumerable.Concat(org.LinkedPrincipals, new[] { user.Id })).ToList().Contains(acl.OwnerSid)
+                            System.Linq.Enumerable.Concat(user.LinkedPrincipals.Select(p => p.Id), System.Linq.Enumerable.Concat(org.LinkedPrincipals.Select(p => p.Id), new[] { user.Id })).ToList().Contains(acl.OwnerSid)
                         )
             where filter==null ? true : TrustedAs.SelectAs(e, filter)
             select e).AnyAsync();
@@ -51,10 +51,11 @@ namespace GrapeCity.Enterprise.Storage.Servicing
 
             var trackedEnv = await this._GetTrackedEnvelopeNoAclCheckingAsync<TEntity>(id, includeDeleted: true);
 
-            // An envelope that is not soft-deleted is returned detached without any row ACL check
-            // or save, so callers get the same detached shape on both paths.
+            // An envelope that is not soft-deleted is returned detached after the row ACL check and
+            // without a save, so callers get the same detached shape on both paths.
             if (trackedEnv.IsSoftDeleted != true)
             {
+                await this._EnsureEntityRowAclAsync(trackedEnv, Facade.Operations.Update);
                 // The Value reference is detached before the envelope itself so neither entity
                 // stays tracked and a later SaveChanges on this context does not write them.
                 this._dbContext.Entry(trackedEnv).Reference("Value").TargetEntry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
@@ -62,7 +63,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 return await System.Threading.Tasks.Task.FromResult(trackedEnv);
             }
 
-            // The row ACL is checked only for soft-deleted envelopes, after the collection-level
+            // The row ACL for soft-deleted envelopes is checked here, after the collection-level
             // Update check above.
             await this._EnsureEntityRowAclAsync(trackedEnv, Facade.Operations.Update);
             trackedEnv.IsSoftDeleted = false;
