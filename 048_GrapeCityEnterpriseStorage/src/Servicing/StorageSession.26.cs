@@ -109,6 +109,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                     acl.DIEDBy = createdBy;
                 if ((operations & Operations.Grant) != 0)
                     acl.ControlBy = createdBy;
+                await _dbContext.SaveChangesAsync();
                 return true;
             }
 
