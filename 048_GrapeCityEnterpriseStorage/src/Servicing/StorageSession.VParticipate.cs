@@ -60,7 +60,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
 
                     // Versions ignored as missing have a null error but also a null rev, so they
                     // are dropped here.
-                    var validTargetRevs = errorList.Where(t => t.error == null).Select(t => t.rev).ToList();
+                    var validTargetRevs = errorList.Where(t => t.error == null && t.rev != null).Select(t => t.rev).ToList();
 
                     if (validTargetRevs.Any())
                     {
