@@ -246,12 +246,13 @@ namespace GrapeCity.Enterprise.Storage.Tools
         {
             var sourceEntityModels = this._sourceServices.GetRequiredService<IDataModelProvider>().GetPluginModel(plugin.PluginName).Models;
             var orderedEntityModels = new List<ModelStructure>();
+            var visitedEntityModels = new HashSet<ModelStructure>();
 
             void addEntityModel(ModelStructure entityModel)
             {
                 // Types already placed are skipped, so a type referenced by several others appears
                 // only once.
-                if (orderedEntityModels.Contains(entityModel))
+                if (orderedEntityModels.Contains(entityModel) || !visitedEntityModels.Add(entityModel))
                     return;
 
                 var foreignKeyModelTypes = entityModel.Properties
