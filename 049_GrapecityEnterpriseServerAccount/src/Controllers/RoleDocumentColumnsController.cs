@@ -32,6 +32,7 @@ namespace Grapecity.Enterprise.Server.Account.Controllers
         }
 
         [HttpPut]
+        [Authorize(Policy = "AdminOnly")]
         public async Task<IActionResult> UpdateRoleDocumentColumns([FromBody] RoleControlColumnViewModel model,
             [FromServices] IRoleDocumentColumnServices roleDocumentColumnServices,
             [FromServices] IStorageSession session)
@@ -66,7 +67,7 @@ namespace Grapecity.Enterprise.Server.Account.Controllers
             [FromServices] IStorageSession session)
         {
             var success = await roleDocumentColumnServices.RemoveRoleDocumentColumnsAsync(session, role);
-            return Ok(new { success = true });
+            return Ok(new { success = success });
         }
         #endregion
     }
