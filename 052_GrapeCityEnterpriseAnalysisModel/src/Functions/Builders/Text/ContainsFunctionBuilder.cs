@@ -42,7 +42,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Builders.Text
             }
             else if (arguments[1].ExpressionReturnType == DataType.Null)
             {
-                return $"{arguments[1].SqlExpression} IS NULL";
+                return $"{arguments[0].SqlExpression} IS NULL";
             }
             else
             {
