@@ -39,7 +39,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Builders.Text
             }
             else if (arguments[1].ExpressionReturnType == DataType.Null)
             {
-                return $"{arguments[1].SqlExpression} IS NOT NULL";
+                return $"{arguments[0].SqlExpression} IS NOT NULL";
             }
             else
             {
@@ -50,9 +50,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Builders.Text
                 var findIsZero = _builderMgr.Build("EqualTo", findDescriptor, new SqlLiteralExpressionDescriptor("0", DataType.Integer, false)).SqlExpression;
                 var findIsNull = $"{findDescriptor.SqlExpression} IS NULL";
 
-                // The "or" is not wrapped in parentheses, so callers embedding this text must keep
-                // its precedence in mind.
-                return $"{findIsZero} or {findIsNull}";
+                // The "or" is wrapped in parentheses, so callers can embed this text without
+                // changing its precedence.
+                return $"({findIsZero} or {findIsNull})";
             }
         }
     }
