@@ -206,7 +206,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
 		private static bool InHierarchyFilter(Expression expression)
 		{
 			var item = expression.ParentQueryItem;
-			var prev = item;
+			QueryItem prev = expression;
 			while (item != null)
 			{
 				var hierarchy = item as Hierarchy;
