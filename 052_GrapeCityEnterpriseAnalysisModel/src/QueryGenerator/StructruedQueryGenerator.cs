@@ -370,7 +370,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.QueryGenerator
                 case DataType.Decimal:
                     return Convert.ToDecimal(value, CultureInfo.InvariantCulture);
                 case DataType.Long:
-                    return Convert.ToInt32(value, CultureInfo.InvariantCulture);
+                    return Convert.ToInt64(value, CultureInfo.InvariantCulture);
                 case DataType.Boolean:
                     return Convert.ToBoolean(value, CultureInfo.InvariantCulture);
                 case DataType.String:
