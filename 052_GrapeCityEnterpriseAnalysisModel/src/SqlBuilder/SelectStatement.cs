@@ -149,9 +149,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.SqlBuilder
         {
             if (string.IsNullOrEmpty(filterClause)) return;
 
-            // The existing clause is parenthesised before "and", so filters combine as in (a or b)
-            // and c.
-            Where = string.IsNullOrEmpty(Where) ? filterClause : $"({Where}) and {filterClause}";
+            // Both clauses are parenthesised around "and", so filters combine as in (a or b)
+            // and (c or d).
+            Where = string.IsNullOrEmpty(Where) ? filterClause : $"({Where}) and ({filterClause})";
         }
     }
 
