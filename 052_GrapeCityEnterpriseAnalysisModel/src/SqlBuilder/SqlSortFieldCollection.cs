@@ -72,7 +72,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.SqlBuilder
         {
             for (var i = 0; i < _collection.Count; i++)
             {
-                if (_collection[i] == value)
+                if (_collection.ContainsKey(i) && _collection[i] == value)
                     return i;
             }
             return -1;
