@@ -41,7 +41,7 @@ namespace ConfigMigration.Configuration.V40
             // Overrides are non-default if the counts differ, or if any default key is missing or
             // has another value, ignoring case. Adding a fourth key gives 4 against 3, so it is
             // written.
-            return Override.Count != DefaultOverride.Count || DefaultOverride.Any(pair => !Override.Keys.Contains(pair.Key, StringComparer.OrdinalIgnoreCase) || !string.Equals(pair.Value, Override[pair.Key], StringComparison.OrdinalIgnoreCase));
+            return Override.Count != DefaultOverride.Count || DefaultOverride.Any(pair => !Override.Keys.Contains(pair.Key, StringComparer.OrdinalIgnoreCase) || !string.Equals(pair.Value, Override.First(o => string.Equals(o.Key, pair.Key, StringComparison.OrdinalIgnoreCase)).Value, StringComparison.OrdinalIgnoreCase));
         }
         public bool NeedSerialize(IConfigNode root)
         {
