@@ -97,7 +97,7 @@ namespace ConfigMigration.Configuration.V32
         {
             return Override.Count != DefaultOverride.Count ||
                    DefaultOverride.Any(pair => !Override.Keys.Contains(pair.Key, StringComparer.OrdinalIgnoreCase) || 
-                                               !string.Equals(pair.Value, Override[pair.Key], StringComparison.OrdinalIgnoreCase));
+                                               !string.Equals(pair.Value, Override.First(o => string.Equals(o.Key, pair.Key, StringComparison.OrdinalIgnoreCase)).Value, StringComparison.OrdinalIgnoreCase));
         }
 
         public bool NeedSerialize(IConfigNode root)
