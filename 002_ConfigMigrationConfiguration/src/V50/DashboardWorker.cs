@@ -120,7 +120,9 @@ namespace ConfigMigration.Configuration.V50
             string serverPort = 51981.ToString();
             if (((ConfigMigration.Configuration.V50.SystemConfig)root).Services.Server is Server server)
             {
-                serverPort = server.Urls.Split(',')[0].Split(':')[2];
+                var urlParts = server.Urls.Split(',')[0].Split(':');
+                if (urlParts.Length > 2)
+                    serverPort = urlParts[2];
             }
             // An empty ServerUrl or a missing WorkerBackend both point the worker at the local
             // server port.
