@@ -151,7 +151,11 @@ namespace ConfigMigration.Configuration.V50
             var backendPort = 51981.ToString();
             var server = ((SystemConfig) root).Services.Server;
             if (server != null)
-                backendPort = server.Urls.Split(',')[0].Split(':')[2];
+            {
+                var urlParts = server.Urls.Split(',')[0].Split(':');
+                if (urlParts.Length > 2)
+                    backendPort = urlParts[2];
+            }
             _environmentVariables["Backend:Host"] = Backend.Host;
             _environmentVariables["Backend:Port"] = Backend.Port.HasValue ? Backend.Port.Value.ToString() : backendPort;
             _environmentVariables["Cookie:SameSite"] = Cookie.SameSite;
