@@ -140,7 +140,9 @@ namespace ConfigMigration.Configuration.V51
             var serverPort = 51980.ToString();
             if (((SystemConfig)root).Services.Server is Server server)
             {
-                serverPort = server.Urls.Split(',')[0].Split(':')[2];
+                var urlParts = server.Urls.Split(',')[0].Split(':');
+                if (urlParts.Length > 2)
+                    serverPort = urlParts[2];
             }
 
             // WorkerBackend
