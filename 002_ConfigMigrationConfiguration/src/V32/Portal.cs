@@ -194,11 +194,11 @@ namespace ConfigMigration.Configuration.V32
             _environmentVariables["Backend:Host"] = Backend.Host;
             // An empty backend port falls back to the Server port.
             _environmentVariables["Backend:Port"] = string.IsNullOrEmpty(Backend.Port) ? serverPort.ToString() : Backend.Port;
-            _environmentVariables["Cookie:SameSite"] = Cookie.SameSite;
+            _environmentVariables["Cookie:SameSite"] = Cookie?.SameSite;
             // A null ShareCookie becomes an empty string.
-            _environmentVariables["Cookie:ShareCookie"] = Cookie.ShareCookie.ToString();
+            _environmentVariables["Cookie:ShareCookie"] = Cookie?.ShareCookie.ToString();
             // Cookie name, domain and key are only passed when sharing is explicitly true.
-            if (Cookie.ShareCookie != null && Cookie.ShareCookie.Value == true)
+            if (Cookie?.ShareCookie == true)
             {
                 _environmentVariables["Cookie:CookieName"] = Cookie.CookieName;
                 _environmentVariables["Cookie:CookieDomain"] = Cookie.CookieDomain;
