@@ -158,7 +158,7 @@ namespace ConfigMigration.Configuration.V40
                 IdentityServer.NeedSerialize(root) ||
                 DependsOnNeedSerialize() ||
                 AuthorizedUrlsNeedSerialize() ||
-                Cookie.NeedSerialize(root) ||
+                (Cookie != null && Cookie.NeedSerialize(root)) ||
                 (Authentication != null && Authentication.NeedSerialize(root)) ||
                 Backend.NeedSerialize(root) ||
                 Cors.NeedSerialize(root))
@@ -197,12 +197,12 @@ namespace ConfigMigration.Configuration.V40
             // or 51981 when there is no Server service.
             _environmentVariables["Backend:Port"] = Backend.Port != null ? Backend.Port.Value.ToString() : portalPort;
 
-            _environmentVariables["Cookie:SameSite"] = Cookie.SameSite;
+            _environmentVariables["Cookie:SameSite"] = Cookie?.SameSite;
             // Written as "false" first. The block below replaces it, and adds the other cookie
             // keys, only when ShareCookie is explicitly true.
             _environmentVariables["Cookie:ShareCookie"] = "false";
 
-            if (Cookie.ShareCookie != null && Cookie.ShareCookie.Value)
+            if (Cookie?.ShareCookie == true)
             {
                 _environmentVariables["Cookie:ShareCookie"] = "true";
                 _environmentVariables["Cookie:CookieName"] = Cookie.CookieName;
