@@ -299,7 +299,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
 
                 // Function names are matched case-insensitively, while the original spelling is
                 // passed on for error messages.
-                switch (name.ToUpper())
+                switch (name.ToUpperInvariant())
                 {
                     case "ARRAY":
                         return MakeFunc_Array(subFuncs, name, advancedFunctionInputType);
