@@ -45,8 +45,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     inputType = CompiledFunctionInputType.DataRow;
                 }
                 // Names are matched without regard to case, so "abs" and "Abs" both reach ABS.
-                // ToUpper() without arguments uses the current culture.
-                switch (funcName.ToUpper())
+                // ToUpperInvariant() keeps the match independent of the current culture.
+                switch (funcName.ToUpperInvariant())
                 {
                     case "ABS":
                     {
