@@ -200,7 +200,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
 
                 // Matching is case-insensitive via ToUpper, so the case labels must stay upper
                 // case; a new function added with a lower-case label would never match.
-                switch (funcName.ToUpper())
+                switch (funcName.ToUpperInvariant())
                 {
                     #region 转换VB函数
 
