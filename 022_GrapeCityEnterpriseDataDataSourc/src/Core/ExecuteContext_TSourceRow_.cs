@@ -423,7 +423,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
 
                 // Function names match without regard to case, so dateadd and DATEADD resolve to
                 // the same builder.
-                switch (funcName.ToUpper())
+                switch (funcName.ToUpperInvariant())
                 {
                     case "DATEADD":
                         return MakeDateTimeDateAddFunc(innerCompiledFuncs, funcName, inputType);
