@@ -52,11 +52,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 }
                 else if (innerCompiledFunc.FunctionInputType == CompiledFunctionInputType.Constant)
                 {
-                    // If the operand is a literal constant, use this literal constant directly.
-                    var literalValueExpression = this.Expression as LiteralValueExpression;
-                    // This reads the literal from this.Expression, not from innerCompiledFunc, so
-                    // this context's expression must itself be the literal operand.
-                    var (literalValue, literalValueType) = DataTypeHelper.GetLiteralValueAndType(literalValueExpression);
+                    // The constant case evaluates the inner function once, when the aggregate
+                    // is built.
+                    var literalValue = innerCompiledFunc.Function(null);
+                    var literalValueType = innerCompiledFunc.ResultValueType;
                     return new CompiledFunc()
                     {
                         Function = (scope) =>
