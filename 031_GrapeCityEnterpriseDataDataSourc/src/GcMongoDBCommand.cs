@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -93,12 +94,15 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB
                 {
                     // Each element is escaped but not quoted, so the element text lands in the
                     // array as written, for example values 1 and 2 give "[1,2]".
-                    var values = string.Join(",", ((Array)parameter.Value).Cast<object>().Select(v => EscapeJsonText(Convert.ToString(v))));
+                    var values = string.Join(",", ((Array)parameter.Value).Cast<object>().Select(v => EscapeJsonText(v is decimal || v is double || v is float
+                        ? Convert.ToString(v, CultureInfo.InvariantCulture) : Convert.ToString(v))));
                     parameterValue = $"[{values}]";
                 }
                 else
                 {
-                    parameterValue = EscapeJsonText(parameter.Value.ToString());
+                    // Numbers use the invariant decimal separator, so each stays one JSON value.
+                    parameterValue = EscapeJsonText(parameter.Value is decimal || parameter.Value is double || parameter.Value is float
+                        ? Convert.ToString(parameter.Value, CultureInfo.InvariantCulture) : parameter.Value.ToString());
                 }
 
                 // Replacement is plain text, longest name first, so a name that is a prefix of
