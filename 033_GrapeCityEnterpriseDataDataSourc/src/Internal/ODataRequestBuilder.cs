@@ -148,8 +148,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                     if (DataTypeHelper.DateTimeTypes.Contains(type))
                     {
                         // Date values are written in the sortable "s" format with a "Z" suffix,
-                        // for example 2020-01-02T03:04:05Z. No time zone conversion is applied.
-                        return string.Format("{0:s}", parameter.Value) + "Z";
+                        // for example 2020-01-02T03:04:05Z. Local times are converted to UTC first.
+                        object dateValue = parameter.Value is DateTime dt && dt.Kind == DateTimeKind.Local ? dt.ToUniversalTime() : parameter.Value is DateTimeOffset dto ? dto.UtcDateTime : parameter.Value;
+                        return string.Format("{0:s}", dateValue) + "Z";
                     }
 
                     if (DataTypeHelper.StringTypes.Contains(type))
