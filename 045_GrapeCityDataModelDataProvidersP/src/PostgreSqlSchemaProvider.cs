@@ -316,8 +316,8 @@ namespace GrapeCity.DataModel.DataProviders.PostgreSQL
 											ON tc.constraint_catalog = kcu.constraint_catalog AND tc.constraint_schema = kcu.constraint_schema AND tc.constraint_name = kcu.constraint_name
 											LEFT JOIN information_schema.referential_constraints rc 
 											ON tc.constraint_catalog = rc.constraint_catalog AND tc.constraint_schema = rc.constraint_schema AND tc.constraint_name = rc.constraint_name
-											LEFT JOIN information_schema.constraint_column_usage ccu
-											ON rc.unique_constraint_catalog = ccu.constraint_catalog AND rc.unique_constraint_schema = ccu.constraint_schema AND rc.unique_constraint_name = ccu.constraint_name
+											LEFT JOIN information_schema.key_column_usage ccu
+											ON rc.unique_constraint_catalog = ccu.constraint_catalog AND rc.unique_constraint_schema = ccu.constraint_schema AND rc.unique_constraint_name = ccu.constraint_name AND kcu.position_in_unique_constraint = ccu.ordinal_position
 											WHERE LOWER(tc.constraint_type) = 'foreign key'";
 
 			/// <summary>
