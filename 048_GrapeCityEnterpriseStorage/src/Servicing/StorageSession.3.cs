@@ -21,8 +21,8 @@ namespace GrapeCity.Enterprise.Storage.Servicing
     {
         /// <summary>
         /// Returns the deserialized attachment object without any ownership or permission check. A
-        /// null or empty id returns null. A cache hit returns the cached object and skips both the
-        /// deserializer lookup and the storage read.
+        /// null or empty id returns null. A cache hit returns the cached object once the attachment
+        /// is found to belong to TEntity's collection, skipping the deserializer and the content read.
         /// </summary>
         private TValue GetAttachmentObjectById_NoChecking<TEntity, TValue>(string attachmentId) where TValue : class
         {
@@ -30,7 +30,10 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 return null;
 
             if (_attachmentCacheManager.TryGetAttachmentObject<TValue>(attachmentId, out var attObj))
+            {
+                Attachment_Valid<TEntity>(attachmentId);
                 return attObj;
+            }
 
             var deserializer = _attachmentSerializers.GetDeserializer<TValue>();
             if (deserializer == null)
@@ -76,7 +79,10 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 return null;
 
             if (_attachmentCacheManager.TryGetAttachmentObject<TValue>(attachmentId, out var attObj))
+            {
+                await Attachment_ValidAsync<TEntity>(attachmentId);
                 return attObj;
+            }
 
             var deserializer = _attachmentSerializers.GetDeserializer<TValue>();
             if (deserializer == null)
