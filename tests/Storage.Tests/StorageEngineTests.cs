@@ -37,7 +37,7 @@ namespace Storage.Tests
 
         public IStorageSessionFactory Factory { get; }
 
-        public TestStore(string kind)
+        public TestStore(string kind, bool attachmentCache = false, params Type[] extraModels)
         {
             _kind = kind;
             var (type, connectionString) = kind == "postgres"
@@ -45,12 +45,17 @@ namespace Storage.Tests
                 : (StorageEngineDatabaseType.MySql, $"Server=127.0.0.1;Port=3306;User ID=root;Password=root;Database={_database}");
             _services = new ServiceCollection()
                 .AddStorageServices(
-                    dataStore: (_, c) => c.UseDataStore(type, connectionString).SetMaxAttachmentChunkSize(2),
+                    dataStore: (_, c) =>
+                    {
+                        c.UseDataStore(type, connectionString).SetMaxAttachmentChunkSize(2);
+                        if (attachmentCache)
+                            c.UseAttachmentCache(10485760, TimeSpan.FromMinutes(5));
+                    },
                     dataPlugin: (_, c) => c.AddPlugin(new StorageDataPluginConfigItem
                     {
                         PluginName = "test",
                         Version = 1,
-                        DataModels = new[] { typeof(Note), typeof(Secret), typeof(RoleDocumentColumn) },
+                        DataModels = new[] { typeof(Note), typeof(Secret), typeof(RoleDocumentColumn) }.Concat(extraModels).ToArray(),
                     }),
                     userProvider: (_, c) => c.SetUserProvider(_ => Users.LocalAdmin),
                     executeSession: (_, c) => c.UseAlternativeReadPermission(Operations.Execute),
