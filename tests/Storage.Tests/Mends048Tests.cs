@@ -1,7 +1,11 @@
+using GrapeCity.Enterprise.Storage;
+using GrapeCity.Enterprise.Storage.Configuration;
 using GrapeCity.Enterprise.Storage.Extension;
 using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Annotations;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
+using Microsoft.Extensions.DependencyInjection;
+using Npgsql;
 using Xunit;
 
 namespace Storage.Tests
@@ -15,8 +19,54 @@ namespace Storage.Tests
         public string Text { get; set; }
     }
 
+    [TableName("tags")]
+    public class Tag
+    {
+        public string Name { get; set; }
+    }
+
     public class Mends048Tests
     {
+        [Fact]
+        public void Start_after_a_failed_migration_step_reuses_the_new_tables()
+        {
+            var database = "storage_test_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var connectionString = $"Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database={database}";
+            void Start(int version, Type[] models, Action<System.Data.Common.DbConnection, StorageEngineDatabaseType> step)
+            {
+                using var services = new ServiceCollection()
+                    .AddStorageServices(
+                        dataStore: (_, c) => c.UseDataStore(StorageEngineDatabaseType.Postgres, connectionString),
+                        dataPlugin: (_, c) => c.AddPlugin(new StorageDataPluginConfigItem
+                        {
+                            PluginName = "test",
+                            Version = version,
+                            DataModels = models,
+                            DataModelMigrators = { new PluginModelsMigrator { FromVersion = 1, ToVersion = 2, Action = step } },
+                        }),
+                        userProvider: (_, c) => c.SetUserProvider(_ => Users.LocalAdmin),
+                        executeSession: (_, c) => c.UseAlternativeReadPermission(Operations.Execute))
+                    .BuildServiceProvider();
+                services.GetRequiredService<IStorageSessionFactory>();
+            }
+
+            try
+            {
+                Start(1, new[] { typeof(Note) }, null);
+                // Version 2 adds the tags table; its migration step fails once, then succeeds.
+                Assert.ThrowsAny<Exception>(() => Start(2, new[] { typeof(Note), typeof(Tag) }, (_, _) => throw new InvalidOperationException("step failed")));
+                Start(2, new[] { typeof(Note), typeof(Tag) }, (_, _) => { });
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                using var conn = new NpgsqlConnection("Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database=postgres");
+                conn.Open();
+                using var cmd = new NpgsqlCommand($"DROP DATABASE IF EXISTS \"{database}\" WITH (FORCE)", conn);
+                cmd.ExecuteNonQuery();
+            }
+        }
+
         [Theory]
         [InlineData("postgres")]
         [InlineData("mariadb")]
