@@ -11,7 +11,7 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.MySql
 
         public override string FormatInt(string value) => string.Format("(CAST({0} AS SIGNED))", value);
 
-        public override string FormatFloat(string value) => string.Format("(CAST({0} AS DECIMAL))", value);
+        public override string FormatFloat(string value) => string.Format("(CAST({0} AS DECIMAL(28,8)))", value);
 
         public override string FormatDateAdd(string interval, string units, string datetime) => string.Format("(DATE_ADD({0}, INTERVAL {1} {2}))", datetime, units, ConvertToMySqlInterval(interval));
 
