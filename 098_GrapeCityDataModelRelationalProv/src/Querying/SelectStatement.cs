@@ -138,8 +138,8 @@ internal class SelectStatement
             return;
         }
 
-        // Each new filter is ANDed on, and the existing condition is parenthesised so an OR inside
-        // it keeps its meaning: "a or b" then "c" gives "(a or b) and c".
-        Where = string.IsNullOrEmpty(Where) ? filterClause : string.Format("({0}) and {1}", Where, filterClause);
+        // Each new filter is ANDed on, and both conditions are parenthesised so an OR inside
+        // either keeps its meaning: "a or b" then "c or d" gives "(a or b) and (c or d)".
+        Where = string.IsNullOrEmpty(Where) ? filterClause : string.Format("({0}) and ({1})", Where, filterClause);
     }
 }
