@@ -276,7 +276,7 @@ public abstract class FunctionCompilerManager
     private static bool InHierarchyFilter(Expression expression)
     {
         SemanticQueryItem current = expression.ParentSemanticQueryItem;
-        SemanticQueryItem parent = current;
+        SemanticQueryItem parent = expression;
 
         while (current != null)
         {
