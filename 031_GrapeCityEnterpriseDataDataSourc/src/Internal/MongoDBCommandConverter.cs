@@ -1095,7 +1095,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
 
         private BsonValue GetFunctionValue(FunctionExpression funcExpr, BsonDocument groupby, bool inAggregationFunc)
         {
-            var def = MongoDBConstants.SupportedFunctions[funcExpr.FunctionName.ToUpper()];
+            var def = MongoDBConstants.SupportedFunctions[funcExpr.FunctionName.ToUpperInvariant()];
             // Multi-parameter functions take an array of arguments; single-parameter functions
             // take their first argument alone.
             BsonValue parameters = def.isMultiParams ? new BsonArray(funcExpr.SubExpressions.Select(e => this.GetSubExpressionValue(e, groupby, inAggregationFunc)))
@@ -1116,7 +1116,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
 
         private BsonValue GetAggregationValue(FunctionExpression funcExpr, BsonDocument groupby)
         {
-            var funcName = funcExpr.FunctionName.ToUpper();
+            var funcName = funcExpr.FunctionName.ToUpperInvariant();
             switch (funcName)
             {
                 case "COUNT":
@@ -1220,7 +1220,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                 case ExpressionType.Function:
                     {
                         var funcExpr = expr as FunctionExpression;
-                        var funcName = funcExpr.FunctionName.ToUpper();
+                        var funcName = funcExpr.FunctionName.ToUpperInvariant();
                         if (MongoDBConstants.SupportedFunctions.Keys.Contains(funcName))
                         {
                             if (MongoDBConstants.SupportedAggregationFunctions.Keys.Contains(funcName))
