@@ -11,7 +11,7 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider.Ldap
             return new NovellConnection(useSSL);
         }
 
-        private sealed class NovellConnection : ILdapConnection
+        private sealed class NovellConnection : ILdapConnection, IDisposable
         {
             private readonly LdapConnection _connection;
 
@@ -45,6 +45,11 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider.Ldap
             public SearchResponse Search(SearchRequest request)
             {
                 return _connection.Search(request);
+            }
+
+            public void Dispose()
+            {
+                _connection.Disconnect();
             }
         }
     }
