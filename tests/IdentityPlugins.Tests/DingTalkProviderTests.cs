@@ -50,6 +50,20 @@ public sealed class DingTalkProviderTests : IDisposable
     }
 
     [Fact]
+    public async Task GetAllRoles_AfterAFailedLoad_LoadsTheMembersAgain()
+    {
+        var provider = await CreateAsync();
+        // The app sees erin before her profile can be read, so the first load fails.
+        _api.Directory.VisibleUsers.Add("erin");
+        await Assert.ThrowsAsync<HttpRequestException>(() => provider.GetAllRolesAsync());
+        _api.Directory.Users.Add(new StandInUser { UserId = "erin", Name = "Erin" });
+
+        var roles = (await provider.GetAllRolesAsync()).OrderBy(r => r.Id).ToList();
+
+        Assert.Equal(new[] { "alice" }, roles[0].Users);
+    }
+
+    [Fact]
     public async Task LogsInUserFromAuthCode()
     {
         var provider = await CreateAsync();
