@@ -99,7 +99,7 @@ namespace Grapecity.Enterprise.Scheduler.Common.Streaming
             // Waits for the previous transfer to finish before resetting; Pipe.Reset throws while
             // either half is still in use.
             if(_ioCompletionSource != null)
-                await _ioCompletionSource.Task;
+                await Task.WhenAny(_ioCompletionSource.Task);
             
             try
             {

@@ -93,7 +93,7 @@ namespace Grapecity.Enterprise.Scheduler.Common.Streaming
             CheckIfClosed();
             
             if(_ioCompletionSource != null)
-                await _ioCompletionSource.Task;
+                await Task.WhenAny(_ioCompletionSource.Task);
             
             try
             {
