@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -81,7 +82,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB
         private string BuildNativeQueryString(string nativeQueryCommand, IEnumerable<GCDbParameter> parameters)
         {
             var command = nativeQueryCommand;
-            foreach (var parameter in parameters)
+            foreach (var parameter in parameters.OrderByDescending(p => p.ParameterName?.Length ?? 0))
             {
                 var parameterValue = string.Empty;
 
@@ -93,16 +94,19 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB
                 {
                     // Each element is escaped but not quoted, so the element text lands in the
                     // array as written, for example values 1 and 2 give "[1,2]".
-                    var values = string.Join(",", ((object[])parameter.Value).Select(v => EscapeJsonText(Convert.ToString(v))));
+                    var values = string.Join(",", ((Array)parameter.Value).Cast<object>().Select(v => EscapeJsonText(v is decimal || v is double || v is float
+                        ? Convert.ToString(v, CultureInfo.InvariantCulture) : Convert.ToString(v))));
                     parameterValue = $"[{values}]";
                 }
                 else
                 {
-                    parameterValue = EscapeJsonText(parameter.Value.ToString());
+                    // Numbers use the invariant decimal separator, so each stays one JSON value.
+                    parameterValue = EscapeJsonText(parameter.Value is decimal || parameter.Value is double || parameter.Value is float
+                        ? Convert.ToString(parameter.Value, CultureInfo.InvariantCulture) : parameter.Value.ToString());
                 }
 
-                // Replacement is plain text in parameter order, so a name that is a prefix of
-                // another (for example "@p1" and "@p10") also rewrites part of the longer one.
+                // Replacement is plain text, longest name first, so a name that is a prefix of
+                // another (for example "@p1" and "@p10") does not rewrite part of the longer one.
                 command = command.Replace(parameter.ParameterName, parameterValue);
             }
             return command;

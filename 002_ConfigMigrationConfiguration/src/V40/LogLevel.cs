@@ -25,7 +25,7 @@ namespace ConfigMigration.Configuration.V40
                 var service = prevNode as V32.BasicServiceSettings;
                 // An empty or missing old default falls back to "Information".
                 Default = string.IsNullOrEmpty(service.LogLevel?.Default) ? DefaultLogLevel : service.LogLevel.Default;
-                Override = service.LogLevel?.Override == null ? DefaultOverride : service.LogLevel.Override;
+                Override = service.LogLevel?.Override == null ? DefaultOverride : new Dictionary<string, string>(service.LogLevel.Override, service.LogLevel.Override.Comparer);
                 // Migrated overrides always end up with an IdentityServer4 entry. An existing
                 // value is kept.
                 if (!Override.TryGetValue("IdentityServer4", out _))
@@ -41,7 +41,7 @@ namespace ConfigMigration.Configuration.V40
             // Overrides are non-default if the counts differ, or if any default key is missing or
             // has another value, ignoring case. Adding a fourth key gives 4 against 3, so it is
             // written.
-            return Override.Count != DefaultOverride.Count || DefaultOverride.Any(pair => !Override.Keys.Contains(pair.Key, StringComparer.OrdinalIgnoreCase) || !string.Equals(pair.Value, Override[pair.Key], StringComparison.OrdinalIgnoreCase));
+            return Override.Count != DefaultOverride.Count || DefaultOverride.Any(pair => !Override.Keys.Contains(pair.Key, StringComparer.OrdinalIgnoreCase) || !string.Equals(pair.Value, Override.First(o => string.Equals(o.Key, pair.Key, StringComparison.OrdinalIgnoreCase)).Value, StringComparison.OrdinalIgnoreCase));
         }
         public bool NeedSerialize(IConfigNode root)
         {

@@ -52,11 +52,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 }
                 else if (innerCompiledFunc.FunctionInputType == CompiledFunctionInputType.Constant)
                 {
-                    // If the operand is a literal constant, use this literal constant directly.
-                    var literalValueExpression = this.Expression as LiteralValueExpression;
-                    // This reads the literal from this.Expression, not from innerCompiledFunc, so
-                    // this context's expression must itself be the literal operand.
-                    var (literalValue, literalValueType) = DataTypeHelper.GetLiteralValueAndType(literalValueExpression);
+                    // The constant case evaluates the inner function once, when the aggregate
+                    // is built.
+                    var literalValue = innerCompiledFunc.Function(null);
+                    var literalValueType = innerCompiledFunc.ResultValueType;
                     return new CompiledFunc()
                     {
                         Function = (scope) =>
@@ -164,9 +163,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     {
                         Function = (scope) =>
                         {
-                            // Rows whose inner value is null still count here as one extra
-                            // distinct value, unlike COUNT, which drops nulls.
-                            var count = ((IEnumerable<TSourceRow>)scope).Distinct(comparer).Count();
+                            // Rows whose inner value is null are dropped before the distinct
+                            // count, as COUNT does.
+                            var count = ((IEnumerable<TSourceRow>)scope).Where(row => innerCompiledFunc.Function(row).IsNotNull()).Distinct(comparer).Count();
                             return count;
                         },
                         FunctionInputType = CompiledFunctionInputType.DataScope,
@@ -353,7 +352,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 {
                     var value = _func.Function(row);
                     // Every null value maps to DBNull.Value, so all null rows collapse into a
-                    // single distinct entry and add one to COUNT DISTINCT.
+                    // single distinct entry.
                     if (value.IsNull())
                     {
                         return DBNull.Value;
@@ -423,7 +422,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
 
                 // Function names match without regard to case, so dateadd and DATEADD resolve to
                 // the same builder.
-                switch (funcName.ToUpper())
+                switch (funcName.ToUpperInvariant())
                 {
                     case "DATEADD":
                         return MakeDateTimeDateAddFunc(innerCompiledFuncs, funcName, inputType);

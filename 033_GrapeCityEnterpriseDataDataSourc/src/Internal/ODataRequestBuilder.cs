@@ -142,14 +142,15 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                     var type = parameter.Value?.GetType();
                     if (DataTypeHelper.NumericTypes.Contains(type))
                     {
-                        return parameter.Value.ToString();
+                        return Convert.ToString(parameter.Value, CultureInfo.InvariantCulture);
                     }
 
                     if (DataTypeHelper.DateTimeTypes.Contains(type))
                     {
                         // Date values are written in the sortable "s" format with a "Z" suffix,
-                        // for example 2020-01-02T03:04:05Z. No time zone conversion is applied.
-                        return string.Format("{0:s}", parameter.Value) + "Z";
+                        // for example 2020-01-02T03:04:05Z. Local times are converted to UTC first.
+                        object dateValue = parameter.Value is DateTime dt && dt.Kind == DateTimeKind.Local ? dt.ToUniversalTime() : parameter.Value is DateTimeOffset dto ? dto.UtcDateTime : parameter.Value;
+                        return string.Format("{0:s}", dateValue) + "Z";
                     }
 
                     if (DataTypeHelper.StringTypes.Contains(type))
@@ -889,7 +890,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
         /// </summary>
         private OdataColumnSchema GetOdataColumnSchema(string columnName, string tableName,out string complexTypeName)
         {
-            return ODataHelper.TryToMatchOdataColumnSchema(_schemaSet.Tables.Where(s => string.IsNullOrEmpty(tableName) || string.Equals(s.EntitySetName, tableName, StringComparison.InvariantCulture))
+            return ODataHelper.TryToMatchOdataColumnSchema(_schemaSet.Tables.Where(s => string.IsNullOrEmpty(tableName) || string.Equals(s.EntitySetName, tableName, StringComparison.InvariantCultureIgnoreCase))
                 .SelectMany(s => s.Columns), 
                 columnName, 
                 _expandComplexType, 
