@@ -180,7 +180,9 @@ namespace ServerScheduler.Tests
 
         public ServerProcess Server { get; private set; }
         public IStorageSessionFactory Sessions { get; private set; }
-        public DateTime Due { get; } = DateTime.UtcNow.AddSeconds(20);
+        // The server skips a stored one-time task whose time has passed when it synchronizes on
+        // start (094 TaskStoreSyncAdapter.CheckOutdated), so the task falls due well after a slow start.
+        public DateTime Due { get; } = DateTime.UtcNow.AddSeconds(45);
         public string TaskId { get; private set; }
 
         public async Task InitializeAsync()
