@@ -1,11 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.SqlBuilder
 {
     /// <summary>
     /// Sort fields are kept by integer position in a dictionary, so positions may have gaps;
-    /// enumeration order follows the dictionary, not the position.
+    /// enumeration follows the position.
     /// </summary>
     class SqlSortFieldCollection : IEnumerable
     {
@@ -119,7 +120,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.SqlBuilder
 
         public IEnumerator GetEnumerator()
         {
-            return _collection.Values.GetEnumerator();
+            return _collection.OrderBy(pair => pair.Key).Select(pair => pair.Value).GetEnumerator();
         }
     }
 }
