@@ -176,7 +176,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions.LocalEntity
         protected virtual string CreateInsertStatementValues(ILocalEntity entity, ILocalDataPacket dataPacket)
         {
             // Each row becomes "(v1,v2)", joined as "VALUES (1,'a'),(2,'b')"; an empty Data yields
-            // the bare "VALUES ".
+            // an empty string.
             var types = entity.Attributes.Select(a => a.CLRDataTypeName).ToArray();
             //创建values
             var valueList = dataPacket.Data.Select(row =>
@@ -190,7 +190,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Abstractions.LocalEntity
                 }
                 return '(' + string.Join(",", cols) + ')';
             });
-            return "VALUES " + string.Join(",", valueList);
+            var rowsText = string.Join(",", valueList);
+            return rowsText.Length == 0 ? string.Empty : "VALUES " + rowsText;
         }
 
         private string GetDatabaseType(string type)
