@@ -20,9 +20,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions
       var s = Convert.ToString(value, CultureInfo.InvariantCulture);
       if (Int32.TryParse(s, out var tmpInteger))
         return DataType.Integer;
-      else if (Single.TryParse(s, System.Globalization.NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var tmpFloat))
+      else if (Single.TryParse(s, System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out var tmpFloat))
         return DataType.Float;
-      else if (Decimal.TryParse(s, System.Globalization.NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var tmpDecimal))
+      else if (Decimal.TryParse(s, System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out var tmpDecimal))
         return DataType.Decimal;
       else if (value is Boolean)
         return DataType.Boolean;
