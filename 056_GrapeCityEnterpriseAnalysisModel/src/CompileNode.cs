@@ -293,9 +293,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine
 
             var context = MergeContext(buildContext);
 
-            // Assumes the merge always yields a context when this node holds an expression item.
-            var expr = GetExpressionOnBaseTable(this, context!.BaseTable);
-            return (expr, context);
+            // With no merged context, the current base table and context are used directly.
+            var expr = GetExpressionOnBaseTable(this, context?.BaseTable ?? buildContext.BaseTable);
+            return (expr, context ?? buildContext.GetQueryContext());
         }
 
         internal QueryColumn GetCompiledColumnOnBaseTable(IBuildContext buildContext)
