@@ -11,7 +11,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
     /// </summary>
     internal class TextFunctionBuilder: BaseTextFunctionBuilder
     {
-        public override GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions.DataType ReturnDataType => DataType.Number;
+        public override GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions.DataType ReturnDataType => DataType.String;
         public TextFunctionBuilder() : base("Text", 2)
         {
         }
