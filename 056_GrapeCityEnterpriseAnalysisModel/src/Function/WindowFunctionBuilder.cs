@@ -143,11 +143,10 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine.Function
             var calfunc = BuildWindowCalculateFunction(calcArgs);
             var holeFunc = BuildNode(new ExpressionItem("Over", ExpressionType.Function));
 
-            // This stores the resolved type in the builder, so after the first Max, Min,
-            // FirstValue, Lead or Lag build the type stays fixed for later calls on the same
-            // instance.
-            _returnType = _returnType == DataType.None ? calfunc.DataType : _returnType;
-            holeFunc.DataType = ReturnDataType;
+            // The resolved type is kept per call, so Max, Min, FirstValue, Lead or Lag take the
+            // type of each compiled aggregate.
+            var returnType = _returnType == DataType.None ? calfunc.DataType : _returnType;
+            holeFunc.DataType = returnType;
             holeFunc.AddChild(calfunc);
 
             //1. partition
