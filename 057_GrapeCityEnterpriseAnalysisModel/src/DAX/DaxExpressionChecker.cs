@@ -107,8 +107,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
             }
             else if (expr.Type == DaxExpressionType.MeasureName)
             {
-                // GetMeasureExpression returns null for an unknown measure, and the predicate then
-                // dereferences it.
+                // GetMeasureExpression returns null for an unknown measure, which callers treat as
+                // no match.
                 checkExpr = expr.GetMeasureExpression(expr.Value.ToString());
             }
 
@@ -119,7 +119,11 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
         {
             // Variable and measure references are replaced by their bodies before the predicate
             // runs, so functions inside them are also found.
-            var checkExpr = GetCheckExpression(expr);
+            var checkExpr = expr == null ? null : GetCheckExpression(expr);
+            if (checkExpr == null)
+            {
+                return (false, null);
+            }
 
             var result = predicate(checkExpr);
             if (result.Item1 == true)
