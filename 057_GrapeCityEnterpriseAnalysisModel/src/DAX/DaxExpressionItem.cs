@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -292,17 +293,17 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
                             {
                                 strValueWrapper = longTmp.ToString();
                             }
-                            else if (decimal.TryParse(str, out decimal decTmp))
+                            else if (decimal.TryParse(str, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal decTmp))
                             {
-                                strValueWrapper = decTmp.ToString();
+                                strValueWrapper = decTmp.ToString(CultureInfo.InvariantCulture);
                             }
-                            else if (float.TryParse(str, out float floatTmp))
+                            else if (float.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float floatTmp))
                             {
-                                strValueWrapper = floatTmp.ToString();
+                                strValueWrapper = floatTmp.ToString(CultureInfo.InvariantCulture);
                             }
-                            else if (double.TryParse(str, out double doubleTmp))
+                            else if (double.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double doubleTmp))
                             {
-                                strValueWrapper = doubleTmp.ToString();
+                                strValueWrapper = doubleTmp.ToString(CultureInfo.InvariantCulture);
                             }
                             else if (DateTime.TryParse(str, out DateTime dateTmp))
                             {
@@ -320,7 +321,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
                             {
                                 // Any other text is quoted unless it already starts and ends with
                                 // a double quote.
-                                strValueWrapper = str.StartsWith("\"") && str.EndsWith("\"") ? str : "\"" + str + "\"";
+                                strValueWrapper = str.StartsWith("\"") && str.EndsWith("\"") ? str : "\"" + str.Replace("\"", "\"\"") + "\"";
                             }
                         }
                         else
@@ -337,7 +338,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
                             }
                             else
                             {
-                                strValueWrapper = Value.ToString();
+                                strValueWrapper = Convert.ToString(Value, CultureInfo.InvariantCulture);
                             }
                         }
 
