@@ -524,8 +524,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
         // Matches on the normalized "'Table'[Column]" form, case-insensitively, so quoting and
         // reserved characters in the reference do not matter. Only entries of type VAR are
         // expanded.
+        var referenceName = CombineAttributeName(Enclose(tableName, '\'', '\''), Enclose(columnName, '[', ']'));
         var customAttribute = _customAttributes.FirstOrDefault(
-          x => ("'" + x.TableName + "'[" + x.ColumnId + "]").IEquals(CombineAttributeName(tableName, columnName))
+          x => CombineAttributeName("'" + x.TableName + "'", "[" + x.ColumnId + "]").IEquals(referenceName)
                && x.Type == CustomAttributeTypeEnum.VAR);
         if (customAttribute == null) return null;
         // The definition is parsed again with the same mode and attribute list, so a variable may
@@ -542,6 +543,14 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
       var column = ConvertStr(columnName, '[', ']', (str) => "[" + str + "]");
 
       return table + column;
+    }
+
+    private static string Enclose(string name, char startWith, char endWith)
+    {
+      name = name ?? string.Empty;
+      if (name.Length > 1 && name.StartsWith(startWith) && name.EndsWith(endWith))
+        return name;
+      return startWith + name + endWith;
     }
 
     private string ConvertStr(string name, char startWith, char endWith, Func<string, string> quoteFun)
