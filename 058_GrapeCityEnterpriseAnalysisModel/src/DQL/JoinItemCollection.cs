@@ -88,7 +88,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DQL
 
         public IEnumerator<JoinItem> GetEnumerator()
         {
-            return this as IEnumerator<JoinItem>;
+            return JoinItems.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -113,7 +113,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DQL
 
         public void Dispose()
         {
-            Clear();
+            Reset();
         }
 
         #endregion IEnumerator
