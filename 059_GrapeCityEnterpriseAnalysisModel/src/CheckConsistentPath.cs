@@ -79,9 +79,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
                     attributeName = colEntity.Attributes.FirstOrDefault().Name;
                 }
 
-                // The path check uses col.EntityName as written, not the fallback name looked up
-                // above.
-                if (!_model.HasConsistentPath(hostEntity.Name, col.EntityName))
+                // The path check uses the same entity name that was looked up above.
+                if (!_model.HasConsistentPath(hostEntity.Name, colEntityName))
                 {
                     removeColumns.Add(col);
                 }
