@@ -147,9 +147,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine
         private QueryTreeInfor GetQueryTreeInfor(HashSet<string> queryEntitys, string baseTableName)
         {
             var firstEntity = queryEntitys.FirstOrDefault();
-            // When the base table or the first entity is not a plain model entity, no tree is
+            // When a given base table or the first entity is not a plain model entity, no tree is
             // built: the first entity becomes the base, with no distinct and no filters.
-            if (!IsModelEntity(baseTableName) || !IsModelEntity(firstEntity))
+            if ((baseTableName != null && !IsModelEntity(baseTableName)) || !IsModelEntity(firstEntity))
             {
                 return new QueryTreeInfor(firstEntity, false);
             }
