@@ -200,7 +200,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Ext.CalcValues
                 var sumValue2 = tableColumns[1];
                 var calcCalcValueExp = this.Helper.CreateBinaryOperatorExp("/", this.Helper.CreateColumnExp(sumValue1, true), this.Helper.CreateColumnExp(sumValue2, true));
                 returnValue = calcCalcValueExp;
-                newContext = this.Helper.BuildQueryContext(resultTable, 1, false);
+                newContext = this.Helper.BuildQueryContext(resultTable, 2, false);
             }
             else
             {
