@@ -91,15 +91,15 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Ext.CalcValues
         protected override ExpressionItem BuildCalcValueExp(List<QueryColumn> calcColumns, QueryContext queryContext)
         {
             var column = calcColumns[0] ?? throw Exceptions.QueryColumnNotFound();
-            // Percentage rank is (rank - 1) / (count(1) over () - 1). For example, 5 rows where a
+            // Percentage rank is (rank - 1) / (count(1) over the rank's partition - 1). For example, 5 rows where a
             // row has rank 3 give 2 / 4 = 0.5, so values run from 0 to 1.
             if (UsePercentage())
             {
                 var constantExpItem1 = Helper.CreateConstantExp(1);
                 var countExp = Helper.CreateCountExp(new ExpressionItem[] { constantExpItem1 });
-                // The count window has no partition clause, so the denominator is taken over all
-                // rows, not per group.
-                var numerator = Helper.CreateOverExp(new ExpressionItem[] { countExp });
+                // The count window uses the same partition clause as the rank, so the denominator
+                // is taken per group when grouped.
+                var numerator = Helper.CreateOverExp(GetOverFuncExpList(countExp, CreatePartitionByExpList(queryContext), null).ToArray());
                 var denominator = Helper.CreateBinaryOperatorExp("-", new ExpressionItem[] { numerator, constantExpItem1 });
                 // Converting to Float before dividing prevents integer division, which would
                 // truncate 2 / 4 to 0.
