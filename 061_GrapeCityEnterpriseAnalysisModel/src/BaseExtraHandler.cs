@@ -557,16 +557,17 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             }
             else if (!calcAttributes.Any())
             {
-                // No attributes: calcDimensions.First() throws if the offset alone triggers this
-                // branch with no calculated dimensions and no target table.
+                // No attributes: with no calculated dimensions and no target table, the offset's
+                // target column supplies the table name.
                 if (calcDimensions.Any() || dateOffset != null)
                 {
                     #region--!calcAttributes.Any()
 
+                    var mainTableName = targetTableName ?? calcDimensions.FirstOrDefault()?.TableName ?? GetDateOffsetTargetColumn()?.TableName;
                     var mainTable = new DaxTableElement(JsonTableType.TableName,
-                        targetTableName ?? calcDimensions.First().TableName);
+                        mainTableName);
 
-                    (baseTableName, otherTableNames) = GetBaseTableNameAndOtherTableNames(targetTableName ?? calcDimensions.First().TableName, GetTableNames());
+                    (baseTableName, otherTableNames) = GetBaseTableNameAndOtherTableNames(mainTableName, GetTableNames());
 
                     return Helper.CreateSelectColumns(mainTable, GetAddColumnCalls());
 
