@@ -92,7 +92,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             // Builds "first column = blank" (DBNull placeholder) used only as the blank-keeping
             // branch of an exclude filter.
             var rootExp = new DaxExpressionItem("=", DaxExpressionType.Operator, (DaxExpressionItem)null);
-            var leftExp = CreatLefDaxExpressionItem(_columns[0], rootExp);
+            var leftExp = _columns != null ? CreatLefDaxExpressionItem(_columns[0], rootExp) : LeftCondition;
             var rightExp = new DaxExpressionItem(DBNull.Value, DaxExpressionType.PlaceHolder, rootExp);
             rootExp.Arguments.Add(leftExp);
             rootExp.Arguments.Add(rightExp);
