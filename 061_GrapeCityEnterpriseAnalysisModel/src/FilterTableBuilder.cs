@@ -46,16 +46,16 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         /// </summary>
         public List<IDaxElement> Build()
         {
-            // Null Dimensions make this check false, so the method goes on and the Dimensions
-            // lookup below throws.
+            // Null Dimensions make this check false, so the method goes on to the table name
+            // lookup below.
             if (string.IsNullOrEmpty(_tableName) && (!Dimensions?.Any() ?? false) && !_mustReturnOneTable)
             {
                 return null;
             }
 
             // An explicit table name wins, then the first dimension's table, then the handler
-            // default. Empty Dimensions throw here when no name was given.
-            var tableName = string.IsNullOrEmpty(_tableName) ? Dimensions.FirstOrDefault().Column.TableName : _tableName;
+            // default. Null or empty Dimensions fall through to the handler default.
+            var tableName = string.IsNullOrEmpty(_tableName) ? Dimensions?.FirstOrDefault()?.Column.TableName : _tableName;
             tableName = string.IsNullOrEmpty(tableName) ? _extraInfoHandler.GetDefaultTableName() : tableName;
             if (LocalFilter == null)
             {
