@@ -175,9 +175,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         {
             while (_origin.Read())
             {
-                // All on an empty list is true, so with no indexes every row is skipped and Read
-                // returns false.
-                var check = _filterIndexesList.All(i => IsDBNull(i));
+                // With no indexes no row is skipped.
+                var check = _filterIndexesList.Count > 0 && _filterIndexesList.All(i => IsDBNull(i));
                 if (check)
                 {
                     continue;
