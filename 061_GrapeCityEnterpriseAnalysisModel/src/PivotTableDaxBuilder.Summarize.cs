@@ -88,7 +88,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         /// </summary>
         private IDaxElement BuildFilterTable(IDaxElement table)
         {
-            if ((_model.Values?.Count() ?? _model.CalcValues?.Count() ?? 0) == 0)
+            if ((_model.Values?.Count() ?? 0) + (_model.CalcValues?.Count() ?? 0) == 0)
             {
                 return table;
             }
