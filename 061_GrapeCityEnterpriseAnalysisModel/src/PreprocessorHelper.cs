@@ -121,8 +121,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 
             var rawDimCols = model.Tables?.Where(x => x.Dimensions?.Any() == true).SelectMany(x => x.Dimensions).Select(x => x.Column).Where(precidate);
             var pivDimCols = model.Pivots?.Where(x => x.Dimensions?.Any() == true).SelectMany(x => x.Dimensions).Select(x => x.Column).Where(precidate);
-            columns.AddRange(rawDimCols);
-            columns.AddRange(pivDimCols);
+            columns.AddRange(rawDimCols ?? Enumerable.Empty<Column>());
+            columns.AddRange(pivDimCols ?? Enumerable.Empty<Column>());
 
             return columns;
         }
@@ -135,8 +135,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             {
                 columns.AddRange(IteratorTree(model.Filters, precidate));
             }
-            columns.AddRange(model.Tables?.Where(x => ValidateTree(x.Filters)).Select(x => x.Filters).SelectMany(filter => IteratorTree(filter, precidate)));
-            columns.AddRange(model.Pivots?.Where(x => ValidateTree(x.Filters)).Select(x => x.Filters).SelectMany(filter => IteratorTree(filter, precidate)));
+            columns.AddRange(model.Tables?.Where(x => ValidateTree(x.Filters)).Select(x => x.Filters).SelectMany(filter => IteratorTree(filter, precidate)) ?? Enumerable.Empty<Column>());
+            columns.AddRange(model.Pivots?.Where(x => ValidateTree(x.Filters)).Select(x => x.Filters).SelectMany(filter => IteratorTree(filter, precidate)) ?? Enumerable.Empty<Column>());
 
             // A filter column without a table name takes the "COT_Table" entry from extensionInfo.
             // This sets TableName on the Column object itself, so the model's filter is changed
@@ -218,8 +218,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 
                 throw new Exception();
             }).Where(precidate);
-            columns.AddRange(pivCalcValues);
-            columns.AddRange(pivDividyCalcValues);
+            columns.AddRange(pivCalcValues ?? Enumerable.Empty<Column>());
+            columns.AddRange(pivDividyCalcValues ?? Enumerable.Empty<Column>());
 
             return columns;
         }
@@ -242,8 +242,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
                 }
                 throw new Exception();
             }).Where(precidate);
-            columns.AddRange(pivCalcFilters);
-            columns.AddRange(pivDividyCalcFilters);
+            columns.AddRange(pivCalcFilters ?? Enumerable.Empty<Column>());
+            columns.AddRange(pivDividyCalcFilters ?? Enumerable.Empty<Column>());
 
             return columns;
         }
@@ -283,7 +283,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         /// </summary>
         private void DistinctAdd(List<Column> list, IEnumerable<Column> columns)
         {
-            foreach (var item in columns)
+            foreach (var item in columns ?? Enumerable.Empty<Column>())
             {
                 if (!list.Any(x => Equals(x, item)))
                 {
