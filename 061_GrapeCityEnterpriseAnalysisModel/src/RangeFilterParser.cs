@@ -73,15 +73,15 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             {
                 case FilterByTypeEnum.BetweenValues:
                     {
-                        // The null-valued blank stands in for a missing bound, so this chooses a
+                        // A DAX blank stands in for a missing bound, so this chooses a
                         // one-sided check when only Min or only Max is set; with neither set the
                         // upper check against blank is returned.
-                        if (minExp.Value != null && maxExp.Value != null)
+                        if (_filterBy.Range.Min != null && _filterBy.Range.Max != null)
                         {
                             return minMinMax;
 
                         }
-                        else if (minExp.Value != null)
+                        else if (_filterBy.Range.Min != null)
                         {
                             return betweenGtMin;
 
