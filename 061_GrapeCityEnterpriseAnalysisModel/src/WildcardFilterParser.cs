@@ -36,7 +36,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         {
             var name = DateoffsetItem ?? LeftCondition ?? CreatLefDaxExpressionItem(_column, null);
 
-            var pattern = new DaxExpressionItem(_filterBy.Range.Pattern.ToString(), DaxExpressionType.Constant);
+            var pattern = new DaxExpressionItem(_filterBy.Range.Pattern?.ToString(), DaxExpressionType.Constant);
 
 			Func<DaxExpressionItem, DaxExpressionItem> upperFunc = (exp) =>
 				new DaxExpressionItem("Upper", DaxExpressionType.Function, new DaxExpressionItem[] { exp });
