@@ -242,7 +242,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
             }
             catch (Exception ex)
             {
-                return Json(AnalysisControllerException.ValidateDataSourcesFailed(ex));
+                return Json(BuildResultOnException(AnalysisControllerException.ValidateDataSourcesFailed(ex)));
             }
         }
         #endregion
