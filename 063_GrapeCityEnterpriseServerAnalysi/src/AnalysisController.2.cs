@@ -312,7 +312,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
             // The rebuild counts as failed only when every entry in the task result is a
             // TaskError. If at least one entry is not an error, the method returns normally, so a
             // partial failure is reported as success.
-            if (taskErrorList.Count == result.Result.Count)
+            if (taskErrorList.Count > 0 && taskErrorList.Count == result.Result.Count)
             {
                 var error = taskErrorList.FirstOrDefault();
                 throw new TaskException(error.ErrorCode, "failed to rebuild the model: " + modelDocId + ", reason: " + string.Join("\r\n", taskErrorList.Select(r => r.Message)));
