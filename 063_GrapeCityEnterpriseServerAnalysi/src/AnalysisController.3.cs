@@ -82,7 +82,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                 {
                     EntityId = incrementalEntity.EntityId,
                     AttributeId = incrementalEntity.AttributeId
-                }).ToArray();
+                }).ToArray() ?? Array.Empty<IncrementalEntityViewModel>();
 
                 // Inner join on entity id, so only entities present in both the model and the
                 // cache schema are listed. Model entities with no cache table, and tables not in
@@ -108,7 +108,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                         {
                             EntityId = a.a.modelEntity.EntityId,
                             EntityName = a.a.modelEntity.Name,
-                            BindingType = ViewModelEntityBindingType.Any,
+                            BindingType = a.a.modelEntity.BindingType,
                             LastUpdate = a.a.cacheEntity.LastUpdate,
                             RowCount = a.a.cacheEntity.RowCount ?? 0,
                             IsSupportedIncrementalUpdate = incrementalEntity != null
