@@ -53,7 +53,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                 id2Version = docOnServer.Select(p => new { DocumentId = p.Id, DocumentVersion = p.Version }).AsEnumerable().ToDictionary(p => p.DocumentId, p => p.DocumentVersion);
                 foreach (var ds in dsInfos)
                 {
-                    if (id2Version.TryGetValue(ds.DocumentId, out var version) && version != ds.DocumentVersion)
+                    if (!id2Version.TryGetValue(ds.DocumentId, out var version) || version != ds.DocumentVersion)
                     {
                         flagDocIdNotFoundOrDocChange = true;
                         break;
