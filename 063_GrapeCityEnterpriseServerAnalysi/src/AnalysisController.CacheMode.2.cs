@@ -295,7 +295,7 @@ catch (Exception ex)
             var usedEntities = new List<EntityViewModel>();
             // A set of incremental entity ids, so each entity's lookup below is a constant-time
             // check.
-            var incrementalEntityIdSet = dataModel.IncrementalEntities.Select(incrementalEntity => incrementalEntity.EntityId).ToHashSet();
+            var incrementalEntityIdSet = dataModel.IncrementalEntities?.Select(incrementalEntity => incrementalEntity.EntityId).ToHashSet();
             // Every entity in the model is listed, not only cached ones. Each is flagged when its
             // id appears among the incremental entities.
             foreach (var entity in dataModel.Model.Entities)
@@ -304,7 +304,7 @@ catch (Exception ex)
     {
         Id = entity.Id,
         Name = entity.Name,
-        IsSupportIncrementalUpdate = incrementalEntityIdSet.Contains(entity.Id),
+        IsSupportIncrementalUpdate = incrementalEntityIdSet?.Contains(entity.Id) == true,
     });
 }
             return Json(new ModelingApiResponse
