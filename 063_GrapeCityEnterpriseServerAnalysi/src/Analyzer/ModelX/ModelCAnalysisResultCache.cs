@@ -35,10 +35,10 @@ internal readonly struct ModelCAnalysisResultCacheKey
         LastModified = lastModified;
         QueryHash = ComputeQueryModelHash(queryModel);
         ExtensionHash = ComputeExtensionHash(extensionInfo);
-        // Null and empty arrays produce the same empty string. The values are joined with commas,
-        // so ["a,b"] and ["a","b"] give the same key.
-        UserContextValues = string.Join(",", userContextValues ?? new string[0]);
-        OrganizationContextValues = string.Join(",", organizationContextValues ?? new string[0]);
+        // Null and empty arrays produce the same string. The values are serialized as a JSON array,
+        // so ["a,b"] and ["a","b"] give different keys.
+        UserContextValues = JsonConvert.SerializeObject(userContextValues ?? new string[0]);
+        OrganizationContextValues = JsonConvert.SerializeObject(organizationContextValues ?? new string[0]);
     }
 
     /// <summary>
@@ -57,9 +57,8 @@ internal readonly struct ModelCAnalysisResultCacheKey
         var jsonString = JsonConvert.SerializeObject(extensionInfo);
         var modelBytes = Encoding.UTF8.GetBytes(jsonString);
 
-        // The raw digest bytes are decoded as UTF-8 rather than hex-encoded. Invalid sequences
-        // become replacement characters, so different digests can give the same string.
-        return Encoding.UTF8.GetString(md5.ComputeHash(modelBytes));
+        // The raw digest bytes are Base64-encoded, so different digests give different strings.
+        return System.Convert.ToBase64String(md5.ComputeHash(modelBytes));
     }
 
     /// <summary>
@@ -99,7 +98,7 @@ internal readonly struct ModelCAnalysisResultCacheKey
             var jsonString = JsonConvert.SerializeObject(queryModel);
             var modelBytes = Encoding.UTF8.GetBytes(jsonString);
 
-            modelMD5 = Encoding.UTF8.GetString(md5.ComputeHash(modelBytes));
+            modelMD5 = System.Convert.ToBase64String(md5.ComputeHash(modelBytes));
         }
 
         // Restore "Id" of Pivots and Tables
