@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using GrapeCity.Enterprise.AnalysisService.Facade;
 using System.Security.Cryptography;
@@ -50,9 +51,8 @@ internal readonly struct ModelXAnalysisResultCacheKey
         var jsonString = JsonConvert.SerializeObject(extensionInfo);
         var infoBytes = Encoding.UTF8.GetBytes(jsonString);
 
-        // The digest bytes are decoded as UTF-8, the same way as in the ModelC key, so that both
-        // keys encode hashes identically.
-        return Encoding.UTF8.GetString(md5.ComputeHash(infoBytes));
+        // The digest bytes are encoded as Base64 so that distinct digests give distinct strings.
+        return Convert.ToBase64String(md5.ComputeHash(infoBytes));
     }
 
     /// <summary>
@@ -88,7 +88,7 @@ internal readonly struct ModelXAnalysisResultCacheKey
             var jsonString = JsonConvert.SerializeObject(queryModel);
             var modelBytes = Encoding.UTF8.GetBytes(jsonString);
 
-            modelMD5 = Encoding.UTF8.GetString(md5.ComputeHash(modelBytes));
+            modelMD5 = Convert.ToBase64String(md5.ComputeHash(modelBytes));
         }
 
         // Restore "Id" of Pivots and Tables
