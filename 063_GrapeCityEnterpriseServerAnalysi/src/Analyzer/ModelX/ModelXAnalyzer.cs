@@ -451,7 +451,7 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
         }
 
         //1.直连模式，且没有关联的Dashboard文档
-        if ((modelContent.Type == ModelType.EmbeddedMode) && dashboardId is null)
+        if ((modelContent.Type == ModelType.EmbeddedMode) && string.IsNullOrEmpty(dashboardId))
         {
             return await ProcessNoCacheQuery(modelDocumentId, queryModel, extensiveConfigs, modelContent);
         }
@@ -921,28 +921,39 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
         }
         catch (Exception e)
         {
+            connection.Dispose();
             throw new AnalysisServiceException(
                     "Failed to open connection against analysis database.", e)
                 { ErrorCode = 79006 };
         }
 
-        SetupTempDatabaseTable(connection, preSQL);
-
-        var command = connection.CreateCommand();
-        command.CommandText = sql;
-        SetParameters(command, queryParameters, underlyingDataSource.Provider, _datasourceBridge);
+        DbCommand? command = null;
         try
         {
-            var reader = command.ExecuteReader();
-            return Task.FromResult<(IDbConnection, IDataReader)>((connection,
-                isCacheMode ? new ReaderConverter(reader) : (IDataReader)reader));
+            SetupTempDatabaseTable(connection, preSQL);
+
+            command = connection.CreateCommand();
+            command.CommandText = sql;
+            SetParameters(command, queryParameters, underlyingDataSource.Provider, _datasourceBridge);
+            try
+            {
+                var reader = command.ExecuteReader();
+                return Task.FromResult<(IDbConnection, IDataReader)>((connection,
+                    isCacheMode ? new ReaderConverter(reader) : (IDataReader)reader));
+            }
+            catch (Exception e)
+            {
+                _logger.LogError("ERROR SQL is:{0}", sql);
+                throw new AnalysisServiceException(
+                        "Failed to execute command against analysis database.", e)
+                    { ErrorCode = 79007 };
+            }
         }
-        catch (Exception e)
+        catch
         {
-            _logger.LogError("ERROR SQL is:{0}", sql);
-            throw new AnalysisServiceException(
-                    "Failed to execute command against analysis database.", e)
-                { ErrorCode = 79007 };
+            command?.Dispose();
+            connection.Dispose();
+            throw;
         }
     }
 
