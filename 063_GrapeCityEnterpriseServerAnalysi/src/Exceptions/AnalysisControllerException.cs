@@ -80,10 +80,10 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.Exceptions
     /// <summary>
     /// 增量列-验证异常
     /// </summary>
-    public static AnalysisControllerException ValidateIncrementalSettingFailed(Exception ex) => new(ControllerErrorCodes.ValidateIncrementalSettingFailed);
+    public static AnalysisControllerException ValidateIncrementalSettingFailed(Exception ex) => new(ControllerErrorCodes.ValidateIncrementalSettingFailed, ex);
 
-    public static AnalysisControllerException GetDataModelDocumentsFailed(Exception ex) => new(ControllerErrorCodes.GetDataModelDocumentsFailed);
-    public static AnalysisControllerException GetSchemaNameSetFailed(Exception ex) => new(ControllerErrorCodes.GetSchemaNameSetFailed);
+    public static AnalysisControllerException GetDataModelDocumentsFailed(Exception ex) => new(ControllerErrorCodes.GetDataModelDocumentsFailed, ex);
+    public static AnalysisControllerException GetSchemaNameSetFailed(Exception ex) => new(ControllerErrorCodes.GetSchemaNameSetFailed, ex);
     /// <summary>
     /// One of the ControllerErrorCodes constants; codes without an entry in _errors still
     /// construct, with a fallback message.
