@@ -138,8 +138,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ExposedService
             // reader belongs to the caller's single request.
             Action<string, IDataReader> consumeReader = (modelId, reader) => consumeAction(reader);
 
-            // extensionInfo is not forwarded; the three-argument call leaves it null.
-            Query(dataModelDocumentId, queryModel, consumeReader);
+            // extensionInfo is forwarded to the aggregation overload.
+            Query(dataModelDocumentId, queryModel, consumeReader, extensionInfo);
         }
 
         public void Query(string dataModelDocumentId, PivotModel pivotQueryModel, FilterTree globalFilter, Action<IDataReader> consumeAction, ExtensionInfo extentionInfo = null)
@@ -154,8 +154,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.ExposedService
             // needed.
             Action<string, IDataReader> consumeReader = (modelId, reader) => consumeAction(reader);
 
-            // extentionInfo is not forwarded; the three-argument call leaves it null.
-            Query(dataModelDocumentId, queryModel, consumeReader);
+            // extentionInfo is forwarded to the aggregation overload.
+            Query(dataModelDocumentId, queryModel, consumeReader, extentionInfo);
         }
 
         public void Query(string dataModelDocumentId, AggregationModel queryModel, Action<string, IDataReader> consumeAction, ExtensionInfo extentionInfo = null)
