@@ -74,8 +74,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices
         public bool ValidateAttribute(BindingStruct entityBinding, BindingStruct attributeBinding, Type convertedType, out Exception exception)
         {
             string sql = entityBinding.IsCustomSQL
-                ? $"SELECT {attributeBinding.Binding} as tmpcol FROM ({entityBinding.Binding}) tmp where 1=0"
-                : $"SELECT {attributeBinding.Binding} as tmpcol FROM {entityBinding.Binding} where 1=0";
+                ? $"SELECT {attributeBinding.Binding} as tmpcol FROM ({entityBinding.Binding}) tmp{(convertedType == null ? " where 1=0" : "")}"
+                : $"SELECT {attributeBinding.Binding} as tmpcol FROM {entityBinding.Binding}{(convertedType == null ? " where 1=0" : "")}";
 
             List<string> sqlList = GenerateValidateAttributeSqlList(sql, attributeBinding, convertedType);
 
