@@ -220,7 +220,7 @@ internal class LockStore : ILockStore
         using (var stringWriter = new StringWriter())
         using (var jsonWriter = new JsonTextWriter(stringWriter))
         {
-            _jsonSerializer.Serialize(jsonWriter, value);
+            _jsonSerializer.Serialize(jsonWriter, value, typeof(object));
             jsonWriter.Flush();
             return stringWriter.ToString();
         }
