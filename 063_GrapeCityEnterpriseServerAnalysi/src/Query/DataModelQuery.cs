@@ -68,12 +68,17 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.Query
 
             var (connection, dataReader) = await ProcessQuery(modelXAnalyzer, documentId, query, accessToken, runtimeParameters, throwOnMissParameter, userClaims, dataModel);
 
-            // The reader must be fully consumed before the connection is disposed below; if this
-            // throws, the connection is not disposed here.
-            var dbResult = SqlCommandExecutor.ProcessDataReader(dataReader, rowLimit);
-
-            connection.Dispose();
-            return dbResult;
+            // The reader must be fully consumed before the connection is disposed below.
+            try
+            {
+                var dbResult = SqlCommandExecutor.ProcessDataReader(dataReader, rowLimit);
+                return dbResult;
+            }
+            finally
+            {
+                dataReader.Dispose();
+                connection.Dispose();
+            }
         }
 
         /// <summary>
