@@ -37,8 +37,8 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.Query
             Query = query;
             LastModified = lastModified;
             ParameterHash = ComputeParameterHash(runtimeParameters);
-            // A null array and an empty array both become "", so they map to the same key.
-            UserContextValues = string.Join(",", userContextValues ?? Array.Empty<string>());
+            // A null array and an empty array both become the same string, so they map to the same key.
+            UserContextValues = JsonConvert.SerializeObject(userContextValues ?? Array.Empty<string>());
             OrganizationContextValues = string.Join(",", organizationContextValues ?? Array.Empty<string>());
             // Options enter the key as their JSON form, so property order and values both matter.
             Options = options != null ? JsonConvert.SerializeObject(options) : string.Empty;
