@@ -106,7 +106,11 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.Query
                     }
                     return new QueryResult(names, dataTypes, rows);
                 }
-                // Anything that is not an object is handed back to the serializer as-is.
+                if (reader.TokenType == JsonToken.Null)
+                {
+                    return null;
+                }
+                // Anything else that is not an object is handed back to the serializer as-is.
                 return serializer.Deserialize(reader, objectType);
             }
 
