@@ -73,8 +73,16 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.ALIAnalyticDBMySql
             switch (functionName.ToLower())
             {
                 case "sum":
-                    // A sum is always reported as long, and an average as double, whatever the
-                    // column's own type.
+                    // A sum is reported as decimal for a decimal column, as double for a
+                    // floating-point column and as long otherwise; an average is always double.
+                    if (code == typeof(decimal))
+                    {
+                        return typeof(decimal);
+                    }
+                    if (code == typeof(double) || code == typeof(float))
+                    {
+                        return typeof(double);
+                    }
                     return typeof(long);
                 case "avg":
                     return typeof(double);
