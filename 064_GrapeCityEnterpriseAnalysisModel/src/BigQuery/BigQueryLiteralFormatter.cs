@@ -39,9 +39,9 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.BigQuery
                 formatString = "yyyy-MM-dd HH:mm:ss.fff";
             }
 
-            // The value is formatted with the current culture. A culture whose calendar or digits
-            // differ would give text that the pattern does not accept.
-            string str1 = $"'{value.ToString(formatString)}'";
+            // The value is formatted with the invariant culture, so the calendar and digits
+            // always match what the pattern accepts.
+            string str1 = $"'{value.ToString(formatString, CultureInfo.InvariantCulture)}'";
             return string.Format(prefix, str1);
         }
     }
