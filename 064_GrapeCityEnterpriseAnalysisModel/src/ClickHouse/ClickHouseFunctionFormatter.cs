@@ -106,9 +106,9 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.ClickHouse
 
         public override string FormatDateTime(string year, string month, string day, string hour, string minute)
         {
-            // Every part, including hour and minute, is joined with '-', so the text passed to
-            // toDateTime looks like 2024-3-5-14-30.
-            return "toDateTime(" + year + " || '-' || " + month + " || '-' || " + day + " || '-' || " + hour + " || '-' || " + minute + ")";
+            // The date parts are joined with '-', the time parts with ':', and zero seconds are
+            // appended, so the text passed to toDateTime looks like 2024-3-5 14:30:00.
+            return "toDateTime(" + year + " || '-' || " + month + " || '-' || " + day + " || ' ' || " + hour + " || ':' || " + minute + " || ':00')";
         }
 
         public override string FormatDay(string date)
