@@ -75,8 +75,9 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.ClickHouse
             {
                 text.Append(Environment.NewLine + " ORDER BY " + orderby + " ");
             }
-            // LIMIT is always written. A null limit leaves an empty LIMIT clause.
-            text.Append($"{Environment.NewLine} LIMIT {limit}");
+            // LIMIT is written only when a value is given.
+            if (limit != null)
+                text.Append($"{Environment.NewLine} LIMIT {limit}");
             text.AppendLine();
             // OFFSET goes on a new line after LIMIT, and only when a value is given.
             if (offset != null)
