@@ -25,12 +25,12 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.Db2
 
         private static (string, string) ConvertQuarterAndWeek(string units, string interval)
         {
-            // Convert.ToInt32 requires units to be plain integer text. An expression such as a
-            // column name throws FormatException instead of being passed through.
+            // Plain integer text is multiplied here. An expression such as a column name is
+            // multiplied in SQL instead.
             if (interval.Equals("Quarter", StringComparison.OrdinalIgnoreCase))
-                return ((Convert.ToInt32(units) * 3).ToString(), "MONTHS");
+                return (int.TryParse(units, out var quarters) ? (quarters * 3).ToString() : String.Format("(({0}) * 3)", units), "MONTHS");
             if (interval.Equals("Week", StringComparison.OrdinalIgnoreCase))
-                return ((Convert.ToInt32(units) * 7).ToString(), "DAYS");
+                return (int.TryParse(units, out var weeks) ? (weeks * 7).ToString() : String.Format("(({0}) * 7)", units), "DAYS");
             return (units, interval);
         }
 
