@@ -25,7 +25,7 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.Db2
         {
             // Milliseconds are written only when non-zero.
             return String.Format("TIMESTAMP '{0}'",
-                value.ToString(value.Millisecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff"));
+                value.ToString(value.Millisecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
         }
     }
 }
