@@ -25,15 +25,19 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.Db2
 
         public override QueryInfo LimitOffset(QueryInfo query, IEnumerable<SortDataField> sortColumns, long? limit, long? offset)
         {
-            // Sort columns are ignored here. LIMIT is appended directly after the query text with
-            // no separating whitespace, so the query must end in whitespace.
+            // Sort columns are ignored here. LIMIT is placed on a new line after the query text.
             StringBuilder sb = new StringBuilder();
             sb.Append(query.Query);
-            sb.Append(string.Format("LIMIT {0}", limit));
             sb.AppendLine();
+            if (limit.HasValue)
+            {
+                sb.Append(string.Format("LIMIT {0}", limit));
+                sb.AppendLine();
+            }
             if (offset.HasValue)
             {
-                sb.Append(string.Format("OFFSET {0}", offset));
+                // Without LIMIT, DB2 takes OFFSET only in its standard form, OFFSET n ROWS.
+                sb.Append(string.Format(limit.HasValue ? "OFFSET {0}" : "OFFSET {0} ROWS", offset));
             }
             return new QueryInfo(sb.ToString(), query.DataFields);
         }
