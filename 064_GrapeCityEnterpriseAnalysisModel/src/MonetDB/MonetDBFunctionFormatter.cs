@@ -106,13 +106,13 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.MonetDB
                 // Year, quarter and month diffs count calendar boundaries rather than elapsed
                 // time. For example, Dec 2020 to Jan 2021 is (2021*12+1)-(2020*12+12) = 1 month.
                 case "YEAR":
-                    return endYear + " - " + startYear;
+                    return "(" + endYear + " - " + startYear + ")";
                 case "QUARTER":
                     string startCompleteQuarter = "(" + startYear + " * 4  + " + startQuarter + ")";
-                    return "(" + endYear + " * 4  + " + endQuarter + ")" + " - " + startCompleteQuarter;
+                    return "((" + endYear + " * 4  + " + endQuarter + ")" + " - " + startCompleteQuarter + ")";
                 case "MONTH":
                     string startCompleteMonth = "(" + startYear + " * 12  + " + startMonth + ")";
-                    return "(" + endYear + " * 12  + " + endMonth + ")" + " - " + startCompleteMonth;
+                    return "((" + endYear + " * 12  + " + endMonth + ")" + " - " + startCompleteMonth + ")";
                 case "WEEK":
                     // Weeks are whole days divided by 7, truncated toward zero by the bigint cast,
                     // so 13 days gives 1.
