@@ -42,8 +42,9 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.MonetDB
             {
                 sb.Append(System.Environment.NewLine + " ORDER BY " + orderby + " ");
             }
-            // LIMIT is always appended. A null limit interpolates as empty text after LIMIT.
-            sb.Append($"{System.Environment.NewLine} LIMIT {limit}");
+            // LIMIT is appended only when a limit is given.
+            if (limit.HasValue)
+                sb.Append($"{System.Environment.NewLine} LIMIT {limit}");
             if (offset.HasValue)
                 sb.Append($"{System.Environment.NewLine} OFFSET {offset}");
             return new QueryInfo(sb.ToString(), query.DataFields);
