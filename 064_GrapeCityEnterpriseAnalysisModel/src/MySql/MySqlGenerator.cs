@@ -36,8 +36,8 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.MySql
         string selectSql = "SELECT " + string.Join(",", dataSubList) + " FROM dual";
         selectList.Add(selectSql);
       }
-      // UNION drops duplicate rows, so repeated data rows appear only once.
-      return string.Join(" UNION ", selectList);
+      // UNION ALL keeps duplicate rows, so repeated data rows are preserved.
+      return string.Join(" UNION ALL ", selectList);
     }
 
 
