@@ -44,8 +44,8 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.Oracle
         string selectSql = "SELECT " + string.Join(",", dataSubList) + " FROM dual";
         selectList.Add(selectSql);
       }
-      // UNION drops duplicate rows, so repeated data rows appear only once.
-      return string.Join(" UNION ", selectList);
+      // UNION ALL keeps every data row, including repeated ones.
+      return string.Join(" UNION ALL ", selectList);
     }
 
     /// <summary>
