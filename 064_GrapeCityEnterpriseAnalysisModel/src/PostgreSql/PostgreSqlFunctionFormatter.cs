@@ -40,9 +40,9 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.PostgreSql
                 case "YEAR":
                     return string.Format("(EXTRACT( YEAR FROM {0} ) - EXTRACT( YEAR FROM {1} ))", endDate, startDate);
                 case "QUARTER":
-                    // Counts whole months and then divides by three: Jan to Jul is 6 months, so 2
+                    // Counts quarter boundaries crossed: Jan (Q1) to Jul (Q3) gives 2
                     // quarters.
-                    return string.Format("((((EXTRACT( YEAR FROM {0} ) - EXTRACT( YEAR FROM {1} )) * 12) + EXTRACT(MONTH FROM {0} ) - EXTRACT(MONTH FROM {1} )) / 3)", endDate, startDate);
+                    return string.Format("(((EXTRACT( YEAR FROM {0} ) - EXTRACT( YEAR FROM {1} )) * 4) + EXTRACT(QUARTER FROM {0} ) - EXTRACT(QUARTER FROM {1} ))", endDate, startDate);
                 case "MONTH":
                     return string.Format("((EXTRACT( YEAR FROM {0} ) - EXTRACT( YEAR FROM {1} )) * 12) + EXTRACT(MONTH FROM {0} ) - EXTRACT(MONTH FROM {1} )", endDate, startDate);
                 case "WEEK":
@@ -99,7 +99,7 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.PostgreSql
 
         protected override string FormatDayOfISOWeek(string date)
         {
-            return string.Format("CAST(extract(dow from {0}) AS INT)", date);
+            return string.Format("CAST(extract(isodow from {0}) AS INT)", date);
         }
 
         protected override string FormatISOWeek(string date) => string.Format("(extract(week from {0}))",date);
