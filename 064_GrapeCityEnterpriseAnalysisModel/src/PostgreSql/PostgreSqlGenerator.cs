@@ -18,9 +18,9 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.PostgreSql
 
     protected override void GenerateTypeMapping()
     {
-      // Strings are capped at 100 characters; doubles map to FLOAT rather than a fixed-scale
+      // Strings map to unbounded TEXT; doubles map to FLOAT rather than a fixed-scale
       // decimal.
-      this._typeMapping.Add("System.String", "VARCHAR(100)");
+      this._typeMapping.Add("System.String", "TEXT");
       this._typeMapping.Add("System.DateTime", "timestamp");
       this._typeMapping.Add("System.Double", "FLOAT");
       this._typeMapping.Add("System.Int16", "smallint");
