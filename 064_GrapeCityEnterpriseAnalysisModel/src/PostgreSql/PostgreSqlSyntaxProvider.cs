@@ -81,8 +81,8 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.PostgreSql
             {
                 sb.Append(Environment.NewLine + " ORDER BY " + sortColumnsStr + " ");
             }
-            // LIMIT is always written; a null limit gives an empty LIMIT clause.
-            sb.Append(string.Format("{0} LIMIT {1}", Environment.NewLine, limit));
+            // LIMIT is always written; a null limit gives LIMIT ALL.
+            sb.Append(string.Format("{0} LIMIT {1}", Environment.NewLine, limit.HasValue ? limit.Value.ToString() : "ALL"));
             sb.AppendLine();
             // OFFSET is written only when given and follows the LIMIT line.
             if (offset.HasValue)
