@@ -26,9 +26,9 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.Snowflake
 
         public override string FormatDateAdd(string interval, string units, string datetime)
         {
-            // The start value goes through TO_DATE, so any time of day is dropped before the
+            // The start value is cast to TIMESTAMP, so any time of day is kept when the
             // interval is added.
-            return $"(DATEADD({interval}, {units}, TO_DATE({datetime})))";
+            return $"(DATEADD({interval}, {units}, {datetime}::TIMESTAMP))";
         }
 
         public override string FormatDateDiff(string interval, string startDate, string endDate)
@@ -45,10 +45,8 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.Snowflake
 
         public override string FormatDateTime(string year, string month, string day, string hour, string minute)
         {
-            // The parts are joined as plain text without quotes or padding, so they must already
-            // form a valid timestamp argument together.
-            var timestamp = year + "-" + month + "-" + day + " " + hour + ":" + minute + ":00";
-            return $"(TO_TIMESTAMP({timestamp}))";
+            // The parts are passed as separate numeric arguments, with seconds set to zero.
+            return $"(TIMESTAMP_FROM_PARTS({year}, {month}, {day}, {hour}, {minute}, 0))";
         }
 
         public override string FormatDay(string date)
