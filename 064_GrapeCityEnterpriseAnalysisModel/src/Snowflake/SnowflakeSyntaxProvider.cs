@@ -57,8 +57,8 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.Snowflake
                 // Sorting comes first so LIMIT and OFFSET select a stable page.
                 limitOffQuery.Append($@"{Environment.NewLine} ORDER BY {sort} ");
             }
-            // LIMIT is written even when limit is null, which leaves the clause empty.
-            limitOffQuery.Append($@"{Environment.NewLine} LIMIT {limit}");
+            // LIMIT NULL is written when no limit is given, which places no cap on the rows.
+            limitOffQuery.Append($@"{Environment.NewLine} LIMIT {(limit.HasValue ? limit.Value.ToString() : "NULL")}");
             limitOffQuery.AppendLine();
             if (offset.HasValue)
             {
