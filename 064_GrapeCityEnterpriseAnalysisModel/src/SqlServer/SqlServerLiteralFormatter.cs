@@ -30,10 +30,10 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.SqlServer
             decimal decimalValue = Convert.ToDecimal(value, CultureInfo.InvariantCulture);
             string literal = Convert.ToString(value, CultureInfo.InvariantCulture);
             // Values at or beyond the int limits, or with a decimal point in their text, are
-            // written as CAST(... AS INT) instead of a bare number.
+            // written as CAST(... AS BIGINT) instead of a bare number.
             if (decimalValue >= int.MaxValue || decimalValue <= int.MinValue || literal.IndexOf(".", StringComparison.Ordinal) >= 0)
             {
-                return $"CAST({literal} AS INT)";
+                return $"CAST({literal} AS BIGINT)";
             }
 
             return base.FormatInteger(value);
