@@ -66,8 +66,11 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.WebJson
                 // ORDER BY goes before LIMIT and OFFSET so paging runs over the sorted rows.
                 limitOffQuery.Append($@"{Environment.NewLine} ORDER BY {sort} ");
             }
-            // LIMIT is always written; a null limit leaves an empty LIMIT clause.
-            limitOffQuery.Append($@"{Environment.NewLine} LIMIT {limit}");
+            // LIMIT is written only when a limit is given.
+            if (limit.HasValue)
+            {
+                limitOffQuery.Append($@"{Environment.NewLine} LIMIT {limit}");
+            }
             limitOffQuery.AppendLine();
             if (offset.HasValue)
             {
