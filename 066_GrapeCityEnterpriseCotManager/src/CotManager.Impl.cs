@@ -52,7 +52,7 @@ namespace GrapeCity.Enterprise.CotManager
                     // applied from running again.
                     break;
                 }
-                catch (Exception ex) when (IsConcurrencyException(ex))
+                catch (Exception ex) when (IsConcurrencyException(ex) && retry < maxRetry)
                 {
                     // A fixed 200 ms pause gives a competing schema change time to finish; with 10
                     // attempts, waiting alone adds about 2 seconds.
