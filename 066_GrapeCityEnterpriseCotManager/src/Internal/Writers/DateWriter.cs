@@ -46,10 +46,10 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Writers
                 }
                 else if (value is DateTimeOffset dtOffset)
                 {
-                    // The local date of a DateTimeOffset can differ from its own date near
-                    // midnight, depending on the server's time zone.
-                    var localDateTime = dtOffset.LocalDateTime;
-                    dt = localDateTime;
+                    // The value's own clock date is kept; its date in the server's time zone
+                    // could be a neighbouring day near midnight.
+                    var clockDateTime = dtOffset.DateTime;
+                    dt = clockDateTime;
                 }
                 else
                 {
