@@ -229,12 +229,12 @@ namespace Grapecity.Enterprise.CotWorker.Services
             }
             else if (IsStringType(origin))
             {
-                // String input is parsed in full and the time of day is not stripped, unlike the
-                // DateTime and DateTimeOffset branches; "2021-03-04 17:30" keeps 17:30.
+                // String input is parsed in full and the time of day is then stripped, like the
+                // DateTime and DateTimeOffset branches; "2021-03-04 17:30" becomes 2021-03-04 00:00.
                 if (origin == typeof(string))
-                    converter.Converter = o => IsNull(o) || o.Equals("n/a") || o.Equals("N/A") ? _DBNullBoxed : (object)DateTime.Parse((string)o);
+                    converter.Converter = o => IsNull(o) || o.Equals("n/a") || o.Equals("N/A") ? _DBNullBoxed : (object)DateTime.Parse((string)o).Date;
                 else if (origin == typeof(char[]))
-                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : (object)DateTime.Parse(new string((char[])o));
+                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : (object)DateTime.Parse(new string((char[])o)).Date;
             }
             else converter.Converter = GetDefaultConverter(typeof(DateTime));
             return converter;
