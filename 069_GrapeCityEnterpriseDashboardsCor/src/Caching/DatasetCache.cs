@@ -24,8 +24,8 @@ namespace GrapeCity.Enterprise.Dashboards.Core.Caching
         /// </summary>
         private static TimeSpan DEFAULT_SLIDING_EXPIRATION = TimeSpan.FromHours(25);
         /// <summary>
-        /// Static, so it is shared across instances; it is a plain Dictionary that the subscription
-        /// handler and SetAsset both change.
+        /// Static, so it is shared across instances; the subscription handler and SetAsset both
+        /// change it, each under a lock on it.
         /// </summary>
         static Dictionary<string, CancellationTokenSource> DatasetExpirationTokens = new Dictionary<string, CancellationTokenSource>();
 
@@ -62,6 +62,7 @@ namespace GrapeCity.Enterprise.Dashboards.Core.Caching
             string datasetIdentifier = BuildDatasetIdentifier(datasetId, tenantId);
             CancellationTokenSource tokenSource;
             // With no token there are no cached entries for this pair, so nothing needs to happen.
+            lock (DatasetExpirationTokens)
             if(DatasetExpirationTokens.TryGetValue(datasetIdentifier, out tokenSource))
             {
                 //执行失效，cansel后的各个相关缓存的“绝对过期时间”只在访问时检查，
@@ -84,6 +85,7 @@ namespace GrapeCity.Enterprise.Dashboards.Core.Caching
             string datasetIdentifier = BuildDatasetIdentifier(datasetId, tenantId);
 
             // Reuses the pair's current token so one Cancel expires every entry of that pair.
+            lock (DatasetExpirationTokens)
             if (!DatasetExpirationTokens.TryGetValue(datasetIdentifier, out tokenSource))
             {
                 tokenSource = new CancellationTokenSource();
