@@ -116,7 +116,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Controllers
             {
                 return Redirect($"{Url.Action("Create")}{Request.QueryString}");
             }
-            return Redirect($"{Url.Action("Edit")}{Request.QueryString}");
+            return Redirect($"{Url.Action("Edit", new { id })}{Request.QueryString}");
         }
 
         [HttpGet("view/{id}")]
