@@ -26,6 +26,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
             var columnsV12 = JsonHelper.GetPropertyValue(content, columnsPath);
             if (columnsV12?.Count > 0)
             {
+                dynamic conditionalFormat = null;
                 for (int i = 0; i < columnsV12.Count; i++)
                 {
                     var columnV12 = columnsV12[i];
@@ -37,20 +38,21 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
                             var settingV12 = contentV12[j];
                             if (settingV12 != null)
                             {
-                                // The array is replaced each time a non-null setting is found, in
-                                // every column and for every j. So only the rules from the last
-                                // such pass survive. With two columns that each have rules, the
-                                // output holds only the second column's rules.
-                                scenarioV15["options"]["properties"]["conditionalFormat"] = new JArray();
-                                var conditionalFormat = scenarioV15.options.properties.conditionalFormat;
+                                // The array is created once, when the first non-null setting is
+                                // found, and collects the rules of every column.
+                                if (conditionalFormat == null)
+                                {
+                                    scenarioV15["options"]["properties"]["conditionalFormat"] = new JArray();
+                                    conditionalFormat = scenarioV15.options.properties.conditionalFormat;
+                                }
 
-                                // This rebuilds every rule of the current column, including null
-                                // entries that the j check skipped. As a result, a column with n
-                                // non-null settings is converted n times over, and each pass
-                                // discards the last.
+                                // This converts every non-null rule of the current column once;
+                                // the j loop then stops.
                                 for (int k = 0; k < contentV12.Count; k++)
                                 {
                                     var ruleV12 = contentV12[k];
+                                    if (ruleV12 == null)
+                                        continue;
                                     dynamic ruleV15 = new JObject();
 
                                     // set id
@@ -203,6 +205,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 
                                     conditionalFormat.Add(ruleV15);
                                 }
+                                break;
                             }
                         }
                     }
