@@ -32,7 +32,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
                             };
                             break;
                     }
-                    (templateItem.options as JObject).Property("type").Remove();
+                    (templateItem.options as JObject)?.Property("type")?.Remove();
                     break;
 
                 case "bullet":
