@@ -19,8 +19,8 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
                         decimal left = container.content.mobileLayout.left;
                         decimal top = findContainerMobileTop(container);
                         // Height runs from the container's mobile top down to the bottom of its
-                        // desktop layout (top + height).
-                        decimal height = (container.content.layout.height + container.content.layout.top) - top;
+                        // mobile layout (top + height).
+                        decimal height = (container.content.mobileLayout.height + container.content.mobileLayout.top) - top;
                         decimal width = container.content.mobileLayout.width;
                         // Left becomes relative to the container and shrinks by (width - margin) /
                         // width. For example, left 100, container left 40, width 200 and margin 20
