@@ -17,7 +17,7 @@ public partial class V1_5_CN_To_V1_6 : DocumentMigratorBase
   /// </summary>
   private dynamic findContainerMobileTop(dynamic container)
   {
-    var containerMobileHeaderHeight = container.mobileLayout.content.top;
+    var containerMobileHeaderHeight = container.content.mobileLayout.top;
     if (JsonHelper.GetPropertyValue(container, "options.properties.header.visible") == true)
     {
       var value = JsonHelper.GetPropertyValue(container, "options.properties.mobile.headerHeight");
