@@ -26,7 +26,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
                         var groups = JsonHelper.GetPropertyValue(scenario, "content.dataBinding.pivotSetting.collection.groups");
                         // Each pivot group keeps its other roles; only its own variant and its row
                         // role are removed.
-                        for (int i = 0; i < groups.Count; i++)
+                        for (int i = 0; groups != null && i < groups.Count; i++)
                         {
                             var g = groups[i];
                             JsonHelper.Dissoc(g, "variant");
