@@ -24,9 +24,9 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
                     JsonHelper.Dissoc(scenario, "content.dataBinding.pivotSetting.collection.variant");
                     JsonHelper.Dissoc(scenario, "content.dataBinding.pivotSetting.collection.options.editable");
                     // The group loop uses Count and an index on this value. If the collection has
-                    // no groups, the lookup result is not checked for null before Count is read.
+                    // no groups, the lookup result is null and the loop is skipped.
                     dynamic groups = JsonHelper.GetPropertyValue(scenario, "content.dataBinding.pivotSetting.collection.groups");
-                    for (int i = 0; i < groups.Count; ++i)
+                    for (int i = 0; groups != null && i < groups.Count; ++i)
                     {
                         var group = groups[i];
                         // Each group loses its own variant and its location, lat and long roles,
