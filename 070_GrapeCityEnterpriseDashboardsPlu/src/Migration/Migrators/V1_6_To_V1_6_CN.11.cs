@@ -36,9 +36,8 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
                     dynamic properties = JsonHelper.GetPropertyValue(scenario, "options.properties");
                     MigrateDateRange((string)datasetId, (string)columnName, range);
                     // Slicer properties are migrated only when the range has a min or max. If the
-                    // range is null, this dereference throws, because MigrateDateRange gets the
-                    // range without a null check here.
-                    if (range.min != null || range.max != null)
+                    // range is null, the properties are not migrated.
+                    if (range != null && (range.min != null || range.max != null))
                     {
                         MigrateDateRangeProperties((string)datasetId, (string)columnName, properties);
                     }
