@@ -45,12 +45,14 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
                 MigrateDateRangeMax(type, dateRange);
                 return;
             }
-            // An open upper bound becomes the latest date and is excluded. Returning here means
-            // min skips conversion.
+            // An open upper bound becomes the latest date and is excluded. Only min then goes
+            // through conversion.
             if (dateRange.min != null && dateRange.max == null)
             {
                 dateRange.max = DateTime.MaxValue.ToString(DATE_STRING_FORMAT);
                 dateRange.maxIncluded = false;
+
+                MigrateDateRangeMin(type, dateRange);
                 return;
             }
 
