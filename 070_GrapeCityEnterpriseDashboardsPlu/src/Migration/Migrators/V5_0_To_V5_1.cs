@@ -191,13 +191,13 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
 				}
 
 				// Each plain value becomes a static logic value. For example, values [1, 2] become
-				// [{value: 1, type: "staticValue"}, {value: 2, type: "staticValue"}].
+				// [{value: 1, valueType: "staticValue"}, {value: 2, valueType: "staticValue"}].
 				var newValues =
 					from value in values
 					select new
 					{
 						value = value,
-						type = "staticValue"
+						valueType = "staticValue"
 					};
 
 				JsonHelper.AssocPath(parameter, DEFAULT_LOGIC_VALUE_PATH, JToken.FromObject(newValues));
