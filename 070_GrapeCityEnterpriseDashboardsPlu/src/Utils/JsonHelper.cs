@@ -166,7 +166,10 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Utils
                     }
                     catch (Exception) 
                     {
-                        System.Diagnostics.Debugger.Break();
+                        if (System.Diagnostics.Debugger.IsAttached)
+                        {
+                            System.Diagnostics.Debugger.Break();
+                        }
                         return; 
                     }
                 }
