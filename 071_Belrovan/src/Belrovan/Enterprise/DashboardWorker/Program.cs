@@ -57,6 +57,10 @@ namespace Belrovan.Enterprise.DashboardWorker
                     {
                         cts.Cancel();
                     }
+                    if (t.IsFaulted)
+                    {
+                        t.GetAwaiter().GetResult();
+                    }
                 });
                 // Polls the host task every 10 ms between console reads; the loop ends once the
                 // host finishes, whatever the cause.
