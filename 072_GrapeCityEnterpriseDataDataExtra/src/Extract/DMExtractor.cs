@@ -1,6 +1,7 @@
 using System.Data;
 using System.Data.Common;
 using System.Diagnostics;
+using System.Globalization;
 using System.Text;
 using Dm;
 using GrapeCity.Enterprise.Data.DataExtraction.Abstraction;
@@ -217,7 +218,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Extract
                         }
                         else
                         {
-                            insertSql.AppendFormat("{0}", values[0]);
+                            insertSql.AppendFormat(CultureInfo.InvariantCulture, "{0}", values[0]);
                         }
                     }
 
@@ -237,7 +238,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Extract
                         }
                         else
                         {
-                            insertSql.AppendFormat(",{0}", values[i]);
+                            insertSql.AppendFormat(CultureInfo.InvariantCulture, ",{0}", values[i]);
                         }
                     }
 
@@ -265,7 +266,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Extract
                         }
                         else
                         {
-                            insertSql.AppendFormat("{0}", values[0]);
+                            insertSql.AppendFormat(CultureInfo.InvariantCulture, "{0}", values[0]);
                         }
                     }
 
@@ -285,7 +286,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Extract
                         }
                         else
                         {
-                            insertSql.AppendFormat(",{0}", values[i]);
+                            insertSql.AppendFormat(CultureInfo.InvariantCulture, ",{0}", values[i]);
                         }
                     }
 
@@ -338,8 +339,8 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Extract
 
                 List<string> actualTables = new List<string>();
 
-                // LIKE with "Extracted" + datasourceId + "%" matches every version of the data
-                // source, and also any other id that starts with the same text.
+                // LIKE with "Extracted" + datasourceId + "V%" matches every version of the data
+                // source.
                 var getActualTableNameSql = $"SELECT {MappingTableColumn_DatabaseTableName} FROM {QuoteIdentifier(MappingTableName)} WHERE {MappingTableColumn_SchemaName} LIKE :p5";
                 var deleteMappingRecordSql = $"DELETE FROM {QuoteIdentifier(MappingTableName)} WHERE {MappingTableColumn_SchemaName} LIKE :p5";
                 using (DmConnection connection = new DmConnection(connectionString))
@@ -351,7 +352,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Extract
                     };
 
                     command.CommandText = getActualTableNameSql;
-                    command.Parameters.Add(CreateDbParameter(command, "p5", "Extracted" + datasourceId + "%"));
+                    command.Parameters.Add(CreateDbParameter(command, "p5", "Extracted" + datasourceId + "V%"));
                     using (DbDataReader reader = command.ExecuteReader())
                     {
                         while (reader.Read())
