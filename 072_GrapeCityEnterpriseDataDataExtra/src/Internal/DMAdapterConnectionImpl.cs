@@ -189,8 +189,12 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Internal
                 }
                 else
                 {
-                    // If a table restriction is given, that same table is queried once for every
-                    // mapped row, so its columns repeat once per mapping entry.
+                    // If a table restriction is given, only mapped rows whose stored table matches
+                    // it are queried.
+                    if (restrictionValues[2] != null && tablesInfo.Item2[tablesInfo.Item1.Rows[rowIndex]["TableName"].ToString()] != restrictionValues[2])
+                    {
+                        continue;
+                    }
                     string TableName = restrictionValues[2] is null ? tablesInfo.Item2[tablesInfo.Item1.Rows[rowIndex]["TableName"].ToString()] : restrictionValues[2];
                     dt = ((IGetUnifiedSchema)InnerConnection).GetSchema("columns", new string[] { null, null, TableName, restrictionValues[3] });
                 }
