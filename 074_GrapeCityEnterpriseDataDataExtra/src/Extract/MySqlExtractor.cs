@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -138,7 +139,7 @@ public class MySqlExtractor : DataExtractorBase
                         }
                         else
                         {
-                            stringBuilder.AppendFormat("{0}", data[0]);
+                            stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0}", data[0]);
                         }
                     }
 
@@ -160,7 +161,7 @@ public class MySqlExtractor : DataExtractorBase
                         }
                         else
                         {
-                            stringBuilder.AppendFormat(",{0}", data[i]);
+                            stringBuilder.AppendFormat(CultureInfo.InvariantCulture, ",{0}", data[i]);
                         }
                     }
 
@@ -190,7 +191,7 @@ public class MySqlExtractor : DataExtractorBase
                         }
                         else
                         {
-                            stringBuilder.AppendFormat("{0}", data[0]);
+                            stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0}", data[0]);
                         }
                     }
 
@@ -212,7 +213,7 @@ public class MySqlExtractor : DataExtractorBase
                         }
                         else
                         {
-                            stringBuilder.AppendFormat(",{0}", data[i]);
+                            stringBuilder.AppendFormat(CultureInfo.InvariantCulture, ",{0}", data[i]);
                         }
                     }
 
@@ -324,7 +325,7 @@ public class MySqlExtractor : DataExtractorBase
             for (int i = 0; i < fieldCount; i++)
             {
                 if (values[i] != null && values[i] != DBNull.Value)
-                    writer.Write(FormatBulkValue(values[i].GetType(), values[i]));
+                    writer.Write(values[i] is string s ? EscapeBulkText(s) : FormatBulkValue(values[i].GetType(), values[i]));
                 else
                     writer.Write(@"\N");
                 writer.Write(fieldTerminator);
@@ -336,6 +337,11 @@ public class MySqlExtractor : DataExtractorBase
         writer.Flush();
         ms.Seek(0, SeekOrigin.Begin);
         return ms;
+    }
+
+    private static string EscapeBulkText(string text)
+    {
+        return text.Replace(@"\", @"\\").Replace("\t", @"\t").Replace("\n", @"\n").Replace("\r", @"\r");
     }
 
     private void MySqlBulkInsert(MySqlConnection connection, string tableName, Stream sourceStream, string linePrefix,
@@ -531,7 +537,8 @@ public class MySqlExtractor : DataExtractorBase
                 DbDataReader fileDataSourceTableReader = dataTable.Reader;
                 MySqlCommand command = connection.CreateCommand();
                 command.CommandText = "SET GLOBAL local_infile = 1;";
-                command.ExecuteNonQuery();
+                if (mysqlFeatures.FilePrivilegeGranted && mysqlFeatures.LocalInFileEnabled)
+                    command.ExecuteNonQuery();
                 InsertData(connectionString, datasourceId, mysqlFeatures, connection, actualTableName,
                     fileDataSourceTableReader);
             }
