@@ -10,11 +10,11 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.MySql.Extract
         internal static Dictionary<Type, string> _typemapping = new Dictionary<Type, string>
         {
             { typeof(Int16), "smallint" },
-            { typeof(UInt16), "smallint" },
+            { typeof(UInt16), "smallint unsigned" },
             { typeof(Int32), "int" },
-            { typeof(UInt32), "int" },
+            { typeof(UInt32), "int unsigned" },
             { typeof(Int64), "bigint" },
-            { typeof(UInt64), "bigint" },
+            { typeof(UInt64), "bigint unsigned" },
             { typeof(float), "float" },
             { typeof(decimal), "decimal"},
             { typeof(double), "double" },
