@@ -182,7 +182,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.MySql.Internal
 
 			// Cache tables are listed for apiSchema, but GetSchema_Table replaces that schema with
 			// the local storage schema.
-			var t = GetSchema_Table(new string[] { null, apiSchema, null, null });
+			var t = GetSchema_Table(new string[] { null, apiSchema, restrictionValues?[2], null });
 			for (var i =0;i<t.Item1.Rows.Count;i++)
 			{
 				DataTable tmp;
@@ -192,9 +192,9 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.MySql.Internal
 				}
 				else
 				{
-					// When a table restriction is given, the same table is queried once per mapped
-					// table, so its columns can repeat under different TableName values.
-					string tableName = restrictionValues[2]==null? t.Item2[t.Item1.Rows[i]["TableName"].ToString()]:restrictionValues[2];
+					// When a table restriction is given, only that table's mapping is listed, and
+					// its cache table is queried.
+					string tableName = t.Item2[t.Item1.Rows[i]["TableName"].ToString()];
 					tmp = ((IGetUnifiedSchema)InnerConnection).GetSchema("columns", new string[] { null, null, tableName, restrictionValues[3]});
 				}
 				
