@@ -24,7 +24,7 @@ namespace GrapeCity.Enterprise.Data.Abstraction
             var result = new JoinQuery()
             {
                 JoinType = JoinType,
-                RightTable = RightTable,
+                RightTable = (TableQuery)RightTable?.Clone(),
                 Conditions = Conditions?.Select(c => c.Clone()).Cast<JoinCondition>().ToList(),
             };
             return result;
