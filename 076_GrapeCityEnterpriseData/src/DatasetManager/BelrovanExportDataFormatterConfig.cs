@@ -120,9 +120,9 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                         // declared column type is object. The lookup is an exact type match, so
                         // subclasses fall to the placeholder.
                         var type = o.GetType();
-                        // If the value's runtime type is exactly object, this finds the object
-                        // entry itself and calls this same lambda again, with no exit.
-                        var entry = _formatters.Find(entry => entry.RawType == type);
+                        // A value whose runtime type is exactly object skips the object entry
+                        // itself and falls to the placeholder.
+                        var entry = _formatters.Find(entry => entry.RawType == type && type != typeof(object));
                         if (entry != null)
                         {
                             return entry.DataFormatter(o);
