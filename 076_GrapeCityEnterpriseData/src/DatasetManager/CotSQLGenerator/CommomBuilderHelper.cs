@@ -41,6 +41,8 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
             var equalClause = exclude ? "<>" : "=";
             var replacedValue = isNull ? nullMakerTextValue : this.GetCotColumnLogicalDataType(columnFromModel.ColumnId) == ColumnLogicalDataType.Boolean
                 ? this.ReplaceEscapeCharacters(value.ToString(), false, out var _, ColumnLogicalDataType.Boolean)
+                : value is string && this.GetCotColumnLogicalDataType(columnFromModel.ColumnId) == ColumnLogicalDataType.String
+                ? $"'{this.ReplaceEscapeCharacters(value.ToString(), false, out var _)}'"
                 : this.FormatLiteral(value);
 
             return $"{columnName} {equalClause} {replacedValue}";
