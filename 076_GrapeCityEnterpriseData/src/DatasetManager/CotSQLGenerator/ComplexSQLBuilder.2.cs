@@ -435,7 +435,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                         window.FunctionItem = _complexHelper.ParseAggregationFunctionColumn(value, AggregationValueType.Inner, _extensionInfo);
 
                         //1.2 窗口部分
-                        var partitionBy = _model.Dimensions.Select(x => x.Column.ColumnId).ToList().Count == 0 ? string.Empty :
+                        var partitionBy = _model.Dimensions == null || _model.Dimensions.Select(x => x.Column.ColumnId).ToList().Count == 0 ? string.Empty :
                             "PARTITION " + "BY " + string.Join(", ", _model.Dimensions.Select(x =>
                         {
                             var (selectedColumnExpr, _) = _complexHelper.ConvertSubColumnType(x.Column.ColumnId,
@@ -448,7 +448,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                         // The quoted form partitions by the out expr rather than the returned
                         // expression, so Expr and QuotedExpr can render different SQL for the same
                         // window.
-                        var partitionBy2 = _model.Dimensions.Select(x => x.Column.ColumnId).ToList().Count == 0 ? string.Empty :
+                        var partitionBy2 = _model.Dimensions == null || _model.Dimensions.Select(x => x.Column.ColumnId).ToList().Count == 0 ? string.Empty :
                             "PARTITION " + "BY " + string.Join(" , ", _model.Dimensions.Select(x =>
                         {
                             _complexHelper.ConvertSubColumnType(x.Column.ColumnId,
