@@ -59,10 +59,10 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 WindowItem windowItem = new WindowItem();
                 windowItem.AggregationValueType = AggregationValueType.Sort;
                 windowItem.FunctionItem = _complexHelper.ParseAggregationFunctionColumn(orderByValue.Value, AggregationValueType.Sort, _extensionInfo);
-                // The window partitions by the raw column id, so each distinct dimension value
+                // The window partitions by the converted column expression, so each distinct dimension value
                 // gets its aggregate alongside DISTINCT; for Count this avoids a GROUP BY.
-                windowItem.Expr = $" {"OVER"}({"PARTITION BY"} {dimension.Column.ColumnId}) ";
-                windowItem.QuotedExpr = $" {"OVER"}({"PARTITION BY"} {Quote(dimension.Column.ColumnId)}) ";
+                windowItem.Expr = $" {"OVER"}({"PARTITION BY"} {columnTuple.Item1}) ";
+                windowItem.QuotedExpr = $" {"OVER"}({"PARTITION BY"} {quotedColumnName}) ";
                 string windowAlias = windowItem.Alias = $"{orderByValue.Value.Column.ColumnId}_{orderByValue.Value.AggregationType}";
                 windowItem.QuotedAlias = Quote(windowAlias);
                 // The window column is added only when its alias is not already among the select
