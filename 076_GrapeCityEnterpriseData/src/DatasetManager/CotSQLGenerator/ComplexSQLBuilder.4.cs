@@ -52,7 +52,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                     {
                         var item = table.WithClasue.SelectItems.Where(x => x.RelatedInfo != null && x.RelatedInfo.Equals(_complexHelper.GetCalcValueRelatedInfo(calcValue))).FirstOrDefault();
                         calcValuePercent = ProcessCalcValue(calcValue as PercentValue, afterFilter, type, item != null ? item.Alias : string.Empty);
-                        if (calcValuePercent != null)
+                        if (calcValuePercent != null && item != null)
                             calcValuePercent.RelatedInfo = item.RelatedInfo;
                     }
                     else
@@ -66,7 +66,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                     {
                         var item = table.WithClasue.SelectItems.Where(x => x.RelatedInfo != null && x.RelatedInfo.Equals(_complexHelper.GetCalcValueRelatedInfo(calcValue))).FirstOrDefault();
                         calcValueRank = ProcessCalcValue(calcValue as RankValue, afterFilter, type, null, item != null ? item.Alias : string.Empty);
-                        if (calcValueRank != null)
+                        if (calcValueRank != null && item != null)
                             calcValueRank.RelatedInfo = item.RelatedInfo;
                     }
                     else
@@ -430,7 +430,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                     // Only implicit window columns whose target is one of the model's calc values,
                     // and which belong to the current filter phase, are turned into averaged
                     // columns.
-                    if (_model.CalcValues.Select(x => _complexHelper.GetCalcValueRelatedInfo(x)).Any(x => x.Equals(_complexHelper.GetCalcValueRelatedInfo(implicitWindowColumn.Target))) && ((implicitWindowColumn.Target as AccumulationValue).Options.AfterCalcFilter == afterFilter))
+                    if (_model.CalcValues.Select(x => _complexHelper.GetCalcValueRelatedInfo(x)).Any(x => x.Equals(_complexHelper.GetCalcValueRelatedInfo(implicitWindowColumn.Target))) && CheckAfterFilterAndGroup(implicitWindowColumn.Target).AfterCalcFilter == afterFilter)
                     {
                         var isYearCalcFilter = false;
                         var isYearCalcValue = false;
