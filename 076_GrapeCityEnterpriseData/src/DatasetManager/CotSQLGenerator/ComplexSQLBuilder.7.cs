@@ -269,7 +269,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 // last to 1. For example, with 5 rows, rank 3 gives 2 / 4 = 0.5.
                 var percentQuery = $"{Constants.AggregationFunctionCast}({ConvertTreatDuplicateAsToString(calcValue.Options.TreatDuplicateAs)}({allColumns}) {Constants.KeywordOver} ({over} {orderBy} {unboundedPreceding}) -1 {Constants.KeywordAs} {Constants.DoubleDataType})";
                 // A single row gives a zero divisor, so the result is NULL.
-                var percentForAllQuery = "(COUNT(*) OVER() - 1)";
+                var percentForAllQuery = $"(COUNT(*) OVER({over}) - 1)";
                 return new ComplexItem()
                 {
                     DimensionType = DimensionType.ComplexField,
