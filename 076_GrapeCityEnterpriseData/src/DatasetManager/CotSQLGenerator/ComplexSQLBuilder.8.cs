@@ -38,7 +38,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 string sum = Quote(checkNullExpr.Alias) ?? "";
                 // The value is NULL unless the window was complete. It is also NULL when the
                 // summed count is zero, so no division by zero reaches the database.
-                string quotedExpr = $"CASE WHEN SUM({countCheckNullExpr.QuotedAlias}) = {number} AND SUM({sum}) <> 0 THEN {calcValue.Options.AccumulationType}({temp}/{sum}) ELSE NULL END";
+                string quotedExpr = $"CASE WHEN SUM({countCheckNullExpr.QuotedAlias}) = {number} AND SUM({sum}) <> 0 THEN SUM({temp})/SUM({sum}) ELSE NULL END";
                 // The random suffix keeps aliases distinct when the same column and calculation
                 // type appear more than once in one query.
                 table.SelectItems.Add(new Item() { CalcValueType = calcValueType, RelatedInfo = sumExpr.RelatedInfo, QuotedExpr = quotedExpr, QuotedAlias = Quote($"{calcValue.Value.Column.ColumnId}_{calcValue.Value.AggregationType}_{calcValue.Type}_Moving{new Random().Next()}") });
@@ -52,7 +52,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 int number = calcValue.Options.Previous + calcValue.Options.Next;
                 // Same completeness rule as above: rows near a partition edge, with fewer than
                 // Previous + Next neighbours, yield NULL.
-                string quotedExpr = $"CASE WHEN SUM({countCheckNullExpr.QuotedAlias}) = {number} THEN {calcValue.Options.AccumulationType}({Quote(exprItem.Alias)}) ELSE NULL END";
+                string quotedExpr = $"CASE WHEN SUM({countCheckNullExpr.QuotedAlias}) = {number} THEN {_complexHelper.ConvertAccumulationType(calcValue.Options.AccumulationType)}({Quote(exprItem.Alias)}) ELSE NULL END";
                 table.SelectItems.Add(new Item() { CalcValueType = calcValueType, RelatedInfo = exprItem.RelatedInfo, QuotedExpr = quotedExpr, QuotedAlias = Quote($"{calcValue.Value.Column.ColumnId}_{calcValue.Value.AggregationType}_{calcValue.Type}_Moving{new Random().Next()}") });
 
             }
@@ -147,7 +147,8 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
             }
             else
             {   
-               expr = _complexHelper.ParseAggregationFunctionColumn(calcValue.Value, AggregationValueType.ValueForCalcValue, _extensionInfo);
+               var aggregationExpr = _complexHelper.ParseAggregationFunctionColumn(calcValue.Value, AggregationValueType.ValueForCalcValue, _extensionInfo);
+               expr.QuotedExpr = $"{aggregationExpr.FunctionName}({aggregationExpr.QuotedExpr})";
             }
             var type = calcValue.DivideBy.Type;
             var caseItem = new WindowItem()
@@ -377,6 +378,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
             // containing CountForCheckNul. That exclusion matches the plain count column, not this
             // one.
             var alias = needFix ? implicitColumn.Target.Value.Column.ColumnId + "_ForCheckNull_" + typeName + rndPostfix : $"{implicitColumn.CountExpr.Alias}_{calcValue.Type}_{typeName}{rndPostfix}";
+            countCheckNullExpr.Alias = alias;
             countCheckNullExpr.QuotedAlias = Quote(alias);
             string partitionBy = string.Empty;
             if (calcValue.DivideBy.Type == DivideTypeEnum.Dimension)
