@@ -153,7 +153,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                     // If any dimension groups at day level or finer, or by week, the exact
                     // datetime is kept instead of being cut to the first of the month. Otherwise a
                     // month or quarter shift would lose the finer part the grouping needs.
-                    bool noNeedToUseNullTran = _model.Dimensions.Any(x => specialCaseWhichNeedExactDatetime.Contains(x.Column.SubColumnType));
+                    bool noNeedToUseNullTran = _model.Dimensions?.Any(x => specialCaseWhichNeedExactDatetime.Contains(x.Column.SubColumnType)) == true;
 
                     switch (subcolumnType)
                     {
@@ -181,6 +181,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                             // '21' DAY.
                             offsetInterval = offsetNumber * 7;
                             subcolumnType = SubColumnTypeEnum.DAY;//将逻辑转为天就行
+                            quotedExpr = nullConvertedColumn;
                             break;
                         default://年等
                             quotedExpr = nullConvertedColumn;
