@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Security.Claims;
 using GrapeCity.Enterprise.Data.Abstraction;
@@ -646,7 +647,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 				return (arrayOfTStar, inputType, true);
 			}
 
-			return (oVal, oVal.GetType(), false);
+			return (oVal, oVal?.GetType(), false);
 		}
 
 		private (object value, Type type, bool isMultivalue) ParseConstantFromFilterValue2(DataSetFilterTree filter)
@@ -963,10 +964,10 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 
 		private Func<string, object> BuildParameterValueProvider()
 		{
-			// This throws whenever the model defines no parameters, even if no filter references
-			// one. Every translation with a non-null filter tree goes through here.
+			// When the model defines no parameters, the provider throws only if a parameter is
+			// requested. Every translation with a non-null filter tree goes through here.
 			if (_datasetModel.Query.QueryParameters == null || !_datasetModel.Query.QueryParameters.Any())
-				throw new InvalidOperationException("No parameters defined in dataset model.");
+				return (string pName) => throw new InvalidOperationException("No parameters defined in dataset model.");
 
 			var paraDict = new Dictionary<string, object>();
 
@@ -1089,6 +1090,8 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 						string selectedList = string.Join(" , ", inList.Select(x => ConvertValue(leftFieldTypeName, x)));
 						result = ConvertColumn(dbColumnName, leftFieldTypeName) + " IN (" + selectedList + ")";
 					}
+					else
+						result = "1 = 0";
 
 					break;
 				case "notin":
@@ -1098,6 +1101,8 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 						string selectedList = string.Join(" , ", notInList.Select(x => ConvertValue(leftFieldTypeName, x)));
 						result = ConvertColumn(dbColumnName, leftFieldTypeName) + " NOT IN (" + selectedList + ")";
 					}
+					else
+						result = "1 = 1";
 
 					break;
 				default:
@@ -1135,8 +1140,8 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 				case "Number":
 				case "Boolean":
 					// Numeric and boolean values are written without quotes, using the value's
-					// ToString.
-					return value.ToString();
+					// invariant-culture string form.
+					return Convert.ToString(value, CultureInfo.InvariantCulture);
 				case "String":
 				case "Guid":
 					return SingleQuote(value.ToString());
