@@ -20,6 +20,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
     {
         private readonly ICotMeta _meta;
         private readonly CotParameterModel _cotParameterModel;
+        private readonly Random _random = new Random();
         public CotParameterAndSQLClasueGenerator(CotParameterModel cotParameterModel, ICotMeta meta)
         {
             _cotParameterModel = cotParameterModel;
@@ -158,13 +159,13 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
                     retval = (paramDataType.Name.Equals("DateTime") || paramDataType.Name.Equals("Date")) ? ConvertDateTime(ParamValue, filterName) : ParamValue;
                     // The name is the base name plus a random non-negative int, e.g. "@from"
                     // becomes "@from1834920011"; uniqueness rests only on chance.
-                    list.Add((tmpName + new Random().Next().ToString(), retval));
+                    list.Add((tmpName + _random.Next().ToString(), retval));
                 }
             }
             catch
             {
                 retval = (paramDataType.Name.Equals("DateTime") || paramDataType.Name.Equals("Date")) ? ConvertDateTime(ParamValue, filterName) : ParamValue;
-                list.Add((tmpName + new Random().Next().ToString(), retval));
+                list.Add((tmpName + _random.Next().ToString(), retval));
             }
             return list;
         }
@@ -184,9 +185,9 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
             if (column.LogicalDataType == ColumnLogicalDataType.DateTime ||
                 column.LogicalDataType == ColumnLogicalDataType.Date)
             {
-                // Date and DateTime columns keep the wall-clock value; the sixth standard format
-                // string of the current culture is used.
-                return istring.GetDateTimeFormats()[5];
+                // Date and DateTime columns keep the wall-clock value; the parsed DateTime is
+                // passed on unformatted.
+                return istring;
             }
             // Columns of other logical types get their value shifted to UTC first.
             return UnifyTimeZone(istring);
