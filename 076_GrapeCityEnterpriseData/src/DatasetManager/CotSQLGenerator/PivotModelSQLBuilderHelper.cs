@@ -68,7 +68,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                         // because -7%7 is 0. These match the fixed intervals in
                         // CaseWhenBasedOnWeekDay.
                         var subExpression = $"(dayofyear(sql_add({columnId}, cast(3600*24*(-dayofweek({columnId})%7+6) as bigint) * (interval '1' second)))+6)/7";
-                        quotedExpr = $"(dayofyear(sql_add({Quote(columnId)}, cast(3600*24*(-dayofweek({_commomHelper.ConvertUtcTimeToLocalTime(Quote(columnId), timezoneOffset)})%7+6) as bigint ) * (interval '1' second) ))+6)/7";
+                        quotedExpr = $"(dayofyear(sql_add({_commomHelper.ConvertUtcTimeToLocalTime(Quote(columnId), timezoneOffset)}, cast(3600*24*(-dayofweek({_commomHelper.ConvertUtcTimeToLocalTime(Quote(columnId), timezoneOffset)})%7+6) as bigint ) * (interval '1' second) ))+6)/7";
                         var subAlias = $"{columnId}_{subColumnType}";
                         quotedAlias = Quote($"{columnId}_{subColumnType}");
                         return (subExpression, subAlias);
