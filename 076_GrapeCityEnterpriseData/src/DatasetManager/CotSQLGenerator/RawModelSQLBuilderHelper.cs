@@ -64,10 +64,9 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                         // instead of a part of that sentinel date.
                         quotedExpr = $"EXTRACT({subColumnType} FROM case when {Quote(columnId)}={dataType}'-1-1-1' then null else {_commomHelper.ConvertUtcTimeToLocalTime(Quote(columnId), timezoneOffset)} end )";
                         quotedAlias = Quote(alia);
-                        // This unquoted form opens the same EXTRACT but omits its closing
-                        // parenthesis, so it is not a complete expression on its own and differs
-                        // from quotedExpr by more than quoting.
-                        return ($"EXTRACT({subColumnType} FROM case when {columnId}={dataType}'-1-1-1' then null else {_commomHelper.ConvertUtcTimeToLocalTime(columnId, timezoneOffset)} end ", alia);
+                        // This unquoted form is the same EXTRACT as quotedExpr, differing only
+                        // in quoting.
+                        return ($"EXTRACT({subColumnType} FROM case when {columnId}={dataType}'-1-1-1' then null else {_commomHelper.ConvertUtcTimeToLocalTime(columnId, timezoneOffset)} end )", alia);
                     }
                 default:
                     throw Exceptions.SubColumnTypeNotSupported();
@@ -111,12 +110,15 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 else
                 {
                     FilterTree tree2 = filter as FilterTree;
-                    sqlExprList.Add(ParseWhere(tree2));
+                    string childExpr = ParseWhere(tree2);
+                    if (!string.IsNullOrEmpty(childExpr))
+                    {
+                        sqlExprList.Add(childExpr);
+                    }
                 }
             }
             // Children are joined with the tree's logical type, e.g. AND gives "(a AND b)". A
-            // nested tree with no items contributes an empty string, which leaves a dangling
-            // operator in the joined text.
+            // nested tree with no items contributes nothing to the joined text.
             return "(" + string.Join($" {type} ", sqlExprList) + ")";
         }
 
