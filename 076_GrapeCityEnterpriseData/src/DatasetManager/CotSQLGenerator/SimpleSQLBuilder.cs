@@ -130,20 +130,19 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
             if (orderExpr == null)
             {
                 var dim = model.Dimensions[0].Column;
-                _rawHelper.ConvertSubColumnType(dim.ColumnId, dim.SubColumnType, dim.TimezoneOffset, out var quotedProcessedExpr, out var _);
+                var (_, dimAlias) = _rawHelper.ConvertSubColumnType(dim.ColumnId, dim.SubColumnType, dim.TimezoneOffset, out var quotedProcessedExpr, out var _);
                 var orderby = new OrderByAuto
                 {
                     Order = OrderEnum.DESC,
                     Type = OrderByTypeEnum.TopN
                 };
                 var orderType = _rawHelper.ParseOrderBy(dim, orderby);
-                if (orderType != null)
                 {
-                    var orderItem = orderType.ColumnName + "_ORDER";
+                    var orderItem = (orderType != null ? orderType.ColumnName : dimAlias) + "_ORDER";
                     orderName = Quote(orderItem);
-                    var over = dim.SubColumnType == SubColumnTypeEnum.Value
+                    var over = dim.SubColumnType == SubColumnTypeEnum.Value && orderType != null
                                ? "ORDER BY " + orderType.ToSQL()
-                               : $"{LogicalTerms.ORDER_BY} {quotedProcessedExpr} {orderType.Order}";
+                               : $"{LogicalTerms.ORDER_BY} {quotedProcessedExpr} {(orderType != null ? orderType.Order.ToString() : orderby.Order.ToString())}";
                     orderExpr = new WindowItem
                     {
                         CalcValueType = CalcValueType.Order,
