@@ -79,8 +79,12 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
 
             if (joinType == "full")
             {
-                var joinSetLeft = leftSet as JoinResult ?? new JoinResult() { FirstResultSet = leftSet, JoinedResultSets = new() };
-                var joinSetRight = rightSet as JoinResult ?? new JoinResult() { FirstResultSet = rightSet, JoinedResultSets = new() };
+                var joinSetLeft = leftSet is JoinResult leftJoin
+                    ? new JoinResult() { FirstResultSet = leftJoin.FirstResultSet, JoinedResultSets = leftJoin.JoinedResultSets.ToList() }
+                    : new JoinResult() { FirstResultSet = leftSet, JoinedResultSets = new() };
+                var joinSetRight = rightSet is JoinResult rightJoin
+                    ? new JoinResult() { FirstResultSet = rightJoin.FirstResultSet, JoinedResultSets = rightJoin.JoinedResultSets.ToList() }
+                    : new JoinResult() { FirstResultSet = rightSet, JoinedResultSets = new() };
 
                 joinSetLeft.JoinedResultSets.Add(new JoinedResultSetItem() { JoinType = "LEFT JOIN", RightResultSet = rightSet, Conditions = conditions });
                 // Swapping the sides turns the second branch into the right-hand half of the full
