@@ -254,11 +254,24 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
             // to the caller.
             if (result == null)
             {
-                string newFullTableName = "select * from " +
-                                          connectionProviderInfo.FuncQuoteTableName(schemaName, tableName, connection);
-                (result, resourceCleanUp) =
-                    _primitiveSqlQuery.Execute(connection, connectionProviderInfo, tableName, newFullTableName,
-                        QueryType.Text, null, datasourceParameterDic, procedureParametersDic);
+                try
+                {
+                    string newFullTableName = "select * from " +
+                                              connectionProviderInfo.FuncQuoteTableName(schemaName, tableName, connection);
+                    (result, resourceCleanUp) =
+                        _primitiveSqlQuery.Execute(connection, connectionProviderInfo, tableName, newFullTableName,
+                            QueryType.Text, null, datasourceParameterDic, procedureParametersDic);
+                }
+                catch (Exception)
+                {
+                    try
+                    {
+                        if (connection.State != ConnectionState.Closed) connection.Close();
+                    }
+                    catch { }
+
+                    throw;
+                }
             }
             // The caller owns the connection from here on; running the cleanup closes it. Errors
             // on close are swallowed so that cleanup cannot mask the caller's own failure.
