@@ -14,7 +14,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
 {
     public sealed class DatasetModelValidators
     {
-        private static readonly Regex _regexGrabParameter = new Regex(@"@[a-zA-Z0-9-]+", RegexOptions.Compiled);
+        private static readonly Regex _regexGrabParameter = new Regex(@"@[a-zA-Z0-9_-]+", RegexOptions.Compiled);
 
         internal struct ParameterContext
         {
@@ -1038,7 +1038,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
 
                 var tableList = new List<TableQuery>();
                 tableList.Add(context.DatasetDoc.Query.CommandModel.FirstTable);
-                tableList.AddRange(context.DatasetDoc.Query.CommandModel.JoinRelations?.Select(jr => jr.RightTable));
+                tableList.AddRange(context.DatasetDoc.Query.CommandModel.JoinRelations?.Select(jr => jr.RightTable) ?? Enumerable.Empty<TableQuery>());
 
                 var allParamTypeFilters = tableList.SelectMany(t => t.Filters.Where(f => f.FilterValueDataType.ToUpper() == "Parameter".ToUpper()));
 
@@ -1070,8 +1070,14 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                     var (resultProvider, cleanUp) = dsManager.QueryDataForValidation(queryParams);
                     // ToList reads every row, so errors raised while fetching data surface inside
                     // this try block.
-                    var raw = resultProvider.GetRows().ToList();
-                    cleanUp.Release();
+                    try
+                    {
+                        var raw = resultProvider.GetRows().ToList();
+                    }
+                    finally
+                    {
+                        cleanUp.Release();
+                    }
 
                 }
                 catch (FormatException)
