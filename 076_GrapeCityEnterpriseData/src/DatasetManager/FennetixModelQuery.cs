@@ -5,6 +5,7 @@ using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
 using GrapeCity.Enterprise.Data.DataSource.Common.Expression;
 using Newtonsoft.Json;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Common;
 using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
@@ -38,7 +39,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
             Dictionary<string, (string providerName, string noquoteName, List<CustomTableProcedureParameter> ParametersList)> procedureParametersDic,
             bool isValidationMode)
         {
-            Dictionary<string, GCDbParameter> _gcDbParameterDic = new Dictionary<string, GCDbParameter>();
+            ConcurrentDictionary<string, GCDbParameter> _gcDbParameterDic = new ConcurrentDictionary<string, GCDbParameter>();
             var query = datasetDoc.Query.CommandModel;
             List<Task<SourceTable>> remoteTasks = new List<Task<SourceTable>>();
             List<Task<SourceTable>> localTasks = new List<Task<SourceTable>>();
@@ -161,10 +162,9 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                                     if (p.IsOutResultSet)
                                     {
                                         // Only cursor parameters marked as the result set are
-                                        // recorded here, keyed by table name. Add throws if the
-                                        // same table name is recorded twice, so a procedure table
-                                        // may mark only one such cursor.
-                                        _gcDbParameterDic.Add(tableName, (GCDbParameter)dbParameter);
+                                        // recorded here, keyed by table name. Only the first one
+                                        // for a table name is kept; later ones are ignored.
+                                        _gcDbParameterDic.TryAdd(tableName, (GCDbParameter)dbParameter);
                                     }
                                 }
                             }
