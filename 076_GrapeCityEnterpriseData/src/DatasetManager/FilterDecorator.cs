@@ -57,8 +57,8 @@ internal class FilterDecorator
         {
             // The tree is cloned so that FakeContextAsTrue, which takes the query parameters,
             // changes only this copy and not the caller's tree.
-            newFilterTree = tree.DeepClone();
-            newFilterTree.FakeContextAsTrue(queryParameters);
+            newFilterTree = tree?.DeepClone();
+            newFilterTree?.FakeContextAsTrue(queryParameters);
         }
         else
         {
