@@ -387,9 +387,9 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
 
             if (filterValueIsParam)
             {
-                // The first value's text is taken as the parameter name when it is looked up in
-                // the definitions.
-                var p1Name = filter.FilterValue.First.ToString();
+                // The first value's text, or its first element's text for an array, is taken as
+                // the parameter name when it is looked up in the definitions.
+                var p1Name = filter.FilterValue.First is IEnumerable<object> p1Values && !(filter.FilterValue.First is string) ? p1Values.First().ToString() : filter.FilterValue.First.ToString();
                 var p = queryParameters.FirstOrDefault(p => p.Name == p1Name) ?? throw new InvalidOperationException("Can not find dataset parameter definition.");
                 if (p.ParameterType == "User Context" || p.ParameterType == "Organization Context")
                 {
