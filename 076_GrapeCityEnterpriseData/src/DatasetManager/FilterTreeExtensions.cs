@@ -27,8 +27,8 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
             // 遍历group tree的子节点
             foreach (var c in tree.ConditionItems)
             {
-                // The first non-empty child ends the scan. The predicate applies only to direct
-                // Rule children, because nested groups recurse without passing it on.
+                // The first non-empty child ends the scan. The predicate applies to Rule children
+                // at every depth, because nested groups recurse with it passed on.
                 if (c.ConditionType == ConditionType.Rule)
                 {
                     // 对于group tree的子节点为rule类型的情况
@@ -52,7 +52,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                 else
                 {
                     // 对于group tree的子节点也为tree类型的情况
-                    if (!c.IsEmpty())
+                    if (!c.IsEmpty(predicate))
                     {
                         // 迭代处理
                         return false;
@@ -309,8 +309,8 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                 }
                 else
                 {
-                    // FilterValue.First is assumed non-null here. Only Second has a null check.
-                    left = filter.FilterValue.First.ToString();
+                    // A null FilterValue.First leaves left as an empty string.
+                    left = filter.FilterValue.First?.ToString() ?? String.Empty;
                 }
 
                 // A missing Second leaves right as an empty string. A between rule then renders
