@@ -59,9 +59,9 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
             IEnumerable<DataSetField> modelGenerateFields = viewModel.Fields.Where(s =>
                 s.FieldType == "Normal" || s.FieldType == "Aggregation" || s.FieldType == "SqlExpression" || s.FieldType == "AggregationSqlExpression" ||
                 s.FieldType == "GroupBySqlExpression");
-            // True when there are group fields, or when any field has an empty Aggregation string.
+            // True when there are group fields, or when any field has a non-empty Aggregation string.
             bool hasAggregation = viewModel.GroupFields?.Any() == true
-                || viewModel.Fields.Any(s => string.IsNullOrEmpty(s.Aggregation));
+                || viewModel.Fields.Any(s => !string.IsNullOrEmpty(s.Aggregation));
 
             // Schema metadata is read for every data source up front; it is skipped only on the
             // model path when no native table exists, since then nothing consumes it.
