@@ -53,9 +53,9 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                 throw new System.InvalidOperationException("Can not read next table before current table is consumed.");
             }
 
-            // Read returns -1 only at a clean end of stream, which ends the table sequence; any
+            // ReadByte returns -1 only at a clean end of stream, which ends the table sequence; any
             // other byte must be TableStart.
-            _c = _reader.Read();
+            _c = _reader.BaseStream.ReadByte();
             if (_c == -1)
             {
                 _endReached = true;
