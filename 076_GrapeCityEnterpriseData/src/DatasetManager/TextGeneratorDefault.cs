@@ -99,12 +99,13 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
             allParameters.AddRange(parameterLst);
 
             // 生成 GROUP BY
+            var groupbyParameters = new List<DataSetQueryValue>();
             var groupbyQueryStr = tableResult.GroupBy != null && tableResult.GroupBy.Any()
                 ? "GROUP BY "
                   + string.Join(",", tableResult.GroupBy.Select(s =>
                   {
                       var newStr = NormalFieldToString(s, out var parameterList);
-                      allParameters.AddRange(parameterList);
+                      groupbyParameters.AddRange(parameterList);
                       return newStr;
                   }).ToArray())
                 : string.Empty;
@@ -128,6 +129,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                 resultStrBuider.Append(where);
                 resultStrBuider.Append(" ");
             }
+            allParameters.AddRange(groupbyParameters);
             resultStrBuider.Append(groupbyQueryStr);
             sqlParameters = allParameters;
             return resultStrBuider.ToString();
