@@ -122,15 +122,15 @@ namespace Belrovan.Data.Extraction.Adapter.Base
             {
                 base.ConnectionString = value;
                 (string surfaceConnectionString, string innerPrefix, string schemaDefinition) = ConvertConnectionString(value);
-                // Reading InnerConnection here can already open it if the state is Create.
-                if (InnerConnection == null)
+                // The field is read directly so this assignment does not open the inner connection.
+                if (_innerConnection == null)
                 {
                     InnerConnection = CreateInnerConnection(surfaceConnectionString);
                     _currentInnerConnectionState = InnterConnectionState.Create;
                 }
                 else
                 {
-                    InnerConnection.ConnectionString = surfaceConnectionString;
+                    _innerConnection.ConnectionString = surfaceConnectionString;
                 }
                 // Prefix and definition are replaced on every assignment, but a definition already
                 // cached in _tableAndColumnSchemaCacheDefinition is kept.
@@ -482,7 +482,7 @@ namespace Belrovan.Data.Extraction.Adapter.Base
             {
                 // Disposal errors from the inner connection are swallowed so base disposal still
                 // runs.
-                this.InnerConnection?.Dispose();
+                this._innerConnection?.Dispose();
             }
             catch { }
 
