@@ -91,6 +91,8 @@ namespace Belrovan.Data.Extraction.Adapter.Base
                 // 只定义了 offset
 
                 string offset = match.Groups["offset"].Value;
+                if (!long.TryParse(offset, out long sqlOffset) || sqlOffset < 0)
+                    return defaultReturn;
                 // Only an offset exists, so the preview limit is added before it. Example: "OFFSET
                 // 10" with rowLimit 100 becomes "limit 100 offset 10".
                 string newLimitStr = $"limit {rowLimit} offset {offset.Trim()}";
