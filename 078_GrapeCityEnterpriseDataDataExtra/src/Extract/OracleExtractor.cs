@@ -97,6 +97,7 @@ public class OracleExtractor : DataExtractorBase
             {
                 command.CommandText =
                     $"CREATE TABLE {QuoteIdentifier(MappingTableName)} ({MappingTableColumn_SchemaName} VARCHAR2(50), {MappingTableColumn_FileTableName} VARCHAR2(50), {MappingTableColumn_DatabaseTableName} VARCHAR2(30))";
+                command.Parameters.Clear();
                 command.ExecuteNonQuery();
             }
         }
@@ -268,8 +269,11 @@ public class OracleExtractor : DataExtractorBase
 
         // Array binding sends every buffered row in one round trip; each parameter's Value must be
         // an array of exactly this length, so all rows are read into memory first.
-        command.ArrayBindCount = rows.Count;
-        command.ExecuteNonQuery();
+        if (rows.Count > 0)
+        {
+            command.ArrayBindCount = rows.Count;
+            command.ExecuteNonQuery();
+        }
     }
 
 
