@@ -119,6 +119,10 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Oracle.Internal
         // where SupportLimit passed it.
         if (select.Limit != null && select.Offset == null)
         {
+            if (select.IsDistinct)
+            {
+                sqlString = $"select * from ({sqlString})";
+            }
             // The query never has its own WHERE, so appending this clause is valid SQL.
             sqlString += $@" WHERE ROWNUM <= {select.Limit.Value}";
         }
@@ -251,6 +255,10 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Oracle.Internal
 
             if (select.Limit != null && select.Offset == null)
             {
+                if (select.IsDistinct)
+                {
+                    sqlString = $"select * from ({sqlString})";
+                }
                 sqlString += $" WHERE ROWNUM <= {select.Limit.Value}";
             }
             else if (select.Limit != null && select.Offset != null)
