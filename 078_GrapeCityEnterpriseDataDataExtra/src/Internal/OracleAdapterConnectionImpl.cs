@@ -154,8 +154,10 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Oracle.Internal
                     cols = ((IGetUnifiedSchema)InnerConnection).GetSchema("columns", new string[] { null, null, result.Item2[result.Item1.Rows[i]["TableName"].ToString()], null });
                 else
                 {
-                    // When a table restriction is given, that same table is queried once per
-                    // mapped table, so its rows repeat, once for each table.
+                    // When a table restriction is given, only the mapped table stored under that
+                    // name is queried.
+                    if (restrictionValues[2] != null && !string.Equals(restrictionValues[2], result.Item2[result.Item1.Rows[i]["TableName"].ToString()], StringComparison.Ordinal))
+                        continue;
                     var tableName = restrictionValues[2] is null ? result.Item2[result.Item1.Rows[i]["TableName"].ToString()] : restrictionValues[2];
                     cols = ((IGetUnifiedSchema)InnerConnection).GetSchema("columns", new string[] { null, null, tableName, restrictionValues[3] });
                 }
