@@ -177,7 +177,7 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
         public override int ExecuteNonQuery()
         {
             // The server returns rows, not counts, so this always reports 0 rows affected.
-            ExecuteDbDataReader(CommandBehavior.Default);
+            ExecuteDbDataReader(CommandBehavior.Default).Close();
             return 0;
         }
 
@@ -258,22 +258,31 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
 
             Interlocked.Exchange(ref _inUse, 1);
 
-            // Parameters are serialized at this point, so later changes do not affect this
-            // request.
-            var content = GetPostModelBytes();
-            var url = GetEndpointUri();
-            var request = CreateWebRequest(content, url);
-            var response = GetWebResponse(request);
-
-            // Any status other than 200 is read as a UTF-8 JSON error body and raised as a typed
-            // remote exception.
-            if (response.StatusCode != HttpStatusCode.OK)
+            HttpWebResponse response;
+            try
             {
-                using (var stream = response.GetResponseStream())
-                using (var streamReader = new StreamReader(stream, Encoding.UTF8))
+                // Parameters are serialized at this point, so later changes do not affect this
+                // request.
+                var content = GetPostModelBytes();
+                var url = GetEndpointUri();
+                var request = CreateWebRequest(content, url);
+                response = GetWebResponse(request);
+
+                // Any status other than 200 is read as a UTF-8 JSON error body and raised as a typed
+                // remote exception.
+                if (response.StatusCode != HttpStatusCode.OK)
                 {
-                    throw new StreamDataClientRemoteException(streamReader.ReadToEnd());
+                    using (var stream = response.GetResponseStream())
+                    using (var streamReader = new StreamReader(stream, Encoding.UTF8))
+                    {
+                        throw new StreamDataClientRemoteException(streamReader.ReadToEnd());
+                    }
                 }
+            }
+            catch
+            {
+                Interlocked.Exchange(ref _inUse, 0);
+                throw;
             }
 
             // The reader takes the response stream, which stays open until the reader closes.
@@ -315,8 +324,23 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
             }
             catch (WebException ex)
             {
+                string errorBody = null;
+                if (ex.Status == WebExceptionStatus.ProtocolError && ex.Response is HttpWebResponse errorResponse)
+                {
+                    using (errorResponse)
+                    using (var streamReader = new StreamReader(errorResponse.GetResponseStream(), Encoding.UTF8))
+                    {
+                        errorBody = streamReader.ReadToEnd();
+                    }
+                }
+
                 request.Abort();
                 Cancel();
+
+                if (errorBody != null)
+                {
+                    throw new StreamDataClientRemoteException(errorBody);
+                }
 
                 if (ex.InnerException is TaskCanceledException || ex.InnerException is TimeoutException)
                 {
