@@ -109,6 +109,7 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
                 }
             }
 
+            Parameters.Clear();
             if (connectionStringBuilder.TryGetValue("Parameters", out object parametersObj) && !string.IsNullOrEmpty(parametersObj as string))
             {
                 // The value must be a JSON array of string arrays, for example
