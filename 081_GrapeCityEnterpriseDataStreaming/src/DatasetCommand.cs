@@ -77,6 +77,8 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
                 }
 
                 _datasetId = datasetId as string;
+                _previewRows = null;
+                _revision = null;
 
                 // Optional, and an empty value counts as absent. When present it must parse as an
                 // int of at least 0, so "0" is accepted and "-1" or "abc" throws.
@@ -233,7 +235,7 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
         public override int ExecuteNonQuery()
         {
             // The server returns rows, not counts, so this always reports 0 rows affected.
-            ExecuteDbDataReader(CommandBehavior.Default);
+            ExecuteDbDataReader(CommandBehavior.Default).Close();
             return 0;
         }
 
@@ -316,10 +318,19 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
 
             // Parameters are serialized at this point, so changes made after execution starts do
             // not affect this request.
-            var content = GetPostModelBytes();
+            HttpWebRequest request;
+            try
+            {
+                var content = GetPostModelBytes();
 
-            var url = GetEndpointUri();
-            var request = CreateWebRequest(content, url);
+                var url = GetEndpointUri();
+                request = CreateWebRequest(content, url);
+            }
+            catch
+            {
+                Interlocked.Exchange(ref _inUse, 0);
+                throw;
+            }
 
             var response = GetWebResponse(request);
 
@@ -374,6 +385,12 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
             }
             catch (WebException ex)
             {
+                if (ex.Response is HttpWebResponse errorResponse)
+                {
+                    Cancel();
+                    return errorResponse;
+                }
+
                 request.Abort();
                 Cancel();
 
