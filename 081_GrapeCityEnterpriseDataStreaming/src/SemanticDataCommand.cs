@@ -161,7 +161,9 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
         {
             // The query is sent and a reader opened, but 0 is always returned instead of a row
             // count.
-            ExecuteDbDataReader(CommandBehavior.Default);
+            using (ExecuteDbDataReader(CommandBehavior.Default))
+            {
+            }
             return 0;
         }
 
@@ -218,24 +220,33 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
             // the reader closes or Cancel runs.
             Interlocked.Exchange(ref _inUse, 1);
 
-            byte[] postBytes = GetPostModelBytes();
-            string uri = GetDataEndpointUri();
-            var request = CreateWebRequest(postBytes, uri);
-            var response = GetWebResponse(request);
-
-            // A non-OK status becomes a remote exception whose message is the response body.
-            if (response.StatusCode != HttpStatusCode.OK)
+            SemanticDataRowStreamReader currentReader;
+            try
             {
-                using (var exceptionStream = response.GetResponseStream())
+                byte[] postBytes = GetPostModelBytes();
+                string uri = GetDataEndpointUri();
+                var request = CreateWebRequest(postBytes, uri);
+                var response = GetWebResponse(request);
+
+                // A non-OK status becomes a remote exception whose message is the response body.
+                if (response.StatusCode != HttpStatusCode.OK)
                 {
-                    using (var reader = new StreamReader(exceptionStream, Encoding.UTF8))
+                    using (var exceptionStream = response.GetResponseStream())
                     {
-                        throw new StreamDataClientRemoteException(reader.ReadToEnd());
+                        using (var reader = new StreamReader(exceptionStream, Encoding.UTF8))
+                        {
+                            throw new StreamDataClientRemoteException(reader.ReadToEnd());
+                        }
                     }
                 }
-            }
 
-            SemanticDataRowStreamReader currentReader = new SemanticDataRowStreamReader(response.GetResponseStream(), Encoding.UTF8, true);
+                currentReader = new SemanticDataRowStreamReader(response.GetResponseStream(), Encoding.UTF8, true);
+            }
+            catch
+            {
+                Cancel();
+                throw;
+            }
 
             //get aggregate function info
             if (!_aggregateInfo.ContainsKey(CommandText))
@@ -295,6 +306,11 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
             }
             catch (WebException e)
             {
+                // An error status is handed back so the caller can read its body.
+                if (e.Status == WebExceptionStatus.ProtocolError && e.Response is HttpWebResponse errorResponse)
+                {
+                    return errorResponse;
+                }
                 request.Abort();
                 Cancel();
                 if (e.InnerException is TaskCanceledException || e.InnerException is TimeoutException)
