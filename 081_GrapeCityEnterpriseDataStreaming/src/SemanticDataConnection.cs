@@ -74,8 +74,9 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
             AccessToken = builder.GetConfig("AccessToken", true, true);
             DataSourceId = builder.GetConfig("DataSourceId", true, true);
 
-            // Revision is optional: when absent or empty it is left unchanged. Otherwise it must
+            // Revision is optional: when absent or empty it is null. Otherwise it must
             // be an integer of 0 or more, e.g. "3" is accepted and "-1" or "x" throw.
+            Revision = null;
             if (builder.TryGetValue("Revision", out var value) && !string.IsNullOrEmpty(value as string))
             {
                 if (int.TryParse(value as string, out int intValue) && intValue >= 0)
