@@ -400,9 +400,8 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
                 Parameters = new List<DataSource.Parameter>()
             };
 
-            foreach (DictionaryEntry item in Parameters)
+            foreach (StreamDataParameter parameter in Parameters)
             {
-                var parameter = item.Value as StreamDataParameter;
                 // Command parameter values are JSON-serialized, so the string x is sent as "\"x\""
                 // and null as "null".
                 post.Parameters.Add(new DataSource.Parameter

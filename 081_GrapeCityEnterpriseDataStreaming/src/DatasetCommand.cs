@@ -452,11 +452,8 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
                 Parameters = new List<DataSet.Parameter>()
             };
 
-            // Enumerating the collection yields DictionaryEntry pairs, and the parameter is the
-            // entry's Value.
-            foreach (DictionaryEntry item in Parameters)
+            foreach (StreamDataParameter parameter in Parameters)
             {
-                var parameter = item.Value as StreamDataParameter;
                 // Each value is JSON-serialized on its own, so the string x is sent as "\"x\"" and
                 // null as "null" inside a string field.
                 post.Parameters.Add(new DataSet.Parameter

@@ -377,10 +377,8 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
                 Parameters = new List<Semantic.Parameter>()
             };
 
-            // Each item is cast to DictionaryEntry, and its Value must be a DbParameter.
-            foreach (DictionaryEntry paramEntry in Parameters)
+            foreach (DbParameter parameter in Parameters)
             {
-                var parameter = paramEntry.Value as DbParameter;
                 // The '@' prefix is dropped, e.g. "@year" is sent as "year". Each value is
                 // JSON-serialized on its own and sent as a string, e.g. 5 becomes "5".
                 model.Parameters.Add(new Semantic.Parameter

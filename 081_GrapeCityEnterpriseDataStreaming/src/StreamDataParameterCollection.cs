@@ -128,23 +128,15 @@ namespace GrapeCity.Enterprise.Data.Streaming.Client
 
             if (array.Length == 0)
             {
-                Clear();
                 return;
             }
 
-            var indexVal = index < 0 ? 0 : (index > Count ? Count : index);
-            var paramArray = array.Cast<StreamDataParameter>().ToArray();
-            for (var i = paramArray.Length - 1; i >= 0; i--)
-            {
-                var param = paramArray[i];
-                AssignName(param);
-                Insert(i, param);
-            }
+            _parameterDict.Values.CopyTo(array, index);
         }
 
         /// <returns>An System.Collections.IEnumerator.</returns>
         /// <filterpriority>1</filterpriority>
-        public override IEnumerator GetEnumerator() => _parameterDict.GetEnumerator();
+        public override IEnumerator GetEnumerator() => _parameterDict.Values.GetEnumerator();
 
         /// <summary>
         /// Gets the location of a <see cref="StreamDataParameter"/> object in the <see
