@@ -117,6 +117,13 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring
                 return Json(BuildResultOnException(DataMonitoringException.BuildDuplicateNameFound(nameDict)));
             }
 
+            var isPermissionPass = await ValidateDashboardPermission(session, updateModel.DashboardId);
+            if (!isPermissionPass)
+            {
+                var idDict = new Dictionary<string, string> { { "id", updateModel.DashboardId } };
+                return Json(BuildResultOnException(DataMonitoringException.BuildDocumentNotFound(idDict)));
+            }
+
             try
             {
                 updateModel.Query.EncryptReferenceToken = TokenHelper.ExtractAndEncryptRefreshToken(HttpContext);
