@@ -248,12 +248,12 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Services
                             await SendNotification(task.Claims, dataMonitoringId, notificationList, contentContext);
                             _cacheStoreService.AddOrUpdateFirstTriggerTimeCache(dataMonitoringId, executionTime);
                         }
-
-                        // SendNotification records its own cache entry with the alarm fields. This
-                        // call covers runs in the window that send nothing, and after a send it
-                        // overwrites the entry with a plain "Running" status and AlarmStatus
-                        // false.
-                        RecordCacheInfo(dataMonitoringId, executionTime);
+                        else
+                        {
+                            // SendNotification records its own cache entry with the alarm fields. This
+                            // call covers runs in the window that send nothing.
+                            RecordCacheInfo(dataMonitoringId, executionTime);
+                        }
                     }
                 }
             }
@@ -297,6 +297,8 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Services
                 {
                     return true;
                 }
+
+                return false;
             }
             // Parsing picks the type of the queried value, so the threshold text must be in a form
             // that type can read. DateTimeOffset and TimeSpan use their own Parse; every other
