@@ -50,14 +50,13 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Utils
             string serverIP = httpContext.Connection.LocalIpAddress.ToString();
             var userInfo = httpContext.User;
 
-            // Headers from a forwarding front end win over the socket values; absent headers leave
-            // empty StringValues.
+            // Device and source headers from a forwarding front end are taken as sent; absent
+            // headers leave empty StringValues.
             httpContext.Request.Headers.TryGetValue("RemoteIpAddress", out var remoteIpAddress);
             httpContext.Request.Headers.TryGetValue("RequestDevice", out var requestDevice);
             httpContext.Request.Headers.TryGetValue("RequestSource", out var requestSource);
-            // Falls back to the connection's remote address only when no RemoteIpAddress header
-            // was sent.
-            remoteIpAddress = (string)remoteIpAddress ?? httpContext.Connection.RemoteIpAddress.ToString();
+            // The client address always comes from the connection, not from a request header.
+            remoteIpAddress = httpContext.Connection.RemoteIpAddress.ToString();
 
             var requestInfo = new RequestInfo
             {
