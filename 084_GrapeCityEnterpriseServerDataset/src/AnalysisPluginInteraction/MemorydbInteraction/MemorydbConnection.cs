@@ -51,7 +51,19 @@ namespace Grapecity.Enterprise.Server.Dataset.AnalysisPluginInteraction.Memorydb
             ParseConnectionString();
         }
 
-        public override string ConnectionString { get; set; }
+        private string _connectionString;
+        public override string ConnectionString
+        {
+            get => _connectionString;
+            set
+            {
+                _connectionString = value;
+                if (!string.IsNullOrEmpty(value))
+                {
+                    ParseConnectionString();
+                }
+            }
+        }
         public override string Database => throw new System.NotImplementedException();
         public override string DataSource => throw new System.NotImplementedException();
 
