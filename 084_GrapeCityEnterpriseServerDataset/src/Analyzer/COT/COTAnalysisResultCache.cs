@@ -58,9 +58,9 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT
                 // Serialisation follows the dictionary's enumeration order, so equal contents
                 // enumerated in a different order hash differently.
                 byte[] data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(extensionInfo));
-                // The digest bytes are decoded as UTF-8 text, so it is compared only as a key
+                // The digest bytes are encoded as Base64 text, so it is compared only as a key
                 // value and never parsed back.
-                return Encoding.UTF8.GetString(md5Hash.ComputeHash(data));
+                return Convert.ToBase64String(md5Hash.ComputeHash(data));
             }
         }
 
@@ -96,7 +96,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT
             using (MD5 md5Hash = MD5.Create())
             {
                 byte[] data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(queryModel));
-                modelHash = Encoding.UTF8.GetString(md5Hash.ComputeHash(data));
+                modelHash = Convert.ToBase64String(md5Hash.ComputeHash(data));
             }
 
             // Ids are restored in the order they were collected, pivots first and then tables, so
