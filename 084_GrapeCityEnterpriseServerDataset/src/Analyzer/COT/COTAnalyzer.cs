@@ -589,6 +589,8 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
                 // dispose them after reading.
                 return (con, new ReaderConverter(reader, underlyingDataSource.Provider));
             } catch (Exception e) {
+                cmd.Dispose();
+                con.Dispose();
                 var ex = new AnalysisServiceException("Failed to execute command against analysis database.", e) { ErrorCode = 79007 };
                 ex.Data.Add("InnerExceptionMessage", e.Message);
                 throw ex;
@@ -756,19 +758,13 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT {
         }
 
         private async ValueTask<DatasetContextProperties> ParseContextPropertiesAsync(string datasetDocumentId, EntryMeta entry) {
-            // This holds for both true and false; only a null flag skips parsing. With the flag
-            // set, context properties are read from the dataset model even when it reports no
-            // filters.
-            if (entry.HasContextualFilters is bool) {
-                using (var exeSession = this.OpenExecuteSession()) {
-                    var datasetModel = await exeSession.GetAttachmentContentAsync<Grapecity.Enterprise.Server.Storage.Document, DataSetDocument>(datasetDocumentId);
-                    var (userProps, orgProps) = new ContextualFilterDetector().ParseContextualFilters(datasetModel);
-                    return new DatasetContextProperties { UserContextProperties = userProps, OrganizationContextProperties = orgProps };
-                }
+            // This holds for true, false and a null flag. Context properties are read from the
+            // dataset model even when it reports no filters.
+            using (var exeSession = this.OpenExecuteSession()) {
+                var datasetModel = await exeSession.GetAttachmentContentAsync<Grapecity.Enterprise.Server.Storage.Document, DataSetDocument>(datasetDocumentId);
+                var (userProps, orgProps) = new ContextualFilterDetector().ParseContextualFilters(datasetModel);
+                return new DatasetContextProperties { UserContextProperties = userProps, OrganizationContextProperties = orgProps };
             }
-            // Both property arrays are null here, so FillContextValues yields null value arrays
-            // and the cache key carries no context values.
-            return default(DatasetContextProperties);
         }
 
         private static (string[], string[]) FillContextValues(DatasetContextProperties contextProperties, ClaimsPrincipal httpUser) {
