@@ -132,7 +132,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.Shared
             var value = _origin[i];
             // The null-marker check comes before the boolean conversion, so a marker in a boolean
             // column yields DBNull, not false.
-            if (IsDbNullImpl(value, i))
+            if (value is DBNull || IsDbNullImpl(value, i))
             {
                 return DBNull.Value;
             }
