@@ -603,20 +603,13 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
         {
             var cacheKey = new DatasetContextPropertiesCacheKey(datasetDocumentId);
 
-            // The result is cached per dataset id only, so it reflects the entry state at first
+            // The result is cached per dataset id only, so it reflects the dataset model at first
             // use.
             var props = _svcCache.GetOrAddDatasetContextProperties(cacheKey, () =>
             {
-                if (entry.HasContextualFilters != null)
-                {
-                    var datasetModel = GetDatasetModel(datasetDocumentId);
-                    var (usr, org) = new ContextualFilterDetector().ParseContextualFilters(datasetModel);
-                    return new DatasetContextProperties { UserContextProperties = usr, OrganizationContextProperties = org };
-                }
-                else
-                {
-                    return default;
-                }
+                var datasetModel = GetDatasetModel(datasetDocumentId);
+                var (usr, org) = new ContextualFilterDetector().ParseContextualFilters(datasetModel);
+                return new DatasetContextProperties { UserContextProperties = usr, OrganizationContextProperties = org };
             });
             return props;
         }
