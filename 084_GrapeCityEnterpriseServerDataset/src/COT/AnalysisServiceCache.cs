@@ -42,10 +42,10 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
             // widgets reuse one result.
             QueryHash = ComputeQueryModelHash(queryModel);
             ExtensionHash = ComputeExtensionHash(extensionInfo);
-            // A null array and an empty array both join to the same empty string. Values are
-            // joined with commas, so ["a,b"] and ["a","b"] give the same key.
-            UserContextValues = string.Join(",", userContextValues ?? new string[] { });
-            OrganizationContextValues = string.Join(",", organizationContextValue ?? new string[] { });
+            // A null array and an empty array both serialize to the same empty list. Values are
+            // serialized as a JSON array, so ["a,b"] and ["a","b"] give different keys.
+            UserContextValues = JsonConvert.SerializeObject(userContextValues ?? new string[] { });
+            OrganizationContextValues = JsonConvert.SerializeObject(organizationContextValue ?? new string[] { });
         }
         /// <summary>
         /// A null extension hashes to the empty string, and any non-null extension hashes to a
@@ -240,14 +240,15 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
                 return add().Item1;
             }
             bool isNew = false;
+            HashSet<DbdQueryResultCacheKey> indexedKeys = null;
             // GetOrCreate does not serialize factories, so concurrent misses on the same key may
             // each run add().
             var result = _cache.GetOrCreate(key, entry =>
             {
                 isNew = true;
                 entry.PostEvictionCallbacks.Add(_onQueryResultEvicted);
-                // The key is indexed before add() runs, so a refresh that arrives during the query
-                // still finds and removes it.
+                // The key is indexed before add() runs; if a refresh replaces the index during the
+                // query, the stored entry is removed again after GetOrCreate returns.
                 lock (_dictLock)
                 {
                     if (_dstToQueryKeyDict.TryGetValue(key.DatasetId, out var queryKeys))
@@ -256,8 +257,10 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
                     }
                     else
                     {
-                        _dstToQueryKeyDict[key.DatasetId] = new HashSet<DbdQueryResultCacheKey> { key };
+                        queryKeys = new HashSet<DbdQueryResultCacheKey> { key };
+                        _dstToQueryKeyDict[key.DatasetId] = queryKeys;
                     }
+                    indexedKeys = queryKeys;
                 }
 
                 var t = add();
@@ -266,6 +269,13 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
             });
             if (isNew)
             {
+                lock (_dictLock)
+                {
+                    if (!_dstToQueryKeyDict.TryGetValue(key.DatasetId, out var currentKeys) || !ReferenceEquals(currentKeys, indexedKeys))
+                    {
+                        _cache.Remove(key);
+                    }
+                }
                 _logger.LogDebug($"Adding DashboardQueryResult cache for dataset {key.DatasetId}.");
             }
             else
