@@ -174,14 +174,24 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
                         .AsAsync(session).FirstOrDefaultAsync();
                 }
 
+                CotWorkerPayloadDetail result;
                 if (searchEntryEnv is null)
                 {
-                    return await Add_SearchEntry_Add_CotEntry_NonMultiTenantAsync(datasetExt, datasetId, lockKey);
+                    result = await Add_SearchEntry_Add_CotEntry_NonMultiTenantAsync(datasetExt, datasetId, lockKey);
+                }
+                else
+                {
+                    // From here on the lock stays held on success. EndTaskAsync, or the fallback loop,
+                    // releases it.
+                    result = await this.Update_CotEntry_NonMultiTenantAsync(datasetExt, searchEntryEnv, forceOverwriteForIncrementalUpdate, lockKey);
                 }
 
-                // From here on the lock stays held on success. EndTaskAsync, or the fallback loop,
-                // releases it.
-                return await this.Update_CotEntry_NonMultiTenantAsync(datasetExt, searchEntryEnv, forceOverwriteForIncrementalUpdate, lockKey);
+                if (!result.Succeeded)
+                {
+                    ReleaseCot(lockKey);
+                }
+
+                return result;
             }
 
             if (tenant == null)
@@ -226,10 +236,10 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
                     var payload = await Upsert_SearchEntry_Upsert_CotEntry_MultiTenantAsync(datasetId, datasetExt,
                         operationGuide, forceOverwriteForIncrementalUpdate);
                     // On failure the payload's LockKey is null unless it came from the NoNeed
-                    // branch. In that case the release uses the real key.
+                    // branch, so the release uses the key of the lock taken above.
                     if (!payload.Succeeded)
                     {
-                        ReleaseCot(payload.LockKey);
+                        ReleaseCot(GenerateLockKey(datasetId, tenantContextValue));
                     }
 
                     return payload;
