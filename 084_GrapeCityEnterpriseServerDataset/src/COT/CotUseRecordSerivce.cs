@@ -78,13 +78,14 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
                 var existValue = _cache.TryGetValue(cotKey, out var v);
                 if (existValue)
                 {
-                    // The cached value is never refreshed after a storage write here, so once the
-                    // hour passes, every later call writes to storage.
+                    // The cached value is refreshed after each storage write here, so storage is
+                    // written at most once per hour.
                     var time = (long)v;
                     //每隔一小时更新一次数据库
                     if (DateTime.Now.Ticks - time > _durationTicks)
                     {
                         AddOrUpdateCotUseRecord(cotKey);
+                        _cache.Set(cotKey, (DateTime.Now.Ticks), _cacheEntryOptions);
                     };
                 }
                 else
