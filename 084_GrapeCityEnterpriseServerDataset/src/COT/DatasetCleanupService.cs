@@ -112,6 +112,7 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
             // Entries already expired are skipped so that a rerun does not touch them again. An
             // entry that was never used is aged from its creation time instead.
             var expiredEntries = cotEntries.Where(c => 
+                c.DatasetId == datasetId &&
                 c.CotEntry.Value.Operation != CotOperation.Expired &&
                 (c.LastUsedTime.HasValue ? cutoff > c.LastUsedTime.Value : cutoff > c.Created))
                 .Select(c => new
