@@ -77,10 +77,10 @@ namespace Grapecity.Enterprise.Server.Dataset.Controllers
         {
             using (var adminSession = session.Impersonate(Users.LocalAdmin))
             {
-                var list = await adminSession.Query<Server.Storage.Document>()
+                var list = await session.Query<Server.Storage.Document>()
                     .Where(item => item.Value.FileExt == DatasetConstants.StreamingDatasetFileExtension || item.Value.FileExt == DatasetConstants.DotStreamingDatasetFileExtension)
                     .Select(item => new { item.AttachmentId, item.Id })
-                    .AsAsync(adminSession)
+                    .AsAsync(session)
                     .ToListAsync();
                 var resultList = new List<StreamingDatasetModel>(list.Count);
                 foreach (var item in list)
@@ -168,6 +168,10 @@ namespace Grapecity.Enterprise.Server.Dataset.Controllers
                     return Json("invalid request model");
                 }
                 insertParam.DatasetId = datasetId;
+                if (insertParam.Columns.Any(c => !dataset.Columns.Any(dc => dc.Name == c)))
+                {
+                    return Json("invalid request model");
+                }
                 // 插入值时，服务器要使用columnName对应的dbColumnName做数据操作
                 insertParam.Columns = insertParam.Columns.Select(c => dataset.Columns.FirstOrDefault(dc => dc.Name == c).DbColumnName).ToList();
                 try
