@@ -113,6 +113,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 using var req = new HttpRequestMessage(HttpMethod.Get, requestUri);
                 req.Headers.Authorization = _authenticationHeaderValue;
                 using var res = await _httpClient.SendAsync(req).ConfigureAwait(false);
+                res.EnsureSuccessStatusCode();
                 var unavailableProviders = await res.Content.ReadAsStringAsync().ConfigureAwait(false);
                 return new JsonResult(new
                 {
