@@ -28,7 +28,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 
             // LeaveOpen keeps the response stream open after dispose, so the caller stays
             // responsible for closing it.
-            _writer = new CsvWriter(new StreamWriter(stream), new CsvConfiguration(CultureInfo.InvariantCulture)
+            _writer = new CsvWriter(new StreamWriter(stream, encoding), new CsvConfiguration(CultureInfo.InvariantCulture)
             {
                 LeaveOpen = true,
                 Encoding = encoding,

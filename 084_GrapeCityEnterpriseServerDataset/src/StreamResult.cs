@@ -27,7 +27,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 {
                     // The writer is never disposed here, leaving the response stream closed only
                     // by the line in the finally block.
-                    var writer = new DataRowWriter(outputStream, Encoding.UTF8);
+                    var writer = new DataRowWriter(outputStream, new UTF8Encoding(false));
                     await writer.WriteAsync(columns, rows);
                 }
                 catch (Exception) { }
