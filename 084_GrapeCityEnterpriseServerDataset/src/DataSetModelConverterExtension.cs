@@ -471,6 +471,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                     ValueType = item.FilterValueDataType,
                     Value = ConvertToFilterViewValue(item.FilterValue),
                     TargetType = item.FilterValue?.TargetType,
+                    Expression = item.FilterExpression,
                     Multivalue = item.Multivalue
                 });
 
@@ -615,7 +616,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             if (dataSetFilterTree.ConditionType == ConditionType.Rule)
             {
                 DataSetFilter filter = dataSetFilterTree;
-                // TargetType and Expression are not copied back into the view on this path.
+                // TargetType is not copied back into the view on this path.
                 return new FilterCondition
                 {
                     ConditionType = dataSetFilterTree.ConditionType,
@@ -624,7 +625,8 @@ namespace Grapecity.Enterprise.Server.Dataset
                     Type = filter.FilterType.ToString(),
                     Operator = filter.Operator,
                     ValueType = filter.FilterValueDataType,
-                    Value = ConvertToFilterViewValue(filter.FilterValue)
+                    Value = ConvertToFilterViewValue(filter.FilterValue),
+                    Expression = filter.FilterExpression
                 };
             }
             else
