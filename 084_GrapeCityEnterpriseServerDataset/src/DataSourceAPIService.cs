@@ -646,7 +646,7 @@ class DataSourceAPIService : IDataSourceAPIService
             }
 
             // 3. update docment and docment extension in one session
-            EndDataSourceExtraction();
+            await EndDataSourceExtraction();
 
             int newVersion = -1;
             try
@@ -718,8 +718,11 @@ class DataSourceAPIService : IDataSourceAPIService
                 dsExtEnv.Value.UseMultiTenant = Utils.ConnectionStringChecker.HasTenantContextTokens(newConnectionString);
                 if (newDsfId != null)
                 {
-                    var newDsfEnv = await session.GetAsync<DataSourceFile>(newDsfId);
-                    dsExtEnv.Value.FileName = newDsfEnv.Value.FileName;
+                    using (var fileSession = sessionFactory.OpenSession(GrapeCity.Enterprise.Storage.Facade.Users.LocalAdmin))
+                    {
+                        var newDsfEnv = await fileSession.GetAsync<DataSourceFile>(newDsfId);
+                        dsExtEnv.Value.FileName = newDsfEnv.Value.FileName;
+                    }
                     // This sets DocId on dsfEnv, the envelope loaded in the LocalAdmin session and
                     // later saved by the user session. It does not set it on the envelope fetched
                     // just above, which only supplies the file name.
