@@ -56,18 +56,21 @@ namespace Grapecity.Enterprise.Server.Dataset
             if (!string.IsNullOrEmpty(dataSourceFileid))
             {
                 //NOTE 每次使用一个新的IStorageSession
-                var storageSession = _serviceProvider.CreateScope().ServiceProvider
-                    .GetRequiredService<IStorageSession>();
-                var file = storageSession.Get<DataSourceFile>(dataSourceFileid);
-
-                // The storage stream is copied fully into memory and closed, so the caller owns a
-                // seekable stream that stays valid after the session.
-                using (var stream = storageSession.GetAttachmentContent(file))
+                using (var scope = _serviceProvider.CreateScope())
                 {
-                    outputStream = new MemoryStream();
-                    stream.CopyTo(outputStream);
-                    // Rewind so readers start from the first byte.
-                    outputStream.Seek(0, SeekOrigin.Begin);
+                    var storageSession = scope.ServiceProvider
+                        .GetRequiredService<IStorageSession>();
+                    var file = storageSession.Get<DataSourceFile>(dataSourceFileid);
+
+                    // The storage stream is copied fully into memory and closed, so the caller owns a
+                    // seekable stream that stays valid after the session.
+                    using (var stream = storageSession.GetAttachmentContent(file))
+                    {
+                        outputStream = new MemoryStream();
+                        stream.CopyTo(outputStream);
+                        // Rewind so readers start from the first byte.
+                        outputStream.Seek(0, SeekOrigin.Begin);
+                    }
                 }
             }
 
