@@ -722,7 +722,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                             tabSchemaDefi.NewTableName = tableName;
                             tableColMap.TryGetValue(tableName, out var dcs);
                             
-                            foreach (DataColumn dc in dcs)
+                            foreach (DataColumn dc in dcs ?? new List<DataColumn>())
                             {
                                 var colSchemaDefi = new ColumnSchemaDefinition();
                                 colSchemaDefi.OriginColumnName = dc.ColumnName;
