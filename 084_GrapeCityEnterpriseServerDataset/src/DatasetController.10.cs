@@ -134,9 +134,8 @@ namespace Grapecity.Enterprise.Server.Dataset
 			}
 			catch
 			{
-				// Any failure reading the data source document gives null, which the caller then
-				// dereferences.
-				return null;
+				// Any failure reading the data source document is passed on to the caller.
+				throw;
 			}
 		}
 
@@ -528,10 +527,9 @@ namespace Grapecity.Enterprise.Server.Dataset
 
 			public void LoadEntity(Entity entity, EntityCollection modelEntities, bool withRelations = false)
 			{
-				// The id is recorded in LoadedScopes only at the end of this method, so an entity
-				// whose relations or lookups lead back to it can be entered again before that
-				// point; the check only stops repeat loads of entities already finished.
-				if (LoadedScopes.Contains(entity.Id))
+				// The id is recorded in LoadedScopes on entry, so an entity whose relations or
+				// lookups lead back to it is not entered again.
+				if (!LoadedScopes.Add(entity.Id))
 					return;
 				Entities.Add(entity);
 				entity.Roles?.ForEach(role =>
@@ -568,8 +566,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 							LoadAttributeReference(reference);
 					}
 				});
-				// Marking the scope only after every role, attribute and parameter is handled
-				// means an entity whose load threw partway is not treated as loaded.
+				// The scope is already recorded on entry, so this add has no further effect.
 				LoadedScopes.Add(entity.Id);
 			}
 		}
