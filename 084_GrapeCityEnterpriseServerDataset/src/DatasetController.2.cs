@@ -555,7 +555,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                     else
                     {
                         // deserialize to get the right value
-                        var deserializeVal = JsonConvert.DeserializeObject(queryPara.Value.ToString());
+                        var deserializeVal = queryPara.Value is null ? null : JsonConvert.DeserializeObject(queryPara.Value.ToString());
 
                         if (deserializeVal is JArray)
                         {
