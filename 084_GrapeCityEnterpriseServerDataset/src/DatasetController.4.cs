@@ -294,7 +294,6 @@ namespace Grapecity.Enterprise.Server.Dataset
                 return new ErrorResult(DatasetPluginErrors.InternalServerError(e.Message));
             }
      
-            if (viewModel.Indexed)
             {
                 // The audit entry takes its id, title and version from the stored envelope. An
                 // empty comment is replaced by a fixed success text.
@@ -314,9 +313,16 @@ namespace Grapecity.Enterprise.Server.Dataset
 
                     AuditLogImpl.AddDocumentAuditLogSync(auditLogService, requestInfo, user);
                 };
-                // The worker receives the new document id and the current user, and the audit
-                // entry for the creation is written through the callback.
-                await taskMgr.RunCotTaskInWorkerAsync(services, documentSession.CurrentUser, docEnv.Id, audit);
+                if (viewModel.Indexed)
+                {
+                    // The worker receives the new document id and the current user, and the audit
+                    // entry for the creation is written through the callback.
+                    await taskMgr.RunCotTaskInWorkerAsync(services, documentSession.CurrentUser, docEnv.Id, audit);
+                }
+                else
+                {
+                    audit(null);
+                }
             }
             return Ok(new { Id = docEnv.Id, Content = viewModel });
         }
@@ -363,9 +369,9 @@ namespace Grapecity.Enterprise.Server.Dataset
             if (await documentSession.Query<Document>().Where(d =>
                 d.Id != param &&
                 d.Value.DocumentType == DatasetConstants.DocumentType &&
-                d.Value.Title.ToLower() == docEnv.Value.Title.ToLower()).AsAsync(documentSession).AnyAsync())
+                d.Value.Title.ToLower() == viewModel.Name.ToLower()).AsAsync(documentSession).AnyAsync())
             {
-                return new ErrorResult(DatasetPluginErrors.DatasetAlreadyExistsError(docEnv.Value.Title));
+                return new ErrorResult(DatasetPluginErrors.DatasetAlreadyExistsError(viewModel.Name));
             }
 
             var datasetDocument = viewModel.ToDataModel();
