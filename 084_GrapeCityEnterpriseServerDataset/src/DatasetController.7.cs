@@ -227,12 +227,13 @@ namespace Grapecity.Enterprise.Server.Dataset
             [FromServices] IMonetDbClusterClient monetDbClusterClient)
         {
             var retry = 0;
+            var executed = false;
             while (retry++ < payload.MaxRetry)
             {
                 try
                 {
                     await monetDbClusterClient.RunDDLCommandAsync(payload.SQL, payload.DbInfo.Convert(), true, HttpContext.RequestAborted);
-
+                    executed = true;
                     break;
                 }
                 catch (Exception ex) when (ex.InnerException is NpgsqlException pgException && pgException.SqlState == "XXSEM")
@@ -244,6 +245,11 @@ namespace Grapecity.Enterprise.Server.Dataset
                     loggerFactory.CreateLogger<DatasetController>().LogError(ex, "execute monetDB query failed");
                     throw;
                 }
+            }
+
+            if (!executed)
+            {
+                throw new InvalidOperationException("execute monetDB query failed: the command was not executed within the retry limit.");
             }
 
             return Ok();
