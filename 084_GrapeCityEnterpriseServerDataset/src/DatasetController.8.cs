@@ -410,6 +410,7 @@ namespace Grapecity.Enterprise.Server.Dataset
         
         [HttpPost]
         [Route("/api/semantic/upload")]
+        [Authorize(Roles = "create-semantic-model")]
         public async Task<IActionResult> Upload(IFormFile file,[FromServices] IStorageSession session)
         {
             if (file == null || file.Length == 0)
