@@ -106,14 +106,18 @@ namespace Grapecity.Enterprise.Server.Dataset
         /// </summary>
         private Stream PostProcessingFileContentStream(ref FileContentContext context)
         {
-            // The using disposes the incoming stream on every path. It also covers the early
-            // return, which hands back that same disposed stream.
+            // The using disposes the incoming stream on every path. The early return hands back
+            // a copy of its content instead.
             using (context.stream)
             {
                 GrapeCity.DataModel.SemanticModeling.SemanticModelDefinition semanticModelDefinition = new GrapeCity.DataModel.SemanticModeling.SemanticModelDefinition();
-                semanticModelDefinition.Load(context.stream);
+                var content = new MemoryStream();
+                context.stream.CopyTo(content);
+                content.Position = 0;
+                semanticModelDefinition.Load(content);
                 if (semanticModelDefinition.Model == null)
                 {
+                    context.stream = new MemoryStream(content.ToArray());
                     return context.stream;
                 }
                 // Only the first data source is checked. First() throws if the view has none.
