@@ -376,7 +376,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                             {
                                 // An empty display name means no mapping back, so the name is left
                                 // as it is.
-                                if (mapping.TableDisplayName == "")
+                                if (string.IsNullOrEmpty(mapping.TableDisplayName))
                                 {
                                     isChange = false;
                                 }
