@@ -106,7 +106,7 @@ namespace Grapecity.Enterprise.Server.Services
             var escapedDatasetId = datasetId?.Replace("'", "''");
             var querySql = $"select * from 'table-{escapedDatasetId}' where insert_time > {expirationTime}";
             if (rowCount > 0) querySql += $" limit {rowCount}";
-            var dataResult = await databaseOperationService.ExecuteQuerySqlAsync(querySql,null);
+            using var dataResult = await databaseOperationService.ExecuteQuerySqlAsync(querySql,null);
             var fields = new List<ColDefinition>();
             for (int i = 0; i < dataResult.FieldCount; i++)
             {
