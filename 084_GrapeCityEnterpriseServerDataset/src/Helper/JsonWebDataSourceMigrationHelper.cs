@@ -349,7 +349,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Helper
                     var usedBaseURI = baseURIWebConfig.BaseURIs.FirstOrDefault(b => b.Name == e.BaseURIName);
                     // An endpoint whose BaseURIName matches no base address gets an empty base URL
                     // and empty header text. Only its own parameters can then match.
-                    var mixHeaders = GetMixHeaders(e.Headers?.ToList(), usedBaseURI?.Headers?.ToList());
+                    var mixHeaders = GetMixHeaders(e.Headers?.ToList() ?? new List<WebConfigHeader>(), usedBaseURI?.Headers?.ToList());
                     var baseUriMixHeadersText = usedBaseURI != null ? JsonConvert.SerializeObject(mixHeaders) : "";
                     var baseURL = usedBaseURI != null ? usedBaseURI.URI : "";
                     var endpointText = JsonConvert.SerializeObject(e);
