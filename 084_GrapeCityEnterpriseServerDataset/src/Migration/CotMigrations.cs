@@ -162,7 +162,19 @@ namespace Grapecity.Enterprise.Server.Dataset.Migration
                     // succeeds.
                     _initializationStatusService.AddOrUpdate(MigrationKey, new Dictionary<string, string> { ["percent"] = $"{i}/{indexedDocumentsList.Count}" });
 
-                    MigrateSingleDocument(storageSession, document, payloadDetail);
+                    try
+                    {
+                        MigrateSingleDocument(storageSession, document, payloadDetail);
+                    }
+                    catch (Exception e)
+                    {
+                        _logger.LogError(e, "COT document migration failed.");
+                        EndCotTask(payloadDetail, new CotWorkerResponseDetail
+                        {
+                            Succeeded = false,
+                            ErrorMessage = e.Message
+                        });
+                    }
                 }
 
                 _logger.LogInformation("COT migration finished.");
@@ -316,8 +328,13 @@ namespace Grapecity.Enterprise.Server.Dataset.Migration
                 catch (Exception e)
                 {
                     _logger.LogError(e, "COT table creation failed.");
-                    // If dropping or creating the table fails, this document is abandoned without
-                    // calling EndTask, and the loop continues with the next document.
+                    EndCotTask(payloadDetail, new CotWorkerResponseDetail
+                    {
+                        Succeeded = false,
+                        ErrorMessage = e.Message
+                    });
+                    // If dropping or creating the table fails, this document is ended as failed,
+                    // and the loop continues with the next document.
                     return;
                 }
 
