@@ -141,7 +141,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 
             if (innerException != null)
             {
-                foreach (var key in innerException.Data)
+                foreach (var key in innerException.Data.Keys)
                 {
                     var keyString = key.ToString();
                     var value = innerException.Data[key];
