@@ -35,8 +35,10 @@ internal class RowCollectionEnumerable : IEnumerable<IEnumerable<object>>, IDisp
         // The flag makes repeated Dispose calls release the cleanup handle only once.
         if (!_disposed)
         {
-            (_iterator as IDisposable)?.Dispose();
-            _resourceCleanUp?.Release();
+            if (_iterator is IDisposable disposableIterator)
+                disposableIterator.Dispose();
+            else
+                _resourceCleanUp?.Release();
 
             _disposed = true;
         }
