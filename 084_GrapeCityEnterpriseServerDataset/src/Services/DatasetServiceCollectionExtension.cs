@@ -166,6 +166,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
 
                 docEnv.Value.Title = document.Name;
                 docEnv.Value.Meta = $"{DatasetConstants.Meta_SupportIncrementalUpdate}={supportIncreUpdate};";
+                docEnv.Value.FileExt = document.Indexed ? DatasetConstants.FileExtensionWithCOT : DatasetConstants.FileExtension;
 
                 var attachmentId = session.UploadAttachment<Storage.Document, DataSetDocument>(document);
                 docEnv = await session.UpdateAsync(docEnv, attachmentId, comment);
@@ -206,6 +207,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
                     // taken from the previous row.
                     var isMultiTenant = await session.Query<DataSource>().AsAsync(session).AnyAsync(ds => dataSourceIds.Contains(ds.Value.DocId) && ds.Value.UseMultiTenant);
                     value.IsMultiTenant = isMultiTenant;
+                    value.Indexed = document.Indexed;
                     dataset.Value.SupportIncreUpdate = supportIncreUpdate;
                     dataset.Value.TenantContextProperties = string.Join(";", tenantContextProperties);
                     dataset.Value.HasContextualFilters = new ContextualFilterDetector().HasContextualFilters(document);
@@ -313,7 +315,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
                         {
                             if (!parameterValues.Any(v => v.Name.Equals(runtimeParameter.Name, StringComparison.OrdinalIgnoreCase)))
                             {
-                                var dsDocParameter = dsDocParameters.FirstOrDefault(q => q.Name == runtimeParameter.Name);
+                                var dsDocParameter = dsDocParameters?.FirstOrDefault(q => q.Name == runtimeParameter.Name);
 
                                 // Without a document definition the runtime value is passed
                                 // through unconverted.
