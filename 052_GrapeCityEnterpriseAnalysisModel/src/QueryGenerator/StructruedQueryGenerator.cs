@@ -405,13 +405,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.QueryGenerator
             }
 
             float floatValue;
-            if (float.TryParse(data, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out floatValue))
+            if (float.TryParse(data, NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out floatValue))
             {
                 return DataType.Double;
             }
 
             decimal decimalValue;
-            if (decimal.TryParse(data, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out decimalValue))
+            if (decimal.TryParse(data, NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out decimalValue))
             {
                 return DataType.Decimal;
             }
