@@ -179,6 +179,26 @@ namespace Analysis.Tests
         }
 
         [Fact]
+        public void PostgresDialect_LocalEntityWithNoRows_RunsOnPostgres()
+        {
+            var syntax = SyntaxProviderFactory.GetSyntaxProvider("postgres");
+            var generator = syntax.LocalEntityGenerator;
+            var entity = new LocalEntityImpl
+            {
+                Id = "empty_budget",
+                Binding = "packet2",
+                Attributes = new List<ILocalAttribute> { new LocalAttributeImpl { Name = "Region", Binding = "region", CLRDataTypeName = "System.String" } }
+            };
+            var packet = new LocalDataPacketImpl { Id = "packet2", EntityId = "empty_budget", Data = new string[0][] };
+
+            using var connection = new NpgsqlConnection(_connectionString);
+            connection.Open();
+            using var command = new NpgsqlCommand(generator.PretreatmentSql(new[] { entity }, new[] { packet }) + generator.QueryTextSql(entity), connection);
+            using var reader = command.ExecuteReader();
+            Assert.False(reader.Read());
+        }
+
+        [Fact]
         public void SyntaxProviderFactory_UnknownProvider_IsNotSupported()
         {
             var error = Assert.Throws<NotSupportedException>(() => SyntaxProviderFactory.GetSyntaxProvider("Paradox"));

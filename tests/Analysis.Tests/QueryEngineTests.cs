@@ -118,6 +118,20 @@ namespace Analysis.Tests
         }
 
         [Fact]
+        public void DqlQuery_OrderedByMeasureThenDimension_KeepsTheSortListOrder()
+        {
+            // The measure is listed first in ORDER BY, though the tree meets the city first.
+            var statement = QueryParser.ParseQuery(
+                "FROM [sales] SELECT [shops].[city], Sum([sales].[amount]) AS total " +
+                "GROUP BY [shops].[city] ORDER BY Sum([sales].[amount]) DESC, [shops].[city]",
+                AttributeMode.TableAttribute).Single();
+
+            var result = new QueryModelActuator(_context).BuildQueryModel(statement);
+
+            Assert.Equal(new[] { ("Oslo", 18m), ("Bergen", 13m) }, Query(result.Query).Select(r => ((string)r[0], Convert.ToDecimal(r[1]))));
+        }
+
+        [Fact]
         public void DqlQuery_WithoutFrom_IsRejected()
         {
             // The parser recovers past text that starts no statement, and a script with no
