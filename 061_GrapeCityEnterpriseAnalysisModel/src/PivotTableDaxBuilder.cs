@@ -66,9 +66,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
       // first value at index 6.
       var dimensionAndOrderCount = (_model.Dimensions?.Count() ?? 0) * 2;
 
-      // Values take precedence: CalcValues are counted only when Values is null, not when it is
-      // empty.
-      var valueCount = _model.Values?.Count() ?? _model.CalcValues?.Count() ?? 0;
+      // Values and calculated values are both counted; the calculated value columns follow the
+      // value columns.
+      var valueCount = (_model.Values?.Count() ?? 0) + (_model.CalcValues?.Count() ?? 0);
       var dimensionAndOrderAndValueCount = dimensionAndOrderCount + valueCount;
       // Keeps only the value columns after the dimension block; with 3 dimensions and 2 values
       // this gives indexes 6 and 7.
@@ -85,7 +85,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 
     private bool NeedtoAddFilterReader()
     {
-      var valueAncCalcValueCount = _model.Values?.Count() ?? _model.CalcValues?.Count() ?? 0;
+      var valueAncCalcValueCount = (_model.Values?.Count() ?? 0) + (_model.CalcValues?.Count() ?? 0);
 
       // The null-check condition below is the exact opposite on NeedMemoryFilter, so at most one
       // of the two applies.
@@ -99,7 +99,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 
     private bool NeedtoAddCheckNullCondition()
     {
-      var valueAncCalcValueCount = _model.Values?.Count() ?? _model.CalcValues?.Count() ?? 0;
+      var valueAncCalcValueCount = (_model.Values?.Count() ?? 0) + (_model.CalcValues?.Count() ?? 0);
       var NeedtoAddCheckNullCondition = _modelContext != null && !_provider.NeedMemoryFilter() && !_includeAllDimensions && valueAncCalcValueCount > 0;
       return NeedtoAddCheckNullCondition;
     }
