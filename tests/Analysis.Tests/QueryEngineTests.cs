@@ -21,7 +21,7 @@ namespace Analysis.Tests
     /// DQL text (058) and pivot query tables run by the execution engine (059) over a model of two
     /// PostgreSQL tables joined by a relation.
     /// </summary>
-    public class QueryEngineTests : IDisposable
+    public partial class QueryEngineTests : IDisposable
     {
         private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres";
         private readonly string _database = "query_engine_tests_" + Guid.NewGuid().ToString("N");

@@ -1,0 +1,31 @@
+using System;
+using System.Linq;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.ExecutionEngine;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine;
+using GrapeCity.Enterprise.AnalysisService.Facade;
+using Xunit;
+
+namespace Analysis.Tests
+{
+    /// <summary>Issue 70's mends of the JSON engine (060), run by the execution engine (059) on the model of <see cref="QueryEngineTests"/>.</summary>
+    public partial class QueryEngineTests
+    {
+        [Fact]
+        public void PivotQuery_PercentageRankDividedByCity_RunsFromZeroToOneInEachCity()
+        {
+            const string sum = "{ \"aggregationType\": \"sum\", \"column\": { \"tableName\": \"sales\", \"columnId\": \"amount\" } }";
+            const string city = "{ \"tableName\": \"shops\", \"columnId\": \"city\" }";
+            var json =
+                "{ \"pivots\": [ { \"id\": \"p1\", \"dimensions\": [ { \"column\": " + city + " }, { \"column\": { \"tableName\": \"shops\", \"columnId\": \"id\" } } ]," +
+                "  \"values\": [ " + sum + " ], \"calcValues\": [ { \"type\": \"rank\", \"value\": " + sum + ", \"divideBy\": { \"type\": \"partition\", \"columns\": [ " + city + " ] }," +
+                "  \"options\": { \"order\": \"descending\", \"treatDuplicateAs\": \"Competition\", \"usePercentage\": true } } ] } ], \"tables\": [] }";
+            var pivot = new JsonQueryModelBuilder(_context).Build(json, new ExtensionInfo()).Single();
+
+            var result = new QueryModelActuator(_context).BuildQueryModel(pivot.Table);
+
+            // City, its order, shop, its order, the sum, the percentage rank: Oslo's two shops give 0 and 1, Bergen's one shop no value.
+            var rows = Query(result.Query, result.Parameters).Select(r => ((string)r[0], r[5] is DBNull ? (double?)null : Convert.ToDouble(r[5]))).OrderBy(r => r);
+            Assert.Equal(new[] { ("Bergen", (double?)null), ("Oslo", 0d), ("Oslo", 1d) }, rows);
+        }
+    }
+}
