@@ -46,7 +46,8 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.ALIAnalyticDBMySql
                 sql.Append($"{Environment.NewLine} ORDER BY {orderSql} ");
             }
 
-            sql.Append($"{Environment.NewLine} LIMIT {limit}");
+            // A null limit takes every row: MySQL has no OFFSET without LIMIT.
+            sql.Append($"{Environment.NewLine} LIMIT {limit ?? long.MaxValue}");
             sql.AppendLine();
             if (offset.HasValue)
             {
