@@ -27,9 +27,10 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.BigQuery
         {
             var text = new StringBuilder();
             text.Append(query.Query);
-            // No separator is added, so the query text must end in whitespace or LIMIT will join
-            // onto its last token. The sortColumns argument is never read.
-            text.Append($"LIMIT {limit}");
+            // LIMIT goes on a new line after the query text; a null limit takes every row, as
+            // BigQuery has no OFFSET without LIMIT. The sortColumns argument is never read.
+            text.AppendLine();
+            text.Append($"LIMIT {limit ?? long.MaxValue}");
             text.AppendLine();
             if (offset != null)
                 text.Append($"OFFSET {offset}");
