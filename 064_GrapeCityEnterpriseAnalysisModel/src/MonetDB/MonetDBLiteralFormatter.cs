@@ -11,7 +11,9 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.MonetDB
     {
         protected override string FormatInteger(object value)
         {
-            return String.Format("CAST({0} AS INT)", value);
+            // Values beyond the int range are cast to BIGINT, which holds them.
+            var number = Convert.ToDecimal(value, System.Globalization.CultureInfo.InvariantCulture);
+            return String.Format(number > int.MaxValue || number < int.MinValue ? "CAST({0} AS BIGINT)" : "CAST({0} AS INT)", value);
         }
 
         protected override string FormatString(string value)
@@ -25,7 +27,7 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.MonetDB
             // Milliseconds are written only when non-zero, so whole-second values keep the shorter
             // form.
             return String.Format("TIMESTAMP '{0}'",
-                value.ToString(value.Millisecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff"));
+                value.ToString(value.Millisecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 }
