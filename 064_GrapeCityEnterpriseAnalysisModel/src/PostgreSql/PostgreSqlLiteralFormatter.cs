@@ -28,8 +28,8 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.PostgreSql
         protected override string FormatDateTime(DateTime value)
         {
             // Milliseconds are written only when non-zero, e.g. TIMESTAMP '2024-03-05 09:07:00' or
-            // '...09:07:00.250'. ToString uses the current culture for separators.
-            return string.Format("TIMESTAMP '{0}'", value.ToString(value.Millisecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff"));
+            // '...09:07:00.250', in the invariant culture's calendar and separators.
+            return string.Format("TIMESTAMP '{0}'", value.ToString(value.Millisecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 }
