@@ -15,7 +15,7 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.WebJson
         {
             // Milliseconds are written only when non-zero, so whole-second values keep the shorter
             // literal.
-            return $"TIMESTAMP '{value.ToString(value.Millisecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff")}'";
+            return $"TIMESTAMP '{value.ToString(value.Millisecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture)}'";
         }
     }
 }
