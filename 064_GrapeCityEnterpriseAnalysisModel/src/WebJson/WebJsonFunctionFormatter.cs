@@ -42,11 +42,10 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.WebJson
                 case "YEAR":
                     return $"(YEAR( {endDate} ) - YEAR ( {startDate} ))";
                 case "QUARTER":
-                    // Quarters are counted from the month difference divided by 3, so Jan to Jun
-                    // gives 5 / 3.
-                    return $"((((YEAR( {endDate} ) - YEAR( {startDate} )) * 12) + MONTH ( {endDate} ) - MONTH ( {startDate} )) / 3)";
+                    // Counts quarter boundaries crossed: Jan (Q1) to Jun (Q2) gives 1.
+                    return $"(((YEAR( {endDate} ) - YEAR( {startDate} )) * 4) + QUARTER ( {endDate} ) - QUARTER ( {startDate} ))";
                 case "MONTH":
-                    return $"((YEAR ( {endDate} ) - YEAR ( {startDate} )) * 12) + MONTH ( {endDate} ) - MONTH ( {startDate} )";
+                    return $"(((YEAR ( {endDate} ) - YEAR ( {startDate} )) * 12) + MONTH ( {endDate} ) - MONTH ( {startDate} ))";
                 case "WEEK":
                     // Sub-month units are measured from epoch seconds, e.g. a 172800 second gap
                     // divided by 86400 gives 2 days.
