@@ -44,7 +44,7 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.PostgreSql
                     // quarters.
                     return string.Format("(((EXTRACT( YEAR FROM {0} ) - EXTRACT( YEAR FROM {1} )) * 4) + EXTRACT(QUARTER FROM {0} ) - EXTRACT(QUARTER FROM {1} ))", endDate, startDate);
                 case "MONTH":
-                    return string.Format("((EXTRACT( YEAR FROM {0} ) - EXTRACT( YEAR FROM {1} )) * 12) + EXTRACT(MONTH FROM {0} ) - EXTRACT(MONTH FROM {1} )", endDate, startDate);
+                    return string.Format("(((EXTRACT( YEAR FROM {0} ) - EXTRACT( YEAR FROM {1} )) * 12) + EXTRACT(MONTH FROM {0} ) - EXTRACT(MONTH FROM {1} ))", endDate, startDate);
                 case "WEEK":
                     // Whole units come from seconds between the dates: 10 days is 864000 s /
                     // 604800, cast to INT.
