@@ -44,8 +44,8 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.SqlServer
 
     protected override void GenerateTypeMapping()
     {
-      // Strings are capped at 100 characters and doubles are stored with 10 decimal places.
-      this._typeMapping.Add("System.String", "NVARCHAR(100)");
+      // Strings are unbounded and doubles are stored with 10 decimal places.
+      this._typeMapping.Add("System.String", "NVARCHAR(MAX)");
       this._typeMapping.Add("System.DateTime", "DATETIME2");
       this._typeMapping.Add("System.Double", "DECIMAL(18,10)");
       this._typeMapping.Add("System.Int16", "SMALLINT");
