@@ -89,7 +89,7 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.SqLite
 
         protected override string FormatDayOfISOWeek(string date)
         {
-            return string.Format("(STRFTIME('%w', {0}))", date);
+            return FormatDayOfWeek(date);
         }
 
         /// <summary>The ISO week: the day of the year of the week's Thursday, in sevens, rounded up.</summary>
