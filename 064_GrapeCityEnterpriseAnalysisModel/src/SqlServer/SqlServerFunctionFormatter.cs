@@ -75,7 +75,7 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.SqlServer
 
         protected override string FormatDayOfISOWeek(string date)
         {
-            return string.Format("(DATEPART(WEEKDAY, {0})-1)", date);
+            return FormatDayOfWeek(date);
         }
 
         protected override string FormatISOWeek(string date) => string.Format("(DATEPART(ISO_WEEK from {0}))", date);
