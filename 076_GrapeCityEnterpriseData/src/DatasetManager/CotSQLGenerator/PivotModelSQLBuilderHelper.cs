@@ -467,7 +467,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                 // Items that are not of type Filter are treated as nested trees.
                 itemWhere.Add(ParseWhere(item as FilterTree));
             }
-            return "(" + string.Join($" {logicalType} ", itemWhere) + ")";
+            return "(" + string.Join($" {logicalType} ", itemWhere.Where(w => !string.IsNullOrEmpty(w))) + ")";
         }
 
         /// <summary>
