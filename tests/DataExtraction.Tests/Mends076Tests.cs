@@ -120,6 +120,31 @@ namespace DataExtraction.Tests
         }
 
         /// <summary>
+        /// A Float constant filter translated on a server whose culture writes a decimal comma
+        /// (ContextualFilterSQLTranslator).
+        /// </summary>
+        [Fact]
+        public void Float_constant_filter_is_written_with_a_decimal_point_under_a_comma_culture()
+        {
+            WithSales(cs =>
+            {
+                var culture = System.Globalization.CultureInfo.CurrentCulture;
+                string where;
+                try
+                {
+                    System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                    where = new ContextualFilterSQLTranslator(IndexedDataset("amount", "Float", ">", 6.5), null, null).BuildFilterSQL();
+                }
+                finally
+                {
+                    System.Globalization.CultureInfo.CurrentCulture = culture;
+                }
+
+                Assert.Equal(new[] { "10", "7" }, Run(cs, "select amount from sales where " + where));
+            });
+        }
+
+        /// <summary>
         /// A SQL expression field using a parameter whose name holds an underscore
         /// (DatasetModelValidators).
         /// </summary>
