@@ -325,7 +325,7 @@ public class MySqlExtractor : DataExtractorBase
             for (int i = 0; i < fieldCount; i++)
             {
                 if (values[i] != null && values[i] != DBNull.Value)
-                    writer.Write(values[i] is string s ? EscapeBulkText(s) : FormatBulkValue(values[i].GetType(), values[i]));
+                    writer.Write(values[i] is string s ? EscapeBulkText(s) : Convert.ToString(FormatBulkValue(values[i].GetType(), values[i]), CultureInfo.InvariantCulture));
                 else
                     writer.Write(@"\N");
                 writer.Write(fieldTerminator);
