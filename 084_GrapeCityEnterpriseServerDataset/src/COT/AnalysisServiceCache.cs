@@ -59,9 +59,9 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
             }
             using MD5 md5 = MD5.Create();
             var extensionInfoToByteArray = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(extensionInfo));
-            // The 16 digest bytes are read back as UTF-8 text. This string is only compared for
+            // The 16 digest bytes are encoded as Base64 text. This string is only compared for
             // equality within this cache.
-            return Encoding.UTF8.GetString(md5.ComputeHash(extensionInfoToByteArray));
+            return System.Convert.ToBase64String(md5.ComputeHash(extensionInfoToByteArray));
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace Grapecity.Enterprise.Server.Dataset.COT
             using (MD5 md5 = MD5.Create())
             {
                 var byteArray = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(queryModel));
-                fingerprint = Encoding.UTF8.GetString(md5.ComputeHash(byteArray));
+                fingerprint = System.Convert.ToBase64String(md5.ComputeHash(byteArray));
             }
             // Ids are restored in the same pivot-then-table order they were collected in, so each
             // one goes back to its own object.
