@@ -49,9 +49,9 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.PushDataset
             using (var md5 = MD5.Create())
             {
                 var extensionInfoBytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(extensionInfo));
-                // The raw digest bytes are decoded as UTF-8 text rather than hex, so the string
-                // can hold replacement characters; equal input still gives equal output.
-                return Encoding.UTF8.GetString(md5.ComputeHash(extensionInfoBytes));
+                // The raw digest bytes are encoded as Base64 text, so distinct digests give
+                // distinct strings.
+                return Convert.ToBase64String(md5.ComputeHash(extensionInfoBytes));
             }
         }
 
@@ -84,7 +84,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.PushDataset
             using (var md5 = MD5.Create())
             {
                 var queryModelBytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(queryModel));
-                queryModelHash = Encoding.UTF8.GetString(md5.ComputeHash(queryModelBytes));
+                queryModelHash = Convert.ToBase64String(md5.ComputeHash(queryModelBytes));
             }
 
             int j = 0;
