@@ -28,8 +28,8 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT
         public string UserContextValues { get; }
         public string OrganizationContextValues { get; }
         /// <summary>
-        /// Null context arrays join to an empty string, the same as empty arrays; ["a,b"] and
-        /// ["a","b"] also give the same value.
+        /// Null context arrays serialize to the same empty list as empty arrays; ["a,b"] and
+        /// ["a","b"] give different values.
         /// </summary>
         public COTAnalysisResultCacheKey(string datasetId, string cotId, long dataVersion, AggregationModel queryModel, IReadOnlyDictionary<string, object> extensionInfo, string[] userContextValues, string[] organizationContextValue)
         {
@@ -38,8 +38,8 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT
             DataVersion = dataVersion;
             QueryHash = ComputeQueryModelHash(queryModel);
             ExtensionHash = ComputeExtensionHash(extensionInfo);
-            UserContextValues = string.Join(",", userContextValues ?? Array.Empty<string>());
-            OrganizationContextValues = string.Join(",", organizationContextValue ?? Array.Empty<string>());
+            UserContextValues = JsonConvert.SerializeObject(userContextValues ?? Array.Empty<string>());
+            OrganizationContextValues = JsonConvert.SerializeObject(organizationContextValue ?? Array.Empty<string>());
         }
 
         /// <summary>
