@@ -33,8 +33,8 @@ internal readonly struct ModelXAnalysisResultCacheKey
         ModelDocumentId = modelDocumentId;
         QueryHash = ComputeQueryModelHash(queryModel);
         ExtensionHash = ComputeExtensionHash(extensionInfo);
-        UserContextValues = string.Join(",", userContextValues ?? new string[0]);
-        OrganizationContextValues = string.Join(",", organizationContextValue ?? new string[0]);
+        UserContextValues = JsonConvert.SerializeObject(userContextValues ?? new string[0]);
+        OrganizationContextValues = JsonConvert.SerializeObject(organizationContextValue ?? new string[0]);
     }
 
     /// <summary>
