@@ -39,7 +39,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.Query
             ParameterHash = ComputeParameterHash(runtimeParameters);
             // A null array and an empty array both become the same string, so they map to the same key.
             UserContextValues = JsonConvert.SerializeObject(userContextValues ?? Array.Empty<string>());
-            OrganizationContextValues = string.Join(",", organizationContextValues ?? Array.Empty<string>());
+            OrganizationContextValues = JsonConvert.SerializeObject(organizationContextValues ?? Array.Empty<string>());
             // Options enter the key as their JSON form, so property order and values both matter.
             Options = options != null ? JsonConvert.SerializeObject(options) : string.Empty;
         }
