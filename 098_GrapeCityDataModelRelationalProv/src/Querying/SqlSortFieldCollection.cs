@@ -2,10 +2,11 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
 {
   using System.Collections;
   using System.Collections.Generic;
+  using System.Linq;
 
   /// <summary>
-  /// Sort fields keyed by sort position; positions may have gaps, and enumeration order is not
-  /// guaranteed to follow them.
+  /// Sort fields keyed by sort position; positions may have gaps, and enumeration follows the
+  /// position.
   /// </summary>
   internal class SqlSortFieldCollection : IEnumerable
   {
@@ -38,7 +39,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
 
     public IEnumerator GetEnumerator()
     {
-      return _collection.Values.GetEnumerator();
+      return _collection.OrderBy(pair => pair.Key).Select(pair => pair.Value).GetEnumerator();
     }
 
     public int IndexOf(SqlSortField value)

@@ -581,8 +581,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
 			if (!tableTree._suppressSortFieldProcessing)
 			{
 				SortExpression sortExpression = queryTree.Sorting.Find(treeExpression);
-				// Insert at the query's index assumes earlier sort fields are already present;
-				// Insert throws if the index is beyond the current count.
+				// Kept at the query's index; the collection enumerates by that position.
 				if (sortExpression != null)
 					tableTree._sortFields.Insert(queryTree.Sorting.IndexOf(sortExpression), 
 						new SqlSortField(tableTreeField, sortExpression.Direction));
