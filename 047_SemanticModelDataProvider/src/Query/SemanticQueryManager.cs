@@ -661,13 +661,13 @@ namespace SemanticModelDataProvider.Query
                 return DataType.Integer;
 
             float doubleValue;
-            // AllowDecimalPoint alone permits no sign and no thousands separator, so "-1.5" fails
-            // both this parse and the Decimal parse and falls through to the later checks.
-            if (float.TryParse(parsingText, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out doubleValue))
+            // A leading sign and a decimal point are allowed, so "-1.5" is Float; thousands
+            // separators are not.
+            if (float.TryParse(parsingText, NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out doubleValue))
                 return DataType.Float;
 
             decimal decimalValue;
-            if (decimal.TryParse(parsingText, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out decimalValue))
+            if (decimal.TryParse(parsingText, NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out decimalValue))
                 return DataType.Decimal;
 
             bool booleanValue;
