@@ -474,7 +474,7 @@ public class MySqlExtractor : DataExtractorBase
         command.CommandText = $"SELECT {MappingTableColumn_DatabaseTableName} "
                               + $"FROM {QuoteIdentifier(MappingTableName)} "
                               + $"WHERE {MappingTableColumn_SchemaName} LIKE @p1";
-        command.Parameters.AddWithValue("@p1","Extracted" + datasourceId + "%");
+        command.Parameters.AddWithValue("@p1","Extracted" + datasourceId + "V%");
         using MySqlDataReader reader = command.ExecuteReader();
         var result = new List<string>();
         while (reader.Read())
