@@ -313,9 +313,9 @@ public class OracleExtractor : DataExtractorBase
                 OracleCommand tCmd = tConn.CreateCommand();
                 tCmd.CommandText = selectTableNames;
                 tCmd.BindByName = true;
-                // The trailing % makes LIKE match every version of this data source; the id is not
-                // escaped, so % or _ in it widens the match.
-                tCmd.Parameters.Add("p5", "Extracted" + datasourceId + "%");
+                // "V%" makes LIKE match every version of this data source and no other id that
+                // starts with this one; the id is not escaped, so % or _ in it widens the match.
+                tCmd.Parameters.Add("p5", "Extracted" + datasourceId + "V%");
                 using (var dataReader = tCmd.ExecuteReader())
                 {
                     while (dataReader.Read())
