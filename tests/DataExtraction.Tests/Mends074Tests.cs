@@ -91,6 +91,24 @@ namespace DataExtraction.Tests
         }
 
         [Fact]
+        public void Dropping_a_data_source_keeps_the_data_of_an_id_it_is_a_prefix_of()
+        {
+            WithDatabase(target =>
+            {
+                using (var source = new MySqlConnection(target))
+                {
+                    source.Open();
+                    Exec(source, "create table src(id int); insert into src values (1)");
+                    new MySqlExtractor(null).ExtractData(target, "ds1", 1, new[] { Source(source, "select id from src") });
+                    new MySqlExtractor(null).ExtractData(target, "ds12", 1, new[] { Source(source, "select id from src") });
+                }
+
+                new MySqlExtractor(null).DropExtractedData(target, "ds1");
+                Assert.Single(ExtractedRows(target));
+            });
+        }
+
+        [Fact]
         public void Unsigned_bigint_values_above_the_signed_range_are_extracted_unchanged()
         {
             WithDatabase(target =>
