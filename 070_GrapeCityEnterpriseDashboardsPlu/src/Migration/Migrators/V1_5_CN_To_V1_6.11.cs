@@ -14,7 +14,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
         private void MoveCollectionResizeInfoOut(dynamic? pivotSetting, JArray? fixedColumnsWidthInfo)
         {
             var fieldGroups = JsonHelper.GetPropertyValue(pivotSetting, "collection.groups");
-            for (int i = 0; i < fieldGroups.Count; i++)
+            for (int i = 0; fieldGroups != null && i < fieldGroups.Count; i++)
             {
                 var field = fieldGroups[i];
                 var options = JsonHelper.GetPropertyValue(field, "options");
