@@ -101,7 +101,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
                         rendererOptions.Remove("renderSetting");
                         rendererOptions.Add("renderSetting", "imageUrl");
                         var widgetGroups = JsonHelper.GetPropertyValue(pivotSetting, "collection.groups");
-                        foreach (var group in widgetGroups)
+                        foreach (var group in widgetGroups ?? new JArray())
                         {
                             var roles = group["roles"];
                             ChangePivotSettingOptions(roles   , roleToOptionKeys, rendererOptions);
