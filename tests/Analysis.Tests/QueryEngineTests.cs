@@ -21,7 +21,7 @@ namespace Analysis.Tests
     /// DQL text (058) and pivot query tables run by the execution engine (059) over a model of two
     /// PostgreSQL tables joined by a relation.
     /// </summary>
-    public class QueryEngineTests : IDisposable
+    public partial class QueryEngineTests : IDisposable
     {
         private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres";
         private readonly string _database = "query_engine_tests_" + Guid.NewGuid().ToString("N");
@@ -115,6 +115,20 @@ namespace Analysis.Tests
             actuator.SetGlobalFilter(ExpressionItem.CreateBinaryOperator("<>", new ExpressionItem("shops.city", ExpressionType.Attribute), new ExpressionItem("Bergen", ExpressionType.Constant)), null);
             result = actuator.BuildQueryModel(QueryParser.ParseQuery("FROM [sales] SELECT Sum([amount]) AS total").Single());
             Assert.Equal(18m, Convert.ToDecimal(Query(result.Query).Single()[0]));
+        }
+
+        [Fact]
+        public void DqlQuery_OrderedByMeasureThenDimension_KeepsTheSortListOrder()
+        {
+            // The measure is listed first in ORDER BY, though the tree meets the city first.
+            var statement = QueryParser.ParseQuery(
+                "FROM [sales] SELECT [shops].[city], Sum([sales].[amount]) AS total " +
+                "GROUP BY [shops].[city] ORDER BY Sum([sales].[amount]) DESC, [shops].[city]",
+                AttributeMode.TableAttribute).Single();
+
+            var result = new QueryModelActuator(_context).BuildQueryModel(statement);
+
+            Assert.Equal(new[] { ("Oslo", 18m), ("Bergen", 13m) }, Query(result.Query).Select(r => ((string)r[0], Convert.ToDecimal(r[1]))));
         }
 
         [Fact]

@@ -46,7 +46,8 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.ALIAnalyticDBMySql
                 sql.Append($"{Environment.NewLine} ORDER BY {orderSql} ");
             }
 
-            sql.Append($"{Environment.NewLine} LIMIT {limit}");
+            // A null limit takes every row: MySQL has no OFFSET without LIMIT.
+            sql.Append($"{Environment.NewLine} LIMIT {limit ?? long.MaxValue}");
             sql.AppendLine();
             if (offset.HasValue)
             {
@@ -73,8 +74,16 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.ALIAnalyticDBMySql
             switch (functionName.ToLower())
             {
                 case "sum":
-                    // A sum is always reported as long, and an average as double, whatever the
-                    // column's own type.
+                    // A sum is reported as decimal for a decimal column, as double for a
+                    // floating-point column and as long otherwise; an average is always double.
+                    if (code == typeof(decimal))
+                    {
+                        return typeof(decimal);
+                    }
+                    if (code == typeof(double) || code == typeof(float))
+                    {
+                        return typeof(double);
+                    }
                     return typeof(long);
                 case "avg":
                     return typeof(double);

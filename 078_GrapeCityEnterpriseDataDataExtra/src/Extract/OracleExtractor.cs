@@ -97,6 +97,7 @@ public class OracleExtractor : DataExtractorBase
             {
                 command.CommandText =
                     $"CREATE TABLE {QuoteIdentifier(MappingTableName)} ({MappingTableColumn_SchemaName} VARCHAR2(50), {MappingTableColumn_FileTableName} VARCHAR2(50), {MappingTableColumn_DatabaseTableName} VARCHAR2(30))";
+                command.Parameters.Clear();
                 command.ExecuteNonQuery();
             }
         }
@@ -268,8 +269,11 @@ public class OracleExtractor : DataExtractorBase
 
         // Array binding sends every buffered row in one round trip; each parameter's Value must be
         // an array of exactly this length, so all rows are read into memory first.
-        command.ArrayBindCount = rows.Count;
-        command.ExecuteNonQuery();
+        if (rows.Count > 0)
+        {
+            command.ArrayBindCount = rows.Count;
+            command.ExecuteNonQuery();
+        }
     }
 
 
@@ -309,9 +313,9 @@ public class OracleExtractor : DataExtractorBase
                 OracleCommand tCmd = tConn.CreateCommand();
                 tCmd.CommandText = selectTableNames;
                 tCmd.BindByName = true;
-                // The trailing % makes LIKE match every version of this data source; the id is not
-                // escaped, so % or _ in it widens the match.
-                tCmd.Parameters.Add("p5", "Extracted" + datasourceId + "%");
+                // "V%" makes LIKE match every version of this data source and no other id that
+                // starts with this one; the id is not escaped, so % or _ in it widens the match.
+                tCmd.Parameters.Add("p5", "Extracted" + datasourceId + "V%");
                 using (var dataReader = tCmd.ExecuteReader())
                 {
                     while (dataReader.Read())

@@ -28,8 +28,8 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT
         public string UserContextValues { get; }
         public string OrganizationContextValues { get; }
         /// <summary>
-        /// Null context arrays join to an empty string, the same as empty arrays; ["a,b"] and
-        /// ["a","b"] also give the same value.
+        /// Null context arrays serialize to the same empty list as empty arrays; ["a,b"] and
+        /// ["a","b"] give different values.
         /// </summary>
         public COTAnalysisResultCacheKey(string datasetId, string cotId, long dataVersion, AggregationModel queryModel, IReadOnlyDictionary<string, object> extensionInfo, string[] userContextValues, string[] organizationContextValue)
         {
@@ -38,8 +38,8 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT
             DataVersion = dataVersion;
             QueryHash = ComputeQueryModelHash(queryModel);
             ExtensionHash = ComputeExtensionHash(extensionInfo);
-            UserContextValues = string.Join(",", userContextValues ?? Array.Empty<string>());
-            OrganizationContextValues = string.Join(",", organizationContextValue ?? Array.Empty<string>());
+            UserContextValues = JsonConvert.SerializeObject(userContextValues ?? Array.Empty<string>());
+            OrganizationContextValues = JsonConvert.SerializeObject(organizationContextValue ?? Array.Empty<string>());
         }
 
         /// <summary>
@@ -58,9 +58,9 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT
                 // Serialisation follows the dictionary's enumeration order, so equal contents
                 // enumerated in a different order hash differently.
                 byte[] data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(extensionInfo));
-                // The digest bytes are decoded as UTF-8 text, so it is compared only as a key
+                // The digest bytes are encoded as Base64 text, so it is compared only as a key
                 // value and never parsed back.
-                return Encoding.UTF8.GetString(md5Hash.ComputeHash(data));
+                return Convert.ToBase64String(md5Hash.ComputeHash(data));
             }
         }
 
@@ -96,7 +96,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Analyzer.COT
             using (MD5 md5Hash = MD5.Create())
             {
                 byte[] data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(queryModel));
-                modelHash = Encoding.UTF8.GetString(md5Hash.ComputeHash(data));
+                modelHash = Convert.ToBase64String(md5Hash.ComputeHash(data));
             }
 
             // Ids are restored in the order they were collected, pivots first and then tables, so
