@@ -69,7 +69,17 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
             // The returned dictionary is discarded. The call is kept because it throws when a
             // referenced data source is missing, denied or unreadable, so the query never starts
             // in that case.
-            await GetReferenceDatasourceDocumentsAsync(datasetDoc, exec);
+            try
+            {
+                await GetReferenceDatasourceDocumentsAsync(datasetDoc, exec);
+            }
+            finally
+            {
+                if (!ReferenceEquals(exec, info.Session))
+                {
+                    (exec as IDisposable)?.Dispose();
+                }
+            }
 
             // Missing user-input values fall back to defaults only when MissParameterHandle is
             // Default. Otherwise a missing value throws.
