@@ -140,7 +140,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services.Interactions
                     // With up to five restrictions, the schema is fetched once per restriction and
                     // the results are merged. With more restrictions, or none, all columns are
                     // fetched once and filtered in memory.
-                    if (restrictions != null && restrictions.Length <= 5)
+                    if (restrictions != null && restrictions.Length > 0 && restrictions.Length <= 5)
                     {
                         columnDataTable = GetSchemaWithRestrictions(
                             (restriction) => ((IGetUnifiedSchema)connection).GetSchema("columns", new string?[] { null, restriction.schema, restriction.table, null }),
