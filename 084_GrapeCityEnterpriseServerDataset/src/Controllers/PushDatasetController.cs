@@ -228,8 +228,9 @@ namespace Grapecity.Enterprise.Server.Dataset.Controllers
                 if (dbColumn != null)
                 {
                     clearDataParam.ColumnName = dbColumn.DbColumnName;
-                    clearDataParam.Value = PushDatasetDataTypeHelper.ConvertValue(clearDataParam.Value, dbColumn.Type);
                 }
+                // A column that is not defined keeps its name, and its value is quoted as text.
+                clearDataParam.Value = PushDatasetDataTypeHelper.ConvertValue(clearDataParam.Value, dbColumn?.Type ?? "String");
             }
             var whereClause = PushDatasetSqlBuilder.BuildWhereClause(clearDataParam);
             try

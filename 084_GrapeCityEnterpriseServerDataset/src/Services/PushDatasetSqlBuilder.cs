@@ -123,6 +123,8 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
                 return $"where {QuoteFiledName(clearDataParam.ColumnName)} is null";
             }
 
+            // The option was checked by ClearDataParam.IsValid and the value was turned into a SQL
+            // literal by PushDatasetDataTypeHelper.ConvertValue in the controller.
             return $"where {QuoteFiledName(clearDataParam.ColumnName)} {(clearDataParam.Option)} {clearDataParam.Value}";
         }
 
