@@ -62,9 +62,9 @@ namespace GrapeCity.Enterprise.Server.Semantic.Management.Controls.ModelEditorIm
         // to provide support for more complex keys e.g. GetUserValue(@"tenant:" + GetUserValue(bla))  
         public static string GetUserContextKey(FunctionNode function)
         {
-            // If the function is not GetUserValue itself, this looks through its arguments for the
-            // first GetUserValue or GetUserValues call.
-            if (!IsGetUserValueFunction(function))
+            // If the function is not GetUserValue or GetUserValues itself, this looks through its
+            // arguments for the first GetUserValue or GetUserValues call.
+            if (!IsGetUserValueFunction(function) && function.FunctionName != "GetUserValues")
             {
                 function = GetUserValueFunction(function);
             }
