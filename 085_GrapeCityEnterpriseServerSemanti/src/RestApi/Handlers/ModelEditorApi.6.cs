@@ -33,7 +33,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
         /// </summary>
         static EntityContract GetEntity(Entity entity, RelationalDataSourceView dataSourceView)
         {
-            LogicalTable logicalTable = dataSourceView.Tables.Find(entity.Binding.Name) as LogicalTable;
+            LogicalTable logicalTable = entity.Binding == null ? null : dataSourceView.Tables.Find(entity.Binding.Name) as LogicalTable;
             return new EntityContract()
             {
                 Id = entity.Id,
