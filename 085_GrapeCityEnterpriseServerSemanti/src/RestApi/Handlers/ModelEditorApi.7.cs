@@ -306,6 +306,12 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
                 }
                 return result;
             }
+
+            public override bool Equals(object obj)
+            {
+                var other = obj as LookupItem;
+                return other != null && IsSpecial == other.IsSpecial && Equals(Value, other.Value);
+            }
         }
 
         /// <summary>
