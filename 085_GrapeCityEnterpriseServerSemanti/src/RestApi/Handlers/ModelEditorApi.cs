@@ -49,13 +49,14 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
                     SR.Exception_AttributeNameIsRequiredAndShouldNotContainSpecialCharacters, "name");
 
             var entity = semanticModel.FindItem<Entity>(entityId);
-            // The duplicate check is done once before the loop. All attributes created in the loop
-            // share this one checked name.
-            if (entity.Attributes.Find(name) != null)
+            // The duplicate check is done once before the loop. At most one pair may match, so the
+            // loop creates at most one attribute with this checked name.
+            if (entity.Attributes.Find(name) != null ||
+                bindings.Split(':').Count(p => _bindingPathRegex.IsMatch(p)) > 1)
                 throw new Exception(SR.Exception_AttributeNameIsNotUnique);
 
             var result = new List<Guid>();
-            // Each ':'-separated pair becomes one new attribute, and every one gets the same name
+            // The matching ':'-separated pair becomes one new attribute with the given name
             // and description. Pairs that do not match the binding pattern are skipped. If none
             // match, the result is empty, but the model is still marked changed.
             var pairs = bindings.Split(':');
@@ -76,8 +77,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
                 if (relatedRolesIds.Length == 1 && string.IsNullOrEmpty(relatedRolesIds[0]))
                     relatedRolesIds = new string[0];
 
-                // A fresh id is made for each pair, so one call can return several ids, in pair
-                // order.
+                // A fresh id is made for the matching pair and returned in the result.
                 var attributeIdValue = Guid.NewGuid();
                 // InsertAttribute returns the model to use from here on, so the variable is
                 // reassigned before the next pair is processed.
@@ -187,13 +187,13 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
                         attribute.Description = description;
 
                         UpdateModel(semanticModel);
+                        isChangedFlag = true;
                     }
                     else
                     {
-                        // The method returns true only on this path, where the expression, name
-                        // and description all equal the stored values. Every other path returns
-                        // false.
-                        isChangedFlag = true;
+                        // The expression, name and description all equal the stored values, so
+                        // nothing changed.
+                        isChangedFlag = false;
                     }
 
                     return isChangedFlag;
@@ -231,6 +231,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
 
             this._modelDraftStorage.SetModelChanged(id, this._session);
 
+            isChangedFlag = true;
             return isChangedFlag;
         }
 
