@@ -261,7 +261,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.Validation.Validators
 				{
 					// Any GetUserValue call with no user context is fatal; one error is enough, so
 					// the loop stops.
-					if ( _userKeysResolver.IsEmpty )
+					if ( _userKeysResolver == null || _userKeysResolver.IsEmpty )
 					{
 						result.HasFatalErrors = true;
 						result.Errors.Add( SR.ModelValidator_NoUserContext );
