@@ -79,9 +79,9 @@ namespace Grapecity.Enterprise.LongRunningTask {
             // Any non-202 answer is handed back as is; a LRTStatusLocation header marks an instant
             // result that can still be verified.
             if(response.StatusCode != HttpStatusCode.Accepted) {
-                // The header value is relative, so new Uri(string) on it can throw.
+                // The header value is relative, so it is resolved against the request URI.
                 return response.Headers.TryGetValues("LRTStatusLocation", out var values)
-                    ? new LRTResult(response, new Uri(values.First()))
+                    ? new LRTResult(response, new Uri(requestMessage.RequestUri, values.First()))
                     : new LRTResult(response, null);
             }
 
