@@ -744,8 +744,7 @@ class ClientBusActor : BaseBusActor
 
     /// <summary>
     /// Cleans up after a query completes normally: the callback is unregistered so a later cancel
-    /// cannot fire it. Only queries bound to a recipient are found here, because the search goes
-    /// through _serverRequestRoute.
+    /// cannot fire it. The query is dropped from its node binding, if any, and from the cancel map.
     /// </summary>
     private void RestoreRequest(string queryId)
     {
@@ -753,15 +752,32 @@ class ClientBusActor : BaseBusActor
         {
             if (route.Value.Remove(queryId))
             {
-                if (_requestCancelMap.Remove(queryId, out var value))
-                {
-                    var (source, token) = value;
-                    token.Unregister();
-                    source.Dispose();
-                    token.Dispose();
-                }
-                return;
+                break;
             }
+        }
+
+        if (_requestCancelMap.Remove(queryId, out var value))
+        {
+            var (source, token) = value;
+            token.Unregister();
+            source.Dispose();
+            token.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Runs SaveRequest on the actor thread, for use after an await, where the continuation runs
+    /// on another thread.
+    /// </summary>
+    private async Task SaveRequestOnActorAsync(IActorRef self, string queryId, CancellationTokenSource tokenSource, Action cancelCallback, IActorRef recipient, CancellationToken cancellationToken)
+    {
+        var result = await self.Ask<RetryActionCompleteMessage>(new RetryActionMessage
+        {
+            Action = () => SaveRequest(queryId, tokenSource, cancelCallback, recipient)
+        }, cancellationToken).ConfigureAwait(false);
+        if (result.Exception != null)
+        {
+            throw result.Exception;
         }
     }
 
@@ -1097,12 +1113,12 @@ class ClientBusActor : BaseBusActor
         // Reached when the node is remote, or local but unable to read the file. The earlier probe
         // was already restored in its finally, so the same query id can be saved again.
         var transportCts = new CancellationTokenSource();
-        SaveRequest(server_queryId, transportCts, () =>
-        {
-            return;
-        }, recipient);
         try
         {
+            await SaveRequestOnActorAsync(self, server_queryId, transportCts, () =>
+            {
+                return;
+            }, recipient, tokenWrapper.SystemToken).ConfigureAwait(false);
             var transportId = CreateQueryId();
             //remoting via akka stream
             var remoteFiles = await context.PushFilesTo(recipient, transportId, msg.FilePaths, tokenWrapper.SystemToken)
@@ -1274,10 +1290,10 @@ class ClientBusActor : BaseBusActor
                 try
                 {
                     var innerCts = new CancellationTokenSource();
-                    SaveRequest(server_queryId, innerCts, () =>
+                    await SaveRequestOnActorAsync(self, server_queryId, innerCts, () =>
                     {
                         return;
-                    }, null);
+                    }, null, tokenWrapper.SystemToken).ConfigureAwait(false);
                     await result.ConfirmClient.Confirm(innerCts.Token).ConfigureAwait(false);
                 }
                 catch (Exception ex)
