@@ -5,7 +5,7 @@ using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Models;
 namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Internal.Writers
 {
     /// <summary>
-    /// Writes 8-byte row ids. A null gets a single byte and breaks the fixed width.
+    /// Writes 8-byte row ids. A null gets the 8-byte nil value to keep the fixed width.
     /// </summary>
     internal class RowIdWriter : IColumnWriter
     {
@@ -14,7 +14,7 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Internal.Writers
             if(value == null || value == DBNull.Value)
             {
                 // null is not allowed!
-                binaryWriter.Write((byte)0x80);
+                binaryWriter.Write(long.MinValue);
             }
             else if(value is long)
             {
