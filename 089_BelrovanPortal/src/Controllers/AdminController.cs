@@ -61,7 +61,7 @@ namespace Belrovan.Portal.Controllers
             ViewBag.ShowSysConfig = string.Equals(showSyConfig, "true", StringComparison.OrdinalIgnoreCase);
             ViewBag.AllowEditPersonalInformation = portalSettings.AllowEditPersonalInformation;
             ViewBag.AllowEditPersonalTheme = portalSettings.AllowEditPersonalTheme;
-            ViewBag.HideWelcomeScreen = hideWelcomeScreen.GetValueOrDefault(false);
+            ViewBag.HideWelcomeScreen = hideWelcomeScreen ?? portalSettings.HideWelcomeScreen;
             ViewBag.WCAGCompatibility = portalSettings.WCAGCompatibility;
             ViewBag.AutoDismissNotifications = portalSettings.AutoDismissNotifications;
             ViewBag.DurationOfNotifications = portalSettings.DurationOfNotifications;
