@@ -308,6 +308,7 @@ namespace Grapecity.Enterprise.Server.Portal
         DarkForest,
         Green,
         WarmLight,
+        MinimalBlue,
     }
 
     /// <summary>
