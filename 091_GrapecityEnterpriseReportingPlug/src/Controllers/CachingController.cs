@@ -33,7 +33,7 @@ namespace Grapecity.Enterprise.Reporting.Plugin.Controllers
         public IActionResult GetCacheValue([FromServices] IFennetixDistributedCacheService cacheService,[FromServices]IConfiguration settings, [FromRoute]string cacheKey)
         {
             var systemCachingSettings = Belrovan.Server.Controllers.Utils.ReadSystemCachingSettings(settings);
-            // A null system setting counts as disabled here, unlike in the settings endpoints.
+            // A null system setting counts as disabled here, as in the settings endpoints.
             if (systemCachingSettings != null && systemCachingSettings.Enabled)
             {
                 var resultBytes = cacheService.Get(cacheKey);
@@ -83,9 +83,9 @@ namespace Grapecity.Enterprise.Reporting.Plugin.Controllers
             }
 
             SystemCachingSettings systemCachingSettings = Belrovan.Server.Controllers.Utils.ReadSystemCachingSettings(settings);
-            // If caching is disabled system-wide, the report gets fixed settings and its meta is
-            // never read.
-            if (systemCachingSettings != null && !systemCachingSettings.Enabled)
+            // If caching is disabled or not configured system-wide, the report gets fixed settings
+            // and its meta is never read.
+            if (systemCachingSettings == null || !systemCachingSettings.Enabled)
             {
                 return Ok(ReportCachingSettings.MakeUnchangeableCachingSettings());
             }
@@ -156,8 +156,8 @@ namespace Grapecity.Enterprise.Reporting.Plugin.Controllers
             }
 
             SystemCachingSettings systemCachingSettings = Belrovan.Server.Controllers.Utils.ReadSystemCachingSettings(settings);
-            // Changes are refused while caching is disabled system-wide.
-            if (systemCachingSettings != null && !systemCachingSettings.Enabled)
+            // Changes are refused while caching is disabled or not configured system-wide.
+            if (systemCachingSettings == null || !systemCachingSettings.Enabled)
             {
                 return BadRequest();
             }
