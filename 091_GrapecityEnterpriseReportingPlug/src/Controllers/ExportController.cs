@@ -134,12 +134,12 @@ namespace Grapecity.Enterprise.Reporting.Plugin.Controllers
                 if (!string.IsNullOrEmpty(reportDocument.Meta))
                 {
                     var json = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, object>>(reportDocument.Meta);
-                    if (json.ContainsKey(CachingController.CachingSettingsKey))
+                    if (cachingSettings != null && json.ContainsKey(CachingController.CachingSettingsKey))
                     {
                         var storedSettings = System.Text.Json.JsonSerializer.Deserialize<CachingPayload>(json[CachingController.CachingSettingsKey].ToString());
                         // cachingSettings is only assigned when the configuration value is
-                        // non-blank, so this line depends on the system caching settings being
-                        // configured whenever a report stores its own caching settings.
+                        // non-blank, so stored report caching settings are only used when the
+                        // system caching settings are configured.
                         reportCachingSettings = new ReportCachingSettings(storedSettings, cachingSettings.AllowUserToChangeExpiry, cachingSettings.AllowUserToChangeType, cachingSettings.Enabled);
                     }
                 }
@@ -256,7 +256,7 @@ namespace Grapecity.Enterprise.Reporting.Plugin.Controllers
                 if (!string.IsNullOrEmpty(reportDocument.Meta))
                 {
                     var json = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, object>>(reportDocument.Meta);
-                    if (json.ContainsKey(CachingController.CachingSettingsKey))
+                    if (cachingSettings != null && json.ContainsKey(CachingController.CachingSettingsKey))
                     {
                         var storedSettings = System.Text.Json.JsonSerializer.Deserialize<CachingPayload>(json[CachingController.CachingSettingsKey].ToString());
                         reportCachingSettings = new ReportCachingSettings(storedSettings, cachingSettings.AllowUserToChangeExpiry, cachingSettings.AllowUserToChangeType, cachingSettings.Enabled);
