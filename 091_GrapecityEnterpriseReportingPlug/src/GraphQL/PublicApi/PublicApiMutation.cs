@@ -129,13 +129,19 @@ namespace Grapecity.Enterprise.Reporting.Plugin.GraphQL.PublicApi
                      var renderPayload = renderPayloadDTO.Parse();
 
                      var httoLoopback = context.GetQueryContext().Services.GetService(typeof(IHttpLoopback2)) as IHttpLoopback2;
-                     // This call bypasses RedirectToInternalApi, so a failed render surfaces as a
-                     // missing Location header instead of the internal error message.
+                     // This call bypasses RedirectToInternalApi, so a failed render is turned into
+                     // the internal error message here before the Location header is read.
                      var innerResponse = await httoLoopback.SendAsync(
                          new HttpRequestMessage(HttpMethod.Post, $"api/reporting/reports/{PathSegment(reportId)}/render?snapshotOnly=true")
                          {
                              Content = new StringContent(JsonSerializer.Serialize<RenderPayload>(renderPayload), Encoding.UTF8, "application/json"),
                          }, HttpCompletionOption.ResponseContentRead);
+                     if (!innerResponse.IsSuccessStatusCode)
+                     {
+                         var innerContent = await innerResponse.Content.ReadAsStringAsync();
+                         var ex = JsonSerializer.Deserialize<ReportingPluginExceptionDTO>(innerContent, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+                         throw new ExecutionError(ex?.ToString() ?? innerResponse.ReasonPhrase);
+                     }
                      // The internal render endpoint reports the new document through the Location
                      // header; the id is its last path part, so "api/reporting/session/abc" yields
                      // "abc". A response without a Location header throws here.
@@ -160,7 +166,7 @@ namespace Grapecity.Enterprise.Reporting.Plugin.GraphQL.PublicApi
                      // type as the render payloads; only its interactive actions and settings are
                      // passed on.
                      var renderPayloadDTO = context.GetArgument<RenderPayloadInputDTO>("renderPayload");
-                     var renderPayload = renderPayloadDTO.Parse();
+                     var renderPayload = renderPayloadDTO?.Parse();
 
                      var httpLoopback = context.GetQueryContext().Services.GetService(typeof(IHttpLoopback2)) as IHttpLoopback2;
                      // The document id serves both as the session path segment and as the
@@ -169,8 +175,8 @@ namespace Grapecity.Enterprise.Reporting.Plugin.GraphQL.PublicApi
                          new RenderSnapshotPayload()
                          {
                              ResourceRootURI = documentId,
-                             InteractiveActions = renderPayload.InteractiveActions,
-                             Settings = renderPayload.Settings,
+                             InteractiveActions = renderPayload?.InteractiveActions,
+                             Settings = renderPayload?.Settings,
                          });
 
                      return Result;
