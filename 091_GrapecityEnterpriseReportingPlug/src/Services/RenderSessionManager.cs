@@ -65,9 +65,15 @@ namespace Grapecity.Enterprise.Reporting.Plugin.Services
             _timer.Enabled = false;
             try
             {
-                // Expiry is measured from the file's last access time, not from LastRequest, so
-                // sessions whose files were never written are judged by FileInfo's fallback time.
-                RemoveSessions(view => view.StoreFile.LastAccessTime < DateTime.Now.AddHours(-_temporaryExpirationPeriod));
+                // Expiry is measured from the file's last access time; a session whose file has
+                // not been written yet is measured from its last request instead.
+                RemoveSessions(view =>
+                {
+                    view.StoreFile.Refresh();
+                    return view.StoreFile.Exists
+                        ? view.StoreFile.LastAccessTime < DateTime.Now.AddHours(-_temporaryExpirationPeriod)
+                        : view.LastRequest < DateTime.UtcNow.AddHours(-_temporaryExpirationPeriod);
+                });
                 Clean();
             }
             finally
