@@ -153,6 +153,7 @@ namespace Grapecity.Enterprise.Scheduler.Common.Tools
 		{
 			if (_baseDictionary.TryGetValue(key, out var removed)) {
 				removed.ChangeExpirationPeriod(expirationPeriod);
+				_expirationCheckTimer.Change(TimeSpan.Zero, ExpirationCheckTimerPeriod);
 				return true;
 			}
 			return false;
