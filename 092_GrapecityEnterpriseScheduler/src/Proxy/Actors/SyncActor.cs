@@ -694,19 +694,22 @@ internal class SyncActor : Akka.Actor.ReceiveActor
 
         public void Add(NeedAckMessage message)
         {
-            if (_map.ContainsKey(message.ID))
+            lock (_map)
             {
-                throw new ArgumentException($"ID {message.ID} has been registered");
-            }
+                if (_map.ContainsKey(message.ID))
+                {
+                    throw new ArgumentException($"ID {message.ID} has been registered");
+                }
 
-            var package = new AckPackage
-            {
-                ID = message.ID,
-                Message = message,
-                Start = DateTime.Now
-            };
-            _map[message.ID] = package;
-            _packages.Add(package);
+                var package = new AckPackage
+                {
+                    ID = message.ID,
+                    Message = message,
+                    Start = DateTime.Now
+                };
+                _map[message.ID] = package;
+                _packages.Add(package);
+            }
         }
 
         /// <summary>
@@ -716,12 +719,15 @@ internal class SyncActor : Akka.Actor.ReceiveActor
         {
             if (!string.IsNullOrEmpty(id))
             {
-                if (_map.TryGetValue(id, out var package))
+                lock (_map)
                 {
-                    if (!package.Complete.HasValue)
+                    if (_map.TryGetValue(id, out var package))
                     {
-                        package.Complete = DateTime.Now;
-                        package.Message = null;
+                        if (!package.Complete.HasValue)
+                        {
+                            package.Complete = DateTime.Now;
+                            package.Message = null;
+                        }
                     }
                 }
             }
@@ -729,8 +735,12 @@ internal class SyncActor : Akka.Actor.ReceiveActor
 
         public IEnumerable<AckPackage> GetNonCompletes()
         {
-            return _packages
-                .Where(p => !p.Complete.HasValue);
+            lock (_map)
+            {
+                return _packages
+                    .Where(p => !p.Complete.HasValue)
+                    .ToList();
+            }
         }
     }
 }
