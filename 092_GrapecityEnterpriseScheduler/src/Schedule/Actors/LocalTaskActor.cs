@@ -114,8 +114,8 @@ namespace Grapecity.Enterprise.Scheduler.Schedule.Actors
                 // until in-flight work drains.
                 if (_dispatchMap.Count == 0)
                 {
-                    // This overwrites any earlier timer without cancelling it, so an older
-                    // repeating timer can keep firing.
+                    // Any earlier timer is cancelled before it is replaced.
+                    _stopSelfTask?.Cancel();
                     _stopSelfTask = Context.System.Scheduler
                         .ScheduleTellRepeatedlyCancelable(ScheduleConstants.DefaultTimeout, ScheduleConstants.DefaultTimeout, Self, new StopSelfMessage(), ActorRefs.NoSender);
                 }
@@ -146,14 +146,18 @@ namespace Grapecity.Enterprise.Scheduler.Schedule.Actors
                             // The task is stashed until the parent answers with
                             // GetAvailableProxyAckMessage; the ack is matched back to the task by
                             // task ID.
+                            // A duplicate task ID while the first request is still waiting for a
+                            // proxy is answered with a failure and no proxy is requested.
+                            if (!_stashTasks.TryAdd(task.ID, task))
+                            {
+                                Sender.Tell(task.CreateFailResponse(new TaskError { Message = $"Task {task.ID} is already waiting for a proxy" }));
+                                break;
+                            }
                             Context.Parent.Tell(new GetAvailableProxyMessage
                             {
                                 TaskID = task.ID,
                                 Type = task.Type
                             });
-                            // Add throws on a duplicate task ID while the first request is still
-                            // waiting for a proxy.
-                            _stashTasks.Add(task.ID, task);
                             break;
                         }
                         default:
@@ -171,7 +175,7 @@ namespace Grapecity.Enterprise.Scheduler.Schedule.Actors
 
             // The guard drops acks for tasks no longer stashed, so late or duplicate acks are
             // ignored. If the task type's registry was removed in the meantime, the task is
-            // dropped without a response.
+            // reported to the parent as failed and the proxy is returned.
             Receive<GetAvailableProxyAckMessage>(p => _stashTasks.ContainsKey(p.TaskID), ack =>
             {
                 if (_stashTasks.Remove(ack.TaskID, out var task) && _dispatchMap.TryGetValue(task.Type, out var tr))
@@ -200,6 +204,21 @@ namespace Grapecity.Enterprise.Scheduler.Schedule.Actors
                         _proxyActorMap.Add(actor, ack.Proxy);
                         actor.Tell(new RunTaskMessage { Task = task });
                     }
+                }
+                else if (task != null)
+                {
+                    if (!ack.Proxy.IsNobody())
+                    {
+                        Context.Parent.Tell(new ProxyDispatchActor.ReturnProxyMessage
+                        {
+                            Proxy = ack.Proxy
+                        });
+                    }
+
+                    Context.Parent.Tell(new CompleteTaskMessage
+                    {
+                        Result = task.CreateFailResponse(new TaskError { Message = $"No processing service was found for {task.Type} task" })
+                    });
                 }
             });
 
