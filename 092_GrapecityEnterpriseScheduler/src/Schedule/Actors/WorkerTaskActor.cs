@@ -132,6 +132,7 @@ internal class WorkerTaskActor: ReceiveActor
                 // The actor stops only after a DefaultTimeout with no processors. The message
                 // repeats until the actor stops or a processor is added, and StopSelfMessage still
                 // waits for running and stashed tasks to drain.
+                _stopSelfTask?.Cancel();
                 _stopSelfTask = Context.System.Scheduler
                     .ScheduleTellRepeatedlyCancelable(ScheduleConstants.DefaultTimeout, ScheduleConstants.DefaultTimeout, Self, new StopSelfMessage(), ActorRefs.NoSender);
             }
