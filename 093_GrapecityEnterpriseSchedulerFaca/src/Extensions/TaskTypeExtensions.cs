@@ -3,6 +3,7 @@ namespace Grapecity.Enterprise.Scheduler.Facade.Extensions
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;
+    using System.Diagnostics;
     using System.Linq;
     using System.Reflection;
     using System.Threading;
@@ -19,8 +20,8 @@ namespace Grapecity.Enterprise.Scheduler.Facade.Extensions
         /// </summary>
         public static IReadOnlyDictionary<string, TaskType> RegisterTaskType()
         {
-            // The scan runs at most once. The flag is set before scanning and never reset, so a
-            // scan that fails or finds nothing is not repeated.
+            // The scan runs at most once. The flag is set before scanning and is reset only when
+            // the scan fails, so a scan that finds nothing is not repeated.
             if (_map.IsEmpty)
             {
                 lock (_map)
@@ -33,7 +34,7 @@ namespace Grapecity.Enterprise.Scheduler.Facade.Extensions
                             // inherited ones included, are taken. That property's getter supplies
                             // the instance.
                             var types = from domainAssembly in AppDomain.CurrentDomain.GetAssemblies()
-                                        from assemblyType in domainAssembly.GetTypes()
+                                        from assemblyType in GetLoadableTypes(domainAssembly)
                                         where typeof(TaskType).IsAssignableFrom(assemblyType)
                                         select (tp: assemblyType, pi: assemblyType.GetProperty("Instance", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)) into a
                                         where a.pi != default
@@ -41,19 +42,44 @@ namespace Grapecity.Enterprise.Scheduler.Facade.Extensions
 
                             foreach (var type in types)
                             {
-                                var taskType = type!();
+                                TaskType taskType;
+                                try
+                                {
+                                    taskType = type!();
+                                }
+                                catch (Exception ex)
+                                {
+                                    Trace.TraceError(ex.ToString());
+                                    continue;
+                                }
 
                                 // Keyed by UniqueType. A later type with the same key is dropped.
                                 _map.TryAdd(taskType.UniqueType, taskType);
                             }
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            Trace.TraceError(ex.ToString());
+                            Interlocked.Exchange(ref _state, 0);
+                        }
                     }
                 }
             }
 
             // Returns the live dictionary rather than a copy.
             return _map;
+        }
+
+        private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                return ex.Types.OfType<Type>();
+            }
         }
     }
 }
