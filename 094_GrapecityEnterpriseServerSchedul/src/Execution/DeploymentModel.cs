@@ -90,9 +90,9 @@ namespace Grapecity.Enterprise.Server.Scheduler.Execution
             {
                 Name = nameof(JobStatus.Running);
                 Field<JobStatusEnum>(nameof(JobStatus.Running.Status), resolve: context => 3);
-                // Exposes the source's Status as RunStatus, since the Status field name is taken
-                // by the enumeration value.
-                Field<StringGraphType>(nameof(JobStatus.Running.RunStatus), resolve: context => context.Source.Status);
+                // Exposes the source's RunStatus text as its own field, since the Status field name
+                // is taken by the enumeration value.
+                Field<StringGraphType>(nameof(JobStatus.Running.RunStatus), resolve: context => context.Source.RunStatus);
                 Field<IntGraphType>(nameof(JobStatus.Running.CompletionPercent), resolve: context => context.Source.CompletionPercent);
                 Interface<JobStatusInterface>();
                 IsTypeOf = obj => obj is JobStatus.Running;
