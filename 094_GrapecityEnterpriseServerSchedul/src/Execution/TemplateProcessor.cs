@@ -13,7 +13,7 @@ namespace Grapecity.Enterprise.Server.Scheduler.Execution
         /// of "&amp;" so that already HTML-encoded templates still match. For example,
         /// "&amp;amp;{Date:d}" gives marker "Date" and format "d".
         /// </summary>
-        private static readonly Regex _matchMarker = new Regex("&(amp;)?(?<marker>[\\w]+)|&(amp;)?{(?<marker>[\\w]+)(:(?<format>[^}]+))?}",
+        private static readonly Regex _matchMarker = new Regex("&(amp;)?{(?<marker>[\\w]+)(:(?<format>[^}]+))?}|&(amp;)?(?<marker>[\\w]+)",
                                                                RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         public static String Process(String template, IDictionary<String, Object> markers, CultureInfo culture, Boolean detectUrl = false)
@@ -32,9 +32,10 @@ namespace Grapecity.Enterprise.Server.Scheduler.Execution
                     if (markers.ContainsKey(markerName))
                     {
                         Object obj = markers[markerName];
-                        // With detectUrl on, an absolute-URI string becomes a link. The same
+                        // With detectUrl on, an absolute http, https or mailto URI string becomes a link. The same
                         // encoded text is used for both the href and the visible text.
-                        if (detectUrl && (obj is String) && Uri.TryCreate(obj as String, UriKind.Absolute, out Uri uri))
+                        if (detectUrl && (obj is String) && Uri.TryCreate(obj as String, UriKind.Absolute, out Uri uri)
+                            && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps || uri.Scheme == Uri.UriSchemeMailto))
                         {
                             String encodedUrl = WebUtility.HtmlEncode((String)obj);
                             return $"<a href=\"{encodedUrl}\">{encodedUrl}</a>";
