@@ -32,6 +32,8 @@ namespace Belrovan.Scheduler.Service
                 // cancel the token so a pending console read returns and the loop below can exit.
                 var runTask = host.RunAsync(tokenSource.Token).ContinueWith(t =>
                 {
+                    if (t.IsFaulted)
+                        Log.Fatal(t.Exception!.GetBaseException(), "Host terminated unexpectedly");
                     if (!tokenSource.IsCancellationRequested)
                         tokenSource.Cancel();
                 });
