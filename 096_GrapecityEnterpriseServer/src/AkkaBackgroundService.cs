@@ -130,9 +130,10 @@ namespace Grapecity.Enterprise.Server
 
 		public void Restart()
 		{
-			// StopAkka is not awaited, so StartAkka can begin before the old system has finished
+			// StopAkka is waited on, so StartAkka begins only after the old system has finished
 			// terminating.
-			StopAkka();
+			StopAkka().GetAwaiter().GetResult();
+			ActorSys = null;
 			StartAkka();
 		}
 
