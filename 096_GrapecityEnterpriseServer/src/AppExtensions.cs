@@ -488,6 +488,11 @@ namespace Grapecity.Enterprise.Server
                             var sb = new StringBuilder();
                             sb.Append(context.Request.PathBase);
                             sb.Append(context.Request.Path);
+                            var redirectPath = sb.ToString();
+                            if (redirectPath.StartsWith("//") || redirectPath.StartsWith("/\\"))
+                            {
+                                sb.Clear().Append('/').Append(redirectPath.TrimStart('/', '\\'));
+                            }
                             // Removes the authToken pair from the query so the redirected URL can
                             // be bookmarked. Example: "?a=1&authToken=x" becomes "?a=1",
                             // "?authToken=x&a=1" becomes "?a=1", and "?authToken=x" becomes "",
