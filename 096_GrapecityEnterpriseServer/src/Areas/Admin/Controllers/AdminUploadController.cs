@@ -32,7 +32,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
 
         private static readonly StringComparer _nameComparer = StringComparer.InvariantCultureIgnoreCase;
         private static List<string> OverwritePolicyList = new List<string> { "overwrite", "keepboth" };
-        private static string TempFolderPath;
+        private string TempFolderPath;
 
         public AdminUploadController(ILicensedPlugins plugins,IConfiguration configuration)
         {
@@ -54,7 +54,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
                
             }
 
-            TempFolderPath = Path.Combine(tempPath, new Guid().ToString());
+            TempFolderPath = Path.Combine(tempPath, Guid.NewGuid().ToString());
         }
 
         #endregion
