@@ -660,6 +660,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
                     // the request's correlation data.
                     logContext?.Dispose();
                     logContext = null;
+                    t.GetAwaiter().GetResult();
                 }, sessionId);
 
             return null;
