@@ -222,7 +222,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
             }
             catch (Exception ex)
             {
-                return ErrorResult(100101, ex.Message, ex);
+                return ErrorResult(100101, ex.Message);
             }
         }
 
@@ -315,7 +315,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
             }
             catch (Exception ex)
             {
-                return ErrorResult( 100101, ex.Message, ex);
+                return ErrorResult( 100101, ex.Message);
             }
         }
 
