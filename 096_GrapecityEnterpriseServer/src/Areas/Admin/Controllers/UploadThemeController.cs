@@ -57,7 +57,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
                     p.Value.PluginVersion,
                     p.Value.DisplayName,
                     Variables = p.Value.GetVariables(),
-                    OutOfDate = productVersion != null && new Version(p.Value.PluginVersion) > productVersion
+                    OutOfDate = productVersion != null && new Version(p.Value.PluginVersion) < productVersion
                 }).
                 ToList();
             return Json(themes);
@@ -302,6 +302,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
                         // A finished context is reused and set back to Running; its earlier error
                         // code and error context stay on it until FailUpdate overwrites them.
                         context.State = UpdateThemeState.Running;
+                        context.TaskCompleted = false;
                     } else
                     {
                         context = new UpdateThemeContext()
@@ -323,6 +324,12 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
                     // context stays removable by the query endpoint.
                     task.ContinueWith(t =>
                     {
+                        if (t.IsFaulted)
+                        {
+                            context.State = UpdateThemeState.Fail;
+                            context.ErrorCode = 100019;
+                            context.ErrorContext = new { t.Exception.GetBaseException().Message };
+                        }
                         context.TaskCompleted = true;
                         uploadCustomThemeService.Update(context);
                     });
