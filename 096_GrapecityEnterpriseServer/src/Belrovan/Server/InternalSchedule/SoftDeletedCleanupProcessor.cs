@@ -93,20 +93,25 @@ namespace Belrovan.Server.InternalSchedule
 
                 // Documents are fetched in batches of 100 until a batch comes back short. A
                 // document that HardDeleteDocument declines (no plugin module, or system reserved)
-                // stays soft-deleted and matches again, so if 100 such documents sit ahead in the
-                // query, this loop never ends.
+                // stays soft-deleted and matches again, so such documents are skipped in later
+                // queries.
+                var skippedCount = 0;
                 do
                 {
                     var docList = await adminSession
                         .AsAsync<Envelope<Document>>(
                             adminSession.QuerySoftDeleted<Document>()
                                 .Where(d => d.DeletedAt < expirationTime)
+                                .Skip(skippedCount)
                                 .Take(100))
                         .ToListAsync();
 
                     foreach (var d in docList)
                     {
-                        await HardDeleteDocument(adminSession, d);
+                        if (!await HardDeleteDocument(adminSession, d))
+                        {
+                            skippedCount++;
+                        }
                     }
 
                     if (docList.Count < 100)
