@@ -249,6 +249,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 }
                 catch
                 {
+                    throw;
                     
                 }
 
