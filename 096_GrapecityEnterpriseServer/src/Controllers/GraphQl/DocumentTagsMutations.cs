@@ -533,6 +533,21 @@ public class DocumentTagsMutations : ObjectGraphType
 							new Dictionary<string, dynamic>() { { "tagId", parentId } }));
 						return null;
 					}
+
+					var ancestorId = parentId;
+					var visitedIds = new HashSet<string>();
+					while (ancestorId != null && visitedIds.Add(ancestorId))
+					{
+						if (ancestorId == id)
+						{
+							context.Errors.Add(new CustomGraphQLExecutionError((int)ErrorCode20002.Tag_Both_From_MoveFrom_Same,
+								"parentId cannot be the tag itself or one of its descendants.", null));
+							return null;
+						}
+
+						var currentAncestorId = ancestorId;
+						ancestorId = tags.Where(t => t.Id == currentAncestorId).Select(t => t.Value.ParentId).FirstOrDefault();
+					}
 				}
 
 				var update = tagToUpdate.Value;
