@@ -74,11 +74,12 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                      async (ids, token) =>
                      {
                          var idList = ids.ToList();
+                         var draftIds = idList.Where(m => DocumentDraft.IsDraft(m, out _)).ToList();
+                         idList = idList.Where(m => !DocumentDraft.IsDraft(m, out _)).ToList();
                          var opsDict = new Dictionary<string, string>();
-                         // A batch that holds even one draft id is handled entirely as drafts, so
-                         // every id in it is parsed as a draft id; mixed batches are not split by
-                         // kind.
-                         if (!idList.Any(m => DocumentDraft.IsDraft(m, out _)))
+                         // A batch is split by kind: document ids and draft ids are handled
+                         // separately.
+                         if (idList.Any())
                          {
                              // The container-level CreateInContainer right is OR-ed into every
                              // document's operations, so it is checked once per batch rather than
@@ -104,12 +105,12 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                              // built-in operations and plugin permissions.
                              opsDict = AppendDocumentCustomPermissions(session, customPermissionService, licensedPlugins, idList, opsDict);
                          }
-                         else
+                         if (draftIds.Any())
                          {
                              // Drafts are stored under their parsed id, so the prefix is stripped
                              // before the query and put back on the result keys, which must match
                              // the ids the loader was asked for.
-                             idList = idList.Select(m => DocumentDraft.ParseId(m)).ToList();
+                             idList = draftIds.Select(m => DocumentDraft.ParseId(m)).ToList();
                              var addCreatePermissionDraft = session.HasCollectionPermissions<DocumentDraft>(Operations.CreateInContainer) ?
                                       Operations.CreateInContainer : Operations.None;
 
@@ -167,15 +168,18 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                             }
                             else
                             {
+                                var draftIds = tups.Select(t => t.Item1).Where(m => DocumentDraft.IsDraft(m, out _)).Select(m => DocumentDraft.ParseId(m)).ToList();
+                                var docIds = tups.Select(t => t.Item1).Where(m => !DocumentDraft.IsDraft(m, out _)).ToList();
                                 var customPermissions = customPermissionService.GetByDocumentIds(session, idList);
-                                var aclEntries = isDraft ?
-                                    session.GetAclEntriesTable<DocumentDraft>(e => idList.Contains(e.Id)) :
-                                    session.GetAclEntriesTable<Document>(e => idList.Contains(e.Id));
+                                var aclEntries = session.GetAclEntriesTable<DocumentDraft>(e => draftIds.Contains(e.Id))
+                                    .Select(p => (Id: DocumentDraft.AddPrefix(p.Key), Key: p.Key, Value: p.Value))
+                                    .Concat(session.GetAclEntriesTable<Document>(e => docIds.Contains(e.Id))
+                                    .Select(p => (Id: p.Key, Key: p.Key, Value: p.Value)));
                                 dic = aclEntries.ToDictionary(
-                                    p => (isDraft ? DocumentDraft.AddPrefix(p.Key) : p.Key, tups.First(t => t.Item1 == p.Key).Item2),
+                                    p => (p.Id, tups.First(t => t.Item1 == p.Id).Item2),
                                         p => new SecurityDescriptor
                                         {
-                                            Owner = tups.First(t => t.Item1 == p.Key).Item2,
+                                            Owner = tups.First(t => t.Item1 == p.Id).Item2,
                                             Acl = p.Value.Where(o => o.Key != "Administrator" && !Roles.IsUserRole(o.Key))
                                                 .Select(acl => new AccessControlEntry { Role = acl.Key, Operations = acl.Value }).ToList(),
                                             customPermsn = customPermissions.Where(dpl => dpl.DocumentId == p.Key).ToList()
