@@ -1283,10 +1283,10 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
             var newDocDraft = session.Update(draftEntity, comment: updateCommentJsonString, increaseVersion: increaseVersion);
             if (increaseVersion)
             {
-                // When a new draft version is created, draft references found by newDocDraft's id
+                // When a new draft version is created, draft references found by draftEntity's id
                 // and version are cloned with newDocDraft's id and version.
                 var references = session.Query<DocumentDraftReference>().Where(d =>
-                d.Value.DocumentId == newDocDraft.Id && d.Value.DocumentVersion == newDocDraft.Version).ToList();
+                d.Value.DocumentId == draftEntity.Id && d.Value.DocumentVersion == draftEntity.Version).ToList();
                 foreach (var reference in references)
                 {
                     var cloneDocRef = new DocumentDraftReference
