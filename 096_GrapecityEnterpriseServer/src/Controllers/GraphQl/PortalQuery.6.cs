@@ -207,7 +207,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 					// The same filters as "documents" are applied here, but without sorting or
 					// paging.
 					query = query.Where(doc => (isMobile == false || doc.Value.HideOnMobile != true)
-						&& types.Contains(doc.Value.DocumentType));
+						&& (types.Length == 0 || types.Contains(doc.Value.DocumentType)));
 					query = LicenseDocFilter.ApplyExtFilter(query, qc.HttpContext);
 
 					return query.Count();
