@@ -119,8 +119,8 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                     var userKey = queryContext.StorageSession.CurrentUser.Key;
 
                     #region filter by type
-                    // Any other or missing "type" keeps this pass-all filter, so tags of every
-                    // user and organization are returned after the name or id filtering.
+                    // Any other or missing "type" uses the same filter as "all", so only tags
+                    // visible to the current user and organization are returned.
                     Expression<Func<Envelope<Storage.Tag>, bool>> filter = t => true;
 
                     var type = context.GetArgument<string>("type");
@@ -145,6 +145,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                             break;
 
                         case "all":
+                        default:
                             // The favourites branch is not limited by organization, so the user's
                             // favourites tag comes back whichever organization they are in. Shared
                             // tags with no organization are visible to every tenant, while
