@@ -79,7 +79,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                     });
 
                     // Load effective operations from the data loader
-                    return loader.LoadAsync(context.Source.Id);
+                    return loader.LoadAsync(context.Source.Value.DraftId);
                 }
                 );
 
