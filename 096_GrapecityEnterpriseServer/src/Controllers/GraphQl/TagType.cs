@@ -145,11 +145,15 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                                 if (!string.IsNullOrWhiteSpace(orderby))
                                     tagDocQuery = PortalQuery.OrderDocuments(lng, orderby, session, tagDocQuery);
 
-                                if (offset > -1)
-                                    tagDocQuery = tagDocQuery.Skip(offset);
-                                if (limit > -1)
-                                    tagDocQuery = tagDocQuery.Take(limit);
-                                var result = tagDocQuery.ToList();
+                                var result = tagDocQuery.ToList().GroupBy(item => item.TagId).SelectMany(g =>
+                                {
+                                    IEnumerable<DocEnvWrapper> page = g;
+                                    if (offset > -1)
+                                        page = page.Skip(offset);
+                                    if (limit > -1)
+                                        page = page.Take(limit);
+                                    return page;
+                                }).ToList();
 
                                 foreach (var item in result)
                                 {
