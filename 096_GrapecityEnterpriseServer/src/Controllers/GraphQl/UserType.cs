@@ -180,8 +180,8 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
             var allowEditPersonalInformation = configuration["portal:portal:AllowEditPersonalInformation"]?.Trim('"');
 
             // Both settings must be "true" (any case) for the personal theme to apply; a missing
-            // key leaves the value null and the ToLower call throws.
-            if (allowEditPersonalTheme.ToLower() == "true" && allowEditPersonalInformation.ToLower() == "true")
+            // key counts as not "true".
+            if (allowEditPersonalTheme?.ToLower() == "true" && allowEditPersonalInformation?.ToLower() == "true")
             {
                 // Without themeNullable, an empty personal theme falls through to the organisation
                 // default.
