@@ -185,9 +185,8 @@ namespace Grapecity.Enterprise.Server.Controllers.Node
             // the check passes when no host is supplied.
             confs.TryGetValue("Cluster:Host", out var host);
             confs.TryGetValue("Cluster:Port", out var port);
-            // The casts throw if the JSON values are not strings, for example a port sent as a
-            // number.
-            if (!IsLocalMachine((string)host))
+            // The values are read as text, so a port sent as a number is accepted too.
+            if (!IsLocalMachine(host?.ToString()))
             {
                 result.Errors = new List<ResultError>
                 {
@@ -208,13 +207,13 @@ namespace Grapecity.Enterprise.Server.Controllers.Node
             }
             // The stored node record is updated only when a host or port was supplied, so node
             // data matches the applied config.
-            if (!string.IsNullOrEmpty((string)port) || !string.IsNullOrEmpty((string)host))
+            if (!string.IsNullOrEmpty(port?.ToString()) || !string.IsNullOrEmpty(host?.ToString()))
             {
                 var resultNode = await clusterService.UpdateNode(new NodeData
                 {
                     Id = id,
-                    Host = (string)host,
-                    Port = (string)port
+                    Host = host?.ToString(),
+                    Port = port?.ToString()
                 });
                 // A failed node update marks the whole call as failed even when the config itself
                 // was applied.
