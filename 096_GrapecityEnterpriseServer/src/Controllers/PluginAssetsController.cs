@@ -41,6 +41,7 @@ namespace Grapecity.Enterprise.Server.Controllers
         }
 
         [HttpGet]
+        [ResponseCache(NoStore = true, Location = ResponseCacheLocation.None)]
         [ProducesResponseType(typeof(IEnumerable<AssetInfo>), 200)]
         public IActionResult ListAssets([FromServices] PluginRepository plugins)
         {
