@@ -237,7 +237,7 @@ namespace Grapecity.Enterprise.Server.Controllers
                 // To get favotires tag and check fav document tag
                 var favTag = _storageSession.Query<Tag>().FirstOrDefault(t =>
                      t.Value.IsFavorites && t.Value.IsPersonal && t.CreatedBy == _storageSession.CurrentUser.Key);
-                var favDocTag = _storageSession.Query<DocumentTag>().Where(dt =>
+                var favDocTag = _storageSession.Query<DocumentTag>().FirstOrDefault(dt =>
                      dt.Value.TagId == favTag.Id && dt.Value.DocumentId == favDocId);
                 if (favDocTag == null)
                 {
@@ -335,10 +335,9 @@ namespace Grapecity.Enterprise.Server.Controllers
         };
 
         /// <summary>
-        /// The alternation splits at "|", so "home" is matched anywhere in the path, not only at
-        /// the start.
+        /// Both "create" and "home" are matched only at the start of the path.
         /// </summary>
-        private readonly static Regex CNHomeAndCreateCheck = new Regex("(?i)^/create|home/?", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
+        private readonly static Regex CNHomeAndCreateCheck = new Regex("(?i)^/(?:create|home)/?", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
         private readonly static Regex ENPortalCreateCheck = new Regex("(?i)^/create/?", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 
         /// <summary>
@@ -350,8 +349,8 @@ namespace Grapecity.Enterprise.Server.Controllers
         private readonly static Regex PortalDocumentTypesCheck = new Regex("(?i)^/documenttypes/(?<documentType>[^/]*)/documents/?(?<documentId>[^/]*)?/?(?<content>[^/]*)?/?", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 
         /// <summary>
-        /// As with CN home, "upload" matches anywhere in the path because the start anchor binds
-        /// only to the first branch.
+        /// "upload" matches anywhere in the path because the start anchor binds only to the first
+        /// branch.
         /// </summary>
         private readonly static Regex ENResourcePortalCreateAndUploadCheck = new Regex("(?i)^/resource/create|upload/?", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
         private readonly static Regex ResourcePortalCategoriesCheck = new Regex("(?i)^/resource/categories/(?<categoryId>[^/]*)/documents/?(?<documentId>[^/]*)?/?(?<content>[^/]*)?", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
