@@ -173,6 +173,7 @@ internal class CustomThemeUpdater
             return;
         }
 
+        var allThemesUpdated = false;
         try
         {
             // The flag is compared as the raw file text, not the parsed Version, so whitespace or
@@ -201,12 +202,14 @@ internal class CustomThemeUpdater
             if (themeList.Count == 0)
             {
                 _logger.LogInformation("No lower version of the custom theme can be updated.");
+                allThemesUpdated = true;
                 return;
             }
 
             var updateIds = themeList.ToHashSet();
 
             var tasks = new List<Task>();
+            var anyFailed = false;
             // ToList forces the query to run before Select, so GetVariables runs in memory on
             // loaded entities.
             var needUpdateThemes = session.Query<Theme>().Where(p => updateIds.Contains(p.Id))
@@ -229,6 +232,7 @@ internal class CustomThemeUpdater
                 {
                     if (t.IsFaulted)
                     {
+                        anyFailed = true;
                         _logger.LogError(t.Exception?.InnerException, $"Failed to update custom theme {theme.Key}: {t.Exception?.InnerException?.Message}");
                     }
                 });
@@ -237,6 +241,7 @@ internal class CustomThemeUpdater
 
             if (tasks.Count > 0)
                 await Task.WhenAll(tasks);
+            allThemesUpdated = !anyFailed;
             _logger.LogInformation("Custom themes updated.");
         }
         catch (Exception ex)
@@ -245,10 +250,9 @@ internal class CustomThemeUpdater
         }
         finally
         {
-            // The flag is written whenever a version string was read, even after an exception or
-            // failed themes, so a later start with the same version.txt content skips all themes,
-            // including ones that failed here.
-            if (!string.IsNullOrEmpty(productVersionStr))
+            // The flag is written only when every selected theme was updated, so a later start
+            // with the same version.txt content retries themes that failed here.
+            if (allThemesUpdated && !string.IsNullOrEmpty(productVersionStr))
             {
                 using var session = _sessionFactory.OpenSession(Users.LocalAdmin);
                 {
