@@ -118,6 +118,10 @@ namespace Grapecity.Enterprise.Server
                         // subscription is removed from the list regardless.
                         found.InternalTask.Wait(TimeSpan.FromSeconds(1.0));
                     }
+                    catch (AggregateException e) when (e.InnerExceptions.All(x => x is OperationCanceledException))
+                    {
+                        // The read loop ended through cancellation, which is the expected outcome.
+                    }
                     finally
                     {
                         this._subscriptions.Remove(found);
