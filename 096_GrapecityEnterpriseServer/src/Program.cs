@@ -129,15 +129,18 @@ public class Program
                         }
                         else
                         {
-                            var urls = context.Configuration["ASPNETCORE_URLS"];
-                            var currentUrls = urls.Split(";", StringSplitOptions.RemoveEmptyEntries);
-                            var currentUrl = currentUrls.First();
-                            var actualPort = new Uri(currentUrls.First().Replace("*", "localhost")).Port;
-
-                            serverOptions.Listen(IPAddress.Any, actualPort, listenOptions =>
+                            var urls = context.Configuration["ASPNETCORE_URLS"] ?? context.Configuration["urls"];
+                            if (!string.IsNullOrWhiteSpace(urls))
                             {
-                                listenOptions.UseHttps(certificatePath, certificatePassword);
-                            });
+                                var currentUrls = urls.Split(";", StringSplitOptions.RemoveEmptyEntries);
+                                var currentUrl = currentUrls.First();
+                                var actualPort = new Uri(currentUrls.First().Replace("*", "localhost")).Port;
+
+                                serverOptions.Listen(IPAddress.Any, actualPort, listenOptions =>
+                                {
+                                    listenOptions.UseHttps(certificatePath, certificatePassword);
+                                });
+                            }
                         }
                     }
                })
