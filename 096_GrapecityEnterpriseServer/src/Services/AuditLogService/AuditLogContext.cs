@@ -22,9 +22,9 @@ namespace Grapecity.Enterprise.Server.Services.AuditLogService
         /// </summary>
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
-            // Sensitive data logging lets parameter values appear in EF Core logs and exception
-            // messages.
-            optionsBuilder.EnableSensitiveDataLogging(true);
+            // Sensitive data logging is off so parameter values stay out of EF Core logs and
+            // exception messages.
+            optionsBuilder.EnableSensitiveDataLogging(false);
             switch (_databaseType)
             {
                 case AuditLogDatabaseType.SqlServer:
