@@ -49,11 +49,10 @@ namespace Grapecity.Enterprise.Server.Services.AuditLogService
             httpContext.Request.Headers.TryGetValue("RemoteIpAddress", out var clienIP);
             httpContext.Request.Headers.TryGetValue("RequestDevice", out var requestDevice);
             httpContext.Request.Headers.TryGetValue("RequestSource", out var requestSource);
-            // LocalIpAddress is dereferenced directly, so a request without a local address throws
-            // here instead of returning.
+            // A request without a local address is logged with no server IP.
             AddDocumentAuditLog(storageSession, auditLogService, httpContext.User, requestId, actionType,
                     requestDevice, requestSource, documentId, documentName, documentType, documentVersion, clienIP,
-                    httpContext.Connection.LocalIpAddress.ToString(), link, description, isDraft);
+                    httpContext.Connection.LocalIpAddress?.ToString(), link, description, isDraft);
         }
 
 
