@@ -29,9 +29,9 @@ namespace Grapecity.Enterprise.Server.Services.AuditLogService
                 return null;
             }
 
-            // The comparison is case-sensitive, so "False" does not turn auditing off here; any
-            // value other than exactly "false" goes on to the provider checks.
-            if (turnOnAuditing == "false")
+            // The comparison ignores case, so "False" also turns auditing off here; any other
+            // value goes on to the provider checks.
+            if (string.Equals(turnOnAuditing, "false", StringComparison.OrdinalIgnoreCase))
             {
                 return null;
             }
@@ -47,13 +47,13 @@ namespace Grapecity.Enterprise.Server.Services.AuditLogService
                 return null;
             }
 
-            // Only exactly "true" uses the raw connection string; any other non-empty value builds
+            // Only "true", in any case, uses the raw connection string; any other non-empty value builds
             // one from the per-provider keys, which may yield an empty string if a required key is
             // missing.
             return new AuditLogConfig
             {
                 AuditLogDatabaseType = auditLogDatabaseType,
-                ConnectionString = openAdvancedOption == "true"
+                ConnectionString = string.Equals(openAdvancedOption, "true", StringComparison.OrdinalIgnoreCase)
                     ? connectionStringBase
                     : GenerateConnectionString(configuration, auditLogDatabaseType)
             };
