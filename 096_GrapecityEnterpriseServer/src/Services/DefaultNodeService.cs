@@ -345,6 +345,13 @@ namespace Grapecity.Enterprise.Server.Services
                 }
             }
 
+            if (nodes == null)
+                return new Result<byte[]>()
+                {
+                    Success = false,
+                    Errors = mts?.Errors
+                };
+
             var result = await GetLogsCore(nodes, new GetLogs()
             {
                 Modules = modules,
