@@ -109,8 +109,8 @@ namespace Grapecity.Enterprise.Server.Services.DistributedCache.Database.Kingbas
         /// </summary>
         private readonly string _refreshCacheItemQuery =
             $"UPDATE \"cyravex_data_cache\" SET \"expires_at_time\" = (CASE " +
-            $"WHEN (SELECT ((DATE_PART('day', :utc_now - \"absolute_expiration\") * 24 + DATE_PART('hour', :utc_now - \"absolute_expiration\")) * 60 + " +
-            $"DATE_PART('minute', :utc_now - \"absolute_expiration\")) * 60 + DATE_PART('second', :utc_now - \"absolute_expiration\")) <= " +
+            $"WHEN (SELECT ((DATE_PART('day', \"absolute_expiration\" - :utc_now) * 24 + DATE_PART('hour', \"absolute_expiration\" - :utc_now)) * 60 + " +
+            $"DATE_PART('minute', \"absolute_expiration\" - :utc_now)) * 60 + DATE_PART('second', \"absolute_expiration\" - :utc_now)) <= " +
             $"\"sliding_expiration_in_seconds\" THEN \"absolute_expiration\" " +
             $"ELSE :utc_now + \"sliding_expiration_in_seconds\" * interval '1 second' END) " +
             $"WHERE \"cache_key\" = :cache_key AND :utc_now < \"expires_at_time\" AND \"sliding_expiration_in_seconds\" IS NOT NULL " +
