@@ -39,10 +39,11 @@ namespace Grapecity.Enterprise.Server.Services {
                     _semaphore.Wait();
                     if (!_cache.Exist(key)) {
                         try {
-                            _cache.SetString(key, DateTime.UtcNow.ToString(), new Microsoft.Extensions.Caching.Distributed.DistributedCacheEntryOptions() {
+                            var token = Guid.NewGuid().ToString();
+                            _cache.SetString(key, token, new Microsoft.Extensions.Caching.Distributed.DistributedCacheEntryOptions() {
                                 AbsoluteExpirationRelativeToNow = timeoutAfter
                             });
-                            return new InternalDistributedCacheLock(_cache, key);
+                            return new InternalDistributedCacheLock(_cache, key, token);
                         }
                         catch (Exception ex) {
                             //如果添加缓存失败，则表示资源锁定失败，别的线程正在操作，则重试。
@@ -60,17 +61,25 @@ namespace Grapecity.Enterprise.Server.Services {
         internal class InternalDistributedCacheLock : IDisposable {
             private readonly Microsoft.Extensions.Caching.Distributed.IDistributedCache _cache;
             private readonly string _lockName;
+            private readonly string _token;
 
             public InternalDistributedCacheLock(Microsoft.Extensions.Caching.Distributed.IDistributedCache cache, string name) {
                 _cache = cache;
                 _lockName = name;
             }
 
+            public InternalDistributedCacheLock(Microsoft.Extensions.Caching.Distributed.IDistributedCache cache, string name, string token) : this(cache, name) {
+                _token = token;
+            }
+
             /// <summary>
-            /// Removes the key without checking ownership, so after the entry expires it can delete
-            /// a lock another caller now holds.
+            /// Removes the key only while it still holds the value this lock set, so an entry
+            /// another caller took after expiry is left in place.
             /// </summary>
             public void Dispose() {
+                if (_token != null && Microsoft.Extensions.Caching.Distributed.DistributedCacheExtensions.GetString(_cache, _lockName) != _token) {
+                    return;
+                }
                 _cache.Remove(_lockName);
             }
         }
