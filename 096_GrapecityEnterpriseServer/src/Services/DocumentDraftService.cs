@@ -42,7 +42,6 @@ namespace Grapecity.Enterprise.Server.Services
         {
             _checkIsEnableDocumentDraft();
             var sessionObj = session ?? _session;
-            var attachmentId = sessionObj.UploadAttachment<DocumentDraft>(attachment);
 
             // The JSON round trip copies the Document into a new DocumentDraft by matching
             // property names. Fields the draft type lacks are dropped, and the caller's model is
@@ -63,6 +62,7 @@ namespace Grapecity.Enterprise.Server.Services
                 }
             }
 
+            var attachmentId = sessionObj.UploadAttachment<DocumentDraft>(attachment);
             var docDraft = sessionObj.Add(documentDraft, attachmentId, comment);
             foreach (var refType in references)
             {
@@ -149,7 +149,7 @@ namespace Grapecity.Enterprise.Server.Services
             {
                 draftId = DocumentDraft.ParseId(draftId);
 
-                var drfc = _session.ReadCacheOrFetch<DocumentToDraftRef>("DocumentId", draftId);
+                var drfc = _session.ReadCacheOrFetch<DocumentToDraftRef>("DraftId", draftId);
                 var docId = drfc == null ? "" : drfc.Value.DocumentId;
                 // When a draft is given, the draft itself and its linked document are excluded, so
                 // a draft can keep its document's title. If there is no link, docId is empty and
