@@ -174,7 +174,7 @@ namespace Grapecity.Enterprise.Server.Services
                             }
                             if (op != Operations.None)
                             {
-                                changeList.Add((refDoc, op));
+                                changeList.Add((refDoc, op | oldOps));
                             }
                         }
                     }
@@ -183,7 +183,7 @@ namespace Grapecity.Enterprise.Server.Services
                 {
                     grantedPermissionDocumentIds.Add(item.doc.Id);
                     // ChangePermission sets the role's value rather than adding to it, so op
-                    // replaces any existing entry on the referenced document.
+                    // already carries the role's existing bits on the referenced document.
                     adminSession.ChangePermission(item.doc, role, item.op);
                 }
 
