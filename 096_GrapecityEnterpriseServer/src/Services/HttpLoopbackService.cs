@@ -131,8 +131,8 @@ namespace Grapecity.Enterprise.Server.Services
 
         /// <summary>
         /// Copies the caller's Bearer token from the current request. When the incoming request has
-        /// none, an empty Authorization value is added. Preset Authorization or Accept headers get
-        /// a second value rather than being replaced.
+        /// none, an empty Authorization value is added. A preset Authorization header is replaced;
+        /// a preset Accept header gets a second value.
         /// </summary>
         public Task<HttpResponseMessage> SendAsync(HttpRequestMessage httpRequestMessage,
             HttpCompletionOption completion = HttpCompletionOption.ResponseContentRead, bool passAuthToken = true)
@@ -144,6 +144,7 @@ namespace Grapecity.Enterprise.Server.Services
                 // passAuthToken false and set headers yourself.
                 if (req == null) throw new InvalidOperationException("Please provide headers when using HttpLoopback2 without HttpContext");
                 string bearerToken = req.Headers["Authorization"].FirstOrDefault(h => h.StartsWith("Bearer ")) ?? "";
+                httpRequestMessage.Headers.Remove("Authorization");
                 httpRequestMessage.Headers.Add("Authorization", bearerToken);
                 httpRequestMessage.Headers.Add("Accept", "application/json");
             }
