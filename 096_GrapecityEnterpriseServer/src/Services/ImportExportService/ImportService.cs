@@ -331,7 +331,7 @@ public class ImportService : IImportService
                 {"dataset","dataset"},
                 {"datasource","dsc"},
             };
-            foreach (var type in options.Share.Types)
+            foreach (var type in options.Share.Types ?? Array.Empty<string>())
             {
                 if (!allowed.TryGetValue(type, out var actual))
                 {
