@@ -160,16 +160,15 @@ namespace Grapecity.Enterprise.Server.Services.ImportExportService
             {
                 foreach(string item in files)
                 {
-                    // Items are relative to the content root, so this resolves against the current
-                    // directory; the two must match for the check below to succeed.
-                    var destpath = Path.GetFullPath(item);
+                    // Items are relative to the content root, so they are resolved against it.
+                    var destpath = Path.GetFullPath(Path.Combine(GetBasePth(serviceProvider).FullName, item));
                     // Only listed files that lie beneath the SecurityProviders folder are packed;
                     // any other path in the "files" list is ignored.
                     if(IsSubDirectoryOf(destpath, path.FullName))
                     {
                         // 在目标包中的路径
                         var relativeDestPath = Path.GetRelativePath(path.FullName, destpath);
-                        zipArchive.CreateEntryFromFile(item, relativeDestPath);
+                        zipArchive.CreateEntryFromFile(destpath, relativeDestPath);
                     }
                 }
             }
@@ -226,6 +225,7 @@ namespace Grapecity.Enterprise.Server.Services.ImportExportService
                 // overwrite false.
                 if (!File.Exists(name))
                 {
+                    Directory.CreateDirectory(Path.GetDirectoryName(name));
                     entry.ExtractToFile(name, false);
                 }
             }
