@@ -452,9 +452,9 @@ namespace Grapecity.Enterprise.Server.Services.LanguagePackageService
                 var lineText = await reader.ReadLineAsync();
                 if (lineText != null)
                 {
-                    // Cuts from the first "//", so a value containing "//", such as a URL, is cut
-                    // short.
-                    var commentMarkIndex = lineText.IndexOf("//");
+                    // Cuts from the first "//" outside a quoted string, so a quoted value containing
+                    // "//", such as a URL, is kept whole.
+                    var commentMarkIndex = IndexOfLineComment(lineText);
                     if (commentMarkIndex != -1)
                     {
                         lineText = lineText[..commentMarkIndex];
@@ -540,6 +540,35 @@ namespace Grapecity.Enterprise.Server.Services.LanguagePackageService
             var index = fileName.LastIndexOf(".");
             var ext = fileName[(index + 1)..];
             return ext;
+        }
+
+        private static int IndexOfLineComment(string line)
+        {
+            char quote = '\0';
+            for (var i = 0; i < line.Length - 1; i++)
+            {
+                var c = line[i];
+                if (quote != '\0')
+                {
+                    if (c == '\\')
+                    {
+                        i++;
+                    }
+                    else if (c == quote)
+                    {
+                        quote = '\0';
+                    }
+                }
+                else if (c == '"' || c == '\'' || c == '`')
+                {
+                    quote = c;
+                }
+                else if (c == '/' && line[i + 1] == '/')
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
 
         /// <summary>
