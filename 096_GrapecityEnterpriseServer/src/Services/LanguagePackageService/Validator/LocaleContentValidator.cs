@@ -208,7 +208,7 @@ namespace Grapecity.Enterprise.Server.Services.LanguagePackageService.Validator
                 var customFileContent = await(reader.ReadToEndAsync());
                 customFileContent = removeBlankLineRegex.Replace(customFileContent, string.Empty).TrimEnd();
 
-                var json = JsonSerializer.Deserialize<Newtonsoft.Json.Linq.JObject>(customFileContent);
+                var json = Newtonsoft.Json.Linq.JObject.Parse(customFileContent);
             }
             return new ValidateResult(true);
         }
