@@ -213,8 +213,10 @@ namespace Grapecity.Enterprise.Server.Services.Messages.EmailService
             try
             {
                 var options = _optionsFactory();
-                SmtpClient client = CreateSmtpClient(_logger, options);
-                await client.SendMailAsync(ConfigureMessage(message, options), cancellationToken);
+                using (SmtpClient client = CreateSmtpClient(_logger, options))
+                {
+                    await client.SendMailAsync(ConfigureMessage(message, options), cancellationToken);
+                }
             }
             catch (Exception ex)
             {
