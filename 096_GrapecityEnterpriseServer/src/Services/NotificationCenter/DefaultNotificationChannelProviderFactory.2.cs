@@ -309,8 +309,8 @@ internal partial class DefaultNotificationChannelProviderFactory : INotification
                 throw;
             }
 
-            // When no visible scopes are returned, the users list falls back to an empty sequence.
-            return (users ?? Enumerable.Empty<ContactUser>(), depts, roles);
+            // When no visible scopes are returned, each list falls back to an empty sequence.
+            return (users ?? Enumerable.Empty<ContactUser>(), depts ?? Enumerable.Empty<ContactOrganization>(), roles ?? Enumerable.Empty<ContactRole>());
         }
     }
 }
