@@ -204,6 +204,18 @@ namespace Grapecity.Enterprise.Server.Services
                         _logger.LogWarning("Add resource reference failed. Because specified resource Id not existed");
                         continue;
                     }
+                    var deletedReference = storageSession.Query<ResourceReference>()
+                                                         .Where(r => r.Value.ResourceId == resourceReferenceViewModel.ResourceId
+                                                                     && r.Value.DocumentId == resourceReferenceViewModel.EntityId
+                                                                     && r.Value.Deleted == true)
+                                                         .ToList()
+                                                         .FirstOrDefault();
+                    if (deletedReference != null)
+                    {
+                        deletedReference.Value.Deleted = false;
+                        storageSession.Update(deletedReference);
+                        continue;
+                    }
                     storageSession.Add(new ResourceReference
                     {
                         DocumentId = resourceReferenceViewModel.EntityId,
