@@ -116,6 +116,11 @@ namespace Grapecity.Enterprise.Server.Services.UploadService
                     return;
                 }
 
+                if (_uploadMode != UploadMode.NotSelected && _uploadMode != UploadMode.Chunk)
+                {
+                    throw new UploadException("uploadErr_10017");
+                }
+
                 _uploadMode = UploadMode.Chunk;
                 using (var chunkedFileStream = new FileStream(TempFile.FullName, FileMode.Open, FileAccess.Write))
                 {
