@@ -195,6 +195,7 @@ namespace Grapecity.Enterprise.Server.Services.UploadService
                     _validatedFile = validationContent.ValidatedFileInfo?.ToValidatedFile();
                     ExtendedDocumentInfoType = _validatedFile?.ExtendedDocumentInfoType;
                     ExtendedDocumentInfo = _validatedFile?.ExtendedDocumentInfo;
+                    _validFile = new ValidFile(_validatedFile);
                 }
             }
         }
