@@ -128,6 +128,14 @@ namespace Grapecity.Enterprise.Server.Services.UploadService
                         }
                     }
 
+                    InspectCycles();
+                    foreach (var file in Cycles.SelectMany(c => c).Distinct().Where(f => InspectedWithErrors.Contains(f)))
+                    {
+                        await file.UpdateValidatedFileContentAsync();
+                    }
+                    // Cycles of this pass are handled; later passes only find new ones.
+                    Cycles.Clear();
+
                     // Files without errors are promoted in the order they were inspected, so
                     // children come before the files that refer to them.
                     foreach (var file in InspectedFiles)
