@@ -49,6 +49,8 @@ namespace Grapecity.Enterprise.Server.Services.UploadService
             {
                 while (true)
                 {
+                    try
+                    {
                     // A fresh storage session is opened on each scan, so changes from one pass are
                     // never held open across the 20-minute wait.
                     using (var storageSession = storageSessionFactory.OpenSession(Users.LocalAdmin))
@@ -106,6 +108,11 @@ namespace Grapecity.Enterprise.Server.Services.UploadService
                                 Serilog.Log.Logger?.Error(ex, $"Clean up expired upload sessions failed.");
                             }
                         }
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        Serilog.Log.Logger?.Error(ex, $"Scan expired upload sessions failed.");
                     }
 
                     await Task.Delay(SessionScanPeriod);
