@@ -151,7 +151,7 @@ namespace Grapecity.Enterprise.Server.Services.UploadService
         public async Task<bool> IsValidAsync(IEnumerable<MultiStateFile> files = null)
         {
             files ??= await GetFilesAsync();
-            return files.Any(f => f.State != FileState.Valid);
+            return files.All(f => f.State == FileState.Valid);
         }
 
         /// <summary>
