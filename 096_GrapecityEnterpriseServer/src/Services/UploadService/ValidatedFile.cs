@@ -170,9 +170,9 @@ namespace Grapecity.Enterprise.Server.Services.UploadService
 
         public bool IsResolvedReference(GuidedResourceRef resourceRef, out ResolvedResourceRef resolvedRef)
         {
-            // Compares the ResolvedResourceRef itself with the guided reference, not its
-            // ResourceRef.
-            resolvedRef = _resolvedResourceRefs.Find(r => r.Equals(resourceRef));
+            // Compares the ResourceRef of each ResolvedResourceRef with the guided
+            // reference.
+            resolvedRef = _resolvedResourceRefs.Find(r => r.ResourceRef.Equals(resourceRef));
             return resolvedRef != null;
         }
     }
