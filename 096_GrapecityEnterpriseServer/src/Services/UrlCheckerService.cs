@@ -51,11 +51,11 @@ namespace Grapecity.Enterprise.Server.Services
         #region cn
 
         /// <summary>
-        /// Alternation binds looser than the anchor, so this reads as "^/create" or "home" anywhere
-        /// or "upload/" anywhere. With Multiline, "^" also matches after a newline inside the path.
+        /// The anchor applies to every alternative, so this matches paths starting with "/create",
+        /// "/home" or "/upload". With Multiline, "^" also matches after a newline inside the path.
         /// </summary>
         private static readonly Regex CNHomeAndCreateUploadCheck = new(
-             "(?i)^/create|home|upload/?",
+             "(?i)^/(?:create|home|upload)/?",
                 RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 
         #endregion
