@@ -146,6 +146,16 @@ namespace Grapecity.Enterprise.Server.Services.WorkerExecution
                 // and no culture parameter is derived from a request.
                 jobDescriptionDto.Culture = httpContext?.Features.Get<IRequestCultureFeature>().RequestCulture.Culture.ToString();
             }
+            // The payload is read as a JSON object only to pick up the optional JobStoreId and
+            // CancelUri values. Either value may be absent.
+            var deserializedJobRequest = JsonConvert.DeserializeObject<Dictionary<string, object>>(jobDescriptionDto.Payload);
+            object jobStoreId = null;
+            object cancelUri = null;
+            if (deserializedJobRequest != null) {
+                deserializedJobRequest.TryGetValue("JobStoreId", out jobStoreId);
+                deserializedJobRequest.TryGetValue("CancelUri", out cancelUri);
+            }
+
             // Start a worker job
             var job = new WorkerJob(new WorkerJobDescriptionImmutable(jobDescriptionDto));
             // The callback runs whenever the entry leaves the dictionary. Explicit removals
@@ -162,16 +172,6 @@ namespace Grapecity.Enterprise.Server.Services.WorkerExecution
                 JobCleanup(job);
             },
             AwaitingResultFromWorkerExpirationPeriod);
-
-            // The payload is read as a JSON object only to pick up the optional JobStoreId and
-            // CancelUri values. Either value may be absent.
-            var deserializedJobRequest = JsonConvert.DeserializeObject<Dictionary<string, object>>(jobDescriptionDto.Payload);
-            object jobStoreId = null;
-            object cancelUri = null;
-            if (deserializedJobRequest != null) {
-                deserializedJobRequest.TryGetValue("JobStoreId", out jobStoreId);
-                deserializedJobRequest.TryGetValue("CancelUri", out cancelUri);
-            }
 
             // The monitor's external id is the caller's JobId if set, otherwise the payload's
             // JobStoreId, otherwise an empty string.
@@ -279,11 +279,11 @@ namespace Grapecity.Enterprise.Server.Services.WorkerExecution
             var stackTrace = exceptionObj.FirstOrDefault(p => p.Key == "stackTrace");
 
             var dict = new Dictionary<string, object>();
-            dict.Add("ErrorCode", errorCode.Value.ToString());
-            dict.Add("InnerMessage", innerMessage.Value.ToString());
-            dict.Add("Message", message.Value.ToString());
-            dict.Add("MessageParameters", JsonConvert.DeserializeObject<string[]>(messageParameters.Value.ToString()));
-            dict.Add("StackTrace", stackTrace.Value.ToString());
+            dict.Add("ErrorCode", errorCode.Value?.ToString());
+            dict.Add("InnerMessage", innerMessage.Value?.ToString());
+            dict.Add("Message", message.Value?.ToString());
+            dict.Add("MessageParameters", messageParameters.Value == null ? null : JsonConvert.DeserializeObject<string[]>(messageParameters.Value.ToString()));
+            dict.Add("StackTrace", stackTrace.Value?.ToString());
             return dict;
         }
 
@@ -412,7 +412,9 @@ namespace Grapecity.Enterprise.Server.Services.WorkerExecution
         {
             var uriWithCulture = jobDescription.Uri is null
                 ? null
-                : QueryHelpers.AddQueryString(jobDescription.Uri, "culture", jobDescription.Culture?.ToString());
+                : jobDescription.Culture is null
+                    ? jobDescription.Uri
+                    : QueryHelpers.AddQueryString(jobDescription.Uri, "culture", jobDescription.Culture.ToString());
             if (!Uri.TryCreate(uriWithCulture, UriKind.RelativeOrAbsolute, out var uri))
             {
                 throw new ArgumentException("Expected task with absolute or relative URL.");
@@ -521,7 +523,7 @@ namespace Grapecity.Enterprise.Server.Services.WorkerExecution
                 if (!verificationResult.IsCorrect)
                 {
                     await processValidationErrorFromWorker(verificationResult.ErrorResponse, cancellationToken);
-                    TryParseResponse(verificationResult.ErrorResponse, job, cancellationToken.IsCancellationRequested);
+                    await TryParseResponse(verificationResult.ErrorResponse, job, cancellationToken.IsCancellationRequested);
                 }
                 else {
                     _jobMonitor.JobVerified(job.Id);
