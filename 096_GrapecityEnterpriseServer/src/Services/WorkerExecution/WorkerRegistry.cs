@@ -43,6 +43,7 @@ namespace Grapecity.Enterprise.Server.Services.WorkerExecution
         private Task _pickWorkerTask;
 
         private static readonly object _lock = new object();
+        private static readonly object _redisLock = new object();
         /// <summary>
         /// Counts GetWorkerCore runs that are running or chained; Enqueue stops chaining new ones
         /// at 3.
@@ -427,25 +428,28 @@ namespace Grapecity.Enterprise.Server.Services.WorkerExecution
         private void CacheTryUpdate(System.Uri key, Func<WorkerInfo, WorkerInfo> updateFactory)
         {
             var ks = key.ToString();
-            var dic = GetRedisWorkers();
-            if ( dic.TryGetValue(ks, out string _workerinfo))
+            lock (_redisLock)
             {
-                var workerinfo = WorkerInfo.Convert(JsonConvert.DeserializeObject<WorkerInfoForJson>(_workerinfo));
-                // Retries the write every 1 ms with no limit until it succeeds, logging each
-                // failure with the attempt count.
-                int count = 0;
-                while (true)
+                var dic = GetRedisWorkers();
+                if ( dic.TryGetValue(ks, out string _workerinfo))
                 {
-                    try
+                    var workerinfo = WorkerInfo.Convert(JsonConvert.DeserializeObject<WorkerInfoForJson>(_workerinfo));
+                    // Retries the write every 1 ms with no limit until it succeeds, logging each
+                    // failure with the attempt count.
+                    int count = 0;
+                    while (true)
                     {
-                        count++;
-                        dic[ks]=(JsonConvert.SerializeObject(updateFactory.Invoke(workerinfo)));
-                        break;
-                    }
-                    catch (System.Exception ex)
-                    {
-                        _logger.LogError(ex, $"WorkerRegistry.CacheTryUpdate.updateFactory-[Count:{count}]");
-                        System.Threading.Thread.Sleep(1);
+                        try
+                        {
+                            count++;
+                            dic[ks]=(JsonConvert.SerializeObject(updateFactory.Invoke(workerinfo)));
+                            break;
+                        }
+                        catch (System.Exception ex)
+                        {
+                            _logger.LogError(ex, $"WorkerRegistry.CacheTryUpdate.updateFactory-[Count:{count}]");
+                            System.Threading.Thread.Sleep(1);
+                        }
                     }
                 }
             }
