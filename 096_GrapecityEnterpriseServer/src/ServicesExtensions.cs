@@ -525,7 +525,8 @@ namespace Grapecity.Enterprise.Server
         {
           options.RouteBasePath = "/profiler";
           options.SqlFormatter = new SqlServerFormatter();
-          options.ResultsAuthorize = _ => true;
+          // The profiler middleware runs before UseAuthentication, so it authenticates the request itself.
+          options.ResultsAuthorizeAsync = async request => (await request.HttpContext.AuthenticateAsync()).Succeeded;
           options.ColorScheme = ColorScheme.Auto;
           options.EnableServerTimingHeader = true;
 
