@@ -116,15 +116,18 @@ namespace Grapecity.Enterprise.Server
         /// </summary>
         public IEnumerable<StickRecord> GetAllSessions()
         {
-            return _stickValues.Values.Select(sv => new StickRecord()
+            lock (_stickValues)
             {
-                StickId = sv.StickId,
-                LastRequestTime = sv.LastRequestTime,
-                Server = sv.Server,
-                Initiator = sv.Initiator,
-                DirectRequests = sv.DirectRequests,
-                ReferredRequests = sv.ReferredRequests
-            });
+                return _stickValues.Values.Select(sv => new StickRecord()
+                {
+                    StickId = sv.StickId,
+                    LastRequestTime = sv.LastRequestTime,
+                    Server = sv.Server,
+                    Initiator = sv.Initiator,
+                    DirectRequests = sv.DirectRequests,
+                    ReferredRequests = sv.ReferredRequests
+                }).ToList();
+            }
         }
 
         public void EndSession(string stickId)
