@@ -43,10 +43,13 @@ namespace Grapecity.Enterprise.Server.Storage
             }
 
             var bytes = new byte[stream.Length];
-            // One Read call; the result is not checked, so a stream that returns fewer bytes
-            // leaves zero bytes at the end.
-            stream.Read(bytes, 0, (int)stream.Length);
-            string content = Encoding.UTF8.GetString(bytes);
+            // Reads until the buffer is full or the stream ends; only the bytes read are decoded.
+            int read = 0, n;
+            while (read < bytes.Length && (n = stream.Read(bytes, read, bytes.Length - read)) > 0)
+            {
+                read += n;
+            }
+            string content = Encoding.UTF8.GetString(bytes, 0, read);
             UploadSessionValidatedFileContent vfi = JsonConvert.DeserializeObject<UploadSessionValidatedFileContent>(content);
             return vfi;
         }
