@@ -233,8 +233,8 @@ internal static class UploadResolveRefsImpl
         // select the first best in all resource refs
         foreach ((string Id, string Title, string FileExt, string DocumentType) dbResource in dbResources)
         {
-            // The break below leaves this inner loop, so once one reference gets a Name match, the
-            // remaining references are not compared with this document.
+            // A Name match for one reference does not stop the remaining references from being
+            // compared with this document.
             foreach (GuidedResourceRef resourceRef in unresolvedRefs)
             {
                 ReferenceCompatibility matchingLevel = IsResourceCompatible(allDocumentTypes, resourceRef, dbResource.Title, dbResource.FileExt, dbResource.DocumentType);
@@ -253,10 +253,10 @@ internal static class UploadResolveRefsImpl
                 // this is a better match
                 bestReferences[resourceRef] = (dbResource.Id, matchingLevel);
 
-                // we're satisfied with this one, exit!
+                // we're satisfied with this one, move on to the next reference
                 if (matchingLevel == ReferenceCompatibility.Name)
                 {
-                    break;
+                    continue;
                 }
             }
         }
