@@ -160,21 +160,21 @@ namespace Belrovan.FontReaderUtil
             XmlNodeList svgNodelist = svgNodes.ChildNodes;
             // Only direct children of the first svg element are searched; defs nested deeper are
             // not looked at.
-            foreach (XmlElement chNode in svgNodelist)
+            foreach (XmlNode chNode in svgNodelist)
             {
                 // defsノードがある場合
                 if (chNode.Name == "defs")
                 {
                     var defsNodes = chNode.ChildNodes;
-                    foreach (XmlElement defsNode in defsNodes)
+                    foreach (XmlNode defsNode in defsNodes)
                     {
                         // Only the first font element found in a defs child of svg is used, so
                         // later fonts in the file are ignored.
-                        if (defsNode.Name == "font")
+                        if (defsNode is XmlElement fontElement && fontElement.Name == "font")
                         {
                             // GetAttribute gives an empty string when there is no id, so a font
                             // element without one yields an empty name.
-                            var fontNodeId = defsNode.GetAttribute("id").ToString();
+                            var fontNodeId = fontElement.GetAttribute("id").ToString();
                             return fontNodeId;
                         }
                     }
