@@ -177,10 +177,9 @@ namespace Belrovan.SharedResources.Plugin.Controllers
                     attachId = _session.UploadAttachment<Grapecity.Enterprise.Server.Storage.Document>(fileStream);
                 }
 
-                // The document is looked up by the Id in the body, while the route Id is used in
-                // messages and as DocumentId of the new references; a request where they differ
-                // updates one document and links the references to the other.
-                var docDb = _session.Get<Grapecity.Enterprise.Server.Storage.Document>(viewModel.Id);
+                // The document is looked up by the route Id, which is also used in messages and as
+                // DocumentId of the new references.
+                var docDb = _session.Get<Grapecity.Enterprise.Server.Storage.Document>(id);
 
                 try
                 {
