@@ -404,6 +404,7 @@ namespace Belrovan.SharedResources.Plugin.Controllers
             try
             {
                 stream = documentSession.GetAttachmentContent<Document>(id);
+                this.Response.RegisterForDispose(stream);
 
                 doc = documentSession.Query<Visual>()
                     .FirstOrDefault(env => env.Value.DocumentId == id);
