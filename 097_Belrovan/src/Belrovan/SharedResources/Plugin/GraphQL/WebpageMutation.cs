@@ -133,7 +133,7 @@ namespace Belrovan.SharedResources.Plugin.GraphQL
 
                        var storageSession = queryContext.StorageSession;
                        var documentType = SharedResourcesPlugin.WebPageDocType.Key;
-                       var entity = storageSession.Query<Document>().FirstOrDefault(s => s.Id == id);
+                       var entity = storageSession.Query<Document>().FirstOrDefault(s => s.Id == id && s.Value.DocumentType == documentType);
                        if (entity == null)
                        {
                            context.Errors.Add(new CustomGraphQLExecutionError(300006, "Document did not exist."));
