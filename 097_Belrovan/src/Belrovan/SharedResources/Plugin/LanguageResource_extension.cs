@@ -23,7 +23,7 @@ namespace Belrovan.SharedResources.Plugin
             {
                 var languages = languageResource.languagesList;
                 var headers = languages.Select(item => item.Name).ToList();
-                var rows = languages[0].Values.Select(item => item.Key).ToList();
+                var rows = languages.Take(1).SelectMany(item => item.Values).Select(item => item.Key).ToList();
                 csvWriter.WriteField("key");
                 foreach (var header in headers)
                 {
