@@ -156,9 +156,9 @@ namespace Belrovan.SharedResources.Plugin.Services
                 }
             }
 
-            // The first cell of each row is its key. This runs before the row checks, so a null or
-            // empty row throws here instead of returning a count error.
-            var keys = datas.Select(item => item[0]).ToList();
+            // The first cell of each row is its key. This runs before the row checks, so null or
+            // empty rows are skipped here and reported as a count error below.
+            var keys = datas.Where(item => item != null && item.Count > 0).Select(item => item[0]).ToList();
             if (keys.Distinct().Count() != keys.Count())
             {
                 return new LanguageResourceKeyRepeatError();
