@@ -95,6 +95,8 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools
                     // First throws InvalidOperationException when no data source carries this
                     // name.
                     var connection = dataSourceView.DataSources.First(x => x.Name == DataSource).CreateConnection();
+                    try
+                    {
                     connection.Open();
                     var generator = (RelationalDataSourceViewGenerator)dataSourceView.CreateDataSourceViewGenerator(DataSource, timeout);
                     // The column is checked against the table before its query is built, so an
@@ -107,9 +109,15 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools
                     }
                     command.CommandText = generator.GetColumnQuery(dataSourceView, Table, logicalColumn);
                     command.CommandType = CommandType.Text;
-                    // The reader is returned open, and the connection and command are not disposed
-                    // here, so whoever consumes the reader must close it.
-                    return command.ExecuteReader(dataReaderBehavior);
+                    // The reader is returned open and closes the connection when it is closed, so
+                    // whoever consumes the reader must close it.
+                    return command.ExecuteReader(dataReaderBehavior | CommandBehavior.CloseConnection);
+                    }
+                    catch
+                    {
+                        connection.Dispose();
+                        throw;
+                    }
                 default:
                     throw new ArgumentOutOfRangeException(nameof(behavior));
             }
@@ -153,9 +161,8 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools
         /// <inheritdoc />
         public override IDataReader GetData(DataSourceView dataSourceView, GetDataBehavior behavior, int? timeout)
         {
-            // The connection always goes to the first data source in the view, while the generator
-            // is created from this description's DataSource name.
-            var dataSource = dataSourceView.DataSources[0];
+            // The connection and the generator both use this description's DataSource name.
+            var dataSource = dataSourceView.DataSources.Find(DataSource);
             var dataReaderBehavior = CommandBehavior.SingleResult;
             switch (behavior)
             {
@@ -172,6 +179,8 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools
                     };
 
                     var connection = dataSource.CreateConnection();
+                    try
+                    {
                     connection.Open();
                     var generator = (RelationalDataSourceViewGenerator)dataSourceView.CreateDataSourceViewGenerator(DataSource, timeout);
                     // The query is verified as a nested table before it is run as is.
@@ -184,8 +193,14 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools
                     }
                     command.CommandText = table.QueryText;
                     command.CommandType = CommandType.Text;
-                    // The returned reader keeps the connection open; the caller closes it.
-                    return command.ExecuteReader(dataReaderBehavior);
+                    // The returned reader keeps the connection open until the caller closes it.
+                    return command.ExecuteReader(dataReaderBehavior | CommandBehavior.CloseConnection);
+                    }
+                    catch
+                    {
+                        connection.Dispose();
+                        throw;
+                    }
                 default:
                     throw new ArgumentOutOfRangeException(nameof(behavior));
             }
@@ -263,6 +278,8 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools
                     goto case GetDataBehavior.Default;
                 case GetDataBehavior.Default:
                     var connection = dataSource.CreateConnection();
+                    try
+                    {
                     connection.Open();
                     var command = connection.CreateCommand();
                     var generator = dataSourceView.CreateDataSourceViewGenerator(_dataSource, timeout);
@@ -285,8 +302,14 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools
                         dataParameter.Value = parameter.Value ?? DBNull.Value;
                         command.Parameters.Add(dataParameter);
                     }
-                    // The caller must dispose the reader, which also leaves the connection open.
-                    return command.ExecuteReader(dataReaderBehavior);
+                    // The caller must dispose the reader, which also closes the connection.
+                    return command.ExecuteReader(dataReaderBehavior | CommandBehavior.CloseConnection);
+                    }
+                    catch
+                    {
+                        connection.Dispose();
+                        throw;
+                    }
                 default:
                     throw new ArgumentOutOfRangeException(nameof(behavior));
             }
