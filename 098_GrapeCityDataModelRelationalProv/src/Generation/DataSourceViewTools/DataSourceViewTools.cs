@@ -52,7 +52,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools
             var source = new SemanticProvider.Querying.Attribute(column.DbColumnName, false, false, 0, binding);
             root.Expressions.Add(source);
             // Scale expression: take the fractional part (value minus its truncation), render it
-            // as text, strip every '0' and the '.', and take the length. For example 12.345 gives
+            // as text, strip every '0', the '.' and any '-', and take the length. For example 12.345 gives
             // 0.345, then ".345", then "345", which is 3. Because every zero is stripped, inner
             // zeros are dropped as well, so 1.05 gives a length of 1, not 2.
             var length = source.Apply(FunctionDescriptors.Subtract,
@@ -60,6 +60,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.DataSourceViewTools
                                .Apply(FunctionDescriptors.Text, 40.AsLiteral())
                                .Apply(FunctionDescriptors.Replace, "0".AsLiteral(), "".AsLiteral())
                                .Apply(FunctionDescriptors.Replace, ".".AsLiteral(), "".AsLiteral())
+                               .Apply(FunctionDescriptors.Replace, "-".AsLiteral(), "".AsLiteral())
                                .Apply(FunctionDescriptors.Length);
             // The length is cast to float before averaging so the average is not computed as an
             // integer, and the result is then cast to decimal.
