@@ -1127,12 +1127,13 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation
 			public void Add(Table table)
 			{
 				IDictionary<string, Table> tablesBySchema;
-				// Table lookups are keyed by schema first; a null schema name makes Dictionary
-				// throw.
-				if (!this._tables.TryGetValue(table.DbSchemaName, out tablesBySchema))
+				// Table lookups are keyed by schema first; a null schema name is keyed as an
+				// empty string.
+				var schemaKey = table.DbSchemaName ?? string.Empty;
+				if (!this._tables.TryGetValue(schemaKey, out tablesBySchema))
 				{
 					tablesBySchema = new Dictionary<string, Table>();
-					this._tables.Add(table.DbSchemaName, tablesBySchema);
+					this._tables.Add(schemaKey, tablesBySchema);
 				}
 
 				tablesBySchema.Add(table.DbTableName, table);
@@ -1185,7 +1186,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation
 			{
 				IDictionary<string, Table> tablesBySchema;
 				Table result;
-				if (!this._tables.TryGetValue(schema, out tablesBySchema) ||
+				if (!this._tables.TryGetValue(schema ?? string.Empty, out tablesBySchema) ||
 						!tablesBySchema.TryGetValue(tableName, out result))
 				{
 					return null;
