@@ -204,7 +204,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.SemanticModelTools {
 				case ODataType.DateAndTime:
 					return "d";
 				case ODataType.Currency:
-					return "g2";
+					return "c2";
 				case ODataType.Image:
 					return String.Empty;
 				case ODataType.FloatingNumber:
