@@ -129,16 +129,8 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.SemanticModelTools
             {
                 return word.Substring(0, word.Length - 2);
             }
-            // Word.Length > 3 keeps word[Length - 4] in range. "bases" keeps its "e" ("base"),
-            // while a vowel before "ses" drops "es".
-            if (word.Length > 3 && word.EndsWith("ses", System.StringComparison.OrdinalIgnoreCase))
-            {
-                if (!IsVowel(word[word.Length - 4]))
-                {
-                    return word.Substring(0, word.Length - 1);
-                }
-                return word.Substring(0, word.Length - 2);
-            }
+            // Any other "es" loses only its "s": "bases" keeps its "e" ("base"), and so does
+            // "houses" ("house").
             if (word.EndsWith("es", System.StringComparison.OrdinalIgnoreCase))
             {
                 return word.Substring(0, word.Length - 1);
