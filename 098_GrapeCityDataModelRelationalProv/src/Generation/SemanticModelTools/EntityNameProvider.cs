@@ -29,12 +29,16 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.SemanticModelTools
 			set
 			{
 				// Setting null restores a default provider. If the current one is already the
-				// default, value stays null and the branch below stores null.
+				// default, it is kept.
 				if (value == null)
 				{
 					if (!(_linguisticsProvider is DefaultLinguisticsProvider))
 					{
 						value = new DefaultLinguisticsProvider();
+					}
+					else
+					{
+						value = _linguisticsProvider;
 					}
 				}
 
