@@ -22,11 +22,6 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.SemanticModelTools
 
 		protected override void OnRunCompleted(Entity entity)
 		{
-			if (!entity.IsLookup)
-			{
-				return;
-			}
-
 			// Promotion needs IsLookup set on related entities, so it runs in OnRunCompleted after
 			// every matching entity's Run.
 			foreach (var role in entity.Roles)
