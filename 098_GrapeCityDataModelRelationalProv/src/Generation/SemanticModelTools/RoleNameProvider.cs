@@ -24,9 +24,9 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.SemanticModelTools
             set
             {
                 // Null falls back to a default provider, unless the current one is already the
-                // default, in which case null is stored.
-                if (value == null && !(this._linguisticsProvider is DefaultLinguisticsProvider))
-                    value = new DefaultLinguisticsProvider();
+                // default, in which case it is kept.
+                if (value == null)
+                    value = this._linguisticsProvider is DefaultLinguisticsProvider ? this._linguisticsProvider : new DefaultLinguisticsProvider();
                 if (this._linguisticsProvider != value)
                     this._linguisticsProvider = value;
             }
