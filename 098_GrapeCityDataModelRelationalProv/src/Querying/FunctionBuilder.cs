@@ -90,10 +90,11 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
         {
             // "null" will be inferred as a wild card type.
             // You must cast it to an exact type with function cast.
-            if (argument.IsNullable && argument.SqlExpression != "NULL")
+            var defaultValue = DefaultValue(argument.ExpressionReturnType);
+            if (argument.IsNullable && argument.SqlExpression != "NULL" && defaultValue.Length > 0)
             {
                 argument.SqlExpression = string.Format("(ISNULL({0}, {1}))", argument.SqlExpression,
-                    DefaultValue(argument.ExpressionReturnType));
+                    defaultValue);
             }
 
             return argument;
@@ -110,8 +111,8 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
                 case SqlDataType.String:
                     return "''";
                 default:
-                    // Types other than Int64, Guid and String get an empty default, which produces
-                    // ISNULL(x, ) and is not valid SQL.
+                    // Types other than Int64, Guid and String get an empty default, and WrapNullable
+                    // leaves such expressions unwrapped.
                     return string.Empty;
             }
         }
