@@ -34,7 +34,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.Condi
 		{
 			SqlExpressionDescriptor[] conditions = new SqlExpressionDescriptor[arguments.Length / 2],
 				results = new SqlExpressionDescriptor[arguments.Length / 2];
-			for (int i = 0; i < arguments.Length; i++)
+			for (int i = 0; i < conditions.Length * 2; i++)
 			{
 				if (i % 2 == 0)
 				{
