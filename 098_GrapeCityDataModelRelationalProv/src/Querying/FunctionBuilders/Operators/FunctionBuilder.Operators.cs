@@ -485,7 +485,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.Opera
             return
                 "(" +
                 string.Join( " or ",
-                    formatStringList.Select( s => string.Format( s, arguments[0].SqlExpression, arguments[1].SqlExpression ) ).ToArray() ) +
+                    formatStringList.Select( ( s, i ) => i == 0 ? s : string.Format( s, arguments[0].SqlExpression, arguments[1].SqlExpression ) ).ToArray() ) +
                 ")";
         }
 
