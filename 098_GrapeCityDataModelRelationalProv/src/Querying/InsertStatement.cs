@@ -48,7 +48,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
                     "{0} {1} {2}", _syntax.Insert, Where, From);
             }
             return string.Format(
-                "{0} {1} {2} {3}", _syntax.Insert,Where, _syntax.Values, Values);
+                "{0} {1} {2} {3}", _syntax.Insert,Where, _syntax.Values, string.Join(", ", Values));
         }
     }
 }
