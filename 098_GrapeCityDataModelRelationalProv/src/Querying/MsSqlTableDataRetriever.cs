@@ -7,8 +7,8 @@ using GrapeCity.DataModel.SemanticModeling.Definition;
 namespace GrapeCity.DataModel.RelationalProvider.Querying;
 
 /// <summary>
-/// Reads a SQL Server table function by running its name as command text, with the given values
-/// bound as parameters.
+/// Reads a SQL Server stored procedure table by calling the procedure by name, with the given
+/// values bound as parameters.
 /// </summary>
 internal sealed class MsSqlTableDataRetriever : TableDataRetriever
 {
@@ -27,7 +27,7 @@ internal sealed class MsSqlTableDataRetriever : TableDataRetriever
         comm.CommandText = comm.CommandText = string.IsNullOrEmpty(table.DbSchemaName)
             ? table.DbTableName
             : string.Format("[{0}].[{1}]", table.DbSchemaName, table.DbTableName);
-        comm.CommandType = CommandType.Text;
+        comm.CommandType = CommandType.StoredProcedure;
         if (parameterValues != null)
         {
             foreach (var param in parameterValues)
