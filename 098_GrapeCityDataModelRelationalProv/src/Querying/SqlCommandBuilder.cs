@@ -135,6 +135,8 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
 
         public QueryInfo BuildQuery(SqlTree[] sqlTrees)
         {
+            this._storedProcedureElements.Clear();
+            this._storedProcedureNames.Clear();
             List<Query> complexQuery = null;
             Dictionary<int, QuerySortFieldPair> complexQuerySortFields = null;
             // With more than one tree, each tree becomes a subquery joined on its groupers. A
@@ -284,8 +286,6 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
             this._fieldList.Clear();
             this._select = null;
             this._needGroupBy = false;
-            this._storedProcedureElements.Clear();
-            this._storedProcedureNames.Clear();
         }
 
         private QueryInfo BuildQuery(QueryTree[] queryTrees)
@@ -468,6 +468,10 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
                     };
                     this._storedProcedureElements.Add(storedProcedure);
                 }
+                else
+                {
+                    variableName = this._storedProcedureElements.First(s => s.TableName == tableName && formattedParameters.SequenceEqual(s.Parameters)).VariableName;
+                }
 
                 select.From = variableName;
                 select.Alias = this.Format(tableTreeNode.Alias);
@@ -486,7 +490,14 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
                        // The server version comes from the first data source of the view, and the
                        // cast assumes DataSources is a List.
                        var connection = this._dataProviderFactory.CreateConnection(((List<DataSource>) this._dataSourceView.DataSources)[0].ConnectionString) as IRelationalDbConnection;
-                       serverVersion = connection != null ? connection.ServerVersion : string.Empty;
+                       try
+                       {
+                           serverVersion = connection != null ? connection.ServerVersion : string.Empty;
+                       }
+                       finally
+                       {
+                           (connection as IDisposable)?.Dispose();
+                       }
                     }
                     catch
                     {
