@@ -44,9 +44,9 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
 
     public int IndexOf(SqlSortField value)
     {
-      for (int i = 0; i < _collection.Count; i++)
-        if (_collection[i] == value)
-          return i;
+      foreach (KeyValuePair<int, SqlSortField> pair in _collection)
+        if (pair.Value == value)
+          return pair.Key;
       return -1;
     }
 
