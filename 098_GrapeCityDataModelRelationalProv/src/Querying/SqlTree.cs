@@ -451,7 +451,10 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
 					tableTreeNode.Fields.Add(field);
 				}
 				// Queue a function for processing.
-				tableTree._functionsToProcess.Add(childExpression, tableTreeNode);
+				if (!tableTree._functionsToProcess.ContainsKey(childExpression))
+				{
+					tableTree._functionsToProcess.Add(childExpression, tableTreeNode);
+				}
 			}
 			else
 			{
