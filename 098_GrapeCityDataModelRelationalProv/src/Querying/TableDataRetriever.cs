@@ -92,8 +92,21 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying
 			}
 
 			// Open the connection to the server and execute the sql, returning the results in a DataReader.
-			connection.Open();
-			return command.ExecuteReader(commandBehavior);
+			try
+			{
+				connection.Open();
+				return command.ExecuteReader(commandBehavior);
+			}
+			catch
+			{
+				var disposableCommand = (object)command as IDisposable;
+				if (disposableCommand != null)
+					disposableCommand.Dispose();
+				var disposableConnection = (object)connection as IDisposable;
+				if (disposableConnection != null)
+					disposableConnection.Dispose();
+				throw;
+			}
 		}
 
 		protected virtual IDataReader RetrieveFunctionalTable(FunctionalTable table, IDictionary<string, object> parameterValues)
