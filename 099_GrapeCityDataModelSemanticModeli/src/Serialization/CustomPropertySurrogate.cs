@@ -128,6 +128,14 @@ namespace GrapeCity.DataModel.SemanticModeling.Serialization
                     return reader.ReadInt32Element(XmlNamespace, ValueProperty).GetValueOrDefault();
                 case "long":
                     return reader.ReadInt64Element(XmlNamespace, ValueProperty).GetValueOrDefault();
+                case "byte":
+                    return (sbyte)reader.ReadInt16Element(XmlNamespace, ValueProperty).GetValueOrDefault();
+                case "unsignedShort":
+                    return (ushort)reader.ReadInt32Element(XmlNamespace, ValueProperty).GetValueOrDefault();
+                case "unsignedInt":
+                    return (uint)reader.ReadInt64Element(XmlNamespace, ValueProperty).GetValueOrDefault();
+                case "unsignedLong":
+                    return (ulong)reader.ReadDecimalElement(XmlNamespace, ValueProperty).GetValueOrDefault();
                 case "float":
                     return reader.ReadFloatElement(XmlNamespace, ValueProperty) ?? float.Epsilon;
                 case "string":
@@ -155,10 +163,15 @@ namespace GrapeCity.DataModel.SemanticModeling.Serialization
 
             writer.WriteStartElement(XmlNamespace, ElementName);
 
-            // The Name attribute is written only when the property's XmlNamespace is null.
+            // The Name attribute is written plain when the property's XmlNamespace is null, and
+            // namespace-qualified otherwise.
             if (customProperty.XmlNamespace == null)
             {
                 writer.WriteAttribute(XmlNamespace, NameProperty, customProperty.Name);
+            }
+            else
+            {
+                writer.WriteQualifiedAttribute(customProperty.XmlNamespace, NameProperty, customProperty.Name);
             }
             
             if (customProperty.Value != null)
@@ -184,9 +197,9 @@ namespace GrapeCity.DataModel.SemanticModeling.Serialization
                     return new XmlQualifiedName("boolean", XmlNamespace.Xsi.Uri);
                 case TypeCode.Byte:
                     return new XmlQualifiedName("unsignedByte", XmlNamespace.Xsi.Uri);
-                // Char is labeled unsignedByte, and on read it comes back as a byte.
+                // Char is labeled string, and on read it comes back as a string.
                 case TypeCode.Char:
-                    return new XmlQualifiedName("unsignedByte", XmlNamespace.Xsi.Uri);
+                    return new XmlQualifiedName("string", XmlNamespace.Xsi.Uri);
                 case TypeCode.DateTime:
                     return new XmlQualifiedName("dateTime", XmlNamespace.Xsi.Uri);
                 case TypeCode.Decimal:
@@ -200,8 +213,8 @@ namespace GrapeCity.DataModel.SemanticModeling.Serialization
                 case TypeCode.Int64:
                     return new XmlQualifiedName("long", XmlNamespace.Xsi.Uri);
                 case TypeCode.SByte:
-                    // The names byte, unsignedShort, unsignedInt and unsignedLong have no case in
-                    // ReadValue, so those values read back as null.
+                    // The names byte, unsignedShort, unsignedInt and unsignedLong are read back by
+                    // their own cases in ReadValue.
                     return new XmlQualifiedName("byte", XmlNamespace.Xsi.Uri);
                 case TypeCode.Single:
                     return new XmlQualifiedName("float", XmlNamespace.Xsi.Uri);

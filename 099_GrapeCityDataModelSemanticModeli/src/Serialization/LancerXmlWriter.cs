@@ -42,6 +42,15 @@ namespace GrapeCity.DataModel.SemanticModeling.Serialization
 			_writer.WriteAttributeString(name, FormatValue(value));
 		}
 
+		/// <summary>
+		/// Writes an attribute qualified by the given namespace (declared where needed), whose
+		/// prefix LancerXmlReader.ReadStringAttributeValueLookupNamespace reads back.
+		/// </summary>
+		public void WriteQualifiedAttribute(XmlNamespace xmlNamespace, string name, object value)
+		{
+			_writer.WriteAttributeString(xmlNamespace.Prefix, name, xmlNamespace.Uri, FormatValue(value));
+		}
+
 		public void WriteAttributeIfNotDefault(XmlNamespace xmlNamespace, string name, object value)
 		{
 			if (!IsDefault(value))
