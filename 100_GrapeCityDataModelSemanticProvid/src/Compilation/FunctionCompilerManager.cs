@@ -338,7 +338,7 @@ public abstract class FunctionCompilerManager
     }
 
     /// <summary>
-    /// Path items must have a non-null Role, or the check throws.
+    /// Path items with a null Role are skipped; that error is reported by CheckPath.
     /// </summary>
     private static bool IsNullable(bool nullable, IEnumerable<RolePathItem> path)
     {
@@ -346,7 +346,7 @@ public abstract class FunctionCompilerManager
         {
             if (!nullable)
             {
-                if (path.Any(pathItem => pathItem.Role.Cardinality == Cardinality.OneToZeroOrOne)) {
+                if (path.Any(pathItem => pathItem.Role != null && pathItem.Role.Cardinality == Cardinality.OneToZeroOrOne)) {
                     return true;
                 }
             }
