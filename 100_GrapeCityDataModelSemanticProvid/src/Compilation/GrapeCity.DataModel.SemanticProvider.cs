@@ -109,9 +109,9 @@ namespace GrapeCity.DataModel.SemanticProvider.Compilation
                         }
                     }
                     // Without a hierarchy there are no groupings or filters, so the method returns
-                    // before the parameter checks; parameters of entities referenced only by
-                    // measures are then not validated.
-                    if (semanticQuery.Hierarchies.Count == 0)
+                    // early only when no measure referenced any entity; otherwise the parameters of
+                    // entities referenced by measures are still validated below.
+                    if (semanticQuery.Hierarchies.Count == 0 && set.Count == 0)
                     {
                         return result;
                     }
