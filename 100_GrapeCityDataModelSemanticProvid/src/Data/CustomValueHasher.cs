@@ -79,12 +79,14 @@ namespace GrapeCity.DataModel.SemanticProvider.Data
 
         public override object GetValue()
         {
-            // A null column adds no bytes, and values are joined with no separators or lengths. So
-            // null plus "ab" and "a" plus "b" give the same bytes.
+            // Each value is preceded by its byte count, and a null column adds only a zero count.
+            // So null plus "ab" and "a" plus "b" give different bytes.
             var bytes = new List<byte>();
             foreach (var converter in _converters)
             {
-                bytes.AddRange(converter.GetBytes());
+                var valueBytes = converter.GetBytes();
+                bytes.AddRange(BitConverter.GetBytes(valueBytes.Length));
+                bytes.AddRange(valueBytes);
             }
             // SHA-1 yields 20 bytes, which become a hex string of upper-case digits.
             return ToString(_hasher.ComputeHash(bytes.ToArray()));
