@@ -139,9 +139,9 @@ namespace GrapeCity.DataModel.SemanticProvider.Data
             }
             if (x is UInt64 || y is UInt64)
             {
-                // Converting a negative value to UInt64 throws OverflowException, for example -1
-                // against 1UL.
-                return Convert.ToUInt64(x) == Convert.ToUInt64(y);
+                // Compared as decimals, which hold every Int64 and UInt64 value exactly, so -1
+                // against 1UL is false.
+                return Convert.ToDecimal(x) == Convert.ToDecimal(y);
             }
             if (x is Int64 || y is Int64)
             {
@@ -149,7 +149,7 @@ namespace GrapeCity.DataModel.SemanticProvider.Data
             }
             if (x is UInt32 || y is UInt32)
             {
-                return Convert.ToUInt32(x) == Convert.ToUInt32(y);
+                return Convert.ToInt64(x) == Convert.ToInt64(y);
             }
 
             // The types left here (sbyte, byte, short, ushort, int) all fit in Int32.
