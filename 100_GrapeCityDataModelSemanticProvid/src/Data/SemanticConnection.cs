@@ -257,7 +257,7 @@ namespace GrapeCity.DataModel.SemanticProvider.Data
             var stream = resolver.Resolve( this.ConnectionString );
             if( stream == null )
             {
-                throw new SemanticException( $"The semantic model cannot be loaded according the following connection string: {this.ConnectionString}." );
+                throw new InvalidOperationException( $"The semantic model cannot be loaded according the following connection string: {this.ConnectionString}." );
             }
 
             this._modelDefinition = new SemanticModelDefinition( stream, true );
@@ -265,7 +265,7 @@ namespace GrapeCity.DataModel.SemanticProvider.Data
 
         /// <summary>
         /// Close also drops the resolver, so a second Open throws until a resolver is assigned
-        /// again. State is not set back to Closed here.
+        /// again. State is set back to Closed here.
         /// </summary>
         public void Close()
         {
@@ -277,6 +277,7 @@ namespace GrapeCity.DataModel.SemanticProvider.Data
             this.SemanticModelResolver = null;
             this._modelDefinition = null;
             this._dbProviderFactory = null;
+            this.State = ConnectionState.Closed;
         }
 
         /// <summary>
