@@ -69,10 +69,11 @@ namespace GrapeCity.Enterprise.Identity.ExternalIdentityProvider
             CheckContextKey(key);
             return Task.Run(() =>
             {
-                // The match is found ignoring case, but the indexer uses the dictionary's
-                // comparer, so a case-sensitive dictionary can throw here when only the case
+                // The match is found ignoring case and the stored key is used for the indexer,
+                // so a case-sensitive dictionary still returns the value when only the case
                 // differs.
-                return _context.Keys.Contains(key, StringComparer.OrdinalIgnoreCase) ? _context[key] : string.Empty;
+                var storedKey = _context.Keys.FirstOrDefault(k => string.Equals(k, key, StringComparison.OrdinalIgnoreCase));
+                return storedKey != null ? _context[storedKey] : string.Empty;
             });
         }
 
