@@ -64,9 +64,9 @@ namespace GrapeCity.Enterprise.Identity.Authentication
                     }
                     else
                     {
-                        // A missing property leaves obj as a default element, so later steps and
-                        // GetString run on an undefined value.
-                        obj.TryGetProperty(key, out obj);
+                        // A missing property yields no value, so the claim is skipped.
+                        if (!obj.TryGetProperty(key, out obj))
+                            return null;
                     }
                 }
 
