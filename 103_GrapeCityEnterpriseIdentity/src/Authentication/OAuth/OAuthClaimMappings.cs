@@ -83,13 +83,15 @@ namespace GrapeCity.Enterprise.Identity.Authentication.OAuth
                     }
                     else
                     {
-                        // A missing property leaves a default element, and GetString then throws
-                        // on it, so a wrong path fails during ticket creation.
-                        element.TryGetProperty(key, out element);
+                        // A missing property yields no claim value.
+                        if (element.ValueKind != System.Text.Json.JsonValueKind.Object || !element.TryGetProperty(key, out element))
+                        {
+                            return null;
+                        }
                     }
                 }
 
-                return element.GetString();
+                return element.ValueKind == System.Text.Json.JsonValueKind.Null ? null : element.ToString();
             };
         }
     }
