@@ -102,11 +102,13 @@ namespace GrapeCity.Enterprise.Identity.Authentication.OAuth
         {
             try
             {
+                // The failure is logged here; the browser gets only a generic message.
+                Console.WriteLine("Remote authentication failed. {0}", context.Failure);
                 string responseJson = JsonConvert.SerializeObject(
                     new Result<string, Exception, AuthenticationProperties>
                         (
                             "Remote authentication failed.",
-                            context.Failure,
+                            new Exception("Remote authentication failed."),
                             context.Properties)
                 );
 
