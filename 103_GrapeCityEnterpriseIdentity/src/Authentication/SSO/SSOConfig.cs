@@ -226,8 +226,8 @@ namespace GrapeCity.Enterprise.Identity.Authentication.SSO
 
         private bool IsValidOAuthConfig()
         {
-            // Unlike the OIDC check, scopes are not required here; CopyToOAuthOptions still loops
-            // over Scopes, so a null list throws there.
+            // Unlike the OIDC check, scopes are not required here; CopyToOAuthOptions treats
+            // a null Scopes list as empty.
             return !string.IsNullOrWhiteSpace(this.ClientId) 
                     && !string.IsNullOrWhiteSpace(this.ClientSecret)
                     && !string.IsNullOrWhiteSpace(this.AuthorizationEndpoint) 
@@ -400,7 +400,7 @@ namespace GrapeCity.Enterprise.Identity.Authentication.SSO
 
                 // Every external sign-in returns through the account SSO callback, which gets the
                 // scheme name and the original return URL.
-                context.ReturnUri = $"{pathBase}/account/ssocallback?scheme={scheme}&returnUrl={localReturnUrl}";
+                context.ReturnUri = $"{pathBase}/account/ssocallback?scheme={scheme}&returnUrl={Uri.EscapeDataString(localReturnUrl ?? string.Empty)}";
 
                 return Task.CompletedTask;
             }
@@ -412,14 +412,15 @@ namespace GrapeCity.Enterprise.Identity.Authentication.SSO
         {
             try
             {
-                // The failure is written as a JSON body with status 500. HandleResponse stops the
+                // The failure is logged and a generic JSON body is written with status 500. HandleResponse stops the
                 // default failure handling, so no redirect follows.
+                Console.WriteLine("Remote authentication failed. {0}", context.Failure);
                 string responseJson = JsonConvert.SerializeObject(
                     new Result<string, Exception, AuthenticationProperties>
                         (
                             "Remote authentication failed.",
-                            context.Failure,
-                            context.Properties)
+                            (Exception)null,
+                            (AuthenticationProperties)null)
                 );
 
                 context.Response.StatusCode = 500;
@@ -524,9 +525,9 @@ namespace GrapeCity.Enterprise.Identity.Authentication.SSO
 
             options.ClientId = this.ClientId;
             options.ClientSecret = this.ClientSecret;
-            // Clear runs before the loop, and a null Scopes list throws here.
+            // Clear runs before the loop, and a null Scopes list adds no scopes.
             options.Scope.Clear();
-            foreach (var scope in this.Scopes)
+            foreach (var scope in this.Scopes ?? new List<string>())
             {
                 options.Scope.Add(scope);
             }
