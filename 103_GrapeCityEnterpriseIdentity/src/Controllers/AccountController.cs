@@ -576,7 +576,8 @@ namespace GrapeCity.Enterprise.Identity.Controllers
                     RememberLogin = rememberLogin,
                     SessionId = sid
                 });
-                if (!string.IsNullOrEmpty(returnUrl))
+                if (!string.IsNullOrEmpty(returnUrl) && (Url.IsLocalUrl(returnUrl) || _interaction.IsValidReturnUrl(returnUrl)
+                    || (Uri.TryCreate(returnUrl, UriKind.Absolute, out var returnUri) && string.Equals(returnUri.Authority, Request.Host.Value, StringComparison.OrdinalIgnoreCase))))
                 {
                     return this.Redirect(returnUrl);
                 }
