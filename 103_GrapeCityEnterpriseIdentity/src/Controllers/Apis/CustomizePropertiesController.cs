@@ -182,6 +182,7 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
             try
             {
                 var oldPropName = property.Name;
+                model.Id = id;
                 await _propService.PatchUpdateAsync(model);
                 // Case-sensitive, so mappings are renamed even for a case-only change.
                 if (!oldPropName.Equals(model.Name))
