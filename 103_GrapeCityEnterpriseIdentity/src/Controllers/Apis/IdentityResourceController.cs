@@ -112,6 +112,10 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
             {
                 return BadRequest("Invalid parameter.");
             }
+            if (!CheckIdentityResourceModel(model, out string errMsg))
+            {
+                return BadRequest(errMsg);
+            }
 
             var resource = await _identityResourceService.FindAsync(name);
             if (resource == null)
@@ -144,7 +148,15 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
                 }
 
                 var updateIR = irModel.ToIdentity4IdentityResource();
-                var cachekey = IdentityCacheHelper.IdentityResourceCacheNameKey(name);
+                if (!name.Equals(model.Name, StringComparison.Ordinal))
+                {
+                    var oldCachekey = IdentityCacheHelper.IdentityResourceCacheNameKey(name);
+                    if (await _cache.GetAsync(oldCachekey) is not null)
+                    {
+                        await _cache.SetAsync(oldCachekey, null, IdentityCacheHelper.InstantlyExpiration);
+                    }
+                }
+                var cachekey = IdentityCacheHelper.IdentityResourceCacheNameKey(model.Name);
                 await _cache.SetAsync(cachekey, new IdentityServer4.Models.Resources() { IdentityResources = new IdentityServer4.Models.IdentityResource[] { updateIR } }, IdentityCacheHelper.DefaultExpiration);
                 return Ok(new SingleModelResponse<IdentityResourceBizModel>() { Model = model });
             }
