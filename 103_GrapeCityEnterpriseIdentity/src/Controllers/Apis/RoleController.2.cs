@@ -526,11 +526,11 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
             }
 
             // Only the organization admin role and the administrator role may hold
-            // "assign-manage-user" or "manage-user". The check reads the raw request list and
+            // "assign-manage-user" or "manage-user". The check reads the trimmed list and
             // compares names case-insensitively by upper-casing both sides.
             if (role.Name.ToUpper() != RoleStorageConsts.RoleOrgAdminName.ToUpper() && role.Name.ToUpper() != RoleStorageConsts.RoleAdmin.Name.ToUpper())
             {
-                if (model.Permissions.Any(p => p.ToUpper() == "assign-manage-user".ToUpper() || p.ToUpper() == "manage-user".ToUpper()))
+                if (trimedPermissions.Any(p => p.ToUpper() == "assign-manage-user".ToUpper() || p.ToUpper() == "manage-user".ToUpper()))
                 {
                     return ErrorResult("2007", "Invalid permissions detected.", new { Permissions = new List<string> { "assign-manage-user", "manage-user" } });
                 }
