@@ -1258,6 +1258,13 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
                     return ErrorResult("2007", "Invalid permissions detected.",
                         new {Permissions = invalidPermissions.ToList()});
                 }
+
+                if (model.Permissions.Any(p => p.ToUpper() == "assign-manage-user".ToUpper() ||
+                                               p.ToUpper() == "manage-user".ToUpper()))
+                {
+                    return ErrorResult("2007", "Invalid permissions detected.",
+                        new {Permissions = new List<string> {"assign-manage-user", "manage-user"}});
+                }
             }
 
             try
