@@ -350,10 +350,12 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
         {
             if (Util.IsGlobalTenant(managerIdOrIdPath))
             {
+                var isSystemAdmin = HttpContext.User.Claims.Any(c => c.Type.Equals("role", StringComparison.OrdinalIgnoreCase)
+                    && c.Value == RoleStorageConsts.RoleAdmin.Name);
                 return new()
                 {
                     OrganizationIdPath = null,
-                    ErrorMessage = null,
+                    ErrorMessage = isSystemAdmin ? null : NoPermissionErrorResult("manage user", managerIdOrIdPath),
                 };
             }
 
@@ -461,6 +463,10 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
             var checkR = HasManageUserPermission(userModel.Id);
             if (checkR != null)
                 return checkR;
+
+            var currentOrgModel = await GetFullIdPath(user.OrganizationIdPath);
+            if (currentOrgModel.ErrorMessage != null)
+                return currentOrgModel.ErrorMessage;
 
             var orgFixedModel = await GetFullIdPath(model.ManagerId);
             if (orgFixedModel.ErrorMessage != null)
@@ -866,7 +872,7 @@ namespace GrapeCity.Enterprise.Identity.Controllers.Apis
             }
             else if (!string.IsNullOrWhiteSpace(id) && !roles.IsNullOrEmpty())
             {
-                userRoles.Add(id, roles);
+                userRoles.TryAdd(id, roles);
             }
             colIdx++;
 
