@@ -46,10 +46,12 @@ public class TenantReviser : IStorageReviser
             //宽泛的权限设计，org admin有所有tenant下的权限
             var r1 = _dbContext.Permissions
                 .Where(p => p.Enabled)
+                .ToList()
                 .SelectMany(p => orgAdminRoles.Select(r => new RolePermissionModel(r.Id, p.Name)));
             //宽泛的权限设计，org everyone有分享给everyone的权限
             var r2 = _dbContext.Permissions
                 .Where(p => p.Enabled && p.Name == "allow-sharing")
+                .ToList()
                 .SelectMany(p => orgEveryoneRoles.Select(r => new RolePermissionModel(r.Id, p.Name)));
             // The permission queries refer to role ids in memory; the rows are only written by the
             // single SaveChanges at the end.
