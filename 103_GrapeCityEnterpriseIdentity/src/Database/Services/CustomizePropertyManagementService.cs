@@ -132,7 +132,8 @@ public class CustomizePropertyManagementService : ModelManagementServiceBase<str
         {
             // Both queries are deferred and run against the database, so they see rows as stored,
             // not pending adds or removes.
-            var valuesToDelete = DbContext.CustomizePropertyAvailableValues.Where(v => v.CustomizePropertyId == id && !values.Any(vv => vv.Value == v.Value));
+            var valueStrings = values.Select(vv => vv.Value).ToList();
+            var valuesToDelete = DbContext.CustomizePropertyAvailableValues.Where(v => v.CustomizePropertyId == id && !valueStrings.Contains(v.Value));
             var valuesToAdd = values.Where(v => !DbContext.CustomizePropertyAvailableValues.Any(vv => vv.CustomizePropertyId == id && vv.Value == v.Value));
             if (valuesToDelete.Any())
             {
@@ -278,6 +279,10 @@ public class CustomizePropertyManagementService : ModelManagementServiceBase<str
         prevProperty.ShowInList = model.ShowInList.Value;
         prevProperty.Multivalued = model.Multivalued.Value;
         prevProperty.AllowUserEdit = model.AllowUserEdit.Value;
+        if (model.ShowInProfile.HasValue)
+        {
+            prevProperty.ShowInProfile = model.ShowInProfile.Value;
+        }
         // User values are cleaned only from the new allowed list, never from the old one, and are
         // removed through the context, so nothing is written until the single SaveChangesAsync at
         // the end.
