@@ -183,10 +183,11 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
         {
             var tenantId = ExternalLoginProviderHelper.BuildExternalOrganizationId(string.Empty, name);
             var existRoleUsers = DbContext.Roles
-                                          .Where(r => r.TenantId == tenantId)
+                                          .Where(r => r.TenantId == tenantId && r.Name != RoleConsts.RoleOrgAdminName && r.Name != RoleConsts.RoleOrgEveryoneName)
                                           .Join(DbContext.UserRoles, r => r.Id, ur => ur.RoleId, (r, ur) => ur)
                                           .ToList();
-            var actualRoleUsers = roles.SelectMany(r => r.Users.Select(u => new UserRoleModel(u.BuildExternalUserId(name), r.Id.BuildExternalRoleId(name)))).ToList();
+            var actualRoleUsers = roles.Where(r => !string.IsNullOrWhiteSpace(r.Name.ReviseExternalRoleName()))
+                                       .SelectMany(r => r.Users.Select(u => new UserRoleModel(u.BuildExternalUserId(name), r.Id.BuildExternalRoleId(name)))).ToList();
 
             // 移除已经不存在的外部组用户关系
             var removed = existRoleUsers.Where(i1 => !actualRoleUsers.Any(i2 => i1.RoleId == i2.RoleId && i1.UserId == i2.UserId));
