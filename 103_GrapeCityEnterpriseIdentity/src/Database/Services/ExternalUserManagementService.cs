@@ -106,8 +106,8 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
                     // Matching is a case-insensitive substring test on user id, user name and
                     // provider name.
                     items = items.Where(u => u.ExternalUserId.ToUpper().Contains(upperSearchText) ||
-                    u.ExternalUserName.ToUpper().Contains(upperSearchText) ||
-                    u.ExternalProvider.ToUpper().Contains(upperSearchText));
+                    (u.ExternalUserName?.ToUpper().Contains(upperSearchText) ?? false) ||
+                    (u.ExternalProvider?.ToUpper().Contains(upperSearchText) ?? false));
                 }
                 //order
                 if (!string.IsNullOrEmpty(search.OrderBy))
@@ -145,8 +145,8 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
                     //search
                     var upperSearchText = search.SearchText.ToUpper();
                     items = items.Where(u => u.ExternalUserId.ToUpper().Contains(upperSearchText) ||
-                    u.ExternalUserName.ToUpper().Contains(upperSearchText) ||
-                    u.ExternalProvider.ToUpper().Contains(upperSearchText));
+                    (u.ExternalUserName?.ToUpper().Contains(upperSearchText) ?? false) ||
+                    (u.ExternalProvider?.ToUpper().Contains(upperSearchText) ?? false));
                 }
                 //order
                 if (!string.IsNullOrEmpty(search.OrderBy))
