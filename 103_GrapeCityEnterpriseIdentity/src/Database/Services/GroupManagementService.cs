@@ -161,6 +161,17 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
                 return; 
             }
 
+            if (newParent.Id == group.Id || newParent.Path == group.Path || newParent.Path.StartsWith(group.Path + "/"))
+            {
+                throw new InvalidOperationException($"Group '{group.Name}' cannot be moved under itself or its own subgroup.");
+            }
+
+            if (DbContext.Groups.Any(g => g.ParentGroupId == newParentId && g.Name != null
+                && g.Name.ToUpper() == group.Name.ToUpper() && g.Id != groupId))
+            {
+                throw new InvalidOperationException($"Group '{group.Name}' already exists.");
+            }
+
             group.ParentGroupId = newParentId;
             DbContext.Groups.Update(group);
             // The path is rebuilt from the new parent's path and the unchanged name, and
