@@ -54,9 +54,9 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
         /// either value never match, so entries written by the username-only overloads are not
         /// found here.
         /// </summary>
-        private bool IsModelMatch(LoginLogModel model, string username, string providerId)
+        private static System.Linq.Expressions.Expression<Func<LoginLogModel, bool>> IsModelMatch(string username, string providerId)
         {
-            return !string.IsNullOrEmpty(model.Username) && !string.IsNullOrEmpty(model.ProviderId) &&
+            return model => !string.IsNullOrEmpty(model.Username) && !string.IsNullOrEmpty(model.ProviderId) &&
                    model.Username.ToUpper() == username.ToUpper() && model.ProviderId.ToUpper() == providerId.ToUpper();
         }
         private bool IsLocked(LoginLogModel model)
@@ -72,7 +72,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
         {
             return Task.Run(() =>
             {
-                var logModel = DbContext.LoginLogs.FirstOrDefault(l => IsModelMatch(l, username, providerId));
+                var logModel = DbContext.LoginLogs.FirstOrDefault(IsModelMatch(username, providerId));
                 return IsLocked(logModel);
             });
         }
@@ -94,7 +94,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
         /// </summary>
         public async Task<bool> LogFailAsync(string username, string providerId)
         {
-            var loginLog = DbContext.LoginLogs.FirstOrDefault(l => IsModelMatch(l, username, providerId));
+            var loginLog = DbContext.LoginLogs.FirstOrDefault(IsModelMatch(username, providerId));
             if (loginLog == null)
             {
                 // The first failure creates the row with a count of 1, so a new user is locked on
@@ -148,7 +148,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
         /// </summary>
         public async Task<bool> LogSuccessAsync(string username, string providerId)
         {
-            var loginLog = DbContext.LoginLogs.FirstOrDefault(l => IsModelMatch(l, username, providerId));
+            var loginLog = DbContext.LoginLogs.FirstOrDefault(IsModelMatch(username, providerId));
             if (loginLog == null)
             {
                 var log = new LoginLogModel()
@@ -238,7 +238,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
 
         public async Task UnlockUserAsync(string username, string providerId)
         {
-            var loginLog = DbContext.LoginLogs.FirstOrDefault(l => IsModelMatch(l, username, providerId));
+            var loginLog = DbContext.LoginLogs.FirstOrDefault(IsModelMatch(username, providerId));
             if (null != loginLog)
             {
                 loginLog.ErrorCount = 0;
