@@ -81,7 +81,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
         {
             if (predicate != null) 
             {
-                return DbContext.Permissions.FirstOrDefault(p => p.Enabled && predicate(p));
+                return DbContext.Permissions.Where(p => p.Enabled).AsEnumerable().FirstOrDefault(predicate);
             }
             return DbContext.Permissions.FirstOrDefault(p => p.Enabled);
         }
@@ -112,7 +112,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
 
         public override async Task<bool> ExistsAsync(Func<PermissionModel, bool> filter)
         {
-            return await DbContext.Permissions.AnyAsync(p => p.Enabled && filter(p));
+            return (await DbContext.Permissions.Where(p => p.Enabled).ToListAsync()).Any(filter);
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
             {
                 if (predicate != null)
                 {
-                    return _dbContext.Set<PermissionModel>().Count(p => p.Enabled && predicate(p));
+                    return _dbContext.Set<PermissionModel>().Where(p => p.Enabled).AsEnumerable().Count(predicate);
                 }
 
                 return _dbContext.Set<PermissionModel>().Count(p => p.Enabled);
@@ -252,7 +252,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
                                     var assignIds = rolePermissions.Where(d => d.Value.Intersect(checkPermissions).Any()).Select(d => d.Key);
                                     assignRoleIds.AddRange(assignIds);
                                 }
-                                else if (addedRole.Actions.Key.HasFlag(CustomRoleActions.AssignToUsersWithAllOfTheSpecifiedRoles))
+                                else if (checkPermissions.Any() && addedRole.Actions.Key.HasFlag(CustomRoleActions.AssignToUsersWithAllOfTheSpecifiedRoles))
                                 {
                                     // A role matches only if it holds every listed name. For
                                     // {A,B}, a role with {A,B,C} matches and one with {A} does
