@@ -55,9 +55,9 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
 
         public override async Task<RoleBizModel> FindBizModelAsync(string key)
         {
-            // This query is tracked, unlike the list queries. The permission list assigned below
-            // replaces the loaded collection on a tracked entity.
-            var role = await DbContext.Roles.Include(r => r.Permissions).FirstOrDefaultAsync(r => r.Id == key);
+            // This query is not tracked, like the list queries. The permission list assigned below
+            // replaces the loaded collection on a detached entity only.
+            var role = await DbContext.Roles.AsNoTracking().Include(r => r.Permissions).FirstOrDefaultAsync(r => r.Id == key);
             if (role == null)
             {
                 return null;
@@ -112,6 +112,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
             if (includePermissions)
             {
                 var role = await DbContext.Roles
+                    .AsNoTracking()
                     .Include(r => r.Permissions)
                     .FirstOrDefaultAsync(r => r.Name.ToUpper() == upperName && r.TenantId == tenantId);
                 if (role == null)
