@@ -55,6 +55,13 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
                     .Where(tpv => tpv.TenantId == tenantId && tpv.TenantPropId == tenantPropId);
 
                 DbContext.TenantPropValues.RemoveRange(existPropValues);
+                propValues = values.IsNullOrEmpty()
+                    ? new List<TenantPropValueModel>()
+                    : values
+                        .Where(v => !tenantProp.Multivalued || !string.IsNullOrEmpty(v))
+                        .Distinct()
+                        .Select(v => new TenantPropValueModel(tenantId, tenantPropId, v))
+                        .ToList();
                 // A single-valued property is cut down to one row here, so it never holds more
                 // than one value after saving.
                 if (!tenantProp.Multivalued && propValues.Count() > 1)
@@ -76,7 +83,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
 
         public async Task<IEnumerable<TenantPropValueModel>> DeleteTenantPropValuesAsync(string tenantId, string tenantPropId)
         {
-            var propValues = DbContext.TenantPropValues.Where(tpv => tpv.TenantId == tenantId && tpv.TenantPropId == tenantPropId);
+            var propValues = DbContext.TenantPropValues.Where(tpv => tpv.TenantId == tenantId && tpv.TenantPropId == tenantPropId).ToList();
 
             if (!propValues.IsNullOrEmpty())
             {
@@ -122,6 +129,13 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
             if (userTenants.Any())
             {
                 DbContext.UserTenants.RemoveRange(userTenants);
+                save = true;
+            }
+
+            var userTenantRoles = DbContext.Roles.Where(r => r.TenantId == tenantId).Join(DbContext.UserRoles, r => r.Id, ur => ur.RoleId, (r, ur) => ur).Where(ur => userIds.Contains(ur.UserId));
+            if (userTenantRoles.Any())
+            {
+                DbContext.UserRoles.RemoveRange(userTenantRoles);
                 save = true;
             }
 
