@@ -153,13 +153,14 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
         public async Task<IEnumerable<TenantSettingBizModel>> UpdateTenantPluginSettingsAsync(
             string tenantId, string pluginKey, IDictionary<string, string> settings)
         {
+            string actualTenantId = Util.IsGlobalTenant(tenantId) ? null : tenantId;
             var settingsToRemove = DbContext.TenantSettings
-                .Where(ts => ts.TenantId == tenantId && ts.PluginKey != null &&
+                .Where(ts => ts.TenantId == actualTenantId && ts.PluginKey != null &&
                              ts.PluginKey.ToUpper() == pluginKey.ToUpper());
             DbContext.TenantSettings.RemoveRange(settingsToRemove);
             var newSettings = settings
                 .Select(s => new TenantSettingModel(
-                    tenantId, pluginKey, s.Key, s.Value));
+                    actualTenantId, pluginKey, s.Key, s.Value));
             await DbContext.TenantSettings.AddRangeAsync(newSettings);
             await DbContext.SaveChangesAsync();
             // Returns the keys and texts as passed in, not as re-read from the database.
@@ -173,14 +174,15 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
         public async Task<TenantSettingBizModel> AddOrUpdateTenantSettingAsync(
             string tenantId, string pluginKey, string groupKey, string text)
         {
+            string actualTenantId = Util.IsGlobalTenant(tenantId) ? null : tenantId;
             var setting = await DbContext.TenantSettings
-                .FirstOrDefaultAsync(ts => ts.TenantId == tenantId && ts.PluginKey != null &&
+                .FirstOrDefaultAsync(ts => ts.TenantId == actualTenantId && ts.PluginKey != null &&
                     ts.PluginKey.ToUpper() == pluginKey.ToUpper() && ts.SettingsGroupKey != null &&
                     ts.SettingsGroupKey.ToUpper() == groupKey.ToUpper());
             if (setting == null)
             {
                 setting = new TenantSettingModel(
-                    tenantId, pluginKey, groupKey, text);
+                    actualTenantId, pluginKey, groupKey, text);
                 await DbContext.TenantSettings.AddAsync(setting);
             }
             else
