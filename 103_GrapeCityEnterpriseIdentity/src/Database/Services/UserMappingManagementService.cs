@@ -89,8 +89,9 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
             {
                 // Finds the local user each listed external account is linked to. The result is
                 // re-queried for every external account in the Select below.
+                var externalUserIds = externalUsers.Select(eu => eu.Id).ToList();
                 var existMappings = DbContext.UserMappings.AsNoTracking()
-                    .Where(um => externalUsers.Any(eu => eu.Id == um.ExternalUserId))
+                    .Where(um => externalUserIds.Contains(um.ExternalUserId))
                     .Join(DbContext.Users,
                         um => um.InnerUserId,
                         u => u.Id,
@@ -144,7 +145,9 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
             {
                 // An external account that already has a link keeps it. Matching by e-mail only
                 // fills in accounts that have no link yet and never moves an existing one.
-                var notExistingUserMappings = userMappings.Where(um => !DbContext.UserMappings.Any(um2 => um2.ExternalUserId == um.ExternalUserId));
+                // An account with several candidate users is left without a link.
+                var notExistingUserMappings = userMappings.Where(um => !DbContext.UserMappings.Any(um2 => um2.ExternalUserId == um.ExternalUserId))
+                    .AsEnumerable().GroupBy(um => um.ExternalUserId).Where(g => g.Count() == 1).Select(g => g.First()).ToList();
 
                 if (notExistingUserMappings.Any())
                 {
@@ -164,7 +167,9 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
 
             if (userMappings.Any())
             {
-                var notExistingUserMappings = userMappings.Where(um => !DbContext.UserMappings.Any(um2 => um2.ExternalUserId == um.ExternalUserId));
+                // As with e-mail, an account with several candidate users is left without a link.
+                var notExistingUserMappings = userMappings.Where(um => !DbContext.UserMappings.Any(um2 => um2.ExternalUserId == um.ExternalUserId))
+                    .AsEnumerable().GroupBy(um => um.ExternalUserId).Where(g => g.Count() == 1).Select(g => g.First()).ToList();
 
                 if (notExistingUserMappings.Any())
                 {
@@ -179,12 +184,12 @@ namespace GrapeCity.Enterprise.Identity.Database.Services
             // Each pair is linked by matching Username to InnerUserName, ignoring case. Pairs
             // whose external account is not under providerName are dropped, so ids from other
             // providers are ignored.
-            var userMappings = DbContext.Users.Join(userMappingModels, u => u.Username.ToUpper(), um => um.InnerUserName.ToUpper(), (u, um) => new UserMappingModel
+            var userMappings = DbContext.Users.AsEnumerable().Join(userMappingModels, u => u.Username.ToUpper(), um => um.InnerUserName.ToUpper(), (u, um) => new UserMappingModel
             {
                 ExternalUserId = um.ExternalUserId,
                 InnerUserId = u.Id
             })
-                .Where(um => DbContext.ExternalUsers.Any(eu => eu.ExternalProvider.Equals(providerName, StringComparison.OrdinalIgnoreCase) && eu.Id == um.ExternalUserId));
+                .Where(um => DbContext.ExternalUsers.Any(eu => eu.ExternalProvider.ToUpper() == providerName.ToUpper() && eu.Id == um.ExternalUserId)).ToList();
 
             var bAnyChanged = false;
 
