@@ -196,7 +196,7 @@ public class UserPropertyManagementService
         // Blank values are dropped and duplicates collapsed per property. For example, ["a", "a",
         // " "] becomes one row with "a".
         var userPropsToUpdate =
-            properties.SelectMany(p => p.Value.Where(v => !string.IsNullOrWhiteSpace(v)).Distinct().Select(v => new UserPropertyModel(userId, p.Key, v)));
+            properties.SelectMany(p => (p.Value ?? Enumerable.Empty<string>()).Where(v => !string.IsNullOrWhiteSpace(v)).Distinct().Select(v => new UserPropertyModel(userId, p.Key, v)));
         await DbContext.UserProperties.AddRangeAsync(userPropsToUpdate);
 
         // Removal and insertion are committed by this one SaveChangesAsync call, so they are saved
