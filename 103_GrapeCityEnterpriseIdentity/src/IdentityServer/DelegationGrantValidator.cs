@@ -34,7 +34,12 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
             }
 
             // get user's identifier
-            var sub = validationResult.Claims.FirstOrDefault(c => c.Type == "sub").Value;
+            var sub = validationResult.Claims.FirstOrDefault(c => c.Type == "sub")?.Value;
+            if (string.IsNullOrEmpty(sub))
+            {
+                context.Result = new GrantValidationResult(TokenRequestErrors.InvalidGrant);
+                return;
+            }
 
             context.Result = new GrantValidationResult(sub, GrantType, validationResult.Claims, validationResult.Claims.FirstOrDefault(c => c.Type.Equals("idp", StringComparison.OrdinalIgnoreCase))?.Value ?? "local");
         }
