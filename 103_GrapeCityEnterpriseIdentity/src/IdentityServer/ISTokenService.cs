@@ -66,6 +66,7 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
                         catch (Exception e)
                         {
                             _logger?.LogDebug(e, $"Get security provider '{provider}' failed.");
+                            return null;
                         }
                     }
                 }
