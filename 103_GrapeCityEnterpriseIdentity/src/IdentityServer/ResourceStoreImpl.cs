@@ -93,10 +93,9 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
                     rst.AddRange(resources.ApiResources);
                 }
             }
-            // One resource can own several requested scopes and be added once per scope; Distinct
-            // removes only entries that compare equal, which for these objects may mean the same
-            // instance.
-            return rst.Distinct().ToList();
+            // One resource can own several requested scopes and be added once per scope; only the
+            // first entry for each resource name is kept.
+            return rst.GroupBy(ar => ar.Name).Select(g => g.First()).ToList();
         }
         /// <summary>
         /// Cached scopes are returned first, then those loaded from the database in the order their
