@@ -287,12 +287,14 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
                 return Enumerable.Empty<Claim>();
             }
 
-            // An external user who is not in the organisation gets no organisation claims, but
-            // role claims are still produced below.
+            // An external user who is not in the organisation gets no organisation claims and
+            // no role claims.
             var tenantClaims = await RetrieveExternalUserTenantClaimsAsync(userId, providerStr, tenant);
 
             IEnumerable<Claim> roleClaims;
-            roleClaims = await RetrieveExternalUserRoleClaimsAsync(userId, providerStr, tenant);
+            roleClaims = tenantClaims.Any()
+                ? await RetrieveExternalUserRoleClaimsAsync(userId, providerStr, tenant)
+                : Enumerable.Empty<Claim>();
 
             return newClaims.Concat(tenantClaims).Concat(roleClaims);
         }
