@@ -1113,7 +1113,7 @@ namespace GrapeCity.Enterprise.Identity.Migrations
                 values: new object[,]
                 {
                     { 1, 1, "grapeid" },
-                    { 9, 6, "profile" },
+                    { 9, 2, "profile" },
                     { 8, 5, "address" },
                     { 7, 4, "phone" },
                     { 6, 3, "nickname" },
