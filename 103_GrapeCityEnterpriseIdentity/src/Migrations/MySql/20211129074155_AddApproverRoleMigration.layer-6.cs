@@ -34,6 +34,8 @@ namespace GrapeCity.Enterprise.Identity.Migrations.MySql
     {
       using (DbConnection connection = GetDbConnection())
       {
+        if (connection == null)
+          return;
         // Organization roles are queued before the global role. Each helper checks for its own
         // role first, so running this step on a database that already has them adds nothing twice.
         AddOrgApproverRole(migrationBuilder, connection);
