@@ -73,7 +73,8 @@ namespace GrapeCity.Enterprise.Identity.Migrations.MySql
             migrationBuilder.AlterColumn<string>(
                 name: "Id",
                 table: "IS_UserAccount",
-                type: "nvarchar(cast(max as {userId}))",
+                type: "nvarchar(64)",
+                maxLength: 64,
                 nullable: false,
                 oldClrType: typeof(string));
         }
