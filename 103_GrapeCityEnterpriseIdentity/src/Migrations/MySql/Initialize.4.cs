@@ -34,7 +34,6 @@ namespace GrapeCity.Enterprise.Identity.Migrations.MySql
                 "subject_updater_redirect_uri","subject_updater_start_extracting_subject_attributes_if_absent","subject_updater_use_alphabet",
                 "supported_social_identity_providers","supported_social_login_providers"};                 
             string clientSql1 = GetSql(stringSourceClients);
-            migrationBuilder.Sql(clientSql1);
 
             // Everything this migration queues is added to the same operation list, so the
             // position read here changes if a step is inserted or removed above it.
@@ -83,11 +82,11 @@ namespace GrapeCity.Enterprise.Identity.Migrations.MySql
                 });
 
             migrationBuilder.Sql($"INSERT INTO `client_claims`(`client_id`,`type`,`value`) SELECT {sqlClientClaims1} FROM `ids4_backup`.`identity_provider_claims`;", true);
-            migrationBuilder.Sql($"INSERT INTO `client_claims`({sqlClientClaims2}) SELECT {sqlClientClaims1} FROM `ids4_backup`.`identity_provider_claims`;", true);
 
-            var stringSourceCorsOrigins = new string[] { "id", "origin"};
+
+            var stringSourceCorsOrigins = new string[] { "client_id", "origin"};
             string sqlCorsOrigins1 = GetSql(stringSourceCorsOrigins);
-            var stringTargetCororigins = new string[] { "id", "origin", "client_id"};
+            var stringTargetCororigins = new string[] { "client_id", "origin"};
             string sqlCorsOrigins2 = GetSql(stringTargetCororigins);
             migrationBuilder.CreateTable(
                 name: "client_cors_origins",
@@ -111,9 +110,9 @@ namespace GrapeCity.Enterprise.Identity.Migrations.MySql
                   
             migrationBuilder.Sql($"INSERT INTO `client_cors_origins`({sqlCorsOrigins2}) SELECT {sqlCorsOrigins1} FROM `ids4_backup`.`identity_provider_cors_origins`;", true);
           
-            var stringSourceGrantTypes = new string[] { "id", "grant_type"};
+            var stringSourceGrantTypes = new string[] { "client_id", "grant_type"};
             string sqlGrandtTypes1 = GetSql(stringSourceGrantTypes);
-            var stringTargetGrandTypes = new string[] { "id", "grant_type", "client_id" };
+            var stringTargetGrandTypes = new string[] { "client_id", "grant_type" };
             string sqlGrandtTypes2 = GetSql(stringTargetGrandTypes);
             migrationBuilder.CreateTable(
                 name: "client_grant_types",
@@ -165,7 +164,7 @@ namespace GrapeCity.Enterprise.Identity.Migrations.MySql
             // both sources collides with the primary key.
             migrationBuilder.Sql($"INSERT INTO `client_identity_provider_restrictions`({sqlIP2}) SELECT {sqlIP1} FROM `ids4_backup`.`identity_provider_identity_providers`;", true);
 
-            var stringSourceApiScopes = new string[] { "enabled","include_subject_parameters_in_possible_parameters", "logo_uri", "memo", "name", "required",
+            var stringSourceApiScopes = new string[] { "name","include_subject_parameters_in_possible_parameters", "logo_uri", "memo", "enabled", "required",
                 "show_claim_types_in_claim_parameters", "show_detail_in_consent_view", "show_in_configuration_endpoint" };
             string sqlApiScopes1 = GetSql(stringSourceApiScopes);
             var stringTargetApiScopes = new string[] { "name", "include_subject_parameters_in_possible_parameters", "logo_uri", "memo", "enabled", "required",
@@ -173,9 +172,9 @@ namespace GrapeCity.Enterprise.Identity.Migrations.MySql
             string sqlApiScopes2 = GetSql(stringTargetApiScopes);
             // The scope rows must exist before `api_scope_claims` is filled, because its foreign
             // key checks `api_scopes`.`name`.
-            migrationBuilder.Sql($"INSERT INTO `api_scopes`({sqlApiScopes2}) SELECT {sqlApiScopes1} , false FROM `ids4_backup`.`api_resources`;",true);
+            migrationBuilder.Sql($"INSERT INTO `api_scopes`({sqlApiScopes2}) SELECT {sqlApiScopes1} , NOW(), NOW(), false FROM `ids4_backup`.`api_resources`;",true);
 
-            var stringSourceApiScopeClaims = new string[] { "id", "api_resource_name", "type"};
+            var stringSourceApiScopeClaims = new string[] { "api_resource_name", "type"};
             string sqlApiScopeClaims1 = GetSql(stringSourceApiScopeClaims);
             var stringTargetApiScopeClaims = new string[] { "api_scope_name", "type"};
             string sqlApiScopeClaims2 = GetSql(stringTargetApiScopeClaims);
