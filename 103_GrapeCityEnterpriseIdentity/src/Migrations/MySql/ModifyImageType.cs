@@ -143,32 +143,33 @@ namespace GrapeCity.Enterprise.Identity.Migrations.MySql
                 using (var trans = conn.BeginTransaction())
                 {
                     var done = GetImagesInSystemConfig(trans, out var sysIcon, out var logo, out var bgImage);
-                    if (done)
-                    {
-                        // The three values are cleared before the type change, so the ALTER has no
-                        // stored content to convert. The originals stay in the locals read above
-                        // and are written back afterwards, encoded as UTF-8 by this code. That way
-                        // the stored bytes do not depend on how MySQL converts between text and
-                        // binary types.
-                        DeleteImagesInSystemConfig(trans);
-                    }
                     // LONGTEXT and LONGBLOB share the same 4 GB byte limit, so the encoded bytes
-                    // of any stored text fit the new column.
+                    // of any stored text fit the new column. MySQL commits implicitly around
+                    // ALTER TABLE, so the type change runs while the stored values are still in
+                    // place, and they are never cleared outside a transaction.
                     AlterImagesDataTypeInSystemConfig(trans, "LONGBLOB");
+                    trans.Commit();
                     if (done)
                     {
-                        // Each text value becomes its UTF-8 bytes. For example, "abc" gives 3
-                        // bytes (61 62 63), and "é" gives 2 bytes (C3 A9). Any value that is not a
-                        // string, including the DBNull.Value read from a NULL column, is written
-                        // back as NULL.
-                        var sysIconBytes = sysIcon is string sysIconText ? Encoding.UTF8.GetBytes(sysIconText) : (object)DBNull.Value;
-                        var logoBytes = logo is string logoText ? Encoding.UTF8.GetBytes(logoText) : (object)DBNull.Value;
-                        var bgImageBytes = bgImage is string bgImageText ? Encoding.UTF8.GetBytes(bgImageText) : (object)DBNull.Value;
-                        SetImagesInSystemConfig(trans, sysIconBytes, logoBytes, bgImageBytes);
+                        using (var writeTrans = conn.BeginTransaction())
+                        {
+                            // The originals stay in the locals read above and are written back,
+                            // encoded as UTF-8 by this code. That way the stored bytes do not
+                            // depend on how MySQL converts between text and binary types.
+                            DeleteImagesInSystemConfig(writeTrans);
+                            // Each text value becomes its UTF-8 bytes. For example, "abc" gives 3
+                            // bytes (61 62 63), and "é" gives 2 bytes (C3 A9). Any value that is not a
+                            // string, including the DBNull.Value read from a NULL column, is written
+                            // back as NULL.
+                            var sysIconBytes = sysIcon is string sysIconText ? Encoding.UTF8.GetBytes(sysIconText) : (object)DBNull.Value;
+                            var logoBytes = logo is string logoText ? Encoding.UTF8.GetBytes(logoText) : (object)DBNull.Value;
+                            var bgImageBytes = bgImage is string bgImageText ? Encoding.UTF8.GetBytes(bgImageText) : (object)DBNull.Value;
+                            SetImagesInSystemConfig(writeTrans, sysIconBytes, logoBytes, bgImageBytes);
+                            // If any step above throws, the transaction is disposed without a commit,
+                            // which rolls back the uncommitted statements on this connection.
+                            writeTrans.Commit();
+                        }
                     }
-                    // If any step above throws, the transaction is disposed without a commit,
-                    // which rolls back the uncommitted statements on this connection.
-                    trans.Commit();
                 }
                 conn.Close();
             }
