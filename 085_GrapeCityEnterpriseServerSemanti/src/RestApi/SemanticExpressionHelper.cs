@@ -68,7 +68,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi
         }
 
         /// <summary>
-        /// Returns the first plain string literal argument of the GetUserValue call, which is
+        /// Returns the first plain string literal argument of the GetUserValue(s) call, which is
         /// either the given function itself or the first one found depth-first among its nested
         /// arguments. Returns an empty string when there is no such call or no such literal.
         /// </summary>
@@ -115,7 +115,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi
 
         public static bool IsGetUserValueFunction(FunctionNode function)
         {
-            return function.FunctionName == "GetUserValue";
+            return function.FunctionName == "GetUserValue" || function.FunctionName == "GetUserValues";
         }
 
         /// <summary>
