@@ -14,7 +14,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
-public class LongRunningTaskTests
+public partial class LongRunningTaskTests
 {
     private static async Task<(WebApplication app, HttpClient client)> StartAsync(TimeSpan jobTime)
     {
