@@ -185,6 +185,7 @@ namespace Grapecity.Enterprise.Server.Services
 		{
 			if (_baseDictionary.TryGetValue(key, out var removed)) {
 				removed.ChangeExpirationPeriod(expirationPeriod);
+				_expirationCheckTimer.Change(TimeSpan.Zero, ExpirationCheckTimerPeriod);
 				return true;
 			}
 			return false;
