@@ -160,11 +160,19 @@ internal class WorkerTaskActor: ReceiveActor
                     case ServiceMode.OutProcess:
                         //Sender = Schedule/task/worker-task
                         //Parent = Schedule/task/
-                        Context.Parent.Tell(new GetAvailableProxyMessage { TaskID = task.ID, Type =task.Type });
                         // The task waits here until the parent answers with a proxy. It is also
                         // counted as busy, so the actor does not stop itself while a proxy lookup
-                        // is pending.
-                        _stashTasks.Add(task.ID, task);
+                        // is pending. A duplicate task ID is answered with a failure and no proxy
+                        // is requested.
+                        if (!_stashTasks.TryAdd(task.ID, task))
+                        {
+                            Sender.Tell(task.CreateFailResponse(new TaskError()
+                            {
+                                Message = $"Task {task.ID} is already waiting for a proxy"
+                            }));
+                            break;
+                        }
+                        Context.Parent.Tell(new GetAvailableProxyMessage { TaskID = task.ID, Type =task.Type });
                         break;
                     default:
                         Sender.Tell(task.CreateFailResponse(new TaskError()
@@ -184,7 +192,7 @@ internal class WorkerTaskActor: ReceiveActor
         });
 
         // Acks for unknown task IDs go unhandled. If the task's type was removed in the meantime,
-        // the stashed task is dropped without a response.
+        // the stashed task is reported to the parent as failed and the proxy is returned.
         Receive<GetAvailableProxyAckMessage>(p=>_stashTasks.ContainsKey(p.TaskID), ack =>
         {
             if (_stashTasks.Remove(ack.TaskID, out var task))
@@ -228,6 +236,21 @@ internal class WorkerTaskActor: ReceiveActor
                             Task = task,
                         });
                     }
+                }
+                else
+                {
+                    if (!ack.Proxy.IsNobody())
+                    {
+                        Context.Parent.Tell(new ProxyDispatchActor.ReturnProxyMessage(){Proxy = ack.Proxy});
+                    }
+
+                    Context.Parent.Tell(new CompleteTaskMessage()
+                    {
+                        Result = task.CreateFailResponse(new TaskError()
+                        {
+                            Message = $"No processing service was found for {task.Type} task"
+                        })
+                    });
                 }
             }
         });
