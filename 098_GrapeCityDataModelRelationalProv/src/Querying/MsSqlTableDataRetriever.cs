@@ -40,7 +40,16 @@ internal sealed class MsSqlTableDataRetriever : TableDataRetriever
             }
         }
 
-        conn.Open();
-        return comm.ExecuteReader(CommandBehavior.CloseConnection);
+        try
+        {
+            conn.Open();
+            return comm.ExecuteReader(CommandBehavior.CloseConnection);
+        }
+        catch
+        {
+            comm.Dispose();
+            conn.Dispose();
+            throw;
+        }
     }
 }
