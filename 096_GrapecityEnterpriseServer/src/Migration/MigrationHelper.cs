@@ -167,9 +167,9 @@ namespace Grapecity.Enterprise.Server.Migration
         }
         private static string GetStringPostgres(string tableName, string columnName, string dbType)
         {
-            // IF EXISTS applies to the table only, so a missing table is skipped instead of
-            // raising an error.
-            return $@"ALTER TABLE IF EXISTS ""{tableName}"" ADD COLUMN ""{columnName}"" {dbType};";
+            // IF EXISTS applies to the table, so a missing table is skipped instead of
+            // raising an error; IF NOT EXISTS skips a column that is already present.
+            return $@"ALTER TABLE IF EXISTS ""{tableName}"" ADD COLUMN IF NOT EXISTS ""{columnName}"" {dbType};";
         }
 
         private static string GetAddIfNotExistsStringSqlServer(string tableName, string columnName, string dbType)
