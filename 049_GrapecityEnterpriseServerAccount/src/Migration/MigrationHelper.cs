@@ -193,7 +193,7 @@ namespace Grapecity.Enterprise.Server.Account.Migration
 
         private static string GetStringPostgres(string tableName, string columnName, string dbType)
         {
-            return $"ALTER TABLE IF EXISTS \"{EscapeQuoted(tableName, '"')}\" ADD COLUMN \"{EscapeQuoted(columnName, '"')}\" {dbType};";
+            return $"ALTER TABLE IF EXISTS \"{EscapeQuoted(tableName, '"')}\" ADD COLUMN IF NOT EXISTS \"{EscapeQuoted(columnName, '"')}\" {dbType};";
         }
 
         private static string GetAddIfNotExistsStringSqlServer(string tableName, string columnName, string dbType)
