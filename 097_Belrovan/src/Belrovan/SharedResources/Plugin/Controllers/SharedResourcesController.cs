@@ -260,7 +260,7 @@ namespace Belrovan.SharedResources.Plugin.Controllers
             }
 
             var doc = storageSession.Query<Grapecity.Enterprise.Server.Storage.Document>().FirstOrDefault(env => env.Id == model.Id);
-            if (doc == null) {
+            if (doc == null || doc.Value.DocumentType != "theme") {
                 return Json(new DocumentWasNotFoundModel(model.Id, model.Title, null));
             }
 
@@ -628,7 +628,7 @@ namespace Belrovan.SharedResources.Plugin.Controllers
             }
 
             var doc = storageSession.Query<Grapecity.Enterprise.Server.Storage.Document>().FirstOrDefault(env => env.Id == model.Id);
-            if (doc == null)
+            if (doc == null || doc.Value.DocumentType != "floorPlan")
             {
                 return Json(new DocumentWasNotFoundModel(model.Id, model.Title, null));
             }
@@ -809,7 +809,7 @@ namespace Belrovan.SharedResources.Plugin.Controllers
             var documentType = "font/" + model.Ext;
 
             var doc = storageSession.Query<Grapecity.Enterprise.Server.Storage.Document>().FirstOrDefault(env => env.Id == model.Id);
-            if (doc == null)
+            if (doc == null || !doc.Value.DocumentType.StartsWith("font/"))
             {
                 return Json(new DocumentWasNotFoundModel(model.Id, model.Title, null));
             }
