@@ -197,7 +197,7 @@ namespace Belrovan.SharedResources.Plugin.Controllers
             }
 
             var doc = await storageSession.FetchAsync<Grapecity.Enterprise.Server.Storage.Document>(model.Id);
-            if (doc == null)
+            if (doc == null || doc.Value.DocumentType != "lr")
             {
                 return Json(new DocumentWasNotFoundModel(model.Id, model.Title));
             }
