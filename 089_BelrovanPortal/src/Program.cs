@@ -112,8 +112,8 @@ namespace Belrovan.Portal
             return;
         }
 
-        string urlsEnvValue = configuration["ASPNETCORE_URLS"];//获取环境变量[ASPNETCORE_URLS]的值，代表启动urls
-        // Throws if the setting is absent, because Split is called on null.
+        string urlsEnvValue = configuration["ASPNETCORE_URLS"] ?? configuration["urls"] ?? "";//获取环境变量[ASPNETCORE_URLS]的值，代表启动urls
+        // Without either setting, no URL-based listener is opened.
         string[] urlsArray = urlsEnvValue.Split(';');//处理形如"http://localhost:8000;https://localhost:8001"的值
         foreach (var url in urlsArray)
         {
