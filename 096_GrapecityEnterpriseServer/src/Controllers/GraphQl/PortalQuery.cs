@@ -331,8 +331,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
 
                     string userKey = queryContext.StorageSession.CurrentUser.Key;
                     Expression<Func<Envelope<Tag>, bool>> typeFilter = t => true;
-                    // An unknown type string leaves the always-true filter, so every tag visible
-                    // to the session is returned.
+                    // An unknown type string is filtered as "all".
                     switch (type)
                     {
                         case "systemwithorganization":
@@ -346,6 +345,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                             typeFilter = tag => tag.Value.IsPersonal && tag.CreatedBy == userKey && tag.Value.OrganizationId == organizationId;
                             break;
                         case "all":
+                        default:
                             typeFilter = tag => (!tag.Value.IsFavorites && !tag.Value.IsPersonal && (tag.Value.OrganizationId == null || tag.Value.OrganizationId == organizationId))
                                 || (tag.Value.IsPersonal && tag.CreatedBy == userKey && tag.Value.OrganizationId == organizationId)
                                 || (tag.Value.IsFavorites && tag.CreatedBy == userKey);
