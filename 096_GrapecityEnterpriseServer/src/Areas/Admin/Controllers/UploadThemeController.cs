@@ -100,7 +100,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
             }
             catch (Exception ex)
             {
-                return ErrorResult(100003, ex.Message, ex);
+                return ErrorResult(100003, ex.Message);
             }
         }
 
@@ -134,7 +134,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
             }
             catch (Exception ex)
             {
-                return ErrorResult(100003, ex.Message, ex);
+                return ErrorResult(100003, ex.Message);
             }
         }
 
@@ -216,7 +216,7 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
             }
             catch (Exception ex)
             {
-                return ErrorResult(100003, ex.Message, ex);
+                return ErrorResult(100003, ex.Message);
             }
         }
 
