@@ -723,6 +723,21 @@ public class DocumentTagsMutations : ObjectGraphType
 					return null;
 				}
 
+				var ancestorId = updateParent ? toTagId : toTag.Value.ParentId;
+				var visitedIds = new HashSet<string>();
+				while (ancestorId != null && visitedIds.Add(ancestorId))
+				{
+					if (ancestorId == fromTagId)
+					{
+						context.Errors.Add(new CustomGraphQLExecutionError((int)ErrorCode20002.Tag_Both_From_MoveFrom_Same,
+							"A tag cannot be moved under itself or one of its descendants.", null));
+						return null;
+					}
+
+					var currentAncestorId = ancestorId;
+					ancestorId = session.Query<Tag>().Where(t => t.Id == currentAncestorId).Select(t => t.Value.ParentId).FirstOrDefault();
+				}
+
 				var result = new List<Envelope<Tag>>();
 				var tagName = tagFrom.Value.Name;
 				var tagUrlName = tagFrom.Value.UrlName;
