@@ -534,19 +534,11 @@ public class DocumentTagsMutations : ObjectGraphType
 						return null;
 					}
 
-					var ancestorId = parentId;
-					var visitedIds = new HashSet<string>();
-					while (ancestorId != null && visitedIds.Add(ancestorId))
+					if (IsTagOrAncestor(id, parentId, ancestorId => tags.Where(t => t.Id == ancestorId).Select(t => t.Value.ParentId).FirstOrDefault()))
 					{
-						if (ancestorId == id)
-						{
-							context.Errors.Add(new CustomGraphQLExecutionError((int)ErrorCode20002.Tag_Both_From_MoveFrom_Same,
-								"parentId cannot be the tag itself or one of its descendants.", null));
-							return null;
-						}
-
-						var currentAncestorId = ancestorId;
-						ancestorId = tags.Where(t => t.Id == currentAncestorId).Select(t => t.Value.ParentId).FirstOrDefault();
+						context.Errors.Add(new CustomGraphQLExecutionError((int)ErrorCode20002.Tag_Both_From_MoveFrom_Same,
+							"parentId cannot be the tag itself or one of its descendants.", null));
+						return null;
 					}
 				}
 
@@ -723,19 +715,12 @@ public class DocumentTagsMutations : ObjectGraphType
 					return null;
 				}
 
-				var ancestorId = updateParent ? toTagId : toTag.Value.ParentId;
-				var visitedIds = new HashSet<string>();
-				while (ancestorId != null && visitedIds.Add(ancestorId))
+				if (IsTagOrAncestor(fromTagId, updateParent ? toTagId : toTag.Value.ParentId,
+					ancestorId => session.Query<Tag>().Where(t => t.Id == ancestorId).Select(t => t.Value.ParentId).FirstOrDefault()))
 				{
-					if (ancestorId == fromTagId)
-					{
-						context.Errors.Add(new CustomGraphQLExecutionError((int)ErrorCode20002.Tag_Both_From_MoveFrom_Same,
-							"A tag cannot be moved under itself or one of its descendants.", null));
-						return null;
-					}
-
-					var currentAncestorId = ancestorId;
-					ancestorId = session.Query<Tag>().Where(t => t.Id == currentAncestorId).Select(t => t.Value.ParentId).FirstOrDefault();
+					context.Errors.Add(new CustomGraphQLExecutionError((int)ErrorCode20002.Tag_Both_From_MoveFrom_Same,
+						"A tag cannot be moved under itself or one of its descendants.", null));
+					return null;
 				}
 
 				var result = new List<Envelope<Tag>>();
@@ -1039,6 +1024,23 @@ public class DocumentTagsMutations : ObjectGraphType
 		}
 
 		return null;
+	}
+
+	/// <summary>
+	/// Whether <paramref name="tagId"/> is <paramref name="startId"/> or one of its ancestors, found by
+	/// following <paramref name="parentOf"/>; a tag placed under such a parent would form a cycle.
+	/// </summary>
+	private static bool IsTagOrAncestor(string tagId, string startId, Func<string, string> parentOf)
+	{
+		var visitedIds = new HashSet<string>();
+		for (var ancestorId = startId; ancestorId != null && visitedIds.Add(ancestorId); ancestorId = parentOf(ancestorId))
+		{
+			if (ancestorId == tagId)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	private static readonly HttpClient _httpClient = new HttpClient();
