@@ -39,14 +39,34 @@ namespace Server.Tests
             Client = new HttpClient { BaseAddress = new Uri(url) };
         }
 
+        /// <summary>
+        /// A free port below the system's ephemeral range (32768 and up), so that no outgoing
+        /// connection, such as a database pool's, takes it before the server binds it; each port is
+        /// handed out once per run.
+        /// </summary>
         public static int FreePort()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
+            lock (HandedOutPorts)
+            {
+                while (true)
+                {
+                    var port = Random.Shared.Next(20000, 32768);
+                    if (!HandedOutPorts.Add(port)) continue;
+                    try
+                    {
+                        var probe = new TcpListener(IPAddress.Loopback, port);
+                        probe.Start();
+                        probe.Stop();
+                        return port;
+                    }
+                    catch (SocketException)
+                    {
+                    }
+                }
+            }
         }
+
+        private static readonly HashSet<int> HandedOutPorts = new HashSet<int>();
 
         public static string Connection(string database) =>
             new NpgsqlConnectionStringBuilder(Admin) { Database = database }.ConnectionString;
