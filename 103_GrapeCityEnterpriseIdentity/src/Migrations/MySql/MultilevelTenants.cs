@@ -326,6 +326,12 @@ namespace GrapeCity.Enterprise.Identity.Migrations.MySql
             migrationBuilder.DropTable(
                 name: "user_default_tenants");
 
+            // MySQL will not drop an index that the foreign key on user_id still uses, so the
+            // foreign key is dropped here and added back once the old key exists.
+            migrationBuilder.DropForeignKey(
+                name: "FK_UT_user_utnt",
+                table: "user_tenants");
+
             // The composite key is dropped before the single-column key is restored below.
             migrationBuilder.DropPrimaryKey(
                 name: "PK_UT_tid_uid",
@@ -397,6 +403,14 @@ namespace GrapeCity.Enterprise.Identity.Migrations.MySql
                 name: "PK_user_tenants",
                 table: "user_tenants",
                 column: "user_id");
+
+            migrationBuilder.AddForeignKey(
+                name: "FK_UT_user_utnt",
+                table: "user_tenants",
+                column: "user_id",
+                principalTable: "users",
+                principalColumn: "id",
+                onDelete: ReferentialAction.Cascade);
 
             // This needs tenant names to be unique across all tenants. Sibling rules allowed the
             // same name under different parents, so such data makes this fail.
