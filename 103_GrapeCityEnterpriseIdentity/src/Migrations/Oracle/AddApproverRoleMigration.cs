@@ -33,6 +33,8 @@ namespace GrapeCity.Enterprise.Identity.Migrations.Oracle
             // The connection is opened once and shared by both steps. The using statement disposes
             // it when Up returns.
             using var connection = GetDbConnection();
+            if (connection == null)
+                return;
             // The organisation roles are queued first, then the global role. Both steps read the
             // database as it was before either one's inserts run.
             AddOrgApproverRole(migrationBuilder, connection);
