@@ -142,7 +142,6 @@ namespace GrapeCity.Enterprise.Identity.Migrations.Oracle
                     table.ForeignKey(
                         name: "FK_system_claims_permissions_permission_name",
                         column: x => x.permission_name,
-                        principalSchema: "IdentityService",
                         principalTable: "permissions",
                         principalColumn: "name",
                         onDelete: ReferentialAction.Restrict);
@@ -281,7 +280,6 @@ namespace GrapeCity.Enterprise.Identity.Migrations.Oracle
                     table.ForeignKey(
                         name: "FK_user_role_roles_role_id",
                         column: x => x.role_id,
-                        principalSchema: "IdentityService",
                         principalTable: "roles",
                         principalColumn: "id",
                         onDelete: ReferentialAction.Restrict);
@@ -498,12 +496,10 @@ namespace GrapeCity.Enterprise.Identity.Migrations.Oracle
             // permissions and roles go last because system_claims, role_permission and user_role
             // point at them. The self-reference on roles is removed together with its own table.
             migrationBuilder.DropTable(
-                name: "permissions",
-                schema: "IdentityService");
+                name: "permissions");
 
             migrationBuilder.DropTable(
-                name: "roles",
-                schema: "IdentityService");
+                name: "roles");
         }
     }
 }
