@@ -234,11 +234,12 @@ namespace GrapeCity.Enterprise.Identity.Migrations.Oracle
         }
 
         /// <summary>
-        /// Down restores only the schema; the migrated rows stay in tenant_settings and nothing is
-        /// copied back into the recreated tables.
+        /// Down restores only the schema; rows with a null tenant id are removed from tenant_settings
+        /// and nothing is copied back into the recreated tables.
         /// </summary>
         protected override void Down(MigrationBuilder migrationBuilder)
         {
+            migrationBuilder.Sql("DELETE FROM \"tenant_settings\" WHERE \"tenant_id\" IS NULL");
             // 设置非空
             migrationBuilder.AlterColumn<string>(
                 name: "tenant_id",
