@@ -205,9 +205,9 @@ namespace GrapeCity.Enterprise.Identity.Migrations.Postgres
                             // Each string becomes its UTF-8 bytes, so "abc" is stored as the three
                             // bytes 61 62 63 and "é" as the two bytes C3 A9. Down decodes with the
                             // same encoding, so an up-then-down round trip returns the same text.
-                            byte[] b_sysIcon = Encoding.UTF8.GetBytes((string)sysIcon);
-                            byte[] b_logo = Encoding.UTF8.GetBytes((string)logo);
-                            byte[] b_bgImage = Encoding.UTF8.GetBytes((string)bgImage);
+                            object b_sysIcon = sysIcon is DBNull ? sysIcon : Encoding.UTF8.GetBytes((string)sysIcon);
+                            object b_logo = logo is DBNull ? logo : Encoding.UTF8.GetBytes((string)logo);
+                            object b_bgImage = bgImage is DBNull ? bgImage : Encoding.UTF8.GetBytes((string)bgImage);
                             SetImagesInSystemConfig(trans, b_sysIcon, b_logo, b_bgImage);
                         }
 
@@ -248,9 +248,9 @@ namespace GrapeCity.Enterprise.Identity.Migrations.Postgres
                             // GetValue on a bytea column returns byte[], the type the column has
                             // before this step. UTF-8 decoding reverses Up, turning 61 62 63 back
                             // into "abc".
-                            string sysIcon = Encoding.UTF8.GetString((byte[])_sysIcon);
-                            string logo = Encoding.UTF8.GetString((byte[])_logo);
-                            string bgImage = Encoding.UTF8.GetString((byte[])_bgImage);
+                            object sysIcon = _sysIcon is DBNull ? _sysIcon : Encoding.UTF8.GetString((byte[])_sysIcon);
+                            object logo = _logo is DBNull ? _logo : Encoding.UTF8.GetString((byte[])_logo);
+                            object bgImage = _bgImage is DBNull ? _bgImage : Encoding.UTF8.GetString((byte[])_bgImage);
                             SetImagesInSystemConfig(trans, sysIcon, logo, bgImage);
                         }
 
