@@ -20,8 +20,8 @@ namespace GrapeCity.Enterprise.Identity.Migrations.SqlServer
                 name: "role_mappings",
                 columns: table => new
                 {
-                    inner_role_id = table.Column<string>(type: "longtext CHARACTER SET utf8mb4", nullable: false),
-                    external_role = table.Column<string>(type: "longtext CHARACTER SET utf8mb4", nullable: false)
+                    inner_role_id = table.Column<string>(nullable: false),
+                    external_role = table.Column<string>(nullable: false)
                 },
                 constraints: table =>
                 {
