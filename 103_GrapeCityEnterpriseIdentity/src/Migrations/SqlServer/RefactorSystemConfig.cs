@@ -275,8 +275,11 @@ namespace GrapeCity.Enterprise.Identity.Migrations.SqlServer
                 name: "IX_TS_tid_pkey_grpkey",
                 table: "tenant_settings");
 
+            // Global rows have no tenant and cannot be kept once tenant_id is non-null again.
+            migrationBuilder.Sql("DELETE FROM [tenant_settings] WHERE [tenant_id] IS NULL");
+
             // Making tenant_id non-null again fails in SQL Server if any row still has a null
-            // tenant_id, such as the global rows written by Up.
+            // tenant_id, such as the global rows written by Up, so those are removed above.
             migrationBuilder.AlterColumn<string>(
                 name: "tenant_id",
                 table: "tenant_settings",
