@@ -61,9 +61,9 @@ namespace GrapeCity.Enterprise.Identity.Models.AuthenticationUser
             // return false and do not throw again.
             if (_valid != null) return _valid.Value;
 
-            // A failed check sets _valid to false before throwing, so the cached value never stays
-            // true after an error.
-            _valid = true;
+            // _valid starts as false and is set to true only after every check passes, so the
+            // cached value never stays true after an error.
+            _valid = false;
 
             if (_principal?.Identity == null || !_principal.Identity.IsAuthenticated)
             {
@@ -117,6 +117,7 @@ namespace GrapeCity.Enterprise.Identity.Models.AuthenticationUser
                 _tenant = null;
             }
 
+            _valid = true;
             return _valid.Value;
         }
 
