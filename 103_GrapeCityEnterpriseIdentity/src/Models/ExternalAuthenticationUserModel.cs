@@ -135,16 +135,15 @@ namespace GrapeCity.Enterprise.Identity.Models
         }
 
         /// <summary>
-        /// With a tenant selected, a global Admin name from the provider is filtered out here;
-        /// GetRolesAsync still checks for Admin separately.
+        /// With a tenant selected, a global Admin name from the provider is kept here;
+        /// GetRolesAsync then removes it and maps it to the org admin role.
         /// </summary>
         private List<RoleBizModel> ExtractGlobalRoles(IEnumerable<string> roles)
         {
             // No invalid globle role names contained
             IEnumerable<string> upperRoles = _tenant == null ?
                 roles.Where(r => !r.Contains('$')).Select(r => r.ToUpper()) :
-                roles.Where(r => (r.ToUpper() != RoleStorageConsts.RoleAdmin.Name.ToUpper()) &&
-                    !r.Contains('$')).Select(r => r.ToUpper());
+                roles.Where(r => !r.Contains('$')).Select(r => r.ToUpper());
 
             // If no global names remain, the query is skipped and the global Everyone role is not
             // returned either.
@@ -170,7 +169,6 @@ namespace GrapeCity.Enterprise.Identity.Models
         {
             if (_valid == null)
             {
-                _valid = true;
 
                 bool b = await _securityProvider.ValidateTokenAsync(_token);
                 if (!b)
@@ -220,6 +218,8 @@ namespace GrapeCity.Enterprise.Identity.Models
                     // present; otherwise the user is treated as a global user.
                     _tenant = null;
                 }
+
+                _valid = true;
             }
 
             return _valid.Value;
