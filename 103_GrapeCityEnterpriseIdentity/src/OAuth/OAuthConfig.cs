@@ -107,12 +107,12 @@ namespace GrapeCity.Enterprise.Identity.OAuth
 
         private async Task HandleOnRemoteFailure(RemoteFailureContext context)
         {
-            // Writes the failure and auth properties as a JSON 500 response, then HandleResponse
+            // Writes a generic error as a JSON 500 response, then HandleResponse
             // stops the default error handling.
             context.Response.StatusCode = 500;
             context.Response.ContentType = "application/json";
 
-            await context.Response.WriteJsonAsync(new { error = context.Failure, props = context.Properties });
+            await context.Response.WriteJsonAsync(new { error = "Remote authentication failed." });
 
             context.HandleResponse();
         }
