@@ -23,6 +23,10 @@ namespace GrapeCity.Enterprise.Identity.Services
                 {
                     UserLoginSessions.RemoveExpired(_expirationPeriod);
                 }
+                catch (Exception)
+                {
+                    // A failed purge is retried on the next cycle.
+                }
                 finally
                 {
                     // The delay sits in finally so a throwing purge still waits before retrying;
