@@ -21,6 +21,10 @@ namespace GrapeCity.Enterprise.Identity.Services
                 {
                     UserTemplates.RemoveExpired(_interval);
                 }
+                catch (Exception)
+                {
+                    // Keep the loop running; the next cycle tries again.
+                }
                 finally
                 {
                     // The same 4-hour span is both the expiry age and the wait, so a template can
