@@ -164,7 +164,7 @@ namespace Grapecity.Enterprise.Server.Integration
                 }
                 WriteLog("accessToken=", string.IsNullOrEmpty(accessToken) ? "(empty)" : "(present)");
                 HttpContext.Response.Cookies.Append("cyravexAccessToken", accessToken);
-                HttpContext.Response.Cookies.Append("cyravexAccessTokenUser", username);
+                HttpContext.Response.Cookies.Append("cyravexAccessTokenUser", username ?? loginid);
 
                 string targetUrl = "";
                 // 优先取配置中的 token 字段名(IntegrationTokenName);未配置时使用 token
