@@ -11,7 +11,7 @@ namespace Grapecity.Enterprise.ReportingPayloads.Common.Payloads
     {
         public override bool CanConvert(Type objectType)
         {
-            return objectType == typeof(Dictionary<string, object>);
+            return objectType == typeof(Dictionary<string, object[]>);
         }
 
         public override object ReadJson(JsonReader reader, Type objectType,
