@@ -143,10 +143,9 @@ namespace Grapecity.Enterprise.ReportingWorker
                 return new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             }
 
-            // Commas, dots and slashes all separate entries, and each entry is trimmed. For
-            // example, "email, role/name" allows email, role and name. A claim type containing any
-            // of these characters is split into parts, so it is never matched whole.
-            var normalized = allowedClaims.Split(new char[] { ',', '.', '/' }, StringSplitOptions.RemoveEmptyEntries)
+            // Commas separate entries, and each entry is trimmed. For example, "email, role/name"
+            // allows email and role/name. A claim type containing dots or slashes is matched whole.
+            var normalized = allowedClaims.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(ac => ac.Trim());
 
             return new HashSet<string>(normalized, StringComparer.OrdinalIgnoreCase);
