@@ -102,22 +102,26 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers
 
             public FontCollection GetFonts(FontInfo fontInfo)
             {
-                // Results are cached per FontInfo with a three-minute sliding expiry, so repeated
-                // lookups of the same family, weight and style skip both the server round trip and
-                // the local search.
-                return _cache.GetOrCreate(fontInfo, (entry) =>
+                // Only families carrying the "server-font-" prefix, compared without regard to
+                // case, are fetched from the server; every other family goes straight to the
+                // local factory.
+                string docId = null;
+                if (fontInfo.Family.StartsWith(_fontPrefix, StringComparison.InvariantCultureIgnoreCase))
+                {
+                    var fontId = fontInfo.Family.Substring(_fontPrefix.Length);
+                    docId = _documentReferences.Find(r => string.Equals(r.ResourceName, "server:///" + fontId, StringComparison.InvariantCultureIgnoreCase))?.DocumentId ?? fontId;
+                }
+                // Results are cached per FontInfo, server URL and resolved server font document
+                // with a three-minute sliding expiry, so repeated lookups of the same family,
+                // weight and style skip both the server round trip and the local search.
+                return _cache.GetOrCreate((fontInfo, _server.Url, docId), (entry) =>
                 {
                     entry.SlidingExpiration = TimeSpan.FromMinutes(3);
-                    // Only families carrying the "server-font-" prefix, compared without regard to
-                    // case, are fetched from the server; every other family goes straight to the
-                    // local factory.
-                    if (fontInfo.Family.StartsWith(_fontPrefix, StringComparison.InvariantCultureIgnoreCase))
+                    if (docId != null)
                     {
-                        var fontId = fontInfo.Family.Substring(_fontPrefix.Length);
-                        var docId = _documentReferences.Find(r => string.Equals(r.ResourceName, "server:///" + fontId, StringComparison.InvariantCultureIgnoreCase))?.DocumentId;
                         // This blocks on the async download inside the cache factory, because
                         // GetOrCreate takes a synchronous delegate.
-                        var serverFont = GetServerFontAsync(docId ?? fontId).Result;
+                        var serverFont = GetServerFontAsync(docId).Result;
                         // A null result means the download or parse failed, and the request then
                         // falls through to the local factory, whose result is cached under the
                         // same key.
