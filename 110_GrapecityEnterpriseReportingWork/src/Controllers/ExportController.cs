@@ -816,10 +816,12 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers
             {
                 exportSettings.DpiY = dpiY;
             }
-            // This always sets IsPaginated from RenderMode and so replaces any Pagination value
-            // read above.
-            exportSettings.PageSettings.IsPaginated =
-                (settings["RenderMode"] == null || settings["RenderMode"] == "Paginated");
+            // IsPaginated is set from RenderMode only when no Pagination value was read above.
+            if (!Utils.TryGetValue<bool>(settings, "Pagination", out _))
+            {
+                exportSettings.PageSettings.IsPaginated =
+                    (settings["RenderMode"] == null || settings["RenderMode"] == "Paginated");
+            }
 
             using var zipArchive = new ZipArchive(streams.CreatePrimaryStream("application/zip", ".zip").OpenStream(), ZipArchiveMode.Create);
             var zipStreamProvider = new ZipStreamProvider(zipArchive, cancellationToken);
