@@ -416,13 +416,12 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers.RenderHelpers
                 date = new DateTime(from.Year, from.Month, 1);
                 if (shift != 0)
                 {
-                    // The month shift only ever moves one month across a year boundary: a result
-                    // of 0 or less always becomes December of the previous year, and one over 12
-                    // becomes January of the next.
+                    // The month shift may cross several year boundaries: a result of 0 or less
+                    // moves back by whole years, and one over 12 moves forward by whole years.
                     var mval = date.Month + shift;
                     if (mval <= 0)
                     {
-                        var val = date.Year - 1;
+                        var val = date.Year - 1 + mval / 12;
                         if (val <= 0)
                         {
                             if (end)
@@ -434,7 +433,7 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers.RenderHelpers
                             return DateTime.MinValue;
                         }
 
-                        date = new DateTime(date.Year - 1, 12, 1);
+                        date = new DateTime(val, mval % 12 + 12, 1);
                     }
                     else if (mval <= 12)
                     {
@@ -442,7 +441,7 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers.RenderHelpers
                     }
                     else
                     {
-                        date = new DateTime(date.Year + 1, 1, 1);
+                        date = new DateTime(date.Year + (mval - 1) / 12, (mval - 1) % 12 + 1, 1);
                     }
                 }
             }
@@ -500,11 +499,11 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers.RenderHelpers
             var quarter = (from.Month + 2) / 3 + shift;
             int month;
 
-            // Any quarter below 1 becomes the fourth quarter of the previous year, and any above 4
-            // becomes the first quarter of the next, whatever the size of the shift.
+            // Any quarter below 1 or above 4 moves the year by as many whole years as the shift
+            // spans, keeping the matching quarter within that year.
             if (quarter <= 0)
             {
-                if (year - 1 <= 0)
+                if (year - 1 + quarter / 4 <= 0)
                 {
                     month = 1;
                     year = 1;
@@ -516,8 +515,8 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers.RenderHelpers
                     return new DateTime(year, month, 1);
                 }
 
-                month = 10;
-                --year;
+                month = (quarter % 4 + 4) * 3 - 2;
+                year += quarter / 4 - 1;
             }
             else if (quarter <= 4)
             {
@@ -525,8 +524,8 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers.RenderHelpers
             }
             else
             {
-                month = 1;
-                ++year;
+                month = (quarter - 1) % 4 * 3 + 1;
+                year += (quarter - 1) / 4;
             }
 
             if (end)
