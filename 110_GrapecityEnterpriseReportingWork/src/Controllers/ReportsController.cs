@@ -347,7 +347,7 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers
                     var values = parameter.Values.Count > 1 || parameter.Values.Count == 1 && parameter.Values[0].Value != null ?
                         parameter.Values : new ParameterValueCollection();
 
-                    var valuesFields = payload.Request.First(v => v.Key == parameter.Name).Value?.Fields;
+                    var valuesFields = payload?.Request?.First(v => v.Key == parameter.Name).Value?.Fields;
 
                     var validValuesFields = valuesFields?.Select(f => ExpressionInfo.FromString($"=Fields!{f}.Value")).ToArray();
 
