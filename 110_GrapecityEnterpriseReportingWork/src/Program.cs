@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
 using Serilog;
 using System.Threading;
+using System.Threading.Tasks;
 using Grapecity.Enterprise.WorkerApp;
 using Microsoft.AspNetCore.Server.Kestrel.Core;
 using Serilog.Extensions.Hosting;
@@ -54,11 +55,16 @@ namespace Grapecity.Enterprise.ReportingWorker
                 // The worker listens on the render and parameter queues until the token is
                 // cancelled.
                 var task = host.RunWorker(new[] { "rpt$render", "rpt$param" }, ctokenSource.Token);
-                // Polls every 10 ms, but ReadLine blocks, so task completion is only noticed after
-                // a line of input or end of input.
+                // Polls every 10 ms; input is read in the background, so task completion is
+                // noticed without waiting for a line of input.
+                Task<string> readTask = null;
                 while (!task.Wait(10))
                 {
-                    var cmd = Console.ReadLine()?.ToLowerInvariant();
+                    readTask ??= Task.Run(() => Console.ReadLine());
+                    if (!readTask.Wait(10))
+                        continue;
+                    var cmd = readTask.Result?.ToLowerInvariant();
+                    readTask = null;
                     if(string.Equals(cmd, "q") || string.Equals(cmd, "quit"))
                     {
                         Log.Information("Recieved shutdown command, shutting down host.");
