@@ -140,7 +140,7 @@ namespace Grapecity.Enterprise.ReportingWorker.UserFunctions
         /// Values that cross the proxy boundary are returned as is when serializable or already
         /// marshal-by-reference; anything else is wrapped in another ProxyObject.
         /// </summary>
-        private static object Wrap(object value)
+        private object Wrap(object value)
         {
             if (value == null)
                 return null;
@@ -155,9 +155,8 @@ namespace Grapecity.Enterprise.ReportingWorker.UserFunctions
             if (value is MarshalByRefObject)
               return value;
 
-            // The nested proxy gets no assembly loader, so calling GetValue or Invoke on it fails
-            // inside the try and returns null.
-            return new ProxyObject(value, null);
+            // The nested proxy shares this proxy's assembly loader so chained calls can dispatch.
+            return new ProxyObject(value, _assemblyLoader);
         }
 
         /// <summary>
