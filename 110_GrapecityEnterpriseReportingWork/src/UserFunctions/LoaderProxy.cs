@@ -103,6 +103,12 @@ namespace Grapecity.Enterprise.ReportingWorker.UserFunctions
                 var result = Compile(sourceCode, configuration);
                 if (result.Succeeded && result.Result != null && vars.Count > 0)
                 {
+                    result = new UserFunctionsResult
+                    {
+                        Succeeded = true,
+                        CompilationInfos = result.CompilationInfos,
+                        Result = CreateInstance(result.Result.GetType(), false)
+                    };
                     foreach (var prop in result.Result.GetType().GetProperties())
                     {
                         if (prop.CanWrite && vars.ContainsKey(prop.Name))
