@@ -101,6 +101,12 @@ namespace ServiceMonitor
                 Thread.Sleep(1000);
             }
 
+            if (serviceList.Count > Services.Count && serviceStartRetryCount.Values.Any() && serviceStartRetryCount.Values.Max() >= 100)
+            {
+                error = "Not all services could be started.";
+                return false;
+            }
+
             return true;
         }
 
@@ -144,9 +150,9 @@ namespace ServiceMonitor
                     if (serviceNmTemp.Equals(serviceName, StringComparison.OrdinalIgnoreCase))
                     {
                         var gotService = Services.TryGetValue(serviceNmTemp, out var service);
-                        // This dereferences service before checking gotService. It marks the stop
-                        // as manual, which keeps this service out of automatic restarts.
-                        service.IsManuallyStopped = true;
+                        // This marks the stop as manual, which keeps this service out of automatic
+                        // restarts.
+                        if (gotService && service != null) service.IsManuallyStopped = true;
                         if (gotService && service != null && service.Stop())
                         {
                             Services.TryRemove(serviceNmTemp, out _);
