@@ -283,10 +283,10 @@ namespace ServiceMonitor
                             h.Tags.Values.Contains(metricsType.ToString()) &&
                             h.Tags.Values.Contains(data.ServiceName)).ToList();
 
-                    // This returns from the whole method, not just the current sample. Rows
-                    // already collected for earlier services are then never inserted.
-                    if (histogramList.Count == 0)
-                        return;
+                    // Without a histogram for this service there is nothing to read yet. The sample
+                    // is still added to the histogram below.
+                    if (histogramList.Count > 0)
+                    {
 
                     Dictionary<string, SystemUsageMetricsRegistry.ServiceMetricsValue> serviceMetricsDict =
                         new Dictionary<string, SystemUsageMetricsRegistry.ServiceMetricsValue>();
@@ -329,6 +329,7 @@ namespace ServiceMonitor
                         ServiceMetrics serviceMetric = new ServiceMetrics(data.ServiceName, data.DateTime,
                             serviceMetricsDict[data.ServiceName].CpuUsage, serviceMetricsDict[data.ServiceName].MemUsage);
                         servicesMetricses.Add(serviceMetric);
+                    }
                     }
                 }
 
