@@ -19,14 +19,16 @@ namespace ServiceMonitor.Utils
         /// </summary>
         public static string Output
         {
-            // Takes no lock, so reading while another thread writes can throw from the queue
-            // enumerator.
+            // Takes the same lock as the writer, so reading never overlaps a write to the queue.
             get
             {
                 StringBuilder sb = new StringBuilder();
-                foreach (var log in recentlyLogs)
+                lock (recentlyLogs)
                 {
-                    sb.Append(log + System.Environment.NewLine);
+                    foreach (var log in recentlyLogs)
+                    {
+                        sb.Append(log + System.Environment.NewLine);
+                    }
                 }
                 return sb.ToString();
             }
