@@ -99,7 +99,7 @@ namespace ServiceMonitor.Utils
             }
 
             // 这只是判断MonitorUpdater是否是单独安装模式
-            if (File.Exists(Path.Combine(Directory.GetCurrentDirectory(), "..", "MonitorUpdater", "MonitorUpdater.dll")))
+            if (File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "MonitorUpdater", "MonitorUpdater.dll")))
             {
                 installedModules.Add(DownloadableModuleName.MonitorUpdater);
             }
