@@ -273,10 +273,16 @@ namespace StartCyravexServices
                 opts.LicenseKey = ConvertFromBase64(opts.LicenseKey);
             }
 
-            // These two are decoded without a null check. When the options are sent as Base64, the
-            // account name and password must always be given, or decoding throws.
-            opts.ServiceAccountName = ConvertFromBase64(opts.ServiceAccountName);
-            opts.ServiceAccountPassword = ConvertFromBase64(opts.ServiceAccountPassword);
+            // The account name and password are optional and are decoded only when given.
+            if (opts.ServiceAccountName != null)
+            {
+                opts.ServiceAccountName = ConvertFromBase64(opts.ServiceAccountName);
+            }
+
+            if (opts.ServiceAccountPassword != null)
+            {
+                opts.ServiceAccountPassword = ConvertFromBase64(opts.ServiceAccountPassword);
+            }
         }
 
         internal static void RecordLog(string message)
@@ -642,18 +648,16 @@ namespace StartCyravexServices
             try
             {
                 Process process = Process.Start(processStartInfo);
-                // Output is read only after the process exits. A child that writes more than the
-                // pipe buffer holds can block on its write, and then WaitForExit never returns.
+                // Both output streams are read while the process runs, so a child that writes
+                // more than the pipe buffer holds does not block on its write.
+                var errorTask = process.StandardError.ReadToEndAsync();
+                string standardOutput = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 exitCode = process.ExitCode;
 
-                using (StreamReader reader = process.StandardOutput)
+                RecordLog("Process standard output: " + standardOutput);
                 {
-                    RecordLog("Process standard output: " + reader.ReadToEnd());
-                }
-                using (StreamReader reader = process.StandardError)
-                {
-                    string output = reader.ReadToEnd();
+                    string output = errorTask.Result;
                     if (!string.IsNullOrEmpty(output))
                     {
                         RecordLog("Process error output: " + output);
