@@ -266,12 +266,13 @@ namespace GrapeCity.Enterprise.Identity.Migrations.MySql
 
         /// <summary>
         /// Recreates both old tables empty. The rows in tenant_settings are not copied back, and
-        /// the global rows added by Up are not removed here.
+        /// the global rows added by Up are removed here.
         /// </summary>
         protected override void Down(MigrationBuilder migrationBuilder)
         {
             // Making tenant_id required again only succeeds when no tenant_settings row still has
-            // a null tenant_id, such as the global rows written by Up.
+            // a null tenant_id, such as the global rows written by Up, so those are removed first.
+            migrationBuilder.Sql("DELETE FROM tenant_settings WHERE tenant_id IS NULL");
             migrationBuilder.AlterColumn<string>(
                 name: "tenant_id",
                 table: "tenant_settings",

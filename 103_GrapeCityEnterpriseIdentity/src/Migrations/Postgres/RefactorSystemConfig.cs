@@ -250,6 +250,7 @@ namespace GrapeCity.Enterprise.Identity.Migrations.Postgres
         /// </summary>
         protected override void Down(MigrationBuilder migrationBuilder)
         {
+            migrationBuilder.Sql("DELETE FROM tenant_settings WHERE tenant_id IS NULL");
             migrationBuilder.AlterColumn<string>(
                 name: "tenant_id",
                 table: "tenant_settings",
