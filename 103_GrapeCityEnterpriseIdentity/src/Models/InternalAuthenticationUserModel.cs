@@ -118,7 +118,7 @@ namespace GrapeCity.Enterprise.Identity.Models
                 return _valid.Value;
             }
 
-            _valid = true;
+            _valid = false;
             // With no organization id or no tenant service, the user counts as valid and is
             // treated as not scoped to any organization.
             if (!string.IsNullOrWhiteSpace(_tenantId) && _tenantService != null)
@@ -141,6 +141,7 @@ namespace GrapeCity.Enterprise.Identity.Models
             {
                 _tenant = null;
             }
+            _valid = true;
             return _valid.Value;
         }
         

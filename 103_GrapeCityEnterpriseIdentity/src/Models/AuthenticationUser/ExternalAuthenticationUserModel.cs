@@ -159,9 +159,9 @@ namespace GrapeCity.Enterprise.Identity.Models.AuthenticationUser
                 return (bool)_valid;
             }
 
-            // Set before the awaits so a reentrant call during validation sees true instead of
-            // validating twice.
-            _valid = true;
+            // Set before the awaits so a call during or after a failed validation sees false; it
+            // becomes true only after every check passes.
+            _valid = false;
 
             bool valid = await _securityProvider.ValidateTokenAsync(_token);
             if (!valid)
@@ -228,6 +228,7 @@ namespace GrapeCity.Enterprise.Identity.Models.AuthenticationUser
                 _tenant = null;
             }
 
+            _valid = true;
             return (bool) _valid;
         }
 

@@ -101,10 +101,10 @@ namespace GrapeCity.Enterprise.Identity.Models.AuthenticationUser
                 return _valid.Value;
             }
 
-            // Starts optimistic and caches the result, so later calls return the same answer
+            // Starts as false and caches the result, so later calls return the same answer
             // without querying again. The membership checks below throw instead of returning
-            // false, and a failed check leaves _valid set to false.
-            _valid = true;
+            // false, and a failed check or error leaves _valid set to false.
+            _valid = false;
             if (!string.IsNullOrEmpty(_tenantId) && _tenantService != null)
             {
                 // validate for org
@@ -129,6 +129,7 @@ namespace GrapeCity.Enterprise.Identity.Models.AuthenticationUser
                 _tenant = null;
             }
 
+            _valid = true;
             return _valid.Value;
         }
 

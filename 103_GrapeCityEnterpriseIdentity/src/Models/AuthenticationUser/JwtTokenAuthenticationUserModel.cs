@@ -143,7 +143,7 @@ namespace GrapeCity.Enterprise.Identity.Models.AuthenticationUser
                 return _valid.Value;
             }
 
-            _valid = true;
+            _valid = false;
 
             var handler = new JwtSecurityTokenHandler();
             try
@@ -195,6 +195,7 @@ namespace GrapeCity.Enterprise.Identity.Models.AuthenticationUser
                 _tenant = null;
             }
 
+            _valid = true;
             return _valid.Value;
         }
 
