@@ -109,6 +109,8 @@ namespace ValidateDatabaseConnect
             try
             {
                 var process = Process.Start(psi);
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
                         process.WaitForExit();
                 
                 exitCode = process.ExitCode;
