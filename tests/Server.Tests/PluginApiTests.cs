@@ -40,6 +40,22 @@ namespace Server.Tests
         }
 
         [Fact]
+        public async Task SsoPluginSignsInARequestWithoutUsernameAsGuest()
+        {
+            await using var server = await ServerProcess.StartAsync();
+            using var admin = await server.AdminClientAsync();
+            (await admin.PostAsync("/api/v1/users", ApiAreaFixture.JsonContent(new { username = "guest", email = "guest@example.com", password = "guest123" }))).EnsureSuccessStatusCode();
+            using var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri(server.Url) };
+
+            var response = await client.PostAsync("/api/integration/sso?type=dashboards&docid=d1",
+                new FormUrlEncodedContent(new Dictionary<string, string> { ["password"] = "guest123" }));
+
+            // The request signs in as guest and goes to the document, not to the error page.
+            Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+            Assert.Equal("/dashboards/view/d1", new Uri(client.BaseAddress, response.Headers.Location).AbsolutePath);
+        }
+
+        [Fact]
         public void PortalDefaultsFillOnlyMissingSettingsAndConfigureGetsItsServices()
         {
             var repository = new PluginRepository { new PluginInfo(new PortalPlugin("EN")) };
