@@ -43,6 +43,35 @@ public class MetricsAndNodeApiTests
         }
     }
 
+    /// <summary>
+    /// A service first seen on an aligned second has no mean yet; the other services' 15-minute
+    /// rows of that second are still written.
+    /// </summary>
+    [Fact]
+    public void A_service_new_on_an_aligned_second_keeps_the_other_services_rows()
+    {
+        var provider = new ServiceCollection()
+            .AddSingleton<IMetrics>(new MetricsBuilder().Configuration.Configure(o => o.DefaultContextLabel = "servicesMetrics").Build())
+            .AddSingleton<INodeDao, DefaultNodeDao_JsonImpl>()
+            .BuildServiceProvider();
+        var storage = new SqliteMetricsStorageService(provider);
+        var nodeId = Guid.NewGuid().ToString();
+        var now = DateTime.Now;
+        var aligned = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerSecond)).AddSeconds(-(now.Second % 5));
+        try
+        {
+            storage.UpdateMetrics(new MetricsData(nodeId, new List<ServiceMetrics> { new ServiceMetrics("Server", aligned.AddSeconds(-2), 12.5, 40) }), MetricHistogramType.Min_1);
+            storage.UpdateMetrics(new MetricsData(nodeId, new List<ServiceMetrics> { new ServiceMetrics("Scheduler", aligned, 5, 10), new ServiceMetrics("Server", aligned, 30, 50) }), MetricHistogramType.Min_1);
+
+            var quarter = storage.GetMetricsByNodeId(MetricHistogramType.Min_15, nodeId)[nodeId]["Server"];
+            Assert.Equal(12.5, Assert.Single(quarter).CpuUsage, 3);
+        }
+        finally
+        {
+            storage.StopClearData();
+        }
+    }
+
     [Fact]
     public async Task Node_api_refuses_a_caller_whose_secret_is_not_the_servers()
     {
