@@ -77,6 +77,19 @@ public class StartCyravexServicesTests : IDisposable
     }
 
     [Fact]
+    public async System.Threading.Tasks.Task ChildWritingMoreThanThePipeHoldsOnBothStreamsDoesNotHang()
+    {
+        // Without reading while the child runs, it blocks on a full pipe and this times out.
+        var exit = await System.Threading.Tasks.Task.Run(() =>
+            Util.RunProcess("sh", "-c \"head -c 100000 /dev/zero | tr '\\0' o; head -c 100000 /dev/zero | tr '\\0' e >&2\""))
+            .WaitAsync(TimeSpan.FromSeconds(30));
+
+        Assert.Equal(0, exit);
+        Assert.Contains(Program.LogInfos, l => l.EndsWith("Process standard output: " + new string('o', 100000)));
+        Assert.Contains(Program.LogInfos, l => l.EndsWith("Process error output: " + new string('e', 100000)));
+    }
+
+    [Fact]
     public void LicenceRegistrationWithoutServerReportsFailure()
     {
         Assert.Equal(10000, Util.RegisterLicenseKey(new Program.Options { LicenseKey = "key" }));
