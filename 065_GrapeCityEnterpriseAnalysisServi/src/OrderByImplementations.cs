@@ -3,7 +3,7 @@ using Newtonsoft.Json.Converters;
 
 namespace GrapeCity.Enterprise.AnalysisService.Facade
 {
-    // IOrderBy itself is declared in IOrderBy.2.cs (the newer form with ExtraInformation).
+    // IOrderBy itself is declared in IOrderBy.cs (the newer form with ExtraInformation).
 
     public class OrderByAuto : IOrderBy
     {
