@@ -43,7 +43,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
             // selects row numbers 101 to 150. The multiplication is done in long.
             long startIndex = model.Options.Index * model.Options.Capacity;
             long endIndex = startIndex + model.Options.Capacity;
-            // ISSUE2: (050) between does not take effect on order name, use > and < instead.
+            // between does not take effect on order name, use > and < instead.
             query.Where = new Item
             {
                 QuotedExpr = $"({orderName} > {startIndex} and {orderName} <= {endIndex})"
@@ -96,7 +96,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                     QuotedAlias = quotedAlias
                 });
 
-                //ISSUE1: job 39540 column is named order, which is a keyword that inside the mysql32. use $id$_order instead of order.
+                // column is named order, which is a keyword that inside the mysql32. use $id$_order instead of order.
                 if (order != null)
                 {
                     var orderBy = _rawHelper.ParseOrderBy(column, order);
