@@ -1,35 +1,18 @@
-using Newtonsoft.Json;
-using Newtonsoft.Json.Converters;
-
 namespace GrapeCity.Enterprise.AnalysisService.Facade
 {
-    // IOrderBy itself is declared in IOrderBy.2.cs (the newer form with ExtraInformation).
-
-    public class OrderByAuto : IOrderBy
-    {
-        public OrderByTypeEnum Type { get; set; }
-        public OrderEnum Order { get; set; }
-        public ExtraInformation ExtraInformation { get; set; }
-    }
-
-    public class OrderByManual : IOrderBy
-    {
-        public OrderByTypeEnum Type { get; set; }
-        /// <summary>
-        /// An explicit order of the member values as given by the client.
-        /// </summary>
-        public object[] Manual { get; set; }
-        public ExtraInformation ExtraInformation { get; set; }
-    }
-
     /// <summary>
-    /// Sorts dimension members by an aggregated value.
+    /// 封装了排序方式和额外排序条件
     /// </summary>
-    public class OrderByValue : IOrderBy
+    public interface IOrderBy
     {
-        public OrderByTypeEnum Type { get; set; }
-        public OrderEnum Order { get; set; }
-        public Value Value { get; set; }
-        public ExtraInformation ExtraInformation { get; set; }
-    }
+        /// <summary>
+        /// 排序方式
+        /// </summary>
+        OrderByTypeEnum Type { get; set; }
+
+        /// <summary>
+        /// 额外排序条件
+        /// </summary>
+        ExtraInformation ExtraInformation { get; set; }
+    }  
 }
