@@ -14,7 +14,7 @@ namespace Analysis.Tests
     /// SQL of the 064 dialects run on the real servers: PostgreSQL and MariaDB. The queries touch
     /// no table but a session's temporary one, so no database is made.
     /// </summary>
-    public class Mends064ProviderInfoTests
+    public class SqlDialectTests
     {
         private const string Postgres = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database=postgres";
         private const string MariaDb = "Server=127.0.0.1;Port=3306;User=root;Password=root";

@@ -10,9 +10,9 @@ using Xunit;
 namespace Analysis.Tests
 {
     /// <summary>
-    /// Issue 70 mends in the analysis query parts: data types (053), DAX (057) and DQL (058).
+    /// The analysis query parts: data types (053), DAX (057) and DQL (058).
     /// </summary>
-    public class MendsQueryParsingTests
+    public class DataTypeDaxAndDqlTests
     {
         [Fact]
         public void GetDataType_NegativeFraction_IsFloat()

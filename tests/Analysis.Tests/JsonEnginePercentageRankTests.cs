@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Analysis.Tests
 {
-    /// <summary>Issue 70's mends of the JSON engine (060), run by the execution engine (059) on the model of <see cref="QueryEngineTests"/>.</summary>
+    /// <summary>The JSON engine (060), run by the execution engine (059) on the model of <see cref="QueryEngineTests"/>.</summary>
     public partial class QueryEngineTests
     {
         [Fact]
