@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AnalysisPlugin.Tests
 {
-    /// <summary>Issue 61 item 5: FILTER on a boolean column on a live and a cache-mode model, against SQL on the same table.</summary>
+    /// <summary>FILTER on a boolean column on a live and a cache-mode model, against SQL on the same table.</summary>
     public partial class ServerModelTests
     {
         [Fact]

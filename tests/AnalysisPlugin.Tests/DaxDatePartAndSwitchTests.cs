@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AnalysisPlugin.Tests
 {
-    /// <summary>Issue 57 items 4b and 4d: a number compared with a derived date-part column, and SWITCH(TRUE, …), on a live model against SQL.</summary>
+    /// <summary>A number compared with a derived date-part column, and SWITCH(TRUE, …), on a live model against SQL.</summary>
     public partial class ServerModelTests
     {
         [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AnalysisPlugin.Tests
 {
-    /// <summary>Issue 61 item 3: TRUE() and FALSE() answer as the bare TRUE and FALSE do, on a live model against SQL.</summary>
+    /// <summary>TRUE() and FALSE() answer as the bare TRUE and FALSE do, on a live model against SQL.</summary>
     public partial class ServerModelTests
     {
         [Fact]

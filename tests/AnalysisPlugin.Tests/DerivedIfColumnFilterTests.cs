@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AnalysisPlugin.Tests
 {
-    /// <summary>Issue 61 item 4: FILTER on a derived IF or SWITCH column, on a live model against SQL.</summary>
+    /// <summary>FILTER on a derived IF or SWITCH column, on a live model against SQL.</summary>
     public partial class ServerModelTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace AnalysisPlugin.Tests
 {
-    /// <summary>DAX division by the operator on a direct-mode model (DIVIDE's IF with a NULL branch compiles, then meets 052's ISNULL, issue 51 A.2).</summary>
+    /// <summary>DAX division by the operator on a direct-mode model (DIVIDE's IF with a NULL branch compiles, then meets 052's ISNULL).</summary>
     public partial class ServerModelTests
     {
         [Fact]

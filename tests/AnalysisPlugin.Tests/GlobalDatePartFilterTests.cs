@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AnalysisPlugin.Tests
 {
-    /// <summary>A dashboard's global filters on the quarter and on the hour of a date (issue 57 item 1), on a live and a cache-mode model.</summary>
+    /// <summary>A dashboard's global filters on the quarter and on the hour of a date, on a live and a cache-mode model.</summary>
     public partial class ServerModelTests
     {
         [Theory]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace AnalysisPlugin.Tests
 {
-    /// <summary>ROUND of a division on a live model of a PostgreSQL database of its own (issue 57 item 3), against SQL on the same table.</summary>
+    /// <summary>ROUND of a division on a live model of a PostgreSQL database of its own, against SQL on the same table.</summary>
     public partial class ServerModelTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AnalysisPlugin.Tests
 {
-    /// <summary>Issue 70's mends of the JSON-to-DAX engine (061): calculated filters by exact values and by one bound, and a pivot of only a calculated value.</summary>
+    /// <summary>The JSON-to-DAX engine (061): calculated filters by exact values and by one bound, and a pivot of only a calculated value.</summary>
     public partial class ServerModelTests
     {
         private const string ByRegionName = "with m as (select r.name, sum(revenue) s from cv_sales f join cv_region r on r.id = f.region_id group by 1) ";
