@@ -5,7 +5,7 @@ using System.Linq;
 using SharedMessages;
 using Xunit;
 
-public class MendsSharedMessagesTests
+public class ZipUtilsTests
 {
     [Fact]
     public void Compress_DirectoryPathEndingInSeparator_KeepsWholeEntryNames()
