@@ -8,7 +8,7 @@ using Grapecity.Enterprise.MonetDb.Cluster.Client;
 
 namespace Cot.Tests;
 
-public class MendsCotTests
+public class DateAndSchemaChangeTests
 {
     [Fact]
     public void A_date_column_fed_from_text_keeps_only_the_date()
