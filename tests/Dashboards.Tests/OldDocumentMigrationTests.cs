@@ -12,9 +12,9 @@ using Xunit;
 namespace Dashboards.Tests
 {
     /// <summary>
-    /// Old dashboard documents the migrators of issue 70's mends bring to the current format.
+    /// Old dashboard documents the migrators bring to the current format.
     /// </summary>
-    public class MendsDashboardsTests
+    public class OldDocumentMigrationTests
     {
         private static Dashboard Migrate(JObject doc)
         {
@@ -112,7 +112,7 @@ namespace Dashboards.Tests
 
 namespace Dashboards.Tests
 {
-    public class MendsDashboardWorkerTests
+    public class WorkerStartFailureTests
     {
         [Fact]
         public void The_worker_ends_with_code_1_when_its_host_cannot_start()
