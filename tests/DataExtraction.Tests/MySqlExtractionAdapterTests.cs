@@ -9,9 +9,9 @@ using Xunit;
 namespace DataExtraction.Tests
 {
     /// <summary>
-    /// Issue 70 mends in the MySQL extraction adapter (074) and the adapter base (077).
+    /// The MySQL extraction adapter (074) and the adapter base (077).
     /// </summary>
-    public class Mends074Tests
+    public class MySqlExtractionAdapterTests
     {
         private const string MyServer = "Server=127.0.0.1;Port=3306;User ID=root;Password=root";
 

@@ -12,10 +12,10 @@ using Xunit;
 namespace DataExtraction.Tests
 {
     /// <summary>
-    /// Issue 70 mends in 076 (DatasetManager): the SQL built for plain models and filters runs on
+    /// In 076 (DatasetManager), the SQL built for plain models and filters runs on
     /// PostgreSQL and returns the rows the filters ask for.
     /// </summary>
-    public class Mends076Tests
+    public class DatasetManagerFilterSqlTests
     {
         private const string PgServer = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres";
 
