@@ -10,9 +10,9 @@ using Xunit;
 namespace DataSource.Tests
 {
     /// <summary>
-    /// Issue 68: a decimal literal in a query keeps its value whatever the thread culture.
+    /// A decimal literal in a query keeps its value whatever the thread culture.
     /// </summary>
-    public class MendsDataTypeHelperTests
+    public class DataTypeHelperTests
     {
         [Fact]
         public void DecimalLiteralIsReadWithADotUnderGermanCulture()

@@ -12,16 +12,16 @@ using Xunit;
 namespace DataSource.Tests
 {
     /// <summary>
-    /// Issue 68: rows fetched from a local PostgreSQL database (one row without a category), then
+    /// Rows fetched from a local PostgreSQL database (one row without a category), then
     /// queried through MemorySqlExecutor.
     /// </summary>
-    public class MendsSqlExecutorTests : IDisposable
+    public class SqlExecutorEdgeCaseTests : IDisposable
     {
         private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres";
-        private readonly string _database = "ds_mends_" + Guid.NewGuid().ToString("N");
+        private readonly string _database = "ds_edge_" + Guid.NewGuid().ToString("N");
         private readonly SourceTable _items;
 
-        public MendsSqlExecutorTests()
+        public SqlExecutorEdgeCaseTests()
         {
             using (var admin = new NpgsqlConnection(Server + ";Database=postgres"))
             {
