@@ -14,7 +14,7 @@ namespace DatasetPlugins.Tests
         {
             var created = await _host.PostAsync("api/pushdatasets", new
             {
-                Name = "Mends72 pushed " + Guid.NewGuid().ToString("N").Substring(0, 8),
+                Name = "Pushed " + Guid.NewGuid().ToString("N").Substring(0, 8),
                 Columns = new[] { new { Name = "region", DbColumnName = "c1", Type = "String" }, new { Name = "amount", DbColumnName = "c2", Type = "Number" } },
                 PushDataToken = "push72",
             });

@@ -8,9 +8,9 @@ using Xunit;
 namespace DatasetPlugins.Tests
 {
     /// <summary>
-    /// Issue 70 mends in the streaming ADO.NET clients (081).
+    /// The streaming ADO.NET clients (081).
     /// </summary>
-    public class Mends081Tests
+    public class StreamingClientTests
     {
         private static DbCommand CommandWithTwoParameters()
         {
@@ -53,7 +53,7 @@ namespace DatasetPlugins.Tests
         {
             var created = await _host.PostAsync("api/streamingdatasets", new
             {
-                Name = "Mend 081 " + Guid.NewGuid().ToString("N"),
+                Name = "Streamed " + Guid.NewGuid().ToString("N"),
                 Columns = new[] { new { Name = "region", DbColumnName = "c1", Type = "Text" } },
                 ResidenceTime = 3600000,
                 PushDataToken = "m081",

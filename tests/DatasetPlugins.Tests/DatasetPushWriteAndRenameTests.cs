@@ -17,7 +17,7 @@ namespace DatasetPlugins.Tests
         {
             var created = await _host.PostAsync("api/streamingdatasets", new
             {
-                Name = "Mends live " + Guid.NewGuid().ToString("N").Substring(0, 8),
+                Name = "Live " + Guid.NewGuid().ToString("N").Substring(0, 8),
                 Columns = new[] { new { Name = "region", DbColumnName = "c1", Type = "Text" } },
                 ResidenceTime = 3600000,
                 PushDataToken = "tok084",
@@ -34,7 +34,7 @@ namespace DatasetPlugins.Tests
         }
     }
 
-    public class Mends084RowWriterTests
+    public class RowWriterTests
     {
         [Fact]
         public async Task The_row_writer_writes_in_the_encoding_it_is_given()
@@ -54,7 +54,7 @@ namespace DatasetPlugins.Tests
         public async Task A_dataset_cannot_be_renamed_to_the_name_of_another_dataset()
         {
             var suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
-            var source = await AddSourceAsync("Mends db " + suffix);
+            var source = await AddSourceAsync("Clash db " + suffix);
             object Dataset(string name)
             {
                 var table = $"[public].[sales]({source})";
@@ -65,7 +65,7 @@ namespace DatasetPlugins.Tests
                     Query = new
                     {
                         CommandType = "Model",
-                        DataSources = new[] { new { Id = source, Name = "Mends db " + suffix } },
+                        DataSources = new[] { new { Id = source, Name = "Clash db " + suffix } },
                         CommandModel = new
                         {
                             FirstTable = new { Id = "0", TableType = "NativeTable", TableName = table, DataSourceId = source, Filters = new object[0], SQlExpressions = new object[0], Tables = new object[0] },
@@ -76,14 +76,14 @@ namespace DatasetPlugins.Tests
                     FilterConditions = new { ConditionType = "AndGroup" },
                 };
             }
-            var first = await _host.PostAsync("api/datasetmanagement/addDataset", Dataset("Mends first " + suffix));
+            var first = await _host.PostAsync("api/datasetmanagement/addDataset", Dataset("Clash first " + suffix));
             Assert.NotNull((string)first["id"]);
-            var second = await _host.PostAsync("api/datasetmanagement/addDataset", Dataset("Mends second " + suffix));
+            var second = await _host.PostAsync("api/datasetmanagement/addDataset", Dataset("Clash second " + suffix));
             var secondId = (string)second["id"];
             Assert.NotNull(secondId);
 
             var renamed = await _host.Admin.PutAsync($"api/datasetmanagement/updateDataset/{secondId}",
-                new StringContent(JToken.FromObject(Dataset("Mends first " + suffix)).ToString(), Encoding.UTF8, "application/json"));
+                new StringContent(JToken.FromObject(Dataset("Clash first " + suffix)).ToString(), Encoding.UTF8, "application/json"));
             var answer = JToken.Parse(await renamed.Content.ReadAsStringAsync());
             Assert.Equal(100004, (int?)answer["code"]);
         }
