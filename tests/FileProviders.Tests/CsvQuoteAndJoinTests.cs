@@ -7,12 +7,12 @@ using Xunit;
 namespace FileProviders.Tests
 {
     /// <summary>
-    /// Issue 68: a CSV source with a two-character quote mark, and a join of aliased tables
+    /// A CSV source with a two-character quote mark, and a join of aliased tables
     /// planned by the primitive SQL optimizer.
     /// </summary>
-    public class MendsCsvTests : IDisposable
+    public class CsvQuoteAndJoinTests : IDisposable
     {
-        private readonly string _path = Path.Combine(Path.GetTempPath(), "mendscsv_" + Guid.NewGuid().ToString("N") + ".csv");
+        private readonly string _path = Path.Combine(Path.GetTempPath(), "quotedcsv_" + Guid.NewGuid().ToString("N") + ".csv");
 
         public void Dispose()
         {

@@ -5,9 +5,9 @@ using Xunit;
 namespace FileProviders.Tests
 {
     /// <summary>
-    /// Issue 68: OData metadata as services commonly write it still loads.
+    /// OData metadata as services commonly write it still loads.
     /// </summary>
-    public class MendsODataTests : IDisposable
+    public class ODataMetadataTests : IDisposable
     {
         private readonly LoopbackServer _server = new LoopbackServer();
 

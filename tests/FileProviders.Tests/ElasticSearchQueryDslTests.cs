@@ -8,14 +8,14 @@ using Xunit;
 namespace FileProviders.Tests
 {
     /// <summary>
-    /// Issue 68: the query-DSL provider on a bool query led by a range clause, and on a decimal
+    /// The query-DSL provider on a bool query led by a range clause, and on a decimal
     /// parameter under a culture that writes a decimal comma.
     /// </summary>
-    public class Mends025Tests : IDisposable
+    public class ElasticSearchQueryDslTests : IDisposable
     {
         private readonly LoopbackServer _server = new LoopbackServer();
 
-        public Mends025Tests()
+        public ElasticSearchQueryDslTests()
         {
             _server.Add("/", "application/json", "{\"name\":\"node\",\"version\":{\"number\":\"7.17.0\",\"build_flavor\":\"default\"},\"tagline\":\"You Know, for Search\"}");
             _server.Add("/_cluster/health", "application/json", "{\"cluster_name\":\"test\",\"status\":\"green\",\"number_of_nodes\":1}");

@@ -6,10 +6,10 @@ using Xunit;
 namespace FileProviders.Tests
 {
     /// <summary>
-    /// Issue 68: a JSON source over HTTP with several JSONPATH tables and a schema definition
+    /// A JSON source over HTTP with several JSONPATH tables and a schema definition
     /// that lists them in another order.
     /// </summary>
-    public class Mends029Tests : IDisposable
+    public class JsonPathSchemaTests : IDisposable
     {
         private readonly LoopbackServer _server = new LoopbackServer();
 
