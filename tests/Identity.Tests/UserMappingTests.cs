@@ -5,7 +5,7 @@ using CloudLoginApiStandIn;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
-/// Issue 72: links between external accounts and local users.
+/// Links between external accounts and local users.
 /// </summary>
 public partial class IdentityServiceTests
 {

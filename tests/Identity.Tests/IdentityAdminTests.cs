@@ -7,7 +7,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
-/// Issue 72 mends in the identity admin API and its services (helper g7).
+/// The identity admin API and its services.
 /// </summary>
 public partial class IdentityServiceTests
 {

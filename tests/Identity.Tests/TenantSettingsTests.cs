@@ -2,7 +2,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 
 /// <summary>
-/// Issue 72: plug-in settings of the global organisation.
+/// Plug-in settings of the global organisation.
 /// </summary>
 public partial class IdentityServiceTests
 {
