@@ -10,7 +10,7 @@ namespace IdentityPlugins.Tests;
 /// The OpenLDAP security provider against slapd started by .ci/slapd, with entries that each test
 /// adds to the directory itself and removes again.
 /// </summary>
-public sealed class MendsLdapProviderTests : IDisposable
+public sealed class LdapNestedGroupTests : IDisposable
 {
     private const string Carol = "cn=carol,ou=people,dc=example,dc=test";
     private const string RingA = "cn=Ring A,ou=groups,dc=example,dc=test";
@@ -18,7 +18,7 @@ public sealed class MendsLdapProviderTests : IDisposable
 
     private readonly LdapConnection _admin;
 
-    public MendsLdapProviderTests()
+    public LdapNestedGroupTests()
     {
         _admin = new LdapConnection(new LdapDirectoryIdentifier("127.0.0.1", 3389), new NetworkCredential("cn=admin,dc=example,dc=test", "admin"), AuthType.Basic);
         _admin.SessionOptions.ProtocolVersion = 3;
