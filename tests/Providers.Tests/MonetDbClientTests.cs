@@ -13,11 +13,11 @@ using Xunit;
 namespace Providers.Tests
 {
     /// <summary>
-    /// Issue 68: the MonetDB client against a loopback MAPI server, as in
+    /// The MonetDB client against a loopback MAPI server, as in
     /// <see cref="ServerlessProviderTests"/>: null and decimal parameters in the query text, and a
     /// TIME column read back.
     /// </summary>
-    public class Mends030Tests
+    public class MonetDbClientTests
     {
         /// <summary>
         /// Answers the login and the reply size, records the query and answers it with the given

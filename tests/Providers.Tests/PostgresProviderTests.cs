@@ -9,9 +9,9 @@ using Xunit;
 namespace Providers.Tests
 {
     /// <summary>
-    /// Issue 68: the PostgreSQL provider's foreign keys and preview SQL.
+    /// The PostgreSQL provider's foreign keys and preview SQL.
     /// </summary>
-    public class MendsPostgresTests
+    public class PostgresProviderTests
     {
         [Fact]
         public void TwoColumnForeignKeyPairsEachColumnWithItsReferencedColumn()

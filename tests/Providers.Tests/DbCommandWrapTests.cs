@@ -7,9 +7,9 @@ using Xunit;
 namespace Providers.Tests
 {
     /// <summary>
-    /// Issue 68: a provider command reused with a new CommandText runs the new query.
+    /// A provider command reused with a new CommandText runs the new query.
     /// </summary>
-    public class MendsDbCommandWrapTests
+    public class DbCommandWrapTests
     {
         [Fact]
         public void ReusedCommandRunsItsNewText()
