@@ -5,13 +5,13 @@ using Xunit;
 namespace Semantic.Tests;
 
 /// <summary>
-/// Issue 68: query text read by the semantic model data provider (047).
+/// Query text read by the semantic model data provider (047).
 /// </summary>
-public class MendsSemanticQueryTests : IClassFixture<ShopDatabase>
+public class DataProviderQueryTextTests : IClassFixture<ShopDatabase>
 {
     private readonly ShopDatabase _db;
 
-    public MendsSemanticQueryTests(ShopDatabase db)
+    public DataProviderQueryTextTests(ShopDatabase db)
     {
         _db = db;
     }

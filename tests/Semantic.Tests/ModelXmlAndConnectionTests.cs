@@ -9,13 +9,13 @@ using Xunit;
 namespace Semantic.Tests;
 
 /// <summary>
-/// Issue 72: the semantic model's XML (099) and the semantic connection (100).
+/// The semantic model's XML (099) and the semantic connection (100).
 /// </summary>
-public class Mends72SemanticTests : IClassFixture<ShopDatabase>
+public class ModelXmlAndConnectionTests : IClassFixture<ShopDatabase>
 {
     private readonly ShopDatabase _db;
 
-    public Mends72SemanticTests(ShopDatabase db)
+    public ModelXmlAndConnectionTests(ShopDatabase db)
     {
         _db = db;
     }

@@ -7,15 +7,15 @@ using Xunit;
 namespace Semantic.Tests;
 
 /// <summary>
-/// Issue 72: SQL that the relational provider (098) writes for a semantic query, over a SQLite
+/// SQL that the relational provider (098) writes for a semantic query, over a SQLite
 /// database of tagged notes made for the test class.
 /// </summary>
-public sealed class Mends72QueryTests : IDisposable
+public sealed class RelationalQuerySqlTests : IDisposable
 {
     private readonly string _path = Path.Combine(Path.GetTempPath(), "semantic_" + Guid.NewGuid().ToString("N") + ".db");
     private readonly ShopModel _notes;
 
-    public Mends72QueryTests()
+    public RelationalQuerySqlTests()
     {
         var connectionString = new SqliteConnectionStringBuilder { DataSource = _path, Pooling = false }.ToString();
         using (var connection = new SqliteConnection(connectionString))
