@@ -10,7 +10,7 @@ using static Server.Tests.ApiAreaFixture;
 namespace Server.Tests
 {
     /// <summary>
-    /// Admin and portal routes of issue 42 on good input, against the started server with the admin
+    /// Admin and portal routes on good input, against the started server with the admin
     /// token: two copies of an uploaded image, and audit databases of their own.
     /// </summary>
     public sealed class AdminRouteFixture : IAsyncLifetime

@@ -9,8 +9,8 @@ using static Server.Tests.ApiAreaFixture;
 
 namespace Server.Tests
 {
-    /// <summary>The server of issue 72's mends, started as the CN edition, with the admin token.</summary>
-    public sealed class Mends72ServerFixture : IAsyncLifetime
+    /// <summary>The server started as the CN edition, with the admin token.</summary>
+    public sealed class CnEditionServerFixture : IAsyncLifetime
     {
         public ServerProcess Server { get; private set; }
         public HttpClient Admin { get; private set; }
@@ -30,11 +30,11 @@ namespace Server.Tests
         }
     }
 
-    public class Mends72ServerTests : IClassFixture<Mends72ServerFixture>
+    public class IntegrationAndTagTests : IClassFixture<CnEditionServerFixture>
     {
-        private readonly Mends72ServerFixture _fixture;
+        private readonly CnEditionServerFixture _fixture;
 
-        public Mends72ServerTests(Mends72ServerFixture fixture) => _fixture = fixture;
+        public IntegrationAndTagTests(CnEditionServerFixture fixture) => _fixture = fixture;
 
         [Fact]
         public async Task IntegrationPageLooksUpACategoryNamedHome()

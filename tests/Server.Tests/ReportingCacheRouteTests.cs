@@ -6,14 +6,14 @@ using static Server.Tests.ApiAreaFixture;
 namespace Server.Tests
 {
     /// <summary>
-    /// The reporting plug-in's caching routes of issue 72, on a server of this class's own with an
+    /// The reporting plug-in's caching routes, on a server of this class's own with an
     /// uploaded document.
     /// </summary>
-    public class Mends72ReportingTests : IClassFixture<AdminRouteFixture>
+    public class ReportingCacheRouteTests : IClassFixture<AdminRouteFixture>
     {
         private readonly AdminRouteFixture _f;
 
-        public Mends72ReportingTests(AdminRouteFixture fixture)
+        public ReportingCacheRouteTests(AdminRouteFixture fixture)
         {
             _f = fixture;
         }
