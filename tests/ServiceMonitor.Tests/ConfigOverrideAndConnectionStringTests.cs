@@ -4,7 +4,7 @@ using V60 = ConfigMigration.Configuration.V60;
 
 namespace ServiceMonitor.Tests;
 
-public class Mends002ConfigMigrationTests
+public class ConfigOverrideAndConnectionStringTests
 {
     [Fact]
     public void Migrating_a_5_1_file_keeps_log_overrides_written_in_lower_case()
