@@ -25,7 +25,7 @@ namespace Storage.Tests
         public string Name { get; set; }
     }
 
-    public class Mends048Tests
+    public class StorageEngineEdgeCaseTests
     {
         [Fact]
         public void Start_after_a_failed_migration_step_reuses_the_new_tables()
