@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Workers.Tests
 {
-    public class Mends74FontsTests
+    public class ServerFontsTests
     {
         [Fact]
         public void Reports_whose_references_name_different_server_fonts_each_get_their_own_font()
