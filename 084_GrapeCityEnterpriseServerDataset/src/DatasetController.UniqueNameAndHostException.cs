@@ -11,7 +11,7 @@ namespace Grapecity.Enterprise.Server.Dataset
         /// <summary>
         /// Avoid duplicated name
         /// </summary>
-        internal static async Task<string> aud(string id, string name, IStorageSession docSession)
+        internal static async Task<string> GetUniqueName(string id, string name, IStorageSession docSession)
         {
             // Collects titles of every other document of this type, excluding the one with this id
             // so renaming a document to its own current title keeps it unchanged. Both extension
