@@ -309,7 +309,7 @@ namespace Fennetix.Data.Common.Network
                             var executor = new MemorySqlExecutor(sourceTables);
                             // The command text is parsed as a SELECT statement; this connection
                             // runs only read queries.
-                            var queryStatement = new TaldeTecParser().Parse(CommandText) as SelectStatement;
+                            var queryStatement = new GcSqlParser().Parse(CommandText) as SelectStatement;
                             var parameters = Parameters.Cast<DbParameter>().ToList();
                             var reader = executor.Execute(queryStatement, parameters);
                             return reader.ToDbDataReader();

@@ -29,7 +29,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
             // single column is the expression, and any bare identifiers in it become column
             // references that are later read as variables.
             string expressionStr = "select " + expressionText + " from defaultTable";
-            TaldeTecParser sqlParser = new TaldeTecParser(null);
+            GcSqlParser sqlParser = new GcSqlParser(null);
             var selectStat = sqlParser.Parse(expressionStr) as SelectStatement;
             // A comma in the text would yield more than one column, so anything other than exactly
             // one column is rejected as an invalid expression.

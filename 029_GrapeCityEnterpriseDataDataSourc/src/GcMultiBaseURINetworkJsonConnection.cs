@@ -803,7 +803,7 @@ internal class GcMultiBaseURINetworkJsonConnection : DbConnection, IGetUnifiedSc
             set
             {
                 _commandText = value;
-                _selectStatement = new TaldeTecParser(null).Parse(value) as SelectStatement;
+                _selectStatement = new GcSqlParser(null).Parse(value) as SelectStatement;
                 // Endpoint names that the query references are matched case-insensitively, in line
                 // with the case-insensitive connection dictionary. If the text does not parse as a
                 // SELECT, the set is empty and nothing loads.

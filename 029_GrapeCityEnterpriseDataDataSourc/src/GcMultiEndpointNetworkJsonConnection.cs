@@ -191,7 +191,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json
                 set
                 {
                     _commandText = value;
-                    _selectStatement = new TaldeTecParser(null).Parse(value) as SelectStatement;
+                    _selectStatement = new GcSqlParser(null).Parse(value) as SelectStatement;
                     // Endpoint names match the query case-insensitively. If the text does not
                     // parse as a SELECT, the statement is null and the HashSet constructor
                     // receives a null collection, so the reader needs a SELECT before executing.

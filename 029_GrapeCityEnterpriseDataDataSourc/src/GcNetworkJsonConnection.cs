@@ -364,7 +364,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json
         {
             try
             {
-                _preQuery = (SelectStatement)new TaldeTecParser().Parse(preQuery);
+                _preQuery = (SelectStatement)new GcSqlParser().Parse(preQuery);
             }
             catch (Exception ex)
             {

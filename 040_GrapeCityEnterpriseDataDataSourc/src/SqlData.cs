@@ -18,13 +18,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.SqlServer
     /// come from that class.
     /// </summary>
     [ProviderInfoAttributeAttribute(typeof(SqlProviderInfo))]
-    public class TaldeTecConnection : DbConnectionWrap<SqlConnection, SqlCommand, SqlParameter>, IGetUnifiedSchema, IGetDatabases
+    public class GcSqlConnection : DbConnectionWrap<SqlConnection, SqlCommand, SqlParameter>, IGetUnifiedSchema, IGetDatabases
     {
-        public TaldeTecConnection()
+        public GcSqlConnection()
         {
         }
 
-        public TaldeTecConnection(string connectionString) : base(connectionString)
+        public GcSqlConnection(string connectionString) : base(connectionString)
         {
         }
 
@@ -52,7 +52,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.SqlServer
 
         protected override DbCommandWrap<SqlConnection, SqlCommand, SqlParameter> CreateDbCommandWrap()
         {
-            return new TaldeTecCommand(this);
+            return new GcSqlCommand(this);
         }
 
         protected override SqlConnection CreateInnerConnection()
@@ -117,13 +117,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.SqlServer
         }
     }
 
-    public class TaldeTecCommand : DbCommandWrap<SqlConnection, SqlCommand, SqlParameter>
+    public class GcSqlCommand : DbCommandWrap<SqlConnection, SqlCommand, SqlParameter>
     {
-        public TaldeTecCommand()
+        public GcSqlCommand()
         {
         }
 
-        internal TaldeTecCommand(TaldeTecConnection connection) : base(connection)
+        internal GcSqlCommand(GcSqlConnection connection) : base(connection)
         {
 
         }

@@ -29,7 +29,7 @@ namespace DataSource.Tests
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             try
             {
-                var statement = (SelectStatement)new TaldeTecParser().Parse("SELECT name FROM items WHERE price < 2.5");
+                var statement = (SelectStatement)new GcSqlParser().Parse("SELECT name FROM items WHERE price < 2.5");
                 var rows = new MemorySqlExecutor(new[] { items }).Execute(statement, new Dictionary<string, object>()).GetRows();
 
                 Assert.Equal(new[] { "bolt" }, rows.Select(r => (string)r.First()));

@@ -53,7 +53,7 @@ namespace DataSource.Tests
 
         private List<object[]> Query(string sql, IEnumerable<DbParameter> parameters = null)
         {
-            var statement = (SelectStatement)new TaldeTecParser().Parse(sql);
+            var statement = (SelectStatement)new GcSqlParser().Parse(sql);
             var result = new MemorySqlExecutor(new[] { _items }).Execute(statement, parameters ?? Array.Empty<DbParameter>());
             return result.GetRows().Select(r => r.ToArray()).ToList();
         }
@@ -92,7 +92,7 @@ namespace DataSource.Tests
         public void NullParameterValueMatchesNoRow()
         {
             var rows = Query("SELECT name FROM items WHERE qty > @minQty", new DbParameter[] { new NpgsqlParameter("@minQty", null) });
-            var statement = (SelectStatement)new TaldeTecParser().Parse("SELECT name FROM items WHERE qty > @minQty");
+            var statement = (SelectStatement)new GcSqlParser().Parse("SELECT name FROM items WHERE qty > @minQty");
             var fromDictionary = new MemorySqlExecutor(new[] { _items }).Execute(statement, new Dictionary<string, object> { ["@minQty"] = null });
 
             Assert.Empty(rows);

@@ -12,7 +12,7 @@ namespace DataSource.Tests
 {
     /// <summary>
     /// Rows fetched from a local PostgreSQL database, then queried through the data-source core:
-    /// TaldeTecParser → MemorySqlExecutor over SourceTable.LoadFromReader.
+    /// GcSqlParser → MemorySqlExecutor over SourceTable.LoadFromReader.
     /// </summary>
     public class SqlExecutorTests : IDisposable
     {
@@ -52,7 +52,7 @@ namespace DataSource.Tests
 
         private List<object[]> Query(string sql, Dictionary<string, object> parameters = null)
         {
-            var statement = (SelectStatement)new TaldeTecParser().Parse(sql);
+            var statement = (SelectStatement)new GcSqlParser().Parse(sql);
             var result = new MemorySqlExecutor(new[] { _items }).Execute(statement, parameters ?? new Dictionary<string, object>());
             return result.GetRows().Select(r => r.ToArray()).ToList();
         }

@@ -36,7 +36,7 @@ namespace Providers.Tests
             Assert.Equal(typeof(string), SqlServerDataTypeMappings.FindMapping("sys.NVARCHAR").ClrType);
             Assert.Equal(typeof(object), SqlServerDataTypeMappings.FindMapping("no_such_type").ClrType);
 
-            var conn = new TaldeTecConnection("Server=127.0.0.1,1;User ID=sa;Password=x;Connect Timeout=2;Encrypt=false");
+            var conn = new GcSqlConnection("Server=127.0.0.1,1;User ID=sa;Password=x;Connect Timeout=2;Encrypt=false");
             Assert.Throws<Microsoft.Data.SqlClient.SqlException>(() => conn.Open());
         }
 

@@ -301,7 +301,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.AdoBase
                 return (ISQLStatement)cache;
             }
 
-            ISQLStatement stmt = new TaldeTecParser().Parse(this.CommandText);
+            ISQLStatement stmt = new GcSqlParser().Parse(this.CommandText);
 
             connection.SetCache(key, stmt);
 

@@ -359,7 +359,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
         {
             try
             {
-                var sqlParser = new TaldeTecParser(null);
+                var sqlParser = new GcSqlParser(null);
                 _preQuery = (GrapeCity.Enterprise.Data.DataSource.Common.Statement.SelectStatement)sqlParser.Parse(preQuery);
             }
             catch (Exception ex)

@@ -45,7 +45,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
             GetDefaultFunc_GetTablePreviewSql();
 
         public override ProviderInfoDelegates.GetPreviewSql FuncGetPreviewSql =>
-            GetDefaultFunc_GetPreviewSql(new TaldeTecParser());
+            GetDefaultFunc_GetPreviewSql(new GcSqlParser());
 
         public override ProviderInfoDelegates.GetUnderlyingProviderName FuncGetUnderlyingProviderName =>
             () => "PostgresAdapter";
@@ -126,7 +126,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json.Internal
                     {
                         // Non-SELECT SQL parses to null and so references no endpoint; endpoint
                         // names match without regard to case.
-                        var statement = new TaldeTecParser().Parse(sql) as SelectStatement;
+                        var statement = new GcSqlParser().Parse(sql) as SelectStatement;
                         var referencedEndpoints = new HashSet<string>(statement?.GetReferencedSourceTableNames() ?? Enumerable.Empty<string>(), StringComparer.OrdinalIgnoreCase);
 
                         // Only parameters whose TableName is referenced by the query are reported;

@@ -55,7 +55,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
         {
             // Parsing happens immediately, so syntax errors surface here. Command building is
             // still deferred.
-            ISQLStatement statement = new TaldeTecParser(null).Parse(sql);
+            ISQLStatement statement = new GcSqlParser(null).Parse(sql);
             return this.SQLToMongoDBCommand(statement);
         }
 

@@ -37,7 +37,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
     /// Preview SQL is built with the shared SQL parser, since SQL text is translated to MongoDB
     /// operators rather than run directly.
     /// </summary>
-    public override ProviderInfoDelegates.GetPreviewSql FuncGetPreviewSql => GetDefaultFunc_GetPreviewSql(new TaldeTecParser(null));
+    public override ProviderInfoDelegates.GetPreviewSql FuncGetPreviewSql => GetDefaultFunc_GetPreviewSql(new GcSqlParser(null));
 
     public override ProviderInfoDelegates.GetUnderlyingProviderName FuncGetUnderlyingProviderName => () => null;
 

@@ -27,7 +27,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
 
         public override ProviderInfoDelegates.GetTablePreviewSql FuncGetTablePreviewSql => GetDefaultFunc_GetTablePreviewSql();
 
-        public override ProviderInfoDelegates.GetPreviewSql FuncGetPreviewSql => GetDefaultFunc_GetPreviewSql(new TaldeTecParser(null));
+        public override ProviderInfoDelegates.GetPreviewSql FuncGetPreviewSql => GetDefaultFunc_GetPreviewSql(new GcSqlParser(null));
 
         /// <summary>
         /// Returns null because no underlying provider name is given for OData.

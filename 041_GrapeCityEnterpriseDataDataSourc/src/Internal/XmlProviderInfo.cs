@@ -22,7 +22,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Xml.Internal
         public override ProviderInfoDelegates.GetQuoteName FuncQuoteTableName => GetDefaultFunc_GetQuoteTableName();
         public override ProviderInfoDelegates.GetStrConcate FuncStrConcate => GetDefaultFunc_GetStrConcate();
         public override ProviderInfoDelegates.GetTablePreviewSql FuncGetTablePreviewSql => GetDefaultFunc_GetTablePreviewSql();
-        public override ProviderInfoDelegates.GetPreviewSql FuncGetPreviewSql => GetDefaultFunc_GetPreviewSql(new TaldeTecParser(null));
+        public override ProviderInfoDelegates.GetPreviewSql FuncGetPreviewSql => GetDefaultFunc_GetPreviewSql(new GcSqlParser(null));
         public override ProviderInfoDelegates.GetUnderlyingProviderName FuncGetUnderlyingProviderName
             => () => { return "PostgresAdapter"; };
 

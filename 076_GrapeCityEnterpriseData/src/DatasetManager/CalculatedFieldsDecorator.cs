@@ -196,7 +196,7 @@ internal class CalculatedFieldsDecorator
         {
             // "tmp" only makes the text a valid select; the table name is overwritten with the
             // current table context. Single throws unless the select yields exactly one column.
-            var parser = new TaldeTecParser();
+            var parser = new GcSqlParser();
             var parseRes = parser.Parse(sql);
             var newCol = (parseRes as SelectStatement).Columns.Single();
             newCol.TableName = _tableContextName;

@@ -43,7 +43,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
             SelectStatement statement;
             try
             {
-                var rp = new TaldeTecParser(null);
+                var rp = new GcSqlParser(null);
                 statement = (SelectStatement)rp.Parse(sql);
             }
             catch (Exception ex)

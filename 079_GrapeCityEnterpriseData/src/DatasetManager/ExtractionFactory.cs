@@ -79,7 +79,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
         /// </summary>
         internal static Type[] ExtractionDataAccessProviderTypes { get; private set; } = new Type[] {
                 typeof(GcPostgresAdapterConnection),
-                typeof(TaldeTecServerAdapterConnection),
+                typeof(GcSqlServerAdapterConnection),
                 typeof(GcOracleAdapterConnection),
                 typeof(GcMySqlAdapterConnection),
                 typeof(GcKingbaseAdapterConnection),

@@ -25,7 +25,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.SqlServer.Internal
         {
         }
 
-        protected override DbCommand CreateInnerCommand() => new TaldeTecCommand();
+        protected override DbCommand CreateInnerCommand() => new GcSqlCommand();
 
         private static string QuoteIdentifier(string unquotedIdentifier) => "[" + unquotedIdentifier?.Replace("]", "]]") + "]";
 

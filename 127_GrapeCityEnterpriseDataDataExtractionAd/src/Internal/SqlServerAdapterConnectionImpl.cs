@@ -17,8 +17,8 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.SqlServer.Internal
         protected override DbConnection CreateInnerConnection(string connectionString)
         {
             if (string.IsNullOrEmpty(connectionString))
-                return new TaldeTecConnection();
-            return new TaldeTecConnection(connectionString);
+                return new GcSqlConnection();
+            return new GcSqlConnection(connectionString);
         }
 
         protected override DbCommand CreateDbCommand() => new SqlServerAdapterCommandImpl(this);

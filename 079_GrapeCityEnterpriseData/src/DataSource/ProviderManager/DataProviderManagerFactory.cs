@@ -352,7 +352,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.ProviderManager
             list.Add(typeof(GcPostgresConnection));
             list.Add(typeof(GcSalesforceConnection));
             list.Add(typeof(GcSqliteConnection));
-            list.Add(typeof(TaldeTecConnection));
+            list.Add(typeof(GcSqlConnection));
             list.Add(typeof(GcXmlConnection));
             list.Add(typeof(GcDMConnection));
             list.Add(typeof(DataSource.Snowflake.GcSnowflakeConnection));

@@ -29,7 +29,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
         }
         static internal (string, List<(string, string, bool)>) SQLToSOQL(string sqlText, SalesforceConnectionImpl connection, IEnumerable<DbParameter> parameters = null)
         {
-            ISQLStatement statement = new TaldeTecParser().Parse(sqlText);
+            ISQLStatement statement = new GcSqlParser().Parse(sqlText);
             return SQLToSOQL(statement, connection, parameters);
         }
         static bool TryGetTableIdentifierMapping(SelectStatement statement, out Dictionary<string, string> mappingDict)

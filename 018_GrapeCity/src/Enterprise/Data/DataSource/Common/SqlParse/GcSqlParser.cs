@@ -17,14 +17,14 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlParse
     /// functions, CASE, BETWEEN, IN, LIKE and IS [NOT] NULL.
     /// Identifiers may be quoted with "", [] or ``. Syntax errors throw GcException(InvalidSQL).
     /// </summary>
-    public class TaldeTecParser : ISqlParser
+    public class GcSqlParser : ISqlParser
     {
         private readonly ILogger _logger;
         private List<Token> _tokens;
         private int _pos;
         private string _sql;
 
-        public TaldeTecParser(ILogger logger = null)
+        public GcSqlParser(ILogger logger = null)
         {
             _logger = logger;
         }

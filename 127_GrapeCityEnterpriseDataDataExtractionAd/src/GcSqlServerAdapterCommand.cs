@@ -5,13 +5,13 @@ using GrapeCity.Enterprise.Data.DataSource.Common.Provider;
 
 namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.SqlServer
 {
-    public class TaldeTecServerAdapterCommand : DbCommandWrap<SqlServerAdapterConnectionImpl, SqlServerAdapterCommandImpl, GCDbParameter>
+    public class GcSqlServerAdapterCommand : DbCommandWrap<SqlServerAdapterConnectionImpl, SqlServerAdapterCommandImpl, GCDbParameter>
     {
-        public TaldeTecServerAdapterCommand() : base()
+        public GcSqlServerAdapterCommand() : base()
         {
         }
 
-        public TaldeTecServerAdapterCommand(TaldeTecServerAdapterConnection connection) : base(connection)
+        public GcSqlServerAdapterCommand(GcSqlServerAdapterConnection connection) : base(connection)
         {
         }
 

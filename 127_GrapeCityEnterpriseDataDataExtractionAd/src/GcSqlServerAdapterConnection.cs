@@ -11,18 +11,18 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.SqlServer
     /// Reads data extracted into SQL Server, one schema per extracted version.
     /// </summary>
     [ProviderInfoAttribute(typeof(SqlServerAdapterProviderInfo))]
-    public class TaldeTecServerAdapterConnection : DbConnectionWrap<SqlServerAdapterConnectionImpl, SqlServerAdapterCommandImpl, GCDbParameter>, IGetUnifiedSchema
+    public class GcSqlServerAdapterConnection : DbConnectionWrap<SqlServerAdapterConnectionImpl, SqlServerAdapterCommandImpl, GCDbParameter>, IGetUnifiedSchema
     {
-        public TaldeTecServerAdapterConnection() : base()
+        public GcSqlServerAdapterConnection() : base()
         {
         }
 
-        public TaldeTecServerAdapterConnection(string connectionString) : base(connectionString)
+        public GcSqlServerAdapterConnection(string connectionString) : base(connectionString)
         {
         }
 
         protected override DbCommandWrap<SqlServerAdapterConnectionImpl, SqlServerAdapterCommandImpl, GCDbParameter>
-            CreateDbCommandWrap() => new TaldeTecServerAdapterCommand(this);
+            CreateDbCommandWrap() => new GcSqlServerAdapterCommand(this);
 
         protected override SqlServerAdapterConnectionImpl CreateInnerConnection() => new SqlServerAdapterConnectionImpl();
 
