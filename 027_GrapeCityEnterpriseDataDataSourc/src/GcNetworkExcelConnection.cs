@@ -31,7 +31,7 @@ internal class GcNetworkExcelConnection : NetworkDataSourceConnection, IGetUnifi
   /// </summary>
   public override TimeSpan? RequestTimeout => TimeSpan.FromMinutes(2);
 
-  private DorviNixHelper.ExcelOptionModel _excelOptionModel = new();
+  private GcExcelHelper.ExcelOptionModel _excelOptionModel = new();
   protected override void OnConnectionStringChanged(string newConnectionString)
   {
     // Options are reset first so keys missing from the new string fall back to defaults rather
@@ -40,7 +40,7 @@ internal class GcNetworkExcelConnection : NetworkDataSourceConnection, IGetUnifi
     _excelOptionModel.AutoColumnName = true;
     _excelOptionModel.AllowHiddenSheets = false;
     _excelOptionModel.AllowDBNull = false;
-    _excelOptionModel.SchemaInferPolicy = DorviNixHelper.DefaultSchemaInferPolicy;
+    _excelOptionModel.SchemaInferPolicy = GcExcelHelper.DefaultSchemaInferPolicy;
     var dbBuilder = new GCConnectionStringBuilder(newConnectionString);
     // bool.Parse throws on any text other than true or false, ignoring case.
     _excelOptionModel.AutoColumnName = bool.Parse(dbBuilder.GetItem("AutoColumnName")??"true");
@@ -48,7 +48,7 @@ internal class GcNetworkExcelConnection : NetworkDataSourceConnection, IGetUnifi
     _excelOptionModel.AllowDBNull = bool.Parse(dbBuilder.GetItem("AllowDBNull")??"false");  
     _excelOptionModel.Password = dbBuilder.GetItem("FilePassword");
     // A missing or non-numeric SIP falls back to the default policy.
-    _excelOptionModel.SchemaInferPolicy = int.TryParse(dbBuilder.GetItem("SIP"), out var sip) ? sip : DorviNixHelper.DefaultSchemaInferPolicy;
+    _excelOptionModel.SchemaInferPolicy = int.TryParse(dbBuilder.GetItem("SIP"), out var sip) ? sip : GcExcelHelper.DefaultSchemaInferPolicy;
     // Cleared so schema requests rebuild from the new source.
     _tableSchemaCache = null;
     base.OnConnectionStringChanged(newConnectionString);
@@ -57,8 +57,8 @@ internal class GcNetworkExcelConnection : NetworkDataSourceConnection, IGetUnifi
   {
 
     // The iterator is lazy, so the download is parsed only when a caller enumerates it.
-    var workbook = DorviNixHelper.LoadExcelData(responseStream, _excelOptionModel.Password);
-    var targetTables = DorviNixHelper.LoadExcelFileDataTables(workbook, _excelOptionModel);
+    var workbook = GcExcelHelper.LoadExcelData(responseStream, _excelOptionModel.Password);
+    var targetTables = GcExcelHelper.LoadExcelFileDataTables(workbook, _excelOptionModel);
     // A workbook with no readable sheet is an error, not an empty result.
     if (!targetTables.Any())
     {
@@ -162,8 +162,8 @@ internal class GcNetworkExcelConnection : NetworkDataSourceConnection, IGetUnifi
       var loadedSchema = new List<(string TableName, IEnumerable<(string ColumnName, Type DataType)> Columns)>();
       // The cast assumes a network loader; this class is chosen only when the loader is one.
       using var stream = (SourceLoaderProvider.GetLoader(this.ConnectionString) as NetSourceLoader).LoadWithParameters(this.ConnectionString, null, RequestTimeout);
-      var workbook = DorviNixHelper.LoadExcelData(stream, _excelOptionModel.Password);
-      foreach (var temp in DorviNixHelper.LoadExcelFileDataTables(workbook, _excelOptionModel))
+      var workbook = GcExcelHelper.LoadExcelData(stream, _excelOptionModel.Password);
+      foreach (var temp in GcExcelHelper.LoadExcelFileDataTables(workbook, _excelOptionModel))
       {
         loadedSchema.Add((temp.TableName, temp.Columns));
       }

@@ -198,7 +198,7 @@ namespace Belrovan.Data.Extraction.Adapter.Base
         /// 使用指定名称和指定的限制值返回数据源的结构化信息。
         /// </summary>
         /// <param name="restrictionValues">
-        /// 样例： [Driver]@["DorviNixParser"] [Adapter]@["Adapter.2"] [databaseName]@["Adapter.2"] [tableName]@[null]
+        /// 样例： [Driver]@["GcExcelParser"] [Adapter]@["Adapter.2"] [databaseName]@["Adapter.2"] [tableName]@[null]
         /// </param>
         public override DataTable GetSchema(string collectionName, string[] restrictionValues)
         {

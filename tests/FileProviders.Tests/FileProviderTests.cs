@@ -160,7 +160,7 @@ namespace FileProviders.Tests
         [Fact]
         public void ExcelConnectionRequiresAValidSpreadLicence()
         {
-            var error = Assert.Throws<GcException>(() => new DorviNixConnection($"URI={WriteWorkbook()}"));
+            var error = Assert.Throws<GcException>(() => new GcExcelConnection($"URI={WriteWorkbook()}"));
             Assert.Equal(GcErrorCode.LicenseCheckFailed, error.ErrorCode);
         }
 

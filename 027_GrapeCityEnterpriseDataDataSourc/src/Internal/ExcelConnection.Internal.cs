@@ -17,8 +17,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Excel.Internal
         internal GrapeCity.Documents.Excel.Workbook Workbook{ get;private set;}
 
         internal GrapeCity.Data.DataSource.Common.DataType.UserSchema UserSchema{ get;private set;}
-        internal DorviNixHelper.ExcelOptionModel ExcelOptionModel { get; private set; } =
-            new DorviNixHelper.ExcelOptionModel();
+        internal GcExcelHelper.ExcelOptionModel ExcelOptionModel { get; private set; } =
+            new GcExcelHelper.ExcelOptionModel();
 
         private object _syncRoot = new object();
 
@@ -44,8 +44,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Excel.Internal
             List<FileDataTable> FileDataTable_res = new List<FileDataTable>();
             using (var stream = SourceLoader.Load(ConnectionString))
             {
-                Workbook = DorviNixHelper.LoadExcelData(stream, ExcelOptionModel.Password);
-                FileDataTable_res = DorviNixHelper.LoadExcelFileDataTables(
+                Workbook = GcExcelHelper.LoadExcelData(stream, ExcelOptionModel.Password);
+                FileDataTable_res = GcExcelHelper.LoadExcelFileDataTables(
                     Workbook,
                     ExcelOptionModel
                 );
@@ -248,7 +248,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Excel.Internal
 
             using (var stream = SourceLoader.Load(ConnectionString))
             {
-                Workbook = DorviNixHelper.LoadExcelData(stream, ExcelOptionModel.Password);
+                Workbook = GcExcelHelper.LoadExcelData(stream, ExcelOptionModel.Password);
             }
 
             var invalidColumnInfos = new List<InvalidColumnInfo>();
@@ -302,7 +302,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Excel.Internal
                 else
                 {
                     for (var index = 0; index < usedRange.ColumnCount; index++)
-                        fixedColumnNames[index] = DorviNixHelper.GetColumnName(usedRange.Column + index);
+                        fixedColumnNames[index] = GcExcelHelper.GetColumnName(usedRange.Column + index);
                 }
 
                 // Names are compared by position and case-insensitively; any mismatch rejects the

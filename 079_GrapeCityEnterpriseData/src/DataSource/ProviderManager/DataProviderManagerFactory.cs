@@ -342,7 +342,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.ProviderManager
         {
             var list = new List<Type>();
             list.Add(typeof(GcCsvConnection));
-            list.Add(typeof(DorviNixConnection));
+            list.Add(typeof(GcExcelConnection));
             list.Add(typeof(GcJsonConnection));
             list.Add(typeof(GcMongoDBConnection));
             list.Add(typeof(GcMySqlConnection));

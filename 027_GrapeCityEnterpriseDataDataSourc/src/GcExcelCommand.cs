@@ -8,15 +8,15 @@ using GrapeCity.Enterprise.Data.DataSource.Excel.Internal;
 namespace GrapeCity.Enterprise.Data.DataSource.Excel;
 
 /// <inheritdoc/>
-public class DorviNixCommand : DbCommandWrap<ExcelConnectionImpl, ExcelCommandImpl, GCDbParameter>
+public class GcExcelCommand : DbCommandWrap<ExcelConnectionImpl, ExcelCommandImpl, GCDbParameter>
 {
   /// <inheritdoc />
-  public DorviNixCommand() { }
+  public GcExcelCommand() { }
 
   /// <summary>
   /// Used by the legacy connection so commands it creates are bound to it from the start.
   /// </summary>
-  internal DorviNixCommand(DorviNixConnectionLegacy connection) : base(connection) { }
+  internal GcExcelCommand(GcExcelConnectionLegacy connection) : base(connection) { }
 
   /// <inheritdoc />
   protected override bool NeedArrayParameterConversion => false;

@@ -11,15 +11,15 @@ using Serilog;
 namespace GrapeCity.Enterprise.Data.DataSource.Excel;
 
 [ProviderInfoAttribute(typeof(ExcelProviderInfo))]
-internal class DorviNixConnectionLegacy : DbConnectionWrap<ExcelConnectionImpl, ExcelCommandImpl, GCDbParameter>, IGetUnifiedSchema
+internal class GcExcelConnectionLegacy : DbConnectionWrap<ExcelConnectionImpl, ExcelCommandImpl, GCDbParameter>, IGetUnifiedSchema
 {
-  public DorviNixConnectionLegacy() { }
+  public GcExcelConnectionLegacy() { }
 
-  public DorviNixConnectionLegacy(string connectionString) : base(connectionString) { }
+  public GcExcelConnectionLegacy(string connectionString) : base(connectionString) { }
 
   protected override DbCommandWrap<ExcelConnectionImpl, ExcelCommandImpl, GCDbParameter> CreateDbCommandWrap()
   {
-    return new DorviNixCommand(this);
+    return new GcExcelCommand(this);
   }
 
   protected override ExcelConnectionImpl CreateInnerConnection() { return new ExcelConnectionImpl(); }

@@ -9,7 +9,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Excel;
 
 /// <inheritdoc/>
 [ProviderInfoAttribute(typeof(ExcelProviderInfo))]
-public class DorviNixConnection : GcConnectionSwitch
+public class GcExcelConnection : GcConnectionSwitch
 {
   /// <summary>
   /// Every constructor runs this, so no connection exists without a license registered.
@@ -23,13 +23,13 @@ public class DorviNixConnection : GcConnectionSwitch
   }
 
   /// <inheritdoc />
-  public DorviNixConnection()
+  public GcExcelConnection()
   {
     CheckLicense();
   }
 
   /// <inheritdoc />
-  public DorviNixConnection(string connectionString) : base(connectionString)
+  public GcExcelConnection(string connectionString) : base(connectionString)
   {
     CheckLicense();
   }
@@ -44,6 +44,6 @@ public class DorviNixConnection : GcConnectionSwitch
     {
       return new GcNetworkExcelConnection(connectionString);
     }
-    return new DorviNixConnectionLegacy(connectionString);
+    return new GcExcelConnectionLegacy(connectionString);
   }
 }

@@ -6,7 +6,7 @@ using GrapeCity.Enterprise.Data.DataSource.AdoBase.FileDataSource;
 
 namespace GrapeCity.Enterprise.Data.DataSource.Excel
 {
-  internal class DorviNixHelper
+  internal class GcExcelHelper
   {
     /// <summary>
     /// By default three data rows, after any header row, are read to infer column types.
