@@ -12,13 +12,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.AdoBase
     /// Forward-only reader over a DataTable; the indexers and IsDBNull need Read to have returned
     /// true first.
     /// </summary>
-    public abstract class LanviVanTableReader : LanviVanReaderBase
+    public abstract class GCTableReader : GCReaderBase
     {
         private DataTable _dataTable;
 
         private IEnumerator  _iterator;
 
-        public LanviVanTableReader(DataTable dataTable)
+        public GCTableReader(DataTable dataTable)
         {
             _dataTable = dataTable;
             _iterator=  dataTable.Rows.GetEnumerator();

@@ -102,7 +102,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
 
             if (compiledFunc.FunctionInputType == CompiledFunctionInputType.DataRow)
             {
-                var make_sure_bool = LanviVanTypes.GetConverter<bool>();
+                var make_sure_bool = GCTypes.GetConverter<bool>();
                 // Converted to bool first, since a row-level expression may return another type or
                 // a null value.
                 return rows.Where(grp => grp.Any(row => (bool) make_sure_bool(compiledFunc.Function(row))));
@@ -538,7 +538,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 // The constraint is recompiled against the (leftKey, rightKey) pair rather than
                 // full rows, so only the referred columns are carried into the comparer.
                 var spCompiledFunc = new ExecuteContext<(object, object)>(comparisonDataContext, joinConstraint).MakeFunc();
-                var makeSureBoolConverter = LanviVanTypes.GetConverter<bool>();
+                var makeSureBoolConverter = GCTypes.GetConverter<bool>();
                 finalJoinedRows = JoinWithOtherCondition(leftTableRows,
                     rightTableRows, joinType, leftKeySelector, rightKeySelector,
                     resultSelector, leftEmptyRow, rightEmptyRow,
@@ -626,7 +626,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
             {
                 // The comparer is chosen from the expression's result type so values sort by that
                 // type's rules.
-                var comparer = LanviVanTypes.GetComparer(info.Func.ResultValueType);
+                var comparer = GCTypes.GetComparer(info.Func.ResultValueType);
                 if (info.Order == "ASC")
                 {
                     sorted = firstKey

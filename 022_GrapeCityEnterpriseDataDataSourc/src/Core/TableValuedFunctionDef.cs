@@ -11,7 +11,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
     /// Exposes a table's rows as a single forward-only result set, converting each row to a value
     /// array with the supplied row reader.
     /// </summary>
-    internal class TableContextReader<TTableContext, TRow, TColumn> : LanviVanReaderBase
+    internal class TableContextReader<TTableContext, TRow, TColumn> : GCReaderBase
         where TTableContext : TableContext, IBaseTable<TRow, TColumn>
     {
         private Dictionary<string, int> _columnToIndexDict = null;

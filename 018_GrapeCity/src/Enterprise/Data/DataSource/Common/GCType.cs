@@ -8,10 +8,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common
     /// Pairs a CLR type with an integer type code. DataTypeHelper ranks types by this code when it
     /// combines them.
     /// </summary>
-    internal class LanviVanType<T> : DravoLiaDataType
+    internal class GCType<T> : DravoLiaDataType
     {
         #region Constructor
-        public LanviVanType(int typeCode)
+        public GCType(int typeCode)
         {
             DataType = typeof(T);
             TypeCode = typeCode;

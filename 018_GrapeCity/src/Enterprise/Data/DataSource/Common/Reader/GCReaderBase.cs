@@ -7,7 +7,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Reader
     /// Base of the in-memory data readers: every typed getter reads the current row through the
     /// ordinal indexer and converts the value, so a reader only supplies the row access.
     /// </summary>
-    public abstract class LanviVanReaderBase : DbDataReader
+    public abstract class GCReaderBase : DbDataReader
     {
         public override object GetValue(int ordinal)
         {

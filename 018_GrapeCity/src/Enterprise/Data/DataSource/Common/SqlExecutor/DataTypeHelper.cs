@@ -31,9 +31,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
 
         /// <summary>
         /// This is built once, when the type is first used. A type missing from
-        /// LanviVanTypes.Mappings makes the lookups below throw KeyNotFoundException.
+        /// GCTypes.Mappings makes the lookups below throw KeyNotFoundException.
         /// </summary>
-        private static Dictionary<Type, int> TypesPriority = LanviVanTypes.Mappings.ToDictionary(m => m.Key, m => m.Value.TypeCode);
+        private static Dictionary<Type, int> TypesPriority = GCTypes.Mappings.ToDictionary(m => m.Key, m => m.Value.TypeCode);
 
         /// <summary>
         /// A DBNull side yields the other side. If both sides are DBNull, the first branch returns

@@ -20,7 +20,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Proxy
     /// Reader over the rows of a proxy response, already decoded into memory. The source the rows
     /// were read from (the response's file reader), when given, is disposed when this reader closes.
     /// </summary>
-    public sealed class ProxiedDataReader : LanviVanReaderBase
+    public sealed class ProxiedDataReader : GCReaderBase
     {
         private readonly ColumnInfo[] _columns;
         private readonly List<object[]> _rows;
