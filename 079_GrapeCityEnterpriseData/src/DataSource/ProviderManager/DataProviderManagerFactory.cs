@@ -96,7 +96,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.ProviderManager
         private void LoadProviders()
         {
             // Read only for the summary log line. It throws if the assembly has no file location.
-            var interfaceVersion = FileVersionInfo.GetVersionInfo(typeof(DravoLiaDataType).Assembly.Location).FileVersion;
+            var interfaceVersion = FileVersionInfo.GetVersionInfo(typeof(IGCDataType).Assembly.Location).FileVersion;
 
             foreach (var connType in presetProviderConnectionTypes)
             {

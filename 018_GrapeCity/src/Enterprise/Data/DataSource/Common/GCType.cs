@@ -8,7 +8,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common
     /// Pairs a CLR type with an integer type code. DataTypeHelper ranks types by this code when it
     /// combines them.
     /// </summary>
-    internal class GCType<T> : DravoLiaDataType
+    internal class GCType<T> : IGCDataType
     {
         #region Constructor
         public GCType(int typeCode)

@@ -12,7 +12,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common
     /// The dictionary is public and mutable, so it can be changed at runtime. A plain Dictionary
     /// does not guard concurrent writes against reads.
     /// </summary>
-    public static Dictionary<Type, DravoLiaDataType> Mappings { get; private set; } = new Dictionary<Type, DravoLiaDataType>();
+    public static Dictionary<Type, IGCDataType> Mappings { get; private set; } = new Dictionary<Type, IGCDataType>();
 
     static GCTypes()
     {

@@ -7,7 +7,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common
 	/// <summary>
 	/// The data type will also including argument transform handle ,parsering function ,handle default value.
 	/// </summary>
-	public interface DravoLiaDataType
+	public interface IGCDataType
 	{
         /// <summary>
         /// DataType is the CLR type the values hold. EnsureChangeType converts an incoming object
