@@ -30,7 +30,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL
         /// <summary>
         /// The parser gets a null logger, so preview parsing here writes no log output.
         /// </summary>
-        public override ProviderInfoDelegates.GetPreviewSql FuncGetPreviewSql => GetDefaultFunc_GetPreviewSql(new GcSqlParser((ILogger)null));
+        public override ProviderInfoDelegates.GetPreviewSql FuncGetPreviewSql => GetDefaultFunc_GetPreviewSql(new GcSqlParser(null));
 
         /// <summary>
         /// Results from this provider are never imported into a local database, whatever the

@@ -30,7 +30,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Csv.Internal
 
         public override ProviderInfoDelegates.GetTablePreviewSql FuncGetTablePreviewSql => this.GetDefaultFunc_GetTablePreviewSql();
 
-        public override ProviderInfoDelegates.GetPreviewSql FuncGetPreviewSql => this.GetDefaultFunc_GetPreviewSql(new GcSqlParser((ILogger)null));
+        public override ProviderInfoDelegates.GetPreviewSql FuncGetPreviewSql => this.GetDefaultFunc_GetPreviewSql(new GcSqlParser(null));
 
         /// <summary>
         /// Queries for this source are reported as running on a PostgreSQL adapter, so SQL handling

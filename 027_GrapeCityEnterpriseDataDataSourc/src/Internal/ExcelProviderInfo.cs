@@ -30,7 +30,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Excel.Internal
 
         public override ProviderInfoDelegates.GetTablePreviewSql FuncGetTablePreviewSql => this.GetDefaultFunc_GetTablePreviewSql();
 
-        public override ProviderInfoDelegates.GetPreviewSql FuncGetPreviewSql => this.GetDefaultFunc_GetPreviewSql(new GcSqlParser((ILogger)null));
+        public override ProviderInfoDelegates.GetPreviewSql FuncGetPreviewSql => this.GetDefaultFunc_GetPreviewSql(new GcSqlParser(null));
 
         public override ProviderInfoDelegates.GetUnderlyingProviderName FuncGetUnderlyingProviderName => () => "PostgresAdapter";
 

@@ -171,7 +171,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
         /// </summary>
         public static IDictionary<string, MongoDBTableInfo> GetTableInfoes(MongoDBConnectionImpl connection, string sql)
         {
-            var parser = new GcSqlParser((ILogger)null);
+            var parser = new GcSqlParser(null);
             ISQLStatement statement = parser.Parse(sql);
             return GetTableInfoes(connection, statement);
         }
