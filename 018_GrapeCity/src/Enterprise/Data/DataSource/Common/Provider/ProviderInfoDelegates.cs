@@ -37,7 +37,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Provider
         /// server filter request.
         /// </summary>
         public delegate IReadOnlyList<(string name, string srcName, string serverFilterRequest)>
-            CheckUsedDataSourceParameters(string connectionString, string taldeTec);
+            CheckUsedDataSourceParameters(string connectionString, string sql);
 
         public delegate bool HasDataSourceParameters(string connectionString);
 
