@@ -96,7 +96,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.ProviderManager
         private void LoadProviders()
         {
             // Read only for the summary log line. It throws if the assembly has no file location.
-            var interfaceVersion = FileVersionInfo.GetVersionInfo(typeof(DravoLiaDataType).Assembly.Location).FileVersion;
+            var interfaceVersion = FileVersionInfo.GetVersionInfo(typeof(IGCDataType).Assembly.Location).FileVersion;
 
             foreach (var connType in presetProviderConnectionTypes)
             {
@@ -342,7 +342,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.ProviderManager
         {
             var list = new List<Type>();
             list.Add(typeof(GcCsvConnection));
-            list.Add(typeof(DorviNixConnection));
+            list.Add(typeof(GcExcelConnection));
             list.Add(typeof(GcJsonConnection));
             list.Add(typeof(GcMongoDBConnection));
             list.Add(typeof(GcMySqlConnection));
@@ -352,7 +352,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.ProviderManager
             list.Add(typeof(GcPostgresConnection));
             list.Add(typeof(GcSalesforceConnection));
             list.Add(typeof(GcSqliteConnection));
-            list.Add(typeof(TaldeTecConnection));
+            list.Add(typeof(GcSqlConnection));
             list.Add(typeof(GcXmlConnection));
             list.Add(typeof(GcDMConnection));
             list.Add(typeof(DataSource.Snowflake.GcSnowflakeConnection));
