@@ -140,12 +140,8 @@ namespace ConfigMigration.Configuration.V51
 		/// <summary>
 		/// time to send a heartbeat message from one to another
 		/// </summary>
-		[DefaultValue(3)]
+		[DefaultValue(DefaultHeartbeatInterval)]
 		public int? HeartbeatInterval { get; set; } = DefaultHeartbeatInterval;
-
-		/// <summary>
-		/// This matches the literal 3 in the DefaultValue attribute above; keep both in step.
-		/// </summary>
 		public const int DefaultHeartbeatInterval = 3;
 		/// <summary>
 		/// A failure detector for an actor on a machine with less bandwidth should therefore be configured with a higher AcceptableHeartbeatPause value. The recommended value should be between 5 and 10.
