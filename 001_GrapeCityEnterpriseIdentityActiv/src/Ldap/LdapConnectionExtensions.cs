@@ -65,7 +65,7 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider.Ldap
                 var attributes = new List<DirectoryAttribute>();
                 // The attribute set is enumerated as an ArrayList, and non-attribute items are
                 // ignored.
-                var enumerator = ((System.Collections.ArrayList)entry.getAttributeSet()).GetEnumerator();
+                var enumerator = entry.getAttributeSet().GetEnumerator();
                 while (enumerator.MoveNext())
                 {
                     var attr = enumerator.Current as LdapAttribute;

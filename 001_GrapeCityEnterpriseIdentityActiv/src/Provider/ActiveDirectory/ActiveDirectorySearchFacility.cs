@@ -283,8 +283,8 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider.Provider
                     // Before Initialize, the flag is false, so the all-groups strategy would be
                     // cached.
                     _groupSearchStrategy = !_isMemberChainRuleSearchSupported ?
-                        (GroupSearchStrategy)new AllGroupSearchStrategy(this) :
-                        (GroupSearchStrategy)new ActiveDirectoryChainRuleSearchStrategy(this);
+                        new AllGroupSearchStrategy(this) :
+                        new ActiveDirectoryChainRuleSearchStrategy(this);
                 }
 
                 return _groupSearchStrategy;

@@ -254,8 +254,8 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider.Provider
                     // Chosen once from settings and cached. Changing the setting later has no
                     // effect on this instance.
                     _groupSearchStrategy = Settings.UseMemberChainRuleSearch ?
-                        (GroupSearchStrategy)new ChainRuleSearchStrategy(this) :
-                        (GroupSearchStrategy)new AllGroupSearchStrategy(this);
+                        new ChainRuleSearchStrategy(this) :
+                        new AllGroupSearchStrategy(this);
                 }
                 return _groupSearchStrategy;
             }
