@@ -81,7 +81,7 @@ namespace ConfigMigration.Configuration.V50
             service.WorkingDirectory = string.Equals(WorkingDirectory, DefaultWorkingDirectory) ? null : WorkingDirectory;
             service.Assembly = string.Equals(Assembly, DefaultAssembly) ? null : Assembly;
             service.DisplayName = string.Equals(DisplayName, DefaultDisplayName) ? null : DisplayName;
-            service.Disabled = (Disabled == false) ? (bool?)null : Disabled;
+            service.Disabled = (Disabled == false) ? null : Disabled;
             service.DependsOn = DependsOnNeedSerialize() ? DependsOn?.ToList() : null;
             service.WorkerBackend = WorkerBackend.NeedSerialize(root) ? (WorkerBackend)WorkerBackend.Simplize(root) : null;
             service.WriteFileBufferSize = WriteFileBufferSize == DefaultWriteFileBufferSize ? null : WriteFileBufferSize;

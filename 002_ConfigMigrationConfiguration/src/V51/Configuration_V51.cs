@@ -31,7 +31,7 @@ namespace ConfigMigration.Configuration.V51
 		{
 			var ret = new RemoteDeploymentOptions();
 			// Only a non-default timeout survives; 300 becomes null.
-			ret.InstallModuleTimeout = InstallModuleTimeout == DefaultInstallModuleTimeout ? (int?) null : InstallModuleTimeout;
+			ret.InstallModuleTimeout = InstallModuleTimeout == DefaultInstallModuleTimeout ? null : InstallModuleTimeout;
 
 			return ret;
 		}
@@ -208,14 +208,14 @@ namespace ConfigMigration.Configuration.V51
 			ret.WorkingDirectory = string.Equals(WorkingDirectory, DefaultWorkingDirectory) ? null : WorkingDirectory;
 			ret.Assembly = string.Equals(Assembly, DefaultAssembly) ? null : Assembly;
 			ret.HostName = string.Equals(HostName, DefaultHostName) ? null : HostName;
-			ret.Port = Port == DefaultPort ? (int?)null : Port;
+			ret.Port = Port == DefaultPort ? null : Port;
 			ret.SeedNodes = SeedNodesNeedSerialize() ? SeedNodes : null;
 
 			ret.AutoDownUnreachable = string.Equals(AutoDownUnreachable, DefaultAutoDownUnreachable) ? null : AutoDownUnreachable;
-			ret.HeartbeatInterval = HeartbeatInterval == DefaultHeartbeatInterval ? (int?) null : HeartbeatInterval;
+			ret.HeartbeatInterval = HeartbeatInterval == DefaultHeartbeatInterval ? null : HeartbeatInterval;
 			ret.AcceptableHeartbeatPause = 
-				AcceptableHeartbeatPause == DefaultAcceptableHeartbeatPause ? (int?) null : AcceptableHeartbeatPause;
-			ret.Threshold                = Threshold                   == DefaultThreshold ? (int?) null : Threshold;
+				AcceptableHeartbeatPause == DefaultAcceptableHeartbeatPause ? null : AcceptableHeartbeatPause;
+			ret.Threshold                = Threshold                   == DefaultThreshold ? null : Threshold;
 
 			return ret;
 		}
@@ -364,17 +364,17 @@ namespace ConfigMigration.Configuration.V51
 			ret.WorkingDirectory = string.Equals(WorkingDirectory, DefaultWorkingDirectory) ? null : WorkingDirectory;
 			ret.Assembly = string.Equals(Assembly, DefaultAssembly) ? null : Assembly;
 			ret.HostName = string.Equals(HostName, DefaultHostName) ? null : HostName;
-			ret.Port = Port == DefaultPort ? (int?) null : Port;
+			ret.Port = Port == DefaultPort ? null : Port;
 			ret.SeedNodes = SeedNodesNeedSerialize() ? SeedNodes : null;
 			// Engine settings are kept only when some field differs, and only in their simplified
 			// form.
 			ret.AnalysisDBConfig = AnalysisDBConfig.NeedSerialize(root) ? (MonetDbConfig)AnalysisDBConfig.Simplize(root) : null;
 			// The literals 3, 10 and 12 must match the DefaultValue attributes and the
 			// NeedSerialize checks.
-			ret.HeartbeatInterval        = HeartbeatInterval == 3 ? (int?) null : HeartbeatInterval;
+			ret.HeartbeatInterval        = HeartbeatInterval == 3 ? null : HeartbeatInterval;
 			ret.AcceptableHeartbeatPause = 
-				AcceptableHeartbeatPause == 10 ? (int?) null : AcceptableHeartbeatPause;
-			ret.Threshold                = Threshold                   == 12 ? (int?) null : Threshold;
+				AcceptableHeartbeatPause == 10 ? null : AcceptableHeartbeatPause;
+			ret.Threshold                = Threshold                   == 12 ? null : Threshold;
 
 			return ret;
 		}
@@ -487,10 +487,10 @@ namespace ConfigMigration.Configuration.V51
 
 			ret.HostName = string.Equals(HostName, DefaultHostName) ? null : HostName;
 			ret.SeedNodes = SeedNodesNeedSerialize() ? SeedNodes : null;
-			ret.HeartbeatInterval = HeartbeatInterval == 3 ? (int?) null : HeartbeatInterval;
+			ret.HeartbeatInterval = HeartbeatInterval == 3 ? null : HeartbeatInterval;
 			ret.AcceptableHeartbeatPause =
-				AcceptableHeartbeatPause == 10 ? (int?) null : AcceptableHeartbeatPause;
-			ret.Threshold                = Threshold                   == 12 ? (int?) null : Threshold;
+				AcceptableHeartbeatPause == 10 ? null : AcceptableHeartbeatPause;
+			ret.Threshold                = Threshold                   == 12 ? null : Threshold;
 			return ret;
 		}
 	}

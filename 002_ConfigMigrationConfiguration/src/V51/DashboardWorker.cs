@@ -215,7 +215,7 @@ namespace ConfigMigration.Configuration.V51
         {
             var config = new DashboardWorkerSchedulerConfig((SchedulerConfigBase)base.Simplize(root))
             {
-                LocalPort = ( LocalPort == null || LocalPort.Value == DefaultLocalPort) ? (int?)null : LocalPort,
+                LocalPort = ( LocalPort == null || LocalPort.Value == DefaultLocalPort) ? null : LocalPort,
                 Identities = IdentitiesNeedSerialize() ? Identities : null,
             };
             return config;

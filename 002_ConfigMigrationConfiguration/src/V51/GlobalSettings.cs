@@ -63,7 +63,7 @@ namespace ConfigMigration.Configuration.V51
 
             // Only an explicit true is kept. False and null both become null and fall back to the
             // default.
-            result.EnableEncryptedConnectionString = EnableEncryptedConnectionString == true ? EnableEncryptedConnectionString : (bool?)null;
+            result.EnableEncryptedConnectionString = EnableEncryptedConnectionString == true ? EnableEncryptedConnectionString : null;
 
             result.PathBase = string.IsNullOrWhiteSpace(PathBase) ? null : PathBase;
             // The nested scheduler node is kept only when it differs from its defaults.

@@ -47,8 +47,8 @@ namespace ConfigMigration.Configuration.V51
                 Provider = (string.IsNullOrEmpty(Provider) || Provider.Equals(IdentityServerProvider.Internal.ToString(), System.StringComparison.OrdinalIgnoreCase)) ? null : Provider,
                 StorageType = (string.IsNullOrEmpty(StorageType)) ? DefaultStorageType : StorageType,
                 ConnectionString = (string.IsNullOrEmpty(ConnectionString)) ? "Host=localhost;Port=5444;UserName=cyravex-enterprise;Password=DB_PASSWORD_PLACEHOLDER;Database=" + DefaultDatabase + ";" : ConnectionString,
-                HideCyravexIcon = HideCyravexIcon == true ? HideCyravexIcon : (bool?)null,
-                HideTrialKeyButton = HideTrialKeyButton == true ? HideTrialKeyButton : (bool?)null
+                HideCyravexIcon = HideCyravexIcon == true ? HideCyravexIcon : null,
+                HideTrialKeyButton = HideTrialKeyButton == true ? HideTrialKeyButton : null
             };
 
             return identityServer;

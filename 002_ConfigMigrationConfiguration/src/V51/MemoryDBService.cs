@@ -86,9 +86,9 @@ namespace ConfigMigration.Configuration.V51
             service.Assembly = string.Equals(Assembly, DefaultAssembly) ? null : Assembly;
             service.DisplayName = string.Equals(DisplayName, DefaultDisplayName) ? null : DisplayName;
 
-            service.Disabled = Disabled == false ? (bool?) null : Disabled;
+            service.Disabled = Disabled == false ? null : Disabled;
             service.DependsOn = DependsOnNeedSerialize() ? DependsOn : null;
-            service.Port = Port == DefaultPort ? (int?) null : Port;
+            service.Port = Port == DefaultPort ? null : Port;
             service.Scope = Scope == DefaultScope ? null : Scope;
             service.UserName = string.Equals(UserName, DefaultUserName) ? null : UserName;
             service.UserPassword = string.Equals(UserPassword, DefaultPassword) ? null : UserPassword;

@@ -58,7 +58,7 @@ namespace ConfigMigration.Configuration.V51
         public const bool DefaultRedirectOutputService = false;
         public const bool DefaultEnableHealthCheck = true;
 
-        [DefaultValue((string)null)]
+        [DefaultValue(null)]
         public string IdentityServerUrl { get; set; } = DefaultIdentityServerUrl;
 
         public LogLevel LogLevel { get; set; } = new LogLevel();

@@ -91,10 +91,10 @@ namespace ConfigMigration.Configuration.V51
             node.HostName = (string.IsNullOrWhiteSpace(HostName) || HostName.Equals(DefaultHostName, StringComparison.OrdinalIgnoreCase)) ? null : this.HostName;
             // A null or default number is stored as null so it is omitted; an empty or whitespace
             // Mode or HostName is likewise dropped.
-            node.Port = (Port.HasValue && Port.Value != DefaultPort) ? this.Port.Value : (int?)null;
-            node.HeartbeatInterval = (HeartbeatInterval.HasValue && HeartbeatInterval.Value != DefaultHeartbeatInterval) ? this.HeartbeatInterval.Value : (int?)null;
-            node.AcceptableHeartbeatPause = (AcceptableHeartbeatPause.HasValue && AcceptableHeartbeatPause.Value != DefaultAcceptableHeartbeatPause) ? this.AcceptableHeartbeatPause.Value : (int?)null;
-            node.Threshold = (Threshold.HasValue && Threshold.Value != DefaultThreshold) ? this.Threshold.Value : (float?)null;
+            node.Port = (Port.HasValue && Port.Value != DefaultPort) ? this.Port.Value : null;
+            node.HeartbeatInterval = (HeartbeatInterval.HasValue && HeartbeatInterval.Value != DefaultHeartbeatInterval) ? this.HeartbeatInterval.Value : null;
+            node.AcceptableHeartbeatPause = (AcceptableHeartbeatPause.HasValue && AcceptableHeartbeatPause.Value != DefaultAcceptableHeartbeatPause) ? this.AcceptableHeartbeatPause.Value : null;
+            node.Threshold = (Threshold.HasValue && Threshold.Value != DefaultThreshold) ? this.Threshold.Value : null;
 
 
             return node;
@@ -185,10 +185,10 @@ namespace ConfigMigration.Configuration.V51
                 LocalHost = (string.IsNullOrWhiteSpace(LocalHost) || LocalHost.Equals(DefaultLocalHost, StringComparison.OrdinalIgnoreCase)) ? null : this.LocalHost,
                 ServerHost = (string.IsNullOrWhiteSpace(ServerHost) || ServerHost.Equals(DefaultLocalHost, StringComparison.OrdinalIgnoreCase)) ? null : this.ServerHost,
 
-                ServerPort = (ServerPort.HasValue && ServerPort.Value != DefaultServerPort) ? this.ServerPort.Value : (int?)null,
-                HeartbeatInterval = (HeartbeatInterval.HasValue && HeartbeatInterval.Value != DefaultHeartbeatInterval) ? this.HeartbeatInterval.Value : (int?)null,
-                AcceptableHeartbeatPause = (AcceptableHeartbeatPause.HasValue && AcceptableHeartbeatPause.Value != DefaultAcceptableHeartbeatPause) ? this.AcceptableHeartbeatPause.Value : (int?)null,
-                Threshold = (Threshold.HasValue && Threshold.Value != DefaultThreshold) ? this.Threshold.Value : (float?)null
+                ServerPort = (ServerPort.HasValue && ServerPort.Value != DefaultServerPort) ? this.ServerPort.Value : null,
+                HeartbeatInterval = (HeartbeatInterval.HasValue && HeartbeatInterval.Value != DefaultHeartbeatInterval) ? this.HeartbeatInterval.Value : null,
+                AcceptableHeartbeatPause = (AcceptableHeartbeatPause.HasValue && AcceptableHeartbeatPause.Value != DefaultAcceptableHeartbeatPause) ? this.AcceptableHeartbeatPause.Value : null,
+                Threshold = (Threshold.HasValue && Threshold.Value != DefaultThreshold) ? this.Threshold.Value : null
             };
             return node;
         }

@@ -15,7 +15,7 @@ namespace ConfigMigration.Configuration.V60
         /// the URL as a real value and writes it.
         /// </summary>
         [XmlElement(Order = 1)]
-        [DefaultValue((string)null)]
+        [DefaultValue(null)]
         public string IdentityServerUrl { get; set; } = "http://localhost:51980";
 
         [XmlElement(Order = 2)]

@@ -44,7 +44,7 @@ namespace ConfigMigration.Configuration.V60
         [DefaultValue(typeof(String), "ReportingWorker.dll")]
         public override String Assembly { get; set; } = "ReportingWorker.dll";
 
-        [DefaultValue((String)null)]
+        [DefaultValue(null)]
         public override String Urls { get; set; }
 
         [DefaultValue(typeof(String), "reporting-worker")]

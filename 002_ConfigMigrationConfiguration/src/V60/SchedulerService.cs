@@ -39,7 +39,7 @@ namespace ConfigMigration.Configuration.V60
         [DefaultValue(typeof(SchedulerConfigBase), null)]
         public SchedulerConfigBase SchedulerConfig { get; set; }
 
-        [DefaultValue((String)null)]
+        [DefaultValue(null)]
         public override String Urls { get; set; }
 
         [DefaultValue(typeof(List<String>), null)]
