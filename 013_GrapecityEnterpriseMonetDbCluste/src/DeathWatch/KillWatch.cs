@@ -210,7 +210,7 @@ internal static class DeathWatches
         IInternalActorRef r => r.Provider,
         _ => InternalCurrentActorCellKeeper.Current is null
              ? null
-             : ((ExtendedActorSystem)InternalCurrentActorCellKeeper.Current.SystemImpl).Provider,
+             : InternalCurrentActorCellKeeper.Current.SystemImpl.Provider,
     };
 }
 
