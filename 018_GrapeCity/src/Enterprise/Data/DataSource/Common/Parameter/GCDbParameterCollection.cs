@@ -230,7 +230,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Parameter
 
         public override IEnumerator GetEnumerator()
         {
-            return (_parameters as ICollection<GCDbParameter>).GetEnumerator();
+            return _parameters.GetEnumerator();
         }
 
         public override int IndexOf(object value)

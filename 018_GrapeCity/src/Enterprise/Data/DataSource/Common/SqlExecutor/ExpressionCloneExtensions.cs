@@ -41,7 +41,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
                         ElseExpresson = cw.ElseExpresson.Clone()
                     };
                 case AssignExpression a:
-                    return new AssignExpression { Column = (ColumnExpression)((IExpression)a.Column).Clone(), Value = a.Value.Clone() };
+                    return new AssignExpression { Column = (ColumnExpression)a.Column.Clone(), Value = a.Value.Clone() };
                 default:
                     return expression;
             }
