@@ -189,7 +189,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.Proxy
                     columns.Add((name, type));
                     // schema collections carry column data types as type names
                     decoders.Add(type == typeof(Type)
-                        ? value => value == null ? DBNull.Value : (object)(Type.GetType((string)value) ?? typeof(object))
+                        ? value => value == null ? DBNull.Value : Type.GetType((string)value) ?? typeof(object)
                         : Decoders.Decoder.CreateDecoder(type));
                 }
                 var rows = new List<object[]>();
