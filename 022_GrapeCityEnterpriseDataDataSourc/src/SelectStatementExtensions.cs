@@ -90,9 +90,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor
                         yield return tableName;
                     }
                 }
-                else if (!string.IsNullOrEmpty(((QualifiedTableName)tableOrSubquery).Name))
+                else if (!string.IsNullOrEmpty(tableOrSubquery.Name))
                 {
-                    yield return ((QualifiedTableName)tableOrSubquery).Name;
+                    yield return tableOrSubquery.Name;
                 }
             }
         }

@@ -430,13 +430,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 var leftInnerTableNames = leftTableContext.GetTableColumnIdenties().Keys.ToList();
                 var leftReferredColumns = checkedJoinConstraint.ReferredColumns
                     .Where(rc => inferReferredColumnOwner(leftInnerTableNames, rc)).ToList();
-                var leftFuncTupleComps = leftReferredColumns.Select(c => (System.Func<TLeftTableRow, object>)(leftDataContext.MakeFuncGetRowCell(c))).ToList();
+                var leftFuncTupleComps = leftReferredColumns.Select(c => leftDataContext.MakeFuncGetRowCell(c)).ToList();
 
                 var rightDataContext = rightTableContext.CreateDataContext(globalExecuteContext);
                 var rightInnerTableNames = rightTableContext.GetTableColumnIdenties().Keys.ToList();
                 var rightReferredColumns = checkedJoinConstraint.ReferredColumns
                     .Where(rc => inferReferredColumnOwner(rightInnerTableNames, rc)).ToList();
-                var rightFuncTupleComps = rightReferredColumns.Select(c => (System.Func<TRightTableRow, object>)(rightDataContext.MakeFuncGetRowCell(c))).ToList();
+                var rightFuncTupleComps = rightReferredColumns.Select(c => rightDataContext.MakeFuncGetRowCell(c)).ToList();
 
                 var leftKeySelector = TupleArrayUtility.MakeFuncsToTupleSelector(leftFuncTupleComps);
                 var rightKeySelector = TupleArrayUtility.MakeFuncsToTupleSelector(rightFuncTupleComps);
@@ -756,7 +756,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     if (leftConverters.TryGetValue(i, out var convertInfo))
                     {
                         var convertFunc = convertInfo.Item1;
-                        return (System.Func<TLeftRow, object>) (row => convertFunc(funcGetCell(row)));
+                        return row => convertFunc(funcGetCell(row));
                     }
                     else
                     {
@@ -769,7 +769,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                     if (rightConverters.TryGetValue(i, out var convertInfo))
                     {
                         var convertFunc = convertInfo.Item1;
-                        return (System.Func<TRightRow, object>) (row => convertFunc(funcGetCell(row)));
+                        return row => convertFunc(funcGetCell(row));
                     }
                     else
                     {

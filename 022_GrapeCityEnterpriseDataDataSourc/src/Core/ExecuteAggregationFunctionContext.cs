@@ -68,13 +68,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 {
                     return new CompiledFunc()
                     {
-                        Function = (Func<object, object>)(scope =>
+                        Function = scope =>
                         {
                             var dt = (IEnumerable<TSourceRow>)scope;
                             // The average is computed in the inner expression's numeric type. The
                             // result type advertised is that same type.
                             return Average<TSourceRow>(dt, innerCompiledFunc.ResultValueType, row => innerCompiledFunc.Function(row));
-                        }),
+                        },
                         FunctionInputType = CompiledFunctionInputType.DataScope,
                         FunctionOutputType = CompiledFunctionOutputType.SingleValue,
                         ResultValueType = innerCompiledFunc.ResultValueType,
@@ -105,7 +105,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 {
                     return new CompiledFunc()
                     {
-                        Function = (Func<object, object>)(scope =>
+                        Function = scope =>
                         {
                             var dt = (IEnumerable<TSourceRow>)scope;
                             // Null values are skipped before taking the maximum. This makes an
@@ -119,7 +119,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                             // Max uses the default comparer on the boxed values. The values
                             // therefore have to be mutually comparable.
                             return values.Max();
-                        }),
+                        },
                         FunctionInputType = CompiledFunctionInputType.DataScope,
                         FunctionOutputType = CompiledFunctionOutputType.SingleValue,
                         ResultValueType = innerCompiledFunc.ResultValueType,

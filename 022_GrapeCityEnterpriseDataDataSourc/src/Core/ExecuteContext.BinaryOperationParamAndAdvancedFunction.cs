@@ -283,7 +283,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 var advancedFunctionExpression = Expression as FunctionExpression;
                 // Every argument is compiled before the function name is checked, so an unknown
                 // function still compiles, and can fail on, its arguments first.
-                var subFuncs = advancedFunctionExpression.SubExpressions.Select(f => (new ExecuteContext<TSourceRow>(DataContext, f) as ExecuteContextBase<TSourceRow>).MakeFunc()).ToList();
+                var subFuncs = advancedFunctionExpression.SubExpressions.Select(f => new ExecuteContext<TSourceRow>(DataContext, f).MakeFunc()).ToList();
                 var name = advancedFunctionExpression.FunctionName;
 
                 CompiledFunctionInputType advancedFunctionInputType;

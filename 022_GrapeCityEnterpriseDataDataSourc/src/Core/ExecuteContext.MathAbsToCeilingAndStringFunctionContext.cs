@@ -815,7 +815,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                         new ParameterDef("value2", typeof(object), null, ParameterType.Required).ConfigNullValueStrategy(allowNullValue:true,defaultNullValueIsDBNull:false),
                     },
                     Implement = ExpressionCompilationHelper.Signature<object, object, object>(
-                        (o1, o2) => (object)FunctionHelper.IsNull(o1, o2, out Type _)),
+                        (o1, o2) => FunctionHelper.IsNull(o1, o2, out Type _)),
                     ResultValueType = typeof(object),
                 };
 

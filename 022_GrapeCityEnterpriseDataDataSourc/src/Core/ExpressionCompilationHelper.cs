@@ -136,7 +136,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.Core
                 // Without AllowNullValue, NULL stays DBNull unless NullValueAsFalse is set.
                 // Evaluating the inner function is skipped entirely.
                 return parameterDef.NullValueAsFalse == true
-                    ? (Func<object, object>)(c => false)
+                    ? (c => false)
                     : (c => DBNull.Value);
             }
 
