@@ -173,8 +173,8 @@ internal class SimpleSelectOptimizer<TOptimizedTable> where TOptimizedTable : cl
         string dbTableName_M = $"PrimitiveData_{dataIndex++}";
 
         // change origin table name of memory select statement to dbParsedData table name
-        string originTableName = ((QualifiedTableName)memSelectStatement.TableOrSubquery).Name;
-        ((QualifiedTableName)memSelectStatement.TableOrSubquery).Name = dbTableName_M;
+        string originTableName = memSelectStatement.TableOrSubquery.Name;
+        memSelectStatement.TableOrSubquery.Name = dbTableName_M;
 
         // normalize region
         var allReferedMemColumns = new List<ColumnExpression>();
