@@ -75,7 +75,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Csv.Internal
                 QuoteMark = ConnectionStringBuilder.GetItem("QuoteMark"),
                 Codepage = int.TryParse(ConnectionStringBuilder.GetItem("Codepage"),
                     out var t)
-                    ? (int?) t
+                    ? t
                     : null
             };
 
