@@ -2851,7 +2851,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
                     // enumerated again when the table copies it, while the row array is built
                     // once.
                     var fields = percentilesAggregate.Items.Select(x => (
-                        $"{aggregationContainerKey}.{x.Percentile}", (Type)typeof(double)));
+                        $"{aggregationContainerKey}.{x.Percentile}", typeof(double)));
                     var row = percentilesAggregate.Items.Select(x => (object)x.Value ?? null).ToArray();
 
                     var table = new Table(1, fields);
@@ -2908,7 +2908,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
                     // Column names come from each percentile, so a result for percentiles 50 and
                     // 99 gives columns "name.50" and "name.99".
                     var fields = percentilesAggregate.Items.Select(x => (
-                        $"{aggregationContainerKey}.{x.Percentile}", (Type)typeof(double)));
+                        $"{aggregationContainerKey}.{x.Percentile}", typeof(double)));
                     var row = percentilesAggregate.Items.Select(x => (object)x.Value ?? null).ToArray();
 
                     var table = new Table(1, fields);
