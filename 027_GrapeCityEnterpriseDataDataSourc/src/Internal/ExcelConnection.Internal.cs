@@ -351,7 +351,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Excel.Internal
                                     switch (cellValue)
                                     {
                                         case System.DateTime dateTime:
-                                            return (object)dateTime.Date;
+                                            return dateTime.Date;
                                         case string fmtA:
                                             // Strings are parsed with the current culture's date
                                             // format, so the same text can parse differently on
@@ -375,7 +375,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Excel.Internal
                                     switch (cellValue)
                                     {
                                         case System.DateTime dateTime:
-                                            return (object)dateTime;
+                                            return dateTime;
                                         case string fmtA:
                                             return System.DateTime.Parse(fmtA, System.Globalization.DateTimeFormatInfo.CurrentInfo);
                                         default:
