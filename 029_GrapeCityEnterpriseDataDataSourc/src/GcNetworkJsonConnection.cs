@@ -305,13 +305,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.Json
                     JsonPathHelper.SelectJsonTokensFromJsonString(schemaDefinition, "$.tables[*]")
                     .Select(tableToken => (
                         tableToken.Value<string>("name"),
-                        tableToken.SelectTokens("columns[*]").Select((Func<JToken, JsonColumnSchema>)(columnToken => new JsonColumnSchema
+                        tableToken.SelectTokens("columns[*]").Select(columnToken => new JsonColumnSchema
                         {
                             JSONPath = columnToken.Value<string>("JSONPath"),
                             AllowNull = columnToken.Value<bool?>("allowNull") ?? true,
                             ColumnName = columnToken.Value<string>("columnName"),
                             DataType = Type.GetType(columnToken.Value<string>("dataType"))
-                        })).ToArray()
+                        }).ToArray()
                     )).ToList();
             } 
         }
