@@ -189,7 +189,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
         private BsonDocument GenerateFindCommandBsonDocument(SelectStatement statement)
         {
             var rootDoc = new BsonDocument();
-            rootDoc["find"] = ((QualifiedTableName)statement.TableOrSubquery).Name;
+            rootDoc["find"] = statement.TableOrSubquery.Name;
 
             var filterDoc = GenerateFilterBsonDocument(statement.Where, null, null, null);
             rootDoc["filter"] = filterDoc;
@@ -329,7 +329,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
         {
             // The constraint operand whose table name equals the given table's name, compared
             // case-sensitively, supplies the join field.
-            var colExpr = joinConstraint.SubExpressions.First(e => ((ColumnExpression)e).TableName.Equals(((QualifiedTableName)table).Name)) as ColumnExpression;
+            var colExpr = joinConstraint.SubExpressions.First(e => ((ColumnExpression)e).TableName.Equals(table.Name)) as ColumnExpression;
 
             return colExpr.ColumnName;
         }
@@ -568,17 +568,17 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                 // Right, Inner and FullOuter joins look up the joined table. Other join types look
                 // up the main table.
                 var foreignTable = joinTable.JoinType == JoinType.Right || joinTable.JoinType == JoinType.Inner || joinTable.JoinType == JoinType.FullOuter ? joinTable.Table : statement.TableOrSubquery;
-                aggregationTable = ((QualifiedTableName)localTable).Name;
+                aggregationTable = localTable.Name;
                 // The $lookup output array is named after the foreign table's alias, or after its
                 // name when there is no alias. The $unwind and $addFields stages below refer to
                 // that same name.
-                aggregationTableAlias = string.IsNullOrEmpty(foreignTable.Alias) ? ((QualifiedTableName)foreignTable).Name : foreignTable.Alias;
+                aggregationTableAlias = string.IsNullOrEmpty(foreignTable.Alias) ? foreignTable.Name : foreignTable.Alias;
                 pipelineArray.Add(new BsonDocument
                 {
                     { "$lookup", new BsonDocument
                         {
                             { "localField", this.GetJoinConstraintField(localTable, joinTable.JoinContraints) },
-                            { "from",       ((QualifiedTableName)foreignTable).Name },
+                            { "from",       foreignTable.Name },
                             { "foreignField", this.GetJoinConstraintField(foreignTable, joinTable.JoinContraints) },
                             { "as",         aggregationTableAlias}
                         }
@@ -603,13 +603,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                         {
                             if (string.IsNullOrEmpty(colExpr.TableName))
                             {
-                                var localTableInfo = _tableInfoes[((QualifiedTableName)localTable).Name];
+                                var localTableInfo = _tableInfoes[localTable.Name];
                                 foreach (DataRow col in localTableInfo.Columns)
                                 {
                                     projDoc[col["ColumnName"].ToString()] = 1;
                                 }
 
-                                var foreignTableInfo = _tableInfoes[((QualifiedTableName)foreignTable).Name];
+                                var foreignTableInfo = _tableInfoes[foreignTable.Name];
                                 foreach (DataRow col in foreignTableInfo.Columns)
                                 {
                                     var columnName = col["ColumnName"].ToString();
@@ -620,7 +620,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                                         // table is renamed "<foreignTable>,<column>", so it does
                                         // not overwrite the local field. The comma cannot clash
                                         // with a path dot.
-                                        newName = ((QualifiedTableName)foreignTable).Name + "," + columnName;
+                                        newName = foreignTable.Name + "," + columnName;
                                     }
 
                                     // Foreign values are copied out of the unwound sub-document to
@@ -631,9 +631,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                                     needUnwind = true;
                                 }
                             }
-                            else if (colExpr.TableName.Equals(((QualifiedTableName)localTable).Name, StringComparison.OrdinalIgnoreCase))
+                            else if (colExpr.TableName.Equals(localTable.Name, StringComparison.OrdinalIgnoreCase))
                             {
-                                var tableInfo1 = _tableInfoes[((QualifiedTableName)localTable).Name];
+                                var tableInfo1 = _tableInfoes[localTable.Name];
                                 foreach (DataRow col in tableInfo1.Columns)
                                 {
                                     projDoc[col["ColumnName"].ToString()] = 1;
@@ -641,14 +641,14 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                             }
                             else
                             {
-                                var tableInfo2 = _tableInfoes[((QualifiedTableName)foreignTable).Name];
+                                var tableInfo2 = _tableInfoes[foreignTable.Name];
                                 foreach (DataRow col in tableInfo2.Columns)
                                 {
                                     var columnName = col["ColumnName"].ToString();
                                     var newName = columnName;
-                                    if (_tableInfoes[((QualifiedTableName)localTable).Name].Columns.Any(c => columnName.Equals(c["ColumnName"].ToString(), StringComparison.OrdinalIgnoreCase)))
+                                    if (_tableInfoes[localTable.Name].Columns.Any(c => columnName.Equals(c["ColumnName"].ToString(), StringComparison.OrdinalIgnoreCase)))
                                     {
-                                        newName = ((QualifiedTableName)foreignTable).Name + "," + columnName;
+                                        newName = foreignTable.Name + "," + columnName;
                                     }
                                     
                                     needUnwindFields.Add(newName, $"${aggregationTableAlias}.{columnName}");
@@ -659,7 +659,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                         }
                         else if (!string.IsNullOrEmpty(colExpr.Alias))
                         {
-                            if (((QualifiedTableName)foreignTable).Name.Equals(colExpr.TableName, StringComparison.OrdinalIgnoreCase))
+                            if (foreignTable.Name.Equals(colExpr.TableName, StringComparison.OrdinalIgnoreCase))
                             {
                                 needUnwindFields.Add(colExpr.Alias, $"${aggregationTableAlias}.{colExpr.ColumnName}");
                                 projDoc[colExpr.Alias] = 1;
@@ -668,10 +668,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                         }
                         else if (!string.IsNullOrEmpty(colExpr.TableName))
                         {
-                            if (((QualifiedTableName)foreignTable).Name.Equals(colExpr.TableName, StringComparison.OrdinalIgnoreCase))
+                            if (foreignTable.Name.Equals(colExpr.TableName, StringComparison.OrdinalIgnoreCase))
                             {
                                 var name = colExpr.ColumnName;
-                                if (_tableInfoes[((QualifiedTableName)localTable).Name].Columns.Any(c => colExpr.ColumnName.Equals(c["ColumnName"].ToString(), StringComparison.OrdinalIgnoreCase)))
+                                if (_tableInfoes[localTable.Name].Columns.Any(c => colExpr.ColumnName.Equals(c["ColumnName"].ToString(), StringComparison.OrdinalIgnoreCase)))
                                 {
                                     name = colExpr.TableName + "," + colExpr.ColumnName;
                                 }
@@ -682,11 +682,11 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                         }
                         else
                         {
-                            var column = _tableInfoes[((QualifiedTableName)localTable).Name].Columns.FirstOrDefault(c => colExpr.ColumnName.Equals(c["ColumnName"].ToString(), StringComparison.OrdinalIgnoreCase));
+                            var column = _tableInfoes[localTable.Name].Columns.FirstOrDefault(c => colExpr.ColumnName.Equals(c["ColumnName"].ToString(), StringComparison.OrdinalIgnoreCase));
                             // Only an unqualified column that is missing from the local table is
                             // pulled from the foreign table. Note that this match is
                             // case-sensitive, unlike the local lookup.
-                            if (column == null && _tableInfoes[((QualifiedTableName)foreignTable).Name].Columns.Any(c => colExpr.ColumnName.Equals(c["ColumnName"].ToString())))
+                            if (column == null && _tableInfoes[foreignTable.Name].Columns.Any(c => colExpr.ColumnName.Equals(c["ColumnName"].ToString())))
                             {
                                 needUnwindFields.Add(colExpr.ColumnName, $"${aggregationTableAlias}.{colExpr.ColumnName}");
                                 projDoc[colExpr.ColumnName] = 1;

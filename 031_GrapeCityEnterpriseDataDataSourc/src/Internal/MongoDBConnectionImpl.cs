@@ -80,14 +80,14 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
             }
             catch (MongoConfigurationException ex)
             {
-                throw new GcException(GcErrorCode.ConnectionStringInvalid, (Exception)ex);
+                throw new GcException(GcErrorCode.ConnectionStringInvalid, ex);
             }
             _databaseName = ConnectionStringBuilder.GetItem("Database");
             if (string.IsNullOrEmpty(_databaseName))
             {
                 _databaseName = _url.DatabaseName;
             }
-            BatchSize = int.TryParse(ConnectionStringBuilder.GetItem("BatchSize"), out var batchSize) ? batchSize : (int?)null;
+            BatchSize = int.TryParse(ConnectionStringBuilder.GetItem("BatchSize"), out var batchSize) ? batchSize : null;
         }
 
         public override void Open()

@@ -279,7 +279,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                 // For left, full and union joins, the left side is the aggregate table; for the
                 // other joins the joined table is. In both cases the chosen table is assumed to be
                 // a QualifiedTableName.
-                aggregateTable = ((QualifiedTableName)joinTbl).Name;
+                aggregateTable = joinTbl.Name;
             }
 
             List<ColumnExpression> colExprs = new List<ColumnExpression>();
@@ -584,7 +584,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
             var dataRows = GetDataRows(dataRowsCollection, dataColumns);
             // Rows are read lazily through the reader, so the server is queried while the reader
             // is consumed, not here.
-            return SourceTable.InitiateFromReader(new MongoDBDataReaderImpl(dataColumns, dataRows), ((QualifiedTableName)statement.TableOrSubquery).Name, null);
+            return SourceTable.InitiateFromReader(new MongoDBDataReaderImpl(dataColumns, dataRows), statement.TableOrSubquery.Name, null);
         }
 
         // we don't like below, but have to use this way to let consumer quick call the API
@@ -668,7 +668,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
 
         private object ExecuteSelect(SelectStatement statement)
         {
-            return ExecuteQueryCommand(statement as SelectStatement);
+            return ExecuteQueryCommand(statement);
         }
 
         private object ExecuteUpdate(UpdateStatement statement)

@@ -35,8 +35,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                 // Table names are compared ignoring case, so "Orders.id = orders.id" counts as the
                 // same table and is refused.
                 return !string.Equals(columnExpr1.TableName, columnExpr2.TableName, StringComparison.OrdinalIgnoreCase) &&
-                    joinTables.Any(t => ((QualifiedTableName)t).Name.Equals(columnExpr1.TableName, StringComparison.OrdinalIgnoreCase)) &&
-                    joinTables.Any(t => ((QualifiedTableName)t).Name.Equals(columnExpr2.TableName, StringComparison.OrdinalIgnoreCase));
+                    joinTables.Any(t => t.Name.Equals(columnExpr1.TableName, StringComparison.OrdinalIgnoreCase)) &&
+                    joinTables.Any(t => t.Name.Equals(columnExpr2.TableName, StringComparison.OrdinalIgnoreCase));
             }
 
             return false;

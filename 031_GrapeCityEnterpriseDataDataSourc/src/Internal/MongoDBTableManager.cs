@@ -42,10 +42,10 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                     var statement1 = statement as SelectStatement;
                     // The casts assume every table source is a named table; a subquery source
                     // would throw here.
-                    tableNames.Add(((QualifiedTableName)statement1.TableOrSubquery).Name);
+                    tableNames.Add(statement1.TableOrSubquery.Name);
                     if (statement1.IsJoin)
                     {
-                        tableNames.AddRange(statement1.JoinTables.Select(t => ((QualifiedTableName)t.Table).Name));
+                        tableNames.AddRange(statement1.JoinTables.Select(t => t.Table.Name));
                     }
                     if (statement1.IsCompound)
                     {

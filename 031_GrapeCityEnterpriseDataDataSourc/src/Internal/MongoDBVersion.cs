@@ -172,7 +172,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
             // base instance.
             if (GetType() != obj.GetType()) return false;
             var that = obj as MongoDBVersion;
-            return !ReferenceEquals(that, null) && this == that as MongoDBVersion;
+            return !ReferenceEquals(that, null) && this == that;
         }
 
         public override int GetHashCode()
