@@ -28,7 +28,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MySql.Internal
             if (obj.GetType() == this.ClrType)
                 return obj;
             // if m_convert is null, just use the typing conversion of Convert.ChangeType to convert from primitive to primitive.
-            return this.m_convert != null ? this.m_convert((object)obj) : Convert.ChangeType(obj, this.ClrType);
+            return this.m_convert != null ? this.m_convert(obj) : Convert.ChangeType(obj, this.ClrType);
         }
     }
 }

@@ -53,8 +53,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.MySql.Internal
                                 row["table_name"],
                                 DBNull.Value,
                                 false,
-                                StringComparer.InvariantCultureIgnoreCase.Equals("date", dataType) ? (object)"Date" : DBNull.Value,
-                                string.IsNullOrEmpty(comment) ? DBNull.Value : (object)comment,
+                                StringComparer.InvariantCultureIgnoreCase.Equals("date", dataType) ? "Date" : DBNull.Value,
+                                string.IsNullOrEmpty(comment) ? DBNull.Value : comment,
                                 StringComparer.InvariantCultureIgnoreCase.Equals("NO", row["is_nullable"] as string),
                                 false);
                         }
@@ -82,7 +82,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.MySql.Internal
                                 row["specific_name"],
                                 row["parameter_name"],
                                 FindClrType(dataType, row["dtd_identifier"] as string),
-                                StringComparer.InvariantCultureIgnoreCase.Equals("date", dataType) ? (object)"Date" : DBNull.Value,
+                                StringComparer.InvariantCultureIgnoreCase.Equals("date", dataType) ? "Date" : DBNull.Value,
                                 Convert.ToInt32(row["ordinal_position"]),
                                 row["parameter_mode"]?.ToString(),
                                 row["specific_schema"]);
