@@ -472,11 +472,11 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                 StringComparer.InvariantCultureIgnoreCase);
             //build direct query url
             buf.Append(_baseUrl);
-            var odataTable = GetTableDefinition(((QualifiedTableName)statement.TableOrSubquery).Name);
+            var odataTable = GetTableDefinition(statement.TableOrSubquery.Name);
             if (odataTable == null)
             {
                 throw new GcException(GcErrorCode.TableNotFoundInodataSource)
-                     .AddInfo("TableName", ((QualifiedTableName)statement.TableOrSubquery).Name);
+                     .AddInfo("TableName", statement.TableOrSubquery.Name);
             }
             //expand wildcard
             var columns = ParseTotractSelect(statement);
@@ -488,7 +488,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
             if (!TryGetTableIdentifierMapping(statement,out var tableIdentifierMapping))
             {
                 throw new GcException(GcErrorCode.MultipleTableIdentifierMappingOfSameSchemaTable).AddInfo("TableName",
-                    ((QualifiedTableName)statement.TableOrSubquery).Name);
+                    statement.TableOrSubquery.Name);
             }
 
             // Columns are grouped by table identifier, and each keeps its position in the result
@@ -499,7 +499,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
             buf.Append(odataTable.EntitySetName);
             //base table's identifier such as "products","p", the identifier is a entity set if there's no alias for it
             var baseTableIdentifier = statement.TableOrSubquery.TableIdentifier();
-            var select = BuildSelectSubClause(((QualifiedTableName)statement.TableOrSubquery).Name, 
+            var select = BuildSelectSubClause(statement.TableOrSubquery.Name, 
                 groupedColumns[baseTableIdentifier].ColumnItems.Select(s => s.ColumnExpression), useWildcard);
             //filter clause
             var filter = BuildFilterString(statement.Where, parametersDict);
@@ -527,7 +527,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                 buf.Append(string.Join("&", arr));
             }
             
-            schemaResult = BuildOdataResult(baseTableIdentifier, ((QualifiedTableName)statement.TableOrSubquery).Name, groupedColumns, relations);
+            schemaResult = BuildOdataResult(baseTableIdentifier, statement.TableOrSubquery.Name, groupedColumns, relations);
 
             return buf.ToString();
         }
@@ -557,7 +557,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                         StringComparer.InvariantCultureIgnoreCase.Equals(s.TableIdentifier(), item.TableIdentifier()));
                     foreach (var table in enumerable)
                         {
-                            var odataTable = GetTableDefinition(((QualifiedTableName)table).Name);
+                            var odataTable = GetTableDefinition(table.Name);
                             foreach (var column in odataTable.Columns)
                             {
                                 if (column.ComplexType == null || !_expandComplexType)
@@ -565,7 +565,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                                     yield return new ColumnExpression()
                                     {
                                         ColumnName = column.ColumnName,
-                                        TableName = ((QualifiedTableName)table).Name,
+                                        TableName = table.Name,
                                         TableAlias = table.Alias
                                     };
                                 }
@@ -578,7 +578,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                                         yield return new ColumnExpression()
                                         {
                                             ColumnName = column.ColumnName + "_" + key.Key,
-                                            TableName = ((QualifiedTableName)table).Name,
+                                            TableName = table.Name,
                                             TableAlias = table.Alias
                                         };
                                     }
@@ -713,7 +713,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
                     return false;
                 }
 
-                mappingDict.Add(tableIdentifier, ((QualifiedTableName)tableOrSubquery).Name);
+                mappingDict.Add(tableIdentifier, tableOrSubquery.Name);
             }
 
             return true;
@@ -721,7 +721,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.OData.Internal
         internal IEnumerable<OdataJoinRelation> ParseJoinRelation(SelectStatement statement)
         {
             //check base table
-            var odataTable = GetTableDefinition(((QualifiedTableName)statement.TableOrSubquery).Name);
+            var odataTable = GetTableDefinition(statement.TableOrSubquery.Name);
             var baseIdentifier = statement.TableOrSubquery.TableIdentifier();
             //store parsed table identifier
             var resultDict = new  Dictionary<string, string>();
