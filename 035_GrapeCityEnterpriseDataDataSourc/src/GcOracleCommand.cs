@@ -104,7 +104,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Oracle
                 {
                     // The cursor reader is produced lazily, only when the parameter value is read,
                     // and goes through the same column-type conversion as ordinary readers.
-                    item.FuncReadParameterValue = () => ConvertDbDataReader((DbDataReader)((global::Oracle.ManagedDataAccess.Types.OracleRefCursor)oraclePara.Value).GetDataReader());
+                    item.FuncReadParameterValue = () => ConvertDbDataReader(((global::Oracle.ManagedDataAccess.Types.OracleRefCursor)oraclePara.Value).GetDataReader());
                 }
                 else
                 {

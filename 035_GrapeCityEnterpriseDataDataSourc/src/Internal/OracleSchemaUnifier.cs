@@ -251,7 +251,7 @@ JOIN validkeys
 						{
 							OriginColumn = "DATA_TYPE",
 							TargetColumn = "TypeSupplement",
-							ValueMapping = (object o) => StringComparer.InvariantCultureIgnoreCase.Equals("date", o) ? (object)"Date" : DBNull.Value
+							ValueMapping = (object o) => StringComparer.InvariantCultureIgnoreCase.Equals("date", o) ? "Date" : DBNull.Value
 						},
 						new SchemaUnifierBase.SchemaMapping
 						{
