@@ -115,7 +115,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
             {
                 SqlType = "object",
                 ClrType = typeof(object),
-                Accessor = (r, i) => r.IsDBNull(i) ? _null : (object)_objectReader(r, i)
+                Accessor = (r, i) => r.IsDBNull(i) ? _null : _objectReader(r, i)
             };
         }
 
@@ -322,7 +322,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
                 {
                     SqlType = "uuid",
                     ClrType = typeof(Guid),
-                    Accessor = (r, i) => r.IsDBNull(i) ? _null : (object)r.GetGuid(i)
+                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetGuid(i)
                 },
                 new DbDataMap<NpgsqlDataReader>()
                 {
@@ -382,7 +382,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
                 {
                     SqlType = "timestamp without time zone",
                     ClrType = typeof(DateTime),
-                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i) is var t && t != DateTime.MaxValue && t != DateTime.MinValue ? t : (object)_null
+                    Accessor = (r, i) => r.IsDBNull(i) ? _null : r.GetDateTime(i) is var t && t != DateTime.MaxValue && t != DateTime.MinValue ? t : _null
                 },
                 new DbDataMap<NpgsqlDataReader>()
                 {
@@ -394,7 +394,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
                 {
                     SqlType = "bytea",
                     ClrType = typeof(byte[]),
-                    Accessor = (r, i) => r.IsDBNull(i) ? _null : (object)_streamReader(r, i)
+                    Accessor = (r, i) => r.IsDBNull(i) ? _null : _streamReader(r, i)
                 },
                 new DbDataMap<NpgsqlDataReader>()
                 {

@@ -146,7 +146,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
                             new SchemaMapping{
                                 OriginColumn="ordinal_position",
                                 TargetColumn="ParameterPosition",
-                                ValueMapping=(o) => o == DBNull.Value || int.Parse(o.ToString()) == 0 ? null : (object)int.Parse(o.ToString()),
+                                ValueMapping=(o) => o == DBNull.Value || int.Parse(o.ToString()) == 0 ? null : int.Parse(o.ToString()),
                             },
                             new SchemaMapping{
                                 OriginColumn="parameter_mode",
@@ -174,7 +174,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
                             new SchemaMapping{
                                 OriginColumn="data_type",
                                 TargetColumn="TypeSupplement",
-                                ValueMapping=(o) => StringComparer.InvariantCultureIgnoreCase.Equals("date", o)?(object)"Date":DBNull.Value,
+                                ValueMapping=(o) => StringComparer.InvariantCultureIgnoreCase.Equals("date", o)?"Date":DBNull.Value,
                             },
                             new SchemaMapping{
                                 OriginColumn="procedure_schema",
@@ -302,7 +302,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Postgres.Internal
 				new SchemaMapping{
 					OriginColumn="data_type",
 					TargetColumn="TypeSupplement",
-					ValueMapping=(o) => StringComparer.InvariantCultureIgnoreCase.Equals("date", o) ? (object)"Date" : DBNull.Value,
+					ValueMapping=(o) => StringComparer.InvariantCultureIgnoreCase.Equals("date", o) ? "Date" : DBNull.Value,
 				},
                 new SchemaMapping{
 					OriginColumn="is_nullable",

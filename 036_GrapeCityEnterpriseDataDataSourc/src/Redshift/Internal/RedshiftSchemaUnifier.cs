@@ -96,7 +96,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Redshift.Internal
                 {
                     OriginColumn="data_type",
                     TargetColumn="TypeSupplement",
-                    ValueMapping=o=> StringComparer.InvariantCultureIgnoreCase.Equals("date",o) ? "Date" : (object)DBNull.Value,
+                    ValueMapping=o=> StringComparer.InvariantCultureIgnoreCase.Equals("date",o) ? "Date" : DBNull.Value,
                 },
                 new SchemaMapping
                 {
