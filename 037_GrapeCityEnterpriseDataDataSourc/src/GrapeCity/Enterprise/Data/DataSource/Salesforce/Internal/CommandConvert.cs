@@ -51,7 +51,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
                 }
                 // The cast assumes every table is a named table. A subquery in FROM or JOIN fails
                 // here with an invalid cast.
-                mappingDict.Add(tableIdentifier, ((QualifiedTableName)table).Name);
+                mappingDict.Add(tableIdentifier, table.Name);
             }
             return true;
         }
@@ -71,13 +71,13 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
 
             List<(string TableIdentifier, string TableName, string TableAlias, List<string> ColumnNames)> tables = new List<(string TableIdentifier, string TableName, string TableAlias, List<string> ColumnNames)>
             {
-                (statement.TableOrSubquery.TableIdentifier(),((QualifiedTableName) statement.TableOrSubquery).Name, statement.TableOrSubquery.Alias, connection.GetSObjectDefintion(((QualifiedTableName) statement.TableOrSubquery).Name).Columns.Select(s => s.ColumnName).ToList() )
+                (statement.TableOrSubquery.TableIdentifier(), statement.TableOrSubquery.Name, statement.TableOrSubquery.Alias, connection.GetSObjectDefintion( statement.TableOrSubquery.Name).Columns.Select(s => s.ColumnName).ToList() )
             };
             if (statement.JoinTables != null)
             {
                 foreach (var joinTable in statement.JoinTables)
                 {
-                    tables.Add((joinTable.Table.TableIdentifier(), ((QualifiedTableName)joinTable.Table).Name, joinTable.Table.Alias, connection.GetSObjectDefintion(((QualifiedTableName)joinTable.Table).Name).Columns.Select(s => s.ColumnName).ToList()));
+                    tables.Add((joinTable.Table.TableIdentifier(), joinTable.Table.Name, joinTable.Table.Alias, connection.GetSObjectDefintion(joinTable.Table.Name).Columns.Select(s => s.ColumnName).ToList()));
                 }
             }
 
@@ -155,7 +155,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Salesforce.Internal
            
            // Subqueries are appended after all outer columns, so the result column order can
            // differ from the order written in the SQL.
-           var soql = $"SELECT {selectSOQL}{(string.IsNullOrEmpty(subSelectSOQL) ? string.Empty : "," + subSelectSOQL)} FROM {((QualifiedTableName)statement.TableOrSubquery).Name}";
+           var soql = $"SELECT {selectSOQL}{(string.IsNullOrEmpty(subSelectSOQL) ? string.Empty : "," + subSelectSOQL)} FROM {statement.TableOrSubquery.Name}";
             
             //where
             if (statement.Where != null)
