@@ -227,7 +227,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Snowflake.Internal
                         {
                             OriginColumn = "data_type",
                             TargetColumn = "TypeSupplement",
-                            ValueMapping = o => StringComparer.InvariantCultureIgnoreCase.Equals("date", GetDataType(o as string)) ? "Date" : (object)DBNull.Value
+                            ValueMapping = o => StringComparer.InvariantCultureIgnoreCase.Equals("date", GetDataType(o as string)) ? "Date" : DBNull.Value
                         },
                         new SchemaMapping
                         {
