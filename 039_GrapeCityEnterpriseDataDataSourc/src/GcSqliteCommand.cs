@@ -78,14 +78,14 @@ namespace GrapeCity.Enterprise.Data.DataSource.SQLite
             }).ToArray();
             var accessors = clrTypes.Select(t => new DataAccessor<SQLiteDataReader>((innerReader, ordinal) =>
             {
-                var value = (innerReader as DbDataReader).GetValue(ordinal);
+                var value = innerReader.GetValue(ordinal);
                 // Nulls are normalised to DBNull before conversion, since Convert.ChangeType
                 // cannot turn DBNull into a value type.
                 if (value == null || value == DBNull.Value)
                     return DBNull.Value;
                 // A stored value whose type differs from the column's declared type is coerced to
                 // it; a value that cannot convert throws here.
-                var type = (innerReader as DbDataReader).GetFieldType(ordinal);
+                var type = innerReader.GetFieldType(ordinal);
                 return type == typeof(DBNull) ? value : Convert.ChangeType(value, type);
             })).ToArray();
             return new DbDataReaderConverter.ReaderWrap<SQLiteDataReader>(innercommandDataReader as SQLiteDataReader, accessors, clrTypes);
