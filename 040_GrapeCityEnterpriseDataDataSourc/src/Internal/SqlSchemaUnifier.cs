@@ -248,7 +248,7 @@ from
                         {
                             OriginColumn="IS_NULLABLE",
                             TargetColumn="NotNull",
-                            ValueMapping=o=> o is string s?(bool?)(s.Equals("NO",StringComparison.OrdinalIgnoreCase)||bool.TryParse(s,out var b)&&!b):(bool?)(false)
+                            ValueMapping=o=> o is string s?s.Equals("NO",StringComparison.OrdinalIgnoreCase)||bool.TryParse(s,out var b)&&!b:(bool?)(false)
                         },
                         new SchemaMapping
                         {
