@@ -94,7 +94,7 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 
     public IDbTransaction BeginTransaction()
     {
-      return (IDbTransaction) new SemanticModeling.RelationalModel.DbTransaction(this.UnderlayingConnection.BeginTransaction());
+      return new SemanticModeling.RelationalModel.DbTransaction(this.UnderlayingConnection.BeginTransaction());
     }
 
     public void Close()
@@ -104,7 +104,7 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 
     public IDbCommand CreateCommand()
     {
-      return (IDbCommand) new SemanticModeling.RelationalModel.DbCommand(this.UnderlayingConnection.CreateCommand(), (SemanticModeling.RelationalModel.DbTransaction) null, this._factory);
+      return new SemanticModeling.RelationalModel.DbCommand(this.UnderlayingConnection.CreateCommand(), null, this._factory);
     }
 
     public void Open()
@@ -156,8 +156,8 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
             command.CommandText = "EXEC sp_helpdb @dbname";
             System.Data.IDbDataParameter parameter = command.CreateParameter();
             parameter.ParameterName = "@dbname";
-            parameter.Value = (object) connection.Database;
-            command.Parameters.Add((object) parameter);
+            parameter.Value = connection.Database;
+            command.Parameters.Add(parameter);
             using (System.Data.IDataReader reader = command.ExecuteReader())
             {
               if (!reader.Read())

@@ -45,7 +45,7 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
           case DateTime _:
             DateTime dateTime = (DateTime) value;
             dateTime = dateTime.MsSqlRound();
-            this._parameter.Value = (object) dateTime;
+            this._parameter.Value = dateTime;
             break;
           default:
             this._parameter.Value = value;

@@ -22,23 +22,23 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 
     public override SyntaxProvider CreateSyntaxProvider()
     {
-      return (SyntaxProvider) new MsSqlSyntaxProvider();
+      return new MsSqlSyntaxProvider();
     }
 
     public override StatisticsProvider CreateStatisticsProvider()
     {
       // The statistics provider receives a fresh syntax provider rather than a shared one.
-      return (StatisticsProvider) new MsSqlStatisticsProvider(this.CreateSyntaxProvider());
+      return new MsSqlStatisticsProvider(this.CreateSyntaxProvider());
     }
 
     public override SchemaProvider CreateSchemaProvider()
     {
-      return (SchemaProvider) new MsSqlSchemaProvider();
+      return new MsSqlSchemaProvider();
     }
 
     public override DbProviderFactory CreateDbProviderFactory()
     {
-      return (DbProviderFactory) SqlClientFactory.Instance;
+      return SqlClientFactory.Instance;
     }
 
     public override IDbConnection CreateConnection(string connectionString)
@@ -49,12 +49,12 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
       if (connection == null)
         throw new InvalidOperationException();
       connection.ConnectionString = connectionString;
-      return (IDbConnection) new MsSqlConnection(connection, (DataProviderFactory) this);
+      return new MsSqlConnection(connection, this);
     }
 
     public override IRelationalDataParameter CreateParameter()
     {
-      return (IRelationalDataParameter) new MsSqlDataParameter(this.CreateDbProviderFactory().CreateParameter());
+      return new MsSqlDataParameter(this.CreateDbProviderFactory().CreateParameter());
     }
   }
 }

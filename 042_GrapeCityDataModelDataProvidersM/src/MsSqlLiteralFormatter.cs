@@ -16,13 +16,13 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 
     protected override string FormatInteger(object value)
     {
-      decimal num = Convert.ToDecimal(value, (IFormatProvider) CultureInfo.InvariantCulture);
-      string str = Convert.ToString(value, (IFormatProvider) CultureInfo.InvariantCulture);
+      decimal num = Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+      string str = Convert.ToString(value, CultureInfo.InvariantCulture);
       // A value at or beyond the int limits, or one with a decimal point, gets an explicit BIGINT
       // cast. For example, 3000000000 becomes CAST(3000000000 AS BIGINT) instead of a bare literal.
       // The limits themselves also take this path.
       if (num >= new Decimal(int.MaxValue) || num <= new Decimal(int.MinValue) || str.IndexOf(".", StringComparison.Ordinal) >= 0)
-        return string.Format("CAST({0} AS BIGINT)", (object) str);
+        return string.Format("CAST({0} AS BIGINT)", str);
       return base.FormatInteger(value);
     }
   }

@@ -852,7 +852,7 @@ namespace GrapeCity.DataModel.DataProviders.MSSQL
 			dbDataParameter.ParameterName = name;
 			// A null filter is sent as SQL NULL, which the catalog procedures treat as no
 			// restriction.
-			dbDataParameter.Value = ((value == null) ? ((object)DBNull.Value) : ((object)value));
+			dbDataParameter.Value = ((value == null) ? DBNull.Value : value);
 			command.Parameters.Add(dbDataParameter);
 		}
 
