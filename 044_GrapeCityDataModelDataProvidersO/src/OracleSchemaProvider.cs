@@ -232,7 +232,7 @@ namespace GrapeCity.DataModel.DataProviders.Oracle
                     Select(s => new { type = s.s.s.type, schema = reader.GetString(TableInfo.Owner), name = reader.GetString(TableInfo.Name) }).
                     ToList().
                     Select(row => { var columns = withColumns ? GetColumnSchema(connection, row.schema, row.name, row.type == TableType.Table) : new Column[0]; return new { row, columns }; }).
-                    Select(s => s.row.type == TableType.Table ? (SchemaItem)new Table(s.row.schema, s.row.name, s.columns) : (SchemaItem)new View(s.row.schema, s.row.name, s.columns));
+                    Select(s => s.row.type == TableType.Table ? new Table(s.row.schema, s.row.name, s.columns) : (SchemaItem)new View(s.row.schema, s.row.name, s.columns));
             }
         }
 

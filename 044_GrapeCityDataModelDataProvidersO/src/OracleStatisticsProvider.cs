@@ -42,7 +42,7 @@ namespace GrapeCity.DataModel.DataProviders.Oracle
                     var o = reader.GetValue(0);
                     // A NULL num_rows maps to null rather than zero, keeping "unknown" distinct
                     // from an empty table.
-                    return !DBNull.Value.Equals(o) ? Convert.ToUInt64(o) : (ulong?)null;
+                    return !DBNull.Value.Equals(o) ? Convert.ToUInt64(o) : null;
                 }
             }
         }
