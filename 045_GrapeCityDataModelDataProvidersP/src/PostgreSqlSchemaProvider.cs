@@ -227,7 +227,7 @@ namespace GrapeCity.DataModel.DataProviders.PostgreSQL
 								  Schema = reader.GetString(TableInfo.Schema)
 							  }).ToList()
 					.Select(row => new {row, columns = withColumns ? GetColumns(connection, row.Schema, row.Name, row.Type == TableType.Table) : new Column[0]})
-					.Select(x => (SchemaItem) (x.row.Type == TableType.Table ? new Table(x.row.Schema, x.row.Name, x.columns) : (SchemaItem) new View(x.row.Schema, x.row.Name, x.columns)));
+					.Select(x => x.row.Type == TableType.Table ? new Table(x.row.Schema, x.row.Name, x.columns) : (SchemaItem)new View(x.row.Schema, x.row.Name, x.columns));
 			}
 		}
 

@@ -51,7 +51,7 @@ namespace GrapeCity.DataModel.DataProviders.PostgreSQL
 
                     var rowCount = reader.GetValue(0);
                     // A DBNull count yields null rather than zero.
-                    return rowCount == DBNull.Value ? null : (ulong?)Convert.ToUInt64(rowCount);
+                    return rowCount == DBNull.Value ? null : Convert.ToUInt64(rowCount);
                 }
             }
         }
