@@ -97,7 +97,7 @@ namespace GrapeCity.Enterprise.Storage
                 {
                     // Initializing handlers run before the factory is resolved, so each one
                     // receives null as its factory argument.
-                    list.ForEach(action => action((IStorageSessionFactory)null));
+                    list.ForEach(action => action(null));
                 }
 
                 // Resolving the factory here builds it inside the internal provider; the

@@ -78,7 +78,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // Values under 10 MB are ignored and the previous limit stays; the largest value,
             // 65535, gives about 64 GB.
             if (sizeInMB >= 10)
-                MaxMemoryUsageInBytes = (long)(sizeInMB * 1024L * 1024L);
+                MaxMemoryUsageInBytes = sizeInMB * 1024L * 1024L;
             return this;
         }
 

@@ -93,7 +93,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                         // First throws if the envelope is not among the failed entries, and that
                         // exception is also wrapped as a DatabaseAccessException by the outer
                         // catch.
-                        var entry = ex.Entries.First(e => e.Entity == (object)envelope);
+                        var entry = ex.Entries.First(e => e.Entity == envelope);
                         var expectedVersion = envelope.Version;
                         var actualVersion = (await entry.GetDatabaseValuesAsync()).GetValue<int>(VERSION_PROP_NAME);
                         _logger.LogWarning($"LatestVersion of entity {envelope.Id} is modified in another operation. Expected:{expectedVersion}, Actual:{actualVersion}");
@@ -206,7 +206,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
 
                         if (maxRetryCount > 5) throw;
                         _logger.LogWarning($"Operating non-versioning entity {envelope.Id} is modified in another operation.");
-                        var entry = ex.Entries.First(e => e.Entity == (object)envelope);
+                        var entry = ex.Entries.First(e => e.Entity == envelope);
                         // Taking all original values from the database lets the retry pass the
                         // concurrency check; the new values are then applied again so they are
                         // written on the next attempt.
@@ -276,7 +276,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
 
                         if (maxRetryCount > 5) throw;
                         _logger.LogWarning($"Operating non-versioning entity {envelope.Id} is modified in another operation.");
-                        var entry = ex.Entries.First(e => e.Entity == (object)envelope);
+                        var entry = ex.Entries.First(e => e.Entity == envelope);
                         entry.OriginalValues.SetValues(await entry.GetDatabaseValuesAsync());
                         if (modelChanging) envelope.Value = model;
                         if (attachmentChanging) envelope.AttachmentId = attachmentId == string.Empty ? null : attachmentId;
