@@ -74,7 +74,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Abstractions
         /// form.
         /// </summary>
         internal IntegrityValidationException(int errorCode)
-            : this(errorCode, (IReadOnlyDictionary<string, string>)null)
+            : this(errorCode, null)
         {
         }
 
