@@ -183,7 +183,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
         {
             foreach (ExpressionError row in from.CompilationErrors)
             {
-                result.Errors.Add((Error)row);
+                result.Errors.Add(row);
             }
         }
         public abstract CompilationResult Compile(StructuredQuery semanticQuery);
