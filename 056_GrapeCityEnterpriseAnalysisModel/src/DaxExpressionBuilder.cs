@@ -22,7 +22,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine
         {
             var entityName = tableExpr.GetTableName()!;
             if (string.IsNullOrEmpty(entityName))
-                return new CompileNode((QueryTable)null!);
+                return new CompileNode(null!);
 
             // Naming the current base table's entity refers to that table itself, with its
             // filters, not a fresh copy from the model.
