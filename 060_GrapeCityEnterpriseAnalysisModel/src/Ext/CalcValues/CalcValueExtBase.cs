@@ -149,7 +149,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Ext.CalcValues
                         //聚合计算的列
                         var baseTableColumn = queryContext.BaseTable.QueryColumns.Last();
                         //创造一个聚合的QueryColumn
-                        if ((bool)this._calcValueInfo.valueType)
+                        if (_calcValueInfo.valueType)
                         {
                             // For a custom accumulation or aggregation the value is carried as two
                             // columns, a Sum and a Count, instead of one aggregate. Code that
