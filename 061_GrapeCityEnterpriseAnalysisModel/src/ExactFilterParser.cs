@@ -91,7 +91,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 
             // Builds "first column = blank" (DBNull placeholder) used only as the blank-keeping
             // branch of an exclude filter.
-            var rootExp = new DaxExpressionItem("=", DaxExpressionType.Operator, (DaxExpressionItem)null);
+            var rootExp = new DaxExpressionItem("=", DaxExpressionType.Operator, null);
             var leftExp = _columns != null ? CreatLefDaxExpressionItem(_columns[0], rootExp) : LeftCondition;
             var rightExp = new DaxExpressionItem(DBNull.Value, DaxExpressionType.PlaceHolder, rootExp);
             rootExp.Arguments.Add(leftExp);
@@ -247,16 +247,16 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             // Null values become a DBNull placeholder so a picked blank compares against blank
             // rather than being dropped.
             var valueItem = value == null
-                ? new DaxExpressionItem(DBNull.Value, DaxExpressionType.PlaceHolder, (DaxExpressionItem)null)
-                : new DaxExpressionItem(value, DaxExpressionType.Value, (DaxExpressionItem)null);
+                ? new DaxExpressionItem(DBNull.Value, DaxExpressionType.PlaceHolder, null)
+                : new DaxExpressionItem(value, DaxExpressionType.Value, null);
             return new DaxExpressionItem(@"=", DaxExpressionType.Operator, new[] { columnItem, valueItem }, null);
         }
 
         private DaxExpressionItem BuildWhereExpression(object value)
         {
             var valueItem = value == null
-                ? new DaxExpressionItem(DBNull.Value, DaxExpressionType.PlaceHolder, (DaxExpressionItem)null)
-                : new DaxExpressionItem(value, DaxExpressionType.Value, (DaxExpressionItem)null);
+                ? new DaxExpressionItem(DBNull.Value, DaxExpressionType.PlaceHolder, null)
+                : new DaxExpressionItem(value, DaxExpressionType.Value, null);
             return new DaxExpressionItem(@"=", DaxExpressionType.Operator, new[] { this.LeftCondition, valueItem }, null);
         }
     }

@@ -71,7 +71,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 		{
 			var switchExp = new DaxExpressionElement(JsonDaxExpressionType.Function, "SWITCH");
 
-			var columnExp = ExtraInfoHandler.ColumnHandleExtraInfoExpressionElement(Dimension.Column as Column);
+			var columnExp = ExtraInfoHandler.ColumnHandleExtraInfoExpressionElement(Dimension.Column);
 			var allElements = new List<IDaxElement>();
 			allElements.Add(columnExp);
 			for (int i = 0; i < list.Length; i++)

@@ -39,8 +39,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
 		{
 			string name = "SUMMARIZE";
 			// With no target table given, the table of the ordering value's column is used.
-			var dimensionAttribute = ExtraInfoHandler.CreateAddColumnsOrSelectAttributes(null, Dimension.Column, targeTableName ?? (Dimension.OrderBy as OrderByValue).Value.Column.TableName, new Column[] { Dimension.Column as Column });
-			var dimensionGroupBy = new DimensionDaxBuilderSummarize(Model, CustomAttributes, GlobalFilter, ExtensionInfo, LoggerFactory, ModelContext).GetAllGroupByColumns(new Column[] { Dimension.Column as Column });
+			var dimensionAttribute = ExtraInfoHandler.CreateAddColumnsOrSelectAttributes(null, Dimension.Column, targeTableName ?? (Dimension.OrderBy as OrderByValue).Value.Column.TableName, new Column[] { Dimension.Column });
+			var dimensionGroupBy = new DimensionDaxBuilderSummarize(Model, CustomAttributes, GlobalFilter, ExtensionInfo, LoggerFactory, ModelContext).GetAllGroupByColumns(new Column[] { Dimension.Column });
 			var builder = new ValueDaxBuilderSummarize((Dimension.OrderBy as OrderByValue).Value, Model, CustomAttributes, GlobalFilter, ExtensionInfo, LoggerFactory, ModelContext);
 			var ValueName = Helper.CreateFullValueNameElement((Dimension.OrderBy as OrderByValue).Value);
 
