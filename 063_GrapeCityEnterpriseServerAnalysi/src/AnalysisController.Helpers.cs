@@ -576,7 +576,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                                 // so "E_123" becomes 123. A non-numeric suffix falls back to
                                 // UnexpectedException. Values without the prefix are dropped
                                 // rather than copied.
-                                errorCode = int.TryParse(item.Value.ToString().Substring(2), out errorCode) ? errorCode : (int)ErrorCode.UnexpectedException;
+                                errorCode = int.TryParse(item.Value.ToString().Substring(2), out errorCode) ? errorCode : ErrorCode.UnexpectedException;
                                 newException.Data["_errorCode"] = errorCode;
                             }
                         }

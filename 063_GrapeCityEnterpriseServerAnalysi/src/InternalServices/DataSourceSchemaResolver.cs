@@ -100,7 +100,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices
         private IDatasourceSchema StandardResolveImpl(IEmbeddedDataSource ds)
         {
             var schemaRoot = new DataSourceSchema { Provider = ds.Provider, Tables = CreateTables(ds) };
-            schemaRoot.ForeignKeys = _convertRelations ? (IReadOnlyList<IForeignKey>)CreateRelations(ds) : new List<ForeignKey>();
+            schemaRoot.ForeignKeys = _convertRelations ? CreateRelations(ds) : new List<ForeignKey>();
             return schemaRoot;
         }
 

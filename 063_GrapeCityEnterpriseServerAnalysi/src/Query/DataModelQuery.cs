@@ -165,7 +165,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.Query
                 names.Contains(e.Name)).Select(s => s.ConvertToLocalEntity()).ToList();
             var dataPackets = dataModel.DataPackets.Where(d =>
                 localEntities.Select(l => l.Id).Contains(d.EntityId)).Select(d => d.ConvertToLocalDataPacket(_entityCompressor.DecompressLocalEntityData)).ToList();
-            return ((IReadOnlyList<ILocalEntity>)localEntities, dataPackets);
+            return (localEntities, dataPackets);
         }
 
         /// <summary>

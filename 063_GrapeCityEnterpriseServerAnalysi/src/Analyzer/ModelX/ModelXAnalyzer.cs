@@ -975,7 +975,7 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
         {
             var jObject = JsonConvert.DeserializeObject<JObject>(decodedMeta);
             var dbdQueryCacheExp =
-                ((JToken)jObject).SelectToken("DBD_QUERY_CACHE_EXP." + dataModelId)?.ToObject<DbdQueryCacheExp>();
+                jObject.SelectToken("DBD_QUERY_CACHE_EXP." + dataModelId)?.ToObject<DbdQueryCacheExp>();
             return dbdQueryCacheExp?.TotalSeconds() ?? 0;
         }
         catch (Exception e)

@@ -85,7 +85,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.InternalServices.CacheMode
                 var response = task.CreateSuccessResponse();
                 foreach (var entity in reloaded.EntityResults)
                 {
-                    response.Result[entity.Entity.Id] = entity.IsCompletedSuccessfully ? (object)entity.RowCount : new TaskError
+                    response.Result[entity.Entity.Id] = entity.IsCompletedSuccessfully ? entity.RowCount : new TaskError
                     {
                         ErrorCode = entity.Exception?.Data["_errorCode"] as int? ?? AnalysisControllerException.ControllerErrorCodes.ReloadDataFailed,
                         Message = entity.Exception?.Message,
