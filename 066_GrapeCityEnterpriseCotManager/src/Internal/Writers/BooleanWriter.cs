@@ -23,7 +23,7 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Writers
         {
             if (value == null || value == System.DBNull.Value)
             {
-                binaryWriter.Write((byte)(_useDefaultValue ? VALUE_NULL_BOOL : VALUE_NULL));
+                binaryWriter.Write(_useDefaultValue ? VALUE_NULL_BOOL : VALUE_NULL);
             }
             else if (value.Equals(true))
             {

@@ -68,15 +68,15 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Writers
         private static void WriteNullDateTime(BinaryWriter writer)
         {
             // A zero microsecond count gives a null that is exactly midnight.
-            writer.Write((uint)0U);
+            writer.Write(0U);
             writer.Write(NULL_MARKER_CONTENT);
 
             writer.Write(NULL_MARKER_CONTENT);
             writer.Write(NULL_MARKER_CONTENT);
             writer.Write(NULL_MARKER_CONTENT);
 
-            writer.Write((byte)NULL_MARKER_DAY);
-            writer.Write((byte)NULL_MARKER_MONTH);
+            writer.Write(NULL_MARKER_DAY);
+            writer.Write(NULL_MARKER_MONTH);
 
             writer.Write(NULL_MARKER_YEAR);
         }

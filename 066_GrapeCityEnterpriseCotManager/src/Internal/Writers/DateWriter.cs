@@ -63,8 +63,8 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Writers
 
         private static void WriteNullDate(BinaryWriter writer)
         {
-            writer.Write((byte)NULL_MARKER_DAY);
-            writer.Write((byte)NULL_MARKER_MONTH);
+            writer.Write(NULL_MARKER_DAY);
+            writer.Write(NULL_MARKER_MONTH);
 
             writer.Write(NULL_MARKER_YEAR);
         }

@@ -61,7 +61,7 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Writers
 			for (int i = 0; i < byteBuffer.Length; i++)
 			{
 				//if byte is \n or \0, replace it with 32
-				if (byteBuffer[i] == (byte)10 || byteBuffer[i] == (byte)0)
+				if (byteBuffer[i] == 10 || byteBuffer[i] == 0)
 				{
 					byteBuffer[i] = _MAX_SORT_COLUMN_BYTE;
 				}
@@ -79,7 +79,7 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Writers
 			byteBuffer.Clear();
 			int size = Encoding.UTF8.GetBytes(charBuffer.Slice(0, _MAX_SORT_COLUMN_BYTE), byteBuffer);
 			// The terminator goes at index 64 at most, which the extra slot covers.
-			byteBuffer[size++] = (byte)0;//suffix
+			byteBuffer[size++] = 0;//suffix
 			binaryWriter.Write(byteBuffer.Slice(0, size));
 		}
 	}

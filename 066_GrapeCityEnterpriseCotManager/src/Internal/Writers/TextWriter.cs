@@ -43,7 +43,7 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Writers
 					for (int i = 0; i < byteBuffer.Length; i++)
 					{
 						//if byte is \n or \0, just 32 be alternative
-						if (byteBuffer[i] == (byte)10 || byteBuffer[i] == (byte)0)
+						if (byteBuffer[i] == 10 || byteBuffer[i] == 0)
 						{
 							byteBuffer[i] = 32;//space;
 						}
