@@ -188,9 +188,9 @@ namespace Grapecity.Enterprise.CotWorker.Services
             if (IsStringType(origin))
             {
                 if (origin == typeof(string))
-                    converter.Converter = o => IsNull(o) || o.Equals("n/a") || o.Equals("N/A") ? _DBNullBoxed : (object)DateTime.Parse((string)o);
+                    converter.Converter = o => IsNull(o) || o.Equals("n/a") || o.Equals("N/A") ? _DBNullBoxed : DateTime.Parse((string)o);
                 else if (origin == typeof(char[]))
-                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : (object)DateTime.Parse(new string((char[])o));
+                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : DateTime.Parse(new string((char[])o));
             }
             else if (IsDateTimeType(origin))
             {
@@ -223,18 +223,18 @@ namespace Grapecity.Enterprise.CotWorker.Services
                 // Only the date part is kept; 2021-03-04 17:30 becomes 2021-03-04 00:00 with the
                 // same Kind.
                 if (origin == typeof(DateTime))
-                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : (object)((DateTime)o).Date;
+                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : ((DateTime)o).Date;
                 else if (origin == typeof(DateTimeOffset))
-                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : (object)((DateTimeOffset)o).DateTime.Date;
+                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : ((DateTimeOffset)o).DateTime.Date;
             }
             else if (IsStringType(origin))
             {
                 // String input is parsed in full and the time of day is then stripped, like the
                 // DateTime and DateTimeOffset branches; "2021-03-04 17:30" becomes 2021-03-04 00:00.
                 if (origin == typeof(string))
-                    converter.Converter = o => IsNull(o) || o.Equals("n/a") || o.Equals("N/A") ? _DBNullBoxed : (object)DateTime.Parse((string)o).Date;
+                    converter.Converter = o => IsNull(o) || o.Equals("n/a") || o.Equals("N/A") ? _DBNullBoxed : DateTime.Parse((string)o).Date;
                 else if (origin == typeof(char[]))
-                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : (object)DateTime.Parse(new string((char[])o)).Date;
+                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : DateTime.Parse(new string((char[])o)).Date;
             }
             else converter.Converter = GetDefaultConverter(typeof(DateTime));
             return converter;
@@ -256,13 +256,13 @@ namespace Grapecity.Enterprise.CotWorker.Services
             // Every numeric source type is widened to double, so integers above 2^53 can lose
             // precision; 9007199254740993 becomes 9007199254740992.
             if (DataTypeHelper.IsNumericType(origin)) converter.Converter = o =>
-                IsNull(o) ? _DBNullBoxed : (object)Convert.ToDouble(o);
+                IsNull(o) ? _DBNullBoxed : Convert.ToDouble(o);
             else if (IsStringType(origin))
             {
                 if (origin == typeof(string))
-                    converter.Converter = o => IsNull(o) || o.Equals("n/a") || o.Equals("N/A") ? _DBNullBoxed : (object)double.Parse((string)o);
+                    converter.Converter = o => IsNull(o) || o.Equals("n/a") || o.Equals("N/A") ? _DBNullBoxed : double.Parse((string)o);
                 else if (origin == typeof(char[]))
-                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : (object)double.Parse((char[])o);
+                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : double.Parse((char[])o);
             }
             else converter.Converter = GetDefaultConverter(typeof(double));
             return converter;
@@ -294,9 +294,9 @@ namespace Grapecity.Enterprise.CotWorker.Services
             else if (IsStringType(origin))
             {
                 if (origin == typeof(char[])) 
-                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : (object)new string((char[])o);
+                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : new string((char[])o);
                 else if (origin == typeof(string)) 
-                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : (object)o;
+                    converter.Converter = o => IsNull(o) ? _DBNullBoxed : o;
             }
             else if(origin == typeof(Guid))
             {
@@ -320,7 +320,7 @@ namespace Grapecity.Enterprise.CotWorker.Services
                 LogicalDataType = CotColumnLogicalDataType.Guid
             };
             if (DataTypeHelper.IsNumericType(origin))
-                converter.Converter = o => IsNull(o) ? _DBNullBoxed : (object)o.ToString();
+                converter.Converter = o => IsNull(o) ? _DBNullBoxed : o.ToString();
             else if (IsDateTimeType(origin))
             {
                 if (origin == typeof(DateTimeOffset))
@@ -356,7 +356,7 @@ namespace Grapecity.Enterprise.CotWorker.Services
             }
             else if (origin == typeof(Guid))
             {
-                converter.Converter = o => IsNull(o) ? _DBNullBoxed : (object)((Guid)o).ToString();
+                converter.Converter = o => IsNull(o) ? _DBNullBoxed : ((Guid)o).ToString();
             }
             else converter.Converter = GetDefaultConverter(typeof(string));
             return converter;
