@@ -54,7 +54,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration
                 // With no path, the untouched input is returned and migrated stays false.
                 return JsonConvert.DeserializeObject<T>(docJson);
             }
-            return (T)JsonConvert.DeserializeObject<T>(docJson);
+            return JsonConvert.DeserializeObject<T>(docJson);
         }
 
         public string GetCurrentVersion(dynamic doc)

@@ -123,7 +123,7 @@ namespace GrapeCity.Enterprise.Dashboards.Plugin.Migration.Migrators
                 }
                 else if (profile.datasetType == "smdsc")
                 {
-                    MigrateAnalyticModel((string)datasetId, profile);
+                    MigrateAnalyticModel(datasetId, profile);
                 }
             }));
         }
