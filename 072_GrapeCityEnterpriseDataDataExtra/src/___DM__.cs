@@ -58,7 +58,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM
 
         protected override GCDbParameter CreateInnerParameter(GCDbParameter genericParameter)
         {
-            return (GCDbParameter)genericParameter;
+            return genericParameter;
         }
     }
 

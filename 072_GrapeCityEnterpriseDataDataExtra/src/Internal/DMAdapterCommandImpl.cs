@@ -65,7 +65,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Internal
 
             // Only a bare table name can be resolved through the scopes, so any database qualifier
             // is rejected before lookup.
-            if (!string.IsNullOrEmpty(((QualifiedTableName)select.TableOrSubquery).Database))
+            if (!string.IsNullOrEmpty(select.TableOrSubquery.Database))
             {
                 throw new GcException(GcErrorCode.TargetDBNameNotSupported);
             }
@@ -74,13 +74,13 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Internal
             // wins if several scopes share a name.
             TableScope tableScope = ParentConnection.TableScopes.FirstOrDefault(
                 ts => ts.TableIdentifier.Item2.Equals(
-                    ((QualifiedTableName)select.TableOrSubquery).Name,
+                    select.TableOrSubquery.Name,
                     StringComparison.InvariantCultureIgnoreCase));
 
             if (tableScope == null)
             {
                 throw new GcException(GcErrorCode.TargetTableNotExist).
-                    AddInfo("TableName", ((QualifiedTableName)select.TableOrSubquery).Name);
+                    AddInfo("TableName", select.TableOrSubquery.Name);
             }
 
             var providerInfo = typeof(GcDMConnection).GetCustomAttribute<ProviderInfoAttributeAttribute>().ProviderInfo;
@@ -161,7 +161,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Internal
             {
                 // The result is materialised before the reader is disposed, so it stays usable
                 // after the using block.
-                return DMAdapterCommandImpl.WrapReaderToSourceTable(reader, Connection.ConnectionString, ((QualifiedTableName)select.TableOrSubquery).Name);
+                return DMAdapterCommandImpl.WrapReaderToSourceTable(reader, Connection.ConnectionString, select.TableOrSubquery.Name);
             }
         }
 
@@ -252,7 +252,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Internal
             var providerInfo = typeof(GcDMConnection).GetCustomAttribute<ProviderInfoAttributeAttribute>().ProviderInfo;
             // The indexer throws if the logical name has no stored table; this lookup uses the
             // caller's spelling, with no case folding.
-            var targetTableName = providerInfo.FuncQuoteTableName(null, ParentConnection.TableNamesMapping[((QualifiedTableName)select.TableOrSubquery).Name], null);
+            var targetTableName = providerInfo.FuncQuoteTableName(null, ParentConnection.TableNamesMapping[select.TableOrSubquery.Name], null);
             List<string> columnStrings = new List<string>();
             foreach (var colExp in select.Columns)
             {
@@ -277,7 +277,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Internal
                     }
                     else
                     {
-                        string quotedColumnName = providerInfo.FuncQuoteTableName(ParentConnection.TableNamesMapping[((QualifiedTableName)select.TableOrSubquery).Name], colExp.ColumnName, null);
+                        string quotedColumnName = providerInfo.FuncQuoteTableName(ParentConnection.TableNamesMapping[select.TableOrSubquery.Name], colExp.ColumnName, null);
                         columnStrings.Add(quotedColumnName);
                     }
                 }
@@ -302,7 +302,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.DM.Internal
             InnerCommand.CommandText = getDataSql;
             using (var reader = InnerCommand.ExecuteReader())
             {
-                return DMAdapterCommandImpl.WrapReaderToSourceTable(reader, Connection.ConnectionString, ((QualifiedTableName)select.TableOrSubquery).Name);
+                return DMAdapterCommandImpl.WrapReaderToSourceTable(reader, Connection.ConnectionString, select.TableOrSubquery.Name);
             }
         }
     }
