@@ -60,7 +60,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Kingbase.Internal
         {
             // In scoped mode a database qualifier is rejected. The cast assumes a plain table; a
             // subquery throws InvalidCastException.
-            if (!string.IsNullOrEmpty(((QualifiedTableName) select.TableOrSubquery).Database))
+            if (!string.IsNullOrEmpty(select.TableOrSubquery.Database))
             {
                 throw new GcException(GcErrorCode.UnknownDatabaseName);
             }
@@ -69,12 +69,12 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Kingbase.Internal
             // schemas share a name, the first one wins.
             var ts = ParentConnection.TableScopes
                 .FirstOrDefault(ts =>
-                    ts.TableIdentifier.Item2.Equals(((QualifiedTableName) select.TableOrSubquery).Name,
+                    ts.TableIdentifier.Item2.Equals(select.TableOrSubquery.Name,
                         StringComparison.InvariantCultureIgnoreCase));
             if (ts == null)
             {
                 throw new GcException(GcErrorCode.UnknownTableName)
-                    .AddInfo("TableName", ((QualifiedTableName) select.TableOrSubquery).Name);
+                    .AddInfo("TableName", select.TableOrSubquery.Name);
             }
 
             var fromClause = FuncQuoteTableName(ts.TableIdentifier.Item1, ts.TableIdentifier.Item2);
@@ -163,8 +163,8 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Kingbase.Internal
         /// </summary>
         private SourceTable ExecutePrimitiveSql_EnableSchema(SelectStatement select)
         {
-            var fromClause = FuncQuoteTableName(((QualifiedTableName)select.TableOrSubquery).Database,
-                ((QualifiedTableName)select.TableOrSubquery).Name);
+            var fromClause = FuncQuoteTableName(select.TableOrSubquery.Database,
+                select.TableOrSubquery.Name);
             List<string> subItems = new List<string>();
             foreach (var colExp in select.Columns)
             {
@@ -195,7 +195,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Kingbase.Internal
                 else // case: non-exists column, other cases
                 {
                     // non exist column, kb will raise an exception
-                    var columnName = FuncQuoteTableName(((QualifiedTableName)select.TableOrSubquery).Name, colExp.ColumnName);
+                    var columnName = FuncQuoteTableName(select.TableOrSubquery.Name, colExp.ColumnName);
                     // Qualified by the statement's table name only, for example "orders"."id".
                     subItems.Add(columnName);
                 }

@@ -84,7 +84,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Kingbase.Internal
                                 {
                                     OriginColumn = "data_type",
                                     TargetColumn = "TypeSupplement",
-                                    ValueMapping = o => StringComparer.InvariantCultureIgnoreCase.Equals("date", o) ? (object)"Date" : DBNull.Value
+                                    ValueMapping = o => StringComparer.InvariantCultureIgnoreCase.Equals("date", o) ? "Date" : DBNull.Value
                                 },
                                 new SchemaMapping()
                                 {
