@@ -58,15 +58,15 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.MySql.Internal
 		private SourceTable ExecutePrimitiveSql_IgnoreSchema(SelectStatement select)
         {
 			// A database qualifier is rejected because cache tables live in a single local schema.
-			if(!string.IsNullOrEmpty(((QualifiedTableName)select.TableOrSubquery).Database))
+			if(!string.IsNullOrEmpty(select.TableOrSubquery.Database))
             {
 				throw new GcException(PrivateErrorCode.DatabaseInPathNotSuppoted);
             }
 			// Table names match case-insensitively, and the first matching scope wins.
-			var tableScope = ParentConnection.TableScopes.FirstOrDefault(ts => ts.TableIdentifier.Item2.Equals(((QualifiedTableName)select.TableOrSubquery).Name, StringComparison.InvariantCultureIgnoreCase));
+			var tableScope = ParentConnection.TableScopes.FirstOrDefault(ts => ts.TableIdentifier.Item2.Equals(select.TableOrSubquery.Name, StringComparison.InvariantCultureIgnoreCase));
 			if(tableScope == null)
             {
-				throw new GcException(PrivateErrorCode.TableNafInCacheDatabase).AddInfo("TableName", ((QualifiedTableName)select.TableOrSubquery).Name);
+				throw new GcException(PrivateErrorCode.TableNafInCacheDatabase).AddInfo("TableName", select.TableOrSubquery.Name);
 			}
 			var providerInfo = new GrapeCity.Enterprise.Data.DataSource.MySql.Internal.MySqlProviderInfo();
 			// Indexing TableNamesMapping throws if the scoped table has no row in the mapping
@@ -148,7 +148,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.MySql.Internal
 		private SourceTable ExecutePrimitiveSql_EnableSchema(SelectStatement select)
         {
 			var providerInfo = new GrapeCity.Enterprise.Data.DataSource.MySql.Internal.MySqlProviderInfo();
-			var fromTable =  providerInfo.FuncQuoteTableName(((QualifiedTableName)select.TableOrSubquery).Database,((QualifiedTableName)select.TableOrSubquery).Name,null);
+			var fromTable =  providerInfo.FuncQuoteTableName(select.TableOrSubquery.Database, select.TableOrSubquery.Name,null);
 			var columns = new List<string>();
 			foreach(var colExp in select.Columns)
 			{
@@ -177,7 +177,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.MySql.Internal
 							continue;
 						}
 					}
-					var columnName = providerInfo.FuncQuoteTableName(((QualifiedTableName)select.TableOrSubquery).Name, colExp.ColumnName, null);
+					var columnName = providerInfo.FuncQuoteTableName(select.TableOrSubquery.Name, colExp.ColumnName, null);
 					columns.Add(columnName);
 				}
 			}
