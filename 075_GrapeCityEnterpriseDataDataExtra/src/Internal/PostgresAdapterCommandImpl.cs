@@ -57,7 +57,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Postgres.Internal
 		{
 			// Scoped tables are found by name alone, so a schema part in the statement is rejected
 			// instead of being silently dropped.
-			if (!string.IsNullOrEmpty(((QualifiedTableName)select.TableOrSubquery).Database))
+			if (!string.IsNullOrEmpty(select.TableOrSubquery.Database))
 				// In most situations of 'IgnoreSchema', database should not be specified!
 				throw new GcException(GcErrorCode.PostgresAdapter_SchemaMissingInExtractConnection);
 
@@ -65,11 +65,11 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Postgres.Internal
 			// names repeat.
 			TableScope s =
 				ParentConnection.TableScopes.FirstOrDefault(
-					ts => ts.TableIdentifier.Item2.Equals(((QualifiedTableName)select.TableOrSubquery).Name,
+					ts => ts.TableIdentifier.Item2.Equals(select.TableOrSubquery.Name,
 						StringComparison.InvariantCultureIgnoreCase));
 			if (s == null)
 				throw new GcException(GcErrorCode.PostgresAdapter_TableNotFound).AddInfo("TableName",
-						((QualifiedTableName)select.TableOrSubquery).Name);
+                        select.TableOrSubquery.Name);
 
 			var p = new PostgresProviderInfo();
 			// The quoted name uses the schema from the scope, not from the statement.
@@ -156,8 +156,8 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Postgres.Internal
 		private SourceTable ExecutePrimitiveSql_EnableSchema(SelectStatement select)
 		{
 			var p = new PostgresProviderInfo();
-			string tableQualifiedName = p.FuncQuoteTableName(((QualifiedTableName)select.TableOrSubquery).Database,
-				((QualifiedTableName)select.TableOrSubquery).Name, null);
+			string tableQualifiedName = p.FuncQuoteTableName(select.TableOrSubquery.Database,
+                select.TableOrSubquery.Name, null);
 
 			var columns = new List<string>();
 			foreach (ColumnExpression colExp in select.Columns)
@@ -184,7 +184,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Postgres.Internal
 				else
 				{
 					// Columns are qualified with the table name only, without the schema.
-					string columnName = p.FuncQuoteTableName(((QualifiedTableName)select.TableOrSubquery).Name, colExp.ColumnName, null);
+					string columnName = p.FuncQuoteTableName(select.TableOrSubquery.Name, colExp.ColumnName, null);
 
 					columns.Add(columnName);
 				}
