@@ -54,7 +54,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
 
                 // UNION rather than UNION ALL removes the matched rows that both branches return.
                 // It also collapses any rows that were already identical.
-                UnionResult uresult = new() { UnionType = "UNION", UnionedResults = new List<ResultSet>() { joinSetLeft, (ResultSet)joinSetRight } };
+                UnionResult uresult = new() { UnionType = "UNION", UnionedResults = new List<ResultSet>() { joinSetLeft, joinSetRight } };
 
                 return uresult;
             }
@@ -91,7 +91,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                 // join.
                 joinSetRight.JoinedResultSets.Add(new JoinedResultSetItem() { JoinType = "LEFT JOIN", RightResultSet = leftSet, Conditions = conditions });
 
-                UnionResult uresult = new() { UnionType = "UNION", UnionedResults = new List<ResultSet>() { joinSetLeft, (ResultSet)joinSetRight } };
+                UnionResult uresult = new() { UnionType = "UNION", UnionedResults = new List<ResultSet>() { joinSetLeft, joinSetRight } };
 
                 return uresult;
             }

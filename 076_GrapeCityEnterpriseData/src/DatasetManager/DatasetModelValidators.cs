@@ -98,28 +98,28 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                     // for boolean and an empty Guid for guid. A multi-value parameter gets that
                     // single value in a one-element array.
                     var intValue = int.TryParse(parameterDefaultValue, out var parsedInt) ? parsedInt : 0;
-                    result = isMultiValue ? new object[] { intValue } : (object)intValue;
+                    result = isMultiValue ? new object[] { intValue } : intValue;
                     break;
                 case "float":
                 case "number":
                     var floatValue = float.TryParse(parameterDefaultValue, out var parsedFloat) ? parsedFloat : 0f;
-                    result = isMultiValue ? new object[] { floatValue } : (object)floatValue;
+                    result = isMultiValue ? new object[] { floatValue } : floatValue;
                     break;
                 case "date":
                     var dateValue = DateTime.TryParse(parameterDefaultValue, out var parsedDate) ? parsedDate.Date : DateTime.Now.Date;
-                    result = isMultiValue ? new object[] { dateValue } : (object)dateValue;
+                    result = isMultiValue ? new object[] { dateValue } : dateValue;
                     break;
                 case "datetime":
                     var dateTimeValue = DateTime.TryParse(parameterDefaultValue, out var parsedDateTime) ? parsedDateTime : DateTime.Now;
-                    result = isMultiValue ? new object[] { dateTimeValue } : (object)dateTimeValue;
+                    result = isMultiValue ? new object[] { dateTimeValue } : dateTimeValue;
                     break;
                 case "boolean":
                     var boolValue = bool.TryParse(parameterDefaultValue, out var parsedBool) ? parsedBool : true;
-                    result = isMultiValue ? new object[] { boolValue } : (object)boolValue;
+                    result = isMultiValue ? new object[] { boolValue } : boolValue;
                     break;
                 case "guid":
                     var guidValue = Guid.TryParse(parameterDefaultValue, out var parsedGuid) ? parsedGuid : default(Guid);
-                    result = isMultiValue ? new object[] { guidValue } : (object)guidValue;
+                    result = isMultiValue ? new object[] { guidValue } : guidValue;
                     break;
                 case "string":
                     var stringValue = parameterDefaultValue ?? string.Empty;
@@ -128,11 +128,11 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                     // then splits to "x", which is trimmed to x.
                     result = isMultiValue
                         ? new object[] { stringValue.TrimStart('[').TrimEnd(']').Split(',').FirstOrDefault().TrimStart('"').TrimEnd('"') }
-                        : (object)stringValue;
+                        : stringValue;
                     break;
                 default:
                     var otherValue = parameterDefaultValue ?? string.Empty;
-                    result = isMultiValue ? new object[] { otherValue } : (object)otherValue;
+                    result = isMultiValue ? new object[] { otherValue } : otherValue;
                     break;
             }
 

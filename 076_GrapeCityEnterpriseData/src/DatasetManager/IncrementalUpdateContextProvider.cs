@@ -85,7 +85,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
                     else if (accumulatedValue is DateTimeOffset)    //6:ticKs  UTCOffset latest value is recommend Zero
                     {
                         var v = (DateTimeOffset)accumulatedValue;
-                        return $"{(int)(int)ColumnLogicalDataType.DateTimeOffset}:{v.UtcTicks}";
+                        return $"{(int)ColumnLogicalDataType.DateTimeOffset}:{v.UtcTicks}";
                     }
                     else throw new NotSupportedException("Unrecognizable accumulatedValue datetime type.");
                 case ColumnLogicalDataType.Date:

@@ -200,7 +200,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator
                         // Partition filters are applied to an already computed column, so the
                         // filter sees a single column named by the quoted alias instead of the
                         // filter's own value column.
-                        var filterExpr = _complexHelper.ParseFilterBy(filterBy, singleColumnArray, (string)null, rankValueFilterUsePercentEnabled);
+                        var filterExpr = _complexHelper.ParseFilterBy(filterBy, singleColumnArray, null, rankValueFilterUsePercentEnabled);
                         reduceConditions.Add(filterExpr);
                     }
                     if (reduceConditions.Count > 0)

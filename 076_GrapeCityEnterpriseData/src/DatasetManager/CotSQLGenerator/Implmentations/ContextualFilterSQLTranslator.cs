@@ -305,7 +305,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					// Single requires exactly one type group. Every value of one parameter
 					// converts to the same CLR type, and the provider rejects an empty claim list,
 					// so one group is expected. A group of zero or of two or more throws.
-					var multiResult = typeGroups.Select(g => ((object[]) (g.Select(gg => gg.Item1).ToArray()), g.Key)).Single();
+					var multiResult = typeGroups.Select(g => (g.Select(gg => gg.Item1).ToArray(), g.Key)).Single();
 					return (multiResult.Item1, multiResult.Item2, true);
 				}
 				else
@@ -487,38 +487,38 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					{
 						// Ordering against a NULL bound is unknown for every row, and it ends up
 						// excluding all rows.
-						return obj => (bool?)null;
+						return obj => null;
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.LessThan(obj, rightValue1);
+						return obj => IsNull(obj) ? null : FunctionHelper.LessThan(obj, rightValue1);
 					}
 				case ">":
 					if (IsNull(rightValue1))
 					{
-						return obj => (bool?)null;
+						return obj => null;
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.GreaterThan(obj, rightValue1);
+						return obj => IsNull(obj) ? null : FunctionHelper.GreaterThan(obj, rightValue1);
 					}
 				case "<=":
 					if (IsNull(rightValue1))
 					{
-						return obj => (bool?)null;
+						return obj => null;
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.LessThanOrEqual(obj, rightValue1);
+						return obj => IsNull(obj) ? null : FunctionHelper.LessThanOrEqual(obj, rightValue1);
 					}
 				case ">=":
 					if (IsNull(rightValue1))
 					{
-						return obj => (bool?)null;
+						return obj => null;
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.GreaterThanOrEqual(obj, rightValue1);
+						return obj => IsNull(obj) ? null : FunctionHelper.GreaterThanOrEqual(obj, rightValue1);
 					}
 				case "!=":
 					if (IsNull(rightValue1))
@@ -539,12 +539,12 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 				case "between":
 					if (IsNull(rightValue1) || IsNull(rightValue2))
 					{ 
-						return obj => (bool?)null;
+						return obj => null;
 					}
 					else
 					{
 						// Both bounds are inclusive. For example, 5 BETWEEN 1 AND 5 is true.
-						return obj => IsNull(obj) ? (bool?)null : (FunctionHelper.GreaterThanOrEqual(obj, rightValue1) && FunctionHelper.LessThanOrEqual(obj, rightValue2));
+						return obj => IsNull(obj) ? null : (FunctionHelper.GreaterThanOrEqual(obj, rightValue1) && FunctionHelper.LessThanOrEqual(obj, rightValue2));
 					}
 				case "startswith":
 					// These patterns use the SQL LIKE wildcard. For example, "ab" gives "ab%" for
@@ -552,70 +552,70 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
 					var pattern_startswith = $"{rightValue1}%";
 					if (IsNull(rightValue1))
 					{
-						return obj => (bool?)null;
+						return obj => null;
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.Like(obj, pattern_startswith);
+						return obj => IsNull(obj) ? null : FunctionHelper.Like(obj, pattern_startswith);
 					}
 				case "notstartswith":
 					var pattern_notstartswith = $"{rightValue1}%";
 					if (IsNull(rightValue1))
 					{
-						return obj => (bool?)null;
+						return obj => null;
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.NotLike(obj, pattern_notstartswith);
+						return obj => IsNull(obj) ? null : FunctionHelper.NotLike(obj, pattern_notstartswith);
 					}
 				case "endswith":
 					var pattern_endswith = $"%{rightValue1}";
 					if (IsNull(rightValue1))
 					{
-						return obj => (bool?)null;
+						return obj => null;
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.Like(obj, pattern_endswith);
+						return obj => IsNull(obj) ? null : FunctionHelper.Like(obj, pattern_endswith);
 					}
 				case "notendswith":
 					var pattern_notendswith = $"%{rightValue1}";
 					if (IsNull(rightValue1))
 					{
-						return obj => (bool?)null;
+						return obj => null;
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.NotLike(obj, pattern_notendswith);
+						return obj => IsNull(obj) ? null : FunctionHelper.NotLike(obj, pattern_notendswith);
 					}
 				case "contains":
 					var pattern_contains = $"%{rightValue1}%";
 					if (IsNull(rightValue1))
 					{
-						return obj => (bool?)null;
+						return obj => null;
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.Like(obj, pattern_contains);
+						return obj => IsNull(obj) ? null : FunctionHelper.Like(obj, pattern_contains);
 					}
 				case "notcontains":
 					var pattern_notcontains = $"%{rightValue1}%";
 					if (IsNull(rightValue1))
 					{
-						return obj => (bool?)null;
+						return obj => null;
 					}
 					else
 					{
-						return obj => IsNull(obj) ? (bool?)null : FunctionHelper.NotLike(obj, pattern_notcontains);
+						return obj => IsNull(obj) ? null : FunctionHelper.NotLike(obj, pattern_notcontains);
 					}
 				case "in":
 					var inValues = rightValue1 as IEnumerable<object>;
 					// A null left value gives unknown for both In and NotIn, so such rows are
 					// excluded.
-					return obj => IsNull(obj) ? (bool?) null : inValues.Any(v => FunctionHelper.Equal(v, obj, resultType));
+					return obj => IsNull(obj) ? null : inValues.Any(v => FunctionHelper.Equal(v, obj, resultType));
 				case "notin":
 					var notInValues = rightValue1 as IEnumerable<object>;
-					return obj => IsNull(obj) ? (bool?) null : notInValues.All(v => FunctionHelper.NotEqual(v, obj, resultType));
+					return obj => IsNull(obj) ? null : notInValues.All(v => FunctionHelper.NotEqual(v, obj, resultType));
 				default:
 					throw new NotSupportedException($"Operator {oprtor} is not supported.");
 			}
