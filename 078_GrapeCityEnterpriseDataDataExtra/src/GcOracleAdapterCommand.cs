@@ -41,7 +41,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Oracle
         /// </summary>
         protected override OracleAdapterCommandImpl CreateInnerCommand(
                     OracleAdapterConnectionImpl connection)
-                            => (OracleAdapterCommandImpl)((OracleAdapterConnectionImpl)connection).CreateCommand();
+                            => (OracleAdapterCommandImpl)connection.CreateCommand();
 
         /// <summary>
         /// Parameters are already GCDbParameter, so the same instance is handed to the inner

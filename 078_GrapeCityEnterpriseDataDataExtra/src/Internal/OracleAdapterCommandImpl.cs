@@ -59,11 +59,11 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Oracle.Internal
     private SourceTable ExecutePrimitiveSql_IgnoreSchema(SelectStatement select)
     {
         // Only table names without a database part are accepted in scoped mode.
-        if (!string.IsNullOrEmpty(((QualifiedTableName)select.TableOrSubquery).Database))
+        if (!string.IsNullOrEmpty(select.TableOrSubquery.Database))
             throw new GcException(GcErrorCode.AdapterNotSupportDatabase);
         // The logical name is matched case-insensitively; a table outside the scopes raises
         // TableNameNotFoundInSchema.
-        var tableScope = ParentConnection.TableScopes.FirstOrDefault(ts => ts.TableIdentifier.Item2.Equals(((QualifiedTableName)select.TableOrSubquery).Name, StringComparison.InvariantCultureIgnoreCase)) ?? throw new GcException(GcErrorCode.TableNameNotFoundInSchema).AddInfo("TableName", ((QualifiedTableName)select.TableOrSubquery).Name);
+        var tableScope = ParentConnection.TableScopes.FirstOrDefault(ts => ts.TableIdentifier.Item2.Equals(select.TableOrSubquery.Name, StringComparison.InvariantCultureIgnoreCase)) ?? throw new GcException(GcErrorCode.TableNameNotFoundInSchema).AddInfo("TableName", select.TableOrSubquery.Name);
         var providerInfo = typeof(GcOracleConnection).GetCustomAttribute<ProviderInfoAttributeAttribute>().ProviderInfo;
         // TableNamesMapping maps the logical name to the stored name; a name missing from it
         // throws KeyNotFoundException.
@@ -133,7 +133,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Oracle.Internal
 
         InnerCommand.CommandText = sqlString;
         using var reader = InnerCommand.ExecuteReader();
-        return WrapReaderToSourceTable(reader, Connection.ConnectionString, ((QualifiedTableName)select.TableOrSubquery).Name);
+        return WrapReaderToSourceTable(reader, Connection.ConnectionString, select.TableOrSubquery.Name);
     }
         /// <summary>
         /// Loads every row, then uses the SchemaDefinition JSON in the connection string to retype
@@ -216,7 +216,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Oracle.Internal
             var providerInfo = typeof(GcOracleConnection).GetCustomAttribute<ProviderInfoAttributeAttribute>().ProviderInfo;
             // The logical name is used as an exact key here, unlike the case-insensitive match in
             // scoped mode.
-            var tableFullName = providerInfo.FuncQuoteTableName(null, ParentConnection.TableNamesMapping[((QualifiedTableName)select.TableOrSubquery).Name], null);
+            var tableFullName = providerInfo.FuncQuoteTableName(null, ParentConnection.TableNamesMapping[select.TableOrSubquery.Name], null);
             var columnNames = new List<string>();
             foreach (var colExp in select.Columns)
             {
@@ -241,7 +241,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Oracle.Internal
                     }
                     else
                     {
-                        var columnName = providerInfo.FuncQuoteTableName(ParentConnection.TableNamesMapping[((QualifiedTableName)select.TableOrSubquery).Name], colExp.ColumnName, null);
+                        var columnName = providerInfo.FuncQuoteTableName(ParentConnection.TableNamesMapping[select.TableOrSubquery.Name], colExp.ColumnName, null);
                         columnNames.Add(columnName);
                     }
                 }
@@ -267,7 +267,7 @@ namespace GrapeCity.Enterprise.Data.DataExtraction.Adapter.Oracle.Internal
             }
             InnerCommand.CommandText = sqlString;
             using var reader = InnerCommand.ExecuteReader();
-            return WrapReaderToSourceTable(reader, Connection.ConnectionString, ((QualifiedTableName)select.TableOrSubquery).Name);
+            return WrapReaderToSourceTable(reader, Connection.ConnectionString, select.TableOrSubquery.Name);
         }
         protected override bool SupportLimit(int? limit, int? offset)
         {
