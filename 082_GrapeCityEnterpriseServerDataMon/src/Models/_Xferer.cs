@@ -58,7 +58,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Models
 		{
 			this.Query = (QueryInfo)model.Query?.Clone();
 			this.Condition = (ConditionInfo)model.Condition?.Clone();
-			this.Notifications = model.Notifications?.Select<NotificationInfo, NotificationInfo>((Func<NotificationInfo, NotificationInfo>)(n => (NotificationInfo)n.Clone())).ToList<NotificationInfo>();
+			this.Notifications = model.Notifications?.Select<NotificationInfo, NotificationInfo>(n => (NotificationInfo)n.Clone()).ToList<NotificationInfo>();
 			this.NotificationStrategy = (NotificationStrategyInfo)model.NotificationStrategy?.Clone();
 			this.ExecutionPlan = (RecurrenceInfo)model.ExecutionPlan?.Clone();
 			// The match is exact and case-sensitive. Only this strategy type gets TotalSeconds
@@ -162,7 +162,7 @@ namespace GrapeCity.Enterprise.Server.DataMonitoring.Models
 			return new NotificationInfo()
 			{
 				Channel = this.Channel,
-				Contacts = this.Contacts.Select<Contact, Contact>((Func<Contact, Contact>)(x => (Contact)x.Clone())).ToList<Contact>(),
+				Contacts = this.Contacts.Select<Contact, Contact>(x => (Contact)x.Clone()).ToList<Contact>(),
 				Content = this.Content
 			};
 		}
