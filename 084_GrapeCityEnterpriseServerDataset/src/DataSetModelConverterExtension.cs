@@ -83,7 +83,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 {
                     result.Add(new DataSetQuerySource
                     {
-                        Name = ((DataSourceDocument)item).Name,
+                        Name = item.Name,
                         Id = item.Id
                     });
                 }

@@ -640,7 +640,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             {
                 var error = validationResults.First(r => !r.IsWarning);
                 return new Utils.ErrorResult(error.ErrorCode,
-                    error.Message, (Dictionary<string, object>)error.Variables);
+                    error.Message, error.Variables);
             }
 
             var sql = string.Empty;

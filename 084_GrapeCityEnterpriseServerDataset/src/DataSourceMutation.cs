@@ -27,7 +27,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                     ),
                 context =>
                 {
-                    var queryContext = (IQueryContext)context.GetQueryContext();
+                    var queryContext = context.GetQueryContext();
                     if (!queryContext.User.IsInRole("create-data-source"))
                     {
                         context.Errors.Add(new CustomGraphQLExecutionError(100010, "You don't have permission to create data source.", null));
@@ -85,7 +85,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 				),
 			async context =>
 			{
-				var queryContext = (IQueryContext)context.GetQueryContext();
+				var queryContext = context.GetQueryContext();
 				var dataSourceAPIService = queryContext.Services.GetService<IDataSourceAPIService>();
 				var connectionString = context.GetArgument<string>("connectionString");
 				var provider = context.GetArgument<string>("provider");
@@ -133,7 +133,7 @@ namespace Grapecity.Enterprise.Server.Dataset
                 ),
                 context =>
                 {
-                    var queryContext = (IQueryContext)context.GetQueryContext();
+                    var queryContext = context.GetQueryContext();
                     var id = context.GetArgument<string>("id");
                     var name = context.GetArgument<string>("name");
                     var provider = context.GetArgument<string>("provider");

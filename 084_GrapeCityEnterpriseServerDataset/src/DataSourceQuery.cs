@@ -472,8 +472,8 @@ namespace Grapecity.Enterprise.Server.Dataset
 
                     foreach (DataRow row in procedureSchema.Rows)
                     {
-                        var ownerSchema = row["ProcedureSchema"].ToString() as string;
-                        var procedureName = row["ProcedureName"].ToString() as string;
+                        var ownerSchema = row["ProcedureSchema"].ToString();
+                        var procedureName = row["ProcedureName"].ToString();
                         var schema = schemaList.FirstOrDefault(p =>
                             p.Schema.Equals(ownerSchema, StringComparison.OrdinalIgnoreCase));
                         if (schema == null)
@@ -543,12 +543,12 @@ namespace Grapecity.Enterprise.Server.Dataset
                         var procedureParameters = new Dictionary<string, Dictionary<string, ProcedureParametersType>>();
                         foreach (DataRow row in dataTable.Rows)
                         {
-                            var procedureName = row["ProcedureName"].ToString() as string;
-                            var parameterName = row["ParameterName"].ToString() as string;
-                            var parameterType = ((Type)row["ParameterType"]).Name as string;
-                            var parameterMode = row["ParameterMode"].ToString() as string;
-                            var parameterPosition = row["ParameterPosition"].ToString() as string;
-                            var schemaName = row["SchemaName"].ToString() as string;
+                            var procedureName = row["ProcedureName"].ToString();
+                            var parameterName = row["ParameterName"].ToString();
+                            var parameterType = ((Type)row["ParameterType"]).Name;
+                            var parameterMode = row["ParameterMode"].ToString();
+                            var parameterPosition = row["ParameterPosition"].ToString();
+                            var schemaName = row["SchemaName"].ToString();
                             if (!procedureParameters.TryGetValue(schemaName, out var procedures))
                             {
                                 procedures = new Dictionary<string, ProcedureParametersType>();
@@ -636,25 +636,25 @@ namespace Grapecity.Enterprise.Server.Dataset
                     };
                     foreach (DataRow row in dataTable.Rows)
                     {
-                        procedureParameters.ProcedureName = row["ProcedureName"].ToString() as string;
+                        procedureParameters.ProcedureName = row["ProcedureName"].ToString();
                         if (row.Table.Columns.Contains("ProcedureSchema"))
                         {
-                            procedureParameters.ProcedureSchema = row["ProcedureSchema"].ToString() as string;
+                            procedureParameters.ProcedureSchema = row["ProcedureSchema"].ToString();
                         }
                         if (row.Table.Columns.Contains("SchemaName"))
                         {
-                            procedureParameters.ProcedureSchema = row["SchemaName"].ToString() as string;
+                            procedureParameters.ProcedureSchema = row["SchemaName"].ToString();
                         }
                         if (row.Table.Columns.Contains("ParameterName"))
                         {
-                            var parameterName = row["ParameterName"].ToString() as string;
+                            var parameterName = row["ParameterName"].ToString();
                             var parameterType = row.Table.Columns.Contains("TypeSupplement") &&
                                                 StringComparer.InvariantCultureIgnoreCase.Equals("Date",
                                                     row["TypeSupplement"])
                                 ? "Date"
                                 : ((Type)row["ParameterType"]).Name;
-                            var parameterMode = row["ParameterMode"].ToString() as string;
-                            var parameterPosition = row["ParameterPosition"].ToString() as string;
+                            var parameterMode = row["ParameterMode"].ToString();
+                            var parameterPosition = row["ParameterPosition"].ToString();
                             var param = new ProcedureParameterInfoType
                             {
                                 ParameterName = parameterName,

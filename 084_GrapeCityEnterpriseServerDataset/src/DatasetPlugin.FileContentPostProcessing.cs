@@ -139,12 +139,12 @@ namespace Grapecity.Enterprise.Server.Dataset
                 // documentVersion parses as a positive int. For example,
                 // "documentId=abc;documentVersion=0" is left as is.
                 if (connectiontring.ContainsKey("documentId") == true &&
-                string.IsNullOrEmpty((string)(connectiontring["documentId"]).ToString()) == false &&
+                string.IsNullOrEmpty((connectiontring["documentId"]).ToString()) == false &&
                 connectiontring.ContainsKey("documentVersion") == true &&
-               string.IsNullOrEmpty((string)(connectiontring["documentVersion"]).ToString()) == false &&
-               int.TryParse((string)(connectiontring["documentVersion"]).ToString(), out int docversion) == true && docversion > 0)
+               string.IsNullOrEmpty((connectiontring["documentVersion"]).ToString()) == false &&
+               int.TryParse((connectiontring["documentVersion"]).ToString(), out int docversion) == true && docversion > 0)
                 {
-                    string docId = (string)((connectiontring["documentId"]).ToString());
+                    string docId = (connectiontring["documentId"]).ToString();
                     var doc = context.session.Fetch<Document>(docId);
                     if (doc == null)
                     {

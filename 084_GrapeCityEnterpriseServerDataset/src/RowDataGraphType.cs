@@ -13,6 +13,6 @@ public class RowDataGraphType : ObjectGraphType<RowData>
     {
         Field<ListGraphType<StringGraphType>>("data",
             "row data",
-            resolve: x => ((List<object>)x.Source.Data).Select(d => d?.ToString()));
+            resolve: x => x.Source.Data.Select(d => d?.ToString()));
     }
 }

@@ -100,15 +100,15 @@ namespace Grapecity.Enterprise.Server.Dataset.Helper
                         // A parameter is linked to DefaultTable only if "@" plus its name appears
                         // anywhere in the old connection string. This is a plain substring test,
                         // so "@Id" also matches "@IdList".
-                        if (connectionString.Contains("@" + ((WebConfigParameter)p).Name))
+                        if (connectionString.Contains("@" + p.Name))
                         {
                             baseURIWebConfig.ParameterDefinition.Add(
                                 new JsonDataSourceParameterDefinition()
                                 {
 
-                                    Name = ((WebConfigParameter)p).Name,
-                                    DataType = ((WebConfigParameter)p).DataType,
-                                    DefaultValue = ((WebConfigParameter)p).DefaultValue,
+                                    Name = p.Name,
+                                    DataType = p.DataType,
+                                    DefaultValue = p.DefaultValue,
                                     Delimiter = p.Delimiter,
                                     IsMultivalued = p.IsMultivalued,
                                     TableName = baseURIWebConfig.Endpoints[0].Name
@@ -228,14 +228,14 @@ namespace Grapecity.Enterprise.Server.Dataset.Helper
                     // serialized endpoint. Either way, a parameter is added at most once per
                     // endpoint, and it can appear for several endpoints.
                     allParameters.ForEach(p => {
-                        if (webConfigObj.BaseURI.Contains("@" + ((WebConfigParameter)p).Name) || mixHeadersText.Contains("@" + ((WebConfigParameter)p).Name))
+                        if (webConfigObj.BaseURI.Contains("@" + p.Name) || mixHeadersText.Contains("@" + p.Name))
                         {
                             newBaseURIWebConfig.ParameterDefinition.Add(
                                 new JsonDataSourceParameterDefinition()
                                 {
-                                    Name = ((WebConfigParameter)p).Name,
-                                    DataType = ((WebConfigParameter)p).DataType,
-                                    DefaultValue = ((WebConfigParameter)p).DefaultValue,
+                                    Name = p.Name,
+                                    DataType = p.DataType,
+                                    DefaultValue = p.DefaultValue,
                                     Delimiter = p.Delimiter,
                                     IsMultivalued = p.IsMultivalued,
                                     TableName = endpoint.Name
@@ -243,14 +243,14 @@ namespace Grapecity.Enterprise.Server.Dataset.Helper
                                 );
 
                         }
-                        else if (endpointText.Contains("@" + ((WebConfigParameter)p).Name))
+                        else if (endpointText.Contains("@" + p.Name))
                         {
                             newBaseURIWebConfig.ParameterDefinition.Add(
                                 new JsonDataSourceParameterDefinition()
                                 {
-                                    Name = ((WebConfigParameter)p).Name,
-                                    DataType = ((WebConfigParameter)p).DataType,
-                                    DefaultValue = ((WebConfigParameter)p).DefaultValue,
+                                    Name = p.Name,
+                                    DataType = p.DataType,
+                                    DefaultValue = p.DefaultValue,
                                     Delimiter = p.Delimiter,
                                     IsMultivalued = p.IsMultivalued,
                                     TableName = endpoint.Name
@@ -320,9 +320,9 @@ namespace Grapecity.Enterprise.Server.Dataset.Helper
                 baseURIWebConfig.BaseURIs.ToList().ForEach(b => b.Parameters.ToList().ForEach(p =>
                 {
                     var parameter = new ParameterWithPosition();
-                    ((WebConfigParameter)parameter).Name = ((WebConfigParameter)p).Name;
-                    ((WebConfigParameter)parameter).DefaultValue = ((WebConfigParameter)p).DefaultValue;
-                    ((WebConfigParameter)parameter).DataType = ((WebConfigParameter)p).DataType;
+                    parameter.Name = p.Name;
+                    parameter.DefaultValue = p.DefaultValue;
+                    parameter.DataType = p.DataType;
                     parameter.IsMultivalued = p.IsMultivalued;
                     parameter.Delimiter = p.Delimiter;
                     parameter.BaseURIName = b.Name;
@@ -333,9 +333,9 @@ namespace Grapecity.Enterprise.Server.Dataset.Helper
                 baseURIWebConfig.Endpoints.ToList().ForEach(e => e.Parameters.ToList().ForEach(p =>
                 {
                     var parameter = new ParameterWithPosition();
-                    ((WebConfigParameter)parameter).Name = ((WebConfigParameter)p).Name;
-                    ((WebConfigParameter)parameter).DefaultValue = ((WebConfigParameter)p).DefaultValue;
-                    ((WebConfigParameter)parameter).DataType = ((WebConfigParameter)p).DataType;
+                    parameter.Name = p.Name;
+                    parameter.DefaultValue = p.DefaultValue;
+                    parameter.DataType = p.DataType;
                     parameter.IsMultivalued = p.IsMultivalued;
                     parameter.Delimiter = p.Delimiter;
                     parameter.BaseURIName = null;
@@ -358,28 +358,28 @@ namespace Grapecity.Enterprise.Server.Dataset.Helper
                         // A name found in the base URL qualifies from any owner. A name found only
                         // in the headers qualifies only when the parameter belongs to the base
                         // address this endpoint uses.
-                        if (baseURL.Contains("@" + ((WebConfigParameter)p).Name) || (baseUriMixHeadersText.Contains("@" + ((WebConfigParameter)p).Name) && usedBaseURI != null && string.Equals(p.BaseURIName, usedBaseURI.Name, StringComparison.InvariantCultureIgnoreCase)))
+                        if (baseURL.Contains("@" + p.Name) || (baseUriMixHeadersText.Contains("@" + p.Name) && usedBaseURI != null && string.Equals(p.BaseURIName, usedBaseURI.Name, StringComparison.InvariantCultureIgnoreCase)))
                         {
                             baseURIWebConfig.ParameterDefinition.Add(
                                 new JsonDataSourceParameterDefinition()
                                 {
-                                    Name = ((WebConfigParameter)p).Name,
-                                    DataType = ((WebConfigParameter)p).DataType,
-                                    DefaultValue = ((WebConfigParameter)p).DefaultValue,
+                                    Name = p.Name,
+                                    DataType = p.DataType,
+                                    DefaultValue = p.DefaultValue,
                                     Delimiter = p.Delimiter,
                                     IsMultivalued = p.IsMultivalued,
                                     TableName = e.Name
                                 }
                                 );
                         }
-                        else if (endpointText.Contains("@" + ((WebConfigParameter)p).Name) && ((usedBaseURI != null && string.Equals(p.BaseURIName, usedBaseURI.Name, StringComparison.InvariantCultureIgnoreCase) && e.Parameters.FirstOrDefault(ep => ((WebConfigParameter)ep).Name == ((WebConfigParameter)p).Name) == null) || string.Equals(p.EndpointName, e.Name, StringComparison.InvariantCultureIgnoreCase)))
+                        else if (endpointText.Contains("@" + p.Name) && ((usedBaseURI != null && string.Equals(p.BaseURIName, usedBaseURI.Name, StringComparison.InvariantCultureIgnoreCase) && e.Parameters.FirstOrDefault(ep => ep.Name == p.Name) == null) || string.Equals(p.EndpointName, e.Name, StringComparison.InvariantCultureIgnoreCase)))
                         {
                             baseURIWebConfig.ParameterDefinition.Add(
                                 new JsonDataSourceParameterDefinition()
                                 {
-                                    Name = ((WebConfigParameter)p).Name,
-                                    DataType = ((WebConfigParameter)p).DataType,
-                                    DefaultValue = ((WebConfigParameter)p).DefaultValue,
+                                    Name = p.Name,
+                                    DataType = p.DataType,
+                                    DefaultValue = p.DefaultValue,
                                     Delimiter = p.Delimiter,
                                     IsMultivalued = p.IsMultivalued,
                                     TableName = e.Name

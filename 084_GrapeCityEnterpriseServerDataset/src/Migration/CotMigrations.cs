@@ -258,7 +258,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Migration
                         {
                             // Values holds one index per row into LookUps, so each row's value is
                             // looked up rather than stored directly.
-                            object data = ((List<object>)column.Value.LookUps)[idx];
+                            object data = column.Value.LookUps[idx];
                             writer.Write(binaryWriter, data);
                         }
 
@@ -296,7 +296,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Migration
                             var writer = _writerFactory.CreateSortColumnWriter();
                             foreach (var index in column.Value.Values)
                             {
-                                object data = ((List<object>)column.Value.LookUps)[index];
+                                object data = column.Value.LookUps[index];
                                 writer.Write(binaryWriter, data);
                             }
 

@@ -531,7 +531,7 @@ namespace Grapecity.Enterprise.Server.Dataset.Services.Interactions
                 gCDbParameter.IsDate = true;
                 return gCDbParameter;
             }
-            return (DbParameter)(commandParameter);
+            return commandParameter;
         }
 
 
