@@ -16,7 +16,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.Management.Data
 
     public EntityHierarchyData(Entity baseEntity)
     {
-      if ((object) baseEntity == null)
+      if (baseEntity == null)
         throw new ArgumentNullException(nameof(baseEntity));
       this._entity = baseEntity;
       this._name = baseEntity.Name;
@@ -26,7 +26,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.Management.Data
     {
       if (parent == null)
         throw new ArgumentNullException(nameof(parent));
-      if ((object) role == null)
+      if (role == null)
         throw new ArgumentNullException(nameof(role));
       // A child node represents the entity that its role leads to, and takes its name from the
       // role.
@@ -49,8 +49,8 @@ namespace GrapeCity.Enterprise.Server.Semantic.Management.Data
           entityHierarchyDataList.Add(new EntityHierarchyData(this, role));
         // Sorting is by name only, using culture-sensitive string.Compare, so two relations with
         // the same name keep no fixed order between them.
-        entityHierarchyDataList.Sort((IComparer<EntityHierarchyData>) new EntityHierarchyData.Comparer());
-        return (IEnumerable<EntityHierarchyData>) entityHierarchyDataList;
+        entityHierarchyDataList.Sort(new EntityHierarchyData.Comparer());
+        return entityHierarchyDataList;
       }
     }
 
@@ -60,7 +60,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.Management.Data
     /// Only the root lacks a parent role, so it gets the fixed path and every other node uses its
     /// role's Id.
     /// </summary>
-    public string Path => (object) this._parentRole == null ? BaseEntityPath : this._parentRole.Id.ToString();
+    public string Path => _parentRole == null ? BaseEntityPath : this._parentRole.Id.ToString();
 
     public Entity Entity => this._entity;
 

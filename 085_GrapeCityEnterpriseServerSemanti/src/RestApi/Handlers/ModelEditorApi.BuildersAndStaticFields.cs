@@ -39,7 +39,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Handlers
                 Id = entity.Id,
                 Name = entity.Name,
                 Description = entity.Description,
-                Binding = entity.Binding == null ? (string)null : entity.Binding.Format(),
+                Binding = entity.Binding == null ? null : entity.Binding.Format(),
                 CollectionName = entity.CollectionName,
                 Query = logicalTable == null ? null : logicalTable.QueryText,
                 Hidden = entity.Hidden,
