@@ -56,7 +56,7 @@ namespace Grapecity.Enterprise.LongRunningTask {
                 regexMatch.Groups[2].Success && regexMatch.Groups[2].Value == "result" && context.Request.Method == HttpMethods.Get ? RequestEndpoint.Result :
                 regexMatch.Groups[2].Success && regexMatch.Groups[2].Value == "error" && context.Request.Method == HttpMethods.Get ? RequestEndpoint.Error :
                 context.Request.Method == HttpMethods.Get ? RequestEndpoint.Status :
-                context.Request.Method == HttpMethods.Delete ? RequestEndpoint.Cancel : null as RequestEndpoint?;
+                context.Request.Method == HttpMethods.Delete ? RequestEndpoint.Cancel : null;
 
             if(endpoint == null) {
                 await _next.Invoke(context);
@@ -75,7 +75,7 @@ namespace Grapecity.Enterprise.LongRunningTask {
             switch(endpoint.Value) {
                 case RequestEndpoint.Status:
                     TimeSpan? awaitPeriod = regexMatch.Groups[4].Success && int.TryParse(regexMatch.Groups[4].Value, out var i)
-                        ? TimeSpan.FromMilliseconds(i) as TimeSpan? : null;
+                        ? TimeSpan.FromMilliseconds(i) : null;
                     // Holds the response until the job finishes, the period elapses or the job
                     // reports an immediate progress update.
                     await ProtocolResponseCreators.WaitTimePeriod(job, awaitPeriod);
