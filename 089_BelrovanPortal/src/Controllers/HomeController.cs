@@ -87,7 +87,7 @@ namespace Belrovan.Portal.Controllers
             // settings hide the welcome screen. A missing config key reads as false.
             if (!_config.GetValue<bool>("HideWelcomeScreen") && !portalSettings.HideWelcomeScreen)
             {
-                ViewBag.WelcomeURLSettings = GetWelcomeURLSettings() as string;
+                ViewBag.WelcomeURLSettings = GetWelcomeURLSettings();
             }
             ViewBag.WCAGCompatibility = portalSettings.WCAGCompatibility;
 
