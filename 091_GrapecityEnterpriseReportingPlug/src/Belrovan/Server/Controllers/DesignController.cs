@@ -49,7 +49,7 @@ namespace Belrovan.Server.Controllers
 
             // Config requests fill a fresh ExpandoObject so it can be serialized as JSON; page
             // requests fill the real ViewBag for the view.
-            var viewBag = isConfigRequest ? (dynamic)new ExpandoObject() : this.ViewBag;
+            var viewBag = isConfigRequest ? new ExpandoObject() : this.ViewBag;
             PreviewUtils.InitPluginViewBag(viewBag, settings, supportLanguageService, token);
             PreviewUtils.InitViewerViewBag(viewBag, settings, themeService);
             DesignUtils.InitDesignerViewBag(viewBag, settings, themeService);
@@ -97,7 +97,7 @@ namespace Belrovan.Server.Controllers
                 }
             }
 
-            dynamic viewBag = isConfigRequest ? (dynamic)new ExpandoObject() : this.ViewBag;
+            dynamic viewBag = isConfigRequest ? new ExpandoObject() : this.ViewBag;
 
             PreviewUtils.InitPluginViewBag(viewBag, settings, supportLanguageService, token, reportId);
             PreviewUtils.InitViewerViewBag(viewBag, settings, themeService);

@@ -42,7 +42,7 @@ namespace Belrovan.Server.Controllers
 
             // A fresh ExpandoObject is used for the plugin route so the settings can be serialized
             // as JSON; the page route fills ViewBag for the Razor view.
-            dynamic vb = isAsPlugin ? new System.Dynamic.ExpandoObject() : (dynamic)ViewBag;
+            dynamic vb = isAsPlugin ? new System.Dynamic.ExpandoObject() : ViewBag;
             // The final true marks this as a template, since the designer only opens templates.
             PreviewUtils.InitPluginViewBag(vb, settings, supportLanguageService, token, templateId, true);
             PreviewUtils.InitViewerViewBag(vb, settings, themeService);

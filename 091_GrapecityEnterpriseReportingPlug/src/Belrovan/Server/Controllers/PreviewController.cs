@@ -47,7 +47,7 @@ namespace Belrovan.Server.Controllers
                 documentId = doc.HasValue ? doc.Value.Id : documentId;
             }
 
-            dynamic vb = isAsPlugin ? new System.Dynamic.ExpandoObject() : (dynamic)ViewBag;
+            dynamic vb = isAsPlugin ? new System.Dynamic.ExpandoObject() : ViewBag;
             PreviewUtils.InitPluginViewBag(vb, settings, supportLanguageService, token, documentId, isTemplate);
             PreviewUtils.InitViewerViewBag(vb, settings, themeService);
 
