@@ -124,7 +124,7 @@ namespace Grapecity.Enterprise.Scheduler.Common.Streaming
             {
                 ActorSelection sel => ResolveProvider(sel.Anchor),
                 IInternalActorRef @ref => @ref.Provider,
-                _ => Akka.Actor.Internal.InternalCurrentActorCellKeeper.Current == null ? null : ((ExtendedActorSystem)Akka.Actor.Internal.InternalCurrentActorCellKeeper.Current.SystemImpl).Provider
+                _ => Akka.Actor.Internal.InternalCurrentActorCellKeeper.Current == null ? null : Akka.Actor.Internal.InternalCurrentActorCellKeeper.Current.SystemImpl.Provider
             };
         }
         private static JsonSerializer CreateSerializer(bool handleTypeName = false)
