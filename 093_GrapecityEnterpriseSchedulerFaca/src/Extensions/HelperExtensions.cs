@@ -125,7 +125,7 @@ namespace Grapecity.Enterprise.Scheduler.Facade.Extensions
 
                     if (dProp != default)
                     {
-                        assignList.Add(Expression.Assign(Expression.MakeMemberAccess(b, dProp), FixIEnumerable((Expression)Expression.MakeMemberAccess(p, sProp), sProp.PropertyType)));
+                        assignList.Add(Expression.Assign(Expression.MakeMemberAccess(b, dProp), FixIEnumerable(Expression.MakeMemberAccess(p, sProp), sProp.PropertyType)));
                     }
                 }
 
@@ -186,7 +186,7 @@ namespace Grapecity.Enterprise.Scheduler.Facade.Extensions
                 {
                     if (prop.CanWrite && prop.CanRead)
                     {
-                        list.Add(Expression.Assign(Expression.MakeMemberAccess(b, prop), FixIEnumerable((Expression)Expression.MakeMemberAccess(p, prop), prop.PropertyType)));
+                        list.Add(Expression.Assign(Expression.MakeMemberAccess(b, prop), FixIEnumerable(Expression.MakeMemberAccess(p, prop), prop.PropertyType)));
                     }
                 }
 
