@@ -98,7 +98,7 @@ namespace Grapecity.Enterprise.Server.Scheduler.Schedule
                     return null;
                 }
                 trigger = new Recurring(new RecurrencePattern(patterns.Select(p => new CronPattern(p)).ToList(),
-                    Trigger.Pattern.StartDate == default ? (DateTime?)null : Trigger.Pattern.StartDate,
+                    Trigger.Pattern.StartDate == default ? null : Trigger.Pattern.StartDate,
                     Trigger.Pattern.EndDate,
                     Trigger.Pattern.TimeZoneId));
             }
