@@ -259,7 +259,7 @@ namespace Grapecity.Enterprise.Server
                 var user = task.GetUser();
                 // The claims are read from the "Claims" entry of the user's extended info; a
                 // missing key throws KeyNotFoundException.
-                var userClaims = ((System.Collections.Generic.IReadOnlyDictionary<System.String, System.Object>)user.ExtendedInfo)?["Claims"] as IEnumerable<Claim>;
+                var userClaims = user.ExtendedInfo?["Claims"] as IEnumerable<Claim>;
 
                 var languageSettingsService = _languageSettingsFactory.Create(userClaims);
                 var cultureProviderResult = await GetCultureResult(languageSettingsService);

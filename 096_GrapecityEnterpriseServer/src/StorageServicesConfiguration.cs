@@ -84,9 +84,9 @@ namespace Grapecity.Enterprise.Server
                 // 209715200 equals 200 * 1024 * 1024, so 200 MB. For example, a setting of 50
                 // gives 52428800 bytes.
                 uint cacheSize =
-                    (uint)(uint.TryParse(configuration[ConfigurationKeys.AttachmentCache_Size], out var size)
+                    uint.TryParse(configuration[ConfigurationKeys.AttachmentCache_Size], out var size)
                                ? size * 1024 * 1024
-                               : 209715200);
+                               : 209715200;
                 TimeSpan cacheExpiration =
                     uint.TryParse(configuration[ConfigurationKeys.AttachmentCache_Expiration], out var expiration)
                         ? TimeSpan.FromMinutes(expiration)
@@ -122,7 +122,7 @@ namespace Grapecity.Enterprise.Server
                 ushort? inMemorySize = ushort.TryParse(configuration[ConfigurationKeys.DocumentRecordCache_Size],
                                                        out var inMemorySizeInMb)
                                            ? inMemorySizeInMb
-                                           : (ushort?)null;
+                                           : null;
                 config.UseEnvelopeCacheProvider(
                     ConfigInMemoryEnvelopeCache(inMemorySize, slideExpiry, logger));
             }

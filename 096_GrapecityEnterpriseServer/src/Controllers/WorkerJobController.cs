@@ -68,7 +68,7 @@ namespace Grapecity.Enterprise.Server.Controllers
             try
             {
                 await workerJobService.VerifyResult(new WorkerJobResultRef(resultId, true, HttpStatusCode.OK), responseHandler, HttpContext.RequestAborted);
-                return new JsonResult(error == null ? new { valid = true } : (object)new { valid = false, reason = error });
+                return new JsonResult(error == null ? new { valid = true } : new { valid = false, reason = error });
             }
             catch (InvalidOperationException ex) when (ex.Message.Contains("Job not found"))
             {

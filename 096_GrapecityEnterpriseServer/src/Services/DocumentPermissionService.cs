@@ -157,7 +157,7 @@ namespace Grapecity.Enterprise.Server.Services
                             // Read and Execute. Indirect references get only Execute. In every
                             // case the result is limited to what the reference's Permission string
                             // itself names.
-                            Operations op = (Operations)(docInfo.IsDirectChild ? enumResult & (isComponentDoc ? (Operations.Read | Operations.Execute) : Operations.Read) : enumResult & Operations.Execute);
+                            Operations op = docInfo.IsDirectChild ? enumResult & (isComponentDoc ? (Operations.Read | Operations.Execute) : Operations.Read) : enumResult & Operations.Execute;
                             if (currentPermissions.TryGetValue(role, out var oldOps))
                             {
                                 // For component documents, CompareTo uses the numeric value of the

@@ -357,7 +357,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
             Field<IntGraphType>("revisionNo", "Document revision.",
                 resolve: x => x.Source.Version);
             Field<StringGraphType>("revisionContentUrl", "Gets the url to download content of the exact version of the document",
-                resolve: context => (string)$"/api/documents/{new StorageDocumentId(context.Source.Id, context.Source.Version)}");
+                resolve: context => $"/api/documents/{new StorageDocumentId(context.Source.Id, context.Source.Version)}");
 
             Field<ListGraphType<DocumentTaskType>>("tasks",
                 resolve: context =>

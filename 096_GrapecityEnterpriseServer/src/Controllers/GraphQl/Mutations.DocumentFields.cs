@@ -994,7 +994,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
             {
                 // Documents that fail validation are recorded as failures and are left out of the
                 // save.
-                var innerTask = (UpdateHideInDocumentPortalResult)(await UpdateHideInDocumentPortalWithoutSave(document.Id, hideInDocumentPortal, session));
+                var innerTask = await UpdateHideInDocumentPortalWithoutSave(document.Id, hideInDocumentPortal, session);
                 if (!innerTask.Success)
                 {
                     res.AddFailedDocument(document.Id, innerTask.Error);

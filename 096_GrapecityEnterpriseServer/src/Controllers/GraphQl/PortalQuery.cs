@@ -34,7 +34,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 "Get current user information.",
                 resolve: context =>
                 {
-                    var queryContext = (IQueryContext)context.GetQueryContext();
+                    var queryContext = context.GetQueryContext();
                     var getUserInfo = UserType.GetUserInfoAsync(queryContext.StorageSession);
                     var userInfo = getUserInfo.Result;
                     return new DbUser(queryContext.StorageSession.CurrentUser, userInfo);
@@ -45,7 +45,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 "Get current plugins",
                 resolve: context =>
                 {
-                    var queryContext = (IQueryContext)context.GetQueryContext();
+                    var queryContext = context.GetQueryContext();
                     var pluginRepository = queryContext.Services.GetService<PluginRepository>();
                     return pluginRepository.Plugins.Select(plugin => plugin).ToArray();
                 });
@@ -364,7 +364,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                                 return g.OrderBy(a => a.Id).Take(1);
                             }
 
-                            return (IEnumerable<Envelope<Tag>>)g;
+                            return g;
                         })
                         .SelectMany(g => g)
                         .ToList();
@@ -441,7 +441,7 @@ namespace Grapecity.Enterprise.Server.Controllers.GraphQl
                 "Documents Statistics.",
                 resolve: ctx =>
                 {
-                    var queryContext = (IQueryContext)ctx.GetQueryContext();
+                    var queryContext = ctx.GetQueryContext();
                     var env = queryContext.StorageSession;
                     // Only super users may read statistics; others get an execution error and a
                     // null field rather than an exception.

@@ -486,7 +486,7 @@ namespace Server.Areas.Admin.Controllers
                     // Paging runs in the database. AsEnumerable moves the field projection into
                     // memory, because GenerateResponse uses reflection that cannot be translated
                     // to SQL.
-                    var items = orderedQueryData.Skip(((int)requestPageNumber - 1) * (int)pageSize).Take((int)pageSize).AsEnumerable().Select(item => GenerateResponse(item, fields)).ToList();
+                    var items = orderedQueryData.Skip((requestPageNumber - 1) * (int)pageSize).Take((int)pageSize).AsEnumerable().Select(item => GenerateResponse(item, fields)).ToList();
 
                     return Ok(new
                     {
