@@ -5,7 +5,7 @@ namespace Belrovan.SharedResources.Plugin.ErrorHandling
         public InvalidViewModel(string title)
         {
             ErrorCode = 300004;
-            Context.Add("Title", (object)title);
+            Context.Add("Title", title);
         }
     }
 }
