@@ -27,7 +27,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying {
 
     public SqlCustomColumn Find(Expression expression)
     {
-      return this.Items.OfType<SqlCustomColumn>().FirstOrDefault((sqlCustomColumn) => expression == ((SqlCustomColumn)sqlCustomColumn).Expression);
+      return this.Items.OfType<SqlCustomColumn>().FirstOrDefault((sqlCustomColumn) => expression == sqlCustomColumn.Expression);
     }
 
     public SqlCustomColumn Find(Entity entityRef)

@@ -94,7 +94,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Serialization
 			writer.WriteElementIfNotDefault(XmlNamespace, DescriptionProperty, e.Description);
 			// The cast to Enum selects the enum overload, so the value is written by name and can
 			// be read back with ReadEnumElement.
-			writer.WriteElementIfNotDefault(XmlNamespace, IsolationProperty, (Enum)e.Isolation);
+			writer.WriteElementIfNotDefault(XmlNamespace, IsolationProperty, e.Isolation);
 			writer.WriteElementIfNotDefault(XmlNamespace, QueryTimeoutProperty, e.QueryTimeout);
 			writer.WriteElementIfNotDefault(XmlNamespace, MaximumConnectionsProperty, e.MaximumConnections);
 			writer.WriteEndElement();

@@ -60,7 +60,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Serialization
 						{
 							foreach (var dataSource in (IEnumerable)SerializationManager.GetSurrogate(DataSourcesElement).Read(reader))
 							{
-								((List<DataSource>)e.DataSources).Add((DataSource) dataSource);
+                                    e.DataSources.Add((DataSource) dataSource);
 							}
 						}
 						break;

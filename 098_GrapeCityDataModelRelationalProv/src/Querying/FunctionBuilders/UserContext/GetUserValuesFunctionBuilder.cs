@@ -54,7 +54,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Querying.FunctionBuilders.UserC
             }
 
             // return NULL
-            return new SqlExpressionDescriptor((string)null, SqlDataType.String, true);
+            return new SqlExpressionDescriptor(null, SqlDataType.String, true);
         }
     }
 }
