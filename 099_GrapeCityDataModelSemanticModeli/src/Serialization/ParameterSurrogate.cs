@@ -102,10 +102,10 @@ namespace GrapeCity.DataModel.SemanticModeling.Serialization
             // write attributes
             writer.WriteAttribute(XmlNamespace, NameProperty, parameter.Name);
             // write elements
-            writer.WriteElement(XmlNamespace, DataTypeProperty, (object)parameter.DataType);
+            writer.WriteElement(XmlNamespace, DataTypeProperty, parameter.DataType);
             writer.WriteElementIfNotDefault(XmlNamespace, NullableProperty, parameter.Nullable);
             writer.WriteElementIfNotDefault(XmlNamespace, AllowBlankProperty, parameter.AllowBlank);
-            writer.WriteElementIfNotDefault(XmlNamespace, CardinalityProperty, (Enum)parameter.Cardinality);
+            writer.WriteElementIfNotDefault(XmlNamespace, CardinalityProperty, parameter.Cardinality);
             // The surrogate is picked by the runtime type of the expression, so derived expression
             // types write their own element.
             if (parameter.DefaultValueExpression != null)

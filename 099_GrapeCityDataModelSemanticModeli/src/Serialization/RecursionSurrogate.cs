@@ -60,8 +60,8 @@ namespace GrapeCity.DataModel.SemanticModeling.Serialization
             var recursion = (Recursion)obj;
             writer.WriteStartElement(XmlNamespace, ElementName);
             // write elements
-            writer.WriteElement(XmlNamespace, RecursiveProperty, (object)recursion.Recursive);
-            writer.WriteElement(XmlNamespace, IncludeSelfProperty, (object)recursion.IncludeSelf);
+            writer.WriteElement(XmlNamespace, RecursiveProperty, recursion.Recursive);
+            writer.WriteElement(XmlNamespace, IncludeSelfProperty, recursion.IncludeSelf);
             writer.WriteEndElement();
         }
     }

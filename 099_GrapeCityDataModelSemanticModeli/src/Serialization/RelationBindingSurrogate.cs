@@ -46,7 +46,7 @@ namespace GrapeCity.DataModel.SemanticModeling.Serialization
             var value = (RelationBinding)obj;
             writer.WriteStartElement(XmlNamespace, ElementName);
             writer.WriteAttribute(XmlNamespace, NameProperty, value.Name);
-            writer.WriteAttribute(XmlNamespace, RelationEndProperty, (object)value.RelationEnd);
+            writer.WriteAttribute(XmlNamespace, RelationEndProperty, value.RelationEnd);
             writer.WriteEndElement();
         }
     }

@@ -138,8 +138,8 @@ namespace GrapeCity.DataModel.SemanticModeling.Serialization
             // RelatedRoleId and Cardinality are always written, while flags and ContextualName are
             // written only when they are not at their defaults.
             writer.WriteGuidStartsWithGElement(XmlNamespace, RelatedRoleIdProperty, role.RelatedRoleId);
-            writer.WriteElement(XmlNamespace, CardinalityProperty, (object)role.Cardinality);
-            writer.WriteElementIfNotDefault(XmlNamespace, ContextualNameProperty, (Enum)role.ContextualName);
+            writer.WriteElement(XmlNamespace, CardinalityProperty, role.Cardinality);
+            writer.WriteElementIfNotDefault(XmlNamespace, ContextualNameProperty, role.ContextualName);
             // HiddenFields and CustomProperties are written even when empty; Linguistics,
             // Recursion and Binding only when set.
             SerializationManager.GetSurrogate(role.HiddenFields.GetType()).Write(role.HiddenFields, writer);
