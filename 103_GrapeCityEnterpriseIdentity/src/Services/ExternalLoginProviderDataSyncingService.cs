@@ -56,7 +56,7 @@ namespace GrapeCity.Enterprise.Identity.Services
             // only built when the sync enumerates it.
             return users.Select(u =>
                 userNames.Contains(u.ExternalUserName, StringComparer.OrdinalIgnoreCase)
-                    ? new ExternalLoginProviderUser(u, UsernameFormatter) as IExternalUser
+                    ? new ExternalLoginProviderUser(u, UsernameFormatter)
                     : u);
         }
 

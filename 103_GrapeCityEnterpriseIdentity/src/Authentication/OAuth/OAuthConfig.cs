@@ -109,7 +109,7 @@ namespace GrapeCity.Enterprise.Identity.Authentication.OAuth
                         (
                             "Remote authentication failed.",
                             new Exception("Remote authentication failed."),
-                            (AuthenticationProperties)null)
+                            null)
                 );
 
                 // Any error while writing the failure response is swallowed.

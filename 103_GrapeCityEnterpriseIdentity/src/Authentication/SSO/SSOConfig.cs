@@ -419,8 +419,8 @@ namespace GrapeCity.Enterprise.Identity.Authentication.SSO
                     new Result<string, Exception, AuthenticationProperties>
                         (
                             "Remote authentication failed.",
-                            (Exception)null,
-                            (AuthenticationProperties)null)
+                            null,
+                            null)
                 );
 
                 context.Response.StatusCode = 500;
