@@ -30,7 +30,7 @@ namespace Grapecity.Enterprise.ReportingPayloads.Common.Payloads
                 // Date tokens become the DateTime of the parsed offset, so the written clock time
                 // is kept and the offset dropped; a non-array value yields no children and an
                 // empty list.
-                var array = pair.Value.Children().Select(parameter => parameter.Type == JTokenType.Date ? (object)parameter.ToObject<DateTimeOffset>().DateTime : parameter.ToObject<object>());
+                var array = pair.Value.Children().Select(parameter => parameter.Type == JTokenType.Date ? parameter.ToObject<DateTimeOffset>().DateTime : parameter.ToObject<object>());
                 // Add throws on a duplicate key.
                 dict.Add(key, array.ToArray());
             }

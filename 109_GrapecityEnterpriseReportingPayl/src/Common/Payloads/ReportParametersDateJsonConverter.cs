@@ -51,7 +51,7 @@ namespace Grapecity.Enterprise.ReportingPayloads.Common.Payloads
             switch (reader.TokenType)
             {
                 case JsonTokenType.String:
-                    return reader.TryGetDateTimeOffset(out var date) ? (object)date.DateTime : reader.GetString();
+                    return reader.TryGetDateTimeOffset(out var date) ? date.DateTime : reader.GetString();
                 case JsonTokenType.Number:
                     return reader.TryGetInt64(out var l) ? (object)l : reader.GetDouble();
                 case JsonTokenType.True:
