@@ -65,7 +65,7 @@ namespace Grapecity.Enterprise.ReportingWorker
                 // and themes are patched on their own; any other type is returned as stored.
                 if (documentReference.ResourceDocType != null && (documentReference.ResourceDocType.Equals("rdl", StringComparison.InvariantCultureIgnoreCase)))
                 {
-                    DocumentDescription refdc = (DocumentDescription)_server.GetDocumentDescription(new StorageDocumentId(documentReference.DocumentId, documentReference.DocumentRev)).Result;
+                    DocumentDescription refdc = _server.GetDocumentDescription(new StorageDocumentId(documentReference.DocumentId, documentReference.DocumentRev)).Result;
                     return new Resource(BelrovanPatcher.Patch(resource.Value, refdc), resource.ParentUri);
                 }
                 else if (documentReference.ResourceDocType != null && (documentReference.ResourceDocType.Equals("theme", StringComparison.InvariantCultureIgnoreCase)))
@@ -86,7 +86,7 @@ namespace Grapecity.Enterprise.ReportingWorker
             {
                 // The child locator gets the sub-report's own description, so its references and
                 // its entry in the shared collector are used.
-                DocumentDescription reportDescription = (DocumentDescription)_server.GetDocumentDescription(new StorageDocumentId(documentReference.DocumentId, documentReference.DocumentRev)).Result;
+                DocumentDescription reportDescription = _server.GetDocumentDescription(new StorageDocumentId(documentReference.DocumentId, documentReference.DocumentRev)).Result;
 
                 return new BelrovanResourceLocator(_server, _defaultResourceLocator, _referencesCollector, reportDescription);
             }

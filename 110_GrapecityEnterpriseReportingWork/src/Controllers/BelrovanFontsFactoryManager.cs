@@ -290,7 +290,7 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers
                             // Solution: Use 'Append' method to add parent path later.
                             // Result: Both the children and parent folders are loaded.
                             return Directory.EnumerateDirectories(f.Path, "*", SearchOption.AllDirectories).Append(f.Path);
-                        }) : (IEnumerable<string>)(new List<string> { _defaultFontsPath });
+                        }) : new List<string> { _defaultFontsPath };
 
                     foreach (var folder in folders)
                     {

@@ -355,7 +355,7 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers
 
                     var vvds = parameter.ValidValues.Cast<ParameterValue>().Select(
                         (pv, index) => new ParameterValidValueDescriptorExtra(pv.Label, pv.Value, fieldsValues?[index])).
-                        DistinctBy(x => (x.Fields != null && x.Fields.Length > 0) ? (object)x.Fields : x.Value).ToList();
+                        DistinctBy(x => (x.Fields != null && x.Fields.Length > 0) ? x.Fields : x.Value).ToList();
 
                     bool populateValues = values.Count == 0 && vvds.Count == 1;
                     validParameterValues[parameter.Name] = new ParameterValidationResultExtra
@@ -549,7 +549,7 @@ namespace Grapecity.Enterprise.ReportingWorker.Controllers
                 }
                 else if (descriptor?.DefaultValue?.Values?.Count > 0)
                 {
-                    defaultValue.Values = descriptor.DefaultValue.Values.Select(v => (object)v.EvalConst()).ToArray();
+                    defaultValue.Values = descriptor.DefaultValue.Values.Select(v => v.EvalConst()).ToArray();
                 }
 
                 object selectAllValue = descriptor.SelectAllValue?.EvalConst(true);

@@ -276,7 +276,7 @@ namespace Grapecity.Enterprise.ReportingWorker.Services
 
             // The cast throws if Payload.Parameters is not exactly this dictionary type; a null
             // Payload passes null through to ApplyParameters.
-            if (!ReportControllerImpl.ApplyParameters(processor.Parameters, (Dictionary<string, object[]>)Payload?.Parameters))
+            if (!ReportControllerImpl.ApplyParameters(processor.Parameters, Payload?.Parameters))
                 return await Error(task, new InvalidParametersException());
 
             // The document title set here replaces the report name, so it is used for the file
