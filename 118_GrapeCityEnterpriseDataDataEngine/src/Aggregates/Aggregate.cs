@@ -109,7 +109,7 @@ namespace GrapeCity.Enterprise.Data.DataEngine.Aggregates
                     }
 
                     var count = Convert.ToDecimal(_count.Value);
-                    return count == 0 ? null : (object)(Convert.ToDecimal(_sum.Value) / count);
+                    return count == 0 ? null : Convert.ToDecimal(_sum.Value) / count;
                 }
             }
         }
