@@ -75,7 +75,7 @@ namespace Hardware.Info
             // First line: "cpu user nice system idle iowait irq softirq steal ..."
             var fields = File.ReadLines("/proc/stat").First().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(ulong.Parse).ToArray();
             var idle = fields[3] + (fields.Length > 4 ? fields[4] : 0);
-            return ((ulong)fields.Take(8).Aggregate(0UL, (a, b) => a + b), idle);
+            return (fields.Take(8).Aggregate(0UL, (a, b) => a + b), idle);
         }
     }
 }
