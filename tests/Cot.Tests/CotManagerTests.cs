@@ -67,8 +67,8 @@ public class CotManagerTests
         {
             Columns = new[]
             {
-                ("region", CotColumnLogicalDataType.Text, (bool?)null, CotColumnDataVizAIHint.None),
-                ("amount", CotColumnLogicalDataType.Number, (bool?)null, CotColumnDataVizAIHint.None),
+                ("region", CotColumnLogicalDataType.Text, null, CotColumnDataVizAIHint.None),
+                ("amount", CotColumnLogicalDataType.Number, null, CotColumnDataVizAIHint.None),
                 ("paid", CotColumnLogicalDataType.Boolean, (bool?)null, CotColumnDataVizAIHint.None),
             },
             Rows = new[] { new object[] { "North", 20.0, true }, new object[] { DBNull.Value, DBNull.Value, DBNull.Value } }

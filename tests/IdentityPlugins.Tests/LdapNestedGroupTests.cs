@@ -68,7 +68,7 @@ public sealed class LdapNestedGroupTests : IDisposable
             new ConfigurationItem { Name = "Use SSL/TLS", ValueType = ConfigurationItemValueType.Boolean, Value = false },
             new ConfigurationItem { Name = "User Context", Value = "mail" },
         };
-        var provider = await ((ISecurityProviderFactory)new OpenLdapSecurityProviderFactory()).CreateAsync(settings, null);
+        var provider = await new OpenLdapSecurityProviderFactory().CreateAsync(settings, null);
 
         var token = await provider.GenerateTokenAsync("carol", "carol-pw");
 

@@ -28,7 +28,7 @@ public class LdapSecurityProviderTests
     };
 
     private static Task<ISecurityProvider> CreateAsync(string adminPassword = "admin") =>
-        ((ISecurityProviderFactory)new OpenLdapSecurityProviderFactory()).CreateAsync(Settings(adminPassword), null);
+        new OpenLdapSecurityProviderFactory().CreateAsync(Settings(adminPassword), null);
 
     [Fact]
     public async Task Login_ReadsNestedGroupsAsRoles_MapsAdminGroup_AndReadsContext()

@@ -24,7 +24,7 @@ INSERT INTO Orders VALUES (1, 1, 10.5), (2, 1, 4.5), (3, 2, 7), (4, 3, 100);";
     public ShopModel(string provider, string connectionString)
     {
         var dataSource = new RelationalDataSource { Name = "Shop", Provider = provider, ConnectionString = connectionString };
-        View = DataSourceViewManager.GenerateDataSourceView(dataSource, null, false, (string[])null);
+        View = DataSourceViewManager.GenerateDataSourceView(dataSource, null, false, null);
         Model = SemanticModelManager.Generate(View);
     }
 
