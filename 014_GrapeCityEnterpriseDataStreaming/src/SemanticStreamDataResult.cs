@@ -24,7 +24,7 @@ namespace GrapeCity.Enterprise.Data.Streaming.Host
       List<(string, Type, AggregateFunction)> columns,
       IEnumerable<IEnumerable<object>> rows,
       Action finalize)
-      : this(new MediaTypeHeaderValue("application/octet-stream"), (Func<System.IO.Stream, ActionContext, Task>) (async (outputStream, httpContext) =>
+      : this(new MediaTypeHeaderValue("application/octet-stream"), async (outputStream, httpContext) =>
       {
         // The stream is closed before finalize runs, so the cleanup never sees the response still
         // open. Both steps run whether or not writing succeeds. A null finalize is skipped.
@@ -40,11 +40,9 @@ namespace GrapeCity.Enterprise.Data.Streaming.Host
         finally
         {
           outputStream.Close();
-          Action action = finalize;
-          if (action != null)
-            action();
+          finalize?.Invoke();
         }
-      }))
+      })
     {
     }
 

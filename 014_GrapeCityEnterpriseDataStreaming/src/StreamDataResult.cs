@@ -23,7 +23,7 @@ namespace GrapeCity.Enterprise.Data.Streaming.Host
       IReadOnlyList<(string, Type)> columns,
       IEnumerable<IEnumerable<object>> rows,
       Action finalize)
-      : this(new MediaTypeHeaderValue("application/octet-stream"), (Func<System.IO.Stream, ActionContext, Task>) (async (outputStream, httpContext) =>
+      : this(new MediaTypeHeaderValue("application/octet-stream"), async (outputStream, httpContext) =>
       {
         // Closing before finalize means the cleanup runs only after the output is shut. Both
         // happen on success or failure, and a null finalize is skipped.
@@ -39,11 +39,9 @@ namespace GrapeCity.Enterprise.Data.Streaming.Host
         finally
         {
           outputStream.Close();
-          Action action = finalize;
-          if (action != null)
-            action();
+          finalize?.Invoke();
         }
-      }))
+      })
     {
     }
 
