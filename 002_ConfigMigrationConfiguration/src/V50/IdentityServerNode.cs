@@ -60,7 +60,7 @@ namespace ConfigMigration.Configuration.V50
             }
             // Only true is kept, and false or null is omitted.
             service.HideCyravexIcon = HideCyravexIcon == true ? HideCyravexIcon : null;
-            service.HideTrialKeyButton = HideTrialKeyButton == true ? HideTrialKeyButton : null;
+            service.HideTrialKeyButton = HideTrialKeyButton == true ? HideTrialKeyButton : (bool?)null;
             return service;
         }
 

@@ -48,7 +48,7 @@ namespace ConfigMigration.Configuration.V51
                 StorageType = (string.IsNullOrEmpty(StorageType)) ? DefaultStorageType : StorageType,
                 ConnectionString = (string.IsNullOrEmpty(ConnectionString)) ? "Host=localhost;Port=5444;UserName=cyravex-enterprise;Password=DB_PASSWORD_PLACEHOLDER;Database=" + DefaultDatabase + ";" : ConnectionString,
                 HideCyravexIcon = HideCyravexIcon == true ? HideCyravexIcon : null,
-                HideTrialKeyButton = HideTrialKeyButton == true ? HideTrialKeyButton : null
+                HideTrialKeyButton = HideTrialKeyButton == true ? HideTrialKeyButton : (bool?)null
             };
 
             return identityServer;
