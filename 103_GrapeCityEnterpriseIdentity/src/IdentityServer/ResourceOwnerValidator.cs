@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
 using System.Security.Claims;
 using System.Threading.Tasks;
@@ -32,6 +31,7 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
         private readonly ILicenseInfoService _licenseInfoService;
         private readonly ILogger<ResourceOwnerValidator> _logger;
         private readonly ITmpDataStore _tmpDataStore;
+        private readonly ITokenValidator _tokenValidator;
 
         public ResourceOwnerValidator(
             IUserManagementService userService,
@@ -43,7 +43,8 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
             IExternalUserTokenManagementService eutmService,
             ILicenseInfoService licenseInfoService,
             ILogger<ResourceOwnerValidator> logger,
-            ITmpDataStore tmpDataStore
+            ITmpDataStore tmpDataStore,
+            ITokenValidator tokenValidator
             )
         {
             _userService = userService;
@@ -56,6 +57,7 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
             _licenseInfoService = licenseInfoService;
             _logger = logger;
             _tmpDataStore = tmpDataStore;
+            _tokenValidator = tokenValidator;
         }
 
         #region IsValidUser
@@ -143,8 +145,13 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
                     }
             }
 
-            var tokenHandler = new JwtSecurityTokenHandler();
-            var jwtT = tokenHandler.ReadToken(jwtToken) as JwtSecurityToken;
+            // Signature, issuer and lifetime are checked against this service's own signing keys.
+            var jwtT = await _tokenValidator.ValidateAccessTokenAsync(jwtToken);
+            if (jwtT.IsError)
+            {
+                _logger?.LogError($"The provided JWT token is not valid: {jwtT.Error}.");
+                return (false, null);
+            }
             var nameClaim = jwtT.Claims.FirstOrDefault(c => c.Type.IgnoreCaseEquals("name"))?.Value;
             var idpClaim = jwtT.Claims.FirstOrDefault(c => c.Type.IgnoreCaseEquals("idp"))?.Value;
             if (username == nameClaim && providerName.IgnoreCaseEquals(idpClaim))
