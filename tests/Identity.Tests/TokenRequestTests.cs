@@ -44,4 +44,14 @@ public partial class IdentityServiceTests
         var refused = await RequestTokenAsync("token", (TokenHelper.KeyProvider, "local"), (TokenHelper.KeyJwtToken, other));
         Assert.True(refused.IsError);
     }
+
+    [Fact]
+    public async Task AccessTokenLifetimeParameterStaysWithinTheClientsLifetime()
+    {
+        Assert.Equal(600, (await RequestTokenAsync("admin", ("access-token-lifetime", "600"))).ExpiresIn);
+        Assert.Equal(3600, (await RequestTokenAsync("admin", ("access-token-lifetime", "315360000"))).ExpiresIn);
+        var notANumber = await RequestTokenAsync("admin", ("access-token-lifetime", "an hour"));
+        Assert.False(notANumber.IsError, notANumber.Error + " " + notANumber.ErrorDescription);
+        Assert.Equal(3600, notANumber.ExpiresIn);
+    }
 }

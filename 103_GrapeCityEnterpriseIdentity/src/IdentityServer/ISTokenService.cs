@@ -79,11 +79,11 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
             // subject scope.
             var scope = request.ValidatedRequest.Raw.Get("sub-scope");
 
-            // access_token 过期时间
+            // access_token 过期时间, at most the client's own lifetime
             var lifetime = request.ValidatedRequest.Raw.Get("access-token-lifetime");
-            if (!string.IsNullOrEmpty(lifetime))
+            if (int.TryParse(lifetime, out var seconds) && seconds <= request.ValidatedRequest.AccessTokenLifetime)
             {
-                request.ValidatedRequest.AccessTokenLifetime = int.Parse(lifetime);
+                request.ValidatedRequest.AccessTokenLifetime = seconds;
             }
 
             // identity-server 是否生成引用令牌
@@ -109,7 +109,7 @@ namespace GrapeCity.Enterprise.Identity.IdentityServer
 
             if (!string.IsNullOrEmpty(lifetime))
             {
-                token.Lifetime = int.Parse(lifetime);
+                token.Lifetime = request.ValidatedRequest.AccessTokenLifetime;
             }
 
             return token;
