@@ -1,6 +1,8 @@
 using ConfigMigration;
 using GrapeCity.Enterprise.Monitor.Common.Utils;
 using Xunit;
+using V50 = ConfigMigration.Configuration.V50;
+using V51 = ConfigMigration.Configuration.V51;
 using V60 = ConfigMigration.Configuration.V60;
 
 namespace ServiceMonitor.Tests;
@@ -86,6 +88,43 @@ public class ConfigMigrationTests
         {
             File.Delete(path);
         }
+    }
+
+    [Fact]
+    public void Lists_changed_in_place_on_a_fresh_node_are_saved_and_defaults_are_not()
+    {
+        var config = new V60.SystemConfig();
+        config.Services.ReportingWorker = new V60.ReportingWorker();
+        config.Services.ReportingWorker.FontsFactorySettings.FallbackFonts.Add("Arial");
+        config.Services.ReportingWorker.FontsFactorySettings.Folders[0].Path = "/opt/fonts";
+        var path = Path.Combine(Path.GetTempPath(), $"Cyravex_{Guid.NewGuid():N}.conf");
+        try
+        {
+            new V60.ConfigManager().SaveConfig(config.Simplize(config), path);
+            // The saved text is read, as a later start reads it.
+            var saved = File.ReadAllText(path);
+            Assert.Contains("Arial", saved);
+            Assert.Contains("/opt/fonts", saved);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+        Assert.False(new V60.FontsFactorySettings().NeedSerialize(config));
+
+        var fonts51 = new V51.FontsFactorySettings();
+        fonts51.FallbackFonts.Add("Arial");
+        Assert.True(fonts51.NeedSerialize(null));
+        Assert.False(new V51.FontsFactorySettings().NeedSerialize(null));
+
+        var log50 = new V50.LogLevel();
+        log50.Override["Cyravex"] = "Debug";
+        Assert.True(log50.NeedSerialize(null));
+        Assert.False(new V50.LogLevel().NeedSerialize(null));
+        var log51 = new V51.LogLevel();
+        log51.Override["Cyravex"] = "Debug";
+        Assert.True(log51.NeedSerialize(null));
+        Assert.False(new V51.LogLevel().NeedSerialize(null));
     }
 
     [Fact]

@@ -67,10 +67,10 @@ namespace ConfigMigration.Configuration.V32
 
         public string Default { get; set; } = DefaultLogLevel;
         /// <summary>
-        /// Shares the static dictionary by reference, so writing to Override on a default instance
-        /// changes DefaultOverride for every instance.
+        /// Starts as a copy of the static dictionary, so writing to Override on a default instance
+        /// leaves DefaultOverride as it is.
         /// </summary>
-        public Dictionary<string, string> Override { get; set; } = DefaultOverride;
+        public Dictionary<string, string> Override { get; set; } = new Dictionary<string, string>(DefaultOverride, DefaultOverride.Comparer);
 
         /// <summary>
         /// Expects the previous-version service settings, not a previous LogLevel node.

@@ -8,7 +8,7 @@ namespace ConfigMigration.Configuration.V40
     {
         public const string DefaultLogLevel = "Information";
         public string Default { get; set; } = DefaultLogLevel;
-        public Dictionary<string, string> Override { get; set; } = DefaultOverride;
+        public Dictionary<string, string> Override { get; set; } = new Dictionary<string, string>(DefaultOverride, DefaultOverride.Comparer);
         /// <summary>
         /// Keys compare case-insensitively, so "system" and "System" are the same entry.
         /// </summary>

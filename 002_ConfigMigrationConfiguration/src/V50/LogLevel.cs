@@ -24,10 +24,10 @@ namespace ConfigMigration.Configuration.V50
         public string Default { get; set; } = DefaultLogLevel;
 
         /// <summary>
-        /// Starts out as the shared static DefaultOverride instance, so adding a key here also
-        /// changes DefaultOverride for every instance.
+        /// Starts out as a copy of DefaultOverride, so adding a key here leaves the default as it
+        /// is.
         /// </summary>
-        public Dictionary<string, string> Override { get; set; } = DefaultOverride;
+        public Dictionary<string, string> Override { get; set; } = new Dictionary<string, string>(DefaultOverride, DefaultOverride.Comparer);
 
         public IConfigNode MigrateFromPrevious(IConfigNode prevNode, IConfigNode root)
         {

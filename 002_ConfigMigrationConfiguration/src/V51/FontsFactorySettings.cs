@@ -7,8 +7,8 @@ namespace ConfigMigration.Configuration.V51
     public class FontsFactorySettings : IConfigNode
     {
         /// <summary>
-        /// FallbackFonts starts as this same list instance, so adding to or removing from that
-        /// property changes the shared default as well.
+        /// FallbackFonts starts as a copy of this list, so adding to or removing from that
+        /// property leaves the shared default as it is.
         /// </summary>
         private static readonly List<string> DefaultFallbackFonts = new List<string>()
         {
@@ -26,9 +26,9 @@ namespace ConfigMigration.Configuration.V51
             Recurse = true
         };
 
-        public List<FontFolder> Folders { get; set; } = new List<FontFolder>() { DefaultFontFolder };
+        public List<FontFolder> Folders { get; set; } = new List<FontFolder>() { new FontFolder() { Path = DefaultFontFolder.Path, Recurse = DefaultFontFolder.Recurse } };
 
-        public List<string> FallbackFonts { get; set; } = DefaultFallbackFonts;
+        public List<string> FallbackFonts { get; set; } = new List<string>(DefaultFallbackFonts);
 
         public Dictionary<string, string> Substitutes { get; set; } = null;
 

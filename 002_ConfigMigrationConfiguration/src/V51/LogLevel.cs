@@ -11,10 +11,10 @@ namespace ConfigMigration.Configuration.V51
         public string Default { get; set; } = DefaultLogLevel;
 
         /// <summary>
-        /// This is the same shared static dictionary instance. MigrateFromPrevious may add to it,
-        /// which changes DefaultOverride for every instance.
+        /// This starts as a copy of the shared static dictionary, so adding to it leaves
+        /// DefaultOverride as it is.
         /// </summary>
-        public Dictionary<string, string> Override { get; set; } = DefaultOverride;
+        public Dictionary<string, string> Override { get; set; } = new Dictionary<string, string>(DefaultOverride, DefaultOverride.Comparer);
 
         public static readonly Dictionary<string, string> DefaultOverride = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {

@@ -22,8 +22,8 @@ namespace ConfigMigration.Configuration.V60
             };
 
         /// <summary>
-        /// Instances default to this same list, not a copy, so mutating FallbackFonts in place also
-        /// changes this default.
+        /// Instances start from a copy of this list, so mutating FallbackFonts in place leaves this
+        /// default as it is.
         /// </summary>
         private static readonly List<string> DefaultFallbackFonts = new List<string>() {
             "Microsoft Sans Serif",
@@ -34,13 +34,13 @@ namespace ConfigMigration.Configuration.V60
         /// 字体目录列表
         /// </summary>
         [System.Xml.Serialization.XmlElement(Order = 1)]
-        public List<FontFolder> Folders { get; set; } = new List<FontFolder>() {DefaultFontFolder};
+        public List<FontFolder> Folders { get; set; } = new List<FontFolder>() {new FontFolder() {Path = DefaultFontFolder.Path, Recurse = DefaultFontFolder.Recurse}};
 
         /// <summary>
         /// 字体替代列表
         /// </summary>
         [System.Xml.Serialization.XmlElement(Order = 2)]
-        public List<string> FallbackFonts { get; set; } = DefaultFallbackFonts;
+        public List<string> FallbackFonts { get; set; } = new List<string>(DefaultFallbackFonts);
 
         /// <summary>
         /// 默认字体设置
