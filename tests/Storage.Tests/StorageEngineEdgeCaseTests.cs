@@ -72,7 +72,7 @@ namespace Storage.Tests
         [InlineData("mariadb")]
         public void Versioned_model_with_a_foreign_key_keeps_its_revisions(string kind)
         {
-            using var store = new TestStore(kind, false, typeof(Comment));
+            using var store = new TestStore(kind, false, null, typeof(Comment));
             using var session = store.Open("alice", Roles.Administrator);
 
             var note = session.Add(new Note { Title = "n" });

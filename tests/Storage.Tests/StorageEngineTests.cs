@@ -7,6 +7,7 @@ using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Annotations;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using MySqlConnector;
 using Npgsql;
 using Xunit;
@@ -26,6 +27,12 @@ namespace Storage.Tests
         public string Text { get; set; }
     }
 
+    [TableName("memos"), CollectionAccessControl, RowAccessControl]
+    public class Memo
+    {
+        public string Text { get; set; }
+    }
+
     /// <summary>
     /// A store on a fresh database of its own, dropped again on dispose.
     /// </summary>
@@ -37,7 +44,7 @@ namespace Storage.Tests
 
         public IStorageSessionFactory Factory { get; }
 
-        public TestStore(string kind, bool attachmentCache = false, params Type[] extraModels)
+        public TestStore(string kind, bool attachmentCache = false, ILoggerFactory loggerFactory = null, params Type[] extraModels)
         {
             _kind = kind;
             var (type, connectionString) = kind == "postgres"
@@ -58,6 +65,7 @@ namespace Storage.Tests
                         DataModels = new[] { typeof(Note), typeof(Secret), typeof(RoleDocumentColumn) }.Concat(extraModels).ToArray(),
                     }),
                     userProvider: (_, c) => c.SetUserProvider(_ => Users.LocalAdmin),
+                    logger: loggerFactory == null ? null : (_, c) => c.UseLoggerFactory(loggerFactory),
                     executeSession: (_, c) => c.UseAlternativeReadPermission(Operations.Execute),
                     deletionPolicy: (_, c) => c.EnableSoftDeletion<Note>())
                 .BuildServiceProvider();
@@ -163,6 +171,26 @@ namespace Storage.Tests
                 Assert.False(outsider.HasCollectionPermissions<Secret>(Operations.Read));
                 Assert.Throws<NoCollectionPermissionException<Secret>>(() => outsider.Query<Secret>());
             }
+        }
+
+        [Theory]
+        [InlineData("postgres")]
+        [InlineData("mariadb")]
+        public async Task Restoring_a_live_record_needs_its_row_rights(string kind)
+        {
+            using var store = new TestStore(kind, false, null, typeof(Memo));
+            string id;
+            using (var admin = store.Open("admin", Roles.Administrator))
+            {
+                id = admin.Add(new Memo { Text = "private" }).Id;
+                admin.ChangeCollectionPermission<Memo>("Writers", Operations.Read | Operations.Update);
+                admin.ApplyChanges();
+            }
+
+            using var writer = store.Open("bob", "Writers");
+            Assert.Throws<NoEntityPermissionException<Memo>>(() => writer.Get<Memo>(id));
+            Assert.Throws<NoEntityPermissionException<Memo>>(() => writer.RestoreSoftDeleted<Memo>(id));
+            await Assert.ThrowsAsync<NoEntityPermissionException<Memo>>(() => writer.RestoreSoftDeletedAsync<Memo>(id));
         }
 
         [Theory]

@@ -28,6 +28,8 @@ namespace GrapeCity.Enterprise.Storage.Servicing
             // check, because the row ACL check needs the loaded envelope.
             if (trackedEnv.IsSoftDeleted != true)
             {
+                // The envelope and its Value go back only to a caller with the row rights.
+                _EnsureEntityRowAcl(trackedEnv, Operations.Update);
                 // Nothing to restore. Both the Value and the envelope entries are set back to
                 // Unchanged so that a later SaveChanges on this shared context does not write
                 // anything for them. The envelope is returned as it is.
@@ -36,9 +38,7 @@ namespace GrapeCity.Enterprise.Storage.Servicing
                 return trackedEnv;
             }
 
-            // The row ACL is only checked once the record is known to be soft-deleted. A record
-            // that is not deleted comes back without this check; only the collection-level Write
-            // check applies to it.
+            // A soft-deleted record gets the same row ACL check before it is restored.
             _EnsureEntityRowAcl(trackedEnv, Operations.Update);
             trackedEnv.IsSoftDeleted = false;
             trackedEnv.DeletedAt = null;
@@ -128,12 +128,13 @@ namespace GrapeCity.Enterprise.Storage.Servicing
 
 
             // As in the sync overload, the envelope is loaded and tracked without ACL checks. The
-            // row ACL check follows only for soft-deleted records.
+            // row ACL check follows on both paths.
             var trackedEnv = _GetTrackedEnvelopeNoAclChecking<TEntity>(id, searchSoftDeleted: true);
-            // Not soft-deleted: the entries are reset to Unchanged and the envelope is returned
-            // without a row ACL check.
+            // Not soft-deleted: after the row ACL check the entries are reset to Unchanged and the
+            // envelope is returned.
             if (trackedEnv.IsSoftDeleted != true)
             {
+                await _EnsureEntityRowAclAsync(trackedEnv, Operations.Update);
                 _dbContext.Entry(trackedEnv).Reference("Value").TargetEntry!.State = EntityState.Unchanged;
                 _dbContext.Entry(trackedEnv).State = EntityState.Unchanged;
                 return trackedEnv;
