@@ -34,6 +34,23 @@ namespace Storage.Tests
     }
 
     /// <summary>
+    /// A logger factory that keeps every message at Information and above.
+    /// </summary>
+    internal sealed class ListLogger : ILoggerFactory, ILogger
+    {
+        public List<string> Lines { get; } = new();
+        public ILogger CreateLogger(string categoryName) => this;
+        public void AddProvider(ILoggerProvider provider) { }
+        public void Dispose() { }
+        public IDisposable BeginScope<TState>(TState state) => null;
+        public bool IsEnabled(LogLevel logLevel) => logLevel >= LogLevel.Information;
+        public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
+        {
+            if (IsEnabled(logLevel)) lock (Lines) Lines.Add(formatter(state, exception));
+        }
+    }
+
+    /// <summary>
     /// A store on a fresh database of its own, dropped again on dispose.
     /// </summary>
     internal sealed class TestStore : IDisposable
@@ -191,6 +208,19 @@ namespace Storage.Tests
             Assert.Throws<NoEntityPermissionException<Memo>>(() => writer.Get<Memo>(id));
             Assert.Throws<NoEntityPermissionException<Memo>>(() => writer.RestoreSoftDeleted<Memo>(id));
             await Assert.ThrowsAsync<NoEntityPermissionException<Memo>>(() => writer.RestoreSoftDeletedAsync<Memo>(id));
+        }
+
+        [Fact]
+        public void Written_values_stay_out_of_the_log_when_debug_is_off()
+        {
+            var log = new ListLogger();
+            using var store = new TestStore("postgres", false, log);
+            using var session = store.Open("alice", Roles.Administrator);
+            session.Add(new Note { Title = "kept-out-of-the-log" });
+            session.ApplyChanges();
+
+            Assert.Contains(log.Lines, l => l.Contains("INSERT INTO"));
+            Assert.DoesNotContain(log.Lines, l => l.Contains("kept-out-of-the-log"));
         }
 
         [Theory]

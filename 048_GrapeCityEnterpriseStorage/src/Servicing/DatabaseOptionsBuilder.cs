@@ -79,9 +79,9 @@ namespace GrapeCity.Enterprise.Storage.Servicing
 
         public void UseDatabase(DbContextOptionsBuilder optionsBuilder)
         {
-            optionsBuilder.EnableSensitiveDataLogging(true);
             if (_logger?.IsEnabled(LogLevel.Debug) == true)
             {
+                optionsBuilder.EnableSensitiveDataLogging(true);
             }
 
             // The timeout goes to the provider as a separate argument because it was stripped from
