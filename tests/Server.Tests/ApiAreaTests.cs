@@ -186,6 +186,7 @@ namespace Server.Tests
             var refused = await _f.Admin.GetAsync($"/api/collections/drafts/{_f.Red}");
             Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
             Assert.Contains("Specified method is not supported.", await refused.Content.ReadAsStringAsync());
+            Assert.DoesNotContain("CollectionsController", await refused.Content.ReadAsStringAsync());
         }
 
         [Fact]

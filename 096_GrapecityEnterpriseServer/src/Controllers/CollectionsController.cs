@@ -140,11 +140,11 @@ namespace Grapecity.Enterprise.Server.Controllers
             }
             catch (Exception ex)
             {
+                // The full exception stays in the server log; the caller gets its message only.
+                Logger.Error(ex, "Download of document {Id} failed.", id);
                 return BadRequest(new
                 {
-                    message = ex.Message,
-                    detail = ex.ToString()
-
+                    message = ex.Message
                 });
             }
 
