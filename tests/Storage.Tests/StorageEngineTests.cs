@@ -7,6 +7,7 @@ using GrapeCity.Enterprise.Storage.Facade;
 using GrapeCity.Enterprise.Storage.Facade.Annotations;
 using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using MySqlConnector;
 using Npgsql;
 using Xunit;
@@ -26,6 +27,29 @@ namespace Storage.Tests
         public string Text { get; set; }
     }
 
+    [TableName("memos"), CollectionAccessControl, RowAccessControl]
+    public class Memo
+    {
+        public string Text { get; set; }
+    }
+
+    /// <summary>
+    /// A logger factory that keeps every message at Information and above.
+    /// </summary>
+    internal sealed class ListLogger : ILoggerFactory, ILogger
+    {
+        public List<string> Lines { get; } = new();
+        public ILogger CreateLogger(string categoryName) => this;
+        public void AddProvider(ILoggerProvider provider) { }
+        public void Dispose() { }
+        public IDisposable BeginScope<TState>(TState state) => null;
+        public bool IsEnabled(LogLevel logLevel) => logLevel >= LogLevel.Information;
+        public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
+        {
+            if (IsEnabled(logLevel)) lock (Lines) Lines.Add(formatter(state, exception));
+        }
+    }
+
     /// <summary>
     /// A store on a fresh database of its own, dropped again on dispose.
     /// </summary>
@@ -37,7 +61,7 @@ namespace Storage.Tests
 
         public IStorageSessionFactory Factory { get; }
 
-        public TestStore(string kind, bool attachmentCache = false, params Type[] extraModels)
+        public TestStore(string kind, bool attachmentCache = false, ILoggerFactory loggerFactory = null, params Type[] extraModels)
         {
             _kind = kind;
             var (type, connectionString) = kind == "postgres"
@@ -58,6 +82,7 @@ namespace Storage.Tests
                         DataModels = new[] { typeof(Note), typeof(Secret), typeof(RoleDocumentColumn) }.Concat(extraModels).ToArray(),
                     }),
                     userProvider: (_, c) => c.SetUserProvider(_ => Users.LocalAdmin),
+                    logger: loggerFactory == null ? null : (_, c) => c.UseLoggerFactory(loggerFactory),
                     executeSession: (_, c) => c.UseAlternativeReadPermission(Operations.Execute),
                     deletionPolicy: (_, c) => c.EnableSoftDeletion<Note>())
                 .BuildServiceProvider();
@@ -163,6 +188,39 @@ namespace Storage.Tests
                 Assert.False(outsider.HasCollectionPermissions<Secret>(Operations.Read));
                 Assert.Throws<NoCollectionPermissionException<Secret>>(() => outsider.Query<Secret>());
             }
+        }
+
+        [Theory]
+        [InlineData("postgres")]
+        [InlineData("mariadb")]
+        public async Task Restoring_a_live_record_needs_its_row_rights(string kind)
+        {
+            using var store = new TestStore(kind, false, null, typeof(Memo));
+            string id;
+            using (var admin = store.Open("admin", Roles.Administrator))
+            {
+                id = admin.Add(new Memo { Text = "private" }).Id;
+                admin.ChangeCollectionPermission<Memo>("Writers", Operations.Read | Operations.Update);
+                admin.ApplyChanges();
+            }
+
+            using var writer = store.Open("bob", "Writers");
+            Assert.Throws<NoEntityPermissionException<Memo>>(() => writer.Get<Memo>(id));
+            Assert.Throws<NoEntityPermissionException<Memo>>(() => writer.RestoreSoftDeleted<Memo>(id));
+            await Assert.ThrowsAsync<NoEntityPermissionException<Memo>>(() => writer.RestoreSoftDeletedAsync<Memo>(id));
+        }
+
+        [Fact]
+        public void Written_values_stay_out_of_the_log_when_debug_is_off()
+        {
+            var log = new ListLogger();
+            using var store = new TestStore("postgres", false, log);
+            using var session = store.Open("alice", Roles.Administrator);
+            session.Add(new Note { Title = "kept-out-of-the-log" });
+            session.ApplyChanges();
+
+            Assert.Contains(log.Lines, l => l.Contains("INSERT INTO"));
+            Assert.DoesNotContain(log.Lines, l => l.Contains("kept-out-of-the-log"));
         }
 
         [Theory]
