@@ -148,7 +148,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
 
     #region CacheModelPlugin
 
-    [AllowAnonymous]
+    [Authorize]
     [HttpPost]
     public JsonResult AddEntity(EntityViewModel entityViewModel)
     {
@@ -177,7 +177,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
         return Json(new { success = true, result = entityViewModel.Id });
     }
 
-    [AllowAnonymous]
+    [Authorize]
     [HttpPost]
     public JsonResult AddAttribute(AttributeViewModel attrViewModel)
     {
@@ -197,7 +197,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
         return Json(new { success = true, result = true });
     }
 
-    [AllowAnonymous]
+    [Authorize]
     [HttpPost]
     public JsonResult RemoveEntity(string documentId, string entityId)
     {
@@ -207,7 +207,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
         return Json(new { success = true, result = true });
     }
 
-    [AllowAnonymous]
+    [Authorize]
     [HttpPost]
     public JsonResult RemoveAttribute(string documentId, string entityId, string attributeId)
     {
@@ -222,7 +222,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
     /// </summary>
     /// <param name="documentId"></param>
     /// <returns>True 表示模型已被修改，False 表示模型无修改</returns>
-    [AllowAnonymous]
+    [Authorize]
     [HttpPost]
     public async Task<JsonResult> UpdateModel(string documentId)
     {
@@ -250,7 +250,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
     /// </summary>
     /// <param name="documentId"></param>
     /// <returns></returns>
-    [AllowAnonymous]
+    [Authorize]
     [HttpGet]
     public async Task<JsonResult> UpdateModelWithRefreshCachedModel(string documentId)
     {
@@ -318,7 +318,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
 
     #region AttributeOrEntityData
 
-    [AllowAnonymous]
+    [Authorize]
     [HttpGet]
     public JsonResult GetEntityInfoIncludeIncrementalUpdateAttribute(string docId, string entityId)
     {
@@ -332,7 +332,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
             r => Json(new { success = true, result = ConvertToEntityInfo(r.Result, CreateNullableIncrementalEntityViewModel(incrementalEntity)) }));
     }
 
-    [AllowAnonymous]
+    [Authorize]
     [HttpPost]
     public async Task<JsonResult> GetEntityInfoListIncludeIncrementalUpdateAttribute([FromBody] GetEntityInfoRequestParameter parameter)
     {
@@ -375,7 +375,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
         }
     }
 
-    [AllowAnonymous]
+    [Authorize]
     [HttpPost]
     public JsonResult GetEntityInfoListWithNameIncludeIncrementalUpdateAttribute([FromBody] GetEntityInfoRequestParameter parameter)
     {
@@ -433,7 +433,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
     /// <summary>
     /// 更新数据 ADC 模式框架底层会判断最新模型下的缓存数据是否存在
     /// </summary>
-    [AllowAnonymous]
+    [Authorize]
     [HttpPost]
     public async Task<JsonResult> GetData([FromBody] GetDataRequestViewModel viewModel)
     {
@@ -462,7 +462,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
     /// <summary>
     /// 刷新 ADC 模式报表（从暂存）
     /// </summary>
-    [AllowAnonymous]
+    [Authorize]
     [HttpPost]
     public async Task GetDataComplete([FromBody] GetDataRequestViewModel viewModel)
     {
@@ -572,7 +572,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
 
     #region ConfigTableSchema
 
-    [AllowAnonymous]
+    [Authorize]
     [HttpPost]
     public async Task<JsonResult> ConfigTableSchemaFromPresentationModel(string presentationModel, string userName, List<DataSourceInfoViewModel> dataSources, LimitedTableNameViewModel[] tableNames)
     {
@@ -644,7 +644,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
     /// <summary>
     /// 仅返回呈现模型中有效的属性血缘
     /// </summary>
-    [AllowAnonymous]
+    [Authorize]
     [HttpPost]
     public async Task<JsonResult> QueryColumnInfo([FromBody] QueryColumnInfoParameter parameter)
     {
@@ -745,7 +745,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
     /// <summary>
     /// 仅获取呈现模型编辑器所需数据
     /// </summary>
-    [AllowAnonymous]
+    [Authorize]
     [HttpPost]
     public async Task<JsonResult> GetDataSourceInfo([FromBody] AnalysisModelPresentationModel model)
     {
@@ -777,7 +777,7 @@ public partial class AnalysisController : NoCacheControllerBase<AnalysisControll
     /// <summary>
     /// 返回报表数据
     /// </summary>
-    [AllowAnonymous]
+    [Authorize]
     [HttpPost]
     public async Task GetAnalysisData([FromBody] AnalysisModelPresentationModel model)
     {
