@@ -1344,11 +1344,18 @@ internal class ModelXAnalyzer : IModelXAnalyzer, IDataAnalyzer
         var sqlParameters = buildResults.SelectMany(r => r.Parameters).ToList();
         var sqlParamStr = JsonConvert.SerializeObject(sqlParameters);
         var entityParamsStr = JsonConvert.SerializeObject(entityParamDic);
-        // The auth header value and the serialized entity and parameter lists go into the
-        // connection string verbatim, so a ';' or '=' inside any of them changes how the string
-        // splits into key/value pairs.
-        string _connectionString =
-            $"queryMode=memorydbSerivce;datasourceId={refDatasourceId};sessionId={sessionId};token={_authToken};queryEntities={queryEntitiesStr};sqlParameters={sqlParamStr};entityParameters={entityParamsStr}";
+        // DbConnectionStringBuilder quotes values, so a ';' or '=' inside the auth header value or
+        // the serialized entity and parameter lists survives intact.
+        string _connectionString = new DbConnectionStringBuilder
+        {
+            { "queryMode", "memorydbSerivce" },
+            { "datasourceId", refDatasourceId },
+            { "sessionId", sessionId },
+            { "token", _authToken.ToString() },
+            { "queryEntities", queryEntitiesStr },
+            { "sqlParameters", sqlParamStr },
+            { "entityParameters", entityParamsStr },
+        }.ToString();
         return _connectionString;
     }
 
