@@ -338,7 +338,8 @@ namespace Fennetix.Data.Common.Network
             protected override DbConnection DbConnection
             {
                 get => _connection;
-                set => DbConnection = value;
+                // The command stays on the connection that created it; assignments are ignored.
+                set { }
             }
 
             public override void Cancel()

@@ -106,6 +106,20 @@ namespace FileProviders.Tests
             Assert.Single(types);
         }
 
+        [Fact]
+        public void JsonHttpCommandRunsOnTheConnectionAssignedToIt()
+        {
+            // ADO.NET callers often set the command's connection before running it.
+            _server.Add("/items.json", "application/json", Json);
+            using var connection = new GcJsonConnection($"URI={_server.BaseUrl}items.json;JSONPATH=$.items[*]");
+            connection.Open();
+            using var command = connection.CreateCommand();
+            command.Connection = connection;
+            command.CommandText = "SELECT COUNT(*) FROM DefaultTable";
+
+            Assert.Equal(5L, Convert.ToInt64(command.ExecuteScalar()));
+        }
+
         private const string Xml = "<stock><item sku=\"b1\"><name>bolt</name><qty>10</qty></item>"
             + "<item sku=\"n1\"><name>nut</name><qty>4</qty></item><item sku=\"g1\"><name>glue</name><qty>7</qty></item></stock>";
 
