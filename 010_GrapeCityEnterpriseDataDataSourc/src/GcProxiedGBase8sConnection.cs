@@ -17,11 +17,17 @@ public class GcProxiedGBase8sConnection : ProxiedDbConnectionWrap<GcProxiedGBase
     {
         var originCnnStr = UnderlyingConnection.ConnectionString;
         // Finds the first '/' after the scheme prefix, the one following host and port, and
-        // removes it before listing databases. IndexOf returns -1 when there is none, and Remove
-        // then throws.
+        // removes it before listing databases; a string with none is used as it is.
         var nextDb = originCnnStr.IndexOf('/', "jdbc:gbasedbt-sqli://".Length);
-        // This replaces the live connection string and is never restored after the call.
-        UnderlyingConnection.ConnectionString = originCnnStr.Remove(nextDb, 1);
-        return base.GetDatabases();
+        // This replaces the live connection string for the listing only; it is restored after.
+        UnderlyingConnection.ConnectionString = nextDb < 0 ? originCnnStr : originCnnStr.Remove(nextDb, 1);
+        try
+        {
+            return base.GetDatabases();
+        }
+        finally
+        {
+            UnderlyingConnection.ConnectionString = originCnnStr;
+        }
     }
 }

@@ -116,6 +116,21 @@ namespace FileProviders.Tests
             Assert.Equal(new object[] { 10, 7 }, rows.Select(r => r[1]));
         }
 
+        [Fact]
+        public void GBase8sListsDatabasesMoreThanOnce()
+        {
+            var proxy = new TestProxy(_port, _password);
+            // The list is asked for with the database part left empty, and with no database part.
+            foreach (var url in new[] { "jdbc:gbasedbt-sqli://127.0.0.1:9088/:GBASEDBTSERVER=gbase01", "jdbc:gbasedbt-sqli://127.0.0.1:9088:GBASEDBTSERVER=gbase01" })
+            {
+                using var connection = new GcProxiedGBase8sConnection(url, proxy);
+
+                Assert.Contains(_database, connection.GetDatabases());
+                Assert.Contains(_database, connection.GetDatabases());
+                Assert.Equal(url, connection.UnderlyingConnection.ConnectionString);
+            }
+        }
+
         /// <summary>
         /// The proxy address and credentials the host hands to proxied connections.
         /// </summary>
