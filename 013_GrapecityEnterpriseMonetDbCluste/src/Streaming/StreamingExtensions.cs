@@ -12,6 +12,7 @@ using Grapecity.Enterprise.MonetDb.Cluster.Common.Streaming.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace Grapecity.Enterprise.MonetDb.Cluster.Common.Streaming;
 
@@ -247,7 +248,8 @@ internal static class StreamingExtensions
 
     /// <summary>
     /// With type names on, JSON carries $type and object references are kept with $id/$ref; default
-    /// and null values are left out, so the reader must use the same settings.
+    /// and null values are left out, so the reader must use the same settings. A $type is read only
+    /// when it names a cluster type (see ClusterTypesBinder).
     /// </summary>
     private static JsonSerializer CreateSerializer(bool handleTypeName = false)
     {
@@ -261,8 +263,53 @@ internal static class StreamingExtensions
             //反序列化时,Json中包含类,但是类里面没有,则【忽略】之.
             ObjectCreationHandling = ObjectCreationHandling.Replace, //每次都强制【新创建】get列表.不会累加
             ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
-            TypeNameHandling = handleTypeName ? TypeNameHandling.All : TypeNameHandling.None
+            TypeNameHandling = handleTypeName ? TypeNameHandling.All : TypeNameHandling.None,
+            SerializationBinder = ClusterTypesBinder.Instance
         });
+    }
+
+    /// <summary>
+    /// Writes type names as the default binder does, and reads one only when it names a type of the
+    /// cluster's own assemblies, or an array, generic collection or plain value of such types.
+    /// </summary>
+    private sealed class ClusterTypesBinder : DefaultSerializationBinder
+    {
+        public static readonly ClusterTypesBinder Instance = new ClusterTypesBinder();
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            var type = base.BindToType(assemblyName, typeName);
+            if (!IsClusterType(type))
+            {
+                throw new JsonSerializationException($"Type '{typeName}, {assemblyName}' is not a cluster type.");
+            }
+            return type;
+        }
+
+        private static bool IsClusterType(Type type)
+        {
+            if (type.IsArray)
+            {
+                return IsClusterType(type.GetElementType());
+            }
+            if (type.IsGenericType)
+            {
+                var definition = type.GetGenericTypeDefinition();
+                return (definition.Namespace == "System.Collections.Generic" || definition == typeof(Nullable<>) || IsClusterAssembly(definition))
+                    && type.GetGenericArguments().All(IsClusterType);
+            }
+            return type.IsPrimitive || type.IsEnum || type == typeof(object) || type == typeof(string) || type == typeof(decimal)
+                || type == typeof(DateTime) || type == typeof(DateTimeOffset) || type == typeof(TimeSpan) || type == typeof(Guid)
+                || IsClusterAssembly(type);
+        }
+
+        // The cluster's assemblies, the ones that may stream payloads through these helpers.
+        private static bool IsClusterAssembly(Type type)
+        {
+            var name = type.Assembly.GetName().Name;
+            return name.StartsWith("Grapecity.Enterprise.MonetDb.Cluster.", StringComparison.OrdinalIgnoreCase)
+                || name.StartsWith("Belrovan.MonetDb.Cluster.", StringComparison.Ordinal);
+        }
     }
 
     public static void Serialize<T>(this Stream stream, T obj, bool handleTypeName = false)
