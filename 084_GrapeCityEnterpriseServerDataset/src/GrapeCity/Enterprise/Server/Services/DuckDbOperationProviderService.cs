@@ -282,13 +282,13 @@ namespace Grapecity.Enterprise.Server.Services
         public class MemoryDbProvider : IMemoryDbProvider
         {
             /// <summary>
-            /// Defaults apply only when the settings are not supplied; the proxy address must not
-            /// end in "/" because paths are joined with "/".
+            /// The address default applies only when the setting is not supplied; the proxy address
+            /// must not end in "/" because paths are joined with "/". The credential comes from the
+            /// settings (MemoryDBService:Auth) alone; without them none is sent.
             /// </summary>
             public string MemoryDbProxyUri { get; set; } = "http://localhost:42008".TrimEnd('/');
 
             public AuthenticationHeaderValue AuthenticationHeaderValue { get; set; }
-                = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("MEMORY_DB_USER:MEMORY_DB_PASSWORD")));
         }
 
     }
