@@ -381,11 +381,11 @@ namespace Fennetix.Data.Common.Network
 
             public override object ExecuteScalar()
             {
-                // The reader is disposed after the first column of the first row is taken.
+                // The reader is disposed after the first column of the first row is taken; an
+                // empty result returns null.
                 using (var reader = ExecuteDbDataReader(CommandBehavior.Default))
                 {
-                    reader.Read();
-                    return reader[0];
+                    return reader.Read() ? reader[0] : null;
                 }
             }
 

@@ -118,6 +118,9 @@ namespace FileProviders.Tests
             command.CommandText = "SELECT COUNT(*) FROM DefaultTable";
 
             Assert.Equal(5L, Convert.ToInt64(command.ExecuteScalar()));
+            // A query that matches no row gives no value.
+            command.CommandText = "SELECT name FROM DefaultTable WHERE qty > 100";
+            Assert.Null(command.ExecuteScalar());
         }
 
         private const string Xml = "<stock><item sku=\"b1\"><name>bolt</name><qty>10</qty></item>"
