@@ -338,7 +338,8 @@ namespace Fennetix.Data.Common.Network
             protected override DbConnection DbConnection
             {
                 get => _connection;
-                set => DbConnection = value;
+                // The command stays on the connection that created it; assignments are ignored.
+                set { }
             }
 
             public override void Cancel()
@@ -380,11 +381,11 @@ namespace Fennetix.Data.Common.Network
 
             public override object ExecuteScalar()
             {
-                // The reader is disposed after the first column of the first row is taken.
+                // The reader is disposed after the first column of the first row is taken; an
+                // empty result returns null.
                 using (var reader = ExecuteDbDataReader(CommandBehavior.Default))
                 {
-                    reader.Read();
-                    return reader[0];
+                    return reader.Read() ? reader[0] : null;
                 }
             }
 
