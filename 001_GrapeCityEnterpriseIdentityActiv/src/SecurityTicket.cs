@@ -1,3 +1,4 @@
+using System.Security.Cryptography;
 using System.Text;
 
 namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider
@@ -5,6 +6,9 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider
     internal sealed class SecurityTicket
     {
         private const bool CacheUserData = true;
+
+        // Signs the tickets this process issues; a ticket made elsewhere fails to parse.
+        private static readonly byte[] TicketKey = RandomNumberGenerator.GetBytes(32);
 
         private readonly string _userName;
         private readonly UserData _userData;
@@ -35,11 +39,11 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider
 
         private static string CreateInternal(string username, string userDataString)
         {
-            // Format: <user name>|<user data>
+            // Format: <user name>|<user data>, followed by its HMAC-SHA256
             string data = username + "|" + userDataString;
 
             byte[] rgbHashedData = Encoding.UTF8.GetBytes(data);
-            return Convert.ToBase64String(rgbHashedData);
+            return Convert.ToBase64String(rgbHashedData.Concat(HMACSHA256.HashData(TicketKey, rgbHashedData)).ToArray());
         }
 
         public static SecurityTicket Parse(string s)
@@ -50,6 +54,9 @@ namespace GrapeCity.Enterprise.Identity.ActiveDirectorySecurityProvider
             try
             {
                 byte[] rgbData = Convert.FromBase64String(s);
+                if (rgbData.Length < 32 || !CryptographicOperations.FixedTimeEquals(rgbData[^32..], HMACSHA256.HashData(TicketKey, rgbData[..^32])))
+                    return null;
+                rgbData = rgbData[..^32];
                 string data = Encoding.UTF8.GetString(rgbData);
                 int index = data.IndexOf('|');
                 if (index < 1)

@@ -74,6 +74,19 @@ public class LdapSecurityProviderTests
     }
 
     [Fact]
+    public async Task TicketTheProviderDidNotIssue_IsRefused()
+    {
+        var provider = await CreateAsync();
+
+        // The "user|data" text of a ticket, base64 encoded, but not made by the provider.
+        var ticket = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("alice|"));
+
+        Assert.False(await provider.ValidateTokenAsync(ticket));
+        Assert.Empty(await provider.GetUserRolesAsync(ticket));
+        Assert.Null(await provider.GetUserDescriptorAsync(ticket));
+    }
+
+    [Fact]
     public async Task ServerLoadsTheProvider_DirectoryUserGetsATokenWithRolesAndMail_WrongPasswordIsRefused()
     {
         await using var server = await Server.Tests.ServerProcess.StartAsync();
