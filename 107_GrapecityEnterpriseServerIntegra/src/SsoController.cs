@@ -95,7 +95,8 @@ namespace Grapecity.Enterprise.Server.Integration
                 {
                     loginid = "guest";
                 }
-                if (string.IsNullOrWhiteSpace(password))
+                // The server's secret stands in only for the guest's password, never for a user the caller names.
+                if (string.IsNullOrWhiteSpace(password) && loginid == "guest")
                 {
                     string filePath = @"..\sso.config";
                     if (!System.IO.File.Exists(filePath))

@@ -56,6 +56,34 @@ namespace Server.Tests
         }
 
         [Fact]
+        public async Task SsoPluginTakesTheServersSecretAsThePasswordOfTheGuestOnly()
+        {
+            await using var server = await ServerProcess.StartAsync();
+            using var admin = await server.AdminClientAsync();
+            // The secret in sso.config is guest's password, and bob happens to have the same one.
+            foreach (var name in new[] { "guest", "bob" })
+                (await admin.PostAsync("/api/v1/users", ApiAreaFixture.JsonContent(new { username = name, email = name + "@example.com", password = "secret123" }))).EnsureSuccessStatusCode();
+            var config = System.IO.Path.Combine(server.Process.StartInfo.WorkingDirectory, @"..\sso.config");
+            System.IO.File.WriteAllText(config, "SecretKey=secret123\n");
+            try
+            {
+                using var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri(server.Url) };
+                string TokenOf(HttpResponseMessage response) => response.StatusCode == HttpStatusCode.Redirect
+                    && QueryHelpers.ParseQuery(new Uri(client.BaseAddress, response.Headers.Location).Query).TryGetValue("token", out var token) ? token.ToString() : "";
+
+                // A request that names no user signs in as guest with the secret.
+                Assert.NotEmpty(TokenOf(await client.PostAsync("/api/integration/sso?type=dashboards&docid=d1", new FormUrlEncodedContent(new Dictionary<string, string>()))));
+                // A request that names bob without his password gets no token.
+                Assert.Empty(TokenOf(await client.PostAsync("/api/integration/sso?type=dashboards&docid=d1",
+                    new FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = "bob" }))));
+            }
+            finally
+            {
+                System.IO.File.Delete(config);
+            }
+        }
+
+        [Fact]
         public void PortalDefaultsFillOnlyMissingSettingsAndConfigureGetsItsServices()
         {
             var repository = new PluginRepository { new PluginInfo(new PortalPlugin("EN")) };
