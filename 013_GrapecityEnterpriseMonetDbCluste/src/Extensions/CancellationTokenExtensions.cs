@@ -28,7 +28,7 @@ namespace Grapecity.Enterprise.MonetDb.Cluster.Common.Extensions
             }
             else
             {
-                tcs.TrySetResult(null);
+                // A token that can never be cancelled gives a task that never completes.
             }
 
             return tcs.Task;
