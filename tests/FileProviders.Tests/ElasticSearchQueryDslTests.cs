@@ -53,6 +53,23 @@ namespace FileProviders.Tests
         }
 
         [Fact]
+        public void CommandGivenItsConnectionLaterOrMadeBeforeOpenReturnsTheHits()
+        {
+            const string dsl = "{\"query\":{\"bool\":{\"must\":[{\"range\":{\"price\":{\"gt\":1}}}]}},\"size\":10}";
+            using var connection = new GcElasticSearchConnection($"hostname=127.0.0.1;port={new Uri(_server.BaseUrl).Port}");
+            using var early = connection.CreateCommand();
+            connection.Open();
+            using var later = new GcElasticSearchCommand { Connection = connection };
+            foreach (var command in new System.Data.Common.DbCommand[] { later, early })
+            {
+                command.CommandText = dsl;
+                using var reader = command.ExecuteReader();
+                Assert.True(reader.Read());
+                Assert.Equal("bolt", reader[Enumerable.Range(0, reader.FieldCount).Select(reader.GetName).ToList().IndexOf("name")]);
+            }
+        }
+
+        [Fact]
         public void DecimalParameterGoesOutWithAPointUnderACommaCulture()
         {
             var culture = CultureInfo.CurrentCulture;

@@ -26,7 +26,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
         private int _commandTimeoutInSeconds;
         private readonly DbParameterCollection _dbParameterCollection = new GCDbParameterCollection();
 
-        private readonly ElasticClient _esClient;
+        private ElasticClient _esClient;
 
         private string _commandText = string.Empty;
         private const string PARAMETER_PATTERN = @"@[a-zA-Z_]\w{0,31}";
@@ -188,6 +188,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
             // Every parameter is cast to GCDbParameter, so any other DbParameter type in the
             // collection throws here.
             var text = BuildNativeQueryString(_commandText, Parameters?.Cast<GCDbParameter>());
+            // The client of the connection as it is now, so a command given its connection later
+            // or made before Open has one.
+            _esClient = _parentConnection?.EsClient ?? _esClient;
             var request = ParseQuery(text);
             var response = SendRequest(_esClient, request);
             ValidateDetectorResponse(response);

@@ -18,6 +18,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
         private ConnectionSettings _esClientSettings = null;
         private ElasticClient _esClient;
 
+        internal ElasticClient EsClient => _esClient;
+
         public ElasticSearchDSLConnection()
         {
         }
@@ -144,8 +146,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Native.ElasticSearchDSL.Internal
         }
         protected override DbCommand CreateDbCommand()
         {
-            // The client is captured when the command is made, so a command created before Open
-            // holds a null client.
+            // The command takes the connection's client again when it runs, so a command created
+            // before Open works once the connection is open.
             return new ElasticSearchDSLCommand(this, _esClient);
         }
 
