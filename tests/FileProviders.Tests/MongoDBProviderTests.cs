@@ -41,5 +41,27 @@ namespace FileProviders.Tests
             Assert.Equal("{ \"name\" : 1 }", pipeline[2]["$sort"].ToString());
             Assert.Equal(100, command["cursor"]["batchSize"].AsInt32);
         }
+
+        [Fact]
+        public void LeftJoinLooksUpTheJoinedCollection()
+        {
+            var columns = new DataTable("Columns");
+            columns.Columns.Add("ColumnName", typeof(string));
+            columns.Columns.Add("TableName", typeof(string));
+            columns.Columns.Add("DataType", typeof(Type));
+            columns.Columns.Add("Path", typeof(string));
+            columns.Columns.Add("IsSubTable", typeof(bool));
+            columns.Rows.Add("code", "cities", typeof(string), "", false);
+            columns.Rows.Add("country", "cities", typeof(string), "", false);
+            var cities = new MongoDBTableInfo { TableName = "cities", IsSubTable = false, ParentTableName = null, TablePath = null, Columns = columns.Select() };
+            var converter = new MongoDBCommandConverter(new System.Collections.Generic.Dictionary<string, MongoDBTableInfo> { ["orders"] = Orders(), ["cities"] = cities }, null);
+
+            var command = converter.SQLToMongoDBCommand("SELECT orders.qty, cities.country FROM orders LEFT JOIN cities ON orders.name = cities.code").Single();
+
+            Assert.Equal("orders", command["aggregate"].AsString);
+            var pipeline = command["pipeline"].AsBsonArray.Select(s => s.AsBsonDocument).ToList();
+            Assert.Equal("{ \"localField\" : \"name\", \"from\" : \"cities\", \"foreignField\" : \"code\", \"as\" : \"cities\" }", pipeline[0]["$lookup"].ToString());
+            Assert.Equal("{ \"country\" : \"$cities.country\" }", pipeline[2]["$addFields"].ToString());
+        }
     }
 }

@@ -565,9 +565,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                 // Right, Inner and Left joins drive the aggregation from the statement's main
                 // table. Other join types drive it from the joined table.
                 var localTable = joinTable.JoinType == JoinType.Right || joinTable.JoinType == JoinType.Inner || joinTable.JoinType == JoinType.Left ? statement.TableOrSubquery : joinTable.Table;
-                // Right, Inner and FullOuter joins look up the joined table. Other join types look
-                // up the main table.
-                var foreignTable = joinTable.JoinType == JoinType.Right || joinTable.JoinType == JoinType.Inner || joinTable.JoinType == JoinType.FullOuter ? joinTable.Table : statement.TableOrSubquery;
+                // Right, Inner and Left joins look up the joined table. Other join types look up
+                // the main table.
+                var foreignTable = joinTable.JoinType == JoinType.Right || joinTable.JoinType == JoinType.Inner || joinTable.JoinType == JoinType.Left ? joinTable.Table : statement.TableOrSubquery;
                 aggregationTable = localTable.Name;
                 // The $lookup output array is named after the foreign table's alias, or after its
                 // name when there is no alias. The $unwind and $addFields stages below refer to
