@@ -9,15 +9,16 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
         /// <summary>
         /// 将T类型的集合转换为具有MaxParamCount个类型的数组的集合，
         /// 只为复合主键和缺省查询条件服务，
-        /// 生成的代码需要在调用该方法前赋值mapKeys为lambda表达式数组，
-        /// 在生成的代码中已经设置mapKeys的MaxParamCount数目的值。
+        /// 生成的代码需要在调用该方法时传入keys（lambda表达式数组），
+        /// 在生成的代码中已经设置keys的MaxParamCount数目的值。
         /// </summary>
         /// <typeparam name="Tin">一个rows行</typeparam>
         /// <param name="rows">要匹配条件的所有行</param>
-        public static object[][] ToObjectArray<Tin>(List<Tin> rows)
+        /// <param name="keys">每列一个取值lambda，顺序即列序</param>
+        public static object[][] ToObjectArray<Tin>(List<Tin> rows, IEnumerable<Func<Tin, object>> keys)
         {
             // 根据每个mapKeys得到一个object，由object[]组成的object[]来返回
-            var mapKeys = new List<Func<Tin, object>>();
+            var mapKeys = new List<Func<Tin, object>>(keys);
 
             // Each call builds one new array of exactly 758 slots, where slot i holds mapKeys[i]
             // applied to the row, so a slot's position is the key's index. The length is fixed by
