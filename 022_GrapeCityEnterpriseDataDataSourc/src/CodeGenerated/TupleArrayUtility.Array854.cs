@@ -13,14 +13,14 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
         /// record 2 is at 2 * 854 + 5 = 1713. A null src makes Select throw ArgumentNullException.
         /// An empty src gives an empty array and never touches the selectors.
         /// </summary>
-        public static object[] AsObjectArray<Tin>(this IEnumerable<Tin> src)
+        public static object[] AsObjectArray<Tin>(this IEnumerable<Tin> src, IEnumerable<Func<Tin, object>> selectors)
         {
             // Position in this list is the output column, so act[k] fills slot k of every record's
             // block. The body reads only indices 0 through 853, so the list must hold at least 854
             // entries by the time the first record is read. Any entries past 853 are never used.
             // Each selector returns dynamic, and the result is stored as object, so value-type
-            // results end up boxed in the returned array.
-            var act = new List<Func<Tin, dynamic>>();
+            // results end up boxed in the returned array. The selectors are copied once, here.
+            var act = new List<Func<Tin, dynamic>>(selectors);
             // Select is lazy, but the ToArray at the end forces the whole pipeline before the
             // method returns. As a result, src is enumerated exactly once, here, and every
             // selector has run on every record before the caller sees the result. An exception
