@@ -16,7 +16,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
         /// getter per column in list order. This overload is chosen only through its explicit type
         /// argument list. The fs parameter mentions only Tin, so C# cannot infer any of the Tout
         /// type arguments from the call. Callers must therefore name every type argument, Tin and
-        /// Tout1 through Tout985, and the count they write picks this overload among any others of
+        /// Tout1 through Tout986, and the count they write picks this overload among any others of
         /// the same name. The body reads only fs. It never converts or checks a column value
         /// against the matching Tout type, so each getter must already produce the value wanted in
         /// its slot. The list is checked when this method is called; the returned function may then
@@ -120,7 +120,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
             ,Tout951,Tout952,Tout953,Tout954,Tout955,Tout956,Tout957,Tout958,Tout959,Tout960
             ,Tout961,Tout962,Tout963,Tout964,Tout965,Tout966,Tout967,Tout968,Tout969,Tout970
             ,Tout971,Tout972,Tout973,Tout974,Tout975,Tout976,Tout977,Tout978,Tout979,Tout980
-            ,Tout981,Tout982,Tout983,Tout984,Tout985>(List<Func<Tin, object>> fs)
+            ,Tout981,Tout982,Tout983,Tout984,Tout985,Tout986>(List<Func<Tin, object>> fs)
         {
             // The checks run once, when the row reader is built, not each time a row is read. The
             // null test has to come before the count test: reading Count on a null list would
