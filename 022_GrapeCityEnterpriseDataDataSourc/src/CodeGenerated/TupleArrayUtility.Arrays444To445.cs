@@ -11,7 +11,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
             return fieldFuncList.Count switch
             {
                 0 => new() { r => Array.Empty<object>() },
-                <= 444 => new()
+                not 445 => new()
                 {
                     r =>
                     {
@@ -23,7 +23,7 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
                         return values;
                     },
                 },
-                > 444 => new()
+                445 => new()
                 {
                     r => new object[444]
                     {
