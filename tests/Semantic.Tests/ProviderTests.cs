@@ -76,6 +76,18 @@ public class ProviderTests
         Assert.Equal(parameter, string.Format(syntax.ParameterReferenceFormat, "p"));
     }
 
+    /// <summary>
+    /// Oracle holds an empty string as NULL, so "not equal to the empty text" keeps NULL values
+    /// out rather than matching every row.
+    /// </summary>
+    [Fact]
+    public void OracleNotEqualToEmptyTextLeavesOutNullValues()
+    {
+        var formatter = DataProviderRegistry.GetFactory("ORACLE").CreateSyntaxProvider().FunctionFormatter;
+
+        Assert.Equal("(((LENGTH(\"Name\")) <> 0) OR (\"Name\" <> N''))", formatter.FormatNotEqualTo("\"Name\"", "N''"));
+    }
+
     private static void Execute(System.Data.Common.DbConnection connection, string sql)
     {
         using (connection)

@@ -276,13 +276,11 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.Oracle
 		{
 			if (rightExpression.Equals("N''", StringComparison.InvariantCultureIgnoreCase))
 			{
-				// IS NULL is added so that values Oracle holds as NULL still count as not equal to
-				// the empty literal.
+				// Oracle holds an empty string as NULL, so NULL values are the empty ones and stay
+				// out; only values of non-zero LENGTH count as not equal to the empty literal.
 				return FormatOr(
-					FormatOr(
-						base.FormatNotEqualTo(FormatLength(leftExpression), "0"),
-						base.FormatNotEqualTo(leftExpression, rightExpression)),
-					string.Format("{0} IS NULL", leftExpression));
+					base.FormatNotEqualTo(FormatLength(leftExpression), "0"),
+					base.FormatNotEqualTo(leftExpression, rightExpression));
 			}
 			return base.FormatNotEqualTo(leftExpression, rightExpression);
 		}
