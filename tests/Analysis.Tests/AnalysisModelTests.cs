@@ -121,6 +121,21 @@ namespace Analysis.Tests
         }
 
         [Fact]
+        public void Serialize_ReferencedSourceWithoutVersion_RoundTripsWithNullVersion()
+        {
+            var model = ModelBuilderFactory.GetModelBuilder()
+                .UseReferencedDatasource(new TestReferencedDataSource { DocumentId = "doc1" })
+                .AddEntity("customers", e => e.SetBinding("\"public\".\"customers\"", EntityBindingType.Native)
+                    .AddAttribute("id", a => a.SetBinding("\"id\"", AttributeBindingType.Native).SetDataType(AttributeLogicalDataType.Numeric).SetCLRDataType("System.Int32").IsUnique(true)))
+                .Build();
+
+            var copy = (IReferencedDatasource)DataAnalysisModelSerializer.Deserialize(DataAnalysisModelSerializer.Serialize(model)).DataSource;
+
+            Assert.Equal("doc1", copy.DocumentId);
+            Assert.Null(copy.DocumentVersion);
+        }
+
+        [Fact]
         public void ModelContext_JoinsOrdersToCustomers_AndSecurityFilterGetsTypedParameters()
         {
             var model = MapModel();
@@ -331,6 +346,12 @@ namespace Analysis.Tests
             public string Provider { get; set; }
             public string DatabaseVersion { get; set; }
             public string ConnectionString { get; set; }
+        }
+
+        private sealed class TestReferencedDataSource : IReferencedDatasource
+        {
+            public string DocumentId { get; set; }
+            public int? DocumentVersion { get; set; }
         }
 
         private sealed class TestDataSource : IDataSource

@@ -278,7 +278,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Serialization
                     return new ReferencedDataSource
                     {
                         DocumentId = deferenced.Value<string>(),
-                        DocumentVersion = sds["DocumentVersion"]?.Value<int>()
+                        DocumentVersion = sds["DocumentVersion"]?.Value<int?>()
                     };
                 }
                 else if (sds["ConnectionString"] is { } _)
