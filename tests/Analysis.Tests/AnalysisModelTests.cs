@@ -264,6 +264,27 @@ namespace Analysis.Tests
         }
 
         [Fact]
+        public void QueryTable_SubstringOfWindowValue_Compiles_AndNullTextFails()
+        {
+            var model = MapModel();
+            var context = new AnalysisModelContext(model, ModelHelper.CreatePathFinder(model.Model));
+            var region = new ExpressionItem("customers.region", ExpressionType.Attribute);
+            ExpressionItem Substring(ExpressionItem text) => new ExpressionItem("Substring", ExpressionType.Function, text, new ExpressionItem(1, ExpressionType.Constant), new ExpressionItem(2, ExpressionType.Constant));
+            var table = new AttributeQueryTable("customers");
+            table.AddColumn(new AttributeColumn("customers.id", "id"));
+            table.AddColumn(new CalculatedColumn(Substring(new ExpressionItem("Over", ExpressionType.Function,
+                new ExpressionItem("FirstValue", ExpressionType.Function, region), new ExpressionItem("PartitionBy", ExpressionType.Function, region))), null, "head"));
+
+            var result = new QueryModelActuator(context).BuildQueryModel(table);
+
+            Assert.Equal(new[] { (1, "No"), (2, "So"), (3, "No") }, Query(result.Query).Select(r => (Convert.ToInt32(r[0]), (string)r[1])).OrderBy(r => r.Item1));
+
+            table = new AttributeQueryTable("customers");
+            table.AddColumn(new CalculatedColumn(Substring(ExpressionItem.Null), null, "head"));
+            Assert.Throws<CompilationException>(() => new QueryModelActuator(context).BuildQueryModel(table));
+        }
+
+        [Fact]
         public void DaxQuery_OverModel_BuildsSqlThatRunsOnPostgres_AndUnknownTableFails()
         {
             var model = MapModel();

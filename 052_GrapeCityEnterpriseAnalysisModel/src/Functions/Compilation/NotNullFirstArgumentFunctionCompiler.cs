@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GrapeCity.Enterprise.Analysis.Modeling.Query.Data.Abstractions;
 using GrapeCity.Enterprise.Analysis.Modeling.Query.Definition;
 
 namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
@@ -22,9 +23,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Compilation
             IList<ExpressionError> compilationErrorList)
         {
             base.CheckArguments(arguments, agrumentCompilationResults, compilationErrorList);
-            // The first argument's type must equal the descriptor's type exactly. A Null literal
-            // or a different numeric type is reported on the first argument.
-            if (agrumentCompilationResults[0].DataType != ArgumentDescriptors[0].DataType)
+            // Only a Null first argument is reported here; any other type was checked by the base.
+            if (agrumentCompilationResults[0].DataType == DataType.Null)
             {
                 compilationErrorList.Add(new ExpressionError(
                     ErrorLevel.Error, arguments[0], ErrorMessages.ArgumentTypesDiffers));
