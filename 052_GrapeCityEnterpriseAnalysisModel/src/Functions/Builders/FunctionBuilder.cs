@@ -95,14 +95,15 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.Functions.Builders
 
         /// <summary>
         /// Changes the given descriptor in place and returns the same instance. The literal text
-        /// "NULL" is left alone, and so is a non-nullable argument, and a condition: a NULL
-        /// condition is false in CASE WHEN and WHERE on every database.
+        /// "NULL" is left alone, and so is a non-nullable argument, a type with no default value,
+        /// and a condition: a NULL condition is false in CASE WHEN and WHERE on every database.
         /// </summary>
         internal static SqlExpressionDescriptor WrapNullable(SqlExpressionDescriptor argument)
         {
-            if (argument.IsNullable && argument.SqlExpression != "NULL" && argument.ExpressionReturnType != DataType.Boolean)
+            var defaultValue = DefaultValue(argument.ExpressionReturnType);
+            if (argument.IsNullable && argument.SqlExpression != "NULL" && argument.ExpressionReturnType != DataType.Boolean && defaultValue.Length > 0)
             {
-                argument.SqlExpression = $"(COALESCE({argument.SqlExpression}, {DefaultValue(argument.ExpressionReturnType)}))";
+                argument.SqlExpression = $"(COALESCE({argument.SqlExpression}, {defaultValue}))";
             }
             return argument;
         }
