@@ -71,6 +71,19 @@ namespace Analysis.Tests
         }
 
         [Fact]
+        public void DaxVariable_OnlyEntryInList_IsExpanded()
+        {
+            var attributes = new List<CustomAttribute>
+            {
+                new CustomAttribute { Type = CustomAttributeTypeEnum.VAR, TableName = "Orders", ColumnId = "Net", Definition = "SUM('Orders'[Amount])" },
+            };
+
+            var expression = DaxParser.ParseExpression("'Orders'[Net] * 2", true, attributes);
+
+            Assert.Equal("SUM", expression.Arguments[0].Value);
+        }
+
+        [Fact]
         public void DqlJoins_EnumeratedTwice_AreKept()
         {
             var statement = QueryParser.ParseQuery("FROM [orders] SELECT [orders].[region] JOIN orders -> customers LEFT").Single();

@@ -517,9 +517,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DAX
 
     private DaxExpressionItem GetInnerVariableDaxExpressionItem(string tableName, string columnName)
     {
-      // Custom variables are looked up only when the list holds more than one entry; with null,
-      // empty or a single entry nothing is expanded and the caller builds a plain item.
-      if (_customAttributes?.Count > 1)
+      // Custom variables are looked up only when the list holds an entry; with null or empty
+      // nothing is expanded and the caller builds a plain item.
+      if (_customAttributes?.Count > 0)
       {
         // Matches on the normalized "'Table'[Column]" form, case-insensitively, so quoting and
         // reserved characters in the reference do not matter. Only entries of type VAR are
