@@ -35,6 +35,22 @@ public class DateAndSchemaChangeTests
         Assert.Equal(new DateTime(2021, 3, 4), new DateTime(BitConverter.ToInt16(written, 2), written[1], written[0]));
     }
 
+    [Fact]
+    public void A_null_row_id_takes_the_width_of_a_row_id()
+    {
+        using var bytes = new MemoryStream();
+        using (var writer = new BinaryWriter(bytes, System.Text.Encoding.UTF8, leaveOpen: true))
+        {
+            var rowIds = new RowIdWriter();
+            rowIds.Write(writer, DBNull.Value);
+            rowIds.Write(writer, 7L);
+        }
+        var written = bytes.ToArray();
+        Assert.Equal(16, written.Length);
+        Assert.Equal(long.MinValue, BitConverter.ToInt64(written, 0));
+        Assert.Equal(7L, BitConverter.ToInt64(written, 8));
+    }
+
     /// <summary>A cluster whose every schema change meets a concurrency conflict.</summary>
     public class ConflictingCluster : DispatchProxy
     {

@@ -8,14 +8,14 @@ namespace GrapeCity.Enterprise.CotManager.Internal.Writers
     /// </summary>
     internal class RowIdWriter : IColumnWriter
     {
-        private const byte VALUE_NULL = 128;
+        private const long VALUE_NULL = long.MinValue;
 
         public void Write(BinaryWriter binaryWriter, object value)
         {
             if (value == null || value == System.DBNull.Value)
             {
-                // A null writes only the single byte 128, not 8 bytes, so it does not take the
-                // width of a normal row id.
+                // A null is written as long.MinValue, MonetDB's bigint null, in the same 8 bytes
+                // as a normal row id.
                 binaryWriter.Write(VALUE_NULL);
             }
             else if (value is long xxx)
