@@ -4,6 +4,7 @@ using System.Linq;
 using GrapeCity.Enterprise.Data.Abstraction;
 using GrapeCity.Enterprise.Data.DataExtraction.Abstraction;
 using GrapeCity.Enterprise.Data.DatasetManager;
+using GrapeCity.Enterprise.Data.DatasetManager.IncrementalUpdate.Service;
 using GrapeCity.Enterprise.Data.DataSource.ProviderManager;
 using Npgsql;
 using Xunit;
@@ -117,6 +118,24 @@ namespace DataExtraction.Tests
 
                 Assert.Throws<ArgumentException>(() => manager.QueryData(Query(null), null));
             });
+        }
+
+        /// <summary>
+        /// Rows read for an incremental update fold each row's context value into the offset, with
+        /// a value type that differs from the accumulated one.
+        /// </summary>
+        [Fact]
+        public void Rows_read_for_an_incremental_update_fold_their_context_value()
+        {
+            var provider = GenericContextValueProviderFactory.Create<int, long>(b => b
+                .SetValueExtractor(row => (int)row[0])
+                .SetAccumulator((sum, value) => sum + value));
+            var converter = new EnumerableConverter(new List<object[]> { new object[] { 3, "a" }, new object[] { 4, null } }, provider, 2);
+
+            Assert.Equal(2, converter.Cast<object[]>().Count());
+            Assert.Equal(2, converter.GetCount());
+            Assert.Equal(7L, converter.GetContexOffset());
+            Assert.Equal(new[] { false, true }, converter.GetColumnNullValueStatistics());
         }
     }
 }

@@ -37,21 +37,13 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.IncrementalUpdate.Service
 		{
 			if (_shouldComputeCriteria)
 			{
-				// Before the first MoveNext, Current is null, so the first fold pairs null with
-				// the first row's value; Accumulate must accept a null previous value.
-				var lastRowValue =
-					Rows.Current != null && Rows.Current.Length != 0
-						? Provider.GetValue(Rows.Current)
-						: null;
 				if (Rows.MoveNext())
 				{
 					Count += 1;
 					var crtRowValue = Provider.GetValue(Rows.Current);
-					// ContextOffset starts null, so the outer fold must also accept a null
-					// accumulated value on the first row.
-					ContextOffset =
-						Provider.Accumulate(
-							ContextOffset, Provider.Accumulate(lastRowValue, crtRowValue));
+					// ContextOffset starts null, so the fold must accept a null accumulated value
+					// on the first row.
+					ContextOffset = Provider.Accumulate(ContextOffset, crtRowValue);
 					for (var i = 0; i < _fieldCount; i++)
 					{
 						// A DBNull cell always sets the flag; a plain null sets it only while the

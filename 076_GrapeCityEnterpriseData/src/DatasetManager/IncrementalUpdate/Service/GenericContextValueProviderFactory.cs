@@ -17,10 +17,11 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.IncrementalUpdate.Service
 
 			/// <summary>
 			/// The untyped arguments are cast to the builder's type parameters; values of any other
-			/// type throw InvalidCastException, while null passes only for reference or nullable
-			/// types.
+			/// type throw InvalidCastException. A null previous value (nothing accumulated yet)
+			/// becomes default(TAccumulated); a null current value passes only for reference or
+			/// nullable types.
 			/// </summary>
-			public object Accumulate(object previous, object current) => Accumulator((TAccumulated)previous, (TValue)current);
+			public object Accumulate(object previous, object current) => Accumulator(previous == null ? default : (TAccumulated)previous, (TValue)current);
 
 			public object Decode(string historicValue) => Decoder(historicValue);
 
