@@ -17,9 +17,7 @@ namespace Grapecity.Enterprise.Server.Dataset
             .Description("The dataset name")
             .Resolve(context => context.Source.Name);
 
-            // Declared as a string field although it reports an indexed flag, so clients receive
-            // its string form rather than a boolean.
-            Field<StringGraphType>("indexed")
+            Field<BooleanGraphType>("indexed")
             .Description("Indicate if the dataset is indexed")
             .Resolve(context => context.Source.Indexed);
 
