@@ -240,11 +240,9 @@ namespace Grapecity.Enterprise.Server.Dataset
                                           }).ToList();
                 foreach (var item in matchedDocEnvQuery)
                 {
-                    // This read is outside the try block, so a data source whose attachment cannot
-                    // be read stops the whole migration instead of being skipped.
-                    var dataSourceDocument = session.GetAttachmentContent<Grapecity.Enterprise.Server.Storage.Document, GrapeCity.Enterprise.Data.Abstraction.DataSourceDocument>(item.DocId);
                     try
                     {
+                        var dataSourceDocument = session.GetAttachmentContent<Grapecity.Enterprise.Server.Storage.Document, GrapeCity.Enterprise.Data.Abstraction.DataSourceDocument>(item.DocId);
                         string replace = JsonWebDataSourceMigrationHelper.MigrateJsonWebDSCToMultiBaseURIsWithParameterDefinition(dataSourceDocument.ConnectionString, out var migrationSuccessful, _logger);
                         // Only successfully converted strings are saved; the schema version is
                         // bumped only in that case, so failed ones are retried on the next run.
