@@ -40,6 +40,7 @@ namespace Grapecity.Enterprise.Server.Migration
         };
         private static readonly Dictionary<Type, string> _firebirdTypeMapping = new Dictionary<Type, string>
         {
+            { typeof(string), "blob sub_type text" },
             { typeof(bool), "bit"  }
         };
 

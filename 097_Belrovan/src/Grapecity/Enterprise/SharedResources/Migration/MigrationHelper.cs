@@ -39,6 +39,7 @@ namespace Grapecity.Enterprise.SharedResources.Migration
         };
         private static readonly Dictionary<Type, string> _firebirdTypeMapping = new Dictionary<Type, string>
         {
+            { typeof(string), "blob sub_type text" },
             { typeof(bool), "bit"  }
         };
 
