@@ -114,6 +114,17 @@ public class SemanticTests : IClassFixture<ShopDatabase>
     }
 
     [Fact]
+    public void ViewGeneratedWithoutTableNamesHoldsEveryTableAndRelation()
+    {
+        var dataSource = new RelationalDataSource { Name = "Shop", Provider = "SQLITE", ConnectionString = new SqliteConnectionStringBuilder { DataSource = _db.Path, Pooling = false }.ToString() };
+
+        var view = (GrapeCity.DataModel.RelationalProvider.Definition.RelationalDataSourceView)DataSourceViewManager.GenerateDataSourceView(dataSource, null, false);
+
+        Assert.Equal(new[] { "Customers", "Orders" }, view.Tables.Select(t => t.DbTableName).OrderBy(n => n));
+        Assert.Single(view.Relations);
+    }
+
+    [Fact]
     public void ModelXmlOutsideTheModelNamespaceIsRefused()
     {
         var xml = _db.Shop.ModelXml().Replace("schemas/2008/9/semanticmodeling", "schemas/other");

@@ -57,7 +57,7 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation
 			})
 			{ Name = dataSource.Name };
 			dsv.DataSources.Add(dataSource);
-			this.RetrieveDataBaseSchema(dataSource, ResolveTableNames(names));
+			this.RetrieveDataBaseSchema(dataSource, names == null || names.Length == 0 ? null : ResolveTableNames(names));
 			this.Populate(dsv);
 			return dsv;
 		}
