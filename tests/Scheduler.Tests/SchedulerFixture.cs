@@ -145,6 +145,7 @@ public sealed class SchedulerFixture : IDisposable
     private readonly CancellationTokenSource _stop = new();
 
     public IScheduleService Schedule { get; }
+    public IConfiguration ServiceConfig { get; }
     public IQuartzScheduler Quartz { get; }
     public RecordingConsumer Consumer { get; } = new();
     public ConcurrentDictionary<string, ConcurrentQueue<(DateTime time, string taskId, string taskInfo)>> Fired { get; } = new();
@@ -158,6 +159,7 @@ public sealed class SchedulerFixture : IDisposable
             ["ScheduleConfig:Port"] = ServicePort.ToString(),
             ["ScheduleConfig:LogLevel"] = "WARNING",
         }).Build();
+        ServiceConfig = serviceConfig;
         var services = new ServiceCollection();
         services.AddSingleton<IConfiguration>(serviceConfig);
         services.AddLogging();

@@ -56,6 +56,24 @@ public class SchedulerTests
         Assert.Equal("streamed report", _fixture.Consumer.Results[result.TaskID]);
     }
 
+    [Fact]
+    public async Task Dispatcher_KeepsItsWorkers_WhenItsLimitCheckThrows()
+    {
+        var until = DateTime.Now.AddSeconds(20);
+        while ((await _fixture.Schedule.QueryOneTypeWorker("test-worker")).Length == 0 && DateTime.Now < until)
+            await Task.Delay(200);
+        var before = (await _fixture.Schedule.QueryOneTypeWorker("test-worker")).Length;
+
+        // Not a number: each check of the limit throws inside the dispatcher.
+        _fixture.ServiceConfig["server:queue:maxWorkerTasks"] = "five";
+        await Task.Delay(6000);
+        _fixture.ServiceConfig["server:queue:maxWorkerTasks"] = null;
+
+        Assert.NotEqual(0, before);
+        Assert.Equal(before, (await _fixture.Schedule.QueryOneTypeWorker("test-worker")).Length);
+        Assert.True((await ScheduleWorkerTask("again")).Succeeded);
+    }
+
     private async Task<TaskResult> ScheduleWorkerTask(string text, Grapecity.Enterprise.Scheduler.Facade.Models.TaskType type = null)
     {
         using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30));

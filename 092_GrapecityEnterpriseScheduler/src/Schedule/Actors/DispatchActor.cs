@@ -8,7 +8,6 @@ using Grapecity.Enterprise.Scheduler.Common.Messages.Internals.Proxy;
 using Grapecity.Enterprise.Scheduler.Facade.Models;
 using Grapecity.Enterprise.Scheduler.Facade.Models.Schedule;
 using Microsoft.Extensions.Configuration;
-using Serilog;
 using System.Collections.Immutable;
 using static Akka.Cluster.ClusterEvent;
 using ClusterMember = Akka.Cluster.Member;
@@ -96,12 +95,7 @@ internal class DispatchActor : ReceiveActor, IWithUnboundedStash
     }
 
     public static Props Props(IConfiguration configuration, string useRole, bool checkConfig)
-        => Akka.Actor.Props.Create(() => new DispatchActor(configuration, useRole, checkConfig)).WithSupervisorStrategy(new OneForOneStrategy(ex =>
-        {
-            // Resume keeps the actor's state, so the stash and task counts survive a failure.
-            Log.Logger?.Warning(ex, "DispatchActor stopped unexpectedly, will be resumed");
-            return Directive.Resume;
-        }));
+        => Akka.Actor.Props.Create(() => new DispatchActor(configuration, useRole, checkConfig));
 
     protected override void PreStart()
     {

@@ -179,6 +179,21 @@ namespace Grapecity.Enterprise.Scheduler.Schedule.Actors
             PostStop();
         }
 
+        /// <summary>
+        /// A failing dispatcher is resumed: resume keeps the actor's state, so the stash and task
+        /// counts survive a failure. Sender is the failing child here; other children keep the
+        /// default handling.
+        /// </summary>
+        protected override SupervisorStrategy SupervisorStrategy() => new OneForOneStrategy(ex =>
+        {
+            if (!Sender.Path.Name.EndsWith("-dispatcher"))
+            {
+                return Akka.Actor.SupervisorStrategy.DefaultDecider.Decide(ex);
+            }
+            _logger.Warning(ex, "DispatchActor stopped unexpectedly, will be resumed");
+            return Directive.Resume;
+        });
+
         private IActorRef GetOrAddActorRef(string name, Props props, out bool createNew)
         {
             // Context.Child returns Nobody when no child has that name. That is the only case in
