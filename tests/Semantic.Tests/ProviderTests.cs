@@ -88,6 +88,17 @@ public class ProviderTests
         Assert.Equal("(((LENGTH(\"Name\")) <> 0) OR (\"Name\" <> N''))", formatter.FormatNotEqualTo("\"Name\"", "N''"));
     }
 
+    /// <summary>
+    /// Oracle holds an empty string as NULL, so "equal to the empty text" matches NULL values.
+    /// </summary>
+    [Fact]
+    public void OracleEqualToEmptyTextMatchesNullValues()
+    {
+        var formatter = DataProviderRegistry.GetFactory("ORACLE").CreateSyntaxProvider().FunctionFormatter;
+
+        Assert.Equal("((((LENGTH(\"Name\")) = 0) OR (\"Name\" = N'')) OR \"Name\" IS NULL)", formatter.FormatEqualTo("\"Name\"", "N''"));
+    }
+
     private static void Execute(System.Data.Common.DbConnection connection, string sql)
     {
         using (connection)

@@ -262,12 +262,14 @@ namespace GrapeCity.Enterprise.AnalysisModel.ProviderInfo.Oracle
 		public override string FormatEqualTo(string leftExpression, string rightExpression)
 		{
 			// Oracle stores an empty string as NULL, and LENGTH of NULL is NULL. Comparing with
-			// N'' therefore also tests LENGTH = 0.
+			// N'' therefore also tests IS NULL, which is what the empty values are held as.
 			if (rightExpression.Equals("N''", StringComparison.InvariantCultureIgnoreCase))
 			{
 				return FormatOr(
-					base.FormatEqualTo(FormatLength(leftExpression), "0"),
-					base.FormatEqualTo(leftExpression, rightExpression));
+					FormatOr(
+						base.FormatEqualTo(FormatLength(leftExpression), "0"),
+						base.FormatEqualTo(leftExpression, rightExpression)),
+					string.Format("{0} IS NULL", leftExpression));
 			}
 			return base.FormatEqualTo(leftExpression, rightExpression);
 		}
