@@ -69,6 +69,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.DaxEngine
 
                 case DaxExpressionType.FunctionName:
                 case DaxExpressionType.Operator:
+                case DaxExpressionType.UnaryOperator:
                 case DaxExpressionType.DaxFunction:
                     return BuildFunction(buildContext, expr, bFilter);
 

@@ -167,6 +167,14 @@ namespace Analysis.Tests
                 Query(result.Query).Select(r => (Convert.ToDecimal(r[0]), Convert.ToDecimal(r[1]))).OrderBy(r => r.Item1));
         }
 
+        [Fact]
+        public void DaxQuery_UnaryMinusAndNegation_Build()
+        {
+            var table = new GcDaxEngine(_context).Build(DaxParser.ParseQueryStatement("EVALUATE FILTER('sales', -'sales'[amount] < -5 && !('sales'[amount] > 9))"));
+            var result = new QueryModelActuator(_context).BuildQueryModel(table);
+            Assert.Equal(new[] { 3m, 4m }, Query(result.Query).Select(r => Convert.ToDecimal(r[0])).OrderBy(id => id));
+        }
+
         private sealed class EmbeddedDataSource : IEmbeddedDataSource
         {
             public string Provider { get; set; }
