@@ -2,6 +2,10 @@ using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
 using GrapeCity.Enterprise.Data.DataSource.MonetDB;
 using Grapecity.Enterprise.MonetDb.Cluster.Client.Exceptions;
 using Grapecity.Enterprise.MonetDb.Cluster.Client.Model;
+using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
+using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Context;
+using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Models;
+using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Process;
 
 namespace MonetDbCluster.Tests;
 
@@ -101,5 +105,31 @@ public class ClusterTests : IClassFixture<ClusterFixture>
         {
             File.Delete(file);
         }
+    }
+
+    [Fact]
+    public void CacheLoadResults_ReadFailureOfEveryEntity_NoneOnSuccess()
+    {
+        var (loaded, failed) = (new CacheEntity("loaded"), new CacheEntity("failed"));
+        using var context = GetDataContext.CreateInstance(1, new IEntity[] { loaded, failed }, null);
+        var error = new InvalidOperationException("copy failed");
+        context.AddSuccessResult(loaded, 3, RefreshPolicy.FullRefresh);
+        context.AddFailResult(failed, error, typeof(ExecuteMonetDbSql));
+
+        var results = context.GetResult().EntityResults;
+
+        Assert.Equal(new Exception[] { null, error }, results.Select(r => r.Exception));
+        Assert.Equal(new[] { null, typeof(ExecuteMonetDbSql) }, results.Select(r => r.FailedMiddleware));
+    }
+
+    private sealed record CacheEntity(string Id) : IEntity
+    {
+        public string Name => Id;
+        public bool IsHidden => false;
+        public string Binding => Id;
+        public EntityBindingType BindingType => default;
+        public IReadOnlyList<IAttribute> Attributes => Array.Empty<IAttribute>();
+        public IModel OwnerModel => null;
+        public IDataSource OwnerDataSource => null;
     }
 }

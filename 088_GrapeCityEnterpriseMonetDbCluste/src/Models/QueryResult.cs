@@ -5,7 +5,7 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Models
 {
     /// <summary>
     /// Result for an entity that loaded successfully. Only the row count and refresh policy carry
-    /// data; asking for the exception or middleware throws.
+    /// data; the exception and middleware are null.
     /// </summary>
     internal class SuccessEntityResult : IEntityResult
     {
@@ -25,12 +25,11 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Models
         public bool IsCompletedSuccessfully => true;
 
         /// <summary>
-        /// There is no failure on a success result, so reading this always throws
-        /// NotSupportedException.
+        /// There is no failure on a success result, so this is always null.
         /// </summary>
-        public Exception Exception { get => throw new NotSupportedException(); }
+        public Exception Exception { get => null; }
 
-        public Type FailedMiddleware { get => throw new NotSupportedException(); }
+        public Type FailedMiddleware { get => null; }
 
 
         private long? _rowCount;
