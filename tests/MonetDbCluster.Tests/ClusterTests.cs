@@ -122,6 +122,37 @@ public class ClusterTests : IClassFixture<ClusterFixture>
         Assert.Equal(new[] { null, typeof(ExecuteMonetDbSql) }, results.Select(r => r.FailedMiddleware));
     }
 
+    [Fact]
+    public async Task CacheLoad_GroupFailsPartway_ItsTableIsDroppedAgain()
+    {
+        var (loaded, failed) = (new CacheEntity("loaded"), new CacheEntity("failed"));
+        using var context = GetDataContext.CreateInstance(2, new IEntity[] { loaded, failed }, null);
+        context.MonetDbNode = _cluster.Node;
+        context.Forward();
+        context.SetState(new MonetDbSqlSet
+        {
+            Init = new MonetDbSqlInit { InitQuery = "CREATE SCHEMA \"cache\"", FallbackQuery = MonetDbSqlQuery.Ignore },
+            Groups = new[]
+            {
+                Group(loaded, "CREATE TABLE \"cache\".\"loaded\" (\"x\" INT)"),
+                Group(failed, "CREATE TABLE \"cache\".\"failed\" (\"x\" INT)", "CREATE TABLE \"no_such_schema\".\"t\" (\"x\" INT)")
+            }
+        });
+        context.Forward();
+
+        await new ExecuteMonetDbSql(_ => Task.CompletedTask, _cluster.Client, null).ProcessAsync(context);
+
+        Assert.Equal(_cluster.Node.NodeID, (await _cluster.Client.FindMonetDbNodeAsync("cache", "loaded")).NodeID);
+        await Assert.ThrowsAsync<MonetDbClusterException>(() => _cluster.Client.FindMonetDbNodeAsync("cache", "failed"));
+
+        static MonetDbSqlGroup Group(IEntity entity, params string[] queries) => new()
+        {
+            Entity = entity,
+            Queries = queries.Select(q => (MonetDbSqlQuery)q).ToArray(),
+            FallbackQuery = $"DROP TABLE IF EXISTS \"cache\".\"{entity.Id}\""
+        };
+    }
+
     private sealed record CacheEntity(string Id) : IEntity
     {
         public string Name => Id;

@@ -34,8 +34,8 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Process
 
         public async Task ProcessAsync(GetDataContext context)
         {
-            // Holds fallback queries of failed groups; cleared once the next stage returns, so a
-            // later exception in this stage still runs them in the finally block.
+            // Holds fallback queries of failed groups; the finally block runs them whether or not
+            // the next stage throws.
             var fallbackStack = new Stack<MonetDbSqlQuery>();
             var node = context.MonetDbNode;
 
@@ -98,10 +98,7 @@ namespace GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Process
                     }
                 }
 
-                // Fallbacks from failed groups are discarded only when the rest of the pipeline
-                // completes; if it throws, the finally block still runs them.
                 await _next(context).ConfigureAwait(false);
-                fallbackStack.Clear();
 
             }
             catch (Exception ex) when (initSuccessfully==false)
