@@ -16,9 +16,8 @@ namespace GrapeCity.Enterprise.Data.DataSource.Common.SqlExecutor.CodeGenerated
                 // An empty list throws, since there is nothing to build a key from.
                 case 0:
                     throw new InvalidOperationException();
-                // A single getter yields null, not a function, so callers must check for it.
                 case 1:
-                    return null;
+                    return (T r) => new object[] { fieldGetter[0](r) };
                 case 2:
                     return (T r) => new object[] { fieldGetter[0](r), fieldGetter[1](r) };
                 case 3:
