@@ -2,6 +2,10 @@ using GrapeCity.Enterprise.Data.DataSource.Common.Parameter;
 using GrapeCity.Enterprise.Data.DataSource.MonetDB;
 using Grapecity.Enterprise.MonetDb.Cluster.Client.Exceptions;
 using Grapecity.Enterprise.MonetDb.Cluster.Client.Model;
+using GrapeCity.Enterprise.Analysis.Modeling.Abstractions;
+using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Context;
+using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Models;
+using GrapeCity.Enterprise.MonetDb.Cluster.Functionalities.Process;
 
 namespace MonetDbCluster.Tests;
 
@@ -101,5 +105,62 @@ public class ClusterTests : IClassFixture<ClusterFixture>
         {
             File.Delete(file);
         }
+    }
+
+    [Fact]
+    public void CacheLoadResults_ReadFailureOfEveryEntity_NoneOnSuccess()
+    {
+        var (loaded, failed) = (new CacheEntity("loaded"), new CacheEntity("failed"));
+        using var context = GetDataContext.CreateInstance(1, new IEntity[] { loaded, failed }, null);
+        var error = new InvalidOperationException("copy failed");
+        context.AddSuccessResult(loaded, 3, RefreshPolicy.FullRefresh);
+        context.AddFailResult(failed, error, typeof(ExecuteMonetDbSql));
+
+        var results = context.GetResult().EntityResults;
+
+        Assert.Equal(new Exception[] { null, error }, results.Select(r => r.Exception));
+        Assert.Equal(new[] { null, typeof(ExecuteMonetDbSql) }, results.Select(r => r.FailedMiddleware));
+    }
+
+    [Fact]
+    public async Task CacheLoad_GroupFailsPartway_ItsTableIsDroppedAgain()
+    {
+        var (loaded, failed) = (new CacheEntity("loaded"), new CacheEntity("failed"));
+        using var context = GetDataContext.CreateInstance(2, new IEntity[] { loaded, failed }, null);
+        context.MonetDbNode = _cluster.Node;
+        context.Forward();
+        context.SetState(new MonetDbSqlSet
+        {
+            Init = new MonetDbSqlInit { InitQuery = "CREATE SCHEMA \"cache\"", FallbackQuery = MonetDbSqlQuery.Ignore },
+            Groups = new[]
+            {
+                Group(loaded, "CREATE TABLE \"cache\".\"loaded\" (\"x\" INT)"),
+                Group(failed, "CREATE TABLE \"cache\".\"failed\" (\"x\" INT)", "CREATE TABLE \"no_such_schema\".\"t\" (\"x\" INT)")
+            }
+        });
+        context.Forward();
+
+        await new ExecuteMonetDbSql(_ => Task.CompletedTask, _cluster.Client, null).ProcessAsync(context);
+
+        Assert.Equal(_cluster.Node.NodeID, (await _cluster.Client.FindMonetDbNodeAsync("cache", "loaded")).NodeID);
+        await Assert.ThrowsAsync<MonetDbClusterException>(() => _cluster.Client.FindMonetDbNodeAsync("cache", "failed"));
+
+        static MonetDbSqlGroup Group(IEntity entity, params string[] queries) => new()
+        {
+            Entity = entity,
+            Queries = queries.Select(q => (MonetDbSqlQuery)q).ToArray(),
+            FallbackQuery = $"DROP TABLE IF EXISTS \"cache\".\"{entity.Id}\""
+        };
+    }
+
+    private sealed record CacheEntity(string Id) : IEntity
+    {
+        public string Name => Id;
+        public bool IsHidden => false;
+        public string Binding => Id;
+        public EntityBindingType BindingType => default;
+        public IReadOnlyList<IAttribute> Attributes => Array.Empty<IAttribute>();
+        public IModel OwnerModel => null;
+        public IDataSource OwnerDataSource => null;
     }
 }
