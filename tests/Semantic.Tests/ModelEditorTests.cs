@@ -6,6 +6,7 @@ using GrapeCity.Enterprise.Server.Semantic.RestApi.DataContracts;
 using GrapeCity.Enterprise.Storage;
 using GrapeCity.Enterprise.Storage.Configuration;
 using GrapeCity.Enterprise.Storage.Facade;
+using GrapeCity.Enterprise.Storage.Facade.Exceptions;
 using Grapecity.Enterprise.Server.Storage;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -75,6 +76,26 @@ public class ModelEditorTests : IClassFixture<ShopDatabase>
                 var validation = editor.ValidateDraft(modelId);
                 Assert.True(validation.Status == ValidationStatus.Success, string.Join("; ", validation.Messages.Select(m => m.Text)));
             }
+        }
+        finally
+        {
+            NpgsqlConnection.ClearAllPools();
+            Execute($"DROP DATABASE IF EXISTS {database} WITH (FORCE)");
+        }
+    }
+
+    [Fact]
+    public void OnlyOneDraftIsStoredForAModelAndUser()
+    {
+        var database = "semantic_drafts_" + Guid.NewGuid().ToString("N");
+        Execute($"CREATE DATABASE {database}");
+        try
+        {
+            using var services = Services(database);
+            using var session = services.GetRequiredService<IStorageSessionFactory>().OpenSession(Users.LocalAdmin);
+            session.Add(new ModelDraft { ModelId = "m1", User = "admin", Title = "Shop" });
+            session.Add(new ModelDraft { ModelId = "m1", User = "bob", Title = "Shop" });
+            Assert.Throws<DatabaseAccessException>(() => session.Add(new ModelDraft { ModelId = "m1", User = "admin", Title = "Shop" }));
         }
         finally
         {

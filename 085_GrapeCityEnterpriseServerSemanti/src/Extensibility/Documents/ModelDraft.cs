@@ -4,9 +4,9 @@ using GrapeCity.Enterprise.Storage.Facade.Annotations;
 namespace GrapeCity.Enterprise.Server.Semantic.Extensibility.Documents
 {
     /// <summary>
-    /// At most one record may exist for each pair of Id and User values.
+    /// At most one record may exist for each pair of ModelId and User values.
     /// </summary>
-    [CompositeIndex(isUnique: true, "Id", "User")]
+    [CompositeIndex(isUnique: true, "ModelId", "User")]
     public sealed class ModelDraft
     {
         public string ModelId { get; set; }
