@@ -173,18 +173,25 @@ namespace Grapecity.Enterprise.Server.Dataset.Services
             var providerManager = scope.ServiceProvider.GetRequiredService<IProviderManager>();
             var conn = providerManager.CreateConnection("MonetDB", node.ConnectionString).Item1;
             conn.Open();
-
-            var command = conn.CreateCommand();
-            command.CommandText = sql;
-            foreach (var (name, value, isDate) in sqlParameters)
+            try
             {
-                var paramter = command.CreateParameter();
-                paramter.ParameterName = name;
-                paramter.Value = value;
-                ((GCDbParameter)paramter).IsDate = isDate;
-                command.Parameters.Add(paramter);
+                var command = conn.CreateCommand();
+                command.CommandText = sql;
+                foreach (var (name, value, isDate) in sqlParameters)
+                {
+                    var paramter = command.CreateParameter();
+                    paramter.ParameterName = name;
+                    paramter.Value = value;
+                    ((GCDbParameter)paramter).IsDate = isDate;
+                    command.Parameters.Add(paramter);
+                }
+                return (conn, command.ExecuteReader());
             }
-            return (conn, command.ExecuteReader());
+            catch
+            {
+                conn.Close();
+                throw;
+            }
         }
 
         public async Task<(IEnumerable<IEnumerable<object>> Data, IReadOnlyList<(string Name, Type Type)> Columns)> QueryDataAsync(string datasetId, PushDatasetModel pushDatasetModel, int rowLimit = -1)
