@@ -429,4 +429,24 @@ namespace Server.Tests
             Assert.Equal("Entity_Is_Not_Found", Assert.Single(unknown.GetProperty("errors").EnumerateArray()).GetProperty("errorCode").GetString());
         }
     }
+
+    public class NotificationCenterTests
+    {
+        private static readonly Assembly ServerAssembly = typeof(WorkerRegistry).Assembly;
+
+        [Fact]
+        public void EmailBodyWithLinkedResourcesKeepsTheirContentIds()
+        {
+            var factory = (Grapecity.Enterprise.Server.Services.NotificationCenter.INotificationChannelProviderFactory)Activator.CreateInstance(
+                ServerAssembly.GetType("Grapecity.Enterprise.Server.Services.NotificationCenter.DefaultNotificationChannelProviderFactory", true),
+                new ServiceCollection().AddLogging().BuildServiceProvider());
+            using var store = factory.CreateTempStore("test", null);
+            using var logo = new MemoryStream(new byte[] { 1, 2, 3 });
+            using var message = (Grapecity.Enterprise.Server.Model.EmailMessage)factory.GetChannel("Email", store: store).GetMessageBuilder()
+                .SetBodyWithLinkedResources("<img src=\"cid:logo\">", new[] { ((Stream)logo, "logo") }).Build();
+
+            var view = Assert.Single(message.ToMailMessage().AlternateViews);
+            Assert.Equal("logo", Assert.Single(view.LinkedResources).ContentId);
+        }
+    }
 }

@@ -630,7 +630,7 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                             // Supplied resources are added after the embedded data-URI images,
                             // whose content ids are "1", "2" and so on. Callers should therefore
                             // avoid those ids.
-                            alternateView.LinkedResources.Add(new LinkedResource(item.ContentStream, item.Name));
+                            alternateView.LinkedResources.Add(new LinkedResource(item.ContentStream) { ContentId = item.Name });
                         }
                     }
                     _mailMessage.AlternateViews.Add(alternateView);
