@@ -222,10 +222,10 @@ namespace Grapecity.Enterprise.Server
 
             public void Unsubscribe(string subscriptionId)
             {
-                // Scans without the lock; ids are GUIDs, so at most one event can hold a given id.
-                if (this._subscriptions.Values.Any(d => d.ContainsKey(subscriptionId)))
+                // Scans under the lock; ids are GUIDs, so at most one event can hold a given id.
+                lock (_lock)
                 {
-                    lock (_lock)
+                    if (this._subscriptions.Values.Any(d => d.ContainsKey(subscriptionId)))
                     {
                         foreach (var kv in this._subscriptions)
                         {

@@ -448,5 +448,26 @@ namespace Server.Tests
             var view = Assert.Single(message.ToMailMessage().AlternateViews);
             Assert.Equal("logo", Assert.Single(view.LinkedResources).ContentId);
         }
+
+        [Fact]
+        public async Task UnsubscribeWhileNewEventNamesAreSubscribedDoesNotThrow()
+        {
+            // the server's in-process center, the one in its Services folder and the identity service's
+            Grapecity.Enterprise.Server.Services.INotifyCenter Center(string type, object logger) =>
+                (Grapecity.Enterprise.Server.Services.INotifyCenter)Activator.CreateInstance(ServerAssembly.GetType(type, true), new[] { logger });
+            var server = Center("Grapecity.Enterprise.Server.ServiceExtensionsForNotifyCenter+NotifyCenter", NullLogger<Grapecity.Enterprise.Server.Services.INotifyCenter>.Instance);
+            var services = Center("Grapecity.Enterprise.Server.Services.NotifyCenter", null);
+            var identity = new GrapeCity.Enterprise.Identity.Services.IdentityNotifyCenter(NullLogger<GrapeCity.Enterprise.Identity.Services.IdentityNotifyCenter>.Instance);
+            var centers = new (Func<string, Action<object>, string> Subscribe, Action<string> Unsubscribe)[]
+            {
+                (server.Subscribe, server.Unsubscribe), (services.Subscribe, services.Unsubscribe), (identity.Subscribe, identity.Unsubscribe),
+            };
+            foreach (var (subscribe, unsubscribe) in centers)
+            {
+                var subscribing = Task.Run(() => { for (var i = 0; i < 20000; i++) subscribe("event" + i, null); });
+                while (!subscribing.IsCompleted) unsubscribe("unknown");
+                await subscribing;
+            }
+        }
     }
 }

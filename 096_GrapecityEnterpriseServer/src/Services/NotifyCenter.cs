@@ -68,12 +68,11 @@ namespace Grapecity.Enterprise.Server.Services
 
         public void Unsubscribe(string subscriptionId)
         {
-            // Unlocked pre-check skips the lock for unknown ids; removal below rechecks under the
-            // lock.
-            if (!_subscriptions.Values.Any(d => d.ContainsKey(subscriptionId))) return;
-
             lock (_lock)
             {
+                // Unknown ids return at once; removal below rechecks each event's subscriptions.
+                if (!_subscriptions.Values.Any(d => d.ContainsKey(subscriptionId))) return;
+
                 foreach (var subs in _subscriptions)
                 {
                     if (subs.Value.ContainsKey(subscriptionId))

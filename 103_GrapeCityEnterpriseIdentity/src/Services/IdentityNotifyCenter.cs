@@ -76,10 +76,10 @@ namespace GrapeCity.Enterprise.Identity.Services
 
         public void Unsubscribe(string subscriptionId)
         {
-            // Unknown ids are ignored; the scan is repeated under the lock before removing.
-            if (_subscriptions.Values.Any(d=> d.ContainsKey(subscriptionId)))
+            // Unknown ids are ignored; the scan and the removal both run under the lock.
+            lock (_lock)
             {
-                lock (_lock)
+                if (_subscriptions.Values.Any(d=> d.ContainsKey(subscriptionId)))
                 {
                     foreach (var kvp in _subscriptions)
                     {
