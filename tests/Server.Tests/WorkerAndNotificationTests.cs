@@ -429,4 +429,45 @@ namespace Server.Tests
             Assert.Equal("Entity_Is_Not_Found", Assert.Single(unknown.GetProperty("errors").EnumerateArray()).GetProperty("errorCode").GetString());
         }
     }
+
+    public class NotificationCenterTests
+    {
+        private static readonly Assembly ServerAssembly = typeof(WorkerRegistry).Assembly;
+
+        [Fact]
+        public void EmailBodyWithLinkedResourcesKeepsTheirContentIds()
+        {
+            var factory = (Grapecity.Enterprise.Server.Services.NotificationCenter.INotificationChannelProviderFactory)Activator.CreateInstance(
+                ServerAssembly.GetType("Grapecity.Enterprise.Server.Services.NotificationCenter.DefaultNotificationChannelProviderFactory", true),
+                new ServiceCollection().AddLogging().BuildServiceProvider());
+            using var store = factory.CreateTempStore("test", null);
+            using var logo = new MemoryStream(new byte[] { 1, 2, 3 });
+            using var message = (Grapecity.Enterprise.Server.Model.EmailMessage)factory.GetChannel("Email", store: store).GetMessageBuilder()
+                .SetBodyWithLinkedResources("<img src=\"cid:logo\">", new[] { ((Stream)logo, "logo") }).Build();
+
+            var view = Assert.Single(message.ToMailMessage().AlternateViews);
+            Assert.Equal("logo", Assert.Single(view.LinkedResources).ContentId);
+        }
+
+        [Fact]
+        public async Task UnsubscribeWhileNewEventNamesAreSubscribedDoesNotThrow()
+        {
+            // the server's in-process center, the one in its Services folder and the identity service's
+            Grapecity.Enterprise.Server.Services.INotifyCenter Center(string type, object logger) =>
+                (Grapecity.Enterprise.Server.Services.INotifyCenter)Activator.CreateInstance(ServerAssembly.GetType(type, true), new[] { logger });
+            var server = Center("Grapecity.Enterprise.Server.ServiceExtensionsForNotifyCenter+NotifyCenter", NullLogger<Grapecity.Enterprise.Server.Services.INotifyCenter>.Instance);
+            var services = Center("Grapecity.Enterprise.Server.Services.NotifyCenter", null);
+            var identity = new GrapeCity.Enterprise.Identity.Services.IdentityNotifyCenter(NullLogger<GrapeCity.Enterprise.Identity.Services.IdentityNotifyCenter>.Instance);
+            var centers = new (Func<string, Action<object>, string> Subscribe, Action<string> Unsubscribe)[]
+            {
+                (server.Subscribe, server.Unsubscribe), (services.Subscribe, services.Unsubscribe), (identity.Subscribe, identity.Unsubscribe),
+            };
+            foreach (var (subscribe, unsubscribe) in centers)
+            {
+                var subscribing = Task.Run(() => { for (var i = 0; i < 20000; i++) subscribe("event" + i, null); });
+                while (!subscribing.IsCompleted) unsubscribe("unknown");
+                await subscribing;
+            }
+        }
+    }
 }
