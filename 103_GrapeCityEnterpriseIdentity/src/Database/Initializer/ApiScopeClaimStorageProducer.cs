@@ -62,9 +62,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Initializer
     }
 
     /// <summary>
-    /// Unlike the other lists, the admin entry's second value is a description rather than the
-    /// scope name, so the stored values for admin differ between production and the other
-    /// environments.
+    /// The six shared scope claims, each named after its scope as in the other lists.
     /// </summary>
     public class ProductionApiScopeClaimProducer : IStorageProducer<ApiScopeClaimModel>
     {
@@ -73,7 +71,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Initializer
             return new[]
             {
                 new ApiScopeClaimModel("portal", "portal"),
-                new ApiScopeClaimModel("admin", "API for managing server setup"),
+                new ApiScopeClaimModel("admin", "admin"),
                 new ApiScopeClaimModel("server_portal", "server_portal"),
                 new ApiScopeClaimModel("storage", "storage"),
                 new ApiScopeClaimModel("scheduler", "scheduler"),
