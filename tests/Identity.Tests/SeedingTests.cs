@@ -15,4 +15,12 @@ public partial class IdentityServiceTests
         var db = scope.ServiceProvider.GetRequiredService<ISDbContext>();
         Assert.Equal(new[] { "admin" }, db.ApiScopeClaims.Where(c => c.ApiScopeName == "admin").Select(c => c.Type).ToArray());
     }
+
+    /// <summary>The default permission list holds create-input-form, which the CN admin role is granted.</summary>
+    [Fact]
+    public void TheCreateInputFormPermissionIsSeeded()
+    {
+        using var scope = _host.Services.CreateScope();
+        Assert.True(scope.ServiceProvider.GetRequiredService<ISDbContext>().Permissions.Any(p => p.Name == "create-input-form"));
+    }
 }

@@ -29,8 +29,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Initializer
         /// </summary>
         public IEnumerable<PermissionModel> Produce()
         {
-            // The list order follows the order constants except for create-input-form, which
-            // appears in PermissionReviser instead.
+            // The list order follows the order constants.
             return new List<PermissionModel>
             {
                 PermissionStorageConsts.CreateDataSource,
@@ -42,6 +41,7 @@ namespace GrapeCity.Enterprise.Identity.Database.Initializer
                 PermissionStorageConsts.ViewReport,
                 PermissionStorageConsts.CreateSchedule,
                 PermissionStorageConsts.ViewResourcePortal,
+                PermissionStorageConsts.CreateInputForm,
                 PermissionStorageConsts.ViewRevision,
                 PermissionStorageConsts.ViewDocumentInformation,
                 PermissionStorageConsts.AllowSharing,
