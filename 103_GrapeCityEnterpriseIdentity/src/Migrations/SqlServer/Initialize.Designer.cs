@@ -24,7 +24,7 @@ namespace GrapeCity.Enterprise.Identity.Migrations.SqlServer
                         .ValueGeneratedNever()
                         .HasMaxLength(200);
 
-                    b.Property<bool>("abs_refresh_token_lifetime");
+                    b.Property<int>("abs_refresh_token_lifetime");
 
                     b.Property<bool>("access_token_uses_consent_time");
 
@@ -110,7 +110,7 @@ namespace GrapeCity.Enterprise.Identity.Migrations.SqlServer
 
                     b.Property<bool>("push_authorization_lifetime_is_expiring_request_uri");
 
-                    b.Property<bool>("refresh_token_lifetime");
+                    b.Property<int>("refresh_token_lifetime");
 
                     b.Property<int>("refresh_token_usage");
 
