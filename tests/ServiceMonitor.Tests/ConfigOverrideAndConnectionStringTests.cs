@@ -1,4 +1,6 @@
+using System.Reflection;
 using ConfigMigration;
+using ServiceMonitor.Services;
 using Xunit;
 using V60 = ConfigMigration.Configuration.V60;
 
@@ -62,6 +64,34 @@ public class ConfigOverrideAndConnectionStringTests
         finally
         {
             File.Delete(path);
+        }
+    }
+
+    /// <summary>The registered database helper queries the server's storage database named in the conf.</summary>
+    [Fact]
+    public void Database_helper_reaches_the_storage_database_of_the_conf()
+    {
+        var root = Path.Combine(Path.GetTempPath(), $"monitor_{Guid.NewGuid():N}");
+        Directory.CreateDirectory(Path.Combine(root, "conf"));
+        File.WriteAllText(Path.Combine(root, "conf", "Cyravex.conf"), $@"<?xml version=""1.0"" encoding=""utf-8""?>
+<SystemConfig xmlns=""clr-namespace:ConfigMigration.Configuration.V60;assembly=ConfigMigration"">
+  <GlobalSettings><EnableEncryptedConnectionString>false</EnableEncryptedConnectionString></GlobalSettings>
+  <Services><Server><Storage><StorageType>Postgres</StorageType><ConnectionString>{Server.Tests.ServerProcess.Admin}</ConnectionString></Storage></Server></Services>
+</SystemConfig>");
+        // The monitor loads its conf once per process; this test reads its own and puts the loaded one back.
+        var loaded = typeof(Utils.ConfigManager).GetField("_servicesConfig", BindingFlags.NonPublic | BindingFlags.Static);
+        var (previousConfig, previousDirectory) = (loaded.GetValue(null), Directory.GetCurrentDirectory());
+        loaded.SetValue(null, null);
+        Directory.SetCurrentDirectory(root);
+        try
+        {
+            Assert.Equal("postgres", new DefaultDBHelper().Query("select current_database()", null, r => { r.Read(); return r.GetString(0); }));
+        }
+        finally
+        {
+            loaded.SetValue(null, previousConfig);
+            Directory.SetCurrentDirectory(previousDirectory);
+            Directory.Delete(root, true);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Data.Common;
 using System.Diagnostics;
 using Npgsql;
 using Serilog;
+using ServiceMonitor.Utils;
 
 namespace ServiceMonitor.Services
 {
@@ -12,12 +13,11 @@ namespace ServiceMonitor.Services
         private string ConnectionString { get; set; }
 
         /// <summary>
-        /// The connection string stays empty and nothing shown here sets it, so CreateCommand
-        /// always uses an empty string unless a caller passes one in.
+        /// Uses the server's storage database from the configuration, decoded when encrypted.
         /// </summary>
         public DefaultDBHelper()
         {
-            ConnectionString = string.Empty;
+            ConnectionString = (string)ConfigManager.GetConfig("Services:Server:Storage:ConnectionString");
         }
 
         /// <summary>
