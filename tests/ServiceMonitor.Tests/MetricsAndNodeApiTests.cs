@@ -3,6 +3,7 @@ using App.Metrics;
 using Microsoft.Extensions.DependencyInjection;
 using ServiceMonitor.Actors.Remote;
 using ServiceMonitor.Services;
+using ServiceMonitor.Utils;
 using SharedMessages.Actors.ErrorCode;
 using SharedMessages.Actors.SerializationData;
 using SharedMessages.Metrics;
@@ -69,6 +70,29 @@ public class MetricsAndNodeApiTests
         finally
         {
             storage.StopClearData();
+        }
+    }
+
+    /// <summary>The server's version list gives the report and dataset plugins the dates of their own files.</summary>
+    [Fact]
+    public void Server_versions_read_each_plugin_from_its_own_file()
+    {
+        var plugins = Path.Combine(AppContext.BaseDirectory, "..", "Plugins");
+        foreach (var (file, year) in new[] { ("Reporting/Belrovan.Reporting.Plugin.dll", 2020), ("Dataset/Belrovan.Dataset.Plugin.dll", 2021) })
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(plugins, file)));
+            File.WriteAllText(Path.Combine(plugins, file), "");
+            File.SetLastWriteTime(Path.Combine(plugins, file), new DateTime(year, 1, 1));
+        }
+        try
+        {
+            var infos = AssemblyUtils.GetAssemblyInfos(new List<DownloadableModuleName> { DownloadableModuleName.Server });
+            Assert.Equal(new DateTime(2020, 1, 1), infos.Single(i => i.Module == DownloadableModuleName.ServicePluginReportScreen).LastModifyDate);
+            Assert.Equal(new DateTime(2021, 1, 1), infos.Single(i => i.Module == DownloadableModuleName.ServicePluginDataSet).LastModifyDate);
+        }
+        finally
+        {
+            Directory.Delete(plugins, true);
         }
     }
 

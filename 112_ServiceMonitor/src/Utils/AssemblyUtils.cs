@@ -126,8 +126,8 @@ namespace ServiceMonitor.Utils
             {DownloadableModuleName.ServicePluginCommon, "Belrovan.Account.Plugin.dll" },
             {DownloadableModuleName.ServicePluginSpatialAnalysis, "Belrovan.AnalysisModel.Plugin.dll" },
             {DownloadableModuleName.ServicePluginAnalysisModel, "Belrovan.Dashboards.Plugin.dll" },
-            {DownloadableModuleName.ServicePluginReportScreen, "Belrovan.Dataset.Plugin.dll" },
-            { DownloadableModuleName.ServicePluginDataSet, "Belrovan.Reporting.Plugin.dll" },
+            {DownloadableModuleName.ServicePluginReportScreen, "Belrovan.Reporting.Plugin.dll" },
+            { DownloadableModuleName.ServicePluginDataSet, "Belrovan.Dataset.Plugin.dll" },
             { DownloadableModuleName.ServicePluginDataMonitoring, "Belrovan.DataMonitoring.Plugin.dll" },
         };
 

@@ -160,6 +160,7 @@ namespace ServiceMonitor.Utils
             { DownloadableModuleName.CotWorker, nameof(DownloadableModuleName.CotWorker)},
             { DownloadableModuleName.ReportingWorker, nameof(DownloadableModuleName.ReportingWorker)},
             { DownloadableModuleName.DashboardWorker, nameof(DownloadableModuleName.DashboardWorker)},
+            { DownloadableModuleName.ServiceCotWorker, nameof(DownloadableModuleName.CotWorker)},
 
 
             { DownloadableModuleName.Server, "Server" },
@@ -169,11 +170,20 @@ namespace ServiceMonitor.Utils
             { DownloadableModuleName.DatasetPlugin,Path.Combine("Plugins","Dataset")},
             { DownloadableModuleName.ReportingPlugin,Path.Combine("Plugins","Reporting")},
             { DownloadableModuleName.DataMonitoringPlugin,Path.Combine("Plugins","DataMonitoring")},
+            { DownloadableModuleName.ServicePluginCommon,Path.Combine("Plugins","Account")},
+            { DownloadableModuleName.ServicePluginSpatialAnalysis,Path.Combine("Plugins","AnalysisModel")},
+            { DownloadableModuleName.ServicePluginAnalysisModel,Path.Combine("Plugins","Dashboard")},
+            { DownloadableModuleName.ServicePluginReportScreen,Path.Combine("Plugins","Reporting")},
+            { DownloadableModuleName.ServicePluginDataSet,Path.Combine("Plugins","Dataset")},
+            { DownloadableModuleName.ServicePluginDataMonitoring,Path.Combine("Plugins","DataMonitoring")},
 
 
             { DownloadableModuleName.AnalysisDBPrimaryNode, "AnalysisDBPrimaryNode"},
             { DownloadableModuleName.AnalysisDBService, "AnalysisDBService" },
             { DownloadableModuleName.SchedulerService, "SchedulerService" },
+            { DownloadableModuleName.MonetDbClusterHost, "AnalysisDBPrimaryNode"},
+            { DownloadableModuleName.MonetDbClusterWorker, "AnalysisDBService" },
+            { DownloadableModuleName.Scheduler, "SchedulerService" },
 
 
             { DownloadableModuleName.ServerLogs, Path.Combine("logs","server")},
