@@ -351,7 +351,7 @@ namespace Grapecity.Enterprise.Server.Dataset
 
         public override int DataModelVersion
         {
-            // The current model version is the highest target version among the migrators, 9 for
+            // The current model version is the highest target version among the migrators, 10 for
             // the list below.
             get => Migrators.Max(m => m.ToVersion);
         }
@@ -408,7 +408,10 @@ namespace Grapecity.Enterprise.Server.Dataset
                     // NodeId is added to data_GlobalLock in the same step as data_CotEntry, so
                     // both tables move to version 9 together.
                     MigrationHelper.AddColumnIfNotExist(con, dbType, "data_GlobalLock", "NodeId", typeof(long));
-                })
+                }),
+                // ModelDraft's unique index is on ModelId and User; new databases are made with it,
+                // and an existing one keeps its tables and only takes the new version.
+                new ModelMigrator(9, 10, (con, dbType) => { })
             };
         }
     }
