@@ -81,7 +81,7 @@ namespace GrapeCity.Enterprise.Identity.Migrations.SqlServer
                 name: "api_scope_claims",
                 columns: table => new
                 {
-                    api_scope_name = table.Column<int>(nullable: false),
+                    api_scope_name = table.Column<string>(nullable: false),
                     type = table.Column<string>(maxLength: 200, nullable: false)
                 },
                 constraints: table =>
