@@ -1,6 +1,8 @@
 using System;
 using System.Text.Json;
 using Grapecity.Enterprise.ReportingPayloads.Common.Payloads;
+using Grapecity.Enterprise.ReportingPayloads.Plugin.Exceptions;
+using Grapecity.Enterprise.ReportingPayloads.Plugin.Payloads.Exceptions;
 using Xunit;
 
 public class ReportingPayloadsTests
@@ -17,5 +19,17 @@ public class ReportingPayloadsTests
         Assert.Empty(payload.Parameters["bad"]);
         var back = JsonSerializer.Deserialize<RenderPayload>(JsonSerializer.Serialize(payload));
         Assert.Equal(payload.Parameters["n"], back.Parameters["n"]);
+    }
+
+    [Fact]
+    public void NotFoundErrorCarriesItsOwnCodeNotUnknown()
+    {
+        var inner = new Exception("Report 'r1' not found");
+
+        var notFound = new ReportingPluginExceptionDTO(new DataNotFoundException(inner.Message, inner));
+        var unknown = new ReportingPluginExceptionDTO(new UnknownException(inner.Message, inner));
+
+        Assert.NotEqual(unknown.ErrorCode, notFound.ErrorCode);
+        Assert.Equal("Report 'r1' not found - Report 'r1' not found", notFound.ToString());
     }
 }

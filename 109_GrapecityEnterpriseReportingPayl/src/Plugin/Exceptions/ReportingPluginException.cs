@@ -84,7 +84,7 @@ namespace Grapecity.Enterprise.ReportingPayloads.Plugin.Exceptions
     public class DataNotFoundException : ReportingPluginException
     {
         /// <inheritdoc/>
-        public override string ErrorCodeCombination => base.ErrorCodeCombination + ".unknown";
+        public override string ErrorCodeCombination => base.ErrorCodeCombination + ".data_not_found";
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DataNotFoundException"/> class. 
