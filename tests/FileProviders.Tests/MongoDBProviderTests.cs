@@ -63,5 +63,25 @@ namespace FileProviders.Tests
             Assert.Equal("{ \"localField\" : \"name\", \"from\" : \"cities\", \"foreignField\" : \"code\", \"as\" : \"cities\" }", pipeline[0]["$lookup"].ToString());
             Assert.Equal("{ \"country\" : \"$cities.country\" }", pipeline[2]["$addFields"].ToString());
         }
+
+        [Fact]
+        public void ExpressionOverSubTableColumnReadsTheDottedPath()
+        {
+            var columns = new DataTable("Columns");
+            columns.Columns.Add("ColumnName", typeof(string));
+            columns.Columns.Add("TableName", typeof(string));
+            columns.Columns.Add("DataType", typeof(Type));
+            columns.Columns.Add("Path", typeof(string));
+            columns.Columns.Add("IsSubTable", typeof(bool));
+            columns.Rows.Add("price", "orders.items", typeof(int), "detail,items", false);
+            var items = new MongoDBTableInfo { TableName = "orders.items", IsSubTable = true, ParentTableName = "orders", TablePath = "detail,items", Columns = columns.Select() };
+            var converter = new MongoDBCommandConverter(new System.Collections.Generic.Dictionary<string, MongoDBTableInfo> { ["orders.items"] = items }, null);
+
+            var command = converter.SQLToMongoDBCommand("SELECT price * 2 AS dbl FROM \"orders.items\"").Single();
+
+            Assert.Equal("orders", command["aggregate"].AsString);
+            Assert.Contains("\"$detail.items.price\"", command["pipeline"].ToString());
+            Assert.DoesNotContain("detail,items", command["pipeline"].ToString());
+        }
     }
 }

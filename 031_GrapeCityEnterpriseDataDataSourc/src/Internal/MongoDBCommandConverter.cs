@@ -1211,9 +1211,9 @@ namespace GrapeCity.Enterprise.Data.DataSource.MongoDB.Internal
                     else
                     {
                         var tableInfo = GetTableInfo(colExpr);
-                        // Sub-table columns are read through the table path, which here keeps its
-                        // comma separators.
-                        BsonValue varValue = tableInfo.IsSubTable ? "$" + tableInfo.TablePath + "." + colExpr.ColumnName : "$" + colExpr.ColumnName;
+                        // Sub-table columns are read through the table path, its comma separators
+                        // turned into dots.
+                        BsonValue varValue = tableInfo.IsSubTable ? "$" + tableInfo.TablePath.Replace(',', '.') + "." + colExpr.ColumnName : "$" + colExpr.ColumnName;
                         return varValue;
                     }
 
