@@ -137,11 +137,12 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             var valueOne = new DaxExpressionElement(JsonDaxExpressionType.Constant, new DaxExpressionItem(1, DaxExpressionType.Long));
             var sub = new DaxExpressionElement(JsonDaxExpressionType.BinaryOperator, "-");
             var calculateExp = new DaxExpressionElement(JsonDaxExpressionType.Function, "CALCULATE");
-            // COUNTW over the same table, counting 1 per row, gives the row count n of the ranked
-            // set.
+            // COUNTW over the same table and partition, counting 1 per row, gives the row count n
+            // of the ranked set.
             var window = _calcValueBuilder.GetWindowFun("COUNTW");
             var table = this.SwitchCalcValueBuilder().GetTable(divideByColumns, filterExpression, calcFilters);
-            Helper.AddRelationAndElements(window, table, valueOne);
+            var partitionBy = needPartitionBy ? _calcValueBuilder.GetPartitionBy(CalcValue.DivideBy.Columns) : null;
+            Helper.AddRelationAndElements(window, table, valueOne, partitionBy);
             Helper.AddRelationAndElements(calculateExp, window);
             // sub is n - 1, the largest possible zero-based rank.
             Helper.AddRelationAndElements(sub, calculateExp, valueOne);
