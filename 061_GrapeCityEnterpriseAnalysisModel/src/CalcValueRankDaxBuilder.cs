@@ -133,7 +133,8 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
         {
             //分组器
             var divideByColumns = needPartitionBy ? null : CalcValue.DivideBy.Columns;
-            // The same constant-1 element is reused as an operand in several subtrees below.
+            // The constant-1 element is cloned for each further use below, because each node can
+            // have only one parent relation.
             var valueOne = new DaxExpressionElement(JsonDaxExpressionType.Constant, new DaxExpressionItem(1, DaxExpressionType.Long));
             var sub = new DaxExpressionElement(JsonDaxExpressionType.BinaryOperator, "-");
             var calculateExp = new DaxExpressionElement(JsonDaxExpressionType.Function, "CALCULATE");
@@ -145,13 +146,13 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonToDaxEngine
             Helper.AddRelationAndElements(window, table, valueOne, partitionBy);
             Helper.AddRelationAndElements(calculateExp, window);
             // sub is n - 1, the largest possible zero-based rank.
-            Helper.AddRelationAndElements(sub, calculateExp, valueOne);
+            Helper.AddRelationAndElements(sub, calculateExp, valueOne.Clone());
 
             var sub2 = new DaxExpressionElement(JsonDaxExpressionType.BinaryOperator, "-");
             // minus is the plain rank for the same split and filters, so sub2 is the zero-based
             // rank.
             var minus = this.BuildRankCommon(needPartitionBy, filterExpression, calcFilters);
-            Helper.AddRelationAndElements(sub2, minus, valueOne);
+            Helper.AddRelationAndElements(sub2, minus, valueOne.Clone());
 
             var nullElement = new DaxExpressionElement(JsonDaxExpressionType.Null, DBNull.Value);
             var zeroElement = new DaxExpressionElement(JsonDaxExpressionType.Constant, 0);
