@@ -58,10 +58,9 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Helper
                 _modelContext = commonParameters.ModelContext;
             }
 
-            // The global parameter list needs both a non-empty prefix and the global-filter flag.
-            // _isGlobalFilter can still be true with an empty prefix, and CreateParameter then
-            // passes a null collection.
-            if (!string.IsNullOrEmpty(commonParameters.Prefix) && commonParameters.GlobalFilterUsed)
+            // The global parameter list is created whenever global filters are used, as
+            // CreateParameter then writes to it; the prefix only names its parameters.
+            if (commonParameters.GlobalFilterUsed)
             {
                 _globalParameterList = IParameterCollection.Create(_modelContext, commonParameters.Prefix);
             }
@@ -75,7 +74,7 @@ namespace GrapeCity.Enterprise.Analysis.Modeling.Query.JsonEngine.Helper
         #region 解析where条件
         /// <summary>
         /// Returns the global parameter collection, which is only created when the helper was built
-        /// with a prefix and global filters enabled; otherwise parameters is null.
+        /// with global filters enabled; otherwise parameters is null.
         /// </summary>
         public ExpressionItem ParseWhereEntrance(FilterTree tree, out IParameterCollection parameters, ExpressionItem dateoffsetExp = null)
         {
