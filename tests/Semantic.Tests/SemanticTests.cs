@@ -173,6 +173,20 @@ public class SemanticTests : IClassFixture<ShopDatabase>
         });
     }
 
+    [Fact]
+    public void EntityWithOneShownAttributeBesideItsHiddenKeyIsALookup()
+    {
+        var model = new SemanticModel();
+        var city = new Entity("City");
+        city.Fields.Add(new GrapeCity.DataModel.SemanticModeling.Definition.Attribute("Id") { Hidden = true });
+        city.Fields.Add(new GrapeCity.DataModel.SemanticModeling.Definition.Attribute("Name"));
+        model.Entities.Add(city);
+
+        new GrapeCity.DataModel.RelationalProvider.Generation.SemanticModelTools.LookupFinder().Run(model);
+
+        Assert.True(city.IsLookup);
+    }
+
     public static readonly Dictionary<string, double> OsloTotals = new() { ["Ann"] = 15, ["Cid"] = 100 };
 
     /// <summary>

@@ -13,8 +13,8 @@ namespace GrapeCity.DataModel.RelationalProvider.Generation.SemanticModelTools
     {
         protected override void Run(Entity entity)
         {
-			// An entity counts as a lookup only when it has exactly one attribute.
-			if (entity.Attributes.Count == 1)
+			// An entity counts as a lookup only when it has exactly one non hidden attribute.
+			if (entity.Attributes.Count(attribute => !attribute.Hidden) == 1)
 			{
 				entity.IsLookup = true;
 			}
