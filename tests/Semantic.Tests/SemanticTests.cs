@@ -187,6 +187,22 @@ public class SemanticTests : IClassFixture<ShopDatabase>
         Assert.True(city.IsLookup);
     }
 
+    [Fact]
+    public void NonAggregatePathThroughOneToOneRoleCompiles()
+    {
+        var model = new SemanticModelDefinition(new MemoryStream(Encoding.UTF8.GetBytes(_db.Shop.ModelXml()))).Model;
+        var customer = model.Entities.Single(e => e.Binding!.Name.EndsWith("Customers", StringComparison.OrdinalIgnoreCase));
+        var order = model.Entities.Single(e => e.Binding!.Name.EndsWith("Orders", StringComparison.OrdinalIgnoreCase));
+        var toCustomer = order.Roles.Single();
+        toCustomer.Cardinality = Cardinality.OneToOne;
+        var name = new Expression(null, new AttributeReferenceNode(Attr(customer, "Name")));
+        name.Path.Add(new RolePathItem(toCustomer));
+
+        var result = new GrapeCity.DataModel.SemanticProvider.Compilation.SemanticModelFunctionCompilerManager().Compile(order, name);
+
+        Assert.Empty(result.CompilationErrors);
+    }
+
     public static readonly Dictionary<string, double> OsloTotals = new() { ["Ann"] = 15, ["Cid"] = 100 };
 
     /// <summary>

@@ -380,9 +380,9 @@ public abstract class FunctionCompilerManager
             }
             if (!context.AllowOneToMany)
             {
-                // OneToOne is flagged together with OneToMany. Either one, outside an aggregate,
-                // causes the OneToManyPathNotAllowedInCurrentContext error.
-                if (rolePathItem.Role.Cardinality == Cardinality.OneToMany || rolePathItem.Role.Cardinality == Cardinality.OneToOne)
+                // A OneToMany role, outside an aggregate, causes the
+                // OneToManyPathNotAllowedInCurrentContext error.
+                if (rolePathItem.Role.Cardinality == Cardinality.OneToMany)
                 {
                     forbiddenOneToManyRoles = true;
                 }
