@@ -203,6 +203,16 @@ public class SemanticTests : IClassFixture<ShopDatabase>
         Assert.Empty(result.CompilationErrors);
     }
 
+    [Fact]
+    public void SemanticModelingAssemblyResolvesOnlyItsOwnName()
+    {
+        DataProviderRegistry.GetRegisteredProviderFactories();
+        var loaded = typeof(SemanticModel).Assembly.GetName();
+        var other = new System.Reflection.AssemblyName($"{loaded.Name}.Other, Version={loaded.Version}, Culture=neutral, PublicKeyToken=null");
+
+        Assert.Throws<FileNotFoundException>(() => System.Reflection.Assembly.Load(other));
+    }
+
     public static readonly Dictionary<string, double> OsloTotals = new() { ["Ann"] = 15, ["Cid"] = 100 };
 
     /// <summary>

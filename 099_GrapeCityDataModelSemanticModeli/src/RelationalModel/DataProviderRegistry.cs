@@ -94,7 +94,7 @@ namespace GrapeCity.DataModel.SemanticModeling.RelationalModel
                     }
 
                     var loadedAssembly = AppDomain.CurrentDomain.GetAssemblies()
-                        .FirstOrDefault(assembly => assembly.FullName.StartsWith("GrapeCity.DataModel.SemanticModeling", StringComparison.InvariantCultureIgnoreCase));
+                        .FirstOrDefault(assembly => string.Equals(assembly.GetName().Name, name.Name, StringComparison.InvariantCultureIgnoreCase));
 
                     if (loadedAssembly == null)
                     {
