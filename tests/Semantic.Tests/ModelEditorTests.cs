@@ -104,6 +104,45 @@ public class ModelEditorTests : IClassFixture<ShopDatabase>
         }
     }
 
+    [Fact]
+    public void OnlyOneSaveOfAModelForAUserRunsAtATime()
+    {
+        var database = "semantic_saves_" + Guid.NewGuid().ToString("N");
+        Execute($"CREATE DATABASE {database}");
+        try
+        {
+            using var services = Services(database);
+            var storage = services.GetRequiredService<GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing.IModelDraftStorage>();
+            using var session = services.GetRequiredService<IStorageSessionFactory>().OpenSession(Users.LocalAdmin);
+            // Each round eight savers of the same model for the same user start together.
+            var saving = 0;
+            var overlapped = false;
+            for (var i = 0; i < 25 && !overlapped; i++)
+            {
+                using var barrier = new Barrier(8);
+                var savers = Enumerable.Range(0, 8).Select(_ => new Thread(() =>
+                {
+                    barrier.SignalAndWait();
+                    storage.BeginSave("m1", session);
+                    if (Interlocked.Increment(ref saving) > 1)
+                        overlapped = true;
+                    Thread.Sleep(1);
+                    Interlocked.Decrement(ref saving);
+                    storage.EndSave("m1", session);
+                })).ToList();
+                savers.ForEach(t => t.Start());
+                savers.ForEach(t => t.Join());
+            }
+
+            Assert.False(overlapped);
+        }
+        finally
+        {
+            NpgsqlConnection.ClearAllPools();
+            Execute($"DROP DATABASE IF EXISTS {database} WITH (FORCE)");
+        }
+    }
+
     private static ServiceProvider Services(string database)
     {
         var services = new ServiceCollection()

@@ -354,7 +354,7 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing
 		#region 用来处理连续写入
 		/// <summary>
 		/// Spins in 50 ms steps until the key is free; the check and the add take the lock
-		/// separately, so two callers can both pass the check.
+		/// together, so only one caller passes the check.
 		/// </summary>
 		public void BeginSave(string modelId, IStorageSession session)
 		{
@@ -364,16 +364,14 @@ namespace GrapeCity.Enterprise.Server.Semantic.RestApi.Servicing
 				lock (_savingModels)
 				{
 					hasModel = _savingModels.Contains(CreateKey(modelId, session));
+					//记录正在保存的model
+					if (!hasModel)
+						_savingModels.Add(CreateKey(modelId, session));
 				}
 				if (hasModel)
 					Thread.Sleep(50);
 				else
 					break;
-			}
-			//记录正在保存的model
-			lock (_savingModels)
-			{
-				_savingModels.Add(CreateKey(modelId, session));
 			}
 		}
 
