@@ -173,6 +173,46 @@ public class SemanticTests : IClassFixture<ShopDatabase>
         });
     }
 
+    [Fact]
+    public void EntityWithOneShownAttributeBesideItsHiddenKeyIsALookup()
+    {
+        var model = new SemanticModel();
+        var city = new Entity("City");
+        city.Fields.Add(new GrapeCity.DataModel.SemanticModeling.Definition.Attribute("Id") { Hidden = true });
+        city.Fields.Add(new GrapeCity.DataModel.SemanticModeling.Definition.Attribute("Name"));
+        model.Entities.Add(city);
+
+        new GrapeCity.DataModel.RelationalProvider.Generation.SemanticModelTools.LookupFinder().Run(model);
+
+        Assert.True(city.IsLookup);
+    }
+
+    [Fact]
+    public void NonAggregatePathThroughOneToOneRoleCompiles()
+    {
+        var model = new SemanticModelDefinition(new MemoryStream(Encoding.UTF8.GetBytes(_db.Shop.ModelXml()))).Model;
+        var customer = model.Entities.Single(e => e.Binding!.Name.EndsWith("Customers", StringComparison.OrdinalIgnoreCase));
+        var order = model.Entities.Single(e => e.Binding!.Name.EndsWith("Orders", StringComparison.OrdinalIgnoreCase));
+        var toCustomer = order.Roles.Single();
+        toCustomer.Cardinality = Cardinality.OneToOne;
+        var name = new Expression(null, new AttributeReferenceNode(Attr(customer, "Name")));
+        name.Path.Add(new RolePathItem(toCustomer));
+
+        var result = new GrapeCity.DataModel.SemanticProvider.Compilation.SemanticModelFunctionCompilerManager().Compile(order, name);
+
+        Assert.Empty(result.CompilationErrors);
+    }
+
+    [Fact]
+    public void SemanticModelingAssemblyResolvesOnlyItsOwnName()
+    {
+        DataProviderRegistry.GetRegisteredProviderFactories();
+        var loaded = typeof(SemanticModel).Assembly.GetName();
+        var other = new System.Reflection.AssemblyName($"{loaded.Name}.Other, Version={loaded.Version}, Culture=neutral, PublicKeyToken=null");
+
+        Assert.Throws<FileNotFoundException>(() => System.Reflection.Assembly.Load(other));
+    }
+
     public static readonly Dictionary<string, double> OsloTotals = new() { ["Ann"] = 15, ["Cid"] = 100 };
 
     /// <summary>
