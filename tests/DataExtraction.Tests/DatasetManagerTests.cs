@@ -121,6 +121,41 @@ namespace DataExtraction.Tests
         }
 
         /// <summary>
+        /// When one table of a model fails to load, the connection of a table that loaded is
+        /// closed before the failure reaches the caller.
+        /// </summary>
+        [Fact]
+        public void Model_table_that_fails_to_load_closes_the_connections_of_the_tables_that_loaded()
+        {
+            WithOrders(source =>
+            {
+                source.ConnectionString += ";Pooling=false";
+                var db = new NpgsqlConnectionStringBuilder(source.ConnectionString).Database;
+                var doc = OrdersDataset(new DataSetField { Name = "region", DataField = "region", TableName = Table, FieldType = "Normal" });
+                var model = doc.Query.CommandModel;
+                model.FirstTable.Sql = "select id, region from orders";
+                model.FirstTable.Parameters = new List<DataSetQueryValue>();
+                model.JoinRelations.Add(new JoinQuery
+                {
+                    JoinType = "inner",
+                    RightTable = new TableQuery { Id = "t2", TableType = TableType.NativeTable, TableName = "[public].[missing](pg)", DataSourceId = "pg", UnionType = UnionType.None, Sql = "select id from missing", Parameters = new List<DataSetQueryValue>() },
+                    Conditions = new List<JoinCondition>()
+                });
+                var parameter = new FennetixQueryParameter { DataSetDocument = doc, DataSourceInfos = new List<DataSourceInfo> { source }, OptimizeSql = false };
+
+                Assert.ThrowsAny<Exception>(() => Manager().QueryData(parameter, null));
+
+                NpgsqlConnection.ClearAllPools(); // the test's own connection that made the table
+                long open = -1;
+                using var admin = new NpgsqlConnection(PgServer);
+                admin.Open();
+                for (var i = 0; i < 50 && open != 0; i++, System.Threading.Thread.Sleep(100))
+                    open = (long)new NpgsqlCommand($"select count(*) from pg_stat_activity where datname = '{db}'", admin).ExecuteScalar();
+                Assert.Equal(0, open);
+            });
+        }
+
+        /// <summary>
         /// Rows read for an incremental update fold each row's context value into the offset, with
         /// a value type that differs from the accumulated one.
         /// </summary>

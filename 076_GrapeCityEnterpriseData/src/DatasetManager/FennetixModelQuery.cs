@@ -455,7 +455,9 @@ namespace GrapeCity.Enterprise.Data.DatasetManager
             catch (AggregateException ae)
             {
                 // Only the first inner exception is rethrown, so the caller sees the real failure
-                // rather than an AggregateException; any other failures are dropped.
+                // rather than an AggregateException; any other failures are dropped. The caller
+                // never gets the cleanup, so the tables that did load are released here.
+                resourceCleanUp.Release();
                 throw ae.InnerException;
             }
             List<SourceTable> tables = new List<SourceTable>();
