@@ -208,5 +208,36 @@ namespace DataExtraction.Tests
                 Assert.Equal(new[] { "b", "c" }, rows.OrderBy(x => x));
             });
         }
+
+        /// <summary>
+        /// A constant text that also reads as a date, compared with a text column, stays the text
+        /// it is (CotParameterAndSQLClasueGenerator).
+        /// </summary>
+        [Fact]
+        public void Constant_text_that_reads_as_a_date_against_a_text_column_matches_that_text()
+        {
+            WithSales(cs =>
+            {
+                Run(cs, "insert into sales values ('2024-3-5',1)");
+                var parameters = new CotParameterModel
+                {
+                    FilterConditions = new DataSetFilterTree
+                    {
+                        ConditionType = ConditionType.AndGroup,
+                        ConditionItems = new List<DataSetFilterTree>
+                        {
+                            new DataSetFilterTree { ConditionType = ConditionType.Rule, Column = "region", Operator = "=", FilterValueDataType = "Constant", FilterValue = new FilterValue { First = "2024-3-5" } }
+                        }
+                    }
+                };
+                var model = AggregationModel.FromJson(@"{ tables: [{ id: 'raw', options: { capacity: 10, index: 0 }, dimensions: [
+                    { column: { columnId: 'region' } }, { column: { columnId: 'amount' } } ] }] }");
+
+                var sql = new CotSQLGenerator().GetSql(model, new Meta(), parameters, out var values);
+
+                Assert.Empty(values);
+                Assert.Equal(new[] { "2024-3-5|1" }, Run(cs, sql["raw"]));
+            });
+        }
     }
 }

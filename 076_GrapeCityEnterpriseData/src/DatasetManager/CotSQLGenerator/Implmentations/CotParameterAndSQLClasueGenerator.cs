@@ -49,7 +49,7 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
             {
                 case ExpressionType.Literal:
                     var literalValueExpression = exprs as LiteralValueExpression;
-                    return LiteraValueConverter(literalValueExpression.ValueType, literalValueExpression.Value);
+                    return LiteraValueConverter(literalValueExpression.ValueType, literalValueExpression.Value, filterName);
                 case ExpressionType.Column:
                     var columnValueExpression = exprs as ColumnExpression;
                     var columnName = columnValueExpression.ColumnName;
@@ -204,13 +204,14 @@ namespace GrapeCity.Enterprise.Data.DatasetManager.CotSQLGenerator.Implmentation
         }
         /// <summary>
         /// Renders a literal inline in SQL: null as NULL, valid numbers bare, anything else as a
-        /// quoted string.
+        /// quoted string; text that reads as a date is reformatted unless it is compared with a
+        /// text column (filterName).
         /// </summary>
-        private string LiteraValueConverter(LiteralValueType valueType, string value)
+        private string LiteraValueConverter(LiteralValueType valueType, string value, string filterName)
         {
             // TryParse runs before the null test; it returns false on null, so the order is
             // harmless.
-            var isDateTime = DateTime.TryParse(value, out var dt);
+            var isDateTime = DateTime.TryParse(value, out var dt) && _meta.Columns.FirstOrDefault(x => x.Name.Equals(DeQuoted(filterName)))?.LogicalDataType != ColumnLogicalDataType.Text;
             if (value == null)
                 return "NULL";
             // A Number literal is emitted bare only when it is a finite invariant-culture number,
