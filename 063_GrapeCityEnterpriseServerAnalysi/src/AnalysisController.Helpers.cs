@@ -132,7 +132,7 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel
                                       TypeSupplement = subtype,
                                       TableName = dr["TableName"].ToString(),
                                       TableSchema = dr["TableSchema"].ToString(),
-                                      IsNullable = iscolumnNullable && (isnullable == null ? true : isnullable.ToString().ToLower() == "yes" || isnullable.ToString() == "1" || bool.Parse(isnullable.ToString()) == true),
+                                      IsNullable = iscolumnNullable && (isnullable == null ? true : isnullable.ToString().ToLower() == "yes" || isnullable.ToString() == "1" || bool.TryParse(isnullable.ToString(), out var parsed) && parsed),
                                       IsUnique = listColumns.Columns.Contains("IsUnique") ? dr["IsUnique"] is true : false, //only sqlserver provider have IsUnique column .it will get false on other database provider
                                   };
                               });

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -26,6 +27,44 @@ namespace AnalysisPlugin.Tests
 
             protected override Assembly Load(AssemblyName name) => _directories
                 .Select(d => Path.Combine(d, name.Name + ".dll")).Where(File.Exists).Select(LoadFromAssemblyPath).FirstOrDefault();
+        }
+
+        /// <summary>Answers ListColumns with the table it is given.</summary>
+        public class ColumnsBridge : DispatchProxy
+        {
+            public DataTable Columns;
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args) => targetMethod.Name == "ListColumns" ? Columns : throw new NotSupportedException(targetMethod.Name);
+        }
+
+        private static Assembly Analysis()
+        {
+            var server = typeof(ServerProcess).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "ServerDirectory").Value;
+            var context = new PluginContext(Path.Combine(server, "Plugins", "AnalysisModel"), Path.Combine(server, "Plugins", "Dataset"), server);
+            return context.LoadFromAssemblyName(new AssemblyName("Belrovan.AnalysisModel.Plugin"));
+        }
+
+        /// <summary>
+        /// A provider may give a column's nullability as YES/NO, 1/0, true/false or a database
+        /// null; each is read without failing the listing.
+        /// </summary>
+        [Fact]
+        public void Column_nullability_given_as_no_zero_or_null_is_read_as_not_nullable()
+        {
+            var analysis = Analysis();
+            var columns = new DataTable();
+            foreach (var name in new[] { "ColumnName", "TableName", "TableSchema", "IS_NULLABLE" }) columns.Columns.Add(name, typeof(object));
+            columns.Columns.Add("DataType", typeof(Type));
+            foreach (var value in new object[] { "YES", "NO", "1", 0, "true", DBNull.Value }) columns.Rows.Add("c" + columns.Rows.Count, "t", "s", value, typeof(string));
+            var bridgeType = analysis.GetType("GrapeCity.Enterprise.Server.AnalysisModel.AnalysisController", true).GetMethod("ListColumns", BindingFlags.NonPublic | BindingFlags.Static).GetParameters()[0].ParameterType;
+            var bridge = (ColumnsBridge)DispatchProxy.Create(bridgeType, typeof(ColumnsBridge));
+            bridge.Columns = columns;
+            var info = Activator.CreateInstance(analysis.GetType("GrapeCity.Enterprise.Server.AnalysisModel.ViewModels.DataSourceInfoViewModel", true));
+
+            var listed = (IEnumerable)analysis.GetType("GrapeCity.Enterprise.Server.AnalysisModel.AnalysisController", true).GetMethod("ListColumns", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { bridge, info, new[] { ("s", "t") } });
+
+            Assert.Equal(new[] { true, false, true, false, true, false }, listed.Cast<object>().Select(c => (bool)c.GetType().GetProperty("IsNullable").GetValue(c)));
         }
 
         [Fact]
