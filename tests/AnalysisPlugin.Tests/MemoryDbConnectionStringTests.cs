@@ -67,6 +67,20 @@ namespace AnalysisPlugin.Tests
             Assert.Equal(new[] { true, false, true, false, true, false }, listed.Cast<object>().Select(c => (bool)c.GetType().GetProperty("IsNullable").GetValue(c)));
         }
 
+        /// <summary>
+        /// Updating a meta key sets the new value even when the stored value starts with it or
+        /// another key ends with the key's name.
+        /// </summary>
+        [Fact]
+        public void Document_meta_key_is_updated_when_its_old_value_starts_with_the_new_one()
+        {
+            var update = Analysis().GetType("GrapeCity.Enterprise.Server.AnalysisModel.Helper.Utils", true).GetMethod("AddOrUpdateDocumentMeta");
+
+            Assert.Equal("ANALYSIS_MODEL_TYPE=Cache", update.Invoke(null, new object[] { "ANALYSIS_MODEL_TYPE=CacheMode", "ANALYSIS_MODEL_TYPE", "Cache" }));
+            Assert.Equal("X_ANALYSIS_MODEL_TYPE=Direct;ANALYSIS_MODEL_TYPE=Direct", update.Invoke(null, new object[] { "X_ANALYSIS_MODEL_TYPE=Direct", "ANALYSIS_MODEL_TYPE", "Direct" }));
+            Assert.Equal("a=1;ANALYSIS_MODEL_TYPE=Direct", update.Invoke(null, new object[] { "a=1;ANALYSIS_MODEL_TYPE=Direct", "ANALYSIS_MODEL_TYPE", "Direct" }));
+        }
+
         [Fact]
         public void A_user_parameter_value_holding_a_semicolon_is_read_back_whole_by_the_memory_DB_connection()
         {

@@ -55,9 +55,9 @@ namespace GrapeCity.Enterprise.Server.AnalysisModel.Helper
 
         public static string AddOrUpdateDocumentMeta(string meta, string key, string value)
         {
-            // Substring match, so "k=ab" also matches key "k" and value "a", and the meta is
-            // returned unchanged.
-            if (!string.IsNullOrEmpty(meta) && meta.Contains(key + "=" + value))
+            // Whole-segment match, so the meta is returned unchanged only when it already holds
+            // exactly "key=value"; "k=ab" or "xk=a" does not match key "k" and value "a".
+            if (!string.IsNullOrEmpty(meta) && (";" + meta + ";").Contains(";" + key + "=" + value + ";"))
             {
                 return meta;
             }
