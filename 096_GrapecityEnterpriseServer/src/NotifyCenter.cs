@@ -193,10 +193,11 @@ namespace Grapecity.Enterprise.Server
 
             public void Trigger(string eventName, object arg)
             {
-                // Read outside the lock as a quick filter, then checked again under the lock.
-                if (this._subscriptions.ContainsKey(eventName))
+                // Looked up under the lock, so a subscribe growing the dictionary on another
+                // thread cannot hide a known event.
+                lock (_lock)
                 {
-                    lock (_lock)
+                    if (this._subscriptions.ContainsKey(eventName))
                     {
                         if (this._subscriptions.TryGetValue(eventName, out var subscription) && subscription.Any())
                         {

@@ -39,12 +39,11 @@ namespace Grapecity.Enterprise.Server.Services
 
         public void Trigger(string eventName, object arg)
         {
-            // Unlocked pre-check only skips the lock for unknown events; the lookup is repeated
-            // under the lock.
-            if (!_subscriptions.ContainsKey(eventName)) return;
-
             lock (_lock)
             {
+                // Both lookups run under the lock, so a subscribe that grows the dictionary on
+                // another thread cannot hide a known event.
+                if (!_subscriptions.ContainsKey(eventName)) return;
                 if (!_subscriptions.TryGetValue(eventName, out var subs)) return;
                 if (!subs.Any()) return;
 

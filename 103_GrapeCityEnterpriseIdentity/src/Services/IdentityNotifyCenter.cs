@@ -46,10 +46,11 @@ namespace GrapeCity.Enterprise.Identity.Services
 
         public void Trigger(string eventName, object arg)
         {
-            // This check runs outside the lock, while the lock below guards the actual read.
-            if (_subscriptions.ContainsKey(eventName))
+            // This check and the read below both run under the lock, so a concurrent subscribe
+            // cannot hide a known event.
+            lock (_lock)
             {
-                lock (_lock)
+                if (_subscriptions.ContainsKey(eventName))
                 {
                     if (_subscriptions.TryGetValue(eventName, out var dict) && dict.Any())
                     {
