@@ -450,6 +450,20 @@ namespace Server.Tests
         }
 
         [Fact]
+        public void EmailBodyWithAnInlineImageAfterAnAttributeWithAColonKeepsItsType()
+        {
+            var factory = (Grapecity.Enterprise.Server.Services.NotificationCenter.INotificationChannelProviderFactory)Activator.CreateInstance(
+                ServerAssembly.GetType("Grapecity.Enterprise.Server.Services.NotificationCenter.DefaultNotificationChannelProviderFactory", true),
+                new ServiceCollection().AddLogging().BuildServiceProvider());
+            using var store = factory.CreateTempStore("test", null);
+            using var message = (Grapecity.Enterprise.Server.Model.EmailMessage)factory.GetChannel("Email", store: store).GetMessageBuilder()
+                .SetBodyWithLinkedResources("<img style=\"width:10px\" src=\"data:image/png;base64,AQID\">", null).Build();
+
+            var view = Assert.Single(message.ToMailMessage().AlternateViews);
+            Assert.Equal("image/png", Assert.Single(view.LinkedResources).ContentType.MediaType);
+        }
+
+        [Fact]
         public async Task UnsubscribeWhileNewEventNamesAreSubscribedDoesNotThrow()
         {
             // the server's in-process center, the one in its Services folder and the identity service's

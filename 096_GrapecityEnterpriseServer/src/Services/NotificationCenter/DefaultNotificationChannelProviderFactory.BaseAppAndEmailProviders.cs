@@ -731,7 +731,7 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                 /// captured, between "&lt;img" and the closing "/&gt;" or "&gt;".
                 /// </summary>
                 private static readonly Regex _imgRegex = new Regex(@"<img(?<value>.*?)/?>", RegexOptions.Compiled);
-                private static readonly Regex _imgContentTypeRegex = new Regex(@":(?<type>.*?);base64,", RegexOptions.Compiled);
+                private static readonly Regex _imgContentTypeRegex = new Regex(@"data:(?<type>.*?);base64,", RegexOptions.Compiled);
                 private static readonly Regex _imgContentBase64Regex = new Regex(@"base64,(?<base64>.*?)""", RegexOptions.Compiled);
 
                 private static string WrapHTML(string body)
@@ -751,9 +751,9 @@ namespace Grapecity.Enterprise.Server.Services.NotificationCenter
                         // content ids become "1" and "3".
                         currentNum++;
                         var value = match.Groups["value"].Value;
-                        // The type is the text between ':' and ";base64,", for example "image/png"
-                        // from "data:image/png;base64,....". Tags without a data URI yield empty
-                        // groups and are left unchanged.
+                        // The type is the text between "data:" and ";base64,", for example
+                        // "image/png" from "data:image/png;base64,....". Tags without a data URI
+                        // yield empty groups and are left unchanged.
                         var contentType = _imgContentTypeRegex.Match(value).Groups["type"].Value;
                         var content64bit = _imgContentBase64Regex.Match(value).Groups["base64"].Value;
                         if (!string.IsNullOrEmpty(contentType) && !string.IsNullOrEmpty(content64bit))
