@@ -101,13 +101,13 @@ namespace Grapecity.Enterprise.Server
 
             public void Unsubscribe(string subscriptionId)
             {
-                // Looked up outside the lock as a fast path, then checked again inside it, because
-                // the list can change in between.
-                var found = this._subscriptions.FirstOrDefault(s => s.SubscriptionId == subscriptionId);
-                if (found == null) return;
-
                 lock (_lock)
                 {
+                    // Both lookups run under the lock, so a subscribe adding to the list on
+                    // another thread cannot break the scan.
+                    var found = this._subscriptions.FirstOrDefault(s => s.SubscriptionId == subscriptionId);
+                    if (found == null) return;
+
                     found = this._subscriptions.FirstOrDefault(s => s.SubscriptionId == subscriptionId);
                     if (found == null) return;
 
