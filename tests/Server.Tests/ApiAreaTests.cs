@@ -167,6 +167,20 @@ namespace Server.Tests
             Assert.Equal($"Session <{_f.Session}> doesn't exist.", await gone.Content.ReadAsStringAsync());
         }
 
+        private Task<HttpResponseMessage> UploadForm(params (string Name, byte[] Content)[] files)
+        {
+            var form = new MultipartFormDataContent();
+            foreach (var (name, content) in files) form.Add(new ByteArrayContent(content), "Files", name);
+            return _f.Admin.PostAsync("/api/upload", form);
+        }
+
+        [Fact]
+        public async Task AnUnsupportedFileIsAnsweredWithItsValidationError()
+        {
+            var errors = (await Ok(await UploadForm(("single.xyz", new byte[] { 1, 2, 3 })))).GetProperty("errors");
+            Assert.Equal("uploadErr_10002", errors.GetProperty("single")[0].GetProperty("errorMessageKey").GetString());
+        }
+
         [Fact]
         public async Task DocumentsGiveContentThumbnailAndDescriptionAndAnUnknownCollectionIsRefused()
         {

@@ -217,8 +217,7 @@ namespace Grapecity.Enterprise.Server.Controllers
                                    invalidF.InvalidFile.ValidationErrors
                                                        .Select(ve => ve.FormatApiResponse(ve)).ToList());
                 }
-
-                if (invalidF.State.HasFlag(FileState.Validated))
+                else if (invalidF.State.HasFlag(FileState.Validated))
                 {
                     errorFiles.Add(formatedName,
                                    invalidF.ValidatedFile.Errors
