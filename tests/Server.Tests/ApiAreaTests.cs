@@ -182,6 +182,13 @@ namespace Server.Tests
         }
 
         [Fact]
+        public async Task TwoUnsupportedFilesOfOneBaseNameAreAnsweredWithTheirErrors()
+        {
+            var errors = (await Ok(await UploadForm(("same.xyz", new byte[] { 1, 2, 3 }), ("same.abc", new byte[] { 1, 2, 3 })))).GetProperty("errors");
+            Assert.Equal("uploadErr_10002", errors.GetProperty("same")[0].GetProperty("errorMessageKey").GetString());
+        }
+
+        [Fact]
         public async Task DocumentsGiveContentThumbnailAndDescriptionAndAnUnknownCollectionIsRefused()
         {
             var red = ApiAreaFixture.Png(255, 0, 0);

@@ -202,8 +202,8 @@ namespace Grapecity.Enterprise.Server.Controllers
             Dictionary<string, List<UploadErrorApiResponse>> errorFiles = new Dictionary<string, List<UploadErrorApiResponse>>();
 
             // Files that are not going to be committed are reported back per plugin error. The key
-            // is the file name without its extension, so "a.dsc" and "a.lr" share one key, and
-            // Dictionary.Add throws on a key that is already present.
+            // is the file name without its extension, so "a.dsc" and "a.lr" share one key and the
+            // later file's errors stand under it.
             var invalidValidatedFiles = uploadedFiles.Where(file => !readyCommitFiles.ContainsKey(file.Id));
             foreach (var invalidF in invalidValidatedFiles)
             {
@@ -213,15 +213,15 @@ namespace Grapecity.Enterprise.Server.Controllers
                 {
                     // An Invalid file reports the errors found by validation. A Validated file
                     // reports the errors it still has to resolve.
-                    errorFiles.Add(formatedName,
+                    errorFiles[formatedName] =
                                    invalidF.InvalidFile.ValidationErrors
-                                                       .Select(ve => ve.FormatApiResponse(ve)).ToList());
+                                                       .Select(ve => ve.FormatApiResponse(ve)).ToList();
                 }
                 else if (invalidF.State.HasFlag(FileState.Validated))
                 {
-                    errorFiles.Add(formatedName,
+                    errorFiles[formatedName] =
                                    invalidF.ValidatedFile.Errors
-                                                         .Select(error => error.FormatApiResponse(error)).ToList());
+                                                         .Select(error => error.FormatApiResponse(error)).ToList();
                 }
             }
 
