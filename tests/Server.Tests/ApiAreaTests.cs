@@ -189,6 +189,14 @@ namespace Server.Tests
         }
 
         [Fact]
+        public async Task TwoCommittedFilesOfOneBaseNameAreAnsweredWithTheirTitleAndAnId()
+        {
+            var png = ApiAreaFixture.Png(7, 7, 7);
+            var id = (await Ok(await UploadForm(("twin.png", png), ("twin.jpg", png)))).GetProperty("uploadResult").GetProperty("twin").GetProperty("id").GetString();
+            Assert.Equal(png, await _f.Admin.GetByteArrayAsync($"/api/collections/documents/{id}"));
+        }
+
+        [Fact]
         public async Task DocumentsGiveContentThumbnailAndDescriptionAndAnUnknownCollectionIsRefused()
         {
             var red = ApiAreaFixture.Png(255, 0, 0);

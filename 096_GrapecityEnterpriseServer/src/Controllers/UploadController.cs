@@ -248,12 +248,13 @@ namespace Grapecity.Enterprise.Server.Controllers
             var successfullyReport = new Dictionary<string, Dictionary<string, string>>();
 
             // Successful documents are listed only when there are no commit errors. The key is the
-            // document title and the value holds the stored id.
+            // document title and the value holds the stored id; documents of one title share the
+            // key, the later one's id standing.
             if (errors.Count == 0)
             {
                 foreach (var fileId in report.Keys)
                 {
-                    successfullyReport.Add(report[fileId].Title, new Dictionary<string, string> { { "id", fileId } });
+                    successfullyReport[report[fileId].Title] = new Dictionary<string, string> { { "id", fileId } };
                 }
 
                 return Json(new
