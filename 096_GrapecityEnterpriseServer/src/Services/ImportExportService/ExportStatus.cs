@@ -1,5 +1,6 @@
 using System.Text;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace Grapecity.Enterprise.Server.Services.ImportExportService;
 
@@ -26,11 +27,12 @@ public sealed class ExportStatus
     }
 
     /// <summary>
-    /// Inverse of ToByteArray; expects UTF-8 JSON bytes such as that method produces.
+    /// Inverse of ToByteArray; expects UTF-8 JSON bytes such as that method produces. The last
+    /// error's inner exception is read back by its properties, as it was written.
     /// </summary>
     public static ExportStatus FromByteArray(byte[] data)
     {
         string json = Encoding.UTF8.GetString(data);
-        return JsonConvert.DeserializeObject<ExportStatus>(json);
+        return JsonConvert.DeserializeObject<ExportStatus>(json, new JsonSerializerSettings { ContractResolver = new DefaultContractResolver { IgnoreSerializableInterface = true } });
     }
 }

@@ -175,15 +175,16 @@ namespace Grapecity.Enterprise.Server.Areas.Admin.Controllers
                 {
                     ExportException lastError = _exportService.GetLastError();
                     status = new ExportStatus(lastError == null ? 1 : 2, lastError);
+
+                    // After the export, failed or aborted too, both keys switch from a sliding hour
+                    // to a fixed five minutes. They vanish five minutes after completion even if
+                    // polled.
+                    DistributedCacheEntryOptions expiresIn5Minutes = new DistributedCacheEntryOptions { AbsoluteExpirationRelativeToNow = TimeSpan.FromMinutes(5) };
+                    await _redisCacheService.SetAsync(sessionId + "_status", status.ToByteArray(), expiresIn5Minutes);
+                    // This replaces the stored context with a one-byte value under the same key.
+                    await _redisCacheService.SetAsync(sessionId, new byte[] { 0x1 }, expiresIn5Minutes);
                 }
             }
-
-            // After the export, both keys switch from a sliding hour to a fixed five minutes. They
-            // vanish five minutes after completion even if polled.
-            DistributedCacheEntryOptions expiresIn5Minutes = new DistributedCacheEntryOptions { AbsoluteExpirationRelativeToNow = TimeSpan.FromMinutes(5) };
-            await _redisCacheService.SetAsync(sessionId + "_status", status.ToByteArray(), expiresIn5Minutes);
-            // This replaces the stored context with a one-byte value under the same key.
-            await _redisCacheService.SetAsync(sessionId, new byte[] { 0x1 }, expiresIn5Minutes);
             return true;
         }
 
