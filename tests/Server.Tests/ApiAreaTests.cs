@@ -167,6 +167,35 @@ namespace Server.Tests
             Assert.Equal($"Session <{_f.Session}> doesn't exist.", await gone.Content.ReadAsStringAsync());
         }
 
+        private Task<HttpResponseMessage> UploadForm(params (string Name, byte[] Content)[] files)
+        {
+            var form = new MultipartFormDataContent();
+            foreach (var (name, content) in files) form.Add(new ByteArrayContent(content), "Files", name);
+            return _f.Admin.PostAsync("/api/upload", form);
+        }
+
+        [Fact]
+        public async Task AnUnsupportedFileIsAnsweredWithItsValidationError()
+        {
+            var errors = (await Ok(await UploadForm(("single.xyz", new byte[] { 1, 2, 3 })))).GetProperty("errors");
+            Assert.Equal("uploadErr_10002", errors.GetProperty("single")[0].GetProperty("errorMessageKey").GetString());
+        }
+
+        [Fact]
+        public async Task TwoUnsupportedFilesOfOneBaseNameAreAnsweredWithTheirErrors()
+        {
+            var errors = (await Ok(await UploadForm(("same.xyz", new byte[] { 1, 2, 3 }), ("same.abc", new byte[] { 1, 2, 3 })))).GetProperty("errors");
+            Assert.Equal("uploadErr_10002", errors.GetProperty("same")[0].GetProperty("errorMessageKey").GetString());
+        }
+
+        [Fact]
+        public async Task TwoCommittedFilesOfOneBaseNameAreAnsweredWithTheirTitleAndAnId()
+        {
+            var png = ApiAreaFixture.Png(7, 7, 7);
+            var id = (await Ok(await UploadForm(("twin.png", png), ("twin.jpg", png)))).GetProperty("uploadResult").GetProperty("twin").GetProperty("id").GetString();
+            Assert.Equal(png, await _f.Admin.GetByteArrayAsync($"/api/collections/documents/{id}"));
+        }
+
         [Fact]
         public async Task DocumentsGiveContentThumbnailAndDescriptionAndAnUnknownCollectionIsRefused()
         {
