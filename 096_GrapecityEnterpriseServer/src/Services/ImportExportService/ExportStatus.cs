@@ -28,7 +28,9 @@ public sealed class ExportStatus
 
     /// <summary>
     /// Inverse of ToByteArray; expects UTF-8 JSON bytes such as that method produces. The last
-    /// error's inner exception is read back by its properties, as it was written.
+    /// error is read by its properties, so an inner exception written by its properties (a type
+    /// without [Serializable]) does not fail the read; the inner exception comes back as a plain
+    /// exception without its message, while the error's own message, id, type and name stay.
     /// </summary>
     public static ExportStatus FromByteArray(byte[] data)
     {
